@@ -1,0 +1,12 @@
+/*
+ * Declares loading a host model from a file path.
+ */
+using Eltador.Sketchup.SketchupApi.Sketchup;
+
+namespace Eltador.Sketchup.Plugin
+{
+    public interface ISketchupNativeModelLoader
+    {
+        IModel LoadModel(string filePath);
+    }
+}

@@ -1,0 +1,10 @@
+/*
+ * Declares reading the host's automatic material enhancement values from its preferences.
+ */
+namespace Eltador.Sketchup.Plugin
+{
+    public interface ISketchupPreferencesReader
+    {
+        SketchupAutomaticEnhanceMaterialValues GetSketchupAutomaticEnhanceMaterialValues();
+    }
+}

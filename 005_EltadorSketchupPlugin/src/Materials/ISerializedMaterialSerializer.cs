@@ -1,0 +1,13 @@
+/*
+ * Declares reading and writing serialized extra material data on a host material.
+ */
+using Eltador.Sketchup.SketchupApi.Sketchup;
+
+namespace Eltador.Sketchup.Plugin.Materials
+{
+    public interface ISerializedMaterialSerializer
+    {
+        SerializedMaterial ReadFrom(IMaterial material);
+        void WriteTo(SerializedMaterial materialData, IMaterial material);
+    }
+}

@@ -1,0 +1,16 @@
+/*
+ * Calls to the local account service: fetch the signed-in account with its access token, or the
+ * service's health status.
+ */
+using System.Threading;
+using System.Threading.Tasks;
+using Chaos.Accounts.Ula.Dto;
+
+namespace Chaos.Accounts.Ula.Client;
+
+public interface IUlaApiClient
+{
+    Task<ActiveAccountResponse> GetActiveAccountAsync(CancellationToken cancellationToken = default);
+
+    Task<StatusResponse> GetStatusAsync(CancellationToken cancellationToken = default);
+}

@@ -1,0 +1,20 @@
+namespace Eltador.Versioning.Dto
+{
+    public class InstallerCollection
+    {
+        public Installer[]?  Installers { get; set; }
+        public string? CurrentInstaller { get; set; }
+
+        /// <summary>
+        /// Picks the installer whose InstallPath equals CurrentInstaller, returning null when none
+        /// matches.
+        /// </summary>
+        public Installer? GetCurrentInstaller()
+        {
+            // Installers must be non-null here, or the call throws; the first match wins if paths
+            // repeat.
+            return Installers.FirstOrDefault(data => data.InstallPath == CurrentInstaller);
+        }
+
+    }
+}

@@ -1,0 +1,6 @@
+namespace Eltador.Views.BuildingPerformance
+{
+	public partial class DashboardView
+	{
+	}
+}

@@ -1,0 +1,7 @@
+using Avalonia.Controls;
+
+namespace Eltador.Views.BuildingPerformance;
+
+public partial class RoomComfortReportPanel : UserControl
+{
+}

@@ -1,0 +1,8 @@
+using System.ComponentModel;
+using Avalonia.Controls;
+
+namespace Eltador.Views.Collaboration;
+
+public partial class CollaborationPanel : UserControl, INotifyPropertyChanged, IPromptSave
+{
+}

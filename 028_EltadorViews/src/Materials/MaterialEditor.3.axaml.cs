@@ -1,0 +1,11 @@
+using Avalonia.Controls;
+using Avalonia.Markup.Xaml;
+
+namespace Eltador.Views.Materials;
+
+/// <summary>
+/// Code-behind is empty; the markup holds the header row and section themes.
+/// </summary>
+public class MaterialEditor : UserControl
+{
+}

@@ -1,0 +1,5 @@
+namespace Eltador.Views.Materials;
+
+public partial class MaterialTextureOverwriteConfirmationDialog
+{
+}

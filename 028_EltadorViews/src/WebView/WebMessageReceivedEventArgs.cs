@@ -1,0 +1,13 @@
+using System;
+
+namespace Eltador.Views.WebView;
+
+public class WebMessageReceivedEventArgs : EventArgs
+{
+    public WebMessageReceivedEventArgs(string data)
+    {
+        Data = data;
+    }
+
+    public string Data { get; }
+}

@@ -1,0 +1,12 @@
+#pragma warning disable 1591, 0612, 3021, 8981
+#region Designer generated code
+
+using pb = global::Google.Protobuf;
+using pbc = global::Google.Protobuf.Collections;
+using pbr = global::Google.Protobuf.Reflection;
+
+namespace CyreLor {
+  public static partial class SceneModelReflection {
+  }
+}
+#endregion Designer generated code

@@ -1,0 +1,253 @@
+#pragma warning disable 1591, 0612, 3021, 8981
+#region Designer generated code
+
+using pb = global::Google.Protobuf;
+using pbc = global::Google.Protobuf.Collections;
+using pbr = global::Google.Protobuf.Reflection;
+using scg = global::System.Collections.Generic;
+namespace CyreLor {
+
+  /// <summary>Holder for reflection information generated from scene_model.proto</summary>
+  public static class SceneModelReflection {
+
+    #region Descriptor
+    /// <summary>File descriptor for scene_model.proto</summary>
+    public static pbr::FileDescriptor Descriptor {
+      // The CLR runs the static constructor before this getter first executes, so a normal read
+      // never sees null. If construction threw, every access raises TypeInitializationException
+      // instead of returning a partial descriptor.
+      get { return descriptor; }
+    }
+    /// <summary>
+    /// The only write to this field is in the static constructor. The value is therefore fixed
+    /// after type initialisation, and every reader shares the same instance.
+    /// </summary>
+    private static pbr::FileDescriptor descriptor;
+
+    /// <summary>
+    /// The runtime runs this type initializer at most once, and other threads wait for it to
+    /// finish. Reading the Parser properties below also triggers the static initialisation of each
+    /// message class while this constructor is running.
+    /// </summary>
+    static SceneModelReflection() {
+      // string.Concat joins the literal chunks in the order they are written, and the whole text
+      // is decoded in one call. Reordering, dropping or hand-editing a chunk makes
+      // Convert.FromBase64String throw FormatException if the length or characters become invalid.
+      // Otherwise it yields bytes that FromGeneratedCode rejects, or that describe different
+      // messages than the tables below expect.
+      byte[] descriptorData = global::System.Convert.FromBase64String(
+          string.Concat(
+          "ChFzY2VuZV9tb2RlbC5wcm90bxIRRW5zY2FwZVNjZW5lTW9kZWwiNgoIQXBp",
+          "Q29sb3ISCQoBchgBIAEoAhIJCgFnGAIgASgCEgkKAWIYAyABKAISCQoBYRgE",
+          "IAEoAiIiCgpBcGlWZWN0b3IyEgkKAXgYASABKAISCQoBeRgCIAEoAiIsCglB",
+          "cGlWZWN0b3ISCQoBeBgBIAEoAhIJCgF5GAIgASgCEgkKAXoYAyABKAIigAEK",
+          "CUFwaU1hdHJpeBILCgNtMDAYASABKAISCwoDbTAxGAIgASgCEgsKA20wMhgD",
+          "IAEoAhILCgNtMTAYBCABKAISCwoDbTExGAUgASgCEgsKA20xMhgGIAEoAhIL",
+          "CgNtMjAYByABKAISCwoDbTIxGAggASgCEgsKA20yMhgJIAEoAiJqCgxBcGlU",
+          "cmFuc2Zvcm0SLAoGbWF0cml4GAEgASgLMhwuRW5zY2FwZVNjZW5lTW9kZWwu",
+          "QXBpTWF0cml4EiwKBm9mZnNldBgCIAEoCzIcLkVuc2NhcGVTY2VuZU1vZGVs",
+          "LkFwaVZlY3RvciLFAQoHVGV4dHVyZRJJCht0ZXh0dXJlX3Nsb3Rfc291cmNl",
+          "X2NoYW5uZWwYASABKA4yJC5FbnNjYXBlU2NlbmVNb2RlbC5UZXh0dXJlU2xv",
+          "dFNvdXJjZRI0Cg50cmFuc2Zvcm1hdGlvbhgCIAEoCzIcLkVuc2NhcGVTY2Vu",
+          "ZU1vZGVsLkFwaU1hdHJpeBISCgpicmlnaHRuZXNzGAMgASgCEhMKC2lzX2lu",
+          "dmVydGVkGAQgASgIEhAKCGZpbGVwYXRoGAUgASgJIt0LChFBcGlNYXRlcmlh",
+          "bFBhcmFtcxI2Cg1tYXRlcmlhbF90eXBlGAEgASgOMh8uRW5zY2FwZVNjZW5l",
+          "TW9kZWwuTWF0ZXJpYWxUeXBlEjUKDWJ1bXBfbWFwX3R5cGUYAiABKA4yHi5F",
+          "bnNjYXBlU2NlbmVNb2RlbC5CdW1wTWFwVHlwZRIPCgdvcGFjaXR5GAMgASgC",
+          "EjEKDGFsYmVkb19jb2xvchgEIAEoCzIbLkVuc2NhcGVTY2VuZU1vZGVsLkFw",
+          "aUNvbG9yEhIKCmltYWdlX2ZhZGUYBSABKAISMwoOZW1pc3NpdmVfY29sb3IY",
+          "BiABKAsyGy5FbnNjYXBlU2NlbmVNb2RlbC5BcGlDb2xvchIvCgp0aW50X2Nv",
+          "bG9yGAcgASgLMhsuRW5zY2FwZVNjZW5lTW9kZWwuQXBpQ29sb3ISEQoJcm91",
+          "Z2huZXNzGAggASgCEhMKC2J1bXBfYW1vdW50GAkgASgCEhAKCG1ldGFsbGlj",
+          "GAogASgCEhAKCHNwZWN1bGFyGAsgASgCEhIKCnJlZnJhY3Rpb24YDCABKAIS",
+          "FAoMZG91YmxlX3NpZGVkGA0gASgIEhYKDmlzX3NvbGlkX2dsYXNzGA4gASgI",
+          "EjAKC3dhdGVyX2NvbG9yGA8gASgLMhsuRW5zY2FwZVNjZW5lTW9kZWwuQXBp",
+          "Q29sb3ISEgoKd2F2ZV9zY2FsZRgQIAEoAhJRCiNkaWZmdXNlX3RleHR1cmVf",
+          "c2xvdF9zb3VyY2VfY2hhbm5lbBgRIAEoDjIkLkVuc2NhcGVTY2VuZU1vZGVs",
+          "LlRleHR1cmVTbG90U291cmNlEjwKFmRpZmZ1c2VfdHJhbnNmb3JtYXRpb24Y",
+          "EiABKAsyHC5FbnNjYXBlU2NlbmVNb2RlbC5BcGlNYXRyaXgSGgoSZGlmZnVz",
+          "ZV9icmlnaHRuZXNzGBMgASgCEhsKE2RpZmZ1c2VfaXNfaW52ZXJ0ZWQYFCAB",
+          "KAgSGAoQZGlmZnVzZV9maWxlcGF0aBgVIAEoCRJOCiBidW1wX3RleHR1cmVf",
+          "c2xvdF9zb3VyY2VfY2hhbm5lbBgWIAEoDjIkLkVuc2NhcGVTY2VuZU1vZGVs",
+          "LlRleHR1cmVTbG90U291cmNlEjkKE2J1bXBfdHJhbnNmb3JtYXRpb24YFyAB",
+          "KAsyHC5FbnNjYXBlU2NlbmVNb2RlbC5BcGlNYXRyaXgSFwoPYnVtcF9icmln",
+          "aHRuZXNzGBggASgCEhgKEGJ1bXBfaXNfaW52ZXJ0ZWQYGSABKAgSFQoNYnVt",
+          "cF9maWxlcGF0aBgaIAEoCRJTCiVyb3VnaG5lc3NfdGV4dHVyZV9zbG90X3Nv",
+          "dXJjZV9jaGFubmVsGBsgASgOMiQuRW5zY2FwZVNjZW5lTW9kZWwuVGV4dHVy",
+          "ZVNsb3RTb3VyY2USPgoYcm91Z2huZXNzX3RyYW5zZm9ybWF0aW9uGBwgASgL",
+          "MhwuRW5zY2FwZVNjZW5lTW9kZWwuQXBpTWF0cml4EhwKFHJvdWdobmVzc19i",
+          "cmlnaHRuZXNzGB0gASgCEh0KFXJvdWdobmVzc19pc19pbnZlcnRlZBgeIAEo",
+          "CBIaChJyb3VnaG5lc3NfZmlsZXBhdGgYHyABKAkSTgogbWFza190ZXh0dXJl",
+          "X3Nsb3Rfc291cmNlX2NoYW5uZWwYICABKA4yJC5FbnNjYXBlU2NlbmVNb2Rl",
+          "bC5UZXh0dXJlU2xvdFNvdXJjZRI5ChNtYXNrX3RyYW5zZm9ybWF0aW9uGCEg",
+          "ASgLMhwuRW5zY2FwZVNjZW5lTW9kZWwuQXBpTWF0cml4EhcKD21hc2tfYnJp",
+          "Z2h0bmVzcxgiIAEoAhIYChBtYXNrX2lzX2ludmVydGVkGCMgASgIEhUKDW1h",
+          "c2tfZmlsZXBhdGgYJCABKAkSFAoMZ3Jhc3NfaGVpZ2h0GCUgASgCEh4KFmdy",
+          "YXNzX2hlaWdodF92YXJpYXRpb24YJiABKAISFQoNZ3Jhc3NfZGVuc2l0eRgn",
+          "IAEoAiLGBQoITWF0ZXJpYWwSNgoNbWF0ZXJpYWxfdHlwZRgBIAEoDjIfLkVu",
+          "c2NhcGVTY2VuZU1vZGVsLk1hdGVyaWFsVHlwZRI1Cg1idW1wX21hcF90eXBl",
+          "GAIgASgOMh4uRW5zY2FwZVNjZW5lTW9kZWwuQnVtcE1hcFR5cGUSDwoHb3Bh",
+          "Y2l0eRgDIAEoAhISCgppbWFnZV9mYWRlGAQgASgCEhEKCXJvdWdobmVzcxgF",
+          "IAEoAhITCgtidW1wX2Ftb3VudBgGIAEoAhIQCghtZXRhbGxpYxgHIAEoAhIQ",
+          "CghzcGVjdWxhchgIIAEoAhISCgpyZWZyYWN0aW9uGAkgASgCEhIKCndhdmVf",
+          "c2NhbGUYCiABKAISFAoMZG91YmxlX3NpZGVkGAsgASgIEhYKDmlzX3NvbGlk",
+          "X2dsYXNzGAwgASgIEjEKDGFsYmVkb19jb2xvchgNIAEoCzIbLkVuc2NhcGVT",
+          "Y2VuZU1vZGVsLkFwaUNvbG9yEjMKDmVtaXNzaXZlX2NvbG9yGA4gASgLMhsu",
+          "RW5zY2FwZVNjZW5lTW9kZWwuQXBpQ29sb3ISLwoKdGludF9jb2xvchgPIAEo",
+          "CzIbLkVuc2NhcGVTY2VuZU1vZGVsLkFwaUNvbG9yEjAKC3dhdGVyX2NvbG9y",
+          "GBAgASgLMhsuRW5zY2FwZVNjZW5lTW9kZWwuQXBpQ29sb3ISFAoMZ3Jhc3Nf",
+          "aGVpZ2h0GBEgASgCEh4KFmdyYXNzX2hlaWdodF92YXJpYXRpb24YEiABKAIS",
+          "FQoNZ3Jhc3NfZGVuc2l0eRgTIAEoAhIsCgh0ZXh0dXJlcxgUIAMoCzIaLkVu",
+          "c2NhcGVTY2VuZU1vZGVsLlRleHR1cmUSGQoRZW1pc3NpdmVfc3RyZW5ndGgY",
+          "FiABKAISFQoNcGVyc2lzdGVudF9pZBgXIAEoCRIMCgRuYW1lGBggASgJIr0C",
+          "CgdTdWJtZXNoEi4KCHZlcnRpY2VzGAEgAygLMhwuRW5zY2FwZVNjZW5lTW9k",
+          "ZWwuQXBpVmVjdG9yEg8KB2luZGljZXMYAiADKAUSLQoHbm9ybWFscxgDIAMo",
+          "CzIcLkVuc2NhcGVTY2VuZU1vZGVsLkFwaVZlY3RvchIqCgN1dnMYBCADKAsy",
+          "HS5FbnNjYXBlU2NlbmVNb2RlbC5BcGlWZWN0b3IyEhMKC21hdGVyaWFsX2lk",
+          "GAUgASgJEjIKDXZlcnRleF9jb2xvcnMYBiADKAsyGy5FbnNjYXBlU2NlbmVN",
+          "b2RlbC5BcGlDb2xvchIzCgxiYWNrc2lkZV91dnMYByADKAsyHS5FbnNjYXBl",
+          "U2NlbmVNb2RlbC5BcGlWZWN0b3IyEhgKEGJhY2tfbWF0ZXJpYWxfaWQYCCAB",
+          "KAkiaQoETWVzaBItCglzdWJtZXNoZXMYASADKAsyGi5FbnNjYXBlU2NlbmVN",
+          "b2RlbC5TdWJtZXNoEjIKCXRyYW5zZm9ybRgCIAEoCzIfLkVuc2NhcGVTY2Vu",
+          "ZU1vZGVsLkFwaVRyYW5zZm9ybSJeCgVNb2RlbBInCgZtZXNoZXMYASADKAsy",
+          "Fy5FbnNjYXBlU2NlbmVNb2RlbC5NZXNoEhUKDXBlcnNpc3RlbnRfaWQYAyAB",
+          "KAkSFQoNY29zbW9zX3BrZ19pZBgEIAEoCSJ/CghJbnN0YW5jZRIQCghtb2Rl",
+          "bF9pZBgCIAEoCRIyCgl0cmFuc2Zvcm0YAyABKAsyHy5FbnNjYXBlU2NlbmVN",
+          "b2RlbC5BcGlUcmFuc2Zvcm0SFgoOaGllcmFyY2h5X3BhdGgYBCADKAkSFQoN",
+          "cGVyc2lzdGVudF9pZBgFIAEoCSI4CgpBcGlWZWN0b3I0EgkKAXgYASABKAIS",
+          "CQoBeRgCIAEoAhIJCgF6GAMgASgCEgkKAXcYBCABKAIiOwoNQXBpUXVhdGVy",
+          "bmlvbhIJCgF4GAEgASgCEgkKAXkYAiABKAISCQoBehgDIAEoAhIJCgF3GAQg",
+          "ASgCIsMBCgZDYW1lcmESLgoIcG9zaXRpb24YASABKAsyHC5FbnNjYXBlU2Nl",
+          "bmVNb2RlbC5BcGlWZWN0b3ISNQoLb3JpZW50YXRpb24YAiABKAsyIC5FbnNj",
+          "YXBlU2NlbmVNb2RlbC5BcGlRdWF0ZXJuaW9uEgsKA2ZvdhgDIAEoAhIQCghp",
+          "c19vcnRobxgEIAEoCBIzCgxvcnRob193aW5kb3cYBSABKAsyHS5FbnNjYXBl",
+          "U2NlbmVNb2RlbC5BcGlWZWN0b3I0IlYKBFZpZXcSDAoEbmFtZRgCIAEoCRIp",
+          "CgZjYW1lcmEYAyABKAsyGS5FbnNjYXBlU2NlbmVNb2RlbC5DYW1lcmESFQoN",
+          "cGVyc2lzdGVudF9pZBgEIAEoCSLaAgoFTGlnaHQSKgoEdHlwZRgCIAEoDjIc",
+          "LkVuc2NhcGVTY2VuZU1vZGVsLkxpZ2h0VHlwZRIyCgl0cmFuc2Zvcm0YAyAB",
+          "KAsyHy5FbnNjYXBlU2NlbmVNb2RlbC5BcGlUcmFuc2Zvcm0SKgoFY29sb3IY",
+          "BCABKAsyGy5FbnNjYXBlU2NlbmVNb2RlbC5BcGlDb2xvchIRCglpbnRlbnNp",
+          "dHkYBSABKAISHgoWdmlzaWJsZV9pbl9yZWZsZWN0aW9ucxgGIAEoCBIOCgZy",
+          "YWRpdXMYByABKAISEgoKYmVhbV9hbmdsZRgIIAEoAhIOCgZsZW5ndGgYCSAB",
+          "KAISDQoFd2lkdGgYCiABKAISDgoGaGVpZ2h0GAsgASgCEhAKCGllc19wYXRo",
+          "GAwgASgJEhYKDmhpZXJhcmNoeV9wYXRoGA0gAygJEhUKDXBlcnNpc3RlbnRf",
+          "aWQYDiABKAkioAcKC0Vudmlyb25tZW50EhgKEGF1dG9fZXhwb3N1cmVfb24Y",
+          "ASABKAgSGwoTZXhwb3N1cmVfYnJpZ2h0bmVzcxgCIAEoAhIYChBsaWdodF9i",
+          "cmlnaHRuZXNzGAMgASgCEhEKCXN1bl9wb3dlchgEIAEoAhI2Cg1zdW5fdHJh",
+          "bnNmb3JtGAUgASgLMh8uRW5zY2FwZVNjZW5lTW9kZWwuQXBpVHJhbnNmb3Jt",
+          "EhgKEHNoYWRvd19zaGFycG5lc3MYBiABKAISOAoOaG9yaXpvbl9zb3VyY2UY",
+          "ByABKA4yIC5FbnNjYXBlU2NlbmVNb2RlbC5Ib3Jpem9uU291cmNlEhQKDGhv",
+          "cml6b25fZmlsZRgIIAEoCRIyCgtza3lib3hfdHlwZRgJIAEoDjIdLkVuc2Nh",
+          "cGVTY2VuZU1vZGVsLlNreWJveFR5cGUSGAoQaG9yaXpvbl9yb3RhdGlvbhgK",
+          "IAEoAhIgChhob3Jpem9uX3doaXRlX2JhY2tncm91bmQYCyABKAgSIAoYYnJp",
+          "Z2h0bmVzc19ub3JtYWxpemF0aW9uGAwgASgCEhUKDWNsb3VkX2RlbnNpdHkY",
+          "DSABKAISFQoNY2xvdWRfdmFyaWV0eRgOIAEoAhIbChNjbG91ZF9jaXJydXNf",
+          "YW1vdW50GA8gASgCEg8KB2Nsb3VkX3gYECABKAISDwoHY2xvdWRfeRgRIAEo",
+          "AhIbChN1c2VfZW52aXJvbm1lbnRfZm9nGBIgASgIEhMKC2ZvZ19kZW5zaXR5",
+          "GBMgASgCEhIKCmZvZ19oZWlnaHQYFCABKAISGgoSdmlnbmV0dGVfaW50ZW5z",
+          "aXR5GBUgASgCEhkKEWNvbG9yX3RlbXBlcmF0dXJlGBYgASgCEhIKCnNhdHVy",
+          "YXRpb24YFyABKAISGgoSdG9uZW1hcF9oaWdobGlnaHRzGBggASgCEhQKDGRv",
+          "Zl9zdHJlbmd0aBgZIAEoAhI6Cg9yZW5kZXJpbmdfc3R5bGUYGiABKA4yIS5F",
+          "bnNjYXBlU2NlbmVNb2RlbC5SZW5kZXJpbmdTdHlsZRIfChdwb2x5c3R5cm9s",
+          "X3RyYW5zbWlzc2lvbhgbIAEoAhIZChFvdXRsaW5lX3RoaWNrbmVzcxgcIAEo",
+          "AhI2Cg1xdWFsaXR5X2xldmVsGB0gASgOMh8uRW5zY2FwZVNjZW5lTW9kZWwu",
+          "UXVhbGl0eUxldmVsEhkKEXBob3RvbWV0cmljX3NjYWxlGB4gASgCKq0BCgxN",
+          "YXRlcmlhbFR5cGUSGQoVTUFURVJJQUxfVFlQRV9ERUZBVUxUEAASFwoTTUFU",
+          "RVJJQUxfVFlQRV9HUkFTUxABEhcKE01BVEVSSUFMX1RZUEVfV0FURVIQAhIZ",
+          "ChVNQVRFUklBTF9UWVBFX0ZPTElBR0UQAxIcChhNQVRFUklBTF9UWVBFX0NM",
+          "RUFSX0NPQVQQBBIXChNNQVRFUklBTF9UWVBFX0dMQVNTEAUqfAoLQnVtcE1h",
+          "cFR5cGUSGwoXQlVNUF9NQVBfVFlQRV9VTkRFRklORUQQABIWChJCVU1QX01B",
+          "UF9UWVBFX0JVTVAQARIYChRCVU1QX01BUF9UWVBFX05PUk1BTBACEh4KGkJV",
+          "TVBfTUFQX1RZUEVfRElTUExBQ0VNRU5UEAMq+QEKEVRleHR1cmVTbG90U291",
+          "cmNlEh8KG1RFWFRVUkVfU0xPVF9TT1VSQ0VfREVGQVVMVBAAEiAKHFRFWFRV",
+          "UkVfU0xPVF9TT1VSQ0VfRlJPTV9SR0IQARIhCh1URVhUVVJFX1NMT1RfU09V",
+          "UkNFX0ZST01fUkdCQRACEh4KGlRFWFRVUkVfU0xPVF9TT1VSQ0VfRlJPTV9S",
+          "EAMSHgoaVEVYVFVSRV9TTE9UX1NPVVJDRV9GUk9NX0cQBBIeChpURVhUVVJF",
+          "X1NMT1RfU09VUkNFX0ZST01fQhAFEh4KGlRFWFRVUkVfU0xPVF9TT1VSQ0Vf",
+          "RlJPTV9BEAYqrgEKCkxvYWRSZXN1bHQSFwoTTE9BRF9SRVNVTFRfU1VDQ0VT",
+          "UxAAEiIKHkxPQURfUkVTVUxUX0FTU0VUX0JMQUNLX0xJU1RFRBABEh8KG0xP",
+          "QURfUkVTVUxUX0FTU0VUX05PVF9GT1VORBACEiAKHExPQURfUkVTVUxUX0FT",
+          "U0VUX0xPQURfRVJST1IQAxIgChxMT0FEX1JFU1VMVF9VTkVYUEVDVEVEX0VS",
+          "Uk9SEAQqkwgKEE1hdGVyaWFsS2V5d29yZHMSGQoVTUFURVJJQUxfS0VZV09S",
+          "RF9OT05FEAASGgoWTUFURVJJQUxfS0VZV09SRF9BQ1JZTBABEh4KGk1BVEVS",
+          "SUFMX0tFWVdPUkRfQUxVTUlOSVVNEAISHQoZTUFURVJJQUxfS0VZV09SRF9B",
+          "TFVNSU5VTRADEh0KGU1BVEVSSUFMX0tFWVdPUkRfQ0FSUEFJTlQQBBIeChpN",
+          "QVRFUklBTF9LRVlXT1JEX0NMRUFSQ09BVBAFEhwKGE1BVEVSSUFMX0tFWVdP",
+          "UkRfQ0VSQU1JQxAGEhsKF01BVEVSSUFMX0tFWVdPUkRfQ0hST01FEAcSGgoW",
+          "TUFURVJJQUxfS0VZV09SRF9DTE9USBAIEhsKF01BVEVSSUFMX0tFWVdPUkRf",
+          "Q09QUEVSEAkSHQoZTUFURVJJQUxfS0VZV09SRF9FTUlTU0lWRRAKEhsKF01B",
+          "VEVSSUFMX0tFWVdPUkRfRkFCUklDEAsSHAoYTUFURVJJQUxfS0VZV09SRF9G",
+          "T0xJQUdFEAwSHAoYTUFURVJJQUxfS0VZV09SRF9GUk9TVEVEEA0SGgoWTUFU",
+          "RVJJQUxfS0VZV09SRF9HTEFTUxAOEhwKGE1BVEVSSUFMX0tFWVdPUkRfR0xB",
+          "WklORxAPEhoKFk1BVEVSSUFMX0tFWVdPUkRfR1JBU1MQEBIZChVNQVRFUklB",
+          "TF9LRVlXT1JEX0xFQUYQERIgChxNQVRFUklBTF9LRVlXT1JEX0xPTkdfQ0FS",
+          "UEVUEBISGwoXTUFURVJJQUxfS0VZV09SRF9NQVJCTEUQExIaChZNQVRFUklB",
+          "TF9LRVlXT1JEX01FVEFMEBQSGwoXTUFURVJJQUxfS0VZV09SRF9NSVJST1IQ",
+          "FRIaChZNQVRFUklBTF9LRVlXT1JEX09DRUFOEBYSHQoZTUFURVJJQUxfS0VZ",
+          "V09SRF9QT0xJU0hFRBAXEhwKGE1BVEVSSUFMX0tFWVdPUkRfUExBU1RJQxAY",
+          "EhoKFk1BVEVSSUFMX0tFWVdPUkRfUklWRVIQGRIhCh1NQVRFUklBTF9LRVlX",
+          "T1JEX1NIT1JUX0NBUlBFVBAaEiAKHE1BVEVSSUFMX0tFWVdPUkRfU0hPUlRf",
+          "R1JBU1MQGxIgChxNQVRFUklBTF9LRVlXT1JEX1NPTElEX0dMQVNTEBwSGgoW",
+          "TUFURVJJQUxfS0VZV09SRF9TVEVFTBAdEh8KG01BVEVSSUFMX0tFWVdPUkRf",
+          "VEFMTF9HUkFTUxAeEh8KG01BVEVSSUFMX0tFWVdPUkRfVkVHRVRBVElPThAf",
+          "EhoKFk1BVEVSSUFMX0tFWVdPUkRfV0FURVIQIBIfChtNQVRFUklBTF9LRVlX",
+          "T1JEX1dJTERfR1JBU1MQISqCBQoXTWF0ZXJpYWxLZXl3b3JkRmFtaWxpZXMS",
+          "IAocTUFURVJJQUxfS0VZV09SRF9GQU1JTFlfTk9ORRAAEiIKHk1BVEVSSUFM",
+          "X0tFWVdPUkRfRkFNSUxZX0NBUlBFVBABEiMKH01BVEVSSUFMX0tFWVdPUkRf",
+          "RkFNSUxZX0NFUkFNSUMQAhIlCiFNQVRFUklBTF9LRVlXT1JEX0ZBTUlMWV9D",
+          "TEVBUkNPQVQQAxIhCh1NQVRFUklBTF9LRVlXT1JEX0ZBTUlMWV9DTE9USBAE",
+          "EiQKIE1BVEVSSUFMX0tFWVdPUkRfRkFNSUxZX0VNSVNTSVZFEAUSIwofTUFU",
+          "RVJJQUxfS0VZV09SRF9GQU1JTFlfRk9MSUFHRRAGEiMKH01BVEVSSUFMX0tF",
+          "WVdPUkRfRkFNSUxZX0ZST1NURUQQBxIhCh1NQVRFUklBTF9LRVlXT1JEX0ZB",
+          "TUlMWV9HTEFTUxAIEiMKH01BVEVSSUFMX0tFWVdPUkRfRkFNSUxZX0dMQVpJ",
+          "TkcQCRIhCh1NQVRFUklBTF9LRVlXT1JEX0ZBTUlMWV9HUkFTUxAKEiIKHk1B",
+          "VEVSSUFMX0tFWVdPUkRfRkFNSUxZX01BUkJMRRALEiEKHU1BVEVSSUFMX0tF",
+          "WVdPUkRfRkFNSUxZX01FVEFMEAwSIgoeTUFURVJJQUxfS0VZV09SRF9GQU1J",
+          "TFlfTUlSUk9SEA0SIwofTUFURVJJQUxfS0VZV09SRF9GQU1JTFlfUExBU1RJ",
+          "QxAOEiQKIE1BVEVSSUFMX0tFWVdPUkRfRkFNSUxZX1BPTElTSEVEEA8SIQod",
+          "TUFURVJJQUxfS0VZV09SRF9GQU1JTFlfV0FURVIQECqSAQoJTGlnaHRUeXBl",
+          "EhQKEExJR0hUX1RZUEVfUE9JTlQQABITCg9MSUdIVF9UWVBFX1NQT1QQARIS",
+          "Cg5MSUdIVF9UWVBFX0lFUxACEhUKEUxJR0hUX1RZUEVfTElORUFSEAMSGgoW",
+          "TElHSFRfVFlQRV9SRUNUQU5HVUxBUhAEEhMKD0xJR0hUX1RZUEVfRElTQxAF",
+          "Kl8KDUhvcml6b25Tb3VyY2USFwoTSE9SSVpPTl9TT1VSQ0VfTk9ORRAAEhoK",
+          "FkhPUklaT05fU09VUkNFX1RFWFRVUkUQARIZChVIT1JJWk9OX1NPVVJDRV9T",
+          "S1lCT1gQAip1CgpTa3lib3hUeXBlEhkKFVNLWUJPWF9UWVBFX1NQSEVSSUNB",
+          "TBAAEiQKIFNLWUJPWF9UWVBFX0NVQklDX0NST1NTX1ZFUlRJQ0FMEAESJgoi",
+          "U0tZQk9YX1RZUEVfQ1VCSUNfQ1JPU1NfSE9SSVpPTlRBTBACKuEBCgxRdWFs",
+          "aXR5TGV2ZWwSFwoTUVVBTElUWV9MRVZFTF9EUkFGVBAAEhUKEVFVQUxJVFlf",
+          "TEVWRUxfTE9XEAESGgoWUVVBTElUWV9MRVZFTF9MT1dfUExVUxACEhgKFFFV",
+          "QUxJVFlfTEVWRUxfTUVESVVNEAMSHQoZUVVBTElUWV9MRVZFTF9NRURJVU1f",
+          "UExVUxAEEhYKElFVQUxJVFlfTEVWRUxfSElHSBAFEhsKF1FVQUxJVFlfTEVW",
+          "RUxfSElHSF9QTFVTEAYSFwoTUVVBTElUWV9MRVZFTF9VTFRSQRAHKoUBCg5S",
+          "ZW5kZXJpbmdTdHlsZRIYChRSRU5ERVJJTkdfU1RZTEVfTk9ORRAAEhkKFVJF",
+          "TkRFUklOR19TVFlMRV9XSElURRABEh4KGlJFTkRFUklOR19TVFlMRV9QT0xZ",
+          "U1RZUk9MEAISHgoaUkVOREVSSU5HX1NUWUxFX0xJR0hUX1ZJRVcQA2IGcHJv",
+          "dG8z"));
+      descriptor = pbr::FileDescriptor.FromGeneratedCode(descriptorData,
+          new pbr::FileDescriptor[] { },
+          new pbr::GeneratedClrTypeInfo(new[] {typeof(global::CyreLor.MaterialType), typeof(global::CyreLor.BumpMapType), typeof(global::CyreLor.TextureSlotSource), typeof(global::CyreLor.LoadResult), typeof(global::CyreLor.MaterialKeywords), typeof(global::CyreLor.MaterialKeywordFamilies), typeof(global::CyreLor.LightType), typeof(global::CyreLor.HorizonSource), typeof(global::CyreLor.SkyboxType), typeof(global::CyreLor.QualityLevel), typeof(global::CyreLor.RenderingStyle), }, null, new pbr::GeneratedClrTypeInfo[] {
+              new pbr::GeneratedClrTypeInfo(typeof(global::CyreLor.ApiColor), global::CyreLor.ApiColor.Parser, new[]{ "R", "G", "B", "A" }, null, null, null, null),
+              new pbr::GeneratedClrTypeInfo(typeof(global::CyreLor.ApiVector2), global::CyreLor.ApiVector2.Parser, new[]{ "X", "Y" }, null, null, null, null),
+              new pbr::GeneratedClrTypeInfo(typeof(global::CyreLor.ApiVector), global::CyreLor.ApiVector.Parser, new[]{ "X", "Y", "Z" }, null, null, null, null),
+              new pbr::GeneratedClrTypeInfo(typeof(global::CyreLor.ApiMatrix), global::CyreLor.ApiMatrix.Parser, new[]{ "M00", "M01", "M02", "M10", "M11", "M12", "M20", "M21", "M22" }, null, null, null, null),
+              new pbr::GeneratedClrTypeInfo(typeof(global::CyreLor.ApiTransform), global::CyreLor.ApiTransform.Parser, new[]{ "Matrix", "Offset" }, null, null, null, null),
+              new pbr::GeneratedClrTypeInfo(typeof(global::CyreLor.Texture), global::CyreLor.Texture.Parser, new[]{ "TextureSlotSourceChannel", "Transformation", "Brightness", "IsInverted", "Filepath" }, null, null, null, null),
+              new pbr::GeneratedClrTypeInfo(typeof(global::CyreLor.ApiMaterialParams), global::CyreLor.ApiMaterialParams.Parser, new[]{ "MaterialType", "BumpMapType", "Opacity", "AlbedoColor", "ImageFade", "EmissiveColor", "TintColor", "Roughness", "BumpAmount", "Metallic", "Specular", "Refraction", "DoubleSided", "IsSolidGlass", "WaterColor", "WaveScale", "DiffuseTextureSlotSourceChannel", "DiffuseTransformation", "DiffuseBrightness", "DiffuseIsInverted", "DiffuseFilepath", "BumpTextureSlotSourceChannel", "BumpTransformation", "BumpBrightness", "BumpIsInverted", "BumpFilepath", "RoughnessTextureSlotSourceChannel", "RoughnessTransformation", "RoughnessBrightness", "RoughnessIsInverted", "RoughnessFilepath", "MaskTextureSlotSourceChannel", "MaskTransformation", "MaskBrightness", "MaskIsInverted", "MaskFilepath", "GrassHeight", "GrassHeightVariation", "GrassDensity" }, null, null, null, null),
+              new pbr::GeneratedClrTypeInfo(typeof(global::CyreLor.Material), global::CyreLor.Material.Parser, new[]{ "MaterialType", "BumpMapType", "Opacity", "ImageFade", "Roughness", "BumpAmount", "Metallic", "Specular", "Refraction", "WaveScale", "DoubleSided", "IsSolidGlass", "AlbedoColor", "EmissiveColor", "TintColor", "WaterColor", "GrassHeight", "GrassHeightVariation", "GrassDensity", "Textures", "EmissiveStrength", "PersistentId", "Name" }, null, null, null, null),
+              new pbr::GeneratedClrTypeInfo(typeof(global::CyreLor.Submesh), global::CyreLor.Submesh.Parser, new[]{ "Vertices", "Indices", "Normals", "Uvs", "MaterialId", "VertexColors", "BacksideUvs", "BackMaterialId" }, null, null, null, null),
+              new pbr::GeneratedClrTypeInfo(typeof(global::CyreLor.Mesh), global::CyreLor.Mesh.Parser, new[]{ "Submeshes", "Transform" }, null, null, null, null),
+              new pbr::GeneratedClrTypeInfo(typeof(global::CyreLor.Model), global::CyreLor.Model.Parser, new[]{ "Meshes", "PersistentId", "CosmosPkgId" }, null, null, null, null),
+              new pbr::GeneratedClrTypeInfo(typeof(global::CyreLor.Instance), global::CyreLor.Instance.Parser, new[]{ "ModelId", "Transform", "HierarchyPath", "PersistentId" }, null, null, null, null),
+              new pbr::GeneratedClrTypeInfo(typeof(global::CyreLor.ApiVector4), global::CyreLor.ApiVector4.Parser, new[]{ "X", "Y", "Z", "W" }, null, null, null, null),
+              new pbr::GeneratedClrTypeInfo(typeof(global::CyreLor.ApiQuaternion), global::CyreLor.ApiQuaternion.Parser, new[]{ "X", "Y", "Z", "W" }, null, null, null, null),
+              new pbr::GeneratedClrTypeInfo(typeof(global::CyreLor.Camera), global::CyreLor.Camera.Parser, new[]{ "Position", "Orientation", "Fov", "IsOrtho", "OrthoWindow" }, null, null, null, null),
+              new pbr::GeneratedClrTypeInfo(typeof(global::CyreLor.View), global::CyreLor.View.Parser, new[]{ "Name", "Camera", "PersistentId" }, null, null, null, null),
+              new pbr::GeneratedClrTypeInfo(typeof(global::CyreLor.Light), global::CyreLor.Light.Parser, new[]{ "Type", "Transform", "Color", "Intensity", "VisibleInReflections", "Radius", "BeamAngle", "Length", "Width", "Height", "IesPath", "HierarchyPath", "PersistentId" }, null, null, null, null),
+              new pbr::GeneratedClrTypeInfo(typeof(global::CyreLor.Environment), global::CyreLor.Environment.Parser, new[]{ "AutoExposureOn", "ExposureBrightness", "LightBrightness", "SunPower", "SunTransform", "ShadowSharpness", "HorizonSource", "HorizonFile", "SkyboxType", "HorizonRotation", "HorizonWhiteBackground", "BrightnessNormalization", "CloudDensity", "CloudVariety", "CloudCirrusAmount", "CloudX", "CloudY", "UseEnvironmentFog", "FogDensity", "FogHeight", "VignetteIntensity", "ColorTemperature", "Saturation", "TonemapHighlights", "DofStrength", "RenderingStyle", "PolystyrolTransmission", "OutlineThickness", "QualityLevel", "PhotometricScale" }, null, null, null, null)
+            }));
+    }
+    #endregion
+  }
+}
+
+#endregion Designer generated code
