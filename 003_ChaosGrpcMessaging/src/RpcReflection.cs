@@ -37,10 +37,10 @@ namespace Chaos.Grpc.Messaging {
       descriptor = pbr::FileDescriptor.FromGeneratedCode(descriptorData,
           new pbr::FileDescriptor[] { },
           new pbr::GeneratedClrTypeInfo(null, null, new pbr::GeneratedClrTypeInfo[] {
-            new pbr::GeneratedClrTypeInfo(typeof(global::Chaos.Grpc.Messaging.IpcMessage), global::Chaos.Grpc.Messaging.IpcMessage.Parser, new[]{ "Id", "Version", "Request", "Response", "Event", "Error" }, new[]{ "Content" }, null, null, null, null),
-            new pbr::GeneratedClrTypeInfo(typeof(global::Chaos.Grpc.Messaging.IpcRequest), global::Chaos.Grpc.Messaging.IpcRequest.Parser, new[]{ "Name", "Content" }, null, null, null, null, null),
-            new pbr::GeneratedClrTypeInfo(typeof(global::Chaos.Grpc.Messaging.IpcResponse), global::Chaos.Grpc.Messaging.IpcResponse.Parser, new[]{ "Content" }, null, null, null, null, null),
-            new pbr::GeneratedClrTypeInfo(typeof(global::Chaos.Grpc.Messaging.IpcEvent), global::Chaos.Grpc.Messaging.IpcEvent.Parser, new[]{ "Name", "Content" }, null, null, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Chaos.Grpc.Messaging.IpcMessage), global::Chaos.Grpc.Messaging.IpcMessage.Parser, new[]{ "Id", "Version", "Request", "Response", "Event", "Error" }, new[]{ "Content" }, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Chaos.Grpc.Messaging.IpcRequest), global::Chaos.Grpc.Messaging.IpcRequest.Parser, new[]{ "Name", "Content" }, null, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Chaos.Grpc.Messaging.IpcResponse), global::Chaos.Grpc.Messaging.IpcResponse.Parser, new[]{ "Content" }, null, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Chaos.Grpc.Messaging.IpcEvent), global::Chaos.Grpc.Messaging.IpcEvent.Parser, new[]{ "Name", "Content" }, null, null, null, null),
             new pbr::GeneratedClrTypeInfo(typeof(global::Chaos.Grpc.Messaging.IpcError), global::Chaos.Grpc.Messaging.IpcError.Parser, new[]{ "Code", "Message", "Context" }, null, null, null, new pbr::GeneratedClrTypeInfo[] { null, })
           }));
     }

@@ -1,0 +1,3 @@
+namespace Chaos.Serialization;
+
+public delegate bool TryParse<T>(string text, out T value);

@@ -1,0 +1,6 @@
+namespace Chaos.Utils;
+
+public interface IDateTimeProvider
+{
+    DateTime UtcNow { get; }
+}

@@ -1,0 +1,6 @@
+namespace Chaos.Utils;
+
+public sealed class NativeDateTimeProvider : IDateTimeProvider
+{
+    public DateTime UtcNow => DateTime.UtcNow;
+}

@@ -1,0 +1,3 @@
+namespace Chaos.WebServices.Endpoints;
+
+public sealed record Endpoint(Uri Uri) : IEndpoint;

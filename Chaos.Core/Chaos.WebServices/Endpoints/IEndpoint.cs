@@ -1,0 +1,6 @@
+namespace Chaos.WebServices.Endpoints;
+
+public interface IEndpoint
+{
+    Uri Uri { get; }
+}
