@@ -35,11 +35,13 @@ public class CoreModule : Module
                .IfNotRegistered(typeof(ITimerFactory))
                .SingleInstance();
 
-        // One instance serves both the plain IHttpProvider service and the Authorization.Yes key,
-        // but the guard checks only the unkeyed service.
+        // One instance serves the plain IHttpProvider service and the Authorization.Yes and
+        // Authorization.No keys (the latter is what IntegrationModule resolves), but the guard
+        // checks only the unkeyed service.
         builder.RegisterType<HttpProvider>()
                .As<IHttpProvider>()
                .Keyed<IHttpProvider>(Authorization.Yes)
+               .Keyed<IHttpProvider>(Authorization.No)
                .IfNotRegistered(typeof(IHttpProvider))
                .SingleInstance();
     }

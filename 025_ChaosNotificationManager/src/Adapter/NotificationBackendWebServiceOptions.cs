@@ -49,7 +49,7 @@ public static partial class NotificationBackendWebServiceOptions
             {
                 new ParsedStringJsonConverter<NotificationSeverity>(
                     GrpcEnumExtensions.TryParseGrpcString,
-                    NotificationSeverity.Unspecified
+                    NotificationSeverity.Informational
                 ),
                 new ParsedStringJsonConverter<NotificationPresentationHint>(
                     GrpcEnumExtensions.TryParseGrpcString,

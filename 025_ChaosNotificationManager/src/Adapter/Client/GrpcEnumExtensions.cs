@@ -26,7 +26,7 @@ public static class GrpcEnumExtensions
 		=> operatingSystem switch
 		{
 			Metadata.OperatingSystem.Windows => "windows",
-			Metadata.OperatingSystem.MacOs => "macos",
+			Metadata.OperatingSystem.Mac => "macos",
 			Metadata.OperatingSystem.Linux => "linux",
 			_ => throw new ArgumentOutOfRangeException(nameof(operatingSystem), operatingSystem, null)
 		};
@@ -50,19 +50,19 @@ public static class GrpcEnumExtensions
 		};
 
 	/// <summary>
-	/// Wire names do not always follow the member names: OPAL is sent as "internal" and Max3ds as
+	/// Wire names do not always follow the member names: ThreeDsMax is sent as
 	/// "3ds_max".
 	/// </summary>
 	public static string ToGrpcString(this Metadata.HostName hostName)
 		=> hostName switch
 		{
-			Metadata.HostName.OPAL => "internal",
+			Metadata.HostName.Internal => "internal",
 			Metadata.HostName.SketchUp => "sketchup",
 			Metadata.HostName.Revit => "revit",
 			Metadata.HostName.Rhino => "rhino",
-			Metadata.HostName.ArchiCAD => "archicad",
-			Metadata.HostName.VectorWorks => "vectorworks",
-			Metadata.HostName.Max3ds => "3ds_max",
+			Metadata.HostName.Archicad => "archicad",
+			Metadata.HostName.Vectorworks => "vectorworks",
+			Metadata.HostName.ThreeDsMax => "3ds_max",
 			Metadata.HostName.Maya => "maya",
 			Metadata.HostName.Vantage => "vantage",
 			_ => throw new ArgumentOutOfRangeException(nameof(hostName), hostName, null)

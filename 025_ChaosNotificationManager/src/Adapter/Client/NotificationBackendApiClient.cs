@@ -9,8 +9,7 @@
 using Autofac.Features.AttributeFilters;
 using Chaos.Diagnostics;
 using Chaos.NotificationManager.Adapter.Grpc;
-using Chaos.NotificationManager.Adapter.Grpc.Notifications;
-using Chaos.NotificationManager.Shared.Environment;
+using static Chaos.NotificationManager.Adapter.Grpc.Notifications;
 using Chaos.NotificationManager.Shared.Extensions;
 using Chaos.Serialization;
 using Chaos.WebServices;
@@ -210,7 +209,7 @@ public class NotificationBackendApiClient : INotificationBackendApiClient
         {
             Id = notification.Id,
             Topic = notification.Topic,
-            Severity = ParsedString<Dto.NotificationSeverity>.Parse(GrpcEnumExtensions.TryParseGrpcString, notification.Severity, Dto.NotificationSeverity.Information),
+            Severity = ParsedString<Dto.NotificationSeverity>.Parse(GrpcEnumExtensions.TryParseGrpcString, notification.Severity, Dto.NotificationSeverity.Informational),
             Icon = notification.Icon,
             Title = new Dto.LocalizedString(notification.Title, title),
             Body = new Dto.LocalizedString(notification.Body, body),

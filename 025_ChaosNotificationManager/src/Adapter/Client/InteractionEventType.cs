@@ -1,0 +1,10 @@
+namespace Chaos.NotificationManager.Adapter.Client;
+
+public enum InteractionEventType
+{
+	Seen,
+	Clicked,
+	ActionInvoked,
+	Dismissed,
+	Snoozed
+}

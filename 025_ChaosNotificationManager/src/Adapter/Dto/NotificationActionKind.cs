@@ -1,0 +1,7 @@
+namespace Chaos.NotificationManager.Adapter.Dto;
+
+public enum NotificationActionKind
+{
+	Button,
+	Link
+}

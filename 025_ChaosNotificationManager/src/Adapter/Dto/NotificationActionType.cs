@@ -1,0 +1,6 @@
+namespace Chaos.NotificationManager.Adapter.Dto;
+
+public enum NotificationActionType
+{
+	OpenUrl
+}

@@ -1,0 +1,8 @@
+namespace Chaos.NotificationManager.Adapter.Dto;
+
+public enum NotificationEventKind
+{
+	Notification,
+	Tombstone,
+	CursorChanged
+}
