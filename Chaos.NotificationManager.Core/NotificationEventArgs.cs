@@ -1,0 +1,6 @@
+namespace Chaos.NotificationManager;
+
+public class NotificationEventArgs(Notification notification) : EventArgs
+{
+    public Notification Notification { get; } = notification;
+}
