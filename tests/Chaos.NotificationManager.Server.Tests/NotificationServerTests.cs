@@ -1,9 +1,11 @@
 using Autofac;
 using Chaos.Diagnostics;
+using Chaos.Grpc.Messaging;
 using Chaos.NotificationManager.Adapter;
 using Chaos.NotificationManager.Adapter.Client;
 using Chaos.NotificationManager.Adapter.Dto;
 using Chaos.NotificationManager.Services;
+using Grpc.Net.Client;
 
 namespace Chaos.NotificationManager.Server.Tests;
 
@@ -101,6 +103,29 @@ public class NotificationServerTests
         Assert.Equal(["seen", "clicked", "dismissed", "snoozed"], report.Events.Select(e => e.Type));
         Assert.All(report.Events, e => Assert.Equal("n1", e.NotificationId));
 
+        await server.StopAsync();
+    }
+
+    [Fact]
+    public async Task UnknownRequestGetsAnErrorReplyAndACompletedChannelRefusesCalls()
+    {
+        await using var fixture = await BackendFixture.StartAsync();
+        var server = fixture.Container.Resolve<INotificationServer>();
+        var port = await server.StartAsync();
+        using var channel = GrpcChannel.ForAddress($"http://127.0.0.1:{port}");
+        var call = new IpcService.IpcServiceClient(channel).Connect();
+        await using var client = new IpcClient(new LogSourceProvider().Create("Product"), call.ResponseStream, call.RequestStream);
+        var processing = client.ProcessRequestsAsync();
+
+        var error = await Assert.ThrowsAsync<IpcCallException>(() =>
+            client.InvokeAsync<Adapter.Grpc.ToastWindowRequestedRequest, Adapter.Grpc.ToastWindowRequestedResponse>("NoSuchRequest", new()));
+        Assert.Equal(-1, error.Code);
+        Assert.Contains("InvalidMethod", error.Message);
+
+        await client.CompleteAsync();
+        await processing.WaitAsync(BackendFixture.Timeout).ConfigureAwait(ConfigureAwaitOptions.SuppressThrowing);
+        var refused = await Assert.ThrowsAsync<IpcException>(() => client.InvokeAsync("ProductStopped", new Adapter.Grpc.ProductStoppedEvent()));
+        Assert.Equal(IpcStatus.Completed, refused.Status);
         await server.StopAsync();
     }
 
