@@ -1,0 +1,3 @@
+namespace Eltador.Endpoints;
+
+public sealed record WebServiceEndpoint(Uri Uri) : IWebServiceEndpoint;

@@ -1,0 +1,6 @@
+namespace Eltador.WebServices.Options;
+
+public interface IGuid
+{
+    Guid Guid { get; }
+}
