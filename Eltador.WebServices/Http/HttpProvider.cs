@@ -25,13 +25,6 @@ public class HttpProvider : IHttpProvider
         CancellationToken cancellationToken = default)
     {
         using var source = CancellationTokens.WithTimeout(cancellationToken, timeout ?? DefaultTimeout);
-        try
-        {
-            return await _client.SendAsync(request, source.Token).ConfigureAwait(false);
-        }
-        catch (OperationCanceledException ex) when (!cancellationToken.IsCancellationRequested)
-        {
-            throw new TimeoutException($"{request.Method} {request.RequestUri} took longer than {timeout ?? DefaultTimeout}.", ex);
-        }
+        return await _client.SendAsync(request, source.Token).ConfigureAwait(false);
     }
 }

@@ -1,6 +1,7 @@
 using System.Globalization;
 using System.Reflection;
 using System.Text;
+using Eltador.WebServices.Utils;
 using Newtonsoft.Json;
 
 namespace Eltador.Network;
@@ -29,13 +30,11 @@ public static class HttpProviderExtensions
     public static Task<TResponse> GetUrlEncodedAsync<TRequest, TResponse>(this IHttpProvider provider, Uri uri,
         TRequest request, CancellationToken cancellationToken = default)
     {
-        var query = string.Join("&",
-            from property in typeof(TRequest).GetProperties(BindingFlags.Public | BindingFlags.Instance)
-            let value = property.GetValue(request)
-            where value != null
-            select property.Name + "=" + Uri.EscapeDataString(Convert.ToString(value, CultureInfo.InvariantCulture)!));
-        var builder = new UriBuilder(uri) { Query = query };
-        return provider.GetJsonAsync<TResponse>(builder.Uri, cancellationToken);
+        var builder = UrlBuilder.From(uri);
+        foreach (var property in typeof(TRequest).GetProperties(BindingFlags.Public | BindingFlags.Instance))
+            builder.AddQuery(property.Name,
+                property.GetValue(request) is { } value ? Convert.ToString(value, CultureInfo.InvariantCulture) : null);
+        return provider.GetJsonAsync<TResponse>(builder.Build(), cancellationToken);
     }
 
     public static Task<HttpResponseMessage> PostAsync(this IHttpProvider provider, Uri uri, HttpContent content,
