@@ -36,6 +36,8 @@ public sealed class AssetCatalogue
         AccessGroups = Read<AccessGroupResponse>("accessGroups");
         Assets = Read<AssetResponse>("assets");
         MaxPageSize = (int)seed["maxPageSize"]!;
+        MinimumClientVersions = seed["assets"]!.Where(a => a["MinimumClientVersion"] != null)
+            .ToDictionary(a => (Guid)a["Guid"]!, a => Version.Parse((string)a["MinimumClientVersion"]!));
         foreach (var asset in Assets)
         foreach (var variant in asset.Variants)
             variant.AssetGuid = asset.Guid;
@@ -48,6 +50,11 @@ public sealed class AssetCatalogue
     public List<AccessGroupResponse> AccessGroups { get; }
     public List<AssetResponse> Assets { get; }
     public int MaxPageSize { get; }
+
+    /// <summary>
+    /// Assets that only clients of this version or newer may see.
+    /// </summary>
+    public Dictionary<Guid, Version> MinimumClientVersions { get; }
 
     public IEnumerable<VariantResponse> Variants => Assets.SelectMany(asset => asset.Variants);
 
@@ -79,6 +86,7 @@ public sealed class AssetCatalogue
 
     public bool Match(FilterAssetRequest? f, AssetResponse a) =>
         f == null || Ids(f, a.Guid) && In(f.State, a.State) && (!f.WithAccessGroupOnly || a.AccessGroupGuids.Count > 0)
+        && (f.EltadorClientVersion == null || !MinimumClientVersions.TryGetValue(a.Guid, out var minimum) || f.EltadorClientVersion.Version >= minimum)
         && (f.Category == null || Categories.Any(c => c.Guid == a.CategoryGuid && Match(f.Category, c)))
         && (f.ContentProvider == null || ContentProviders.Any(c => c.Guid == a.ContentProviderGuid && Match(f.ContentProvider, c)))
         && (f.AccessGroup == null || AccessGroups.Any(g => a.AccessGroupGuids.Contains(g.Guid) && Match(f.AccessGroup, g)))

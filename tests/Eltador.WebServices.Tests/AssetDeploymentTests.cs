@@ -42,6 +42,9 @@ public class AssetDeploymentTests(StandInFixture fixture) : IClassFixture<StandI
         var assets = new AssetApiClient(fixture.Providers("user-a"), Endpoint);
         var keys = await assets.GetKeysAsync(new FilterAssetRequest { State = DeploymentState.Deprecated });
         Assert.Equal([Guid.Parse("60000000-0000-0000-0000-000000000003")], keys);
+        var forOldClient = await assets.GetKeysAsync(new FilterAssetRequest { EltadorClientVersion = new EltadorClientVersion(new Version(26, 0)) });
+        Assert.DoesNotContain(Guid.Parse("60000000-0000-0000-0000-000000000002"), forOldClient);
+        Assert.Equal(2, forOldClient.Count);
         var render = await new RenderAssetApiClient(fixture.Providers("user-a"), Endpoint).GetAsync(Guid.Parse("60000000-0000-0000-0000-000000000001"));
         Assert.Equal(3, render.Variants.Count);
     }
