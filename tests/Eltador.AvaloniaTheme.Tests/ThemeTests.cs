@@ -1,0 +1,90 @@
+using Avalonia.Controls;
+using Avalonia.Controls.Primitives;
+using Avalonia.Headless.XUnit;
+using Avalonia.Interactivity;
+using Avalonia.Threading;
+using Avalonia.VisualTree;
+
+namespace Eltador.AvaloniaTheme.Tests;
+
+public class ThemeTests
+{
+    [AvaloniaFact]
+    public void RoutedCommandRunsThroughTheWindowsBindingAndItsCanExecuteDisablesTheButton()
+    {
+        var window = new CommandWindow();
+        window.Show();
+        Dispatcher.UIThread.RunJobs();
+        var button = window.FindControl<Button>("SaveButton")!;
+
+        Assert.False(button.IsEffectivelyEnabled);
+
+        window.CanSave = true;
+        RoutedCommand.InvalidateRequerySuggested(window);
+        Dispatcher.UIThread.RunJobs();
+        Assert.True(button.IsEffectivelyEnabled);
+
+        // What a click does: the button runs its command with its parameter.
+        button.Command!.Execute(button.CommandParameter);
+        Assert.Equal(new object?[] { "draft" }, window.Saved);
+    }
+
+    [AvaloniaFact]
+    public void RoutedCommandWithoutBindingOnTheRouteCannotExecute()
+    {
+        var window = new CommandWindow { CanSave = true };
+        window.Show();
+
+        Assert.False(ApplicationCommands.Delete.CanExecute(null, window));
+        ApplicationCommands.Delete.Execute(null, window);
+        Assert.True(ApplicationCommands.Save.CanExecute(null, window.FindControl<Button>("SaveButton")));
+        Assert.Empty(window.Saved);
+    }
+
+    [AvaloniaFact]
+    public async Task MessageBoxReturnsTheButtonPressed()
+    {
+        var owner = new EltadorWindow();
+        owner.Show();
+
+        var shown = MessageBox.ShowAsync(owner, "Title", "Body", footer => footer.WithYesButton().WithNoButton());
+        Dispatcher.UIThread.RunJobs();
+        var dialog = Assert.IsType<DialogWindow>(Assert.Single(owner.OwnedWindows));
+        dialog.UpdateLayout();
+        var no = dialog.GetVisualDescendants().OfType<Button>().Single(b => Equals(b.Content, Localization.Miscellaneous.Generic_No_Button));
+        no.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+
+        Assert.Equal(DialogResult.No, await shown);
+    }
+
+    [AvaloniaFact]
+    public void ModalOperationCoversTheWindowAndItsCancelCancelsTheToken()
+    {
+        var window = new EltadorWindow { Content = new TextBox() };
+        window.Show();
+        using var cancellation = new CancellationTokenSource();
+
+        window.SetModalOperation(new ModalOperation("Loading", new ProgressBar { IsIndeterminate = true }, cancellation));
+        window.UpdateLayout();
+        var presenter = window.GetVisualDescendants().OfType<ModalOperationPresenter>().Single();
+        Assert.True(presenter.IsVisible);
+
+        var cancel = presenter.GetVisualDescendants().OfType<Button>().Single(b => b.Name == "PART_CancelButton");
+        Assert.True(cancel.IsVisible);
+        cancel.Command!.Execute(cancel.CommandParameter);
+        Assert.True(cancellation.IsCancellationRequested);
+
+        window.ClearModalOperation();
+        Assert.False(presenter.IsVisible);
+    }
+
+    [AvaloniaFact]
+    public void EltadorIconFindsItsKeyInTheIconDictionary()
+    {
+        var icon = Assert.IsType<EltadorIcon>(new EltadorIconExtension("CloseButton").ProvideValue(null!));
+
+        Assert.NotNull(icon.Theme);
+        Assert.Same(icon.Theme, Avalonia.Application.Current!.FindResource("CloseButton"));
+        Assert.Null(EltadorIcon.FindIconTheme("NoSuchIcon"));
+    }
+}
