@@ -32,7 +32,7 @@ public static class MessageBox
         string title,
         object content,
         Action<MessageBoxFooterBuilder>? footer = null,
-        EltadorIcon? icon = null,
+        Control? icon = null,
         Control? leftContent = null,
         Control? uiReferenceElement = null,
         string? helpTopic = null,
@@ -44,7 +44,7 @@ public static class MessageBox
             return await Dispatcher.UIThread.InvokeAsync(() => ShowAsync(owner, title, content, footer, icon, leftContent, uiReferenceElement, helpTopic, footerBuilder, configureFooter));
         }
 
-        var window = Create(owner, title, content, footer ?? footerBuilder ?? configureFooter ?? (b => b.WithOkButton()), (Control?)icon ?? leftContent);
+        var window = Create(owner, title, content, footer ?? footerBuilder ?? configureFooter ?? (b => b.WithOkButton()), icon ?? leftContent);
         object? result;
         if (owner is { IsVisible: true })
         {
