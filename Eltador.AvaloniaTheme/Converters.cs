@@ -64,16 +64,27 @@ public class IsEqualTwoWayConverter : MarkupSingletonValueConverter<IsEqualTwoWa
 public enum Comparison
 {
     Equal,
+    Is = Equal,
     NotEqual,
-    Less,
-    LessOrEqual,
-    Greater,
-    GreaterOrEqual,
+    LessThan,
+    LessThanOrEqual,
+    GreaterThan,
+    GreaterThanOrEqual,
+    GreaterOrEqual = GreaterThanOrEqual,
 }
 
 /// <summary>Compares the value with the parameter; gives TrueExpression or FalseExpression (true/false when unset).</summary>
 public class CompareConverter : MarkupValueConverter
 {
+    public CompareConverter()
+    {
+    }
+
+    public CompareConverter(Comparison comparison)
+    {
+        Comparison = comparison;
+    }
+
     public Comparison Comparison { get; set; } = Comparison.Equal;
 
     public object? TrueExpression { get; set; } = true;
@@ -99,9 +110,9 @@ public class CompareConverter : MarkupValueConverter
         {
             Comparison.Equal => order == 0 || (value is null && parameter is null),
             Comparison.NotEqual => order != 0 && !(value is null && parameter is null),
-            Comparison.Less => order < 0,
-            Comparison.LessOrEqual => order <= 0,
-            Comparison.Greater => order > 0,
+            Comparison.LessThan => order < 0,
+            Comparison.LessThanOrEqual => order <= 0,
+            Comparison.GreaterThan => order > 0,
             _ => order >= 0,
         };
         return result ? TrueExpression : FalseExpression;

@@ -59,7 +59,14 @@ public class ModalOperation
 
     public static void SetModalOperation(AvaloniaObject element, ModalOperation? operation) => element.SetValue(ModalOperationProperty, operation);
 
-    public static void ClearModalOperation(AvaloniaObject element) => element.ClearValue(ModalOperationProperty);
+    /// <summary>Clears the element's operation; given <paramref name="operation"/>, only while that one is still shown.</summary>
+    public static void ClearModalOperation(AvaloniaObject element, ModalOperation? operation = null)
+    {
+        if (operation is null || ReferenceEquals(GetModalOperation(element), operation))
+        {
+            element.ClearValue(ModalOperationProperty);
+        }
+    }
 
     /// <summary>Leaves the operation now set on <paramref name="element"/> (its completion message) up for a while, then clears it.</summary>
     public static async Task ShowOperationCompleteMessage(AvaloniaObject element, int milliseconds)
@@ -89,7 +96,7 @@ public static class ModalOperationExtensions
         ModalOperation.SetModalOperation(element, operation);
 
     public static void ClearModalOperation(this AvaloniaObject element) =>
-        ModalOperation.ClearModalOperation(element);
+        ModalOperation.ClearModalOperation(element, null);
 }
 
 /// <summary><c>{theme:ModalOperation Title}</c>: a modal operation with that title and a progress bar.</summary>

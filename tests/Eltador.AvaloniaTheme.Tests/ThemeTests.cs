@@ -1,4 +1,5 @@
 using Avalonia.Controls;
+using Avalonia.Controls.Presenters;
 using Avalonia.Controls.Primitives;
 using Avalonia.Headless.XUnit;
 using Avalonia.Interactivity;
@@ -86,5 +87,39 @@ public class ThemeTests
         Assert.NotNull(icon.Theme);
         Assert.Same(icon.Theme, Avalonia.Application.Current!.FindResource("CloseButton"));
         Assert.Null(EltadorIcon.FindIconTheme("NoSuchIcon"));
+    }
+}
+
+public class ThemeResourceTests
+{
+    [AvaloniaFact]
+    public void NamedControlThemesResolveOnTheBaseThemeOfTheirControl()
+    {
+        var app = Avalonia.Application.Current!;
+
+        var groupBox = Assert.IsType<Avalonia.Styling.ControlTheme>(app.FindResource("TitledContentTheme"));
+        Assert.Equal(typeof(HeaderedContentControl), groupBox.TargetType);
+        Assert.Same(app.FindResource(typeof(HeaderedContentControl)), groupBox.BasedOn);
+
+        var control = new HeaderedContentControl { Theme = groupBox, Header = "Header", Content = "Body" };
+        var window = new EltadorWindow { Content = control };
+        window.Show();
+        window.UpdateLayout();
+        Assert.Contains(control.GetVisualDescendants(), v => v is ContentPresenter);
+    }
+
+    [AvaloniaFact]
+    public void IncludedResourceFilesLoad()
+    {
+        foreach (var source in new[] { "Templates/Assets/CustomAssetResources.axaml", "Assets/Icons.xaml", "SimpleColorsLight.axaml", "Themes/SharedColors.axaml" })
+        {
+            var include = new Avalonia.Markup.Xaml.Styling.ResourceInclude((Uri?)null) { Source = new Uri("avares://Eltador.AvaloniaTheme/" + source) };
+            Assert.True(include.Loaded.HasResources, source);
+        }
+
+        var grid = new Avalonia.Markup.Xaml.Styling.ResourceInclude((Uri?)null) { Source = new Uri("avares://Eltador.AvaloniaTheme/Templates/Assets/CustomAssetResources.axaml") };
+        Assert.True(grid.Loaded.TryGetResource("CustomAssetGridTheme", null, out var theme));
+        Assert.NotNull(((Avalonia.Styling.ControlTheme)theme!).BasedOn);
+        Assert.True(new Avalonia.Markup.Xaml.Styling.StyleInclude((Uri?)null) { Source = new Uri("avares://Eltador.AvaloniaTheme/Controls/Controls.axaml") }.Loaded is not null);
     }
 }
