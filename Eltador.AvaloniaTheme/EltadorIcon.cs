@@ -2,6 +2,7 @@ using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Markup.Xaml;
 using Avalonia.Markup.Xaml.Styling;
+using Avalonia.Media;
 using Avalonia.Styling;
 
 namespace Eltador.AvaloniaTheme;
@@ -15,6 +16,10 @@ public class EltadorIcon : PathIcon
     public static readonly StyledProperty<Size> IconSizeProperty =
         AvaloniaProperty.Register<EltadorIcon, Size>(nameof(IconSize), new Size(16, 16));
 
+    /// <summary>A geometry to draw instead of the icon theme's path.</summary>
+    public static readonly StyledProperty<Geometry?> IconProperty =
+        AvaloniaProperty.Register<EltadorIcon, Geometry?>(nameof(Icon));
+
     private static readonly Lazy<IResourceDictionary> s_icons = new(() =>
         (IResourceDictionary)new ResourceInclude((Uri?)null) { Source = new Uri("avares://Eltador.AvaloniaTheme/Icons.axaml") }.Loaded);
 
@@ -26,6 +31,13 @@ public class EltadorIcon : PathIcon
             icon.Width = size.Width;
             icon.Height = size.Height;
         });
+        IconProperty.Changed.AddClassHandler<EltadorIcon>((icon, e) => icon.Data = e.NewValue as Geometry);
+    }
+
+    public Geometry? Icon
+    {
+        get => GetValue(IconProperty);
+        set => SetValue(IconProperty, value);
     }
 
     public Size IconSize

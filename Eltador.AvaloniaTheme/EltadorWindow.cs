@@ -108,9 +108,9 @@ public class EltadorWindow : Window
     public Task<DialogResult> ShowMessageAsync(string title, string text) =>
         MessageBox.ShowAsync(this, title, text, footer => footer.WithOkButton());
 
-    /// <summary>Shows a message box owned by this window with the footer the builder makes.</summary>
-    public Task<DialogResult> ShowAsync(string title, object content, Action<MessageBoxFooterBuilder>? footer = null) =>
-        MessageBox.ShowAsync(this, title, content, footer);
+    /// <summary>Shows a message box owned by this window with the footer the builder makes; the token closes it.</summary>
+    public Task<DialogResult> ShowAsync(string title, object content, Action<MessageBoxFooterBuilder>? footer = null, Control? icon = null, string? helpTopic = null, CancellationToken cancellationToken = default) =>
+        MessageBox.ShowAsync(this, title, content, footer, icon, helpTopic: helpTopic, cancellationToken: cancellationToken);
 
     protected override void OnOpened(EventArgs e)
     {

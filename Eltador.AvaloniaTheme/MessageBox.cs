@@ -24,27 +24,32 @@ public static class MessageBox
     /// <summary>
     /// Shows a message box, modal to <paramref name="owner"/> when there is one, and returns the
     /// result of the button pressed (None when closed by the window's close button). The footer
-    /// may be given as <paramref name="footer"/>, <paramref name="footerBuilder"/> or
-    /// <paramref name="configureFooter"/>; without one the box has an OK button.
+    /// may be given under any of its four names; without one the box has an OK button. The body is
+    /// <paramref name="content"/> or <paramref name="contentControl"/>. Cancelling the token closes the box.
     /// </summary>
     public static async Task<DialogResult> ShowAsync(
         Window? owner,
         string title,
-        object content,
+        object? content = null,
         Action<MessageBoxFooterBuilder>? footer = null,
         Control? icon = null,
         Control? leftContent = null,
         Control? uiReferenceElement = null,
         string? helpTopic = null,
         Action<MessageBoxFooterBuilder>? footerBuilder = null,
-        Action<MessageBoxFooterBuilder>? configureFooter = null)
+        Action<MessageBoxFooterBuilder>? configureFooter = null,
+        Action<MessageBoxFooterBuilder>? buttonConfigurator = null,
+        object? contentControl = null,
+        CancellationToken cancellationToken = default)
     {
         if (!Dispatcher.UIThread.CheckAccess())
         {
-            return await Dispatcher.UIThread.InvokeAsync(() => ShowAsync(owner, title, content, footer, icon, leftContent, uiReferenceElement, helpTopic, footerBuilder, configureFooter));
+            return await Dispatcher.UIThread.InvokeAsync(() => ShowAsync(owner, title, content, footer, icon, leftContent, uiReferenceElement, helpTopic, footerBuilder, configureFooter, buttonConfigurator, contentControl, cancellationToken));
         }
 
-        var window = Create(owner, title, content, footer ?? footerBuilder ?? configureFooter ?? (b => b.WithOkButton()), icon ?? leftContent);
+        var buttons = footer ?? footerBuilder ?? configureFooter ?? buttonConfigurator ?? (b => b.WithOkButton());
+        var window = Create(owner, title, content ?? contentControl ?? string.Empty, buttons, icon ?? leftContent);
+        using var cancellation = cancellationToken.Register(() => Dispatcher.UIThread.Post(() => window.Close(DialogResult.None)));
         object? result;
         if (owner is { IsVisible: true })
         {

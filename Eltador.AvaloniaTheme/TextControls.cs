@@ -17,6 +17,16 @@ public class HyperlinkButton : Button
     public static readonly StyledProperty<Uri?> NavigateUriProperty =
         AvaloniaProperty.Register<HyperlinkButton, Uri?>(nameof(NavigateUri));
 
+    /// <summary>The decorations of the link text: underlined unless set otherwise.</summary>
+    public static readonly StyledProperty<TextDecorationCollection?> TextDecorationsProperty =
+        AvaloniaProperty.Register<HyperlinkButton, TextDecorationCollection?>(nameof(TextDecorations), Avalonia.Media.TextDecorations.Underline);
+
+    public TextDecorationCollection? TextDecorations
+    {
+        get => GetValue(TextDecorationsProperty);
+        set => SetValue(TextDecorationsProperty, value);
+    }
+
     /// <summary>Routed from the link; a binding above it (ShellExecutor's) opens the address.</summary>
     public static RoutedCommand RequestNavigateCommand { get; } = new(nameof(RequestNavigateCommand), typeof(HyperlinkButton));
 

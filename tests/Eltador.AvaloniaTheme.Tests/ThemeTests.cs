@@ -59,6 +59,58 @@ public class ThemeTests
     }
 
     [AvaloniaFact]
+    public async Task CancellingTheTokenClosesTheMessageBoxWithNone()
+    {
+        var owner = new EltadorWindow();
+        owner.Show();
+        using var cancellation = new CancellationTokenSource();
+
+        var shown = owner.ShowAsync("Title", "Body", footer => footer.WithOkButton(), cancellationToken: cancellation.Token);
+        Dispatcher.UIThread.RunJobs();
+        cancellation.Cancel();
+        Dispatcher.UIThread.RunJobs();
+
+        Assert.Equal(DialogResult.None, await shown);
+        Assert.Empty(owner.OwnedWindows);
+    }
+
+    [AvaloniaFact]
+    public void HyperlinkClickAsksTheBindingAboveItToOpenItsAddress()
+    {
+        var link = new ClickableLink { NavigateUri = new Uri("https://vendor.example/docs") };
+        var window = new EltadorWindow { Content = new StackPanel { Children = { link } } };
+        var opened = new List<object?>();
+        RoutedCommand.GetCommandBindings(window).Add(new CommandBinding(HyperlinkButton.RequestNavigateCommand, (_, e) => opened.Add(e.Parameter)));
+        window.Show();
+
+        link.Click();
+
+        Assert.Equal(new object?[] { link.NavigateUri }, opened);
+    }
+
+    /// <summary>A link that can be clicked from code, as a pointer click does.</summary>
+    private sealed class ClickableLink : HyperlinkButton
+    {
+        public void Click() => OnClick();
+    }
+
+    [AvaloniaFact]
+    public void ClearingAnOperationLeavesANewerOneInPlace()
+    {
+        var window = new EltadorWindow();
+        var first = new ModalOperation("First", true);
+        var second = new ModalOperation("Second", true);
+
+        ModalOperation.SetModalOperation(window, first);
+        ModalOperation.SetModalOperation(window, second);
+        ModalOperation.ClearModalOperation(window, first);
+        Assert.Same(second, window.ModalOperation);
+
+        ModalOperation.ClearModalOperation(window, null);
+        Assert.Null(window.ModalOperation);
+    }
+
+    [AvaloniaFact]
     public void ModalOperationCoversTheWindowAndItsCancelCancelsTheToken()
     {
         var window = new EltadorWindow { Content = new TextBox() };
