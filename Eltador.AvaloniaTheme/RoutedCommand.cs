@@ -35,6 +35,23 @@ public class RoutedCommand : ICommand
     static RoutedCommand()
     {
         CommandProperty.Changed.AddClassHandler<Interactive>(OnCommandChanged);
+
+        // A routed command given straight to a button or menu item routes from that element, as
+        // the attached Command does.
+        Button.CommandProperty.Changed.AddClassHandler<Button>((button, e) =>
+        {
+            if (e.NewValue is RoutedCommand routed)
+            {
+                button.SetCurrentValue(Button.CommandProperty, new RoutedCommandSource(routed, button));
+            }
+        });
+        MenuItem.CommandProperty.Changed.AddClassHandler<MenuItem>((item, e) =>
+        {
+            if (e.NewValue is RoutedCommand routed)
+            {
+                item.SetCurrentValue(MenuItem.CommandProperty, new RoutedCommandSource(routed, item));
+            }
+        });
     }
 
     public RoutedCommand(string name, Type? ownerType = null)

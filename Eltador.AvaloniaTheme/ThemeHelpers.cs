@@ -11,8 +11,11 @@ namespace Eltador.AvaloniaTheme;
 /// <summary>The screen a point (in screen pixels) lies on.</summary>
 public static class ScreenHelper
 {
-    public static Screen? ScreenFromPoint(TopLevel topLevel, PixelPoint point) =>
-        topLevel.Screens?.ScreenFromPoint(point) ?? topLevel.Screens?.Primary;
+    /// <summary>The screen whose bounds hold <paramref name="point"/>; else the primary one, else the first.</summary>
+    public static Screen? ScreenFromPoint(PixelPoint point, IReadOnlyList<Screen> screens) =>
+        screens.FirstOrDefault(screen => screen.Bounds.Contains(point))
+        ?? screens.FirstOrDefault(screen => screen.IsPrimary)
+        ?? screens.FirstOrDefault();
 }
 
 /// <summary>System sounds: the alert is the terminal bell where there is no sound service.</summary>

@@ -17,17 +17,21 @@ public class ThemeTests
         window.Show();
         Dispatcher.UIThread.RunJobs();
         var button = window.FindControl<Button>("SaveButton")!;
+        var direct = window.FindControl<Button>("SaveAsButton")!;
 
         Assert.False(button.IsEffectivelyEnabled);
+        Assert.False(direct.IsEffectivelyEnabled);
 
         window.CanSave = true;
         RoutedCommand.InvalidateRequerySuggested(window);
         Dispatcher.UIThread.RunJobs();
         Assert.True(button.IsEffectivelyEnabled);
+        Assert.True(direct.IsEffectivelyEnabled);
 
-        // What a click does: the button runs its command with its parameter.
+        // What a click does: the button runs its command with its parameter, routed from the button.
         button.Command!.Execute(button.CommandParameter);
-        Assert.Equal(new object?[] { "draft" }, window.Saved);
+        direct.Command!.Execute(direct.CommandParameter);
+        Assert.Equal(new object?[] { "draft", "copy" }, window.Saved);
     }
 
     [AvaloniaFact]
