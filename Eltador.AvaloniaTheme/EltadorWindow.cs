@@ -22,6 +22,10 @@ public class EltadorWindow : Window
     public static readonly StyledProperty<bool> FadeInModalOperationProperty =
         AvaloniaProperty.Register<EltadorWindow, bool>(nameof(FadeInModalOperation), true);
 
+    /// <summary>While false, the user can't close the window (code still can).</summary>
+    public static readonly StyledProperty<bool> IsCloseButtonEnabledProperty =
+        AvaloniaProperty.Register<EltadorWindow, bool>(nameof(IsCloseButtonEnabled), true);
+
     /// <summary>Set on an element whose content is shown only with a licence; the licence overlay reads it.</summary>
     public static readonly AttachedProperty<bool> IsWindowContentLicensedProperty =
         AvaloniaProperty.RegisterAttached<EltadorWindow, Visual, bool>("IsWindowContentLicensed", true, inherits: true);
@@ -51,6 +55,15 @@ public class EltadorWindow : Window
         get => GetValue(FadeInModalOperationProperty);
         set => SetValue(FadeInModalOperationProperty, value);
     }
+
+    public bool IsCloseButtonEnabled
+    {
+        get => GetValue(IsCloseButtonEnabledProperty);
+        set => SetValue(IsCloseButtonEnabledProperty, value);
+    }
+
+    /// <summary>Whether the window has closed.</summary>
+    public bool IsClosed { get; private set; }
 
     /// <summary>The element's own command bindings (the same list as <see cref="RoutedCommand.GetCommandBindings"/>).</summary>
     public AvaloniaList<CommandBinding> CommandBindings => RoutedCommand.GetCommandBindings(this);
@@ -116,6 +129,22 @@ public class EltadorWindow : Window
     {
         base.OnOpened(e);
         Topmost = KeepTopmost || Topmost;
+    }
+
+    protected override void OnClosing(WindowClosingEventArgs e)
+    {
+        if (!IsCloseButtonEnabled && !e.IsProgrammatic)
+        {
+            e.Cancel = true;
+        }
+
+        base.OnClosing(e);
+    }
+
+    protected override void OnClosed(EventArgs e)
+    {
+        IsClosed = true;
+        base.OnClosed(e);
     }
 
     private void ApplyEltadorTheme()

@@ -1,7 +1,7 @@
 using Avalonia;
 using Avalonia.Controls;
 
-namespace Eltador.AvaloniaTheme.Extensions;
+namespace Eltador.AvaloniaTheme;
 
 public static class ControlExtensions
 {
