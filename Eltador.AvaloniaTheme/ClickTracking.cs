@@ -90,10 +90,7 @@ public static class ClickTracking
             Clicked?.Invoke(button, new GenerateIdEventArgs { Id = id, Source = button });
         }
     }
-}
 
-public static class ClickTrackingExtensions
-{
     /// <summary>Adds a GenerateId handler that is removed after it has run once.</summary>
     public static void AddGenerateIdHandler_Once(this Interactive element, EventHandler<GenerateIdEventArgs> handler)
     {

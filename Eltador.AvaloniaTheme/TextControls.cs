@@ -199,11 +199,18 @@ public class BulletedList : ItemsControl
     }
 }
 
-/// <summary>A text block that shows every match of <see cref="HighlightText"/> in bold.</summary>
+/// <summary>
+/// A text block that shows every match of <see cref="HighlightText"/> in bold. The text to
+/// highlight is inherited, so it can be set once on a list or tree above the blocks.
+/// </summary>
 public class HighlightTextBlock : TextBlock
 {
-    public static readonly StyledProperty<string?> HighlightTextProperty =
-        AvaloniaProperty.Register<HighlightTextBlock, string?>(nameof(HighlightText));
+    public static readonly AttachedProperty<string?> HighlightTextProperty =
+        AvaloniaProperty.RegisterAttached<HighlightTextBlock, Control, string?>(nameof(HighlightText), inherits: true);
+
+    public static string? GetHighlightText(Control element) => element.GetValue(HighlightTextProperty);
+
+    public static void SetHighlightText(Control element, string? value) => element.SetValue(HighlightTextProperty, value);
 
     static HighlightTextBlock()
     {
@@ -232,6 +239,10 @@ public class HighlightTextBlock : TextBlock
         var highlight = HighlightText;
         if (string.IsNullOrEmpty(highlight))
         {
+            _highlighting = true;
+            Inlines = null;
+            Text = text;
+            _highlighting = false;
             return;
         }
 

@@ -99,6 +99,19 @@ public class ThemeTests
     }
 
     [AvaloniaFact]
+    public void SearchTextSetAboveATreeIsShownBoldInItsTextBlocks()
+    {
+        var block = new HighlightTextBlock { Text = "Steel beam B2" };
+        var tree = new StackPanel { Children = { block } };
+
+        HighlightTextBlock.SetHighlightText(tree, "beam");
+
+        var runs = block.Inlines!.OfType<Avalonia.Controls.Documents.Run>().ToList();
+        Assert.Equal(new[] { "Steel ", "beam", " B2" }, runs.Select(r => r.Text));
+        Assert.Equal(Avalonia.Media.FontWeight.Bold, runs[1].FontWeight);
+    }
+
+    [AvaloniaFact]
     public void ClearingAnOperationLeavesANewerOneInPlace()
     {
         var window = new EltadorWindow();
