@@ -1,5 +1,6 @@
 using Avalonia;
 using Avalonia.Controls;
+using Avalonia.Controls.Primitives;
 using Avalonia.Input;
 using Avalonia.Media;
 using Avalonia.Threading;
@@ -83,6 +84,8 @@ public static class EltadorApp
     {
         ButtonRoleProperty.Changed.AddClassHandler<StyledElement>((element, e) => SetRoleClass(element, e, "ButtonRole"));
         TextRoleProperty.Changed.AddClassHandler<StyledElement>((element, e) => SetRoleClass(element, e, "TextRole"));
+        TextBoxFeaturesProperty.Changed.AddClassHandler<TextBox>(OnTextBoxFeaturesChanged);
+        NoItemsMessageProperty.Changed.AddClassHandler<Control>(OnNoItemsMessageChanged);
         InputElement.PointerMovedEvent.AddClassHandler<TreeViewItem>(OnTreeViewItemPointer);
         InputElement.PointerExitedEvent.AddClassHandler<TreeViewItem>((item, _) => item.SetValue(IsMouseOverHeaderProperty, false));
     }
@@ -138,6 +141,72 @@ public static class EltadorApp
         if (e.NewValue is not null)
         {
             element.Classes.Add(prefix + "_" + e.NewValue);
+        }
+    }
+
+    /// <summary>The features map onto the base theme's text-box classes and behaviour.</summary>
+    private static void OnTextBoxFeaturesChanged(TextBox textBox, AvaloniaPropertyChangedEventArgs e)
+    {
+        var features = (TextBoxFeatures)e.NewValue!;
+        textBox.Classes.Set("clearButton", features.HasFlag(TextBoxFeatures.ClearButton));
+        textBox.Classes.Set("revealPasswordButton", features.HasFlag(TextBoxFeatures.RevealPassword));
+        if (features.HasFlag(TextBoxFeatures.NoContextMenu))
+        {
+            textBox.ContextFlyout = null;
+            textBox.ContextMenu = null;
+        }
+
+        textBox.GotFocus -= SelectAllOnFocus;
+        if (features.HasFlag(TextBoxFeatures.SelectAllOnFocus))
+        {
+            textBox.GotFocus += SelectAllOnFocus;
+        }
+    }
+
+    private static void SelectAllOnFocus(object? sender, Avalonia.Input.GotFocusEventArgs e) => (sender as TextBox)?.SelectAll();
+
+    /// <summary>An items control with a message shows it over itself while it has no items.</summary>
+    private static void OnNoItemsMessageChanged(Control control, AvaloniaPropertyChangedEventArgs e)
+    {
+        if (control is not ItemsControl items)
+        {
+            return;
+        }
+
+        if (e.OldValue is null)
+        {
+            items.PropertyChanged += (_, change) =>
+            {
+                if (change.Property == ItemsControl.ItemCountProperty)
+                {
+                    UpdateNoItemsMessage(items);
+                }
+            };
+            items.AttachedToVisualTree += (_, _) => UpdateNoItemsMessage(items);
+        }
+
+        UpdateNoItemsMessage(items);
+    }
+
+    private static void UpdateNoItemsMessage(ItemsControl items)
+    {
+        var message = GetNoItemsMessage(items);
+        Control? adorner = null;
+        if (message is not null && items.ItemCount == 0)
+        {
+            adorner = message as Control ?? new TextBlock
+            {
+                Text = message.ToString(),
+                TextWrapping = TextWrapping.Wrap,
+                HorizontalAlignment = Avalonia.Layout.HorizontalAlignment.Center,
+                VerticalAlignment = Avalonia.Layout.VerticalAlignment.Center,
+                Theme = items.TryFindResource("NoItemsMessageTheme", out var theme) ? theme as Avalonia.Styling.ControlTheme : null,
+            };
+        }
+
+        if (adorner?.Parent is null || adorner.Parent == AdornerLayer.GetAdornerLayer(items))
+        {
+            AdornerLayer.SetAdorner(items, adorner);
         }
     }
 

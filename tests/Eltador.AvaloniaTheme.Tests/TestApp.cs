@@ -16,6 +16,7 @@ public class TestApp : Application
     public override void Initialize()
     {
         Styles.Add(new FluentTheme());
+        Styles.Add(new StyleInclude((Uri?)null) { Source = new Uri("avares://Eltador.AvaloniaTheme/Styles.axaml") });
         Resources.MergedDictionaries.Add(new ResourceInclude((Uri?)null) { Source = new Uri("avares://Eltador.AvaloniaTheme/Theme.axaml") });
     }
 }

@@ -112,6 +112,22 @@ public class ThemeTests
     }
 
     [AvaloniaFact]
+    public void AnEmptyListShowsItsNoItemsMessageUntilItHasItems()
+    {
+        var items = new Avalonia.Collections.AvaloniaList<string>();
+        var list = new ItemsControl { ItemsSource = items };
+        EltadorApp.SetNoItemsMessage(list, "Nothing found");
+        var window = new EltadorWindow { Content = list };
+        window.Show();
+        window.UpdateLayout();
+
+        Assert.Equal("Nothing found", Assert.IsType<TextBlock>(AdornerLayer.GetAdorner(list)).Text);
+
+        items.Add("Room 1");
+        Assert.Null(AdornerLayer.GetAdorner(list));
+    }
+
+    [AvaloniaFact]
     public void ClearingAnOperationLeavesANewerOneInPlace()
     {
         var window = new EltadorWindow();
