@@ -128,6 +128,23 @@ public class ThemeTests
     }
 
     [AvaloniaFact]
+    public void LogarithmicSliderMovesByPowersOfTenAndResetsToItsDefault()
+    {
+        var slider = new InputSlider { Scale = InputSliderScale.Logarithmic10, Minimum = 1, Maximum = 1000, DefaultValue = 10 };
+        var window = new EltadorWindow { Content = slider };
+        window.Show();
+
+        slider.SliderPosition = 2;
+        Assert.Equal(100, slider.Value, 6);
+        Assert.Equal(3, slider.SliderMaximum, 6);
+
+        Assert.True(InputSlider.ApplyDefaultValueCommand.CanExecute(null, slider));
+        InputSlider.ApplyDefaultValueCommand.Execute(null, slider);
+        Assert.Equal(10, slider.Value, 6);
+        Assert.False(InputSlider.ApplyDefaultValueCommand.CanExecute(null, slider));
+    }
+
+    [AvaloniaFact]
     public void ClearingAnOperationLeavesANewerOneInPlace()
     {
         var window = new EltadorWindow();
