@@ -11,7 +11,7 @@ using Eltador.Ruby;
 using Eltador.Sketchup.SketchupApi.Sketchup;
 namespace Eltador.Sketchup.SketchupApi.RubyImpl.Sketchup;
 
-static class AppObserver
+static partial class AppObserver
 {
     static readonly RubyValue ThisClass = RubyApi.rb_const_get(RubyApi.rb_const_get(RubyApi.Object, "Sketchup"), "AppObserver");
 

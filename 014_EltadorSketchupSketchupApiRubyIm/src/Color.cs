@@ -10,7 +10,7 @@ static class Color
 {
     static readonly RubyValue ThisClass = RubyApi.rb_const_get(RubyApi.rb_const_get(RubyApi.Object, "Sketchup"), "Color");
 
-    public static GlmSharp.gvec4<byte> ToGlm(RubyValue value)
+    public static GlmSharp.gvec4<byte> ToGlm(this RubyValue value)
     {
         // Each channel is read from Ruby as an int and narrowed to a byte. Alpha is read first but
         // is stored last in the vector.
@@ -21,7 +21,7 @@ static class Color
         return new GlmSharp.gvec4<byte>(r, g, b, a);
     }
 
-    public static RubyValue ToRuby(GlmSharp.gvec4<byte> color)
+    public static RubyValue ToRuby(this GlmSharp.gvec4<byte> color)
     {
         // Each byte is widened to int before the call, so Color.new receives four integers from 0
         // to 255.

@@ -8,7 +8,7 @@ using Eltador.Sketchup.SketchupApi.Sketchup;
 
 namespace Eltador.Sketchup.SketchupApi.RubyImpl.Sketchup;
 
-static class CommonObserver
+static partial class CommonObserver
 {
     static readonly RubyValue ThisClass = RubyApi.rb_const_get(RubyApi.rb_const_get(RubyApi.Object, "Sketchup"), "CommonObserver");
 

@@ -52,7 +52,7 @@ class ComponentDefinition : DrawingElement, IComponentDefinition
     {
         get
         {
-            return Sketchup.Entity.Create<IBehavior>(RubyApi.rb_funcallv(Value, IdBehavior));
+            return Entity.Create<IBehavior>(RubyApi.rb_funcallv(Value, IdBehavior));
         }
     }
 

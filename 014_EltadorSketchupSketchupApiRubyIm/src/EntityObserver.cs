@@ -11,7 +11,7 @@ using Eltador.Sketchup.SketchupApi.Sketchup;
 
 namespace Eltador.Sketchup.SketchupApi.RubyImpl.Sketchup;
 
-internal static class EntityObserver {
+internal static partial class EntityObserver {
     private static readonly RubyValue ThisClass;
    
     [UnmanagedCallersOnly]

@@ -9,7 +9,7 @@ using Eltador.Sketchup.SketchupApi.Sketchup;
 
 namespace Eltador.Sketchup.SketchupApi.RubyImpl.Sketchup;
 
-internal static class FrameChangeObserver {
+internal static partial class FrameChangeObserver {
     private static readonly RubyValue ThisClass;
     
     [UnmanagedCallersOnly]

@@ -13,7 +13,7 @@ using Eltador.Ruby;
 
 namespace Eltador.Sketchup.SketchupApi.RubyImpl.Sketchup;
 
-static class LayersObserver
+static partial class LayersObserver
 {
 	private static readonly RubyValue ThisClass;
 

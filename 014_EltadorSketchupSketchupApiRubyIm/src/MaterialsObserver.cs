@@ -13,7 +13,7 @@ using Eltador.Sketchup.SketchupApi.Sketchup;
 
 namespace Eltador.Sketchup.SketchupApi.RubyImpl.Sketchup
 {
-	internal static class MaterialsObserver
+	internal static partial class MaterialsObserver
 	{
 		private static readonly RubyValue ThisClass;
 

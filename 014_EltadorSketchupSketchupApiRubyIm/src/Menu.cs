@@ -14,7 +14,7 @@ namespace Eltador.Sketchup.SketchupApi.RubyImpl.Sketchup
 		{
 		}
 
-		public void AddItem(UI.ICommand command)
+		public void AddItem(SketchupApi.UI.ICommand command)
 		{
 			RubyApi.rb_funcallv(
 				Value,

@@ -19,7 +19,7 @@ using System.Runtime.InteropServices;
 
 namespace Eltador.Sketchup.SketchupApi.RubyImpl.Sketchup;
 
-internal class Model(RubyValue value)
+internal partial class Model(RubyValue value)
     : RubyInstance(value), IModel, IEntitiesHost, IDisposable
 {
     /// <summary>

@@ -12,7 +12,7 @@ using System.Runtime.InteropServices;
 
 namespace Eltador.Sketchup.SketchupApi.RubyImpl.Sketchup;
 
-internal static class ModelObserver
+internal static partial class ModelObserver
 {
   private static readonly RubyValue ThisClass;
 

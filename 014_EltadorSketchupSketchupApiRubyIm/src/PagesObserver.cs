@@ -12,7 +12,7 @@ using Eltador.Sketchup.SketchupApi.Sketchup;
 
 namespace Eltador.Sketchup.SketchupApi.RubyImpl.Sketchup;
 
-internal static class PagesObserver
+internal static partial class PagesObserver
 {
     //
     // callbacks

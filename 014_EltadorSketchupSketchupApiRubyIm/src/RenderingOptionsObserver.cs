@@ -9,7 +9,7 @@ using Eltador.Sketchup.SketchupApi.Sketchup;
 
 namespace Eltador.Sketchup.SketchupApi.RubyImpl.Sketchup;
 
-internal static class RenderingOptionsObserver
+internal static partial class RenderingOptionsObserver
 {
     //
     // callbacks

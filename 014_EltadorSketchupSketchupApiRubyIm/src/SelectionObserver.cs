@@ -11,7 +11,7 @@ using Eltador.Sketchup.SketchupApi.Sketchup;
 
 namespace Eltador.Sketchup.SketchupApi.RubyImpl.Sketchup;
 
-internal static class SelectionObserver
+internal static partial class SelectionObserver
 {
     //
     // callbacks

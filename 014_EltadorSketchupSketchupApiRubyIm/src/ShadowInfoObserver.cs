@@ -9,7 +9,7 @@ using Eltador.Sketchup.SketchupApi.Sketchup;
 
 namespace Eltador.Sketchup.SketchupApi.RubyImpl.Sketchup;
 
-internal static class ShadowInfoObserver
+internal static partial class ShadowInfoObserver
 {
     //
     // callbacks

@@ -15,7 +15,7 @@ using Eltador.Sketchup.SketchupApi.Sketchup;
 
 namespace Eltador.Sketchup.SketchupApi.RubyImpl.Sketchup;
 
-public class Sketchup : ISketchup
+public partial class Sketchup : ISketchup
 {
     static Sketchup()
     {

@@ -15,7 +15,7 @@ using System.Runtime.InteropServices;
 
 namespace Eltador.Sketchup.SketchupApi.RubyImpl.Sketchup;
 
-public static class Tool
+public static partial class Tool
 {
     static readonly RubyValue ThisClass;
 

@@ -9,7 +9,7 @@ using System.Runtime.InteropServices;
 
 namespace Eltador.Sketchup.SketchupApi.RubyImpl.Sketchup;
 
-internal static class ToolsObserver
+internal static partial class ToolsObserver
 {
     static readonly RubyValue ThisClass;
 

@@ -161,7 +161,7 @@ internal class View : RubyInstance, IView
         // The pick helper has to run do_pick at the pixel before best_picked reports anything.
         var helper = RubyApi.rb_funcallv(Value, new RubyId("pick_helper"));
         RubyApi.rb_funcallv(helper, new RubyId("do_pick"), x, y);
-        var picked = Entity.Create(RubyApi.rb_funcallv(helper, new RubyId("best_picked")));
+        var picked = Entity.Create<IEntity>(RubyApi.rb_funcallv(helper, new RubyId("best_picked")));
         // The result is null when nothing is picked or when the best pick is any entity other than
         // a component instance.
         return picked as IComponentInstance;

@@ -9,7 +9,7 @@ using System.Runtime.InteropServices;
 
 namespace Eltador.Sketchup.SketchupApi.RubyImpl.Sketchup;
 
-internal static class ViewObserver
+internal static partial class ViewObserver
 {
     static readonly RubyValue ThisClass;
 

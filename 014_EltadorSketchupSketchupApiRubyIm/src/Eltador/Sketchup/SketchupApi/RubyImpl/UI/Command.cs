@@ -13,7 +13,7 @@ using Eltador.Sketchup.SketchupApi.UI;
 
 namespace Eltador.Sketchup.SketchupApi.RubyImpl.UI;
 
-internal class Command : RubyInstance, ICommand
+internal partial class Command : RubyInstance, ICommand
 {
     static Command()
     {

@@ -11,7 +11,7 @@ using RubyImpl = Eltador.Sketchup.SketchupApi.RubyImpl;
 
 namespace Eltador.Sketchup.SketchupApi.RubyImpl.UI;
 
-public class UiFactory : IUiFactory
+public partial class UiFactory : IUiFactory
 {
     static UiFactory()
     {

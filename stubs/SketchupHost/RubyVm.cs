@@ -1,0 +1,134 @@
+// Stand-in for the CAD host's embedded Ruby: starts the real Ruby VM (Debian's libruby3.1) on one
+// thread, loads the host's Ruby API stand-in (sketchup.rb) and the plug-in's loader
+// (eltador_loader.rb), then runs the work handed to it on that thread, which is the only one that
+// may call Ruby.
+using System.Collections.Concurrent;
+using System.Runtime.InteropServices;
+using System.Text;
+
+namespace Eltador.Sketchup.Host;
+
+public static unsafe class RubyVm
+{
+    private const string Library = "libruby-3.1.so.3.1";
+    // The handlers .NET needs for its own faults (null references, arithmetic, breakpoints).
+    private static readonly int[] RuntimeSignals = [4 /* SIGILL */, 7 /* SIGBUS */, 8 /* SIGFPE */, 11 /* SIGSEGV */];
+
+    [DllImport(Library)] private static extern void ruby_init_stack(void* addr);
+    [DllImport(Library)] private static extern void ruby_init();
+    [DllImport(Library)] private static extern void ruby_init_loadpath();
+    [DllImport(Library)] private static extern void ruby_script(byte* name);
+    [DllImport(Library)] private static extern void rb_load_protect(nint path, int wrap, int* state);
+    [DllImport(Library)] private static extern nint rb_utf8_str_new(byte* ptr, nint length);
+    [DllImport(Library)] private static extern nint rb_errinfo();
+    [DllImport("libc", SetLastError = true)] private static extern int sigaction(int signal, byte* action, byte* oldAction);
+
+    private static readonly BlockingCollection<Action> Work = new();
+    private static Thread? _thread;
+
+    /// <summary>The directory of the Ruby scripts (copied beside the assembly).</summary>
+    public static string ScriptDirectory => Path.Combine(AppContext.BaseDirectory, "ruby");
+
+    /// <summary>
+    /// Initialises Ruby on the calling thread. Ruby installs its own SIGSEGV, SIGBUS, SIGFPE and
+    /// SIGILL handlers in ruby_init; .NET's are saved before and put back after.
+    /// </summary>
+    public static void Initialize()
+    {
+        const int sigactionSize = 256; // larger than struct sigaction on glibc (152 bytes)
+        var saved = stackalloc byte[sigactionSize * RuntimeSignals.Length];
+        for (var i = 0; i < RuntimeSignals.Length; i++)
+        {
+            sigaction(RuntimeSignals[i], null, saved + i * sigactionSize);
+        }
+        int stackTop;
+        ruby_init_stack(&stackTop);
+        ruby_init();
+        ruby_init_loadpath();
+        fixed (byte* name = "sketchup\0"u8)
+        {
+            ruby_script(name);
+        }
+        for (var i = 0; i < RuntimeSignals.Length; i++)
+        {
+            sigaction(RuntimeSignals[i], saved + i * sigactionSize, null);
+        }
+        Load("sketchup.rb");
+        Load("eltador_loader.rb");
+    }
+
+    private static void Load(string file)
+    {
+        var bytes = Encoding.UTF8.GetBytes(Path.Combine(ScriptDirectory, file));
+        int state;
+        fixed (byte* ptr = bytes)
+        {
+            rb_load_protect(rb_utf8_str_new(ptr, bytes.Length), 0, &state);
+        }
+        if (state != 0)
+        {
+            throw new InvalidOperationException($"Ruby could not load {file}");
+        }
+    }
+
+    /// <summary>Runs the calls queued by Invoke on the calling thread until Stop.</summary>
+    public static void RunLoop()
+    {
+        foreach (var action in Work.GetConsumingEnumerable())
+        {
+            action();
+        }
+    }
+
+    /// <summary>Starts Ruby on a thread of its own (once) and runs the queued calls there.</summary>
+    public static void Start()
+    {
+        lock (Work)
+        {
+            if (_thread != null)
+            {
+                return;
+            }
+            var ready = new TaskCompletionSource();
+            _thread = new Thread(() =>
+            {
+                try
+                {
+                    Initialize();
+                    ready.SetResult();
+                }
+                catch (Exception ex)
+                {
+                    ready.SetException(ex);
+                    return;
+                }
+                RunLoop();
+            }, 16 * 1024 * 1024) { IsBackground = true, Name = "Ruby" };
+            _thread.Start();
+            ready.Task.GetAwaiter().GetResult();
+        }
+    }
+
+    /// <summary>Runs func on the Ruby thread and waits for its result.</summary>
+    public static T Invoke<T>(Func<T> func)
+    {
+        Start();
+        var result = new TaskCompletionSource<T>();
+        Work.Add(() =>
+        {
+            try
+            {
+                result.SetResult(func());
+            }
+            catch (Exception ex)
+            {
+                result.SetException(ex);
+            }
+        });
+        return result.Task.GetAwaiter().GetResult();
+    }
+
+    public static void Invoke(Action action) => Invoke(() => { action(); return 0; });
+
+    public static void Stop() => Work.CompleteAdding();
+}
