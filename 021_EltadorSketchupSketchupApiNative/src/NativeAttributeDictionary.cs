@@ -40,7 +40,7 @@ public partial class NativeAttributeDictionary(NativeSketchupModel model,
 
     [LibraryImport(NativeApi.SketchUpLibraryName, EntryPoint = "SUAttributeDictionaryGetValue")]
     private static partial SUResult GetValue(AttributeDictionaryRef dictionary,
-        [MarshalUsing(typeof(UTF8StringMarshaller))] string key,
+        [MarshalUsing(typeof(Utf8StringMarshaller))] string key,
         [MarshalUsing(typeof(TypedValueRefMarshaller))] ref string? valueOut);
 
     /// <summary>
@@ -65,9 +65,9 @@ public partial class NativeAttributeDictionary(NativeSketchupModel model,
     [LibraryImport(NativeApi.SketchUpLibraryName, EntryPoint = "SUAttributeDictionaryGetNumKeys")]
     private static partial SUResult GetNumKeys(AttributeDictionaryRef dictionary, out long count);
 
-    [LibraryImport(NativeApi.SketchUpLibraryName, EntryPoint = "SUAttributeDictionaryGetKeys")]
+    [LibraryImport(NativeApi.SketchUpLibraryName, EntryPoint = "SUAttributeDictionaryGetKeys", StringMarshalling = StringMarshalling.Custom, StringMarshallingCustomType = typeof(StringRefMarshaller))]
     private static partial SUResult GetKeys(AttributeDictionaryRef dictionary, long len,
-        [Out, MarshalUsing(typeof(FixedStringArrayMarshaller))]
+        [Out, MarshalUsing(typeof(FixedStringArrayMarshaller<,>))]
         string[] keys, out long count);
 
     public string[]? GetKeys()

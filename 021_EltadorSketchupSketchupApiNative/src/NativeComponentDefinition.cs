@@ -7,6 +7,7 @@
  * Setters, instance lookup and saving throw NotSupportedException.
  */
 using System.Runtime.InteropServices;
+using System.Runtime.InteropServices.Marshalling;
 using Eltador.Sketchup.SketchupApi.Sketchup;
 
 namespace Eltador.Sketchup.SketchupApi.NativeImpl;

@@ -6,6 +6,7 @@
  * read makes a fresh native call and, for Definition, builds a new wrapper object.
  */
 using System.Runtime.InteropServices;
+using System.Runtime.InteropServices.Marshalling;
 using Eltador.Sketchup.SketchupApi.Sketchup;
 
 namespace Eltador.Sketchup.SketchupApi.NativeImpl;

@@ -8,7 +8,6 @@
 using System;
 using System.Runtime.InteropServices;
 using Eltador.ExtensionMethods;
-using Eltador.Sketchup.SketchupApi.Exceptions;
 using Eltador.Sketchup.SketchupApi.Geom;
 using GlmSharp;
 

@@ -7,7 +7,6 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Runtime.InteropServices.Marshalling;
-using Eltador.Sketchup.SketchupApi.NativeImpl.Exceptions;
 using Eltador.Sketchup.SketchupApi.Sketchup;
 
 namespace Eltador.Sketchup.SketchupApi.NativeImpl

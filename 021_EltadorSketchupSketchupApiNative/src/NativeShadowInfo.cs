@@ -11,7 +11,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using GlmSharp;
-using SketchUp.Smtk;
 using Eltador.Sketchup.SketchupApi.Sketchup;
 using IEntity = Eltador.Sketchup.SketchupApi.Sketchup.IEntity;
 

@@ -12,7 +12,6 @@ using System.IO;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using GlmSharp;
-using SketchUp.Smtk;
 
 using Eltador.Sketchup.SketchupApi.Sketchup;
 
@@ -32,10 +31,10 @@ namespace Eltador.Sketchup.SketchupApi.NativeImpl
         #region P/Invoke
 
         [LibraryImport("SketchUpAPI", EntryPoint = "SUModelRelease")]
-        static partial SUResult Release(ref ModelRef model);
+        private static partial SUResult Release(ref ModelRef model);
 
         [LibraryImport("SketchUpAPI", EntryPoint = "SUModelGetEntities")]
-        static partial SUResult GetEntities(ModelRef model, out NativeEntities.EntitiesRef entities);
+        private static partial SUResult GetEntities(ModelRef model, out NativeEntities.EntitiesRef entities);
 
         #endregion
 

@@ -6,7 +6,6 @@
 using System.Runtime.InteropServices;
 using System.Runtime.InteropServices.Marshalling;
 using GlmSharp;
-using SketchUp.Smtk;
 using Eltador.Sketchup.SketchupApi.Sketchup;
 
 namespace Eltador.Sketchup.SketchupApi.NativeImpl;
@@ -24,7 +23,6 @@ public partial class NativeTexture : NativeEntity, ITexture
 
     #region P/Invoke
 
-    [LibraryImport("SketchUpAPI", EntryPoint = "SUTextureToEntity")]
     [DllImport("SketchUpAPI", EntryPoint = "SUTextureToEntity", ExactSpelling = true)]
     private static extern NativeEntity.EntityRef ToEntity(TextureRef texture);
 

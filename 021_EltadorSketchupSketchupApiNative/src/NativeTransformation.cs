@@ -4,7 +4,6 @@
  */
 using Eltador.Sketchup.SketchupApi.Sketchup;
 using GlmSharp;
-using SketchUp.Smtk;
 
 namespace Eltador.Sketchup.SketchupApi.NativeImpl;
 

@@ -4,8 +4,6 @@
  * built from the model handle on each access, so every read returns a new camera object.
  */
 using GlmSharp;
-using SketchUp.Smtk;
-using Eltador.Cad.Base;
 using Eltador.Sketchup.SketchupApi.Sketchup;
 
 namespace Eltador.Sketchup.SketchupApi.NativeImpl;

@@ -116,7 +116,7 @@ public static partial class TypedValueRefMarshaller
         }
         public static string? ConvertToManaged(TypedValueRef unmanaged)
         {
-            GetType(unmanaged, out var type);
+            TypedValueRefMarshaller.GetType(unmanaged, out var type);
             // Any value that is not a string yields null rather than an error. A caller cannot
             // tell an empty value from a value of another type.
             if (type != SUTypedValueType.STRING) return null;
@@ -147,7 +147,7 @@ public static partial class TypedValueRefMarshaller
         }
         public static object? ConvertToManaged(TypedValueRef unmanaged)
         {
-            GetType(unmanaged, out var type);
+            TypedValueRefMarshaller.GetType(unmanaged, out var type);
             // BYTE, SHORT, FLOAT, COLOR, STRING and ARRAY all reach the throwing branch. For
             // example, a STRING value returned through ForObject throws, while ForString would
             // return it.

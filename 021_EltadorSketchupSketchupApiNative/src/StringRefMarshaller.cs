@@ -7,7 +7,6 @@
 using System.Buffers;
 using System.Runtime.InteropServices;
 using System.Runtime.InteropServices.Marshalling;
-using SketchUp.Smtk;
 
 namespace Eltador.Sketchup.SketchupApi.NativeImpl;
 

@@ -164,7 +164,7 @@ public partial class NativeMaterial : NativeEntity, IMaterial
         {
             // The native type value is returned directly, with no translation step here.
             GetType(_handle, out var type);
-            return type;
+            return (MaterialType)type;
         }
     }
 
