@@ -4,7 +4,6 @@
 // may call Ruby.
 using System.Collections.Concurrent;
 using System.Runtime.InteropServices;
-using System.Text;
 
 namespace Eltador.Sketchup.Host;
 
@@ -16,11 +15,7 @@ public static unsafe class RubyVm
 
     [DllImport(Library)] private static extern void ruby_init_stack(void* addr);
     [DllImport(Library)] private static extern void ruby_init();
-    [DllImport(Library)] private static extern void ruby_init_loadpath();
-    [DllImport(Library)] private static extern void ruby_script(byte* name);
-    [DllImport(Library)] private static extern void rb_load_protect(nint path, int wrap, int* state);
-    [DllImport(Library)] private static extern nint rb_utf8_str_new(byte* ptr, nint length);
-    [DllImport(Library)] private static extern nint rb_errinfo();
+    [DllImport(Library)] private static extern void* ruby_options(int argc, byte** argv);
     [DllImport("libc", SetLastError = true)] private static extern int sigaction(int signal, byte* action, byte* oldAction);
 
     private static readonly BlockingCollection<Action> Work = new();
@@ -44,10 +39,11 @@ public static unsafe class RubyVm
         int stackTop;
         ruby_init_stack(&stackTop);
         ruby_init();
-        ruby_init_loadpath();
-        fixed (byte* name = "sketchup\0"u8)
+        // As the ruby command does: the load path and the core's own Ruby parts, without gems.
+        fixed (byte* name = "sketchup\0"u8, noGems = "--disable-gems\0"u8, e = "-e\0"u8, empty = "\0"u8)
         {
-            ruby_script(name);
+            var argv = stackalloc byte*[] { name, noGems, e, empty };
+            ruby_options(4, argv);
         }
         for (var i = 0; i < RuntimeSignals.Length; i++)
         {
@@ -57,19 +53,8 @@ public static unsafe class RubyVm
         Load("eltador_loader.rb");
     }
 
-    private static void Load(string file)
-    {
-        var bytes = Encoding.UTF8.GetBytes(Path.Combine(ScriptDirectory, file));
-        int state;
-        fixed (byte* ptr = bytes)
-        {
-            rb_load_protect(rb_utf8_str_new(ptr, bytes.Length), 0, &state);
-        }
-        if (state != 0)
-        {
-            throw new InvalidOperationException($"Ruby could not load {file}");
-        }
-    }
+    private static void Load(string file) =>
+        Eltador.Ruby.RubyApi.rb_eval_string($"load {(string)Eltador.Ruby.RubyApi.rb_funcallv(Path.Combine(ScriptDirectory, file), "inspect")}");
 
     /// <summary>Runs the calls queued by Invoke on the calling thread until Stop.</summary>
     public static void RunLoop()
