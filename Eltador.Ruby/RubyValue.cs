@@ -33,8 +33,13 @@ public readonly unsafe struct RubyValue : IEquatable<RubyValue>
     public static implicit operator RubyValue(long value) => Native.rb_ll2inum(value);
     public static implicit operator RubyValue(double value) => Native.rb_float_new(value);
 
-    public static implicit operator RubyValue(string value)
+    /// <summary>A UTF-8 String; null gives nil.</summary>
+    public static implicit operator RubyValue(string? value)
     {
+        if (value is null)
+        {
+            return Nil;
+        }
         var bytes = Encoding.UTF8.GetBytes(value);
         fixed (byte* ptr = bytes)
         {
@@ -59,8 +64,13 @@ public readonly unsafe struct RubyValue : IEquatable<RubyValue>
         return Native.rb_num2dbl(value.IsFlonum ? value : RubyApi.Kernel("Float", value));
     }
 
-    public static implicit operator string(RubyValue value)
+    /// <summary>The text of a String (String(value) for others); nil gives null.</summary>
+    public static implicit operator string?(RubyValue value)
     {
+        if (value == Nil)
+        {
+            return null;
+        }
         var str = RubyApi.Kernel("String", value);
         return Encoding.UTF8.GetString(Bytes(str));
     }
