@@ -110,3 +110,35 @@ public class ObserverTests
         public void OnMouseMove(int flags, int x, int y, IView view) { }
     }
 }
+
+public class ApplicationObserverTests
+{
+    private sealed class AppEvents : IAppObserver, IFrameChangeObserver
+    {
+        public List<string> Events { get; } = [];
+        public void OnActivateModel(IModel model) => Events.Add("activate");
+        public void OnNewModel(IModel? model) => Events.Add($"new {model is not null}");
+        public void OnOpenModel(IModel? model) => Events.Add($"open {model!.Title}");
+        public void OnQuit() => Events.Add("quit");
+        public void OnFrameChange(IPage toPage, double percentDone) => Events.Add($"frame {toPage.Name} {percentDone}");
+    }
+
+    [Fact]
+    public void AppAndSceneTransitionObserversHearTheHost() => Host.Run((sketchup, model) =>
+    {
+        var observer = new AppEvents();
+        sketchup.AddObserver((IAppObserver)observer);
+        var id = sketchup.AddObserver((IFrameChangeObserver)observer);
+        var path = Path.Combine(Path.GetTempPath(), $"house-{Guid.NewGuid():N}.skp");
+        File.WriteAllText(path, "");
+
+        var page = model.Pages.AddPage("Garden");
+        model.Pages.SelectedPage = page;
+        sketchup.RemoveObserver(id);
+        model.Pages.SelectedPage = page;
+        Assert.True(sketchup.OpenFile(path));
+
+        Assert.Equal(["new True", "frame Garden 1", $"open {Path.GetFileNameWithoutExtension(path)}"], observer.Events);
+        Assert.Equal(Path.GetFileNameWithoutExtension(path), sketchup.ActiveModel!.Title);
+    });
+}
