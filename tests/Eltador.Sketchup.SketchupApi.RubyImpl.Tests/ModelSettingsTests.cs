@@ -1,4 +1,5 @@
 using Eltador.Sketchup.SketchupApi.Sketchup;
+using Eltador.Sketchup.SketchupApi.RubyImpl.Sketchup;
 using GlmSharp;
 
 namespace Eltador.Sketchup.SketchupApi.RubyImpl.Tests;
@@ -88,5 +89,30 @@ public class ModelSettingsTests
 
         Assert.Equal([1.0, 2.0, 3.0], ofTree.Select(m => m.Column3.x));
         Assert.Equal([1.0, 2.0, 3.0], all[tree].Select(m => m.Column3.x));
+    });
+}
+
+public class ViewTests
+{
+    [Fact]
+    public void TheViewDrawsPicksAndProjects() => Host.Run((_, model) =>
+    {
+        var definition = model.CreateDefinition("Lamp");
+        definition.Entities.AddBoundingBoxEdges(new dvec3(-10, -10, -10), new dvec3(10, 10, 10));
+        var lamp = model.Entities.AddInstance(definition, dmat4.Identity);
+        var view = model.ActiveView;
+
+        view.SetLineStipple(LineStipplePattern.Dashed);
+        view.DrawLine(dvec3.Zero, dvec3.UnitZ);
+        var input = new SketchupFactory().CreateInputPoint();
+
+        Assert.Equal("_", (string)Host.Eval("Sketchup.active_model.active_view.line_stipple"));
+        Assert.Equal(1, (int)Host.Eval("Sketchup.active_model.active_view.drawn.size"));
+        Assert.Throws<ArgumentException>(() => view.DrawTriangles(dvec3.Zero, dvec3.UnitX));
+        Assert.Equal(lamp, view.PickInstance(400, 300));
+        Assert.Null(view.PickInstance(0, 0));
+        Assert.Equal(new dvec2(400, 300), view.ScreenCoords(dvec3.Zero));
+        Assert.True(input.Pick(view, 400, 300, null!));
+        Assert.True((input.Position - dvec3.Zero).Length < 1e-9);
     });
 }
