@@ -16,7 +16,6 @@ module Geom
     alias eql? ==
     def hash = to_a.hash
     def distance(o) = (self - o).length
-    def transform(t) = t * self
   end
 
   class Vector3d < Point3d
@@ -34,8 +33,6 @@ module Geom
     end
 
     def to_a = @m.dup
-    def origin = Point3d.new(@m[12], @m[13], @m[14])
-    def identity? = @m == Transformation.new.to_a
 
     def *(o)
       if o.is_a?(Transformation)
@@ -92,7 +89,6 @@ module Geom
     end
 
     def count_points = @points.size
-    def count_polygons = @polygons.size
     def normal_at(index) = @normals[index - 1]
     def uvs(front) = @uvs[front ? true : false]
   end

@@ -70,8 +70,6 @@ module Sketchup
     def [](name) = @dictionaries[name.to_s]
     def add(name) = (@dictionaries[name.to_s] ||= AttributeDictionary.new(model, self, name.to_s))
     def each(&block) = @dictionaries.values.each(&block)
-    def length = @dictionaries.size
-    def delete(name) = @dictionaries.delete(name.to_s)
   end
 
   class AttributeDictionary < Entity
@@ -87,7 +85,6 @@ module Sketchup
     def [](key) = @values[key.to_s]
     def keys = @values.keys
     def each(&block) = @values.each(&block)
-    def length = @values.size
 
     def []=(key, value)
       @values[key.to_s] = value
@@ -144,7 +141,6 @@ module Sketchup
     def points = [@start, @end]
     def faces = @faces.reject(&:deleted?)
     def used_by(face) = @faces << face
-    def length = @start.distance(@end)
   end
 
   class Face < Drawingelement
@@ -315,8 +311,6 @@ module Sketchup
     end
 
     def each(&block) = @items.reject(&:deleted?).each(&block)
-    def length = to_a.size
-    def [](index) = to_a[index]
     def bounds = Geom::BoundingBox.new.add(to_a.map(&:bounds))
 
     def add_line(p1, p2)

@@ -61,7 +61,6 @@ module Sketchup
 
     def each(&block) = @pages.each(&block)
     def length = @pages.size
-    alias size length
     def [](key) = key.is_a?(Integer) ? @pages[key] : @pages.find { |p| p.name == key }
 
     def add(name = nil)
@@ -101,7 +100,6 @@ module Sketchup
 
     def each(&block) = @entities.each(&block)
     def first = @entities.first
-    def length = @entities.size
     def single_object? = @entities.size == 1
     def empty? = @entities.empty?
 

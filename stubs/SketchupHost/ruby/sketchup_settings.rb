@@ -175,7 +175,6 @@ module Sketchup
 
     def each(&block) = @materials.each(&block)
     def length = @materials.size
-    alias size length
     def at(index) = @materials[index]
     def [](key) = key.is_a?(Integer) ? @materials[key] : @materials.find { |m| m.name == key }
 
@@ -256,7 +255,6 @@ module Sketchup
 
     def each(&block) = @layers.each(&block)
     def length = @layers.size
-    alias size length
     def at(index) = @layers[index]
     def [](key) = key.is_a?(Integer) ? @layers[key] : @layers.find { |l| l.name == key }
     def layers = @layers.select { |l| l.folder.nil? }
@@ -288,7 +286,6 @@ module Sketchup
 
     def keys = @values.keys
     def [](key) = @values[key]
-    def each(&block) = @values.each(&block)
 
     def []=(key, value)
       raise ArgumentError, "#{key} is read-only" if @read_only.include?(key)
@@ -407,7 +404,6 @@ module Sketchup
     end
 
     def each(&block) = @styles.each(&block)
-    def add_style(name) = (@styles << Style.new(name)).last
   end
 
   class Axes
