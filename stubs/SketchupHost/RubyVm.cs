@@ -56,8 +56,8 @@ public static unsafe class RubyVm
     private static void Load(string file) =>
         Eltador.Ruby.RubyApi.rb_eval_string($"load {(string)Eltador.Ruby.RubyApi.rb_funcallv(Path.Combine(ScriptDirectory, file), "inspect")}");
 
-    /// <summary>Runs the calls queued by Invoke on the calling thread until Stop.</summary>
-    public static void RunLoop()
+    /// <summary>Runs the calls queued by Invoke on the calling thread.</summary>
+    private static void RunLoop()
     {
         foreach (var action in Work.GetConsumingEnumerable())
         {
@@ -114,6 +114,4 @@ public static unsafe class RubyVm
     }
 
     public static void Invoke(Action action) => Invoke(() => { action(); return 0; });
-
-    public static void Stop() => Work.CompleteAdding();
 }
