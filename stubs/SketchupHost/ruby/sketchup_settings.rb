@@ -199,20 +199,26 @@ module Sketchup
     end
   end
 
-  class Layer < Entity
+  # A layer or a layer folder: named, shown or hidden, maybe inside a folder.
+  class LayerItem < Entity
     attr_reader :name, :folder
 
-    def initialize(model, layers, name)
+    def initialize(model, layers, name, folder = nil)
       super(model, layers)
       @name = name
+      @folder = folder
       @visible = true
     end
 
     def visible? = @visible
     def visible=(visible)
       @visible = visible
-      parent.notify(:onLayerChanged, parent, self)
+      parent.notify(self.class::CHANGED, parent, self)
     end
+  end
+
+  class Layer < LayerItem
+    CHANGED = :onLayerChanged
 
     def folder=(folder)
       @folder = folder
@@ -223,21 +229,8 @@ module Sketchup
     def <=>(other) = name <=> (other || model.layers[0]).name
   end
 
-  class LayerFolder < Entity
-    attr_reader :name, :folder
-
-    def initialize(model, layers, name, folder)
-      super(model, layers)
-      @name = name
-      @folder = folder
-      @visible = true
-    end
-
-    def visible? = @visible
-    def visible=(visible)
-      @visible = visible
-      parent.notify(:onLayerFolderChanged, parent, self)
-    end
+  class LayerFolder < LayerItem
+    CHANGED = :onLayerFolderChanged
 
     def layers = parent.to_a.select { |l| l.folder.equal?(self) }
     def folders = parent.all_folders.select { |f| f.folder.equal?(self) }
