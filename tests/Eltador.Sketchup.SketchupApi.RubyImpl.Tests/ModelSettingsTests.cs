@@ -40,6 +40,23 @@ public class ModelSettingsTests
         Assert.Equal([ShadowInfoChangeType.SunDirection, ShadowInfoChangeType.Lat], changes);
     });
 
+    [Fact]
+    public void TheCurrentEnvironmentIsReadAndWritten() => Host.Run((_, model) =>
+    {
+        Assert.Null(model.Environments.Current);
+        Host.Eval("e = Sketchup.active_model.environments; e.current = e.add('Sky')");
+
+        var environment = model.Environments.Current;
+        environment.LinkedSun = true;
+        environment.Rotation = 90;
+        environment.LinkedSunPosition = new dvec3(1, 2, 3);
+
+        Assert.True(model.Environments.Current.LinkedSun);
+        Assert.Equal(90, model.Environments.Current.Rotation);
+        Assert.Equal(new dvec3(1, 2, 3), model.Environments.Current.LinkedSunPosition);
+        Assert.Equal(environment, model.Pages.AddPage("Sky").Environment);
+    });
+
     private sealed class ShadowEvents(List<ShadowInfoChangeType> changes) : IShadowInfoObserver
     {
         public void OnShadowInfoChanged(IShadowInfo shadowInfo, ShadowInfoChangeType type) => changes.Add(type);
