@@ -48,6 +48,30 @@ public class GeometryTests
     });
 
     [Fact]
+    public void DefinitionsAndInstancesAreChanged() => Host.Run((_, model) =>
+    {
+        var definition = model.CreateDefinition("Sign");
+        definition.Entities.AddBoundingBoxEdges(dvec3.Zero, dvec3.Ones);
+        var instance = model.CreateInstance(definition, dmat4.Identity);
+        var path = Path.Combine(Path.GetTempPath(), $"sign-{Guid.NewGuid():N}.skp");
+
+        definition.Name = "Billboard";
+        definition.Behavior.AlwaysFaceCamera = true;
+        definition.Behavior.NoScaleMask = ScaleMask.NoScale;
+        instance.Transformation = dmat4.Scale(2);
+        definition.SaveAs(path);
+
+        Assert.Equal("Billboard", model.Definitions().Single().Name);
+        Assert.True(definition.Behavior.AlwaysFaceCamera);
+        Assert.Equal(ScaleMask.NoScale, definition.Behavior.NoScaleMask);
+        Assert.Equal(2, instance.Transformation.m00);
+        Assert.Equal([instance], definition.GetInstances());
+        Assert.Equal(path, definition.Path);
+        Assert.Equal(12, File.ReadAllLines(path).Length);
+        File.Delete(path);
+    });
+
+    [Fact]
     public void ErasedEntitiesAreNoLongerWrapped() => Host.Run((_, model) =>
     {
         model.Entities.ClearAndAddFaces([dvec3.Zero, dvec3.UnitX, dvec3.UnitY], [0, 1, 2]);

@@ -25,7 +25,9 @@ public class MaterialTests
         var material = model.Materials.Add("Brick");
         material.Color = new gvec4<byte>(10, 20, 30, 255);
         material.Alpha = 0.5;
-        material.SetTexture(WriteImage());
+        var path = WriteImage();
+        material.SetTexture(path);
+        File.Delete(path);
         material.Texture.SetSize(1, 0.5);
 
         var read = model.Materials.GetAllMaterials().Single();
@@ -48,7 +50,9 @@ public class MaterialTests
     {
         var material = model.Materials.Add("Metal");
         Assert.Equal(WorkflowType.Classic, material.Workflow);
-        material.SetTexture(WriteImage());
+        var path = WriteImage();
+        material.SetTexture(path);
+        File.Delete(path);
 
         material.MetalnessEnabled = true;
         material.MetallicFactor = 0.8;

@@ -140,5 +140,6 @@ public class ApplicationObserverTests
 
         Assert.Equal(["new True", "frame Garden 1", $"open {Path.GetFileNameWithoutExtension(path)}"], observer.Events);
         Assert.Equal(Path.GetFileNameWithoutExtension(path), sketchup.ActiveModel!.Title);
+        File.Delete(path);
     });
 }
