@@ -100,8 +100,9 @@ public static unsafe class RubyApi
 
     public static RubyValue rb_hash_aref(RubyValue hash, RubyValue key) => rb_funcallv(hash, "[]", key);
 
+    /// <summary>Calls func(key, value, data) for each entry; the value is made a Hash first (Hash(value)).</summary>
     public static void rb_hash_foreach(RubyValue hash, delegate* unmanaged<RubyValue, RubyValue, RubyValue, StRetval> func, RubyValue data) =>
-        Native.rb_hash_foreach(hash, (nint)func, data);
+        Native.rb_hash_foreach(Kernel("Hash", hash), (nint)func, data);
 
     public static RubyValue rb_class_new_instance(ReadOnlySpan<RubyValue> args, RubyValue rubyClass) =>
         rb_funcallv(rubyClass, "new", args.ToArray());

@@ -52,8 +52,20 @@ public readonly unsafe struct RubyValue : IEquatable<RubyValue>
 
     public static implicit operator int(RubyValue value) => checked((int)(long)value);
 
-    public static implicit operator long(RubyValue value) =>
-        value.IsFixnum ? value._value >> 1 : Native.rb_num2ll(RubyApi.Kernel("Integer", value));
+    public static implicit operator long(RubyValue value)
+    {
+        var integer = value.IsFixnum ? value : RubyApi.Kernel("Integer", value);
+        if (integer.IsFixnum)
+        {
+            return integer._value >> 1;
+        }
+        // rb_num2ll would raise for more than 64 bits.
+        if ((int)RubyApi.rb_funcallv(integer, "bit_length") > 63)
+        {
+            throw new OverflowException($"{integer} does not fit in 64 bits");
+        }
+        return Native.rb_num2ll(integer);
+    }
 
     public static implicit operator double(RubyValue value)
     {

@@ -31,6 +31,7 @@ public class RubyLayerTests
     public void ValuesConvertBothWays() => Host.Run((_, _) =>
     {
         Assert.Equal(long.MaxValue, (long)RubyApi.rb_eval_string("2**63 - 1"));
+        Assert.Throws<OverflowException>(() => (long)RubyApi.rb_eval_string("2**64"));
         Assert.Equal(-5, (int)(RubyValue)(-5));
         Assert.Equal(0.1, (double)(RubyValue)0.1);
         Assert.Equal(1e300, (double)RubyApi.rb_eval_string("1e300"));
