@@ -1,7 +1,7 @@
 using Autofac;
-using Eltador.Accounts;
-using Eltador.Accounts.Core.Authentication.Assertions;
-using Eltador.Accounts.Services;
+using Chaos.Accounts.Services;
+using Chaos.Diagnostics;
+using Chaos.Utils;
 using Eltador.Authentication;
 using Eltador.Core;
 using Eltador.Endpoints;
@@ -26,5 +26,22 @@ public class InstallerLoginModule : Module
 		// rather than resolved from the container.
 		builder.Register(_ => new HttpProvider(null)).As<IHttpProvider>().SingleInstance();
 		builder.RegisterType<HttpProviders>().As<IHttpProviders>().SingleInstance();
+		// HttpProviders sends the signed-in account's token.
+		builder.Register<Func<CancellationToken, Task<string?>>>(context =>
+		{
+			var accountManager = context.Resolve<IChaosAccountManager>();
+			return async cancellationToken =>
+			{
+				await accountManager.EnsureInitializedAsync(cancellationToken).ConfigureAwait(false);
+				return accountManager.AccessToken;
+			};
+		}).SingleInstance();
+
+		// The accounts library (016) takes the Chaos framework's services: an empty log as above,
+		// the file system, timers and the HTTP provider without credentials.
+		builder.RegisterType<EmptyLogSource>().As<ILogSource>().SingleInstance();
+		builder.RegisterType<Chaos.FileSystem.NativeFileSystemProvider>().As<Chaos.FileSystem.IFileSystemProvider>().SingleInstance();
+		builder.RegisterType<NativeTimerFactory>().As<ITimerFactory>().SingleInstance();
+		builder.RegisterType<Chaos.WebServices.HttpProvider>().Keyed<Chaos.WebServices.IHttpProvider>(Chaos.WebServices.Authorization.No).SingleInstance();
 	}
 }

@@ -1,8 +1,8 @@
 using System;
 using System.Threading.Tasks;
 using Autofac;
-using Eltador.Accounts;
-using Eltador.Accounts.Services;
+using Chaos.Accounts;
+using Chaos.Accounts.Services;
 
 namespace Eltador.Installer.Login;
 
@@ -36,7 +36,7 @@ public static class Program
 		{
 			try
 			{
-				var apiClient = container.Resolve<Eltador.Accounts.Ula.Client.IUlaApiClient>();
+				var apiClient = container.Resolve<Chaos.Accounts.Ula.Client.IUlaApiClient>();
 				var account = await apiClient.GetActiveAccountAsync();
 				// Write without newline so the caller reads the bare address; a missing account or
 				// details lands in the catch and returns 1 silently.

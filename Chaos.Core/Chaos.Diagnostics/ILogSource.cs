@@ -24,4 +24,6 @@ public interface ILogSource
     void Error(string message) => Log(LogLevel.Error, null, message);
 
     void Error(Exception exception, string message) => Log(LogLevel.Error, exception, message);
+
+    void Error(Exception exception) => Log(LogLevel.Error, exception, exception.Message);
 }

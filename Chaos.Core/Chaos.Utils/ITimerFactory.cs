@@ -2,5 +2,5 @@ namespace Chaos.Utils;
 
 public interface ITimerFactory
 {
-    ITimer Create(TimerCallback callback, object? state, TimeSpan dueTime, TimeSpan period);
+    ITimer Create(TimerCallback timer, object? state, TimeSpan dueTime, TimeSpan period);
 }

@@ -8,5 +8,11 @@ public enum Authorization
 {
     No,
     Yes,
-    NotificationManagerUserProvider
+    NotificationManagerUserProvider,
+
+    // Other names the accounts code (016) uses for the same two keys.
+    None = No,
+    NoAuthorization = No,
+    Unauthenticated = No,
+    Authenticated = Yes
 }

@@ -13,6 +13,7 @@ using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
 using Chaos.Accounts.Ula.Client;
+using Chaos.Accounts.Ula.Dto;
 using Chaos.Diagnostics;
 using Chaos.Utils;
 
@@ -120,6 +121,12 @@ public sealed class ChaosAccountManager : IChaosAccountManager
         => WaitForStateAsync([AccountState.Uninitialized], isWhiteList: false, cancellationToken);
 
     /// <summary>
+    /// Asks the agent to sign a user in. Account, AccessToken and State follow on the next poll.
+    /// </summary>
+    public Task LoginAsync(CancellationToken cancellationToken = default)
+        => _apiClient.LoginAsync(new LoginAccountRequest(), cancellationToken);
+
+    /// <summary>
     /// With isWhiteList true it waits for a state in states; with false, for any state outside it.
     /// Returns at once when the current state already qualifies, otherwise subscribes to
     /// StateChanged and awaits a task completed by the first qualifying change or cancelled through
@@ -210,10 +217,10 @@ public sealed class ChaosAccountManager : IChaosAccountManager
                 ErrorDetails = ChaosAccountError.Ok;
 
                 Account = new ChaosAccount(
-                    uuid: activeAccountResponse.AccountDetails.Uuid,
-                    email: activeAccountResponse.AccountDetails.Email,
-                    firstName: activeAccountResponse.AccountDetails.FirstName,
-                    lastName: activeAccountResponse.AccountDetails.LastName);
+                    Id: activeAccountResponse.AccountDetails.Uuid,
+                    Email: activeAccountResponse.AccountDetails.Email,
+                    FirstName: activeAccountResponse.AccountDetails.FirstName,
+                    LastName: activeAccountResponse.AccountDetails.LastName);
 
                 // Account and token are set before State so that StateChanged handlers, including
                 // waiters, already see them.

@@ -1,6 +1,6 @@
 /*
- * Account manager contract: the current account and access token, an account-change event, and a
- * wait for initialisation.
+ * Account manager contract: the current account, access token and state with their change events,
+ * a wait for initialisation, and a sign-in through the agent.
  */
 using System;
 using System.Threading;
@@ -12,9 +12,15 @@ public interface IChaosAccountManager : IDisposable
 {
     event EventHandler<AccountChangedEventArgs>? AccountChanged;
 
+    event EventHandler<AccountStateChangedEventArgs>? StateChanged;
+
     ChaosAccount? Account { get; }
 
     string? AccessToken { get; }
 
+    AccountState State { get; }
+
     Task<AccountState> EnsureInitializedAsync(CancellationToken cancellationToken = default);
+
+    Task LoginAsync(CancellationToken cancellationToken = default);
 }

@@ -1,6 +1,6 @@
 /*
- * Calls to the local account service: fetch the signed-in account with its access token, or the
- * service's health status.
+ * Calls to the local account service: fetch the signed-in account with its access token or the
+ * service's health status, or ask it to sign a user in.
  */
 using System.Threading;
 using System.Threading.Tasks;
@@ -13,4 +13,6 @@ public interface IUlaApiClient
     Task<ActiveAccountResponse> GetActiveAccountAsync(CancellationToken cancellationToken = default);
 
     Task<StatusResponse> GetStatusAsync(CancellationToken cancellationToken = default);
+
+    Task LoginAsync(LoginAccountRequest request, CancellationToken cancellationToken = default);
 }

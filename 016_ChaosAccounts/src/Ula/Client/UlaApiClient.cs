@@ -1,8 +1,8 @@
 /*
- * Reads the active account and the agent status from the local account agent. Both calls go
- * through one ApiClient built over a wrapper around the unauthenticated HTTP provider. Every
- * request therefore first waits for the token manager and then carries its current bearer token.
- * The endpoint supplies the agent's base address.
+ * Reads the active account and the agent status from the local account agent, and asks it to sign
+ * a user in. All calls go through one ApiClient built over a wrapper around the unauthenticated
+ * HTTP provider. Every request therefore first waits for the token manager and then carries its
+ * current bearer token. The endpoint supplies the agent's base address.
  */
 using System;
 using System.Net;
@@ -14,6 +14,7 @@ using Autofac.Features.AttributeFilters;
 using Chaos.Accounts.Ula.Dto;
 using Chaos.WebServices;
 using Chaos.WebServices.Endpoints;
+using Authorization = Chaos.WebServices.Authorization;
 
 namespace Chaos.Accounts.Ula.Client;
 
@@ -35,5 +36,10 @@ public sealed class UlaApiClient(
     public async Task<StatusResponse> GetStatusAsync(CancellationToken cancellationToken = default)
     {
         return await _apiClient.GetAsync<StatusResponse>("api/v1/status", cancellationToken: cancellationToken).ConfigureAwait(false);
+    }
+
+    public async Task LoginAsync(LoginAccountRequest request, CancellationToken cancellationToken = default)
+    {
+        await _apiClient.PostAsync("api/v1/login", request, cancellationToken: cancellationToken).ConfigureAwait(false);
     }
 }
