@@ -21,7 +21,7 @@ public struct dmat3
 }
 
 [StructLayout(LayoutKind.Sequential)]
-public struct dmat4 : IEquatable<dmat4>
+public struct dmat4 : IEquatable<dmat4>, IEnumerable<double>
 {
     public double m00, m01, m02, m03, m10, m11, m12, m13, m20, m21, m22, m23, m30, m31, m32, m33;
 
@@ -46,6 +46,8 @@ public struct dmat4 : IEquatable<dmat4>
 
     /// <summary>The 16 values column by column, the order of the 16-value constructor.</summary>
     public double[] ToArray() => [m00, m01, m02, m03, m10, m11, m12, m13, m20, m21, m22, m23, m30, m31, m32, m33];
+    public IEnumerator<double> GetEnumerator() => ((IEnumerable<double>)ToArray()).GetEnumerator();
+    System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
     private static dmat4 FromArray(double[] a) => new(a[0], a[1], a[2], a[3], a[4], a[5], a[6], a[7], a[8], a[9], a[10], a[11], a[12], a[13], a[14], a[15]);
 
     public static dmat4 Translate(dvec3 v) => new(1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0, v.x, v.y, v.z, 1);

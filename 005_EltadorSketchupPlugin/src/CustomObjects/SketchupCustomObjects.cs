@@ -184,7 +184,7 @@ public class SketchupCustomObjects : ISketchupCustomObjects, IModelObserver, ISe
             return definition;
         });
 
-        model.PlaceComponent(definition, placeImmediately: true);
+        model.PlaceComponent(definition, true);
     }
 
     public async Task SetPreviewOfSelectedObjectAsync(CustomObject data)

@@ -17,7 +17,7 @@ namespace Eltador.Sketchup.Plugin.Materials
 {
     public interface ISketchupMaterialParser
     {
-        Dictionary<ExportId, WorldGraphMaterial> ParseAllMaterialsAndTextures(IModel model, Action<Tuple<int, int>> progress, CancellationToken cancellationToken);
+        Dictionary<ExportId, WorldGraphMaterial> ParseAllMaterialsAndTextures(IModel model, Action<Tuple<int, int>>? progress = null, CancellationToken cancellationToken = default);
         Dictionary<ExportId, WorldGraphMaterial> ParseAllMaterialsFromExternalDocument(IReadOnlyDictionary<ExportId, IMaterial> materials, ISketchupExportIdGenerator idGenerator, string? externalDocumentPersistentId, CancellationToken cancellationToken);
         Material? ParseMaterial(IMaterial material, TextureSourceOption? textureSourceOption);
         Material? ParseMaterial(IMaterial material, TextureSourceOption? textureSourceOption, out int? serializedSketchupMaterialVersion);

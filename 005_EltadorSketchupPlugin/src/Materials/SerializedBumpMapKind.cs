@@ -12,5 +12,6 @@ namespace Eltador.Sketchup.Plugin.Materials
         BUMP = 1,
         NORMAL = 2,
         DISPLACEMENT = 3,
+        NONE = 4,
     }
 }

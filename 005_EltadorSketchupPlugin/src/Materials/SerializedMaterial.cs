@@ -72,7 +72,7 @@ public class SerializedMaterial
     public double Opacity { get; set; }
 
     [XmlIgnore]
-    public SerializedColor DiffuseColor { get; set; } = null!;
+    public SerializedColor DiffuseColor { get; set; }
     [XmlElement("DiffuseColor")]
     public string DiffuseColorString  // this need for serialization
     {
@@ -85,7 +85,7 @@ public class SerializedMaterial
     public double ImageFade { get; set; }
 
     [XmlIgnore]
-    public SerializedColor EmissiveColor { get; set; } = null!;
+    public SerializedColor EmissiveColor { get; set; }
     [XmlElement("EmissiveColor")]
     public string EmissiveColorString  // this need for serialization
     {
@@ -95,7 +95,7 @@ public class SerializedMaterial
     public double EmissiveStrength { get; set; }
 
     [XmlIgnore]
-    public SerializedColor TintColor { get; set; } = null!;
+    public SerializedColor TintColor { get; set; }
     [XmlElement("TintColor")]
     public string TintColorString  // this need for serialization
     {

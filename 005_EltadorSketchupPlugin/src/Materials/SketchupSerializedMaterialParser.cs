@@ -8,7 +8,6 @@
  * texture references into ImageTexture objects, and the preferences reader and alpha mask detector
  * are only queried, never changed.
  */
-using Eltador.RubyApi.Settings;
 using Eltador.Cad.Materials;
 
 using Eltador.Materials;

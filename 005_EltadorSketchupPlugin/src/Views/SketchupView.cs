@@ -18,7 +18,6 @@ using Eltador.Sketchup.Plugin.Documents;
 using Eltador.Sketchup.Plugin.Materials;
 using Eltador.Sketchup.Plugin.RenderingSync;
 using Eltador.Sketchup.Plugin.RenderingSync.Geometry;
-using Eltador.Sketchup.SketchupApi.RubyImpl.Conversion;
 using Eltador.Sketchup.SketchupApi.Sketchup;
 using Eltador.Threading;
 using Eltador.WorldExport;

@@ -243,7 +243,7 @@ namespace Eltador.Sketchup.Plugin.CustomObjects.Tools
             return trianges;
         }
 
-        public static dvec3[] CreateDiskFan(double r, int segments)
+        public static dvec3[] CreateDiskFan(double r, int segments = 32)
         {
             List<dvec3> vertices = new List<dvec3>(segments + 2) { dvec3.Zero };
 
@@ -262,7 +262,7 @@ namespace Eltador.Sketchup.Plugin.CustomObjects.Tools
         /// the last segment joins the first. Angles are computed once, and their sines and cosines
         /// are cached for all points.
         /// </summary>
-        public static dvec3[] CreateOuterDisk(double r1, double r2, int segments)
+        public static dvec3[] CreateOuterDisk(double r1, double r2, int segments = 32)
         {
             List<dvec3> vertices = new List<dvec3>(segments * 6);
 

@@ -9,6 +9,8 @@ namespace Eltador.Sketchup.Plugin.Materials.Textures
     public enum SerializedTextureSource
     {
         SKETCHUP = 0,
-        TEXTURE_PATH_ABSOLUTE = 1
+        TEXTURE_PATH_ABSOLUTE = 1,
+        EMBEDDED = 2,
+        NONE = 3
     }
 }

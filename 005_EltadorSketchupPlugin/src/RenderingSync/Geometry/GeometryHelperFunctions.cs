@@ -11,7 +11,7 @@ namespace Eltador.Sketchup.Plugin.RenderingSync.Geometry
 {
     public static class GeometryHelperFunctions
     {
-        public static ExportedFace CreateTransformed(ExportedFace face, dmat4 transformation)
+        public static ExportedFace CreateTransformed(this ExportedFace face, dmat4 transformation)
         {
             // Points use w = 1 so translation applies, while normals below use w = 0 so
             // translation is ignored; the math runs in double and is narrowed back to float.

@@ -1,0 +1,11 @@
+namespace Eltador.Cad.Sounds;
+
+public interface ICadSound
+{
+    event EventHandler<SoundSourcePlacementRequestedEventArgs>? SoundSourcePlacementRequested;
+    bool IsAuralizationSupported { get; }
+}
+
+public class SoundSourcePlacementRequestedEventArgs : EventArgs
+{
+}

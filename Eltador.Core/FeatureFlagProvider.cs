@@ -1,0 +1,5 @@
+namespace Eltador.FeatureFlags;
+
+public class FeatureFlagProvider : IFeatureFlagProvider
+{
+}

@@ -1,0 +1,20 @@
+namespace Eltador.FileSystem;
+
+public interface IFileSystemProvider
+{
+    bool Exists(string path);
+
+    string ReadAllText(string path);
+
+    byte[] ReadAllBytes(string path);
+
+    void WriteAllBytes(string path, byte[] content);
+
+    Stream OpenRead(string path);
+
+    void CreateDirectory(string path);
+
+    void Delete(string path);
+
+    IFileSystemWatcher CreateFileSystemWatcher(string directory, string filter, WatcherSpecs specs = WatcherSpecs.None);
+}

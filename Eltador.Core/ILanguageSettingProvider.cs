@@ -1,0 +1,6 @@
+namespace Eltador.Settings;
+
+/// <summary>The user's language setting.</summary>
+public interface ILanguageSettingProvider
+{
+}

@@ -1,0 +1,6 @@
+namespace Eltador.Execution;
+
+/// <summary>Starts other programs.</summary>
+public interface IProcessProvider
+{
+}

@@ -1,0 +1,5 @@
+namespace Eltador.Settings;
+
+public class LanguageSettingProvider : ILanguageSettingProvider
+{
+}

@@ -1,0 +1,9 @@
+namespace Eltador.Core.Logging;
+
+public enum LogLevel
+{
+    Debug,
+    Information,
+    Warning,
+    Error,
+}

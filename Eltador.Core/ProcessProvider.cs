@@ -1,0 +1,5 @@
+namespace Eltador.Execution;
+
+public class ProcessProvider : IProcessProvider
+{
+}

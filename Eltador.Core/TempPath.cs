@@ -1,0 +1,6 @@
+namespace Eltador.FileSystem;
+
+public static class TempPath
+{
+    public static string GetTempPath() => Path.GetTempPath();
+}

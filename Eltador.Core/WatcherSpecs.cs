@@ -1,0 +1,8 @@
+namespace Eltador.FileSystem;
+
+[Flags]
+public enum WatcherSpecs
+{
+    None = 0,
+    IncludeSubdirectories = 1,
+}
