@@ -49,12 +49,31 @@ public static unsafe class RubyVm
         {
             sigaction(RuntimeSignals[i], saved + i * sigactionSize, null);
         }
+        // Work posted to this thread (by the plug-in's dispatcher, or continuations) runs in turn.
+        SynchronizationContext.SetSynchronizationContext(new HostContext());
         Load("sketchup.rb");
         Load("eltador_loader.rb");
     }
 
     private static void Load(string file) =>
         Eltador.Ruby.RubyApi.rb_eval_string($"load {(string)Eltador.Ruby.RubyApi.rb_funcallv(Path.Combine(ScriptDirectory, file), "inspect")}");
+
+    /// <summary>Runs the calls queued so far, without waiting for more (the host's event loop on the main thread).</summary>
+    public static void RunPending()
+    {
+        while (Work.TryTake(out var action))
+        {
+            action();
+        }
+    }
+
+    /// <summary>The Ruby thread's synchronisation context: what is posted to it is queued for that thread.</summary>
+    private sealed class HostContext : SynchronizationContext
+    {
+        public override void Post(SendOrPostCallback d, object? state) => Work.Add(() => d(state));
+
+        public override SynchronizationContext CreateCopy() => this;
+    }
 
     /// <summary>Runs the calls queued by Invoke on the calling thread.</summary>
     private static void RunLoop()

@@ -409,6 +409,27 @@ module Sketchup
   end
 end
 
+# An extension as the host lists it; loading runs the loader given as a block (the real host
+# requires the loader file instead).
+class SketchupExtension
+  attr_accessor :name, :version
+  attr_reader :loaded
+
+  def initialize(name, loader_path, &loader)
+    @name = name
+    @loader_path = loader_path
+    @loader = loader
+    @loaded = false
+  end
+
+  def load
+    return true if @loaded
+    @loaded = true
+    @loader&.call
+    true
+  end
+end
+
 require_relative 'sketchup_settings'
 require_relative 'sketchup_model'
 require_relative 'ui'

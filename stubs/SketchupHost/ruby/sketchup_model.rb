@@ -373,6 +373,16 @@ module Sketchup
     end
   end
 
+  # The host's list of extensions, looked up by name.
+  class ExtensionsManager
+    include Enumerable
+
+    def initialize = @extensions = []
+    def add(extension) = @extensions << extension
+    def [](name) = @extensions.find { |e| e.name == name }
+    def each(&block) = @extensions.each(&block)
+  end
+
   # The host's base classes of observers.
   class AppObserver; end
   class CommonObserver; end
@@ -388,7 +398,14 @@ module Sketchup
     def version = '23.0.0'
     def version_number = 2_300_000_000
     def app_name = 'CAD host stand-in'
-    def extensions = []
+    def extensions = (@extensions ||= ExtensionsManager.new)
+
+    # The host loads a registered extension at once when asked to (load = true).
+    def register_extension(extension, load)
+      extensions.add(extension)
+      extension.load if load
+      true
+    end
     def status_text(position = 0) = @status[position]
 
     def set_status_text(text = '', position = 0)

@@ -1,0 +1,43 @@
+// Stand-in for the plug-in's native loader library: the Ruby class Eltador::Native whose
+// startPlugin the plug-in's Ruby loader calls, starting the plug-in's .NET part on the host's
+// thread with the renderer stand-in as the renderer's viewport.
+using System.Runtime.InteropServices;
+using Eltador.Cad.RenderingSync;
+using Eltador.Renderer.StandIn;
+using Eltador.Ruby;
+using Eltador.Sketchup.Plugin;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace Eltador.Sketchup.Host;
+
+public static class PluginLoader
+{
+    /// <summary>The renderer the plug-in pushes to.</summary>
+    public static RecordingViewport Renderer { get; } = new();
+
+    /// <summary>The started plug-in (null before the loader ran).</summary>
+    public static SketchupPlugin? Plugin { get; private set; }
+
+    /// <summary>Defines Eltador::Native; call on the Ruby thread before the extension loads.</summary>
+    public static void Define()
+    {
+        var eltador = RubyApi.rb_define_module("Eltador");
+        var native = RubyCallbacks.DefineClass(typeof(PluginLoader));
+        RubyApi.rb_funcallv(eltador, "const_set", "Native", native);
+    }
+
+    [UnmanagedCallersOnly]
+    private static RubyValue StartPlugin(RubyValue self)
+    {
+        try
+        {
+            Plugin = SketchupPlugin.Start(registerOutside: services => services.AddSingleton<ILiveViewport>(Renderer));
+            return RubyValue.True;
+        }
+        catch (Exception ex)
+        {
+            Console.Error.WriteLine($"The plug-in failed to start: {ex}");
+            return RubyValue.False;
+        }
+    }
+}
