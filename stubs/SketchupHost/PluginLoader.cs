@@ -15,8 +15,11 @@ public static class PluginLoader
     /// <summary>The renderer the plug-in pushes to.</summary>
     public static RecordingViewport Renderer { get; } = new();
 
-    /// <summary>The started plug-in (null before the loader ran).</summary>
+    /// <summary>The started plug-in (null before the loader ran or when the start failed).</summary>
     public static SketchupPlugin? Plugin { get; private set; }
+
+    /// <summary>Why the start failed.</summary>
+    public static Exception? StartError { get; private set; }
 
     /// <summary>Defines Eltador::Native; call on the Ruby thread before the extension loads.</summary>
     public static void Define()
@@ -36,6 +39,7 @@ public static class PluginLoader
         }
         catch (Exception ex)
         {
+            StartError = ex;
             Console.Error.WriteLine($"The plug-in failed to start: {ex}");
             return RubyValue.False;
         }

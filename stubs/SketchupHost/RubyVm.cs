@@ -70,7 +70,18 @@ public static unsafe class RubyVm
     /// <summary>The Ruby thread's synchronisation context: what is posted to it is queued for that thread.</summary>
     private sealed class HostContext : SynchronizationContext
     {
-        public override void Post(SendOrPostCallback d, object? state) => Work.Add(() => d(state));
+        public override void Post(SendOrPostCallback d, object? state) => Work.Add(() =>
+        {
+            // As the host does with an error of a plug-in's callback: reported, and the host goes on.
+            try
+            {
+                d(state);
+            }
+            catch (Exception ex)
+            {
+                Console.Error.WriteLine(ex);
+            }
+        });
 
         public override SynchronizationContext CreateCopy() => this;
     }

@@ -7,9 +7,11 @@ module Eltador
     class DefinitionsObserver < ::Sketchup::DefinitionsObserver; end
     class EntitiesObserver < ::Sketchup::EntitiesObserver; end
   end
-
-  EXTENSION = SketchupExtension.new('Eltador For SketchUp', 'eltador/loader') { Eltador::Native.new.startPlugin }
-
-  # Registered without loading: the host program loads it once Eltador::Native exists.
-  ::Sketchup.register_extension(EXTENSION, false)
 end
+
+# The loader block stands at the top level: Ruby the .NET part evaluates while it starts (for
+# example `module Eltador ... end`) is read in the block's lexical scope.
+Eltador::EXTENSION = SketchupExtension.new('Eltador For SketchUp', 'eltador/loader') { Eltador::Native.new.startPlugin }
+
+# Registered without loading: the host program loads it once Eltador::Native exists.
+Sketchup.register_extension(Eltador::EXTENSION, false)

@@ -318,6 +318,14 @@ module Sketchup
     def active_path = nil
     def edit_transform = Geom::Transformation.new
     def close_active = false
+
+    # Saving under a path: the model takes the path (and its title) between the two notifications.
+    def save(path)
+      notify(:onPreSaveModel, self)
+      @path = path.to_s
+      notify(:onPostSaveModel, self)
+      true
+    end
     def bounds = @entities.bounds
     def select_tool(tool) = @tools.select_tool(tool)
     def place_component(definition, repeat = false) = (@placing = [definition, repeat])
