@@ -103,19 +103,31 @@ public class ToolbarTests
     }
 
     [Fact]
-    public void Live_updates_and_camera_sync_toggle_the_rendering_state_and_tell_the_renderer()
+    public void Live_updates_and_camera_sync_toggle_the_rendering_state_and_tell_the_running_renderer()
     {
         var provider = PluginHost.Get<CurrentRenderingStateProvider>();
+        var renderer = PluginLoader.Renderer;
+        PluginHost.Eval("Sketchup.file_new");
+        PluginHost.Click(Commands.Start_Title);
         var before = provider.CurrentState;
+        try
+        {
+            PluginHost.Click(Commands.LiveUpdates_Title);
+            PluginHost.Click(Commands.CameraSync_Title);
 
-        PluginHost.Click(Commands.LiveUpdates_Title);
-        PluginHost.Click(Commands.CameraSync_Title);
+            Assert.Equal(!before.AreLiveUpdatesRequested, provider.CurrentState.AreLiveUpdatesRequested);
+            Assert.Equal(!before.AreLiveUpdatesRequested, renderer.AreLiveUpdatesRequested);
+            Assert.Equal(!before.IsCameraSyncEnabled, provider.CurrentState.IsCameraSyncEnabled);
+            Assert.Equal(!before.IsCameraSyncEnabled, renderer.IsCameraSyncEnabled);
 
-        Assert.Equal(!before.AreLiveUpdatesRequested, provider.CurrentState.AreLiveUpdatesRequested);
-        Assert.Equal(!before.IsCameraSyncEnabled, provider.CurrentState.IsCameraSyncEnabled);
-        PluginHost.Click(Commands.LiveUpdates_Title);
-        PluginHost.Click(Commands.CameraSync_Title);
-        Assert.Equal(before.AreLiveUpdatesRequested, provider.CurrentState.AreLiveUpdatesRequested);
-        Assert.Equal(before.IsCameraSyncEnabled, provider.CurrentState.IsCameraSyncEnabled);
+            PluginHost.Click(Commands.LiveUpdates_Title);
+            PluginHost.Click(Commands.CameraSync_Title);
+            Assert.Equal(before.AreLiveUpdatesRequested, renderer.AreLiveUpdatesRequested);
+            Assert.Equal(before.IsCameraSyncEnabled, renderer.IsCameraSyncEnabled);
+        }
+        finally
+        {
+            PluginHost.Run(() => provider.CurrentState.Session?.StopLiveSyncAsync().GetAwaiter().GetResult());
+        }
     }
 }
