@@ -1,44 +1,22 @@
 namespace Eltador.Threading;
 
 /// <summary>
-/// The thread that created it, with the synchronisation context it had. Work posted from another
-/// thread goes through that context, or, without one, waits until the thread calls RunPending.
+/// The thread that created it, with the synchronisation context it had (the host's event loop):
+/// work posted from another thread goes through that context.
 /// </summary>
 public class OperatingSystemDispatcher : IOperatingSystemDispatcher
 {
     private readonly Thread _thread = Thread.CurrentThread;
     private readonly SynchronizationContext? _context = SynchronizationContext.Current;
-    private readonly Queue<Action> _pending = new();
 
     public bool CheckAccess() => Thread.CurrentThread == _thread;
 
     public void Post(Action action)
     {
-        if (_context != null)
+        if (_context == null)
         {
-            _context.Post(_ => action(), null);
-            return;
+            throw new InvalidOperationException($"The thread {_thread.Name} has no event loop to post to");
         }
-        lock (_pending)
-        {
-            _pending.Enqueue(action);
-        }
-    }
-
-    /// <summary>Runs the work posted so far; call it on the dispatcher's thread.</summary>
-    public void RunPending()
-    {
-        while (true)
-        {
-            Action action;
-            lock (_pending)
-            {
-                if (!_pending.TryDequeue(out action!))
-                {
-                    return;
-                }
-            }
-            action();
-        }
+        _context.Post(_ => action(), null);
     }
 }
