@@ -1,3 +1,5 @@
+using Eltador.Core.Logging;
+
 namespace Eltador.Core;
 
 /// <summary>
@@ -5,4 +7,7 @@ namespace Eltador.Core;
 /// </summary>
 public class EmptyLogger : ILogger
 {
+    public void Log(LogLevel level, string message)
+    {
+    }
 }

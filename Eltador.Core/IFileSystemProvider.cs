@@ -1,8 +1,20 @@
 namespace Eltador.FileSystem;
 
-/// <summary>
-/// Access to files, so that components can be given another file system.
-/// </summary>
 public interface IFileSystemProvider
 {
+    bool Exists(string path);
+
+    string ReadAllText(string path);
+
+    byte[] ReadAllBytes(string path);
+
+    void WriteAllBytes(string path, byte[] content);
+
+    Stream OpenRead(string path);
+
+    void CreateDirectory(string path);
+
+    void Delete(string path);
+
+    IFileSystemWatcher CreateFileSystemWatcher(string directory, string filter, WatcherSpecs specs = WatcherSpecs.None);
 }

@@ -4,6 +4,7 @@ using Chaos.Diagnostics;
 using Chaos.Utils;
 using Eltador.Authentication;
 using Eltador.Core;
+using Eltador.Core.Logging;
 using Eltador.Endpoints;
 using Eltador.FileSystem;
 using Eltador.Http;

@@ -318,6 +318,14 @@ module Sketchup
     def active_path = nil
     def edit_transform = Geom::Transformation.new
     def close_active = false
+
+    # Saving under a path: the model takes the path (and its title) between the two notifications.
+    def save(path)
+      notify(:onPreSaveModel, self)
+      @path = path.to_s
+      notify(:onPostSaveModel, self)
+      true
+    end
     def bounds = @entities.bounds
     def select_tool(tool) = @tools.select_tool(tool)
     def place_component(definition, repeat = false) = (@placing = [definition, repeat])
@@ -373,6 +381,16 @@ module Sketchup
     end
   end
 
+  # The host's list of extensions, looked up by name.
+  class ExtensionsManager
+    include Enumerable
+
+    def initialize = @extensions = []
+    def add(extension) = @extensions << extension
+    def [](name) = @extensions.find { |e| e.name == name }
+    def each(&block) = @extensions.each(&block)
+  end
+
   # The host's base classes of observers.
   class AppObserver; end
   class CommonObserver; end
@@ -388,7 +406,14 @@ module Sketchup
     def version = '23.0.0'
     def version_number = 2_300_000_000
     def app_name = 'CAD host stand-in'
-    def extensions = []
+    def extensions = (@extensions ||= ExtensionsManager.new)
+
+    # The host loads a registered extension at once when asked to (load = true).
+    def register_extension(extension, load)
+      extensions.add(extension)
+      extension.load if load
+      true
+    end
     def status_text(position = 0) = @status[position]
 
     def set_status_text(text = '', position = 0)
