@@ -23,6 +23,7 @@ using Chaos.NotificationManager.ViewModels;
 using Chaos.NotificationManager.Views;
 using Chaos.Utils;
 using LocalState = Chaos.NotificationManager.LocalState;
+using Point = Avalonia.Point;
 
 namespace Chaos.NotificationManager;
 
@@ -483,9 +484,9 @@ public sealed partial class ProductManager
     /// </summary>
     private static NotificationSeverity ToSeverity(Severity severity) => severity switch
     {
-        Severity.Warning => NotificationSeverity.Warning,
+        Severity.Warning => NotificationSeverity.Important,
         Severity.Error => NotificationSeverity.Critical,
-        Severity.Info => NotificationSeverity.Info,
+        Severity.Info => NotificationSeverity.Informational,
         _ => throw new NotSupportedException()
     };
 
@@ -568,12 +569,12 @@ public sealed partial class ProductManager
                         Icon = notification.Icon,
                         ExpiresAt = notification.ExpiresAt,
                         CreatedAt = notification.CreatedAt,
-                        Severity = notification.Severity!.Value,
+                        Severity = notification.Severity!.Value.ToSeverity(),
                         ReportingToken = notification.ReportingToken,
                         Topic = notification.Topic,
                         Presentation = new NotificationPresentation
                         {
-                            Display = notification.Presentation.Display!.Value,
+                            Display = notification.Presentation.Display!.Value.ToDisplay(),
                             DismissAllowed = notification.Presentation.DismissAllowed,
                             SnoozeAllowed = notification.Presentation.SnoozeAllowed
                         },
@@ -585,7 +586,7 @@ public sealed partial class ProductManager
                                     ID = action.Id,
                                     Kind = action.Kind!.Value,
                                     Label = ToDisplayString(action.Label),
-                                    Type = action.Type!.Value,
+                                    Type = action.Type!.Value.ToActionType(),
                                     IsPrimary = action.IsPrimary,
                                     Uri = action.Url,
                                 })
@@ -638,6 +639,7 @@ public sealed partial class ProductManager
                     InteractionKind.ActionInvoked => InteractionEventType.ActionInvoked,
                     InteractionKind.Dismissed => InteractionEventType.Dismissed,
                     InteractionKind.Snoozed => InteractionEventType.Snoozed,
+                    InteractionKind.SeenByUser => InteractionEventType.Seen,
                     _ => throw new NotImplementedException(),
                 },
                 ActionId = interaction is InteractionKind.ActionInvoked ? e.Action?.ID ?? throw new ArgumentException(null, nameof(e)) : null,

@@ -13,8 +13,10 @@ using System.Threading.Tasks;
 using Avalonia;
 using Avalonia.Controls;
 using Autofac;
+#if CHAOS_ACCOUNTS
 using Chaos.Accounts;
 using Chaos.Accounts.Services;
+#endif
 using Chaos.Diagnostics;
 using Chaos.NotificationManager.Adapter;
 using Chaos.NotificationManager.Interop;
@@ -103,10 +105,18 @@ internal static class Program
 
     internal static void ConfigureServices(ContainerBuilder services)
     {
+#if CHAOS_ACCOUNTS
         services.RegisterModule<UlaModule>();
+#else
+        // Until the accounts library (016) is built, the environment UlaModule registers is made
+        // without the account agent's back-end address, which means production.
+        services.Register((ILogSource logger) => new Environments(null, logger)).As<IEnvironments>().SingleInstance();
+#endif
         services.RegisterModule<IntegrationModule>();
 
+#if CHAOS_ACCOUNTS
         services.RegisterType<ChaosAccountProvider>().As<IChaosAccountProvider>().SingleInstance();
+#endif
 
         services.RegisterType<LocalNotificationStorage>().As<INotificationStorage>().SingleInstance();
         services.RegisterType<ProductManager>().SingleInstance();
@@ -129,8 +139,10 @@ internal static class Program
         INotificationServer server = services.Resolve<INotificationServer>();
         // Resolve it. Just to create it
         services.Resolve<ProductManager>();
+#if CHAOS_ACCOUNTS
         // Make sure it get's instantiated
         services.Resolve<IChaosAccountManager>();
+#endif
 
         // If StartAsync throws, the try is never entered, so StopAsync runs only for a server that
         // started.

@@ -22,6 +22,7 @@ using Avalonia.Styling;
 using Avalonia.VisualTree;
 using Chaos.Eris.Avalonia;
 using Chaos.NotificationManager.Interop;
+using Chaos.NotificationManager.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

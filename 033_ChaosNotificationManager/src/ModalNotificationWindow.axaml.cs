@@ -7,6 +7,7 @@
  * the window reports it as shown.
  */
 using Avalonia.Interactivity;
+using Chaos.NotificationManager.ViewModels;
 using System;
 
 namespace Chaos.NotificationManager;

@@ -8,6 +8,7 @@ using Avalonia.Controls;
 using Avalonia.Controls.Metadata;
 using Avalonia.Markup.Xaml;
 using Chaos.Eris.Avalonia;
+using Chaos.NotificationManager.Adapter.Dto;
 
 namespace Chaos.NotificationManager;
 

@@ -18,6 +18,7 @@ using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Controls.Primitives;
+using PopupPositioning = Avalonia.Controls.Primitives.PopupPositioning;
 using Avalonia.Logging;
 using Avalonia.Markup.Xaml;
 using Avalonia.Styling;

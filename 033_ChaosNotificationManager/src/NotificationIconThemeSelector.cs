@@ -53,9 +53,10 @@ public class NotificationIconThemeSelector : IValueConverter
         };
 
     /// <summary>
-    /// Resource scope that every icon key, including the fallback, is resolved against.
+    /// Resource scope that every icon key, including the fallback, is resolved against: the running
+    /// application.
     /// </summary>
-    private readonly IResourceNode _resourceNode;
+    private IResourceNode? _resourceNode => Avalonia.Application.Current;
 
     public object? Convert(
         object? value,

@@ -9,6 +9,7 @@ namespace Chaos.NotificationManager;
 using System;
 using Avalonia;
 using Avalonia.Controls;
+using Avalonia.Layout;
 
 /// <summary>
 /// A panel that adds just a bit more layout control, so we can make one item hug the left, one hug the right, and

@@ -2,7 +2,7 @@
  * Writes log lines to standard error. The lowest level written is read once from the
  * CHAOS_LOG_LEVEL environment variable (a Microsoft LogLevel name) and is Information otherwise.
  */
-using Microsoft.Extensions.Logging;
+using MicrosoftLogLevel = Microsoft.Extensions.Logging.LogLevel;
 
 namespace Chaos.Diagnostics;
 
@@ -10,18 +10,18 @@ public sealed class LogSourceProvider : ILogSourceProvider
 {
     private static readonly object WriteLock = new();
 
-    private readonly LogLevel _minimumLevel =
-        Enum.TryParse(Environment.GetEnvironmentVariable("CHAOS_LOG_LEVEL"), true, out LogLevel level) ? level : LogLevel.Information;
+    private readonly MicrosoftLogLevel _minimumLevel =
+        Enum.TryParse(Environment.GetEnvironmentVariable("CHAOS_LOG_LEVEL"), true, out MicrosoftLogLevel level) ? level : MicrosoftLogLevel.Information;
 
     public ILogSource Create(string name) => new LogSource(name, _minimumLevel);
 
-    private sealed class LogSource(string name, LogLevel minimumLevel) : ILogSource
+    private sealed class LogSource(string name, MicrosoftLogLevel minimumLevel) : ILogSource
     {
         public string Name => name;
 
-        public bool IsEnabled(LogLevel logLevel) => logLevel != LogLevel.None && logLevel >= minimumLevel;
+        public bool IsEnabled(MicrosoftLogLevel logLevel) => logLevel != MicrosoftLogLevel.None && logLevel >= minimumLevel;
 
-        public void Log(LogLevel logLevel, Exception? exception, string message)
+        public void Log(MicrosoftLogLevel logLevel, Exception? exception, string message)
         {
             if (!IsEnabled(logLevel))
                 return;

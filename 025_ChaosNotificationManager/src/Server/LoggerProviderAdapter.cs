@@ -6,6 +6,7 @@
 using Chaos.Diagnostics;
 
 using Microsoft.Extensions.Logging;
+using LogLevel = Microsoft.Extensions.Logging.LogLevel;
 
 namespace Chaos.NotificationManager.Server;
 
