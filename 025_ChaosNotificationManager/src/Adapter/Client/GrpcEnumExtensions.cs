@@ -46,6 +46,7 @@ public static class GrpcEnumExtensions
 			InteractionEventType.Dismissed => "dismissed",
 			InteractionEventType.Clicked => "clicked",
 			InteractionEventType.Snoozed => "snoozed",
+			InteractionEventType.ActionInvoked => "action_invoked",
 			_ => throw new ArgumentOutOfRangeException(nameof(eventType), eventType, null)
 		};
 
