@@ -121,4 +121,65 @@ public class NotificationCenterTests(ServiceFixture fixture)
         await OnUiThread(() => { inbox.Close(); return 0; });
         await closed.Task.WaitAsync(WaitTimeout);
     }
+
+    [Fact]
+    public async Task SnoozingAToastConfirmsItAndHidesTheNotification()
+    {
+        await using var product = await fixture.ConnectProductAsync();
+        var toasts = CollectToasts(product);
+        fixture.Publish("s1");
+        var toast = await OpenToastAsync(product, toasts, "s1");
+
+        var snoozeOneHour = await WaitForAsync(() => toast.FindControl<ItemsControl>("ToastActionItems")!.GetLogicalDescendants().OfType<ErisButton>().FirstOrDefault());
+        await OnUiThread(() => { Click(snoozeOneHour); return 0; });
+        var confirmation = await WaitForAsync(() => GetWindows().OfType<SnoozeConfirmWindow>().FirstOrDefault());
+        Assert.StartsWith("Snoozed until ", await OnUiThread(() => confirmation.FindControl<TextBlock>("SnoozeText")!.Text));
+        Assert.DoesNotContain(toast, await OnUiThread(GetWindows));
+
+        var notification = Provider.GetNotification("s1")!;
+        Assert.Equal(LocalState.Snoozed, notification.LocalState);
+        Assert.InRange(notification.SnoozedUntil!.Value, DateTimeOffset.Now.AddMinutes(59), DateTimeOffset.Now.AddMinutes(61));
+        using var inbox = new ViewModels.InboxViewModel(new Product("test", System.Globalization.CultureInfo.InvariantCulture), Provider);
+        Assert.Contains(notification, inbox.SnoozedNotifications);
+        Assert.DoesNotContain(notification, inbox.AllNotifications);
+        await OnUiThread(() => { confirmation.Close(); return 0; });
+    }
+
+    [Fact]
+    public async Task DeletingACriticalNotificationAsksFirst()
+    {
+        await using var product = await fixture.ConnectProductAsync();
+        fixture.Publish("c1", severity: "critical", display: "normal");
+        var notification = await WaitForAsync(() => Provider.GetNotification("c1"));
+        Assert.True((await product.RequestMainWindowAsync(7, new PlacementRect { Right = 1280, Bottom = 800 }, Theme.Light).WaitAsync(WaitTimeout)).WindowOpened);
+        var inbox = await WaitForAsync(() => GetWindows().OfType<InboxWindow>().FirstOrDefault());
+        using var closeInbox = new CloseOnDispose(inbox);
+
+        await ClickOverflowMenuAsync(inbox, "c1", 4);
+        var prompt = await WaitForAsync(() => GetWindows().OfType<DeleteCriticalNotificationPrompt>().FirstOrDefault());
+        Assert.NotEqual(LocalState.Cancelled, notification.LocalState);
+
+        await OnUiThread(() => { Click(prompt.FindControl<ErisButton>("DeleteButton")!); return 0; });
+        await WaitForAsync(() => notification.LocalState == LocalState.Cancelled ? notification : null);
+        Assert.True(await OnUiThread(() => inbox.ViewModel.DeletedNotifications.Contains(notification) && !inbox.ViewModel.AllNotifications.Contains(notification)));
+    }
+
+    [Fact]
+    public async Task NotificationAboutToExpireIsNotOfferedAsAToast()
+    {
+        await using var product = await fixture.ConnectProductAsync();
+        var toasts = CollectToasts(product);
+        fixture.Publish("e1", expiresInMinutes: 0.5);
+        fixture.Publish("e2");
+
+        ToastReceivedEventArgs toast;
+        do
+        {
+            toast = await toasts.Reader.ReadAsync().AsTask().WaitAsync(WaitTimeout);
+            Assert.NotEqual("e1", toast.Id);
+        }
+        while (toast.Id != "e2");
+        Assert.NotNull(Provider.GetNotification("e1"));
+        Assert.DoesNotContain(await OnUiThread(GetWindows), w => w is ToastWindow { ViewModel.Notification.ID: "e1" });
+    }
 }
