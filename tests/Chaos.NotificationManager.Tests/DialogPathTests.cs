@@ -14,11 +14,18 @@ public partial class DialogPathTests
     [Fact]
     public async Task WithoutRunServiceFromATerminalOnlyTheDialogShowsAndClosingItEndsTheProgram()
     {
-        var display = 100 + Environment.ProcessId % 100;
+        var display = Enumerable.Range(100, 100).First(n => !File.Exists($"/tmp/.X{n}-lock"));
         var dataHome = Directory.CreateTempSubdirectory("notification-center-dialog-").FullName;
         using var xvfb = Process.Start(new ProcessStartInfo("Xvfb", $":{display} -nolisten tcp") { RedirectStandardError = true })!;
         try
         {
+            var deadline = DateTime.UtcNow + TimeSpan.FromSeconds(30);
+            while (!File.Exists($"/tmp/.X11-unix/X{display}"))
+            {
+                Assert.True(DateTime.UtcNow < deadline, "Xvfb did not start.");
+                await Task.Delay(50);
+            }
+
             var program = new ProcessStartInfo("script", ["-qec", $"dotnet {Path.Combine(AppContext.BaseDirectory, "Chaos.NotificationManager.dll")}", "/dev/null"])
             {
                 RedirectStandardInput = true,
@@ -28,7 +35,6 @@ public partial class DialogPathTests
             using var process = Process.Start(program)!;
             var output = process.StandardOutput.ReadToEndAsync();
 
-            var deadline = DateTime.UtcNow + TimeSpan.FromSeconds(30);
             while (!process.HasExited)
             {
                 Assert.True(DateTime.UtcNow < deadline, "The dialog did not close.");
