@@ -63,7 +63,10 @@ async Task RequestInboxAsync()
 if (args.Contains("--inbox"))
     await RequestInboxAsync();
 
-while (Console.ReadLine() is { } line && line.Trim() != "quit" && !listening.IsCompleted)
+// Standard input is read as a plain stream: Console.ReadLine on a terminal would hold back the
+// console writes of the event handlers until a line is typed.
+using var input = new StreamReader(Console.OpenStandardInput());
+while (await input.ReadLineAsync() is { } line && line.Trim() != "quit" && !listening.IsCompleted)
     if (line.Trim() == "inbox")
         await RequestInboxAsync();
 

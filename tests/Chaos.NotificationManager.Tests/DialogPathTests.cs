@@ -33,6 +33,7 @@ public partial class DialogPathTests
                 Environment = { ["DISPLAY"] = $":{display}", ["XDG_DATA_HOME"] = dataHome }
             };
             using var process = Process.Start(program)!;
+            using var stopProgram = new ProcessKiller(process);
             var output = process.StandardOutput.ReadToEndAsync();
 
             while (!process.HasExited)
@@ -50,7 +51,22 @@ public partial class DialogPathTests
         finally
         {
             xvfb.Kill();
+            await xvfb.WaitForExitAsync();
+            File.Delete($"/tmp/.X{display}-lock");
+            File.Delete($"/tmp/.X11-unix/X{display}");
             Directory.Delete(dataHome, true);
+        }
+    }
+
+    /// <summary>
+    /// Ends the program (and the terminal it runs on) if it is still running when the test ends.
+    /// </summary>
+    private sealed class ProcessKiller(Process process) : IDisposable
+    {
+        public void Dispose()
+        {
+            if (!process.HasExited)
+                process.Kill(entireProcessTree: true);
         }
     }
 
@@ -58,8 +74,10 @@ public partial class DialogPathTests
     /// Gives the dialog (the top-level window titled as the program) the focus and presses Enter;
     /// nothing while the display or the dialog is not up yet.
     /// </summary>
-    private static void PressEnterOnDialog(string displayName)
+    private static unsafe void PressEnterOnDialog(string displayName)
     {
+        // Xlib's own error handler ends the process; a window that goes away meanwhile is no error here.
+        XSetErrorHandler(&IgnoreError);
         var display = XOpenDisplay(displayName);
         if (display == 0)
             return;
@@ -89,6 +107,12 @@ public partial class DialogPathTests
             XCloseDisplay(display);
         }
     }
+
+    [UnmanagedCallersOnly]
+    private static int IgnoreError(nint display, nint error) => 0;
+
+    [LibraryImport("libX11.so.6")]
+    private static unsafe partial nint XSetErrorHandler(delegate* unmanaged<nint, nint, int> handler);
 
     [LibraryImport("libX11.so.6", StringMarshalling = StringMarshalling.Utf8)]
     private static partial nint XOpenDisplay(string name);
