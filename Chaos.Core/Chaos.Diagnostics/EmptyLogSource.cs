@@ -1,7 +1,7 @@
 /*
  * A log source that writes nothing, for programs that keep no log.
  */
-using Microsoft.Extensions.Logging;
+using MicrosoftLogLevel = Microsoft.Extensions.Logging.LogLevel;
 
 namespace Chaos.Diagnostics;
 
@@ -9,9 +9,9 @@ public sealed class EmptyLogSource : ILogSource
 {
     public string Name => "";
 
-    public bool IsEnabled(LogLevel logLevel) => false;
+    public bool IsEnabled(MicrosoftLogLevel logLevel) => false;
 
-    public void Log(LogLevel logLevel, Exception? exception, string message)
+    public void Log(MicrosoftLogLevel logLevel, Exception? exception, string message)
     {
     }
 }
