@@ -1,0 +1,140 @@
+using Eltador.Cad.Materials;
+using GlmSharp;
+
+namespace Eltador.Sketchup.Plugin.Tests;
+
+[Collection("Host")]
+public class MaterialTests
+{
+    private static ICadMaterials Materials => PluginHost.Plugin.Cad.Materials;
+
+    private static Eltador.Cad.Documents.ICadDocument Document => PluginHost.Plugin.Cad.Documents.ActiveDocument!;
+
+    /// <summary>A material of the open model: a colour and, when given, a 2×2 BMP texture of these BGRA pixels.</summary>
+    private static async Task<ICadMaterial> AddMaterialAsync(string name, string color, string? bgraPixels = null)
+    {
+        var texture = "";
+        if (bgraPixels != null)
+        {
+            var path = Path.Combine(Path.GetTempPath(), $"eltador-texture-{Guid.NewGuid():N}.bmp");
+            texture = $"Sketchup::ImageRep.new.set_data(2, 2, 32, 0, ({bgraPixels}).pack('C*')).save_file('{path}'); m.texture = '{path}'; File.delete('{path}');";
+        }
+        PluginHost.Eval($"m = Sketchup.active_model.materials.add('{name}'); m.color = Sketchup::Color.new({color}); {texture}");
+        return (await Materials.GetAllMaterialsAsync(Document)).Single(m => m.Name == name);
+    }
+
+    private static string StoredSettings(string name) =>
+        PluginHost.EvalString($"Sketchup.active_model.materials['{name}'].attribute_dictionary('Eltador.Material').to_h['MaterialData'].to_s");
+
+    [Fact]
+    public async Task A_host_material_reads_with_its_colour_and_its_texture()
+    {
+        PluginHost.Eval("Sketchup.file_new");
+        var plain = await AddMaterialAsync("Paint", "255, 128, 0");
+        var textured = await AddMaterialAsync("Brick", "200, 100, 50", "[50, 100, 200, 255] * 4");
+
+        var paint = await plain.ReadAsync();
+        var brick = await textured.ReadAsync();
+
+        var color = (ExplicitColor)((ColorAlbedoSettings)paint.Albedo!).Color!;
+        Assert.Equal(new dvec3(1, 128 / 255.0, 0), color.Color);
+        var image = (BitmapTextureSource)((ImageTexture)((TextureAlbedoSettings)brick.Albedo!).Texture!).ImageSource!;
+        Assert.Equal((2, 2), (image.PixelWidth, image.PixelHeight));
+        Assert.Equal(Enumerable.Repeat<byte[]>([50, 100, 200, 255], 4).SelectMany(b => b), image.Bitmap);
+        Assert.Equal("Brick", brick.Name);
+    }
+
+    [Fact]
+    public async Task A_texture_with_transparent_pixels_becomes_an_alpha_mask()
+    {
+        PluginHost.Eval("Sketchup.file_new");
+        var stencil = await AddMaterialAsync("Stencil", "0, 255, 0", "[0, 255, 0, 255, 0, 0, 0, 0] * 2");
+        var opaque = await AddMaterialAsync("Stone", "0, 255, 0", "[0, 255, 0, 255] * 4");
+
+        var mask = Assert.IsType<MaskTextureTransparencySettings>(((DefaultMaterial)await stencil.ReadAsync()).Transparency);
+        Assert.Equal(SlotSource.OpacityTexture, mask.MaskTexture!.Slot);
+        Assert.Null(((DefaultMaterial)await opaque.ReadAsync()).Transparency);
+    }
+
+    [Fact]
+    public async Task Settings_written_to_the_model_read_back_equal()
+    {
+        PluginHost.Eval("Sketchup.file_new");
+        var material = await AddMaterialAsync("Lacquer", "255, 255, 255");
+        var reflection = new FullReflectionSettings { Roughness = new PlainRoughnessSettings { Roughness = 0.25 }, Metallic = 0.5, Specular = 0.4 };
+
+        await material.WriteAsync(new ClearcoatMaterial
+        {
+            Name = "Lacquer",
+            Albedo = new ColorAlbedoSettings { Color = (ColorSource)new dvec3(0.2, 0.4, 0.6) },
+            Reflection = reflection,
+        });
+        var read = Assert.IsType<ClearcoatMaterial>(await material.ReadAsync());
+
+        Assert.Equal(reflection, read.Reflection);
+        var color = ((ExplicitColor)((ColorAlbedoSettings)read.Albedo!).Color!).Color;
+        Assert.Equal(0.2, color.x, 2);
+        Assert.Equal(0.4, color.y, 2);
+        Assert.Equal(0.6, color.z, 2);
+        Assert.Contains("Version=\"5\"", StoredSettings("Lacquer"));
+    }
+
+    [Fact]
+    public async Task An_older_settings_record_upgrades_when_the_material_is_selected()
+    {
+        PluginHost.Eval("Sketchup.file_new");
+        await AddMaterialAsync("Lawn", "0, 200, 0");
+        PluginHost.Eval("Sketchup.active_model.materials['Lawn'].attribute_dictionary('Eltador.Material', true)['MaterialData'] = " +
+                        "'<SketchupMaterial Version=\"1\"><Type>GRASS</Type><GrassParameters><Height>25</Height><HeightVariation>5</HeightVariation></GrassParameters></SketchupMaterial>'");
+        var lawn = (await Materials.GetAllMaterialsAsync(Document)).Single(m => m.Name == "Lawn");
+
+        var grass = Assert.IsType<GrassMaterial>(await lawn.ReadAsync());
+        await Materials.SelectMaterialAsync(lawn);
+
+        Assert.Equal(new GrassSettings { Height = 2.5, HeightVariation = 0.5 }, grass.GrassSettings);
+        var stored = StoredSettings("Lawn");
+        Assert.Contains("Version=\"5\"", stored);
+        Assert.Contains("SketchupMaterialVersion=\"1\"", stored);
+        Assert.Contains("<Height>2.5</Height>", stored);
+    }
+
+    [Fact]
+    public async Task An_imported_material_appears_in_the_host_with_its_settings_and_a_second_import_overwrites_it()
+    {
+        PluginHost.Eval("Sketchup.file_new");
+        var added = new List<string>();
+        EventHandler<MaterialAddedEventArgs> onAdded = (_, e) => added.Add(e.Material.Name);
+        Materials.MaterialAdded += onAdded;
+        try
+        {
+            var name = await Materials.SanitizeMaterialNameAsync("Oak" + new string(' ', 30000));
+            var (first, firstResult) = await Materials.ImportMaterialAsync(Document, name, new DefaultMaterial
+            {
+                Name = "Oak",
+                Albedo = new ColorAlbedoSettings { Color = (ColorSource)new dvec3(0.5, 0.25, 0.1) },
+                Reflection = new BasicReflectionSettings { Roughness = new PlainRoughnessSettings { Roughness = 0.7 }, Specular = 0.5 },
+            });
+            var (second, secondResult) = await Materials.ImportMaterialAsync(Document, name.ToUpperInvariant(), new GlassMaterial
+            {
+                Name = "Oak",
+                Albedo = new ColorAlbedoSettings { Color = (ColorSource)new dvec3(0.9, 0.9, 0.9) },
+                Reflection = new BasicReflectionSettings { Roughness = new PlainRoughnessSettings { Roughness = 0 }, Specular = 0.5 },
+                Transparency = new AlphaTransparencySettings { Opacity = 0.2, RefractiveIndex = 1.5, TintColor = (ColorSource)dvec3.Ones },
+            });
+
+            Assert.Equal(29990, name.Length);
+            Assert.Equal((MaterialImportResult.SUCCEEDED, MaterialImportResult.SAME_NAME_EXISTS), (firstResult, secondResult));
+            Assert.Same(first, second);
+            Assert.Contains(name, added);
+            Assert.Equal([first], await Materials.GetAllMaterialsAsync(Document));
+            Assert.Equal("1", PluginHost.EvalString("Sketchup.active_model.materials.length.to_s"));
+            Assert.Equal(name, PluginHost.EvalString("Sketchup.active_model.materials.current.name"));
+            Assert.Contains("GLASS", StoredSettings(name));
+            Assert.IsType<GlassMaterial>(await second.ReadAsync());
+        }
+        finally
+        {
+            Materials.MaterialAdded -= onAdded;
+        }
+    }
+}
