@@ -131,10 +131,72 @@ public class MaterialTests
             Assert.Equal(name, PluginHost.EvalString("Sketchup.active_model.materials.current.name"));
             Assert.Contains("GLASS", StoredSettings(name));
             Assert.IsType<GlassMaterial>(await second.ReadAsync());
+            Assert.Equal(new MaterialNameValidationResult { IsNameValid = true, NumberOfNameDuplicates = 1 },
+                await Materials.ValidateMaterialNameAsync(Document, name.ToLowerInvariant()));
         }
         finally
         {
             Materials.MaterialAdded -= onAdded;
         }
+    }
+
+    [Fact]
+    public async Task Host_changes_raise_the_material_events()
+    {
+        PluginHost.Eval("Sketchup.file_new");
+        var events = new List<string>();
+        EventHandler<MaterialAddedEventArgs> added = (_, e) => events.Add($"added {e.Material.Name}");
+        EventHandler<MaterialChangedEventArgs> changed = (_, e) => events.Add($"changed {e.Material.Name} {e.Material.Preview.Color}");
+        EventHandler<SelectedMaterialChangedEventArgs> selected = (_, e) => events.Add($"selected {e.SelectedMaterial?.Name}");
+        EventHandler<MaterialRemovedEventArgs> removed = (_, e) => events.Add($"removed {e.Material.Name}");
+        Materials.MaterialAdded += added;
+        Materials.MaterialChanged += changed;
+        Materials.SelectedMaterialChanged += selected;
+        Materials.MaterialRemoved += removed;
+        try
+        {
+            PluginHost.Eval("ms = Sketchup.active_model.materials; m = ms.add('Pane'); m.color = Sketchup::Color.new(255, 0, 0); ms.current = m; ms.remove(m)");
+
+            Assert.Equal(["added Pane", $"changed Pane {new dvec3(1, 0, 0)}", "selected Pane", "removed Pane"], events);
+        }
+        finally
+        {
+            Materials.MaterialAdded -= added;
+            Materials.MaterialChanged -= changed;
+            Materials.SelectedMaterialChanged -= selected;
+            Materials.MaterialRemoved -= removed;
+        }
+    }
+
+    [Fact]
+    public async Task A_normal_texture_whose_file_is_gone_is_kept_embedded_and_written_to_a_temporary_file()
+    {
+        PluginHost.Eval("Sketchup.file_new");
+        var material = await AddMaterialAsync("Plaster", "230, 230, 230");
+        var bmp = Path.Combine(Path.GetTempPath(), $"eltador-normal-{Guid.NewGuid():N}.bmp");
+        PluginHost.Eval($"Sketchup::ImageRep.new.set_data(2, 2, 24, 2, (([128, 128, 255] * 2 + [0, 0]) * 2).pack('C*')).save_file('{bmp}')");
+        var content = File.ReadAllBytes(bmp);
+        File.Delete(bmp);
+
+        await material.WriteAsync(new DefaultMaterial
+        {
+            Name = "Plaster",
+            Albedo = new ColorAlbedoSettings { Color = (ColorSource)new dvec3(0.9, 0.9, 0.9) },
+            Height = new NormalHeightSettings
+            {
+                Intensity = 0.5,
+                NormalTexture = new ImageTexture { ImageSource = new FileContentTextureSource { Content = content, ImageType = BitmapEncoding.BMP, FilenameHint = bmp } },
+            },
+            Reflection = new BasicReflectionSettings { Roughness = new PlainRoughnessSettings { Roughness = 0.8 }, Specular = 0.5 },
+        });
+        var normal = Assert.IsType<NormalHeightSettings>((await material.ReadAsync()).Height);
+
+        Assert.Equal(0.5, normal.Intensity, 6);
+        Assert.NotNull(normal.NormalTexture!.ImageSource);
+        var hostPath = PluginHost.EvalString("Sketchup.active_model.materials['Plaster'].normal_texture.filename");
+        Assert.Equal(Path.GetFileName(bmp), Path.GetFileName(hostPath));
+        Assert.Equal(content, File.ReadAllBytes(hostPath));
+        Assert.Contains(Convert.ToBase64String(content), PluginHost.EvalString(
+            "Sketchup.active_model.materials['Plaster'].attribute_dictionaries.map { |d| d.to_h.values.join }.join"));
     }
 }
