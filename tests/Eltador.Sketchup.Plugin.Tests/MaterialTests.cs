@@ -199,4 +199,40 @@ public class MaterialTests
         Assert.Contains(Convert.ToBase64String(content), PluginHost.EvalString(
             "Sketchup.active_model.materials['Plaster'].attribute_dictionaries.map { |d| d.to_h.values.join }.join"));
     }
+
+    [Fact]
+    public async Task A_texture_file_imported_with_its_size_and_turn_reads_back_with_them()
+    {
+        PluginHost.Eval("Sketchup.file_new");
+        var bmp = Path.Combine(Path.GetTempPath(), $"eltador-albedo-{Guid.NewGuid():N}.bmp");
+        PluginHost.Eval($"Sketchup::ImageRep.new.set_data(2, 2, 32, 0, ([10, 20, 30, 255] * 4).pack('C*')).save_file('{bmp}')");
+        try
+        {
+            var (material, _) = await Materials.ImportMaterialAsync(Document, "Parquet", new DefaultMaterial
+            {
+                Name = "Parquet",
+                Albedo = new TextureAlbedoSettings
+                {
+                    Texture = new ImageTexture
+                    {
+                        ImageSource = new FilepathTextureSource { Filepath = bmp },
+                        Transformation = Eltador.Materials.Textures.TextureTransformationHelper.GetTransformationDouble(0.5, 0.25, 30),
+                    },
+                    TintColor = (ColorSource)dvec3.Ones,
+                },
+                Reflection = new BasicReflectionSettings { Roughness = new PlainRoughnessSettings { Roughness = 0.5 }, Specular = 0.5 },
+            });
+            var texture = (ImageTexture)((TextureAlbedoSettings)(await material.ReadAsync()).Albedo!).Texture!;
+
+            var size = Eltador.Materials.Textures.TextureTransformationHelper.DecomposeTransformation(((ExplicitTransformation)texture.Transformation!).Transformation);
+            Assert.Equal(0.5, size.Width, 6);
+            Assert.Equal(0.25, size.Height, 6);
+            Assert.Equal(30, size.RotationAngle, 6);
+            Assert.Equal(bmp, PluginHost.EvalString("Sketchup.active_model.materials['Parquet'].texture.filename"));
+        }
+        finally
+        {
+            File.Delete(bmp);
+        }
+    }
 }
