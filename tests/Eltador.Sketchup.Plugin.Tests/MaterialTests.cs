@@ -23,6 +23,22 @@ public class MaterialTests
         return (await Materials.GetAllMaterialsAsync(Document)).Single(m => m.Name == name);
     }
 
+    /// <summary>A renderer material with a texture file repeating every 0.5 × 0.25 m, turned by the angle.</summary>
+    private static Material TextureFileMaterial(string name, string path, double rotationAngle) => new DefaultMaterial
+    {
+        Name = name,
+        Albedo = new TextureAlbedoSettings
+        {
+            Texture = new ImageTexture
+            {
+                ImageSource = new FilepathTextureSource { Filepath = path },
+                Transformation = Eltador.Materials.Textures.TextureTransformationHelper.GetTransformationDouble(0.5, 0.25, rotationAngle),
+            },
+            TintColor = (ColorSource)dvec3.Ones,
+        },
+        Reflection = new BasicReflectionSettings { Roughness = new PlainRoughnessSettings { Roughness = 0.5 }, Specular = 0.5 },
+    };
+
     private static string StoredSettings(string name) =>
         PluginHost.EvalString($"Sketchup.active_model.materials['{name}'].attribute_dictionary('Eltador.Material').to_h['MaterialData'].to_s");
 
@@ -208,20 +224,7 @@ public class MaterialTests
         PluginHost.Eval($"Sketchup::ImageRep.new.set_data(2, 2, 32, 0, ([10, 20, 30, 255] * 4).pack('C*')).save_file('{bmp}')");
         try
         {
-            var (material, _) = await Materials.ImportMaterialAsync(Document, "Parquet", new DefaultMaterial
-            {
-                Name = "Parquet",
-                Albedo = new TextureAlbedoSettings
-                {
-                    Texture = new ImageTexture
-                    {
-                        ImageSource = new FilepathTextureSource { Filepath = bmp },
-                        Transformation = Eltador.Materials.Textures.TextureTransformationHelper.GetTransformationDouble(0.5, 0.25, 30),
-                    },
-                    TintColor = (ColorSource)dvec3.Ones,
-                },
-                Reflection = new BasicReflectionSettings { Roughness = new PlainRoughnessSettings { Roughness = 0.5 }, Specular = 0.5 },
-            });
+            var (material, _) = await Materials.ImportMaterialAsync(Document, "Parquet", TextureFileMaterial("Parquet", bmp, rotationAngle: 30));
             var texture = (ImageTexture)((TextureAlbedoSettings)(await material.ReadAsync()).Albedo!).Texture!;
 
             var size = Eltador.Materials.Textures.TextureTransformationHelper.DecomposeTransformation(((ExplicitTransformation)texture.Transformation!).Transformation);
@@ -234,5 +237,16 @@ public class MaterialTests
         {
             File.Delete(bmp);
         }
+    }
+
+    [Fact]
+    public async Task A_texture_file_that_is_gone_leaves_the_imported_material_without_a_texture()
+    {
+        PluginHost.Eval("Sketchup.file_new");
+        var bmp = Path.Combine(Path.GetTempPath(), $"eltador-gone-{Guid.NewGuid():N}.bmp");
+        var (material, _) = await Materials.ImportMaterialAsync(Document, "Gone", TextureFileMaterial("Gone", bmp, rotationAngle: 0));
+
+        Assert.IsType<ColorAlbedoSettings>((await material.ReadAsync()).Albedo);
+        Assert.Equal("nil", PluginHost.EvalString("Sketchup.active_model.materials['Gone'].texture.inspect"));
     }
 }

@@ -63,13 +63,13 @@ public class StatefulDiffuseTextureUpdater : StatefulTextureUpdater
         if (IsFilePathUpdated)
         {
             // The path goes through GetPathOrFallback, and the size is applied only after the new
-            // texture has been set.
+            // texture has been set. A missing file leaves the material without a texture.
             material.SetTexture(FileSystemProvider.GetPathOrFallback(UpdatedFilePath!));
         }
 
         if (IsSizeUpdated)
         {
-            material.Texture.SetSize(UpdatedSize.x, UpdatedSize.y);
+            material.Texture?.SetSize(UpdatedSize.x, UpdatedSize.y);
         }
     }
 
