@@ -249,4 +249,18 @@ public class MaterialTests
         Assert.IsType<ColorAlbedoSettings>((await material.ReadAsync()).Albedo);
         Assert.Equal("nil", PluginHost.EvalString("Sketchup.active_model.materials['Gone'].texture.inspect"));
     }
+
+    [Fact]
+    public async Task Selecting_a_library_material_outside_the_model_gives_its_preview()
+    {
+        PluginHost.Eval("Sketchup.file_new");
+
+        var args = await PluginHost.Next<SelectedMaterialChangedEventArgs>(raised => Materials.SelectedMaterialChanged += (_, e) => raised(e),
+            () => PluginHost.Eval("m = Sketchup::Material.new(nil, nil, 'Library red'); m.instance_variable_set(:@color, Sketchup::Color.new(255, 0, 0)); Sketchup.active_model.materials.current = m"));
+
+        Assert.Equal("Library red", args.SelectedMaterial!.Name);
+        Assert.Null(args.SelectedMaterial.Document);
+        Assert.Equal(new dvec3(1, 0, 0), args.SelectedMaterial.Preview.Color);
+        await Assert.ThrowsAsync<NotSupportedException>(() => args.SelectedMaterial.ReadAsync());
+    }
 }
