@@ -125,8 +125,8 @@ public class ModifiableWorldTree(ExportedModelInstance? rootInstance = null) : I
                 .Select(instance => instanceUpdate(instance with { Definition = Update(instance.Definition) }))
                 .OfType<ExportedModelInstance>()
                 .ToArray();
-            var content = definition.Content is ExportedGeometry geometry
-                ? geometry with { Faces = geometry.Faces.Select(faceUpdate).ToArray() }
+            var content = definition.Content is ExportedGeometry geometry && geometry.Faces.Select(faceUpdate).ToArray() is var faces && !faces.SequenceEqual(geometry.Faces)
+                ? geometry with { Faces = faces }
                 : definition.Content;
             var rebuilt = subInstances.SequenceEqual(definition.SubInstances) && Equals(content, definition.Content)
                 ? definition

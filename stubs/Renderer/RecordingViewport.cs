@@ -1,7 +1,8 @@
 // Stand-in for the renderer (a program of its own that is not rebuilt): the live viewport the
 // CAD plug-in pushes a session to. It keeps what it receives, the latest of each kind, and counts
-// the worlds and progress reports.
+// the worlds and progress reports, and can write the last world as text.
 using Eltador.Cad;
+using Eltador.Cad.ExportedWorld;
 using Eltador.Cad.FlatWorld;
 using Eltador.Cad.RenderingSync;
 using Eltador.Cad.Views;
@@ -95,6 +96,35 @@ public class RecordingViewport : ILiveViewport
     {
         AreLiveUpdatesRequested = areRequested;
         Notify(nameof(SetAreLiveUpdatesRequested));
+    }
+
+    /// <summary>
+    /// Writes the last world received as text: each instance (flat id, export id, definition) with
+    /// its origin in the renderer's space (metres, Y up), face count and visibility, one a line.
+    /// </summary>
+    public void WriteWorld(TextWriter writer)
+    {
+        var handle = Worlds.LastOrDefault();
+        if (handle == null)
+        {
+            writer.WriteLine("no world");
+            return;
+        }
+        Write(handle.World.Geometry, handle.World.Geometry.Transformation, [], 0);
+        writer.WriteLine($"materials: {string.Join(", ", handle.World.Materials.Materials.Select(m => $"{m.Key} {m.Value.Material.Name}"))}");
+
+        void Write(ExportedModelInstance instance, dmat4 transformation, ExportId[] parentPath, int depth)
+        {
+            var path = new TreePath([.. parentPath, instance.Id]);
+            var origin = transformation * new dvec4(0, 0, 0, 1);
+            var faces = instance.Definition.Content?.Faces ?? [];
+            writer.WriteLine(FormattableString.Invariant(
+                $"{new string(' ', depth * 2)}#{handle.InstanceIds.GetValueOrDefault(path)} {instance.Id} -> {instance.Definition.Id} at ({origin.x:0.###}, {origin.y:0.###}, {origin.z:0.###}), {faces.Length} face(s){(faces.Any(f => !f.IsLayerVisible) ? $", {faces.Count(f => !f.IsLayerVisible)} on hidden layers" : "")}{(instance.IsVisible && instance.IsLayerVisible ? "" : ", hidden")}"));
+            foreach (var child in instance.Definition.SubInstances)
+            {
+                Write(child, transformation * child.Transformation, path.PathFromRootToLeaf, depth + 1);
+            }
+        }
     }
 
     private void Add(IFlatWorldHandle world)

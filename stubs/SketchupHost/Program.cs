@@ -3,7 +3,7 @@
 // through the native loader stand-in, with the renderer stand-in as its viewport), runs the given
 // Ruby steps script (what a user does: clicks, model edits), then lets the host's timers and the
 // work posted to its thread run for the given seconds (default 0), and prints what the plug-in
-// built and what the renderer received.
+// built and what the renderer received (with the last world, as text).
 using System.Globalization;
 using Eltador.Ruby;
 using Eltador.Sketchup.Host;
@@ -34,3 +34,4 @@ var renderer = PluginLoader.Renderer;
 Console.WriteLine($"messages: {(string)RubyApi.rb_eval_string("UI.messages.join(' | ')")}");
 Console.WriteLine($"renderer: {renderer.Worlds.Count} world(s), progress {string.Join(", ", renderer.Progress.Select(p => p.Percent))}, " +
     $"camera {renderer.Camera?.GetType().Name ?? "none"}, live updates {renderer.AreLiveUpdatesRequested?.ToString() ?? "unchanged"}, camera sync {renderer.IsCameraSyncEnabled}");
+renderer.WriteWorld(Console.Out);

@@ -99,17 +99,20 @@ module Sketchup
 
     def layer = @layer || model.layers[0]
     def layer=(layer)
+      model.remember(self, :@layer)
       @layer = layer
       changed!
     end
 
     def material=(material)
+      model.remember(self, :@material)
       @material = material.is_a?(String) ? model.materials[material] : material
       changed!
     end
 
     def hidden? = !!@hidden
     def hidden=(hidden)
+      model.remember(self, :@hidden)
       @hidden = hidden
       changed!
     end
@@ -269,6 +272,7 @@ module Sketchup
     end
 
     def transformation=(transformation)
+      model.remember(self, :@transformation)
       @transformation = transformation.is_a?(Geom::Transformation) ? transformation : Geom::Transformation.new(transformation)
       changed!
     end
@@ -353,6 +357,7 @@ module Sketchup
       entities.flatten.each do |entity|
         next if entity.deleted?
         id = entity.entityID
+        @model.remember(self, entity, :erased)
         entity.erase!
         notify(:onElementRemoved, self, id)
       end
@@ -372,6 +377,7 @@ module Sketchup
 
     def add(entity)
       @items << entity
+      @model.remember(self, entity, :added)
       notify(:onElementAdded, self, entity)
       entity
     end

@@ -340,6 +340,7 @@ module Sketchup
 
     def start_operation(name, _disable_ui = false, _next_transparent = false, _transparent = false)
       @operation = name
+      @undo_log = []
       notify(:onTransactionStart, self)
       true
     end
@@ -368,6 +369,7 @@ module Sketchup
     def finish(event)
       return false unless @operation
       @operation = nil
+      @last_undo_log = @undo_log if event == :onTransactionCommit
       notify(event, self)
       true
     end
@@ -462,4 +464,33 @@ class Length
 
   def to_f = @inches
   def to_s = format('%g"', @inches)
+end
+
+# Undo of the last committed operation: what it changed (an entity's layer, material, hidden flag or
+# transformation, added and erased entities) is put back and reported as the host does, the
+# element callbacks first, then onTransactionUndo.
+module Sketchup
+  class Model
+    def remember(owner, value, kind = :set)
+      @undo_log << [kind, owner, value, kind == :set ? owner.instance_variable_get(value) : nil] if @operation && !@undoing
+    end
+
+    def undo
+      log, @last_undo_log = @last_undo_log, nil
+      return false unless log
+      @undoing = true
+      log.reverse_each do |kind, owner, value, old|
+        case kind
+        when :set then owner.instance_variable_set(value, old).then { owner.changed! }
+        when :added then owner.erase_entities(value)
+        when :erased then value.instance_variable_set(:@deleted, false).then { owner.notify(:onElementAdded, owner, value) }
+        end
+      end
+      @undoing = false
+      notify(:onTransactionUndo, self)
+      true
+    end
+  end
+
+  def self.undo = active_model.undo
 end

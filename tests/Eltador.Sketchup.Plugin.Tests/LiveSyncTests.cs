@@ -1,0 +1,244 @@
+using Eltador.Cad.Assets;
+using Eltador.Cad.ExportedWorld;
+using Eltador.Cad.RenderingSync;
+using Eltador.Localization;
+using Eltador.Renderer.StandIn;
+using Eltador.Sketchup.Host;
+using Eltador.Sketchup.Plugin.RenderingSync;
+using GlmSharp;
+
+namespace Eltador.Sketchup.Plugin.Tests;
+
+/// <summary>Live sync through the host stand-in: the Start command exports the open model to the renderer stand-in, host changes follow.</summary>
+[Collection("Host")]
+public class LiveSyncTests
+{
+    /// <summary>A new model built by the Ruby code, rendered with live updates on; the session is stopped when the test ends.</summary>
+    private static async Task Render(string model, Func<RecordingViewport, Task> test)
+    {
+        var provider = PluginHost.Get<CurrentRenderingStateProvider>();
+        PluginHost.Eval("Sketchup.file_new\n" + model);
+        var before = provider.CurrentState;
+        if (!before.AreLiveUpdatesRequested)
+        {
+            PluginHost.Run(() => provider.CurrentState = before with { AreLiveUpdatesRequested = true });
+        }
+        PluginHost.Click(Commands.Start_Title);
+        try
+        {
+            await test(PluginLoader.Renderer);
+        }
+        finally
+        {
+            PluginHost.Run(() => provider.CurrentState.Session?.StopLiveSyncAsync().GetAwaiter().GetResult());
+            PluginHost.Run(() => provider.CurrentState = provider.CurrentState with { AreLiveUpdatesRequested = before.AreLiveUpdatesRequested });
+        }
+    }
+
+    private static ExportedWorld LastWorld => PluginLoader.Renderer.Worlds[^1].World;
+
+    /// <summary>Every instance of the world with its transformation from the root (renderer space).</summary>
+    private static IEnumerable<(ExportedModelInstance Instance, dmat4 Transformation)> Flatten(ExportedWorld world)
+    {
+        var open = new Stack<(ExportedModelInstance, dmat4)>([(world.Geometry, world.Geometry.Transformation)]);
+        while (open.TryPop(out var item))
+        {
+            yield return item;
+            foreach (var child in item.Item1.Definition.SubInstances)
+            {
+                open.Push((child, item.Item2 * child.Transformation));
+            }
+        }
+    }
+
+    private static int CountWorlds() => PluginLoader.Renderer.Worlds.Count;
+
+    private const string GroupAndTwoChairs = """
+        m = Sketchup.active_model
+        g = m.entities.add_group
+        g.entities.add_face([0, 0, 0], [100, 0, 0], [100, 100, 0], [0, 100, 0]).material = m.materials.add('Brick')
+        chair = m.definitions.add('Chair')
+        chair.entities.add_face([0, 0, 0], [10, 0, 0], [10, 10, 0], [0, 10, 0])
+        $c1 = m.entities.add_instance(chair, Geom::Transformation.new([1,0,0,0, 0,1,0,0, 0,0,1,0, 39.37007874015748,0,0,1]))
+        $c2 = m.entities.add_instance(chair, Geom::Transformation.new([1,0,0,0, 0,1,0,0, 0,0,1,0, 0,0,78.74015748031496,1]))
+        $chair = chair
+        """;
+
+    [Fact]
+    public async Task Start_exports_the_group_and_both_instances_of_one_component_in_metres_y_up()
+    {
+        await Render(GroupAndTwoChairs, renderer =>
+        {
+            var world = LastWorld;
+            var instances = Flatten(world).ToArray();
+            var chairId = new ExportId(PluginHost.Run(() => new Eltador.Sketchup.SketchupApi.EntityId((int)Ruby.RubyApi.rb_eval_string("$chair.entityID"))));
+            var chairs = instances.Where(i => i.Instance.Definition.Id == chairId).ToArray();
+            Assert.Equal(2, chairs.Length);
+            Assert.Same(chairs[0].Instance.Definition, chairs[1].Instance.Definition);
+            Assert.Single(chairs[0].Instance.Definition.Content!.Faces);
+            var origins = chairs.Select(c => c.Transformation * new dvec4(0, 0, 0, 1)).OrderBy(p => p.x).ToArray();
+            Assert.Equal(new dvec3(0, 2, 0), origins[0].xyz, new Vec3Comparer());   // 2 m up (host z) is renderer y
+            Assert.Equal(new dvec3(1, 0, 0), origins[1].xyz, new Vec3Comparer());
+            Assert.Contains(instances, i => i.Instance.Definition.Id != chairId && i.Instance.Definition.Content?.Faces.Length == 1);
+            var brick = Assert.Single(world.Materials.Materials);
+            Assert.Equal("Brick", brick.Value.Material.Name);
+            Assert.Contains(instances, i => i.Instance.Definition.Content?.Faces.Any(f => f.MaterialFront == brick.Key) == true);
+            Assert.Equal([50, 100], renderer.Progress.Select(p => p.Percent).TakeLast(2));
+            return Task.CompletedTask;
+        });
+    }
+
+    private static int EvalInt(string ruby) => PluginHost.Run(() => (int)Ruby.RubyApi.rb_eval_string(ruby));
+
+    private static ExportId Id(string ruby) =>
+        new(PluginHost.Run(() => new Eltador.Sketchup.SketchupApi.EntityId((int)Ruby.RubyApi.rb_eval_string(ruby + ".entityID"))));
+
+    private static dvec3 Origin(ExportedWorld world, ExportId instance) =>
+        (Flatten(world).Single(i => i.Instance.Id == instance).Transformation * new dvec4(0, 0, 0, 1)).xyz;
+
+    [Fact]
+    public async Task A_change_in_one_operation_sends_a_world_with_that_change_only_and_undo_sends_it_back()
+    {
+        await Render(GroupAndTwoChairs, renderer =>
+        {
+            var (c1, c2) = (Id("$c1"), Id("$c2"));
+            var before = LastWorld;
+            var count = CountWorlds();
+
+            PluginHost.Eval("m = Sketchup.active_model; m.start_operation('Move'); $c1.transformation = [1,0,0,0, 0,1,0,0, 0,0,1,0, 78.74015748031496,0,0,1]; m.commit_operation");
+
+            Assert.Equal(count + 1, CountWorlds());
+            var moved = LastWorld;
+            Assert.Equal(new dvec3(2, 0, 0), Origin(moved, c1), new Vec3Comparer());
+            var unchanged = Flatten(before).Where(i => i.Instance.Id != c1 && i.Instance.Id != ExportId.SpecialRootInstance).Select(i => i.Instance).ToArray();
+            Assert.All(unchanged, instance => Assert.Contains(Flatten(moved), i => i.Instance == instance));
+            Assert.Equal(renderer.Worlds[count - 1].InstanceIds, renderer.Worlds[^1].InstanceIds);
+
+            PluginHost.Eval("Sketchup.undo");
+
+            Assert.Equal(count + 2, CountWorlds());
+            Assert.Equal(Origin(before, c1), Origin(LastWorld, c1), new Vec3Comparer());
+            Assert.Equal(Origin(before, c2), Origin(LastWorld, c2), new Vec3Comparer());
+            return Task.CompletedTask;
+        });
+    }
+
+    [Fact]
+    public async Task A_camera_move_sends_the_camera_in_metres_y_up()
+    {
+        var provider = PluginHost.Get<CurrentRenderingStateProvider>();
+        await Render("", renderer =>
+        {
+            PluginHost.Run(() => provider.CurrentState = provider.CurrentState with { IsCameraSyncEnabled = true });
+            try
+            {
+                PluginHost.Eval("Sketchup.active_model.active_view.camera = Sketchup::Camera.new([0, -500, 100], [0, 0, 100], [0, 0, 1])");
+
+                Assert.Equal(new dvec3(0, 100 * 0.0254, 500 * 0.0254), renderer.Camera!.Position, new Vec3Comparer());
+            }
+            finally
+            {
+                PluginHost.Run(() => provider.CurrentState = provider.CurrentState with { IsCameraSyncEnabled = false });
+            }
+            return Task.CompletedTask;
+        });
+    }
+
+    [Fact]
+    public async Task Hiding_a_layer_or_the_folder_above_it_hides_its_faces()
+    {
+        const string model = """
+            m = Sketchup.active_model
+            $walls = m.layers.add('Walls')
+            $folder = m.layers.add_folder('Building')
+            $walls.folder = $folder
+            g = m.entities.add_group
+            g.entities.add_face([0, 0, 0], [100, 0, 0], [100, 100, 0], [0, 100, 0]).layer = $walls
+            g.entities.add_face([0, 0, 10], [100, 0, 10], [100, 100, 10], [0, 100, 10])
+            """;
+        await Render(model, _ =>
+        {
+            var walls = Id("$walls");
+            ExportedFace[] Faces() => Flatten(LastWorld).SelectMany(i => i.Instance.Definition.Content?.Faces ?? []).ToArray();
+            Assert.All(Faces(), face => Assert.True(face.IsLayerVisible));
+
+            PluginHost.Eval("m = Sketchup.active_model; m.start_operation('Hide'); $walls.visible = false; m.commit_operation");
+
+            Assert.All(Faces(), face => Assert.Equal(face.Layer != walls, face.IsLayerVisible));
+
+            PluginHost.Eval("m = Sketchup.active_model; m.start_operation('Show'); $walls.visible = true; $folder.visible = false; m.commit_operation");
+
+            Assert.All(Faces(), face => Assert.Equal(face.Layer != walls, face.IsLayerVisible));
+            Assert.Contains(Faces(), face => face.Layer == walls);
+            return Task.CompletedTask;
+        });
+    }
+
+    private static readonly PlaceableAsset Lamp = new()
+    {
+        Id = Guid.Parse("6f0c6a53-5d1e-4d0f-9a51-3c2f0c1e7d11"), Name = "Lamp", AssetSource = AssetSourceType.Local,
+        Points = [new vec3(0, 0, 0), new vec3(1, 0, 0), new vec3(0, 1, 0)], TriangleIndices = [0, 1, 2],
+    };
+
+    [Fact]
+    public async Task Asset_operations_change_the_host_model_in_one_operation_and_answer_each_result()
+    {
+        await Render(GroupAndTwoChairs + "\n$commits = 0; o = Object.new; def o.onTransactionCommit(_) = $commits += 1; m.add_observer(o)", async renderer =>
+        {
+            var session = PluginHost.Get<CurrentRenderingStateProvider>().CurrentState.Session!;
+            var at = (double metres) => dmat4.Translate(new dvec3(metres, 0, 0));
+
+            var created = await session.ExecuteAssetOperationsAsync(new Progress<int>(), new CreateOperation(Lamp, at(1)), new CreateOperation(Lamp, at(2)));
+
+            Assert.All(created, result => Assert.Null(result.Error));
+            Assert.Equal(1, EvalInt("$commits"));
+            Assert.Equal(2, EvalInt("Sketchup.active_model.entities.grep(Sketchup::ComponentInstance).count { |i| i.definition.name.start_with?('Lamp') }"));
+            var lamps = PluginHost.Run(() => ((string)Ruby.RubyApi.rb_eval_string("Sketchup.active_model.entities.grep(Sketchup::ComponentInstance).select { |i| i.definition.name.start_with?('Lamp') }.map(&:entityID).join(',')"))
+                .Split(',').Select(id => new ExportId(new Eltador.Sketchup.SketchupApi.EntityId(int.Parse(id)))).ToArray());
+            var flatIds = renderer.Worlds[^1].InstanceIds.Where(x => lamps.Contains(x.Key.PathFromRootToLeaf[^1])).OrderBy(x => Array.IndexOf(lamps, x.Key.PathFromRootToLeaf[^1])).Select(x => x.Value).ToArray();
+            var chair = renderer.Worlds[^1].InstanceIds.Single(x => x.Key.PathFromRootToLeaf[^1] == Id("$c1")).Value;
+
+            var results = await session.ExecuteAssetOperationsAsync(new Progress<int>(), new ModifyOperation(flatIds[0], at(3)), new DeleteOperation(flatIds[1]), new DeleteOperation(chair));
+
+            Assert.Null(results[0].Error);
+            Assert.Null(results[1].Error);
+            Assert.IsType<ArgumentException>(results[2].Error);
+            Assert.Equal(2, EvalInt("$commits"));
+            Assert.Equal("118.11", PluginHost.EvalString("Sketchup.active_model.entities.grep(Sketchup::ComponentInstance).select { |i| i.definition.name.start_with?('Lamp') }.map { |i| format('%.2f', i.transformation.to_a[12]) }.join(',')"));
+            Assert.Equal(new dvec3(3, 0, 0), Origin(LastWorld, lamps[0]), new Vec3Comparer());
+        });
+    }
+
+    private sealed class Vec3Comparer : IEqualityComparer<dvec3>
+    {
+        public bool Equals(dvec3 a, dvec3 b) => (a - b).Length < 1e-6;
+        public int GetHashCode(dvec3 v) => 0;
+    }
+}
+
+public class WorldTreeTests
+{
+    [Fact]
+    public void Replacing_a_definition_with_faces_changes_every_instance_of_it_and_nothing_else()
+    {
+        var face = new ExportedFace { Id = new ExportId("face") };
+        var chair = new ExportedModelDefinition { Id = new ExportId("chair"), Content = new ExportedGeometry { Faces = [face] } };
+        var table = new ExportedModelDefinition { Id = new ExportId("table"), Content = new ExportedGeometry { Faces = [face] } };
+        var root = new ExportedModelInstance
+        {
+            Id = ExportId.SpecialRootInstance,
+            Definition = new ExportedModelDefinition
+            {
+                Id = ExportId.SpecialRootDefinition,
+                SubInstances = [new() { Id = new ExportId(1), Definition = chair }, new() { Id = new ExportId(2), Definition = chair }, new() { Id = new ExportId(3), Definition = table }],
+            },
+        };
+        var tree = new Eltador.WorldExport.ModifiableWorldTree(root);
+        var moved = chair with { Content = new ExportedGeometry { Faces = [face, face with { Id = new ExportId("back") }] } };
+
+        tree.Replace(chair, moved);
+
+        Assert.Equal([moved, moved, table], tree.RootInstance!.Definition.SubInstances.Select(i => i.Definition));
+        Assert.Same(table, tree.RootInstance.Definition.SubInstances[2].Definition);
+    }
+}
