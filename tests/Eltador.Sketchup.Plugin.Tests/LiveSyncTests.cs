@@ -1,5 +1,6 @@
 using Eltador.Cad.Assets;
 using Eltador.Cad.ExportedWorld;
+using Eltador.Cad.Materials;
 using Eltador.Cad.RenderingSync;
 using Eltador.Localization;
 using Eltador.Renderer.StandIn;
@@ -207,6 +208,88 @@ public class LiveSyncTests
             Assert.Equal("118.11", PluginHost.EvalString("Sketchup.active_model.entities.grep(Sketchup::ComponentInstance).select { |i| i.definition.name.start_with?('Lamp') }.map { |i| format('%.2f', i.transformation.to_a[12]) }.join(',')"));
             Assert.Equal(new dvec3(3, 0, 0), Origin(LastWorld, lamps[0]), new Vec3Comparer());
         });
+    }
+
+    [Fact]
+    public async Task Sun_section_plane_and_scene_changes_reach_the_renderer()
+    {
+        await Render("$top = Sketchup.active_model.pages.add('Top')", renderer =>
+        {
+            var sun = renderer.SunPosition;
+            Assert.Equal((800, 600), renderer.Resolution);
+
+            PluginHost.Eval("Sketchup.active_model.shadow_info['ShadowTime_time_t'] = Time.utc(2025, 12, 21, 9).to_i");
+
+            Assert.NotNull(renderer.SunPosition);
+            Assert.NotEqual(sun, renderer.SunPosition);
+
+            PluginHost.Eval("m = Sketchup.active_model; m.start_operation('Cut'); m.entities.active_section_plane = m.entities.add_section_plane([0, 0, 1, -39.37]); m.commit_operation");
+
+            Assert.NotNull(renderer.SectionPlane);
+            Assert.Equal(-39.37 * 0.0254, renderer.SectionPlane!.Value.w, 6);
+
+            PluginHost.Eval("Sketchup.active_model.rendering_options['DisplaySectionCuts'] = false");
+
+            Assert.Null(renderer.SectionPlane);
+
+            PluginHost.Eval("m = Sketchup.active_model; m.active_view.camera = Sketchup::Camera.new([0, -500, 100], [0, 0, 100], [0, 0, 1]); $side = m.pages.add('Side')");
+            PluginHost.Eval("Sketchup.active_model.options['PageOptions']['ShowTransition'] = false; Sketchup.active_model.pages.selected_page = $top");
+
+            Assert.Equal("Top", renderer.Context!.View?.Name);
+            Assert.Equal(new dvec3(0, 500 * 0.0254, 1000 * 0.0254), renderer.Content!.Camera!.Position, new Vec3Comparer());
+
+            PluginHost.Eval("Sketchup.active_model.pages.selected_page = $side");
+
+            Assert.Equal("Side", renderer.Context!.View?.Name);
+            Assert.Equal(new dvec3(0, 100 * 0.0254, 500 * 0.0254), renderer.Content!.Camera!.Position, new Vec3Comparer());
+            return Task.CompletedTask;
+        });
+    }
+
+    [Fact]
+    public async Task Session_commands_export_again_overwrite_a_material_set_the_state_and_stop()
+    {
+        var provider = PluginHost.Get<CurrentRenderingStateProvider>();
+        await Render("Sketchup.active_model.materials.add('Brick')", async renderer =>
+        {
+            var session = provider.CurrentState.Session!;
+            var count = CountWorlds();
+
+            await session.ExportViewportAsync();
+
+            Assert.Equal(count + 1, CountWorlds());
+            var document = PluginHost.Plugin.Cad.Documents.ActiveDocument!;
+            var brick = (await PluginHost.Plugin.Cad.Materials.GetAllMaterialsAsync(document)).Single(m => m.Name == "Brick");
+
+            await session.OverwriteMaterialAsync(brick, new DefaultMaterial { Name = "Override" });
+
+            Assert.Equal(count + 2, CountWorlds());
+            Assert.Equal("Override", Assert.Single(LastWorld.Materials.Materials).Value.Material.Name);
+            await Assert.ThrowsAsync<ArgumentException>(() => session.OverwriteMaterialAsync(new ForeignMaterial(document), new DefaultMaterial()));
+
+            await session.SetLiveUpdatesRestrictionAsync(LiveUpdatesRestriction.TriggeredByTimer);
+            await session.SetExportTargetAsync(ExportTarget.Render);
+
+            Assert.False(provider.CurrentState.AreLiveUpdatesPossible);
+            Assert.True(provider.CurrentState.AreLiveUpdatesEnforced);
+            Assert.Equal(ExportTarget.Render, provider.CurrentState.ExportTarget);
+
+            await session.StopLiveSyncAsync();
+            PluginHost.Eval("m = Sketchup.active_model; m.start_operation('Add'); m.entities.add_face([0, 0, 0], [1, 0, 0], [1, 1, 0]); m.commit_operation");
+
+            Assert.Null(provider.CurrentState.Session);
+            Assert.Equal(count + 2, CountWorlds());
+        });
+    }
+
+    /// <summary>A material of another CAD.</summary>
+    private sealed class ForeignMaterial(Eltador.Cad.Documents.ICadDocument document) : ICadMaterial
+    {
+        public Eltador.Cad.Documents.ICadDocument Document => document;
+        public string Name => "Foreign";
+        public MaterialPreview Preview => throw new NotSupportedException();
+        public Task<Material> ReadAsync(TextureSourceOption textureSourceOption) => throw new NotSupportedException();
+        public Task WriteAsync(Material data) => throw new NotSupportedException();
     }
 
     private sealed class Vec3Comparer : IEqualityComparer<dvec3>
