@@ -282,6 +282,53 @@ public class LiveSyncTests
         });
     }
 
+    [Fact]
+    public async Task Scattered_instances_become_proxies_and_an_update_replaces_those_of_its_definition()
+    {
+        var scatter = $"""
+            load '{RubyVm.ScriptDirectory}/common.rb'
+            Common.scatter(m, 'Skatter', $chair, [[1,0,0,0, 0,1,0,0, 0,0,1,0, 39.37007874015748,0,0,1], [1,0,0,0, 0,1,0,0, 0,0,1,0, 0,39.37007874015748,0,1]])
+            """;
+        await Render(GroupAndTwoChairs + "\n" + scatter, renderer =>
+        {
+            var chair = Id("$chair");
+            ExportedModelInstance[] Proxies() => LastWorld.Geometry.Definition.SubInstances.Single(i => i.Id == Eltador.Sketchup.Plugin.RenderingSync.Geometry.SketchupExportId.SkatterContainer).Definition.SubInstances;
+            Assert.Equal(2, Proxies().Length);
+            Assert.All(Proxies(), proxy => Assert.Equal(chair, proxy.Definition.Id));
+            Assert.Equal(new dvec3(0, 0, -1), Origin(LastWorld, new ExportId(new SkatteredInstanceId(chair, 1))), new Vec3Comparer());
+
+            PluginHost.Eval("SketchupHost.advance(1.5)");
+            PluginHost.Eval("Common.scatter(Sketchup.active_model, 'Skatter', $chair, [[1,0,0,0, 0,1,0,0, 0,0,1,0, 0,0,39.37007874015748,1]])");
+
+            var proxy = Assert.Single(Proxies());
+            Assert.Equal(new dvec3(0, 1, 0), Origin(LastWorld, proxy.Id), new Vec3Comparer());
+            return Task.CompletedTask;
+        });
+    }
+
+    [Fact]
+    public async Task Added_and_erased_entities_renamed_and_removed_materials_and_removed_definitions_each_reach_the_world()
+    {
+        await Render(GroupAndTwoChairs + "\n$group = g", renderer =>
+        {
+            var (chair, c2, group) = (Id("$chair"), Id("$c2"), Id("$group.definition"));
+            int Faces(ExportId definition) => Flatten(LastWorld).First(i => i.Instance.Definition.Id == definition).Instance.Definition.Content!.Faces.Length;
+
+            PluginHost.Eval("m = Sketchup.active_model; m.start_operation('Edit'); $group.entities.add_face([0, 0, 50], [100, 0, 50], [100, 100, 50]); m.entities.erase_entities($c2); m.materials['Brick'].name = 'Red brick'; m.materials.add('Plaster'); m.commit_operation");
+
+            Assert.Equal(2, Faces(group));
+            Assert.DoesNotContain(Flatten(LastWorld), i => i.Instance.Id == c2);
+            Assert.Equal(["Plaster", "Red brick"], LastWorld.Materials.Materials.Values.Select(m => m.Material.Name).Order());
+
+            PluginHost.Eval("m = Sketchup.active_model; m.start_operation('Purge'); m.definitions.remove($chair); m.materials.remove(m.materials['Plaster']); m.commit_operation");
+
+            Assert.DoesNotContain(Flatten(LastWorld), i => i.Instance.Definition.Id == chair);
+            Assert.Equal("Red brick", Assert.Single(LastWorld.Materials.Materials).Value.Material.Name);
+            Assert.Equal(2, Faces(group));
+            return Task.CompletedTask;
+        });
+    }
+
     /// <summary>A material of another CAD.</summary>
     private sealed class ForeignMaterial(Eltador.Cad.Documents.ICadDocument document) : ICadMaterial
     {
