@@ -258,6 +258,7 @@ public class LiveSyncTests
             await session.ExportViewportAsync();
 
             Assert.Equal(count + 1, CountWorlds());
+            Assert.Equal(renderer.Worlds[count - 1].InstanceIds, renderer.Worlds[count].InstanceIds);
             var document = PluginHost.Plugin.Cad.Documents.ActiveDocument!;
             var brick = (await PluginHost.Plugin.Cad.Materials.GetAllMaterialsAsync(document)).Single(m => m.Name == "Brick");
 
@@ -274,7 +275,7 @@ public class LiveSyncTests
             Assert.True(provider.CurrentState.AreLiveUpdatesEnforced);
             Assert.Equal(ExportTarget.Render, provider.CurrentState.ExportTarget);
 
-            await session.StopLiveSyncAsync();
+            await PluginHost.Plugin.Cad.RenderingSync.StopAllLiveSyncAsync();
             PluginHost.Eval("m = Sketchup.active_model; m.start_operation('Add'); m.entities.add_face([0, 0, 0], [1, 0, 0], [1, 1, 0]); m.commit_operation");
 
             Assert.Null(provider.CurrentState.Session);
@@ -326,6 +327,35 @@ public class LiveSyncTests
             Assert.Equal("Red brick", Assert.Single(LastWorld.Materials.Materials).Value.Material.Name);
             Assert.Equal(2, Faces(group));
             return Task.CompletedTask;
+        });
+    }
+
+    [Fact]
+    public async Task Exporting_a_view_selects_its_page_and_sends_its_camera_and_hidden_layers()
+    {
+        const string model = """
+            m = Sketchup.active_model
+            $walls = m.layers.add('Walls')
+            g = m.entities.add_group
+            g.entities.add_face([0, 0, 0], [100, 0, 0], [100, 100, 0], [0, 100, 0]).layer = $walls
+            $walls.visible = false
+            m.pages.add('Plan')
+            $walls.visible = true
+            m.active_view.camera = Sketchup::Camera.new([0, -500, 100], [0, 0, 100], [0, 0, 1])
+            m.pages.add('All')
+            """;
+        await Render(model, async renderer =>
+        {
+            var document = PluginHost.Plugin.Cad.Documents.ActiveDocument!;
+            Assert.All(Flatten(LastWorld).SelectMany(i => i.Instance.Definition.Content?.Faces ?? []), face => Assert.True(face.IsLayerVisible));
+            var plan = (await PluginHost.Plugin.Cad.Views.GetAllViewsAsync(document)).Single(v => v.Name == "Plan");
+
+            await PluginHost.Get<CurrentRenderingStateProvider>().CurrentState.Session!.ExportViewAsync(plan);
+
+            Assert.Equal("Plan", PluginHost.EvalString("Sketchup.active_model.pages.selected_page.name"));
+            Assert.Same(plan, renderer.Context!.View);
+            Assert.Equal(new dvec3(0, 500 * 0.0254, 1000 * 0.0254), renderer.Content!.Camera!.Position, new Vec3Comparer());
+            Assert.All(Flatten(LastWorld).SelectMany(i => i.Instance.Definition.Content?.Faces ?? []), face => Assert.False(face.IsLayerVisible));
         });
     }
 
