@@ -98,7 +98,7 @@ public class LiveSyncTests
         (Flatten(world).Single(i => i.Instance.Id == instance).Transformation * new dvec4(0, 0, 0, 1)).xyz;
 
     [Fact]
-    public async Task A_change_in_one_operation_sends_a_world_with_that_change_only_and_undo_sends_it_back()
+    public async Task A_change_in_one_operation_sends_a_world_with_that_change_only_undo_sends_it_back_and_redo_again()
     {
         await Render(GroupAndTwoChairs, renderer =>
         {
@@ -120,6 +120,11 @@ public class LiveSyncTests
             Assert.Equal(count + 2, CountWorlds());
             Assert.Equal(Origin(before, c1), Origin(LastWorld, c1), new Vec3Comparer());
             Assert.Equal(Origin(before, c2), Origin(LastWorld, c2), new Vec3Comparer());
+
+            PluginHost.Eval("Sketchup.redo");
+
+            Assert.Equal(count + 3, CountWorlds());
+            Assert.Equal(new dvec3(2, 0, 0), Origin(LastWorld, c1), new Vec3Comparer());
             return Task.CompletedTask;
         });
     }

@@ -369,7 +369,7 @@ module Sketchup
     def finish(event)
       return false unless @operation
       @operation = nil
-      @last_undo_log = @undo_log if event == :onTransactionCommit
+      @last_undo_log, @last_redo_log = @undo_log, nil if event == :onTransactionCommit
       notify(event, self)
       true
     end
@@ -466,31 +466,40 @@ class Length
   def to_s = format('%g"', @inches)
 end
 
-# Undo of the last committed operation: what it changed (an entity's layer, material, hidden flag or
-# transformation, added and erased entities) is put back and reported as the host does, the
-# element callbacks first, then onTransactionUndo.
+# Undo of the last committed operation and redo of the last undo: what it changed (an entity's
+# layer, material, hidden flag or transformation, added and erased entities) is put back and
+# reported as the host does, the element callbacks first, then onTransactionUndo or -Redo.
 module Sketchup
   class Model
     def remember(owner, value, kind = :set)
       @undo_log << [kind, owner, value, kind == :set ? owner.instance_variable_get(value) : nil] if @operation && !@undoing
     end
 
-    def undo
-      log, @last_undo_log = @last_undo_log, nil
+    def undo = replay(:@last_undo_log, :@last_redo_log, :onTransactionUndo)
+    def redo = replay(:@last_redo_log, :@last_undo_log, :onTransactionRedo)
+
+    private
+
+    # Reverts the log (newest change first) and keeps the changes that revert it again.
+    def replay(from, to, event)
+      log = instance_variable_get(from)
+      instance_variable_set(from, nil)
       return false unless log
       @undoing = true
-      log.reverse_each do |kind, owner, value, old|
+      inverse = log.reverse.map do |kind, owner, value, old|
         case kind
-        when :set then owner.instance_variable_set(value, old).then { owner.changed! }
-        when :added then owner.erase_entities(value)
-        when :erased then value.instance_variable_set(:@deleted, false).then { owner.notify(:onElementAdded, owner, value) }
+        when :set then [:set, owner, value, owner.instance_variable_get(value)].tap { owner.instance_variable_set(value, old).then { owner.changed! } }
+        when :added then owner.erase_entities(value).then { [:erased, owner, value] }
+        when :erased then value.instance_variable_set(:@deleted, false).then { owner.notify(:onElementAdded, owner, value) }.then { [:added, owner, value] }
         end
       end
       @undoing = false
-      notify(:onTransactionUndo, self)
+      instance_variable_set(to, inverse)
+      notify(event, self)
       true
     end
   end
 
   def self.undo = active_model.undo
+  def self.redo = active_model.redo
 end
