@@ -204,11 +204,12 @@ public class LiveSyncTests
             var flatIds = renderer.Worlds[^1].InstanceIds.Where(x => lamps.Contains(x.Key.PathFromRootToLeaf[^1])).OrderBy(x => Array.IndexOf(lamps, x.Key.PathFromRootToLeaf[^1])).Select(x => x.Value).ToArray();
             var chair = renderer.Worlds[^1].InstanceIds.Single(x => x.Key.PathFromRootToLeaf[^1] == Id("$c1")).Value;
 
-            var results = await session.ExecuteAssetOperationsAsync(new Progress<int>(), new ModifyOperation(flatIds[0], at(3)), new DeleteOperation(flatIds[1]), new DeleteOperation(chair));
+            var results = await session.ExecuteAssetOperationsAsync(new Progress<int>(), new ModifyOperation(flatIds[0], at(3)), new DeleteOperation(flatIds[1]), new DeleteOperation(chair), new DeleteOperation(long.MaxValue));
 
             Assert.Null(results[0].Error);
             Assert.Null(results[1].Error);
             Assert.IsType<ArgumentException>(results[2].Error);
+            Assert.IsType<KeyNotFoundException>(results[3].Error);
             Assert.Equal(2, EvalInt("$commits"));
             Assert.Equal("118.11", PluginHost.EvalString("Sketchup.active_model.entities.grep(Sketchup::ComponentInstance).select { |i| i.definition.name.start_with?('Lamp') }.map { |i| format('%.2f', i.transformation.to_a[12]) }.join(',')"));
             Assert.Equal(new dvec3(3, 0, 0), Origin(LastWorld, lamps[0]), new Vec3Comparer());
@@ -362,6 +363,22 @@ public class LiveSyncTests
             Assert.Equal(new dvec3(0, 500 * 0.0254, 1000 * 0.0254), renderer.Content!.Camera!.Position, new Vec3Comparer());
             Assert.All(Flatten(LastWorld).SelectMany(i => i.Instance.Definition.Content?.Faces ?? []), face => Assert.False(face.IsLayerVisible));
         });
+    }
+
+    [Fact]
+    public async Task A_cancelled_start_closes_its_session_and_sends_no_world()
+    {
+        var provider = PluginHost.Get<CurrentRenderingStateProvider>();
+        PluginHost.Eval("Sketchup.file_new\n" + GroupAndTwoChairs);
+        var count = CountWorlds();
+
+        await Assert.ThrowsAnyAsync<OperationCanceledException>(() =>
+            PluginHost.Plugin.Cad.RenderingSync.ExportAndStartLiveSyncAsync(PluginLoader.Renderer, ExportTarget.Eltador, new CancellationToken(true)));
+
+        Assert.Null(provider.CurrentState.Session);
+        Assert.Null(provider.CurrentState.RenderedDocument);
+        Assert.Equal(count, CountWorlds());
+        Assert.False(PluginLoader.Renderer.IsExporting);
     }
 
     /// <summary>A material of another CAD.</summary>
