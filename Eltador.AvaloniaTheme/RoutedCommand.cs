@@ -60,6 +60,14 @@ public class RoutedCommand : ICommand
         OwnerType = ownerType;
     }
 
+    /// <summary>A command with the key gesture that invokes it where a window binds it (InputBindings).</summary>
+    public RoutedCommand(string name, KeyGesture keyGesture, Type? ownerType = null) : this(name, ownerType)
+    {
+        KeyGesture = keyGesture;
+    }
+
+    public KeyGesture? KeyGesture { get; }
+
     /// <summary>Runs <paramref name="execute"/> for any target; it can always execute.</summary>
     public RoutedCommand(Action<object?> execute) : this(execute.Method.Name)
     {

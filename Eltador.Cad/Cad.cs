@@ -50,6 +50,11 @@ public interface ICadConfiguration
 public enum HostCad
 {
     SketchUp,
+    Sketchup = SketchUp,
+    Revit,
+    Archicad,
+    Rhino,
+    Vectorworks,
 }
 
 public interface ICadEnvironment

@@ -2,7 +2,7 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using Avalonia.Threading;
-using Eltador.Common.Dispatching;
+using IDispatcher = Eltador.Common.Dispatching.IDispatcher;
 
 namespace Eltador.Views;
 

@@ -9,7 +9,7 @@ using Avalonia.Markup.Xaml.MarkupExtensions;
 using Avalonia.Styling;
 using Avalonia.VisualTree;
 using Eltador.AvaloniaTheme;
-using Eltador.AvaloniaTheme.WindowsInterop;
+using WindowsInterop = Eltador.AvaloniaTheme.WindowsInterop;
 using Eltador.Cad.Documents;
 using Eltador.Localization;
 using Eltador.MacInterop.CoreGraphics;

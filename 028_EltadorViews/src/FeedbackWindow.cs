@@ -20,7 +20,7 @@ public partial class FeedbackWindow: DialogWindow
 {
 	public static RoutedCommand SendCommand { get; } = new(
 		"Send",
-		new(Avalonia.Input.Key.Return, Avalonia.Input.KeyModifiers.Control));
+		new Avalonia.Input.KeyGesture(Avalonia.Input.Key.Return, Avalonia.Input.KeyModifiers.Control));
 
 	private readonly Cad.ICadEnvironment _cadEnvironment;
 	private readonly ShellExecutor _shellExecutor;

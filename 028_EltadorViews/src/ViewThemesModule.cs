@@ -20,7 +20,7 @@ public sealed class ViewThemesModule : Module
 
         // Registered as the Themes.axaml include; InjectThemes later collects all registered
         // includes as an array.
-        builder.RegisterInstance(new ResourceInclude(null) { Source = new Uri("avares://Eltador.Views/Themes.axaml") });
+        builder.RegisterInstance(new ResourceInclude((Uri?)null) { Source = new Uri("avares://Eltador.Views/Themes.axaml") });
 
         // Themes are applied only if an Avalonia application already exists when the container is
         // built; otherwise WithInjectedResourcesFrom applies them after setup.

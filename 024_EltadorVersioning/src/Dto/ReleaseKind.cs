@@ -8,5 +8,7 @@ namespace Eltador.Versioning.Dto
     {
         Alpha,
         Release,
+        /// <summary>The views' name of an alpha release.</summary>
+        Preview = Alpha,
     }
 }

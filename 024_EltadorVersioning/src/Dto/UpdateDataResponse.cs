@@ -1,6 +1,6 @@
 namespace Eltador.Versioning.Dto
 {
-    public class UpdateDataResponse
+    public partial class UpdateDataResponse
     {
         /// <summary>
         /// Kind is read as an enum name through StringEnumConverter; an unknown name from the

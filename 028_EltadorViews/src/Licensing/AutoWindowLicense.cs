@@ -3,7 +3,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Avalonia.Threading;
 using Eltador.AvaloniaTheme;
-using Eltador.Accounts.Services;
+using Chaos.Accounts.Services;
 using Eltador.License.Services;
 using Eltador.License.Utils;
 using Eltador.ViewModels.Licensing;
@@ -11,7 +11,7 @@ using Eltador.ViewModels.Licensing;
 namespace Eltador.Views.Licensing;
 
 // Lifetime aligned with the main app window.
-public class AutoWindowLicense : WindowLicense
+public partial class AutoWindowLicense : WindowLicense
 {
 	private readonly Lock _activeLicenseCheckLock = new();
 	private Task _beginLicenseSessionTask = Task.CompletedTask;

@@ -7,7 +7,7 @@ using Avalonia.Controls;
 using Avalonia.Interactivity;
 using Eltador.AvaloniaTheme;
 using Eltador.Cad;
-using Eltador.Accounts.Services;
+using Chaos.Accounts.Services;
 using Eltador.License.Services;
 using Avalonia.Input;
 using Avalonia.VisualTree;
@@ -162,7 +162,7 @@ public partial class LicenseOverlayControl : UserControl
 				_ => LicensingText.LicenseWindow_Chaos_InvalidLicense_Error
 			};
 
-		var signInLink = new Link(SignInCommand, Authentication.Login_Button);
+		var signInLink = new Link(SignInCommand, Localization.Authentication.Login_Button);
 		var documentationLink = new Link(DocumentationCommand, LicensingText.LicenseWindow_Chaos_Documentation_Button);
 		var manageLicenseLink = new Link(ManageLicenseCommand, LicensingText.LicenseWindow_Chaos_ManageLicense_Button);
 		// This link shows the same button text as manageLicenseLink but opens the account licence

@@ -1,5 +1,5 @@
-using Eltador.Accounts.Chaos;
-using Eltador.Accounts.Services;
+using Chaos.Accounts;
+using Chaos.Accounts.Services;
 using Eltador.Integration.Utils;
 using Eltador.License;
 using Eltador.License.Services;

@@ -13,7 +13,7 @@ public partial class ManualWindowLicense : WindowLicense
 {
 	public ManualWindowLicense(
 		IChaosSessionManager sessionManager, ICgAuthInfoProvider cgAuthInfoProvider,
-		Eltador.Accounts.Services.IChaosAccountManager chaosAccountManager,
+		Chaos.Accounts.Services.IChaosAccountManager chaosAccountManager,
 		Func<LicenseOverlayControl> overlayControlFactory, ILogger logger)
 		: base(sessionManager, cgAuthInfoProvider, chaosAccountManager,
 			overlayControlFactory, logger)

@@ -5,7 +5,7 @@ using Avalonia;
 using Avalonia.Controls.Primitives;
 using Avalonia.Input;
 using Avalonia.Threading;
-using Eltador.Accounts.Services;
+using Chaos.Accounts.Services;
 using Eltador.AvaloniaTheme;
 using Eltador.License.Services;
 using Eltador.License.Utils;

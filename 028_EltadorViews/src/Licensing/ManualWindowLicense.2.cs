@@ -1,0 +1,8 @@
+using Eltador.License.Services;
+
+namespace Eltador.Views.Licensing;
+
+public partial class ManualWindowLicense
+{
+	private IProductSession? _session;
+}

@@ -1,0 +1,6 @@
+namespace Eltador.EltadorSettings;
+
+public interface ISetting<out T>
+{
+    T Value { get; }
+}

@@ -1,0 +1,6 @@
+namespace Eltador.EltadorSettings;
+
+public interface ISettingsData
+{
+    ISetting<T> GetSetting<T>();
+}

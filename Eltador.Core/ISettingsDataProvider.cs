@@ -1,0 +1,6 @@
+namespace Eltador.EltadorSettings;
+
+public interface ISettingsDataProvider
+{
+    ISettingsData CurrentSettingsData { get; }
+}

@@ -1,0 +1,9 @@
+namespace Eltador;
+
+/// <summary>The application's shutdown: requests to end, and scopes that keep it alive until they are disposed.</summary>
+public interface IShutdownManager
+{
+    event EventHandler<EventArgs>? ShutdownRequested;
+
+    IDisposable BeginKeepAliveScope(string name);
+}

@@ -1,0 +1,9 @@
+using Eltador.Settings.Styling;
+
+namespace Eltador.EltadorSettings;
+
+/// <summary>The settings, one nested record each, holding the setting's value.</summary>
+public static class Setting
+{
+    public record Theme(ThemeOption Value);
+}

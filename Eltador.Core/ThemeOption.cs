@@ -1,0 +1,7 @@
+namespace Eltador.Settings.Styling;
+
+public enum ThemeOption
+{
+    Light,
+    Dark,
+}

@@ -1,0 +1,16 @@
+using Avalonia;
+using Avalonia.Markup.Xaml.Styling;
+using Avalonia.Themes.Fluent;
+
+namespace Eltador.Gui;
+
+/// <summary>The views' application: the base theme with the product's theme merged in.</summary>
+public class GuiApplication : Application
+{
+    public override void Initialize()
+    {
+        Styles.Add(new FluentTheme());
+        Styles.Add(new StyleInclude((Uri?)null) { Source = new Uri("avares://Eltador.AvaloniaTheme/Styles.axaml") });
+        Resources.MergedDictionaries.Add(new ResourceInclude((Uri?)null) { Source = new Uri("avares://Eltador.AvaloniaTheme/Theme.axaml") });
+    }
+}

@@ -1,0 +1,68 @@
+using Autofac;
+using Avalonia;
+using Avalonia.Threading;
+using Eltador.Cad;
+using Eltador.Core.Logging;
+
+namespace Eltador.Gui;
+
+/// <summary>
+/// The UI in the CAD host's process: Avalonia runs on a thread of its own, where the container with
+/// the views is built (AvaloniaContext keeps its resolve stack on that thread) and the plug-in's
+/// requests are answered.
+/// </summary>
+public sealed class GuiHost : IDisposable
+{
+    private readonly ICad _cad;
+    private readonly ILogger _logger;
+    private readonly CancellationTokenSource _stop = new();
+    private readonly TaskCompletionSource _ready = new(TaskCreationOptions.RunContinuationsAsynchronously);
+    private readonly Thread _thread;
+
+    private GuiHost(ICad cad, ILogger logger)
+    {
+        _cad = cad;
+        _logger = logger;
+        _thread = new Thread(Run) { IsBackground = true, Name = "Avalonia UI" };
+    }
+
+    public IContainer Container { get; private set; } = null!;
+
+    /// <summary>Starts the UI thread and returns once the views answer the plug-in's requests.</summary>
+    public static GuiHost Start(ICad cad, ILogger logger)
+    {
+        var host = new GuiHost(cad, logger);
+        host._thread.Start();
+        host._ready.Task.GetAwaiter().GetResult();
+        return host;
+    }
+
+    private void Run()
+    {
+        try
+        {
+            AppBuilder.Configure<GuiApplication>().UsePlatformDetect().SetupWithoutStarting();
+            var builder = new ContainerBuilder();
+            builder.RegisterModule(new GuiModule(_cad, _logger));
+            Container = builder.Build();
+            Container.Resolve<CadRequestOpeners>().Subscribe();
+            _ready.SetResult();
+        }
+        catch (Exception ex)
+        {
+            _ready.SetException(ex);
+            return;
+        }
+        Dispatcher.UIThread.MainLoop(_stop.Token);
+        Container.Dispose();
+    }
+
+    public void Dispose()
+    {
+        _stop.Cancel();
+        if (Thread.CurrentThread != _thread)
+        {
+            _thread.Join(TimeSpan.FromSeconds(5));
+        }
+    }
+}

@@ -1,0 +1,93 @@
+using Autofac;
+using Chaos.Accounts;
+using Chaos.Accounts.Services;
+using Chaos.Diagnostics;
+using Chaos.Utils;
+using Eltador.Cad;
+using Eltador.Core.Logging;
+using Eltador.Cad.Documents;
+using Eltador.Execution;
+using Eltador.FeatureFlags;
+using Eltador.Feedback;
+using Eltador.Feedback.Client;
+using Eltador.Endpoints;
+using Eltador.Http;
+using Eltador.License.Services;
+using Eltador.LicenseServer.StandIn;
+using Eltador.Network;
+using Eltador.RendererApi;
+using Eltador.RendererApi.StandIn;
+using Eltador.Versioning;
+using Eltador.Versioning.Adapter;
+using Eltador.Versioning.Client;
+using Eltador.ViewModels;
+using Eltador.ViewModels.Feedback;
+using Eltador.Views;
+using Eltador.Views.LicenseAcknowledgement;
+using Eltador.Views.Licensing;
+
+namespace Eltador.Gui;
+
+/// <summary>
+/// The views and the services they resolve, over the CAD host the plug-in reaches: the windows as
+/// plain types (each resolved window gets its own scope from AvaloniaContext), one window manager
+/// per window type, the web-service clients, the accounts library, and the stand-ins of the licence
+/// service and the renderer where those outside programs would be.
+/// </summary>
+public class GuiModule(ICad cad, ILogger logger) : Module
+{
+    protected override void Load(ContainerBuilder builder)
+    {
+        builder.RegisterModule<AvaloniaContext.Module>();
+
+        builder.RegisterType<AboutWindow>();
+        builder.RegisterType<UpdateAvailableWindow>();
+        builder.RegisterType<FeedbackWindow>();
+        builder.RegisterType<DocumentSelectWindow>();
+        builder.RegisterType<LicenseAcknowledgementWindow>();
+        builder.RegisterType<LicenseOverlayControl>();
+        builder.RegisterGeneric(typeof(SingleInstanceWindowManager<>)).SingleInstance();
+
+        builder.RegisterType<LicenseAcknowledgementViewModel>();
+        builder.RegisterType<FeedbackViewModel>();
+        builder.RegisterType<DocumentSelectViewModel>().SingleInstance();
+
+        builder.RegisterInstance(cad).As<ICad>();
+        builder.RegisterInstance(cad.Environment).As<ICadEnvironment>();
+        builder.RegisterInstance(cad.Documents).As<ICadDocuments>();
+        builder.RegisterInstance(logger).As<ILogger>();
+        builder.RegisterType<ShellExecutor>().SingleInstance();
+        builder.RegisterType<ProcessProvider>().As<IProcessProvider>().SingleInstance();
+        builder.RegisterType<ShutdownManager>().As<IShutdownManager>().AsSelf().SingleInstance();
+        builder.RegisterType<AvaloniaUIThreadDispatcher>().As<Eltador.Common.Dispatching.IDispatcher>().SingleInstance();
+        builder.RegisterInstance(new FeatureFlags([])).As<IFeatureFlagProviderBase>();
+
+        builder.RegisterType<WebServicesEndpoints>().As<IWebServiceEndpoints>().SingleInstance();
+        builder.Register(_ => new HttpProvider(null)).As<IHttpProvider>().SingleInstance();
+        builder.Register(c => new VersioningClient(c.Resolve<IHttpProvider>(), c.Resolve<IWebServiceEndpoints>().UseVersioningEndpoint()))
+            .As<IVersioningClient>().SingleInstance();
+        builder.Register(c => new FeedbackClient(c.Resolve<IHttpProvider>(), c.Resolve<IWebServiceEndpoints>().UseFeedbackEndpoint()))
+            .As<IFeedbackClient>().SingleInstance();
+        builder.Register(_ => new VersionReader(typeof(AboutWindow).Assembly)).As<IVersionReader>().SingleInstance();
+        builder.RegisterType<UpdateStatusProvider>().As<IUpdateStatusProvider>().SingleInstance();
+
+        // The accounts library (016) with the Chaos framework's services it takes.
+        builder.RegisterModule<UlaModule>();
+        builder.RegisterType<EmptyLogSource>().As<ILogSource>().SingleInstance();
+        builder.RegisterType<Chaos.FileSystem.NativeFileSystemProvider>().As<Chaos.FileSystem.IFileSystemProvider>().SingleInstance();
+        builder.RegisterType<NativeTimerFactory>().As<ITimerFactory>().SingleInstance();
+        builder.RegisterType<Chaos.WebServices.HttpProvider>().Keyed<Chaos.WebServices.IHttpProvider>(Chaos.WebServices.Authorization.No).SingleInstance();
+
+        // Outside programs: the licence service (always refusing) and the renderer.
+        builder.RegisterType<RefusingSessionManager>().As<IChaosSessionManager>().As<ICgAuthInfoProvider>().SingleInstance();
+        builder.RegisterType<EltadorInstance>().As<IEltadorInstance>().SingleInstance();
+
+        builder.RegisterType<CadRequestOpeners>().SingleInstance();
+    }
+
+    /// <summary>The feature flags the views filter by; none is set in this build.</summary>
+    private sealed class FeatureFlags(IReadOnlyList<(string Name, bool IsEnabled)> features) : IFeatureFlagProviderBase
+    {
+        public IReadOnlyList<(string Name, bool IsEnabled)> Features { get; } = features;
+    }
+}

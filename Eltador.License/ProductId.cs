@@ -1,0 +1,8 @@
+namespace Eltador.License.Services;
+
+/// <summary>The products a licence session is opened for.</summary>
+public enum ProductId
+{
+    Eltador,
+    Impact,
+}

@@ -1,0 +1,75 @@
+namespace Eltador.License.Services;
+
+/// <summary>
+/// Errors a licence session reports. The order counts: the errors up to SessionTimeout mean that no
+/// licence service answered, the ones after it come from an answering service.
+/// </summary>
+public enum ChaosLicenseError
+{
+    Unknown,
+    SessionTimeout,
+    ConnectionRefused,
+    NoValidLicense,
+    NoFreeSeat,
+    NamedLicenseAlreadyInUse,
+    NamedLicenseAvailable,
+    NamedLicenseReserved,
+    NamedLicenseLicenseNameDoesntMatch,
+    SingleLicenseWrongUsername,
+    SingleLicenseWrongAccount,
+}
+
+public enum ProductSessionState
+{
+    Engaged,
+    Valid,
+    Terminated,
+}
+
+public enum ProductSessionChangeReason
+{
+    None,
+    RenewalFailed,
+    Conflict,
+}
+
+public class ProductLicense
+{
+    public string? Type { get; init; }
+}
+
+/// <summary>A licence session of one product; disposing it gives the licence back.</summary>
+public interface IProductSession : IDisposable
+{
+    ProductId ProductId { get; }
+    ProductSessionState State { get; }
+    ChaosLicenseError Error { get; }
+    ProductLicense? License { get; }
+}
+
+public class ProductSessionChangedEventArgs(IProductSession session, ProductSessionState previousState, ProductSessionChangeReason reason) : EventArgs
+{
+    public IProductSession Session { get; } = session;
+    public ProductSessionState PreviousState { get; } = previousState;
+    public ProductSessionState CurrentState => Session.State;
+    public ProductSessionChangeReason Reason { get; } = reason;
+}
+
+/// <summary>Opens licence sessions with the licence service.</summary>
+public interface IChaosSessionManager
+{
+    event EventHandler<ProductSessionChangedEventArgs>? ProductSessionChanged;
+
+    Task<IProductSession> BeginSessionAsync(ProductId productId, CancellationToken cancellationToken);
+}
+
+public class CgAuthSettings
+{
+    public Uri? Url { get; init; }
+}
+
+/// <summary>Where the licence server is, as the licence service's settings say.</summary>
+public interface ICgAuthInfoProvider
+{
+    CgAuthSettings? Settings { get; }
+}

@@ -1,0 +1,9 @@
+namespace Eltador.Versioning.Adapter;
+
+/// <summary>The product's own version and build date.</summary>
+public interface IVersionReader
+{
+    string ReadTechnicalVersion();
+
+    string ReadBuildDate();
+}

@@ -1,0 +1,102 @@
+using System.Diagnostics;
+using Autofac;
+using Avalonia.Controls;
+using Avalonia.Interactivity;
+using Avalonia.Threading;
+using Eltador.Cad;
+using Eltador.Cad.Documents;
+using Eltador.Core;
+using Eltador.Endpoints;
+using Eltador.Gui;
+using WebServicesStandIn;
+
+namespace Eltador.Views.Tests;
+
+/// <summary>
+/// The views as the plug-in's start sets them up (GuiModule, the request openers), over a CAD host
+/// with the given documents, with the web services stand-in on a free loopback port.
+/// </summary>
+public sealed class TestViews : IAsyncDisposable
+{
+    private static readonly List<Window> OpenedWindows = [];
+
+    static TestViews() => Window.WindowOpenedEvent.AddClassHandler<Window>((window, _) => OpenedWindows.Add(window));
+
+    private TestViews(StandInServer server, ICad cad, IContainer container)
+    {
+        Server = server;
+        Cad = cad;
+        Container = container;
+    }
+
+    public StandInServer Server { get; }
+
+    public ICad Cad { get; }
+
+    public IContainer Container { get; }
+
+    public static async Task<TestViews> StartAsync(Action<ContainerBuilder>? register = null, params ICadDocument[] documents)
+    {
+        var server = await StandInServer.StartAsync("http://127.0.0.1:0");
+        var environment = FakeCad.Create<ICadEnvironment>(new()
+        {
+            ["HostCad"] = HostCad.SketchUp,
+            ["HostBrandName"] = "SketchUp",
+            ["SemanticHostVersion"] = new TestVersion("24.0.553"),
+        });
+        var cadDocuments = FakeCad.Create<ICadDocuments>(new()
+        {
+            ["ActiveDocument"] = documents.FirstOrDefault(),
+            ["GetAllDocuments"] = documents,
+        });
+        var cad = FakeCad.Cad(environment, cadDocuments);
+
+        var builder = new ContainerBuilder();
+        builder.RegisterModule(new GuiModule(cad, new EmptyLogger()));
+        builder.RegisterInstance(new WebServicesEndpoints(EndpointType.Production, server.BaseAddress.ToString())).As<IWebServiceEndpoints>();
+        register?.Invoke(builder);
+        var container = builder.Build();
+        container.Resolve<CadRequestOpeners>().Subscribe();
+        OpenedWindows.Clear();
+        return new TestViews(server, cad, container);
+    }
+
+    public static async Task WaitFor(Func<bool> condition)
+    {
+        var stopwatch = Stopwatch.StartNew();
+        while (!condition())
+        {
+            if (stopwatch.Elapsed > TimeSpan.FromSeconds(10))
+            {
+                throw new TimeoutException(string.Join(", ", OpenedWindows.Select(w => $"{w.GetType().Name} {w.Title} {w.IsVisible}")));
+            }
+            Dispatcher.UIThread.RunJobs();
+            await Task.Delay(10);
+        }
+    }
+
+    public static async Task<T> WaitForWindow<T>(Func<T, bool>? match = null) where T : Window
+    {
+        T? window = null;
+        await WaitFor(() => (window = OpenedWindows.OfType<T>().LastOrDefault(w => w.IsVisible && (match?.Invoke(w) ?? true))) is not null);
+        return window!;
+    }
+
+    public static void Click(Button button) => button.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+
+    public async ValueTask DisposeAsync()
+    {
+        foreach (var window in OpenedWindows.ToArray())
+        {
+            window.Close();
+        }
+        Dispatcher.UIThread.RunJobs();
+        Container.Dispose();
+        await Server.DisposeAsync();
+    }
+
+    private sealed record TestVersion(string Version) : CadVersion(Version)
+    {
+        public override string ToSemanticString() => GetThreeDigitString();
+    }
+}
