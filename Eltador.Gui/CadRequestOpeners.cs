@@ -20,19 +20,20 @@ public class CadRequestOpeners(
 {
     public void Subscribe()
     {
-        cad.AboutDialog.OpenAboutDialogRequested += (_, _) => OnUiThread(() => _ = aboutWindow.ShowAsync());
-        cad.FeedbackDialog.OpenFeedbackDialogRequested += (_, _) => OnUiThread(() => _ = feedbackWindow.ShowAsync());
-        cad.RenderingSync.OpenDocumentPanelRequested += (_, _) => OnUiThread(() => documentSelectWindowFactory().Show());
+        cad.AboutDialog.OpenAboutDialogRequested += (_, _) => OnUiThread("About", () => _ = aboutWindow.ShowAsync());
+        cad.FeedbackDialog.OpenFeedbackDialogRequested += (_, _) => OnUiThread("Feedback", () => _ = feedbackWindow.ShowAsync());
+        cad.RenderingSync.OpenDocumentPanelRequested += (_, _) => OnUiThread("Document select", () => documentSelectWindowFactory().Show());
         cad.License.OpenEltadorStoreRequested += (_, _) =>
-            OnUiThread(() => shellExecutor.Execute(ExternalLinks.EltadorStoreToolbar(cad.Environment.HostCad)));
+            OnUiThread("Store", () => shellExecutor.Execute(ExternalLinks.EltadorStoreToolbar(cad.Environment.HostCad)));
     }
 
-    private void OnUiThread(Action open) =>
+    private void OnUiThread(string request, Action open) =>
         Dispatcher.UIThread.Post(() =>
         {
             try
             {
                 open();
+                logger.LogInformation($"{request} request answered.");
             }
             catch (Exception ex)
             {

@@ -28,6 +28,9 @@ public sealed class GuiHost : IDisposable
 
     public IContainer Container { get; private set; } = null!;
 
+    /// <summary>Whether windows can be shown: on Linux an X display must be named.</summary>
+    public static bool HasDisplay => !OperatingSystem.IsLinux() || !string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY"));
+
     /// <summary>Starts the UI thread and returns once the views answer the plug-in's requests.</summary>
     public static GuiHost Start(ICad cad, ILogger logger)
     {

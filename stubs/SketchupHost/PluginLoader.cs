@@ -3,6 +3,8 @@
 // thread with the renderer stand-in as the renderer's viewport.
 using System.Runtime.InteropServices;
 using Eltador.Cad.RenderingSync;
+using Eltador.Core.Logging;
+using Eltador.Gui;
 using Eltador.Renderer.StandIn;
 using Eltador.Ruby;
 using Eltador.Sketchup.Plugin;
@@ -17,6 +19,9 @@ public static class PluginLoader
 
     /// <summary>The started plug-in (null before the loader ran or when the start failed).</summary>
     public static SketchupPlugin? Plugin { get; private set; }
+
+    /// <summary>The plug-in's UI (null without a display).</summary>
+    public static GuiHost? Gui { get; private set; }
 
     /// <summary>Why the start failed.</summary>
     public static Exception? StartError { get; private set; }
@@ -35,6 +40,10 @@ public static class PluginLoader
         try
         {
             Plugin = SketchupPlugin.Start(registerOutside: services => services.AddSingleton<ILiveViewport>(Renderer));
+            if (GuiHost.HasDisplay)
+            {
+                Gui = GuiHost.Start(Plugin.Cad, Plugin.Services.GetRequiredService<ILogger>());
+            }
             return RubyValue.True;
         }
         catch (Exception ex)
