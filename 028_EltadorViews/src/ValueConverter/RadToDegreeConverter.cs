@@ -6,6 +6,7 @@ using Avalonia.Data;
 using Eltador.AvaloniaTheme;
 using Avalonia.Data.Converters;
 using Avalonia.Media;
+using Eltador.UnitConversion;
 
 namespace Eltador.Views.ValueConverter;
 
