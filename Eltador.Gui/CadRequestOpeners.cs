@@ -37,7 +37,7 @@ public class CadRequestOpeners(
             }
             catch (Exception ex)
             {
-                logger.LogException(ex, "A window could not be opened.", LogLevel.Error);
+                logger.LogException(ex, $"The {request} request failed.", LogLevel.Error);
             }
         });
 }
