@@ -1,0 +1,43 @@
+using Avalonia.Threading;
+using Eltador.Cad;
+using Eltador.Core.Logging;
+using Eltador.Views;
+
+namespace Eltador.Gui;
+
+/// <summary>
+/// Answers the plug-in's requests by opening their windows on the UI thread: about and feedback as
+/// single instances, the document picker at the cursor, the store in the browser. Each request ends
+/// once its window is shown.
+/// </summary>
+public class CadRequestOpeners(
+    ICad cad,
+    SingleInstanceWindowManager<AboutWindow> aboutWindow,
+    SingleInstanceWindowManager<FeedbackWindow> feedbackWindow,
+    Func<DocumentSelectWindow> documentSelectWindowFactory,
+    ShellExecutor shellExecutor,
+    ILogger logger)
+{
+    public void Subscribe()
+    {
+        cad.AboutDialog.OpenAboutDialogRequested += (_, _) => OnUiThread("About", () => _ = aboutWindow.ShowAsync());
+        cad.FeedbackDialog.OpenFeedbackDialogRequested += (_, _) => OnUiThread("Feedback", () => _ = feedbackWindow.ShowAsync());
+        cad.RenderingSync.OpenDocumentPanelRequested += (_, _) => OnUiThread("Document select", () => documentSelectWindowFactory().Show());
+        cad.License.OpenEltadorStoreRequested += (_, _) =>
+            OnUiThread("Store", () => shellExecutor.Execute(ExternalLinks.EltadorStoreToolbar(cad.Environment.HostCad)));
+    }
+
+    private void OnUiThread(string request, Action open) =>
+        Dispatcher.UIThread.Post(() =>
+        {
+            try
+            {
+                open();
+                logger.LogInformation($"{request} request answered.");
+            }
+            catch (Exception ex)
+            {
+                logger.LogException(ex, $"The {request} request failed.", LogLevel.Error);
+            }
+        });
+}
