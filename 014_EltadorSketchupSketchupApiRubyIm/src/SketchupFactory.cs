@@ -18,7 +18,14 @@ public class SketchupFactory : ISketchupFactory
         CameraClass = RubyApi.rb_const_get(Sketchup.SketchupModule, "Camera");
     }
     
-    public IInputPoint CreateInputPoint() => new InputPoint(RubyApi.rb_funcallv(InputPointClass, "new"));
+    public IInputPoint CreateInputPoint() => new InputPoint(Kept(RubyApi.rb_funcallv(InputPointClass, "new")));
 
-    public ICamera CreateCamera() => new Camera(RubyApi.rb_class_new_instance([], CameraClass));
+    public ICamera CreateCamera() => new Camera(Kept(RubyApi.rb_class_new_instance([], CameraClass)));
+
+    // Only the managed wrapper holds the new object, which Ruby's GC does not see: keep it.
+    private static RubyValue Kept(RubyValue value)
+    {
+        RubyApi.rb_gc_register_mark_object(value);
+        return value;
+    }
 }

@@ -284,6 +284,25 @@ module Sketchup
     end
   end
 
+  # The host's component placement: each click puts an instance of the definition on the picked
+  # point in one operation; without repeat the placement then ends (the select tool is active).
+  class PlaceComponentTool
+    def initialize(model, definition, repeat)
+      @model = model
+      @definition = definition
+      @repeat = repeat
+    end
+
+    def onLButtonDown(_flags, x, y, view)
+      point = InputPoint.new
+      return unless point.pick(view, x, y)
+      @model.start_operation('Place Component')
+      @model.entities.add_instance(@definition, Geom::Transformation.new([1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0, *point.position.to_a, 1]))
+      @model.commit_operation
+      @model.select_tool(nil) unless @repeat
+    end
+  end
+
   class Model
     include Observable
     include Attributes
@@ -328,7 +347,7 @@ module Sketchup
     end
     def bounds = @entities.bounds
     def select_tool(tool) = @tools.select_tool(tool)
-    def place_component(definition, repeat = false) = (@placing = [definition, repeat])
+    def place_component(definition, repeat = false) = @tools.select_tool(PlaceComponentTool.new(self, definition, repeat))
     def changed! = nil
 
     # Every entity of the model: the top level and the entities of every definition.

@@ -123,5 +123,25 @@ module SketchupHost
       UI.context_menu_handlers.each { |h| h.call(menu) }
       menu
     end
+
+    # The user's mouse and keys over the view go to the active tool; the host then has the tool
+    # draw the view again (the view's `drawn` holds what it drew).
+    def mouse_move(x, y, flags = 0) = tool_event(:onMouseMove, flags, x, y)
+
+    def left_click(x, y, flags = 0)
+      tool_event(:onLButtonDown, flags, x, y)
+      tool_event(:onLButtonUp, flags, x, y)
+    end
+
+    def key_down(key, flags = 0) = tool_event(:onKeyDown, key, 1, flags)
+
+    def tool_event(event, *args)
+      view = Sketchup.active_model.active_view
+      tool = Sketchup.active_model.tools.active_tool
+      tool.__send__(event, *args, view) if tool.respond_to?(event)
+      view.drawn.clear
+      tool = Sketchup.active_model.tools.active_tool
+      tool.draw(view) if tool.respond_to?(:draw)
+    end
   end
 end

@@ -1,0 +1,115 @@
+using Eltador.Cad.Assets;
+using Eltador.Cad.CustomObjects;
+using Eltador.Cad.Views;
+using Eltador.Sketchup.Plugin.CustomObjects;
+using Eltador.Sketchup.SketchupApi.Sketchup;
+
+namespace Eltador.Sketchup.Plugin.Tests;
+
+[Collection("Host")]
+public class PagesAndCustomObjectsTests
+{
+    private static ICadViews Views => PluginHost.Plugin.Cad.Views;
+
+    [Fact]
+    public async Task Pages_are_views_created_renamed_and_removed_with_their_camera_and_sun()
+    {
+        PluginHost.Eval("Sketchup.file_new; m = Sketchup.active_model; m.active_view.camera = Sketchup::Camera.new([100, -500, 200], [0, 0, 0], [0, 0, 1]); m.shadow_info['ShadowTime_time_t'] = Time.utc(2026, 6, 21, 14, 0).to_i; m.pages.add('Front')");
+        var document = PluginHost.Plugin.Cad.Documents.ActiveDocument!;
+        var front = Assert.Single(await Views.GetAllViewsAsync(document));
+        Assert.Equal("Front", front.Name);
+        var camera = Assert.IsType<PerspectiveCamera>(await front.GetCameraAsync());
+        Assert.Equal(new GlmSharp.dvec3(2.54, 5.08, 12.7), camera.Position, new Near());
+        var sun = Assert.IsType<PlaceAndTimeSunPosition>(await front.GetSunPositionAsync());
+        Assert.Equal(14, sun.LocalTime.Hour);
+
+        var added = await PluginHost.Next<ViewAddedEventArgs>(raised => Views.ViewAdded += (_, e) => raised(e),
+            () => Views.CreateViewAsync(new ViewportSnapshot { Document = document, Camera = camera with { AspectRatio = 4 / 3.0 }, SunPosition = sun }, "Copy").Wait());
+        Assert.Equal("Copy", added.View.Name);
+        Assert.Equal(camera.Position, (await added.View.GetCameraAsync()).Position, new Near());
+        Assert.Equal(2, (await Views.GetAllViewsAsync(document)).Length);
+
+        var changed = await PluginHost.Next<ViewChangedEventArgs>(raised => Views.ViewChanged += (_, e) => raised(e),
+            () => PluginHost.Eval("Sketchup.active_model.pages['Copy'].name = 'Back'"));
+        Assert.Equal(("Copy", "Back"), (changed.OldName, changed.View.Name));
+
+        var removed = await PluginHost.Next<ViewRemovedEventArgs>(raised => Views.ViewRemoved += (_, e) => raised(e),
+            () => PluginHost.Eval("p = Sketchup.active_model.pages; p.erase(p['Back'])"));
+        Assert.Same(changed.View, removed.View);
+        Assert.Equal([front], await Views.GetAllViewsAsync(document));
+        Assert.False((await Views.ValidateViewNameAsync(new string('x', 30001))).IsNameValid);
+    }
+
+    private static ISketchupCustomObjects CustomObjects => PluginHost.Get<ISketchupCustomObjects>();
+
+    [Fact]
+    public async Task A_spot_light_placed_by_clicks_stores_its_data_and_draws_its_proxy_and_its_radius_handle_edits_it()
+    {
+        PluginHost.Eval("GC.start; Sketchup.file_new");
+        var light = new SpotLight { LuminousIntensity = 500, BeamAngle = Math.PI / 4 };
+        await CustomObjects.PlaceNewObjectAsync(light);
+        // The centre where the view's centre meets the ground, then the target to its right: each point is picked and confirmed.
+        var placed = await Selected(() => PluginHost.Eval(
+            "h = SketchupHost; h.mouse_move(400, 300); h.left_click(400, 300); h.left_click(400, 300); h.mouse_move(500, 300); h.left_click(500, 300); h.left_click(500, 300)"));
+
+        Assert.Equal(light, placed.CustomObjectData);
+        Assert.Equal("Eltador.SpotLight 1 faces, drawn: 2, 6, lines, points",
+            PluginHost.EvalString("m = Sketchup.active_model; i = m.entities.grep(Sketchup::ComponentInstance).first; " +
+                "\"#{i.definition.name} #{m.entities.grep(Sketchup::ComponentInstance).size} #{i.definition.entities.grep(Sketchup::Face).empty? ? 'no' : ''}faces, drawn: #{m.active_view.drawn.map { |d| d[0].to_s }.uniq.sort.join(', ')}\""));
+
+        // The radius handle is drawn last: dragging it outwards widens the beam.
+        var edited = await Selected(() => PluginHost.Eval(
+            "v = Sketchup.active_model.active_view; s = v.screen_coords(v.drawn.select { |d| d[0] == :points }.last[1][0]); " +
+            "SketchupHost.left_click(s.x.round, s.y.round); SketchupHost.mouse_move(s.x.round, s.y.round - 40); SketchupHost.left_click(s.x.round, s.y.round - 40)"),
+            e => e.CustomObjectData is SpotLight { BeamAngle: > Math.PI / 4 });
+        var stored = PluginHost.Run(() => PluginHost.Get<CustomObjectSerializer>().Read(
+            PluginHost.Get<ISketchup>().ActiveModel.Definitions().Single(d => d.Name == "Eltador.SpotLight")));
+        Assert.Equal(edited.CustomObjectData, stored);
+        Assert.Equal(light.LuminousIntensity, ((SpotLight)stored!).LuminousIntensity);
+    }
+
+    [Fact]
+    public async Task An_asset_placed_with_the_hosts_placement_tool_is_tagged_and_reported()
+    {
+        PluginHost.Eval("Sketchup.file_new");
+        var assets = PluginHost.Plugin.Cad.Assets;
+        var asset = new PlaceableAsset
+        {
+            Id = Guid.NewGuid(), Name = "Chair", AssetSource = AssetSourceType.Local,
+            Points = [new(0, 0, 0), new(1, 0, 0), new(0, 1, 0)], TriangleIndices = [0, 1, 2],
+        };
+        var placement = assets.PlacementStrategies[0].PlaceAssetAsync(asset, "<options/>");
+        while (PluginHost.EvalString("Sketchup.active_model.tools.active_tool.class.name.to_s") != "Sketchup::PlaceComponentTool")
+        {
+            await Task.Delay(10);
+        }
+
+        var placed = await PluginHost.Next<AssetPlacedEventArgs>(raised => assets.AssetPlaced += (_, e) => raised(e),
+            () => PluginHost.Eval("SketchupHost.left_click(400, 300)"));
+
+        Assert.Equal((asset.Id, AssetSourceType.Local), (placed.AssetId, placed.AssetSource));
+        PluginHost.Eval("Sketchup.active_model.select_tool(nil)"); // the user ends the repeated placement
+        Assert.True((await placement.WaitAsync(TimeSpan.FromSeconds(5))).Succeeded);
+        Assert.Equal("1 [\"Eltador.Asset\"] [\"Eltador.ParametricOptions\"]", PluginHost.EvalString(
+            "i = Sketchup.active_model.entities.grep(Sketchup::ComponentInstance); \"#{i.size} #{i[0].definition.attribute_dictionaries.map(&:name)} #{i[0].attribute_dictionaries&.map(&:name)}\""));
+    }
+
+    private static Task<SelectedObjectChangedEventArgs> Selected(Action trigger, Func<SelectedObjectChangedEventArgs, bool>? wanted = null)
+    {
+        EventHandler<SelectedObjectChangedEventArgs>? handler = null;
+        return PluginHost.Next<SelectedObjectChangedEventArgs>(raised => CustomObjects.SelectedObjectChanged += handler = (_, e) =>
+        {
+            if (wanted?.Invoke(e) ?? e.CustomObjectData is not null)
+            {
+                CustomObjects.SelectedObjectChanged -= handler;
+                raised(e);
+            }
+        }, trigger);
+    }
+
+    private sealed class Near : IEqualityComparer<GlmSharp.dvec3>
+    {
+        public bool Equals(GlmSharp.dvec3 a, GlmSharp.dvec3 b) => (a - b).Length < 1e-6;
+        public int GetHashCode(GlmSharp.dvec3 v) => 0;
+    }
+}
