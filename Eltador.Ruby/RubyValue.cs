@@ -116,7 +116,16 @@ public readonly unsafe struct RubyValue : IEquatable<RubyValue>
         return array;
     }
 
-    public static RubyValue CreateArray<T>(T[] values, Func<T, RubyValue> convert) => CreateArray(Array.ConvertAll(values, x => convert(x)));
+    /// <summary>Each element goes into the array as soon as it is made: Ruby's GC does not see the managed heap.</summary>
+    public static RubyValue CreateArray<T>(T[] values, Func<T, RubyValue> convert)
+    {
+        var array = Native.rb_ary_new_capa(values.Length);
+        foreach (var value in values)
+        {
+            Native.rb_ary_push(array, convert(value));
+        }
+        return array;
+    }
 
     public RubyValue GetRubyClass() => Native.rb_obj_class(this);
 

@@ -50,7 +50,8 @@ public class PagesAndCustomObjectsTests
         await CustomObjects.PlaceNewObjectAsync(light);
         // The centre where the view's centre meets the ground, then the target to its right: each point is picked and confirmed.
         var placed = await Selected(() => PluginHost.Eval(
-            "h = SketchupHost; h.mouse_move(400, 300); h.left_click(400, 300); h.left_click(400, 300); h.mouse_move(500, 300); h.left_click(500, 300); h.left_click(500, 300)"));
+            "h = SketchupHost; h.mouse_move(400, 300); h.left_click(400, 300); h.left_click(400, 300); h.mouse_move(500, 300); h.left_click(500, 300); h.left_click(500, 300)"),
+            e => e.CustomObjectData is SpotLight);
 
         Assert.Equal(light, placed.CustomObjectData);
         Assert.Equal("Eltador.SpotLight 1 faces, drawn: 2, 6, lines, points",
@@ -66,6 +67,26 @@ public class PagesAndCustomObjectsTests
             PluginHost.Get<ISketchup>().ActiveModel.Definitions().Single(d => d.Name == "Eltador.SpotLight")));
         Assert.Equal(edited.CustomObjectData, stored);
         Assert.Equal(light.LuminousIntensity, ((SpotLight)stored!).LuminousIntensity);
+    }
+
+    [Fact]
+    public async Task A_sound_placed_with_the_tool_is_stored_and_read_back()
+    {
+        PluginHost.Eval("Sketchup.file_new");
+        var sound = new Sound { Volume = 0.5, SoundFilepath = "/tmp/birds.wav", DistanceAtFullVolume = 1, DistanceAtZeroVolume = 10 };
+        await CustomObjects.PlaceNewObjectAsync(sound);
+
+        var placed = await Selected(() => PluginHost.Eval("h = SketchupHost; h.mouse_move(450, 320); h.left_click(450, 320); h.left_click(450, 320)"), e => e.CustomObjectData is Sound);
+
+        Assert.Equal(sound, placed.CustomObjectData);
+        Assert.True(placed.CanActivateEditTool is false);
+        var (definition, stored) = PluginHost.Run(() =>
+        {
+            var instance = PluginHost.Get<ISketchup>().ActiveModel.Entities.ToArray().OfType<IComponentInstance>().Single();
+            return (instance.Definition.Name, PluginHost.Get<CustomObjectSerializer>().Read(instance.Definition));
+        });
+        Assert.Equal(sound, stored);
+        Assert.Contains("Sound", definition);
     }
 
     [Fact]

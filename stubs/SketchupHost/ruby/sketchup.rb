@@ -88,10 +88,11 @@ module Sketchup
 
     def []=(key, value)
       @values[key.to_s] = value
+      changed!
       parent.parent.changed! if parent.parent.respond_to?(:changed!)
     end
 
-    def delete_key(key) = @values.delete(key.to_s)
+    def delete_key(key) = @values.delete(key.to_s).tap { changed! }
   end
 
   class Drawingelement < Entity

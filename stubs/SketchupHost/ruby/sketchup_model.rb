@@ -339,11 +339,23 @@ module Sketchup
     def close_active = false
 
     # Saving under a path: the model takes the path (and its title) between the two notifications.
+    # The stand-in's model file keeps the model's attribute dictionaries only.
     def save(path)
       notify(:onPreSaveModel, self)
       @path = path.to_s
+      File.binwrite(@path, Marshal.dump((@attribute_dictionaries || []).to_h { |d| [d.name, d.to_h] }))
       notify(:onPostSaveModel, self)
       true
+    end
+
+    # An empty file is an empty model.
+    def load(path)
+      return self if File.zero?(path)
+      Marshal.load(File.binread(path)).each do |name, values|
+        dictionary = attribute_dictionary(name, true)
+        values.each { |key, value| dictionary[key] = value }
+      end
+      self
     end
     def bounds = @entities.bounds
     def select_tool(tool) = @tools.select_tool(tool)
@@ -450,7 +462,9 @@ module Sketchup
 
     def remove_observer(observer) = !@app_observers.delete(observer).nil?
 
+    # A new or opened model replaces the active one, whose tool ends.
     def file_new
+      active_model.select_tool(nil)
       @models << Model.new
       notify_app(:onNewModel, active_model)
       active_model
@@ -458,7 +472,8 @@ module Sketchup
 
     def open_file(path)
       return false unless File.exist?(path)
-      @models << Model.new(path)
+      active_model.select_tool(nil)
+      @models << Model.new(path).load(path)
       notify_app(:onOpenModel, active_model)
       true
     end
