@@ -40,6 +40,59 @@ public class PagesAndCustomObjectsTests
         Assert.False((await Views.ValidateViewNameAsync(new string('x', 30001))).IsNameValid);
     }
 
+    [Fact]
+    public async Task A_view_reads_its_pages_section_plane_sets_its_name_and_sun_and_exports_with_its_pages_hidden_layers()
+    {
+        PluginHost.Eval("""
+            Sketchup.file_new
+            m = Sketchup.active_model
+            trees = m.layers.add('Trees')
+            g = m.entities.add_group
+            g.entities.add_face([0, 0, 0], [100, 0, 0], [100, 100, 0])
+            g.layer = trees
+            m.entities.add_group.entities.add_face([0, 0, 0], [-100, 0, 0], [-100, -100, 0])
+            m.entities.active_section_plane = m.entities.add_section_plane([0, 0, 1, -39.37])
+            trees.visible = false
+            m.pages.add('Cut')
+            trees.visible = true
+            m.entities.active_section_plane = nil
+            m.pages.add('Open')
+            """);
+        var views = await Views.GetAllViewsAsync(PluginHost.Plugin.Cad.Documents.ActiveDocument!);
+        var (cut, open) = (views.Single(v => v.Name == "Cut"), views.Single(v => v.Name == "Open"));
+
+        var plane = Assert.Single((await cut.GetViewSectionPlanesAsync()).SectionPlanes!);
+        Assert.Equal((0, -1, 0, -1), (Math.Round(plane.x, 3), Math.Round(plane.y, 3), Math.Round(plane.z, 3), Math.Round(plane.w, 3)));
+        Assert.Empty((await open.GetViewSectionPlanesAsync()).SectionPlanes!);
+        Assert.Equal("Open nil", PluginHost.EvalString("m = Sketchup.active_model; \"#{m.pages.selected_page.name} #{m.entities.active_section_plane.inspect}\""));
+
+        var changed = await PluginHost.Next<ViewChangedEventArgs>(raised => Views.ViewChanged += (_, e) => raised(e), () => Assert.Equal(
+            [(ViewProperty.Name, ViewPropertySetResult.Success), (ViewProperty.SunPosition, ViewPropertySetResult.Success)],
+            open.SetAsync(new ViewProperties { Name = "Garden", SunPosition = new PlaceAndTimeSunPosition { LocalTime = new DateTimeOffset(2026, 3, 1, 9, 30, 0, TimeSpan.Zero) } }).Result));
+        Assert.Equal(("Open", "Garden"), (changed.OldName, open.Name));
+        Assert.Equal(9, ((PlaceAndTimeSunPosition)await open.GetSunPositionAsync()).LocalTime.Hour);
+        Assert.Equal(ViewPropertySetResult.Error, (await cut.SetAsync(new ViewProperties { Name = "Garden" }))[0].Result);
+
+        PluginHost.Click(Eltador.Localization.Commands.Start_Title);
+        try
+        {
+            var world = (await cut.ExportWorldAsync(new NoProgress())).World;
+            var groups = world.Geometry.Definition.SubInstances;
+            Assert.Equal([("Trees", false), ("Layer0", true)], groups.Where(g => g.LayerName is not null).Select(g => (g.LayerName, g.IsLayerVisible)).OrderBy(g => g.IsLayerVisible));
+        }
+        finally
+        {
+            var state = PluginHost.Get<Eltador.Sketchup.Plugin.RenderingSync.CurrentRenderingStateProvider>().CurrentState;
+            PluginHost.Run(() => state.Session!.StopLiveSyncAsync().GetAwaiter().GetResult());
+        }
+    }
+
+    private sealed class NoProgress : Eltador.Cad.IExportProgress
+    {
+        public void ReportProgress(Eltador.Cad.ProgressInfo progress) { }
+        public void Dispose() { }
+    }
+
     private static ISketchupCustomObjects CustomObjects => PluginHost.Get<ISketchupCustomObjects>();
 
     [Fact]

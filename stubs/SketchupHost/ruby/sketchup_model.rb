@@ -3,7 +3,7 @@
 module Sketchup
   class Page < Entity
     attr_reader :name, :camera, :hidden_entities, :layers, :layer_folders, :rendering_options, :shadow_info,
-                :style, :axes, :environment
+                :style, :axes, :environment, :active_section_plane
     attr_accessor :transition_time
 
     FLAGS = %i[use_axes use_camera use_hidden_geometry use_hidden_objects use_hidden_layers use_rendering_options
@@ -27,6 +27,7 @@ module Sketchup
       @style = model.styles.selected_style
       @axes = model.axes.copy
       @environment = model.environments.current
+      @active_section_plane = model.entities.active_section_plane
       @transition_time = -1.0
     end
 
@@ -84,6 +85,7 @@ module Sketchup
       from = @selected_page
       @selected_page = page
       model.active_view.camera = page.camera if page.use_camera?
+      model.entities.active_section_plane = page.active_section_plane if page&.use_section_planes?
       @@frame_change_observers.each_value { |o| o.onFrameChange(from, page, 1.0) if o.respond_to?(:onFrameChange) }
     end
   end
