@@ -122,6 +122,45 @@ public class PagesAndCustomObjectsTests
         Assert.Equal(light.LuminousIntensity, ((SpotLight)stored!).LuminousIntensity);
     }
 
+    public static TheoryData<Light, string> Lights => new()
+    {
+        { new IesLight { LuminousIntensity = 300, IesFileContent = "IESNA:LM-63-2002\n"u8.ToArray(), FilenameHint = "wall.ies" }, "Eltador.SpotLight" },
+        { new LinearLight { LuminousIntensity = 200, Length = 1.2 }, "Eltador.LinearLight" },
+        { new RectangularLight { LuminousPower = 900, Length = 0.6, Width = 0.3 }, "Eltador.RectangularLight" },
+        { new DiskLight { LuminousPower = 700, LightSourceRadius = 0.2 }, "Eltador.DiskLight" },
+        { new SphericalLight { LuminousIntensity = 100, LightSourceRadius = 0.05 }, "Eltador.PointLight" },
+    };
+
+    [Theory]
+    [MemberData(nameof(Lights))]
+    public async Task Each_light_is_placed_with_its_tool_and_its_last_handle_changes_it(Light light, string definitionName)
+    {
+        PluginHost.Eval("Sketchup.file_new");
+        await CustomObjects.PlaceNewObjectAsync(light);
+        // The user picks and confirms each point the light's tool asks for, until it hands over to the edit tool.
+        var placed = await Selected(() => PluginHost.Eval("""
+            t = Sketchup.active_model.tools.active_tool
+            [[400, 300], [400, 300], [500, 300], [500, 300], [500, 200], [500, 200]].each do |x, y|
+              break unless Sketchup.active_model.tools.active_tool.equal?(t)
+              SketchupHost.mouse_move(x, y)
+              SketchupHost.left_click(x, y)
+            end
+            """), e => e.CustomObjectData?.GetType() == light.GetType());
+        Assert.Equal(Json(light), Json(placed.CustomObjectData));
+        const string state = "i = Sketchup.active_model.entities.grep(Sketchup::ComponentInstance).first; \"#{i.definition.name} #{i.transformation.to_a.map { |v| v.round(3) }}\"";
+        var before = PluginHost.EvalString(state);
+        Assert.StartsWith(definitionName + " ", before);
+
+        PluginHost.Eval("v = Sketchup.active_model.active_view; s = v.screen_coords(v.drawn.select { |d| d[0] == :points }.last[1][0]); x, y = s.x.round, s.y.round; " +
+            "SketchupHost.left_click(x, y); SketchupHost.mouse_move(x + 30, y - 30); 2.times { SketchupHost.left_click(x + 30, y - 30) }");
+
+        var stored = PluginHost.Run(() => PluginHost.Get<CustomObjectSerializer>().Read(
+            PluginHost.Get<ISketchup>().ActiveModel.Definitions().Single(d => d.Name == definitionName)));
+        Assert.True(Json(light) != Json(stored) || PluginHost.EvalString(state) != before);
+    }
+
+    private static string Json(CustomObject? data) => System.Text.Json.JsonSerializer.Serialize<object?>(data);
+
     [Fact]
     public async Task A_sound_placed_with_the_tool_is_stored_and_read_back()
     {
