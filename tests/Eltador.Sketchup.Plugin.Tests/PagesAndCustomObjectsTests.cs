@@ -162,6 +162,51 @@ public class PagesAndCustomObjectsTests
     private static string Json(CustomObject? data) => System.Text.Json.JsonSerializer.Serialize<object?>(data);
 
     [Fact]
+    public async Task The_selected_light_is_tracked_its_edit_tool_entered_again_and_its_data_written()
+    {
+        PluginHost.Eval("Sketchup.file_new");
+        var light = new SphericalLight { LuminousIntensity = 100, LightSourceRadius = 0.05 };
+        await CustomObjects.PlaceNewObjectAsync(light);
+        await Selected(() => PluginHost.Eval("SketchupHost.mouse_move(400, 300); 2.times { SketchupHost.left_click(400, 300) }"), e => e.CustomObjectData is SphericalLight);
+
+        var cleared = await Selected(() => PluginHost.Eval("Sketchup.active_model.selection.clear"), e => e.CustomObjectData is null);
+        Assert.False(cleared.CanActivateEditTool);
+        await Assert.ThrowsAsync<InvalidOperationException>(() => CustomObjects.WriteSelectedObjectAsync(light));
+        const string select = "m = Sketchup.active_model; m.selection.add(m.entities.grep(Sketchup::ComponentInstance).first)";
+        Assert.False((await Selected(() => PluginHost.Eval(select), e => e.CustomObjectData is SphericalLight)).CanActivateEditTool);
+
+        // The user picks another tool: the edit tool ends and may be entered again.
+        Assert.True((await Selected(() => PluginHost.Eval("Sketchup.active_model.select_tool(nil)"), e => e.CustomObjectData is SphericalLight)).CanActivateEditTool);
+        var entered = await Selected(() => CustomObjects.EnterEditToolAsync().Wait(), e => e.CustomObjectData is SphericalLight);
+        Assert.False(entered.CanActivateEditTool);
+        Assert.NotEqual("", PluginHost.EvalString("Sketchup.active_model.tools.active_tool.to_s"));
+        await Assert.ThrowsAsync<InvalidOperationException>(() => CustomObjects.EnterEditToolAsync());
+
+        var brighter = light with { LuminousIntensity = 250 };
+        await Selected(() => CustomObjects.WriteSelectedObjectAsync(brighter).Wait(), e => e.CustomObjectData == brighter);
+        Func<CustomObject?> stored = () => PluginHost.Run(() => PluginHost.Get<CustomObjectSerializer>().Read(
+            PluginHost.Get<ISketchup>().ActiveModel.Definitions().Single(d => d.Name == "Eltador.PointLight")));
+        Assert.Equal(brighter, stored());
+        await Assert.ThrowsAsync<ArgumentException>(() => CustomObjects.WriteSelectedObjectAsync(new Sound()));
+
+        // A preview goes to the running renderer only.
+        PluginHost.Click(Eltador.Localization.Commands.Start_Title);
+        var renderer = Eltador.Sketchup.Host.PluginLoader.Renderer;
+        var worlds = renderer.Worlds.Count;
+        try
+        {
+            await CustomObjects.SetPreviewOfSelectedObjectAsync(light with { LuminousIntensity = 400 });
+            Assert.Equal(worlds + 1, renderer.Worlds.Count);
+            Assert.Equal(brighter, stored());
+        }
+        finally
+        {
+            var state = PluginHost.Get<Eltador.Sketchup.Plugin.RenderingSync.CurrentRenderingStateProvider>().CurrentState;
+            PluginHost.Run(() => state.Session!.StopLiveSyncAsync().GetAwaiter().GetResult());
+        }
+    }
+
+    [Fact]
     public async Task A_sound_placed_with_the_tool_is_stored_and_read_back()
     {
         PluginHost.Eval("Sketchup.file_new");
