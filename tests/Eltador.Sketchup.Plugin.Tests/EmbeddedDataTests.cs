@@ -29,5 +29,15 @@ public class EmbeddedDataTests
         Assert.Empty(modified.Created);
         Assert.Equal(night with { Data = "bright" }, presets.GetStoredData(reopened, night.Identifier));
         Assert.Empty(PluginHost.Plugin.Cad.EmbeddedData.EltadorViews.GetAllStoredData(reopened));
+
+        // In one batch the last operation on an object wins, and deleting what is not stored is left out.
+        var dawn = new DataObject(new DataObjectIdentifier(Guid.NewGuid(), "night"), "dawn");
+        var changes = await PluginHost.Next<DataObjectsModifiedEventArgs>(raised => presets.DataObjectsModified += (_, e) => raised(e),
+            () => presets.ExecuteOperationsAsync(reopened, [
+                new SetEmbeddedDataOperation(night), new DeleteEmbeddedDataOperation(night.Identifier), new SetEmbeddedDataOperation(dawn with { Data = "early" }),
+                new SetEmbeddedDataOperation(dawn), new DeleteEmbeddedDataOperation(new DataObjectIdentifier(Guid.NewGuid(), "night"))]).Wait());
+        Assert.Equal([dawn], changes.Created);
+        Assert.Equal([night.Identifier], changes.Deleted);
+        Assert.Equal([dawn, day], presets.GetAllStoredData(reopened).OrderBy(d => d.Data));
     }
 }

@@ -206,6 +206,23 @@ public class PagesAndCustomObjectsTests
         }
     }
 
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public async Task The_right_arrow_key_locks_the_picked_target_to_the_red_axis_through_the_first_point(bool locked)
+    {
+        PluginHost.Eval("Sketchup.file_new");
+        await CustomObjects.PlaceNewObjectAsync(new SpotLight { LuminousIntensity = 500, BeamAngle = Math.PI / 4 });
+        await Selected(() => PluginHost.Eval(
+            "h = SketchupHost; h.mouse_move(400, 300); 2.times { h.left_click(400, 300) }; h.mouse_move(500, 300); h.left_click(500, 300); " +
+            $"h.mouse_move(560, 250); {(locked ? "h.key_down(39); " : "")}h.left_click(560, 250)"), e => e.CustomObjectData is SpotLight);
+
+        // The light aims along its Z axis: from the centre (origin) towards the target.
+        var aimY = double.Parse(PluginHost.EvalString("Sketchup.active_model.entities.grep(Sketchup::ComponentInstance).first.transformation.to_a[9].to_s"),
+            System.Globalization.CultureInfo.InvariantCulture);
+        Assert.Equal(locked, Math.Abs(aimY) < 1e-9);
+    }
+
     [Fact]
     public async Task A_sound_placed_with_the_tool_is_stored_and_read_back()
     {
