@@ -224,6 +224,23 @@ public class PagesAndCustomObjectsTests
     }
 
     [Fact]
+    public async Task Escape_cancels_a_placement_and_an_edit_in_progress()
+    {
+        PluginHost.Eval("Sketchup.file_new");
+        var light = new SpotLight { LuminousIntensity = 500, BeamAngle = Math.PI / 4 };
+        await CustomObjects.PlaceNewObjectAsync(light);
+        Assert.Equal("0 false", PluginHost.EvalString("h = SketchupHost; h.mouse_move(400, 300); h.left_click(400, 300); h.escape; " +
+            "m = Sketchup.active_model; \"#{m.entities.grep(Sketchup::ComponentInstance).size} #{m.tools.active_tool.respond_to?(:onCancel)}\""));
+
+        await CustomObjects.PlaceNewObjectAsync(light);
+        await Selected(() => PluginHost.Eval("h = SketchupHost; h.mouse_move(400, 300); 2.times { h.left_click(400, 300) }; h.mouse_move(500, 300); 2.times { h.left_click(500, 300) }"),
+            e => e.CustomObjectData is SpotLight);
+        var restored = await Selected(() => PluginHost.Eval("v = Sketchup.active_model.active_view; s = v.screen_coords(v.drawn.select { |d| d[0] == :points }.last[1][0]); " +
+            "SketchupHost.left_click(s.x.round, s.y.round); SketchupHost.mouse_move(s.x.round, s.y.round - 40); SketchupHost.escape"), e => e.CustomObjectData == light);
+        Assert.False(restored.CanActivateEditTool);
+    }
+
+    [Fact]
     public async Task A_sound_placed_with_the_tool_is_stored_and_read_back()
     {
         PluginHost.Eval("Sketchup.file_new");

@@ -134,6 +134,7 @@ module SketchupHost
     end
 
     def key_down(key, flags = 0) = tool_event(:onKeyDown, key, 1, flags)
+    def escape = tool_event(:onCancel, 0)
 
     def tool_event(event, *args)
       view = Sketchup.active_model.active_view

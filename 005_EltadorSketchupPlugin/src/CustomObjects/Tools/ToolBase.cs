@@ -223,6 +223,14 @@ namespace Eltador.Sketchup.Plugin.CustomObjects.Tools
             _activeAction?.OnLeftButtonUp(viewMouseInteraction);
         }
 
+        public void OnCancel(CancelReason reason, IView view)
+        {
+            if (_activeAction != null)
+            {
+                CancelDuringActiveAction();
+            }
+        }
+
         public void OnMouseMove(int flags, int x, int y, IView view)
         {
             ViewMouseInteraction viewMouseInteraction = new ViewMouseInteraction
