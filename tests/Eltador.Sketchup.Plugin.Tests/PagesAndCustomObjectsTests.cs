@@ -98,6 +98,7 @@ public class PagesAndCustomObjectsTests
     [Fact]
     public async Task A_spot_light_placed_by_clicks_stores_its_data_and_draws_its_proxy_and_its_radius_handle_edits_it()
     {
+        // Ruby collects its garbage first: the tools' input points must survive it.
         PluginHost.Eval("GC.start; Sketchup.file_new");
         var light = new SpotLight { LuminousIntensity = 500, BeamAngle = Math.PI / 4 };
         await CustomObjects.PlaceNewObjectAsync(light);
