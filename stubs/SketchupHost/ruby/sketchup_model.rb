@@ -3,7 +3,7 @@
 module Sketchup
   class Page < Entity
     attr_reader :name, :camera, :hidden_entities, :layers, :layer_folders, :rendering_options, :shadow_info,
-                :style, :axes, :environment
+                :style, :axes, :environment, :active_section_plane
     attr_accessor :transition_time
 
     FLAGS = %i[use_axes use_camera use_hidden_geometry use_hidden_objects use_hidden_layers use_rendering_options
@@ -27,6 +27,7 @@ module Sketchup
       @style = model.styles.selected_style
       @axes = model.axes.copy
       @environment = model.environments.current
+      @active_section_plane = model.entities.active_section_plane
       @transition_time = -1.0
     end
 
@@ -84,6 +85,7 @@ module Sketchup
       from = @selected_page
       @selected_page = page
       model.active_view.camera = page.camera if page.use_camera?
+      model.entities.active_section_plane = page.active_section_plane if page&.use_section_planes?
       @@frame_change_observers.each_value { |o| o.onFrameChange(from, page, 1.0) if o.respond_to?(:onFrameChange) }
     end
   end
@@ -284,6 +286,25 @@ module Sketchup
     end
   end
 
+  # The host's component placement: each click puts an instance of the definition on the picked
+  # point in one operation; without repeat the placement then ends (the select tool is active).
+  class PlaceComponentTool
+    def initialize(model, definition, repeat)
+      @model = model
+      @definition = definition
+      @repeat = repeat
+    end
+
+    def onLButtonDown(_flags, x, y, view)
+      point = InputPoint.new
+      return unless point.pick(view, x, y)
+      @model.start_operation('Place Component')
+      @model.entities.add_instance(@definition, Geom::Transformation.new([1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0, *point.position.to_a, 1]))
+      @model.commit_operation
+      @model.select_tool(nil) unless @repeat
+    end
+  end
+
   class Model
     include Observable
     include Attributes
@@ -320,15 +341,27 @@ module Sketchup
     def close_active = false
 
     # Saving under a path: the model takes the path (and its title) between the two notifications.
+    # The stand-in's model file keeps the model's attribute dictionaries only.
     def save(path)
       notify(:onPreSaveModel, self)
       @path = path.to_s
+      File.binwrite(@path, Marshal.dump((@attribute_dictionaries || []).to_h { |d| [d.name, d.to_h] }))
       notify(:onPostSaveModel, self)
       true
     end
+
+    # An empty file is an empty model.
+    def load(path)
+      return self if File.zero?(path)
+      Marshal.load(File.binread(path)).each do |name, values|
+        dictionary = attribute_dictionary(name, true)
+        values.each { |key, value| dictionary[key] = value }
+      end
+      self
+    end
     def bounds = @entities.bounds
     def select_tool(tool) = @tools.select_tool(tool)
-    def place_component(definition, repeat = false) = (@placing = [definition, repeat])
+    def place_component(definition, repeat = false) = @tools.select_tool(PlaceComponentTool.new(self, definition, repeat))
     def changed! = nil
 
     # Every entity of the model: the top level and the entities of every definition.
@@ -433,7 +466,9 @@ module Sketchup
 
     def remove_observer(observer) = !@app_observers.delete(observer).nil?
 
+    # A new or opened model replaces the active one, whose tool ends.
     def file_new
+      active_model.select_tool(nil)
       @models << Model.new
       notify_app(:onNewModel, active_model)
       active_model
@@ -441,7 +476,8 @@ module Sketchup
 
     def open_file(path)
       return false unless File.exist?(path)
-      @models << Model.new(path)
+      active_model.select_tool(nil)
+      @models << Model.new(path).load(path)
       notify_app(:onOpenModel, active_model)
       true
     end
