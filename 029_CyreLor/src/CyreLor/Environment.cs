@@ -210,7 +210,7 @@ public sealed class Environment : pb::IMessage<Environment>
   /// Enum fields start at the member named here, and that member is their unset value. It is never
   /// written, never hashed, and MergeFrom never copies it over an existing value.
   /// </summary>
-  private global::CyreLor.HorizonSource horizonSource_ = global::CyreLor.HorizonSource.FromGround;
+  private global::CyreLor.HorizonSource horizonSource_ = global::CyreLor.HorizonSource.None;
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     [global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
   public global::CyreLor.HorizonSource HorizonSource {
@@ -240,7 +240,7 @@ public sealed class Environment : pb::IMessage<Environment>
 
   /// <summary>Field number for the "skybox_type" field.</summary>
   public const int SkyboxTypeFieldNumber = 9;
-  private global::CyreLor.SkyboxType skyboxType_ = global::CyreLor.SkyboxType.SkyboxNone;
+  private global::CyreLor.SkyboxType skyboxType_ = global::CyreLor.SkyboxType.Spherical;
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     [global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
   public global::CyreLor.SkyboxType SkyboxType {
@@ -453,7 +453,7 @@ public sealed class Environment : pb::IMessage<Environment>
   /// Field 26 is an enum past field 15, so its varint tag (26 &lt;&lt; 3) | 0 = 208 is written as
   /// the two bytes 208 and 1, and its size counts 2 tag bytes plus the enum's varint length.
   /// </summary>
-  private global::CyreLor.RenderingStyle renderingStyle_ = global::CyreLor.RenderingStyle.RegularStyle;
+  private global::CyreLor.RenderingStyle renderingStyle_ = global::CyreLor.RenderingStyle.None;
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     [global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
   public global::CyreLor.RenderingStyle RenderingStyle {
@@ -489,7 +489,7 @@ public sealed class Environment : pb::IMessage<Environment>
 
   /// <summary>Field number for the "quality_level" field.</summary>
   public const int QualityLevelFieldNumber = 29;
-  private global::CyreLor.QualityLevel qualityLevel_ = global::CyreLor.QualityLevel.QualityNone;
+  private global::CyreLor.QualityLevel qualityLevel_ = global::CyreLor.QualityLevel.Draft;
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     [global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
   public global::CyreLor.QualityLevel QualityLevel {
@@ -594,9 +594,9 @@ public sealed class Environment : pb::IMessage<Environment>
     if (SunPower != 0F) hash ^= pbc::ProtobufEqualityComparers.BitwiseSingleEqualityComparer.GetHashCode(SunPower);
     if (sunTransform_ != null) hash ^= SunTransform.GetHashCode();
     if (ShadowSharpness != 0F) hash ^= pbc::ProtobufEqualityComparers.BitwiseSingleEqualityComparer.GetHashCode(ShadowSharpness);
-    if (HorizonSource != global::CyreLor.HorizonSource.FromGround) hash ^= HorizonSource.GetHashCode();
+    if (HorizonSource != global::CyreLor.HorizonSource.None) hash ^= HorizonSource.GetHashCode();
     if (HorizonFile.Length != 0) hash ^= HorizonFile.GetHashCode();
-    if (SkyboxType != global::CyreLor.SkyboxType.SkyboxNone) hash ^= SkyboxType.GetHashCode();
+    if (SkyboxType != global::CyreLor.SkyboxType.Spherical) hash ^= SkyboxType.GetHashCode();
     if (HorizonRotation != 0F) hash ^= pbc::ProtobufEqualityComparers.BitwiseSingleEqualityComparer.GetHashCode(HorizonRotation);
     if (HorizonWhiteBackground != false) hash ^= HorizonWhiteBackground.GetHashCode();
     if (BrightnessNormalization != 0F) hash ^= pbc::ProtobufEqualityComparers.BitwiseSingleEqualityComparer.GetHashCode(BrightnessNormalization);
@@ -613,10 +613,10 @@ public sealed class Environment : pb::IMessage<Environment>
     if (Saturation != 0F) hash ^= pbc::ProtobufEqualityComparers.BitwiseSingleEqualityComparer.GetHashCode(Saturation);
     if (TonemapHighlights != 0F) hash ^= pbc::ProtobufEqualityComparers.BitwiseSingleEqualityComparer.GetHashCode(TonemapHighlights);
     if (DofStrength != 0F) hash ^= pbc::ProtobufEqualityComparers.BitwiseSingleEqualityComparer.GetHashCode(DofStrength);
-    if (RenderingStyle != global::CyreLor.RenderingStyle.RegularStyle) hash ^= RenderingStyle.GetHashCode();
+    if (RenderingStyle != global::CyreLor.RenderingStyle.None) hash ^= RenderingStyle.GetHashCode();
     if (PolystyrolTransmission != 0F) hash ^= pbc::ProtobufEqualityComparers.BitwiseSingleEqualityComparer.GetHashCode(PolystyrolTransmission);
     if (OutlineThickness != 0F) hash ^= pbc::ProtobufEqualityComparers.BitwiseSingleEqualityComparer.GetHashCode(OutlineThickness);
-    if (QualityLevel != global::CyreLor.QualityLevel.QualityNone) hash ^= QualityLevel.GetHashCode();
+    if (QualityLevel != global::CyreLor.QualityLevel.Draft) hash ^= QualityLevel.GetHashCode();
     if (PhotometricScale != 0F) hash ^= pbc::ProtobufEqualityComparers.BitwiseSingleEqualityComparer.GetHashCode(PhotometricScale);
     // Unknown fields add to the hash only when some were read, which matches Equals taking them
     // into account.
@@ -677,7 +677,7 @@ public sealed class Environment : pb::IMessage<Environment>
       output.WriteRawTag(53);
       output.WriteFloat(ShadowSharpness);
     }
-    if (HorizonSource != global::CyreLor.HorizonSource.FromGround) {
+    if (HorizonSource != global::CyreLor.HorizonSource.None) {
       output.WriteRawTag(56);
       // The enum is written as its int value in varint form, so a value with no named member is
       // still written unchanged.
@@ -687,7 +687,7 @@ public sealed class Environment : pb::IMessage<Environment>
       output.WriteRawTag(66);
       output.WriteString(HorizonFile);
     }
-    if (SkyboxType != global::CyreLor.SkyboxType.SkyboxNone) {
+    if (SkyboxType != global::CyreLor.SkyboxType.Spherical) {
       output.WriteRawTag(72);
       output.WriteEnum((int) SkyboxType);
     }
@@ -757,7 +757,7 @@ public sealed class Environment : pb::IMessage<Environment>
       output.WriteRawTag(205, 1);
       output.WriteFloat(DofStrength);
     }
-    if (RenderingStyle != global::CyreLor.RenderingStyle.RegularStyle) {
+    if (RenderingStyle != global::CyreLor.RenderingStyle.None) {
       output.WriteRawTag(208, 1);
       output.WriteEnum((int) RenderingStyle);
     }
@@ -769,7 +769,7 @@ public sealed class Environment : pb::IMessage<Environment>
       output.WriteRawTag(229, 1);
       output.WriteFloat(OutlineThickness);
     }
-    if (QualityLevel != global::CyreLor.QualityLevel.QualityNone) {
+    if (QualityLevel != global::CyreLor.QualityLevel.Draft) {
       output.WriteRawTag(232, 1);
       output.WriteEnum((int) QualityLevel);
     }
@@ -814,7 +814,7 @@ public sealed class Environment : pb::IMessage<Environment>
     if (ShadowSharpness != 0F) {
       size += 1 + 4;
     }
-    if (HorizonSource != global::CyreLor.HorizonSource.FromGround) {
+    if (HorizonSource != global::CyreLor.HorizonSource.None) {
       // An enum's size depends on its value because it is a varint. Values 0 to 127 take 1 byte,
       // larger ones take more, and a negative value takes 10.
       size += 1 + pb::CodedOutputStream.ComputeEnumSize((int) HorizonSource);
@@ -824,7 +824,7 @@ public sealed class Environment : pb::IMessage<Environment>
       // so non-ASCII text costs more bytes than Length suggests.
       size += 1 + pb::CodedOutputStream.ComputeStringSize(HorizonFile);
     }
-    if (SkyboxType != global::CyreLor.SkyboxType.SkyboxNone) {
+    if (SkyboxType != global::CyreLor.SkyboxType.Spherical) {
       size += 1 + pb::CodedOutputStream.ComputeEnumSize((int) SkyboxType);
     }
     if (HorizonRotation != 0F) {
@@ -876,7 +876,7 @@ public sealed class Environment : pb::IMessage<Environment>
     if (DofStrength != 0F) {
       size += 2 + 4;
     }
-    if (RenderingStyle != global::CyreLor.RenderingStyle.RegularStyle) {
+    if (RenderingStyle != global::CyreLor.RenderingStyle.None) {
       size += 2 + pb::CodedOutputStream.ComputeEnumSize((int) RenderingStyle);
     }
     if (PolystyrolTransmission != 0F) {
@@ -885,7 +885,7 @@ public sealed class Environment : pb::IMessage<Environment>
     if (OutlineThickness != 0F) {
       size += 2 + 4;
     }
-    if (QualityLevel != global::CyreLor.QualityLevel.QualityNone) {
+    if (QualityLevel != global::CyreLor.QualityLevel.Draft) {
       size += 2 + pb::CodedOutputStream.ComputeEnumSize((int) QualityLevel);
     }
     if (PhotometricScale != 0F) {
@@ -938,13 +938,13 @@ public sealed class Environment : pb::IMessage<Environment>
     }
     // The default enum member cannot overwrite a value already set here, in the same way that 0
     // and false cannot for scalars.
-    if (other.HorizonSource != global::CyreLor.HorizonSource.FromGround) {
+    if (other.HorizonSource != global::CyreLor.HorizonSource.None) {
       HorizonSource = other.HorizonSource;
     }
     if (other.HorizonFile.Length != 0) {
       HorizonFile = other.HorizonFile;
     }
-    if (other.SkyboxType != global::CyreLor.SkyboxType.SkyboxNone) {
+    if (other.SkyboxType != global::CyreLor.SkyboxType.Spherical) {
       SkyboxType = other.SkyboxType;
     }
     if (other.HorizonRotation != 0F) {
@@ -995,7 +995,7 @@ public sealed class Environment : pb::IMessage<Environment>
     if (other.DofStrength != 0F) {
       DofStrength = other.DofStrength;
     }
-    if (other.RenderingStyle != global::CyreLor.RenderingStyle.RegularStyle) {
+    if (other.RenderingStyle != global::CyreLor.RenderingStyle.None) {
       RenderingStyle = other.RenderingStyle;
     }
     if (other.PolystyrolTransmission != 0F) {
@@ -1004,7 +1004,7 @@ public sealed class Environment : pb::IMessage<Environment>
     if (other.OutlineThickness != 0F) {
       OutlineThickness = other.OutlineThickness;
     }
-    if (other.QualityLevel != global::CyreLor.QualityLevel.QualityNone) {
+    if (other.QualityLevel != global::CyreLor.QualityLevel.Draft) {
       QualityLevel = other.QualityLevel;
     }
     if (other.PhotometricScale != 0F) {

@@ -8,6 +8,7 @@
  * ConnectionStateChanged.
  */
 using Eltador;
+using Eltador.Core.Logging;
 
 using System;
 using System.IO;
