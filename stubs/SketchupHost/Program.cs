@@ -23,6 +23,11 @@ if (args.Length > 1)
 {
     RubyApi.rb_eval_string(File.ReadAllText(args[1]));
 }
+if (args.Contains("--live-link"))
+{
+    // What the live-link command (in the toolbar on Windows only) calls.
+    _ = ((Eltador.Sketchup.Plugin.RenderingSync.SketchupRenderingSync)PluginLoader.Plugin!.Cad.RenderingSync).RequestStartEnvisionLiveLinkAsync();
+}
 for (var elapsed = 0.0; elapsed <= seconds; elapsed += 0.05)
 {
     RubyApi.rb_eval_string("SketchupHost.advance(0.05)");

@@ -1,0 +1,160 @@
+/*
+ * The viewer as a live viewport: turns each exported world into the link's scene messages
+ * (materials, one model per definition and inherited material, one instance per placed model with
+ * its transformation from the root) and sends what changed since the last world, the camera, and
+ * the markers that end the first export and each later change.
+ */
+using Chaos.Envision.LiveLink;
+using CyreLor;
+using Eltador.Cad;
+using Eltador.Cad.ExportedWorld;
+using Eltador.Cad.FlatWorld;
+using Eltador.Cad.RenderingSync;
+using Eltador.Threading;
+using GlmSharp;
+using Google.Protobuf;
+using Material = CyreLor.Material;
+
+namespace Chaos.Envision;
+
+public class EnvisionLiveViewport(IEnvisionLiveLink link) : ILiveViewport
+{
+    private Dictionary<string, Material> _materials = new();
+    private Dictionary<string, Model> _models = new();
+    private Dictionary<string, Instance> _instances = new();
+    private bool _isExporting;
+
+    public IExportProgress StartExport(ISynchronizedEventQueue eventQueue)
+    {
+        _isExporting = true;
+        return new NoProgress();
+    }
+
+    public void FinishExport(ISynchronizedEventQueue eventQueue)
+    {
+        _isExporting = false;
+        link.InitialUpdateCompleted();
+    }
+
+    public void InitializeContext(ISynchronizedEventQueue eventQueue, ViewportContext viewportContext, ViewContent viewContent, bool isCsOnly)
+    {
+        link.ChangeDocument(viewportContext.Document.Name ?? string.Empty, viewportContext.Document.Filepath ?? string.Empty);
+        Send(viewContent.World);
+        if (viewContent.Camera is { } camera)
+            SetCamera(eventQueue, camera);
+    }
+
+    public void SetWorld(ISynchronizedEventQueue eventQueue, IFlatWorldHandle world)
+    {
+        Send(world);
+        if (!_isExporting)
+            link.FinishUpdate();
+    }
+
+    public void SetCamera(ISynchronizedEventQueue eventQueue, Eltador.Cad.Views.Camera camera) => link.UpdateLiveView(new CyreLor.Camera
+    {
+        Position = new ApiVector { X = (float)camera.Position.x, Y = (float)camera.Position.y, Z = (float)camera.Position.z },
+        Orientation = new ApiQuaternion { X = (float)camera.Orientation.x, Y = (float)camera.Orientation.y, Z = (float)camera.Orientation.z, W = (float)camera.Orientation.w },
+        Fov = camera is Eltador.Cad.Views.PerspectiveCamera perspective ? (float)perspective.FieldOfView.Angle : 0,
+        IsOrtho = camera is not Eltador.Cad.Views.PerspectiveCamera
+    });
+
+    public void SetCameraSyncState(ISynchronizedEventQueue eventQueue, bool isEnabled) { }
+    public void SetSunPosition(ISynchronizedEventQueue eventQueue, Eltador.Cad.Views.SunPosition? sunPosition) { }
+    public void SetGlobalSectionPlanes(ISynchronizedEventQueue eventQueue, dvec4? sectionPlane) { }
+    public void SetViewportResolution(ISynchronizedEventQueue eventQueue, int width, int height) { }
+    public void SetAreLiveUpdatesRequested(ISynchronizedEventQueue eventQueue, bool areRequested) { }
+
+    /// <summary>Sends what is new or changed since the last world, and removes what it no longer holds.</summary>
+    private void Send(IFlatWorldHandle world)
+    {
+        var materials = world.World.Materials.Materials.ToDictionary(pair => pair.Key.ToString(), pair => ToMaterial(pair.Key.ToString(), pair.Value.Material));
+        var models = new Dictionary<string, Model>();
+        var instances = new Dictionary<string, Instance>();
+        Collect(world, world.World.Geometry, [], dmat4.Identity, default, models, instances);
+
+        _materials = Sync(_materials, materials, link.AddMaterial, link.AddMaterial, link.RemoveMaterial);
+        _models = Sync(_models, models, link.AddModel, link.AddModel, link.RemoveModel);
+        _instances = Sync(_instances, instances, link.AddModelInstance, link.UpdateModelInstance, link.RemoveModelInstance);
+    }
+
+    private static Dictionary<string, T> Sync<T>(Dictionary<string, T> sent, Dictionary<string, T> now, Action<T, CancellationToken> add,
+        Action<T, CancellationToken> update, Action<string, CancellationToken> remove) where T : IMessage
+    {
+        foreach (var (id, item) in now)
+        {
+            if (!sent.TryGetValue(id, out var old))
+                add(item, CancellationToken.None);
+            else if (!old.Equals(item))
+                update(item, CancellationToken.None);
+        }
+        foreach (var id in sent.Keys.Except(now.Keys))
+            remove(id, CancellationToken.None);
+        return now;
+    }
+
+    private static void Collect(IFlatWorldHandle world, ExportedModelInstance instance, ExportId[] parentPath, dmat4 parentTransformation,
+        ExportId inheritedMaterial, Dictionary<string, Model> models, Dictionary<string, Instance> instances)
+    {
+        var path = new TreePath([.. parentPath, instance.Id]);
+        var transformation = parentTransformation * instance.Transformation;
+        var material = instance.FrontMaterial.HasValue ? instance.FrontMaterial : inheritedMaterial;
+        if (instance.Definition.Content is ExportedGeometry { Faces.Length: > 0 } geometry)
+        {
+            var modelId = geometry.Faces.All(face => face.MaterialFront.HasValue) ? instance.Definition.Id.ToString() : $"{instance.Definition.Id}@{material}";
+            models.TryAdd(modelId, ToModel(modelId, geometry.Faces, material));
+            var id = world.InstanceIds[path].ToString();
+            instances[id] = new Instance { PersistentId = id, ModelId = modelId, Transform = ToTransform(transformation), HierarchyPath = { instance.SceneHierarchyPath } };
+        }
+        foreach (var child in instance.Definition.SubInstances)
+            Collect(world, child, path.PathFromRootToLeaf, transformation, material, models, instances);
+    }
+
+    /// <summary>One submesh per material; faces without their own material take the inherited one.</summary>
+    private static Model ToModel(string modelId, ExportedFace[] faces, ExportId inheritedMaterial)
+    {
+        var mesh = new Mesh { Transform = ToTransform(dmat4.Identity) };
+        foreach (var group in faces.GroupBy(face => (face.MaterialFront.HasValue ? face.MaterialFront : inheritedMaterial).ToString()))
+        {
+            var submesh = new Submesh { MaterialId = group.Key };
+            foreach (var face in group)
+            {
+                var first = submesh.Vertices.Count;
+                submesh.Vertices.AddRange(face.Points.Select(point => new ApiVector { X = point.x, Y = point.y, Z = point.z }));
+                submesh.Normals.AddRange(face.Normals.Select(normal => new ApiVector { X = normal.x, Y = normal.y, Z = normal.z }));
+                submesh.Indices.AddRange(face.TriangleIndices.Select(index => first + index));
+            }
+            mesh.Submeshes.Add(submesh);
+        }
+        return new Model { PersistentId = modelId, Meshes = { mesh } };
+    }
+
+    private static Material ToMaterial(string id, Eltador.Cad.Materials.Material material)
+    {
+        var color = material.Albedo switch
+        {
+            Eltador.Cad.Materials.ColorAlbedoSettings { Color: Eltador.Cad.Materials.ExplicitColor explicitColor } => explicitColor.Color,
+            Eltador.Cad.Materials.ColoredTextureAlbedoSettings { Color: Eltador.Cad.Materials.ExplicitColor explicitColor } => explicitColor.Color,
+            _ => new dvec3(1, 1, 1)
+        };
+        return new Material { PersistentId = id, Name = material.Name, AlbedoColor = new ApiColor { R = (float)color.x, G = (float)color.y, B = (float)color.z, A = 1 } };
+    }
+
+    /// <summary>The 3x3 part row by row (GlmSharp's fields are column, then row) and the translation.</summary>
+    private static ApiTransform ToTransform(dmat4 m) => new()
+    {
+        Matrix = new ApiMatrix
+        {
+            M00 = (float)m.m00, M01 = (float)m.m10, M02 = (float)m.m20,
+            M10 = (float)m.m01, M11 = (float)m.m11, M12 = (float)m.m21,
+            M20 = (float)m.m02, M21 = (float)m.m12, M22 = (float)m.m22
+        },
+        Offset = new ApiVector { X = (float)m.m30, Y = (float)m.m31, Z = (float)m.m32 }
+    };
+
+    private sealed class NoProgress : IExportProgress
+    {
+        public void ReportProgress(ProgressInfo progress) { }
+        public void Dispose() { }
+    }
+}
