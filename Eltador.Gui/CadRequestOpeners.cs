@@ -1,20 +1,23 @@
 using Avalonia.Threading;
 using Eltador.Cad;
 using Eltador.Core.Logging;
+using Eltador.RendererApi.StandIn;
 using Eltador.Views;
 
 namespace Eltador.Gui;
 
 /// <summary>
 /// Answers the plug-in's requests by opening their windows on the UI thread: about and feedback as
-/// single instances, the document picker at the cursor, the store in the browser. Each request ends
-/// once its window is shown.
+/// single instances, the document picker at the cursor, the store in the browser, the renderer's
+/// window with the renderer started while it is open. Each request ends once its window is shown.
 /// </summary>
 public class CadRequestOpeners(
     ICad cad,
     SingleInstanceWindowManager<AboutWindow> aboutWindow,
     SingleInstanceWindowManager<FeedbackWindow> feedbackWindow,
     Func<DocumentSelectWindow> documentSelectWindowFactory,
+    SingleInstanceWindowManager<RendererWindow> rendererWindow,
+    EltadorInstance renderer,
     ShellExecutor shellExecutor,
     ILogger logger)
 {
@@ -23,6 +26,8 @@ public class CadRequestOpeners(
         cad.AboutDialog.OpenAboutDialogRequested += (_, _) => OnUiThread("About", () => _ = aboutWindow.ShowAsync());
         cad.FeedbackDialog.OpenFeedbackDialogRequested += (_, _) => OnUiThread("Feedback", () => _ = feedbackWindow.ShowAsync());
         cad.RenderingSync.OpenDocumentPanelRequested += (_, _) => OnUiThread("Document select", () => documentSelectWindowFactory().Show());
+        cad.RenderingSync.StartRendererRequested += (_, _) => OnUiThread("Start renderer", () =>
+            _ = rendererWindow.ShowAsync(onActivated: _ => renderer.Start(), onClosed: _ => renderer.Stop()));
         cad.License.OpenEltadorStoreRequested += (_, _) =>
             OnUiThread("Store", () => shellExecutor.Execute(ExternalLinks.EltadorStoreToolbar(cad.Environment.HostCad)));
     }

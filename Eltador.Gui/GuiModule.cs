@@ -25,6 +25,11 @@ using Eltador.ViewModels.Feedback;
 using Eltador.Views;
 using Eltador.Views.LicenseAcknowledgement;
 using Eltador.Views.Licensing;
+using Eltador.Views.RendererInput;
+using Eltador.Hmd;
+using Eltador.Progress;
+using Eltador.ViewModels.ViewManagement;
+using Avalonia.Controls;
 
 namespace Eltador.Gui;
 
@@ -47,6 +52,15 @@ public class GuiModule(ICad cad, ILogger logger) : Module
         builder.RegisterType<LicenseAcknowledgementWindow>();
         builder.RegisterType<LicenseOverlayControl>();
         builder.RegisterGeneric(typeof(SingleInstanceWindowManager<>)).SingleInstance();
+
+        // The renderer window with the GUI modes, and the renderer's keys.
+        builder.RegisterType<RendererWindow>();
+        builder.Register(c => c.Resolve<SingleInstanceWindowManager<RendererWindow>>().CurrentWindow)
+            .As<IRendererWindow>().As<IRendererProgressOverlay>().ExternallyOwned();
+        builder.RegisterType<ApplicationState>().As<IApplicationState>().SingleInstance();
+        builder.RegisterType<KeyInputHandler>().SingleInstance();
+        builder.RegisterType<InputDeviceHandler>().SingleInstance();
+        builder.RegisterType<ViewExportManager>().As<IViewExportManager>().SingleInstance();
 
         builder.RegisterType<LicenseAcknowledgementViewModel>();
         builder.RegisterType<FeedbackViewModel>();
@@ -80,7 +94,9 @@ public class GuiModule(ICad cad, ILogger logger) : Module
 
         // Outside programs: the licence service (always refusing) and the renderer.
         builder.RegisterType<RefusingSessionManager>().As<IChaosSessionManager>().As<ICgAuthInfoProvider>().SingleInstance();
-        builder.RegisterType<EltadorInstance>().As<IEltadorInstance>().SingleInstance();
+        builder.RegisterType<EltadorInstance>().AsSelf().As<IEltadorInstance>().SingleInstance();
+        builder.RegisterType<HmdState>().As<IHmdState>().SingleInstance();
+        builder.RegisterType<RendererSurface>().Keyed<Control>("RendererSurface");
 
         builder.RegisterType<CadRequestOpeners>().SingleInstance();
     }

@@ -1,0 +1,138 @@
+using Autofac;
+using Avalonia.Controls;
+using Avalonia.Controls.Primitives;
+using Avalonia.Headless.XUnit;
+using Avalonia.Input;
+using Avalonia.LogicalTree;
+using Eltador.AvaloniaTheme;
+using Eltador.Cad.RenderingSync;
+using Eltador.RendererApi;
+using Eltador.RendererApi.StandIn;
+using Avalonia.Threading;
+using Eltador.ViewModels;
+using static Eltador.Views.Tests.TestViews;
+
+namespace Eltador.Views.Tests;
+
+/// <summary>The renderer window the start-renderer request opens, and its GUI modes.</summary>
+public class RendererWindowTests
+{
+    [AvaloniaFact]
+    public async Task StartRendererOpensTheWindowOverTheRunningRenderer()
+    {
+        await using var views = await StartAsync(RegisterPanels);
+        FakeCad.Raise(views.Cad.RenderingSync, nameof(ICadRenderingSync.StartRendererRequested));
+        var window = await WaitForWindow<RendererWindow>();
+
+        var renderer = views.Container.Resolve<EltadorInstance>();
+        await WaitFor(() => renderer.IsRunning);
+        Assert.Same(window, views.Container.Resolve<IRendererWindow>());
+        Assert.IsType<RendererSurface>(((ContentControl)window.RendererPanel).Content);
+        Assert.Equal(["Bim", "Video"], Tabs(window).Select(t => ((GuiMode)t.Tag!).ToString()));
+
+        window.Close();
+        await WaitFor(() => !renderer.IsRunning);
+    }
+
+    [AvaloniaFact]
+    public async Task ModesSwitchByKeyAndByTabWithTheirPanels()
+    {
+        await using var views = await StartAsync(RegisterPanels);
+        FakeCad.Raise(views.Cad.RenderingSync, nameof(ICadRenderingSync.StartRendererRequested));
+        var window = await WaitForWindow<RendererWindow>();
+        var state = views.Container.Resolve<IApplicationState>();
+
+        Press(window, PhysicalKey.B);
+        await WaitFor(() => window.SidePanel is SidePanel);
+        Assert.Equal(GuiMode.Bim, state.GuiMode);
+        Assert.Null(window.ContextualPanel);
+        Assert.Equal(GuiMode.Bim, ((TabStripItem)window.FindControl<ModeTabStrip>("ModeBar")!.SelectedItem!).Tag);
+
+        Tabs(window).Single(t => Equals(t.Tag, GuiMode.Video)).IsSelected = true;
+        await WaitFor(() => window.ContextualPanel is Strip);
+        Assert.Equal(GuiMode.Video, state.GuiMode);
+        Assert.IsType<SidePanel>(window.SidePanel);
+
+        Press(window, PhysicalKey.Escape);
+        await WaitFor(() => window.SidePanel is null && window.ContextualPanel is null);
+        Assert.Equal(GuiMode.Idle, state.GuiMode);
+
+        // A key of a mode whose panels are not in the build does nothing.
+        Press(window, PhysicalKey.O);
+        Dispatcher.UIThread.RunJobs();
+        Assert.Equal(GuiMode.Idle, state.GuiMode);
+    }
+
+    [AvaloniaFact]
+    public async Task TheSidePanelTakesItsKeysFirstAndItsUnsavedWorkCanKeepTheMode()
+    {
+        await using var views = await StartAsync(RegisterPanels);
+        FakeCad.Raise(views.Cad.RenderingSync, nameof(ICadRenderingSync.StartRendererRequested));
+        var window = await WaitForWindow<RendererWindow>();
+        var state = views.Container.Resolve<IApplicationState>();
+        Press(window, PhysicalKey.B);
+        await WaitFor(() => window.SidePanel is SidePanel);
+        var panel = (SidePanel)window.SidePanel!;
+
+        panel.HandledKey = PhysicalKey.V;
+        Press(window, PhysicalKey.V);
+        await WaitFor(() => panel.Keys.Contains(PhysicalKey.V));
+        Assert.Equal(GuiMode.Bim, state.GuiMode);
+
+        panel.Answer = DialogResult.Cancel;
+        Press(window, PhysicalKey.Escape);
+        await WaitFor(() => panel.Prompts == 1);
+        Dispatcher.UIThread.RunJobs();
+        Assert.Equal(GuiMode.Bim, state.GuiMode);
+
+        panel.Answer = DialogResult.Ok;
+        Press(window, PhysicalKey.B);
+        await WaitFor(() => state.GuiMode == GuiMode.Idle);
+        Assert.Equal(2, panel.Prompts);
+        Assert.Null(window.SidePanel);
+    }
+
+    private static void RegisterPanels(ContainerBuilder builder)
+    {
+        builder.RegisterInstance(new RendererModePanels(GuiMode.Bim, typeof(SidePanel), null));
+        builder.RegisterInstance(new RendererModePanels(GuiMode.Video, typeof(SidePanel), typeof(Strip)));
+        builder.RegisterType<SidePanel>();
+        builder.RegisterType<Strip>();
+    }
+
+    private static IEnumerable<TabStripItem> Tabs(RendererWindow window) =>
+        window.FindControl<ModeTabStrip>("ModeBar")!.GetLogicalChildren().OfType<TabStripItem>();
+
+    /// <summary>A key pressed on the renderer's surface, which the renderer hands to its key subscribers.</summary>
+    private static void Press(RendererWindow window, PhysicalKey key)
+    {
+        var surface = (Control)((ContentControl)window.RendererPanel).Content!;
+        surface.RaiseEvent(new KeyEventArgs { RoutedEvent = InputElement.KeyDownEvent, PhysicalKey = key });
+        surface.RaiseEvent(new KeyEventArgs { RoutedEvent = InputElement.KeyUpEvent, PhysicalKey = key });
+    }
+
+    /// <summary>A side panel as the modes' panels are: it takes some keys, and may hold unsaved work.</summary>
+    public class SidePanel : UserControl, IKeyInput, IPromptSave
+    {
+        public PhysicalKey? HandledKey { get; set; }
+        public List<PhysicalKey> Keys { get; } = [];
+        public DialogResult Answer { get; set; } = DialogResult.Ok;
+        public int Prompts { get; private set; }
+
+        public bool SavePromptRequired => true;
+
+        public bool TryHandleInput(PhysicalKey key)
+        {
+            Keys.Add(key);
+            return key == HandledKey;
+        }
+
+        public Task<DialogResult> PromptForUnsavedChangesAsync(bool cancellable)
+        {
+            Prompts++;
+            return Task.FromResult(Answer);
+        }
+    }
+
+    public class Strip : UserControl;
+}
