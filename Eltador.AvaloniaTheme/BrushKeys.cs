@@ -12,6 +12,7 @@ public enum BrushKeys
     Background1,
     BackgroundBrush,
     BackgroundDark,
+    BackgroundDialog,
     BackgroundHover,
     BackgroundPanel,
     BackgroundSecondary,

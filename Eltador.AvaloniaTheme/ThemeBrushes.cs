@@ -21,6 +21,7 @@ public class ThemeBrushes : ResourceDictionary
         [BrushKeys.Background1] = ("#FFFFFF", "#2D2D2D"),
         [BrushKeys.BackgroundBrush] = ("#FFFFFF", "#2D2D2D"),
         [BrushKeys.BackgroundDark] = ("#F3F3F3", "#252525"),
+        [BrushKeys.BackgroundDialog] = ("#F3F3F3", "#252525"),
         [BrushKeys.BackgroundHover] = ("#E8E8E8", "#3C3C3C"),
         [BrushKeys.BackgroundPanel] = ("#FFFFFF", "#2D2D2D"),
         [BrushKeys.BackgroundSecondary] = ("#F3F3F3", "#252525"),

@@ -3,7 +3,7 @@ namespace Eltador.EltadorSettings;
 /// <summary>A setting that holds one value of type <typeparamref name="T"/>.</summary>
 public partial interface ISingleValueObject<T> : ISingleValueObject
 {
-    new T Value { get; set; }
+    new T Value { get; init; }
 
     object? ISingleValueObject.Value => Value;
 }

@@ -27,6 +27,7 @@ using Eltador.Views.LicenseAcknowledgement;
 using Eltador.Views.Licensing;
 using Eltador.Views.RendererInput;
 using Eltador.Hmd;
+using Eltador.SystemInformation;
 using Eltador.Progress;
 using Eltador.ViewModels.ViewManagement;
 using Avalonia.Controls;
@@ -61,6 +62,11 @@ public class GuiModule(ICad cad, ILogger logger) : Module
         builder.RegisterType<KeyInputHandler>().SingleInstance();
         builder.RegisterType<InputDeviceHandler>().SingleInstance();
         builder.RegisterType<ViewExportManager>().As<IViewExportManager>().SingleInstance();
+        builder.RegisterType<ToastNotificationService>().As<IToastNotificationService>().SingleInstance();
+        builder.RegisterType<GraphicsDriversRecommendation>();
+        builder.RegisterType<Eltador.Views.Revit.LinkFamilyToAssetWindow>();
+        builder.RegisterType<Eltador.ViewModels.Revit.LinkFamilyToAssetViewModel>();
+        builder.RegisterType<ComputerStatsInquirer>().As<IComputerStatsInquirer>().SingleInstance();
 
         builder.RegisterType<LicenseAcknowledgementViewModel>();
         builder.RegisterType<FeedbackViewModel>();

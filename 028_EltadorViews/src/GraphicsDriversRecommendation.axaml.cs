@@ -16,11 +16,19 @@ using Eltador.SystemInformation;
 using Eltador.Cad;
 
 using Eltador.Localization;
+using Eltador.Versioning.Adapter;
 
 namespace Eltador.Views;
 
 public partial class GraphicsDriversRecommendation : UserControl
 {
+    private readonly IComputerStatsInquirer _computerStatsInquirer;
+    private readonly IEltadorInstance _eltadorInstance;
+    private readonly ICadEnvironment _cadEnvironment;
+    private readonly IVersionReader _versionReader;
+    private readonly ShellExecutor _shellExecutor;
+    private readonly ILogger _logger;
+
     /// <summary>
     /// Dependencies come from the Avalonia context rather than constructor parameters, so XAML can
     /// create this control with no arguments.
@@ -61,7 +69,7 @@ public partial class GraphicsDriversRecommendation : UserControl
         // path.
         using var scope = _eltadorInstance.BeginApiScope();
         if (scope.GetHardwareApi().GetGpuInformation(
-            out var gpus, out var activeGpuIndex) != EltadorResult.Ok) { return; }
+            out var gpus, out var activeGpuIndex) != EltadorResult.Success) { return; }
         // If the active index is out of range, this throws, and the constructor logs the
         // exception.
         gpuInfo = gpus[activeGpuIndex];

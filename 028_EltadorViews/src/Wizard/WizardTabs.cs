@@ -9,7 +9,6 @@ using Avalonia.Controls;
 using Avalonia.Controls.Presenters;
 using Eltador.Localization;
 using Avalonia.Metadata;
-using Eltador.Views.PlatformServices;
 
 namespace Eltador.Views.Wizard;
 
