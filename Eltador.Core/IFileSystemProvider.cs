@@ -14,6 +14,9 @@ public interface IFileSystemProvider
 
     void CreateDirectory(string path);
 
+    /// <summary>Creates (or overwrites) the file and opens it for writing.</summary>
+    Stream Create(string path) => File.Create(path);
+
     void Delete(string path);
 
     IFileSystemWatcher CreateFileSystemWatcher(string directory, string filter, WatcherSpecs specs = WatcherSpecs.None);

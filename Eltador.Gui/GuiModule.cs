@@ -27,6 +27,7 @@ using Eltador.Views.LicenseAcknowledgement;
 using Eltador.Views.Licensing;
 using Eltador.Views.RendererInput;
 using Eltador.Hmd;
+using Eltador.FileSystem;
 using Eltador.SystemInformation;
 using Eltador.Progress;
 using Eltador.ViewModels.ViewManagement;
@@ -67,6 +68,9 @@ public class GuiModule(ICad cad, ILogger logger) : Module
         builder.RegisterType<Eltador.Views.Revit.LinkFamilyToAssetWindow>();
         builder.RegisterType<Eltador.ViewModels.Revit.LinkFamilyToAssetViewModel>();
         builder.RegisterType<ComputerStatsInquirer>().As<IComputerStatsInquirer>().SingleInstance();
+        builder.RegisterType<SkyboxProvider>().SingleInstance();
+        builder.RegisterType<ApplicationDirectories>().As<IApplicationDirectories>().SingleInstance();
+        builder.RegisterType<NativeFileSystemProvider>().As<IFileSystemProvider>().SingleInstance();
 
         builder.RegisterType<LicenseAcknowledgementViewModel>();
         builder.RegisterType<FeedbackViewModel>();

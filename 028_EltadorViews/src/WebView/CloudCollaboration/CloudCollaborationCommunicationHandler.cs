@@ -5,7 +5,7 @@ using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using Chaos.WebServices.Endpoints;
-using Eltador.Accounts.Services;
+using Chaos.Accounts.Services;
 using Eltador.Cad;
 using Eltador.License.Services;
 using Eltador.Localization;
