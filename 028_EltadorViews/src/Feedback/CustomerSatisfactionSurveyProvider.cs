@@ -5,10 +5,8 @@ using Avalonia.Media;
 using Eltador.AvaloniaTheme;
 using Eltador.License;
 using Eltador.Localization;
-using Eltador.Logging;
 using Eltador.Time;
 using Eltador.ViewModels;
-using Eltador.ViewModels.ThreadStorage;
 using DialogResult = Eltador.AvaloniaTheme.DialogResult;
 
 namespace Eltador.Views.Feedback
