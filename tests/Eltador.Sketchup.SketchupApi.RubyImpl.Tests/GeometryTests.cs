@@ -67,7 +67,7 @@ public class GeometryTests
         Assert.Equal(2, instance.Transformation.m00);
         Assert.Equal([instance], definition.GetInstances());
         Assert.Equal(path, definition.Path);
-        Assert.Equal(12, File.ReadAllLines(path).Length);
+        Assert.Empty(File.ReadAllText(path)); // edges have no place in the model file
         File.Delete(path);
     });
 

@@ -249,11 +249,27 @@ module Sketchup
     def instances = model.all_entities.select { |e| e.is_a?(ComponentInstance) && e.definition.equal?(self) }
     def bounds = @entities.bounds
 
-    # Writes the definition's geometry as plain text lines (no host file format here).
+    # Writes the definition as a model file of the C SDK stand-in (stubs/SketchUpApi): the
+    # materials its faces use, then its faces (those of nested instances moved by their
+    # transformation and painted with the instance's material where they have none).
     def save_as(path)
-      File.write(path, @entities.map { |e| "#{e.class.name.split('::').last} #{e.points.map(&:to_a).inspect}" }.join("\n"))
+      faces = flat_faces(Geom::Transformation.new, nil)
+      name = ->(material) { material ? material.name.tr(' ', '_') : '-' }
+      lines = faces.map(&:last).compact.uniq.map { |m| "material #{name[m]} #{m.color.to_a[0, 3].join(' ')} #{(m.alpha * 255).round}" }
+      lines += faces.map { |points, material| "face #{name[material]} #{points.flat_map(&:to_a).join(' ')}" }
+      File.write(path, lines.map { |line| "#{line}\n" }.join)
       @path = path
       true
+    end
+
+    def flat_faces(transformation, inherited)
+      @entities.flat_map do |e|
+        case e
+        when Face then [[e.points.map { |p| transformation * p }, e.material || inherited]]
+        when ComponentInstance then e.definition.flat_faces(transformation * e.transformation, e.material || inherited)
+        else []
+        end
+      end
     end
 
     def changed!

@@ -368,7 +368,7 @@ module Sketchup
     def all_entities = @entities.to_a + @definitions.flat_map { |d| d.entities.to_a }
 
     def find_entity_by_id(*ids)
-      ids.flatten.map { |id| all_entities.find { |e| e.entityID == id } }
+      ids.flatten.map { |id| (all_entities + @definitions.to_a).find { |e| e.entityID == id } }
     end
 
     def start_operation(name, _disable_ui = false, _next_transparent = false, _transparent = false)
