@@ -1,17 +1,24 @@
 /*
- * Answers the CAD's live-link request: connects the link to the viewer, then exports the open
- * document to it and keeps it in sync until the viewer ends the connection.
+ * Answers the CAD's live-link request: connects the link to the viewer (with the host, the
+ * product's version and the document), then exports the open document to it with its views and
+ * keeps both in sync: the views' changes are sent, a switch to another document starts over on
+ * that document, and the viewer ending the connection stops the session.
  */
+using Autofac;
 using Chaos.Envision.LiveLink;
 using Eltador.Cad;
 using Eltador.Cad.RenderingSync;
+using Eltador.Cad.Views;
 using Eltador.Core.Logging;
+using Eltador.Versioning.Adapter;
 
 namespace Chaos.Envision;
 
-public class EnvisionLiveLinkStarter(ICad cad, IEnvisionLiveLink link, ILogger logger)
+public class EnvisionLiveLinkStarter(ICad cad, IEnvisionLiveLink link, IVersionReader versionReader, ILogger logger) : IStartable
 {
     public ICadRenderingSession? Session { get; private set; }
+
+    private bool IsSyncing => Session != null && link.IsConnected;
 
     public void Start()
     {
@@ -19,13 +26,42 @@ public class EnvisionLiveLinkStarter(ICad cad, IEnvisionLiveLink link, ILogger l
         {
             var document = cad.Documents.ActiveDocument;
             await link.ConnectAsync(new LiveLinkMetadata(cad.Environment.HostBrandName, cad.Environment.SemanticHostVersion.Version,
-                string.Empty, document?.Name ?? string.Empty, document?.Filepath ?? string.Empty));
+                versionReader.ReadTechnicalVersion(), document?.Name ?? string.Empty, document?.Filepath ?? string.Empty));
             if (!link.IsConnected)
             {
                 logger.LogWarning("The live-link viewer is not running");
                 return;
             }
-            Session = await cad.RenderingSync.ExportAndStartLiveSyncAsync(new EnvisionLiveViewport(link), ExportTarget.EnvisionLiveLink, CancellationToken.None);
+            await ExportAsync();
+        };
+        cad.Documents.ActiveDocumentChanged += async (_, e) =>
+        {
+            if (!IsSyncing)
+                return;
+            try
+            {
+                await Session!.StopLiveSyncAsync();
+                Session = null;
+                if (e.ActiveDocument != null)
+                    await ExportAsync();
+            }
+            catch (Exception ex)
+            {
+                logger.LogException(ex, "The live link could not follow the document switch", LogLevel.Error);
+            }
+        };
+        cad.Views.ViewAdded += async (_, e) => await SendViewAsync(e.View, link.AddView);
+        cad.Views.ViewChanged += async (_, e) =>
+        {
+            var isRenamed = e.OldName != null && e.OldName != e.View.Name;
+            if (isRenamed && IsSyncing)
+                link.RemoveView(e.OldName!);
+            await SendViewAsync(e.View, isRenamed ? link.AddView : link.UpdateView);
+        };
+        cad.Views.ViewRemoved += (_, e) =>
+        {
+            if (IsSyncing)
+                link.RemoveView(e.View.Name);
         };
         link.ConnectionStateChanged += async (_, isConnected) =>
         {
@@ -35,5 +71,33 @@ public class EnvisionLiveLinkStarter(ICad cad, IEnvisionLiveLink link, ILogger l
                 await session.StopLiveSyncAsync();
             }
         };
+    }
+
+    private async Task ExportAsync()
+    {
+        Session = await cad.RenderingSync.ExportAndStartLiveSyncAsync(new EnvisionLiveViewport(link), ExportTarget.EnvisionLiveLink, CancellationToken.None);
+        var views = await cad.Views.GetAllViewsAsync(cad.Documents.ActiveDocument!);
+        foreach (var view in views)
+            await SendViewAsync(view, link.AddView);
+        if (views.Length > 0)
+            link.FinishUpdate();
+    }
+
+    /// <summary>A view by its name (the viewer removes views by name) with its camera, if it keeps one.</summary>
+    private async Task SendViewAsync(ICadView view, Action<CyreLor.View, CancellationToken> send)
+    {
+        if (!IsSyncing)
+            return;
+        try
+        {
+            var message = new CyreLor.View { Name = view.Name, PersistentId = view.Name };
+            if (await view.GetCameraAsync() is { } camera)
+                message.Camera = EnvisionLiveViewport.ToCamera(camera);
+            send(message, CancellationToken.None);
+        }
+        catch (Exception ex)
+        {
+            logger.LogException(ex, $"The view {view.Name} could not be sent", LogLevel.Error);
+        }
     }
 }

@@ -1,8 +1,9 @@
 /*
  * The viewer as a live viewport: turns each exported world into the link's scene messages
  * (materials, one model per definition and inherited material, one instance per placed model with
- * its transformation from the root) and sends what changed since the last world, the camera, and
- * the markers that end the first export and each later change.
+ * its transformation from the root, one light per placed light) and sends what changed since the
+ * last world, the camera, the sun as the environment, and the markers that end the first export
+ * and each later change.
  */
 using Chaos.Envision.LiveLink;
 using CyreLor;
@@ -22,6 +23,7 @@ public class EnvisionLiveViewport(IEnvisionLiveLink link) : ILiveViewport
     private Dictionary<string, Material> _materials = new();
     private Dictionary<string, Model> _models = new();
     private Dictionary<string, Instance> _instances = new();
+    private Dictionary<string, Light> _lights = new();
     private bool _isExporting;
 
     public IExportProgress StartExport(ISynchronizedEventQueue eventQueue)
@@ -42,6 +44,7 @@ public class EnvisionLiveViewport(IEnvisionLiveLink link) : ILiveViewport
         Send(viewContent.World);
         if (viewContent.Camera is { } camera)
             SetCamera(eventQueue, camera);
+        SetSunPosition(eventQueue, viewContent.SunPosition);
     }
 
     public void SetWorld(ISynchronizedEventQueue eventQueue, IFlatWorldHandle world)
@@ -51,16 +54,54 @@ public class EnvisionLiveViewport(IEnvisionLiveLink link) : ILiveViewport
             link.FinishUpdate();
     }
 
-    public void SetCamera(ISynchronizedEventQueue eventQueue, Eltador.Cad.Views.Camera camera) => link.UpdateLiveView(new CyreLor.Camera
+    public void SetCamera(ISynchronizedEventQueue eventQueue, Eltador.Cad.Views.Camera camera) => link.UpdateLiveView(ToCamera(camera));
+
+    internal static CyreLor.Camera ToCamera(Eltador.Cad.Views.Camera camera) => new()
     {
         Position = new ApiVector { X = (float)camera.Position.x, Y = (float)camera.Position.y, Z = (float)camera.Position.z },
         Orientation = new ApiQuaternion { X = (float)camera.Orientation.x, Y = (float)camera.Orientation.y, Z = (float)camera.Orientation.z, W = (float)camera.Orientation.w },
         Fov = camera is Eltador.Cad.Views.PerspectiveCamera perspective ? (float)perspective.FieldOfView.Angle : 0,
         IsOrtho = camera is not Eltador.Cad.Views.PerspectiveCamera
-    });
+    };
 
     public void SetCameraSyncState(ISynchronizedEventQueue eventQueue, bool isEnabled) { }
-    public void SetSunPosition(ISynchronizedEventQueue eventQueue, Eltador.Cad.Views.SunPosition? sunPosition) { }
+
+    /// <summary>The sun as the environment's sun transform: its Z axis points to the sun (Y up, north -Z).</summary>
+    public void SetSunPosition(ISynchronizedEventQueue eventQueue, Eltador.Cad.Views.SunPosition? sunPosition)
+    {
+        var (azimuth, altitude) = sunPosition switch
+        {
+            Eltador.Cad.Views.ExplicitSunPosition explicitSun => (explicitSun.Azimuth, explicitSun.Altitude),
+            Eltador.Cad.Views.PlaceAndTimeSunPosition placeAndTime => SunDirection(placeAndTime),
+            _ => (0, Math.PI / 2)
+        };
+        var toSun = new dvec3(Math.Sin(azimuth) * Math.Cos(altitude), Math.Sin(altitude), -Math.Cos(azimuth) * Math.Cos(altitude));
+        var x = Math.Abs(toSun.y) > 0.999 ? dvec3.UnitX : dvec3.Cross(dvec3.UnitY, toSun).Normalized;
+        link.UpdateEnvironment(new CyreLor.Environment
+        {
+            SunTransform = ToTransform(new dmat4(new dvec4(x, 0), new dvec4(dvec3.Cross(toSun, x), 0), new dvec4(toSun, 0), dvec4.UnitW))
+        });
+    }
+
+    /// <summary>
+    /// The sun's azimuth (clockwise from the model's north, whose angle from the model's Y axis the
+    /// place gives in degrees) and altitude, in radians, by the usual approximation of the solar position.
+    /// </summary>
+    private static (double Azimuth, double Altitude) SunDirection(Eltador.Cad.Views.PlaceAndTimeSunPosition sun)
+    {
+        var utc = sun.LocalTime.UtcDateTime;
+        var gamma = 2 * Math.PI / 365 * (utc.DayOfYear - 1 + (utc.TimeOfDay.TotalHours - 12) / 24);
+        var declination = 0.006918 - 0.399912 * Math.Cos(gamma) + 0.070257 * Math.Sin(gamma) - 0.006758 * Math.Cos(2 * gamma)
+            + 0.000907 * Math.Sin(2 * gamma) - 0.002697 * Math.Cos(3 * gamma) + 0.00148 * Math.Sin(3 * gamma);
+        var equationOfTime = 229.18 * (0.000075 + 0.001868 * Math.Cos(gamma) - 0.032077 * Math.Sin(gamma)
+            - 0.014615 * Math.Cos(2 * gamma) - 0.040849 * Math.Sin(2 * gamma));
+        var hourAngle = ((utc.TimeOfDay.TotalMinutes + equationOfTime + 4 * sun.GeoLocation.Longitude) / 4 - 180) * Math.PI / 180;
+        var latitude = sun.GeoLocation.Latitude * Math.PI / 180;
+        var altitude = Math.Asin(Math.Sin(latitude) * Math.Sin(declination) + Math.Cos(latitude) * Math.Cos(declination) * Math.Cos(hourAngle));
+        var azimuth = Math.Atan2(Math.Sin(hourAngle), Math.Cos(hourAngle) * Math.Sin(latitude) - Math.Tan(declination) * Math.Cos(latitude)) + Math.PI;
+        return (azimuth + sun.GeoLocation.NorthAngle * Math.PI / 180, altitude);
+    }
+
     public void SetGlobalSectionPlanes(ISynchronizedEventQueue eventQueue, dvec4? sectionPlane) { }
     public void SetViewportResolution(ISynchronizedEventQueue eventQueue, int width, int height) { }
     public void SetAreLiveUpdatesRequested(ISynchronizedEventQueue eventQueue, bool areRequested) { }
@@ -71,11 +112,13 @@ public class EnvisionLiveViewport(IEnvisionLiveLink link) : ILiveViewport
         var materials = world.World.Materials.Materials.ToDictionary(pair => pair.Key.ToString(), pair => ToMaterial(pair.Key.ToString(), pair.Value.Material));
         var models = new Dictionary<string, Model>();
         var instances = new Dictionary<string, Instance>();
-        Collect(world, world.World.Geometry, [], dmat4.Identity, default, models, instances);
+        var lights = new Dictionary<string, Light>();
+        Collect(world, world.World.Geometry, [], dmat4.Identity, default, models, instances, lights);
 
         _materials = Sync(_materials, materials, link.AddMaterial, link.AddMaterial, link.RemoveMaterial);
         _models = Sync(_models, models, link.AddModel, link.AddModel, link.RemoveModel);
         _instances = Sync(_instances, instances, link.AddModelInstance, link.UpdateModelInstance, link.RemoveModelInstance);
+        _lights = Sync(_lights, lights, link.AddLight, link.UpdateLight, link.RemoveLight);
     }
 
     private static Dictionary<string, T> Sync<T>(Dictionary<string, T> sent, Dictionary<string, T> now, Action<T, CancellationToken> add,
@@ -94,7 +137,7 @@ public class EnvisionLiveViewport(IEnvisionLiveLink link) : ILiveViewport
     }
 
     private static void Collect(IFlatWorldHandle world, ExportedModelInstance instance, ExportId[] parentPath, dmat4 parentTransformation,
-        ExportId inheritedMaterial, Dictionary<string, Model> models, Dictionary<string, Instance> instances)
+        ExportId inheritedMaterial, Dictionary<string, Model> models, Dictionary<string, Instance> instances, Dictionary<string, Light> lights)
     {
         var path = new TreePath([.. parentPath, instance.Id]);
         var transformation = parentTransformation * instance.Transformation;
@@ -106,8 +149,13 @@ public class EnvisionLiveViewport(IEnvisionLiveLink link) : ILiveViewport
             var id = world.InstanceIds[path].ToString();
             instances[id] = new Instance { PersistentId = id, ModelId = modelId, Transform = ToTransform(transformation), HierarchyPath = { instance.SceneHierarchyPath } };
         }
+        if (instance.Definition.Content is ExportedLight light)
+        {
+            var id = world.InstanceIds[path].ToString();
+            lights[id] = ToLight(id, light, transformation, instance.SceneHierarchyPath);
+        }
         foreach (var child in instance.Definition.SubInstances)
-            Collect(world, child, path.PathFromRootToLeaf, transformation, material, models, instances);
+            Collect(world, child, path.PathFromRootToLeaf, transformation, material, models, instances, lights);
     }
 
     /// <summary>One submesh per material; faces without their own material take the inherited one.</summary>
@@ -127,6 +175,21 @@ public class EnvisionLiveViewport(IEnvisionLiveLink link) : ILiveViewport
             mesh.Submeshes.Add(submesh);
         }
         return new Model { PersistentId = modelId, Meshes = { mesh } };
+    }
+
+    private static Light ToLight(string id, ExportedLight light, dmat4 transformation, string[] hierarchyPath)
+    {
+        var message = new Light { PersistentId = id, Intensity = (float)light.Intensity, Transform = ToTransform(transformation), HierarchyPath = { hierarchyPath } };
+        switch (light)
+        {
+            case ExportedPointLight point: (message.Type, message.Radius) = (LightType.Point, (float)point.LightSourceRadius); break;
+            case ExportedSpotLight spot: (message.Type, message.BeamAngle) = (LightType.Spot, (float)spot.BeamAngle); break;
+            case ExportedIesLight ies: (message.Type, message.IesPath) = (LightType.Ies, ies.IesFile ?? string.Empty); break;
+            case ExportedLinearLight linear: (message.Type, message.Length) = (LightType.Linear, (float)linear.Length); break;
+            case ExportedRectangularLight rectangular: (message.Type, message.Length, message.Width) = (LightType.Rectangular, (float)rectangular.Length, (float)rectangular.Width); break;
+            case ExportedDiskLight disk: (message.Type, message.Radius) = (LightType.Disc, (float)disk.LightSourceRadius); break;
+        }
+        return message;
     }
 
     private static Material ToMaterial(string id, Eltador.Cad.Materials.Material material)

@@ -15,7 +15,7 @@ var batches = 0;
 scene.Changed += () =>
 {
     if (scene.Handshake is { } request && request != handshake)
-        Console.WriteLine($"connection from {request.CadName} {request.CadVersion}, document '{request.DocumentName}': {answer}");
+        Console.WriteLine($"connection from {request.CadName} {request.CadVersion} (plug-in {request.EltadorVersion}), document '{request.DocumentName}': {answer}");
     handshake = scene.Handshake;
     if (scene.InitialUpdates + scene.FinishedUpdates == batches)
         return;

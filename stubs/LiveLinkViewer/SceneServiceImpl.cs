@@ -51,7 +51,7 @@ public sealed class SceneServiceImpl(ViewerScene scene, IHostApplicationLifetime
     public override Task<Empty> AddView(View request, ServerCallContext context) => scene.Add(scene.Views, request.Name, request);
     public override Task<Empty> UpdateView(View request, ServerCallContext context) => scene.Update(scene.Views, request.Name, request);
     public override Task<Empty> RemoveView(RemoveViewRequest request, ServerCallContext context) => scene.Remove(scene.Views, request.PersistentId);
-    public override Task<Empty> ChangeDocument(ChangeDocumentRequest request, ServerCallContext context) => scene.Set(() => scene.Document = request);
+    public override Task<Empty> ChangeDocument(ChangeDocumentRequest request, ServerCallContext context) => scene.ChangeDocument(request);
     public override Task<Empty> UpdateLiveView(Camera request, ServerCallContext context) => scene.Set(() => scene.Camera = request);
     public override Task<Empty> UpdateEnvironment(CyreLor.Environment request, ServerCallContext context) => scene.Set(() => scene.Environment = request);
     public override Task<Empty> InitialUpdateCompleted(InitialUpdateCompletedRequest request, ServerCallContext context) => scene.Set(() => scene.InitialUpdates++);

@@ -1,6 +1,6 @@
 /*
  * Stand-in for the live-link viewer program's scene: keeps what the link sends by id (views by
- * name, as the link removes them by name), notes calls on unknown ids as problems the way a
+ * name, as the link removes them by name) for the document it was last told of, notes calls on unknown ids as problems the way a
  * lenient viewer would, checks the references a renderer needs, and computes counts and bounds.
  */
 using System.Numerics;
@@ -49,6 +49,17 @@ public sealed class ViewerScene
     {
         if (!items.Remove(id))
             Problems.Add($"removal of unknown {typeof(T).Name} {id}");
+    });
+
+    /// <summary>Another document: its scene starts empty.</summary>
+    internal Task<Empty> ChangeDocument(ChangeDocumentRequest request) => Set(() =>
+    {
+        Document = request;
+        Models.Clear();
+        Materials.Clear();
+        Instances.Clear();
+        Lights.Clear();
+        Views.Clear();
     });
 
     internal Task<Empty> Set(Action change)

@@ -1,6 +1,12 @@
+using Autofac;
 using Chaos.Envision.LiveLink;
+using CyreLor;
+using Eltador.Cad.CustomObjects;
 using Eltador.Cad.RenderingSync;
+using Eltador.Sketchup.Plugin.CustomObjects;
 using Eltador.Sketchup.Plugin.RenderingSync;
+using Eltador.Sketchup.SketchupApi.Sketchup;
+using GlmSharp;
 using LiveLinkViewer;
 
 namespace Eltador.Sketchup.Plugin.Tests;
@@ -35,7 +41,7 @@ public class EnvisionLiveLinkTests
         await viewer.DisposeAsync();
 
         await WaitFor(() => provider.CurrentState.Session == null);
-        Assert.False(PluginHost.Get<IEnvisionLiveLink>().IsConnected);
+        Assert.False(PluginHost.Plugin.LiveLink.Resolve<IEnvisionLiveLink>().IsConnected);
     }
 
     [Fact]
@@ -78,7 +84,81 @@ public class EnvisionLiveLinkTests
         {
             PluginHost.Run(() => provider.CurrentState.Session?.StopLiveSyncAsync().GetAwaiter().GetResult());
             PluginHost.Run(() => provider.CurrentState = provider.CurrentState with { AreLiveUpdatesRequested = before.AreLiveUpdatesRequested });
-            await PluginHost.Get<IEnvisionLiveLink>().DisconnectAsync();
+            await PluginHost.Plugin.LiveLink.Resolve<IEnvisionLiveLink>().DisconnectAsync();
         }
+    }
+
+    /// <summary>Starts the link on the open model, runs the test, and stops the session and the link.</summary>
+    private static async Task WithLiveLink(ViewerScene scene, Func<Task> test)
+    {
+        var provider = PluginHost.Get<CurrentRenderingStateProvider>();
+        try
+        {
+            await RequestLiveLink();
+            await WaitFor(() => scene.InitialUpdates == 1);
+            await test();
+        }
+        finally
+        {
+            PluginHost.Run(() => provider.CurrentState.Session?.StopLiveSyncAsync().GetAwaiter().GetResult());
+            await PluginHost.Plugin.LiveLink.Resolve<IEnvisionLiveLink>().DisconnectAsync();
+        }
+    }
+
+    [Fact]
+    public async Task A_light_the_pages_and_the_sun_reach_the_viewer_as_a_light_views_and_the_environment_with_the_plug_ins_version()
+    {
+        await using var viewer = new ViewerServer();
+        await viewer.StartAsync();
+        PluginHost.Eval("Sketchup.file_new; m = Sketchup.active_model; m.active_view.camera = Sketchup::Camera.new([100, -500, 200], [0, 0, 0], [0, 0, 1]); m.pages.add('Front')");
+        PluginHost.Run(() =>
+        {
+            var model = PluginHost.Get<ISketchup>().ActiveModel;
+            var lamp = model.CreateDefinition("Lamp");
+            PluginHost.Get<CustomObjectSerializer>().Write(lamp, new SpotLight { LuminousIntensity = 100, BeamAngle = 0.5 });
+            model.CreateInstance(lamp, dmat4.Translate(new dvec3(39.37007874015748, 0, 0)));
+        });
+        var scene = viewer.Scene;
+
+        await WithLiveLink(scene, async () =>
+        {
+            await WaitFor(() => scene.Views.Count == 1);
+            var light = Assert.Single(scene.Lights.Values);
+            Assert.Equal((LightType.Spot, 0.5f), (light.Type, light.BeamAngle));
+            Assert.Equal(1, light.Transform.Offset.X, 3);
+            Assert.Equal(5.08, scene.Views["Front"].Camera.Position.Y, 3);
+            // The stand-in's default sun: noon at 0° N 0° E on 21 June, about 66.5° high in the north (-Z).
+            var sun = scene.Environment!.SunTransform.Matrix;
+            Assert.InRange(sun.M12, 0.9, 0.93);
+            Assert.True(sun.M22 < 0);
+            Assert.Matches(@"^\d+\.\d+\.\d+", scene.Handshake!.EltadorVersion);
+
+            PluginHost.Eval("p = Sketchup.active_model.pages; p.add('Back'); p['Front'].name = 'Side'");
+            await WaitFor(() => scene.Views.ContainsKey("Back") && scene.Views.ContainsKey("Side"));
+            Assert.Equal(2, scene.Views.Count);
+            Assert.Empty(scene.Problems);
+        });
+    }
+
+    [Fact]
+    public async Task Switching_documents_sends_ChangeDocument_and_the_other_documents_scene()
+    {
+        await using var viewer = new ViewerServer();
+        await viewer.StartAsync();
+        var path = Path.Combine(Path.GetTempPath(), $"other-{Guid.NewGuid():N}.skp");
+        PluginHost.Eval($"Sketchup.file_new; Sketchup.active_model.save({System.Text.Json.JsonSerializer.Serialize(path)}); Sketchup.file_new; " +
+            "Sketchup.active_model.entities.add_face([0, 0, 0], [100, 0, 0], [100, 100, 0])");
+        var scene = viewer.Scene;
+
+        await WithLiveLink(scene, async () =>
+        {
+            Assert.Equal(1, scene.Instances.Count);
+            PluginHost.Eval($"Sketchup.open_file({System.Text.Json.JsonSerializer.Serialize(path)})");
+            await WaitFor(() => scene.InitialUpdates == 2);
+            Assert.Equal(path, scene.Document!.DocumentFilePath);
+            Assert.Empty(scene.Instances);
+            Assert.Empty(scene.Problems);
+        });
+        File.Delete(path);
     }
 }

@@ -39,6 +39,9 @@ module Sketchup
     @@last_id = 0
     attr_reader :entityID, :model, :persistent_id
 
+    # As the host shows an entity: its class and address, not the whole model it reaches.
+    def inspect = "#<#{self.class}:0x#{object_id.to_s(16)}>"
+
     def initialize(model, parent = nil)
       @model = model
       @parent = parent

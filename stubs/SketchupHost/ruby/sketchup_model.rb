@@ -311,6 +311,8 @@ module Sketchup
     attr_reader :entities, :definitions, :materials, :layers, :pages, :selection, :shadow_info, :rendering_options,
                 :options, :environments, :styles, :axes, :active_view, :tools, :path, :entityID
 
+    def inspect = "#<#{self.class}:0x#{object_id.to_s(16)}>"
+
     def initialize(path = '')
       @entityID = object_id
       @path = path
