@@ -76,7 +76,16 @@ public class EnvisionLiveLinkStarter(ICad cad, IEnvisionLiveLink link, IVersionR
     private async Task ExportAsync()
     {
         Session = await cad.RenderingSync.ExportAndStartLiveSyncAsync(new EnvisionLiveViewport(link), ExportTarget.EnvisionLiveLink, CancellationToken.None);
-        var views = await cad.Views.GetAllViewsAsync(cad.Documents.ActiveDocument!);
+        ICadView[] views;
+        try
+        {
+            views = await cad.Views.GetAllViewsAsync(cad.Documents.ActiveDocument!);
+        }
+        catch (Exception ex)
+        {
+            logger.LogException(ex, "The document's views could not be read", LogLevel.Error);
+            return;
+        }
         foreach (var view in views)
             await SendViewAsync(view, link.AddView);
         if (views.Length > 0)

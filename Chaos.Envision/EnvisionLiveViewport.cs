@@ -170,6 +170,7 @@ public class EnvisionLiveViewport(IEnvisionLiveLink link) : ILiveViewport
                 var first = submesh.Vertices.Count;
                 submesh.Vertices.AddRange(face.Points.Select(point => new ApiVector { X = point.x, Y = point.y, Z = point.z }));
                 submesh.Normals.AddRange(face.Normals.Select(normal => new ApiVector { X = normal.x, Y = normal.y, Z = normal.z }));
+                submesh.Uvs.AddRange((face.UvsFront ?? []).Select(uv => new ApiVector2 { X = uv.x, Y = uv.y }));
                 submesh.Indices.AddRange(face.TriangleIndices.Select(index => first + index));
             }
             mesh.Submeshes.Add(submesh);
@@ -200,7 +201,49 @@ public class EnvisionLiveViewport(IEnvisionLiveLink link) : ILiveViewport
             Eltador.Cad.Materials.ColoredTextureAlbedoSettings { Color: Eltador.Cad.Materials.ExplicitColor explicitColor } => explicitColor.Color,
             _ => new dvec3(1, 1, 1)
         };
-        return new Material { PersistentId = id, Name = material.Name, AlbedoColor = new ApiColor { R = (float)color.x, G = (float)color.y, B = (float)color.z, A = 1 } };
+        var message = new Material { PersistentId = id, Name = material.Name, AlbedoColor = new ApiColor { R = (float)color.x, G = (float)color.y, B = (float)color.z, A = 1 }, Opacity = 1 };
+        var (reflection, transparency) = material switch
+        {
+            Eltador.Cad.Materials.DefaultMaterial m => (m.Reflection, m.Transparency),
+            Eltador.Cad.Materials.GlassMaterial m => (m.Reflection, m.Transparency),
+            Eltador.Cad.Materials.ClearcoatMaterial m => (m.Reflection, null),
+            Eltador.Cad.Materials.FoliageMaterial m => (m.Reflection, null),
+            Eltador.Cad.Materials.GrassMaterial m => (m.Reflection, null),
+            Eltador.Cad.Materials.CarpetMaterial m => (m.Reflection, null),
+            Eltador.Cad.Materials.SelfIlluminatedMaterial m => (m.Reflection, (Eltador.Cad.Materials.TransparencySettings?)null),
+            _ => (null, null)
+        };
+        message.MaterialType = material switch
+        {
+            Eltador.Cad.Materials.GlassMaterial => MaterialType.Glass,
+            Eltador.Cad.Materials.ClearcoatMaterial => MaterialType.ClearCoat,
+            Eltador.Cad.Materials.FoliageMaterial => MaterialType.Foliage,
+            Eltador.Cad.Materials.GrassMaterial => MaterialType.Grass,
+            Eltador.Cad.Materials.WaterMaterial => MaterialType.Water,
+            _ => MaterialType.Default
+        };
+        message.Roughness = (float)(reflection?.Roughness switch
+        {
+            Eltador.Cad.Materials.PlainRoughnessSettings plain => plain.Roughness,
+            Eltador.Cad.Materials.TextureRoughnessSettings texture => texture.RoughnessFallback,
+            _ => 0
+        });
+        message.Specular = (float)(reflection?.Specular ?? 0);
+        message.Metallic = (float)((reflection as Eltador.Cad.Materials.FullReflectionSettings)?.Metallic ?? 0);
+        if (transparency is Eltador.Cad.Materials.AlphaTransparencySettings alpha)
+            (message.Opacity, message.Refraction) = ((float)alpha.Opacity, (float)alpha.RefractiveIndex);
+        if (material.Albedo is Eltador.Cad.Materials.ColoredTextureAlbedoSettings colored)
+            message.ImageFade = (float)colored.ImageFade;
+        // The viewer reads textures from files: those the material names by path.
+        var albedoTexture = material.Albedo switch
+        {
+            Eltador.Cad.Materials.TextureAlbedoSettings settings => settings.Texture,
+            Eltador.Cad.Materials.ColoredTextureAlbedoSettings settings => settings.Texture,
+            _ => null
+        };
+        if (albedoTexture is Eltador.Cad.Materials.ImageTexture { ImageSource: Eltador.Cad.Materials.FilepathTextureSource file } image)
+            message.Textures.Add(new CyreLor.Texture { Filepath = file.Filepath, Brightness = (float)image.Brightness, IsInverted = image.IsInverted });
+        return message;
     }
 
     /// <summary>The 3x3 part row by row (GlmSharp's fields are column, then row) and the translation.</summary>

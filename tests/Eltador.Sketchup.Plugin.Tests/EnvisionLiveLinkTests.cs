@@ -106,11 +106,12 @@ public class EnvisionLiveLinkTests
     }
 
     [Fact]
-    public async Task A_light_the_pages_and_the_sun_reach_the_viewer_as_a_light_views_and_the_environment_with_the_plug_ins_version()
+    public async Task A_light_the_pages_the_sun_and_a_materials_opacity_reach_the_viewer_with_the_plug_ins_version()
     {
         await using var viewer = new ViewerServer();
         await viewer.StartAsync();
-        PluginHost.Eval("Sketchup.file_new; m = Sketchup.active_model; m.active_view.camera = Sketchup::Camera.new([100, -500, 200], [0, 0, 0], [0, 0, 1]); m.pages.add('Front')");
+        PluginHost.Eval("Sketchup.file_new; m = Sketchup.active_model; m.active_view.camera = Sketchup::Camera.new([100, -500, 200], [0, 0, 0], [0, 0, 1]); m.pages.add('Front'); " +
+            "m.entities.add_face([0, 0, 0], [100, 0, 0], [100, 100, 0]).material = m.materials.add('Tinted').tap { |t| t.alpha = 0.5 }");
         PluginHost.Run(() =>
         {
             var model = PluginHost.Get<ISketchup>().ActiveModel;
@@ -123,6 +124,9 @@ public class EnvisionLiveLinkTests
         await WithLiveLink(scene, async () =>
         {
             await WaitFor(() => scene.Views.Count == 1);
+            Assert.Equal(0.5f, scene.Materials.Values.Single(material => material.Name == "Tinted").Opacity);
+            Assert.Equal(3, scene.Models.Values.Single().Meshes[0].Submeshes[0].Uvs.Count);
+            Assert.Empty(scene.ReferenceProblems());
             var light = Assert.Single(scene.Lights.Values);
             Assert.Equal((LightType.Spot, 0.5f), (light.Type, light.BeamAngle));
             Assert.Equal(1, light.Transform.Offset.X, 3);
