@@ -311,6 +311,8 @@ module Sketchup
     attr_reader :entities, :definitions, :materials, :layers, :pages, :selection, :shadow_info, :rendering_options,
                 :options, :environments, :styles, :axes, :active_view, :tools, :path, :entityID
 
+    def inspect = "#<#{self.class}:0x#{object_id.to_s(16)}>"
+
     def initialize(path = '')
       @entityID = object_id
       @path = path
@@ -368,7 +370,7 @@ module Sketchup
     def all_entities = @entities.to_a + @definitions.flat_map { |d| d.entities.to_a }
 
     def find_entity_by_id(*ids)
-      ids.flatten.map { |id| all_entities.find { |e| e.entityID == id } }
+      ids.flatten.map { |id| (all_entities + @definitions.to_a).find { |e| e.entityID == id } }
     end
 
     def start_operation(name, _disable_ui = false, _next_transparent = false, _transparent = false)
