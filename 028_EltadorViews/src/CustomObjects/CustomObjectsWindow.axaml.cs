@@ -1,3 +1,4 @@
+using Autofac;
 using Avalonia.Controls;
 using Avalonia.Controls.Primitives;
 using Avalonia.Input;
@@ -34,11 +35,11 @@ namespace Eltador.Views.CustomObjects
 			// Weak handlers keep the long-lived view model and CAD service from holding this
 			// window alive. OnClosed detaches them through the subscription lifetime.
 			_viewModel.ObjectInitialized += WeakEventHandler.Build<EventArgs>(ViewModel_ObjectInitialized, _subscriptionLifetime,
-				remove: v => _viewModel.ObjectInitialized -= v);
+				v => _viewModel.ObjectInitialized -= v);
 
 			var cadCustomObjects = AvaloniaContext.Current.Resolve<ICadCustomObjects>();
 			cadCustomObjects.SelectedObjectChanged += WeakEventHandler.Build<SelectedObjectChangedEventArgs>(OnSelectedObjectChanged, _subscriptionLifetime,
-				remove: c => cadCustomObjects.SelectedObjectChanged -= c);
+				c => cadCustomObjects.SelectedObjectChanged -= c);
 
 			InitializeComponent();
 		}
