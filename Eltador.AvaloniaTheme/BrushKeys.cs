@@ -107,6 +107,8 @@ public enum BrushKeys
     TextPrimary,
     TextSecondary,
     TextWatermark,
+    ThemeAccentColor2Dark2Brush,
+    ThemeAccentColor2Dark3Brush,
     ThemeBackgroundBrush,
     ThemeControlMidMidBrush,
     TooltipBorder,

@@ -116,6 +116,8 @@ public class ThemeBrushes : ResourceDictionary
         [BrushKeys.TextPrimary] = ("#1E1E1E", "#F0F0F0"),
         [BrushKeys.TextSecondary] = ("#5F5F5F", "#B4B4B4"),
         [BrushKeys.TextWatermark] = ("#9A9A9A", "#777777"),
+        [BrushKeys.ThemeAccentColor2Dark2Brush] = ("#E4E4E4", "#3A3A3A"),
+        [BrushKeys.ThemeAccentColor2Dark3Brush] = ("#D6D6D6", "#444444"),
         [BrushKeys.ThemeBackgroundBrush] = ("#FFFFFF", "#2D2D2D"),
         [BrushKeys.ThemeControlMidMidBrush] = ("#FFFFFF", "#2D2D2D"),
         [BrushKeys.TooltipBorder] = ("#CCCCCC", "#555555"),

@@ -23,17 +23,17 @@ namespace Eltador.Views.Materials
             var comboBoxEntries = new ObservableCollection<ComboBoxEntry>
             {
                 new(
-                    localizedText: MaterialEditor.Bump_MapType_Height_Name,
-                    value: BumpMapKind.BumpMap,
-                    nameForKeyboardInput: "BumpMap"),
+                    Eltador.Localization.MaterialEditor.Bump_MapType_Height_Name,
+                    BumpMapKind.BumpMap,
+                    "BumpMap"),
                 new(
-                    localizedText: MaterialEditor.Bump_MapType_Normal_Name,
-                    value: BumpMapKind.NormalMap,
-                    nameForKeyboardInput: "NormalMap"),
+                    Eltador.Localization.MaterialEditor.Bump_MapType_Normal_Name,
+                    BumpMapKind.NormalMap,
+                    "NormalMap"),
                 new(
-                    localizedText: MaterialEditor.Bump_MapType_Displacement_Name,
-                    value: BumpMapKind.DisplacementMap,
-                    nameForKeyboardInput: "DisplacementMap")
+                    Eltador.Localization.MaterialEditor.Bump_MapType_Displacement_Name,
+                    BumpMapKind.DisplacementMap,
+                    "DisplacementMap")
             };
 
             // Entries stay in one list and are filtered rather than removed, so the displacement

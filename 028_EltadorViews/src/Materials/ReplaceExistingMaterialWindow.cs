@@ -21,7 +21,7 @@ public partial class ReplaceExistingMaterialWindow : DialogWindow
     {
         // The DataContext holds the already formatted body text, which the TextBlock binds
         // directly.
-        DataContext = string.Format(MaterialEditor.ReplaceExistingMaterial_Body, materialName);
+        DataContext = string.Format(Eltador.Localization.MaterialEditor.ReplaceExistingMaterial_Body, materialName);
         Owner = owner;
         // True means Replace or Keep both; read KeepExistingMaterial to tell them apart. Closing
         // the window counts as cancel.

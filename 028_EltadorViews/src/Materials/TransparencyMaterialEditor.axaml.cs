@@ -11,7 +11,7 @@ public partial class TransparencyMaterialEditor : UserControl
     /// Shared by every editor instance; the XAML binds both the close icon and the CommandBinding
     /// to this one static command, so the handler below runs for the icon in this view.
     /// </summary>
-    private static readonly RoutedCommand DismissTransmittanceOpacityWarningCommand = new("DismissTransmittanceOpacityWarning", null);
+    public static readonly RoutedCommand DismissTransmittanceOpacityWarningCommand = new("DismissTransmittanceOpacityWarning", null);
 
     public Eltador.ViewModels.Materials.TransparencyMaterialViewModel ViewModel => (Eltador.ViewModels.Materials.TransparencyMaterialViewModel)DataContext;
 
@@ -34,9 +34,9 @@ public partial class TransparencyMaterialEditor : UserControl
     /// The bool values are what the type combo box writes to HasTransparency.ActiveValue: false
     /// selects cutout, true selects transmittance.
     /// </summary>
-    private static readonly ReadOnlyCollection<ComboBoxEntry> TransparencyTypeEntries = new(new[]
+    public static readonly ReadOnlyCollection<ComboBoxEntry> TransparencyTypeEntries = new(new[]
     {
-        new ComboBoxEntry(MaterialEditor.Transparency_Type_Cutout, false, "Cutout"),
-        new ComboBoxEntry(MaterialEditor.Transparency_Type_Transmittance, true, "Transmittance"),
+        new ComboBoxEntry(Eltador.Localization.MaterialEditor.Transparency_Type_Cutout, false, "Cutout"),
+        new ComboBoxEntry(Eltador.Localization.MaterialEditor.Transparency_Type_Transmittance, true, "Transmittance"),
     });
 }

@@ -1,0 +1,214 @@
+using Autofac;
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Controls.Primitives;
+using Avalonia.Headless.XUnit;
+using Avalonia.LogicalTree;
+using Avalonia.VisualTree;
+using AlbedoMaterialEditor = Eltador.Views.Materials.AlbedoMaterialEditor;
+using Avalonia.Markup.Xaml.Styling;
+using Eltador.Cad.CustomObjects;
+using Eltador.Cad.Documents;
+using Eltador.Cad.Materials;
+using Eltador.Events;
+using Eltador.FileSystem;
+using Eltador.License.Services;
+using Eltador.Localization;
+using Eltador.ViewModels;
+using Eltador.ViewModels.CustomObjects;
+using Eltador.ViewModels.Materials;
+using Eltador.ViewModels.Materials.Textures;
+using Eltador.Views.CustomObjects;
+using GlmSharp;
+using static Eltador.Views.Tests.TestViews;
+using MaterialEditorView = Eltador.Views.Materials.MaterialEditor;
+
+namespace Eltador.Views.Tests;
+
+/// <summary>The material editor and the objects window over a host's material and custom objects.</summary>
+public class MaterialsTests
+{
+    [AvaloniaFact]
+    public async Task EditorAlbedoColourReachesTheHostMaterial()
+    {
+        await using var views = await StartAsync(b => b.RegisterType<TextureSlotFileValidator>().As<ITextureSlotFileValidator>());
+        LoadViewThemes();
+        var material = new HostMaterial(new DefaultMaterial { Name = "Brick", Albedo = new ColorAlbedoSettings { Color = new dvec3(0.5, 0.5, 0.5) } });
+        var viewModel = new MaterialEditorViewModel(material);
+        await viewModel.LoadAsync();
+        var window = new Window { Content = new MaterialEditorView { DataContext = viewModel } };
+        window.Show();
+
+        var albedo = window.GetVisualDescendants().OfType<AlbedoMaterialEditor>().Single();
+        var colour = albedo.GetVisualDescendants().OfType<HeaderedContentControl>()
+            .First(c => Equals(c.Header, MaterialEditor.Albedo_Color_Name));
+        colour.GetVisualDescendants().OfType<TextBox>().Single().Text = "#FF0000";
+        await viewModel.LastWrite;
+
+        var written = Assert.IsType<DefaultMaterial>(material.Written.Last());
+        Assert.Equal("Brick", written.Name);
+        Assert.Equal(new dvec3(1, 0, 0), Assert.IsType<ColorAlbedoSettings>(written.Albedo).Color);
+        window.Close();
+    }
+
+    [Fact]
+    public async Task WaterSettingsRoundTripThroughTheEditor()
+    {
+        var water = new WaterMaterial
+        {
+            Name = "Pool",
+            WaterColor = new dvec3(0.1, 0.4, 0.5),
+            WaveHeight = 0.3,
+            WaveScale = 0.6,
+            CausticsIntensity = 0.7,
+            WindSettingsOverrides = new WindSettings { Intensity = 0.2, DirectionAngle = 90 },
+        };
+        var material = new HostMaterial(water);
+        var viewModel = new MaterialEditorViewModel(material);
+        await viewModel.LoadAsync();
+
+        Assert.Equal(MaterialType.Water, viewModel.Type.ActiveValue);
+        Assert.Null(viewModel.Albedo);
+        viewModel.Water!.WaveHeight.ActiveValue = 0.8;
+        await viewModel.LastWrite;
+        var written = Assert.IsType<WaterMaterial>(material.Written.Single());
+        Assert.Equal(0.8, written.WaveHeight);
+        Assert.Equal((water.WaterColor, water.WaveScale, water.CausticsIntensity, water.WindSettingsOverrides),
+            (written.WaterColor, written.WaveScale, written.CausticsIntensity, written.WindSettingsOverrides));
+
+        viewModel.Water.OverrideWindSettings.ActiveValue = false;
+        await viewModel.LastWrite;
+        Assert.Null(Assert.IsType<WaterMaterial>(material.Written.Last()).WindSettingsOverrides);
+    }
+
+    [Fact]
+    public async Task NewTypeKeepsTheAlbedoAndWritesTheNewKind()
+    {
+        var material = new HostMaterial(new DefaultMaterial { Albedo = new ColorAlbedoSettings { Color = new dvec3(0.2, 0.3, 0.4) } });
+        var viewModel = new MaterialEditorViewModel(material);
+        await viewModel.LoadAsync();
+
+        viewModel.Type.ActiveValue = MaterialType.Grass;
+        await viewModel.LastWrite;
+
+        var written = Assert.IsType<GrassMaterial>(material.Written.Last());
+        Assert.Equal(new dvec3(0.2, 0.3, 0.4), Assert.IsType<ColorAlbedoSettings>(written.Albedo).Color);
+        Assert.NotNull(written.GrassSettings);
+        Assert.Null(viewModel.Transparency);
+    }
+
+    [AvaloniaFact]
+    public async Task PlacingALightWithoutLicenceShowsThePendingBox()
+    {
+        var customObjects = new HostCustomObjects();
+        await using var views = await StartAsync(b =>
+        {
+            b.RegisterInstance(customObjects).As<ICadCustomObjects>();
+            b.RegisterType<ActiveLicenseGuard>().SingleInstance();
+            b.RegisterType<CustomObjectsViewModel>();
+            b.RegisterType<CustomObjectsWindow>();
+            b.RegisterType<NativeFileSystemProvider>().As<IFileSystemProvider>();
+            b.RegisterInstance(new ProjectSettings()).As<IProjectSettings>();
+        });
+        LoadViewThemes();
+        var window = views.Container.Resolve<CustomObjectsWindow>();
+        window.Show();
+
+        var list = window.GetLogicalDescendants().OfType<ListBox>().Single(l => l.Name == "ObjectListBox");
+        list.SelectedItem = list.Items.OfType<ListBoxItem>().Single(i => i.Name == "Spot");
+
+        var box = await WaitForWindow<Window>(w => w.Title == SketchUp.Objects_Title && w != window);
+        Assert.Contains(box.GetLogicalDescendants().OfType<TextBlock>(), t => t.Text == Localization.Licensing.WindowLicense_StatusPending_Body);
+        Assert.Empty(customObjects.Placed);
+        Assert.Throws<InactiveLicenseException>(() => { _ = views.Container.Resolve<CustomObjectsViewModel>().PlaceObject(CustomObjectDefaults.SpotLight); });
+    }
+
+    [Fact]
+    public async Task SelectedLightEditsAreWrittenAndAProfileMakesAnIesLight()
+    {
+        var customObjects = new HostCustomObjects();
+        var viewModel = new CustomObjectsViewModel(customObjects, new ActiveLicenseGuard(new Eltador.LicenseServer.StandIn.RefusingSessionManager()));
+        customObjects.Select(new SpotLight { LuminousIntensity = 50, BeamAngle = 30 });
+
+        Assert.True(viewModel.LightViewModel.IsVisible);
+        Assert.False(viewModel.SoundViewModel.IsVisible);
+        var spot = Assert.IsType<SpotLightStrategy>(viewModel.LightViewModel.Strategy);
+        viewModel.LightViewModel.BeginChange();
+        spot.BeamAngle.ActiveValue = 60;
+        Assert.Empty(customObjects.Written);
+        viewModel.LightViewModel.EndChange();
+        Assert.Equal(new SpotLight { LuminousIntensity = 50, BeamAngle = 60 }, customObjects.Written.Single());
+
+        var profile = Path.GetTempFileName();
+        await File.WriteAllTextAsync(profile, "IESNA:LM-63-2002");
+        try
+        {
+            spot.LoadIesFile(profile);
+        }
+        finally
+        {
+            File.Delete(profile);
+        }
+        var ies = Assert.IsType<IesLight>(customObjects.Written.Last());
+        Assert.Equal(50, ies.LuminousIntensity);
+        Assert.IsType<IesLightEditStrategy>(viewModel.LightViewModel.Strategy);
+    }
+
+    /// <summary>The views' own resources, which ViewThemesModule merges into the application's.</summary>
+    private static void LoadViewThemes()
+    {
+        var themes = new Uri("avares://Eltador.Views/Themes.axaml");
+        if (!Application.Current!.Resources.MergedDictionaries.OfType<ResourceInclude>().Any(r => r.Source == themes))
+        {
+            Application.Current.Resources.MergedDictionaries.Add(new ResourceInclude((Uri?)null) { Source = themes });
+        }
+    }
+
+    /// <summary>A material of the host: it hands out its data and keeps what the editor writes.</summary>
+    private sealed class HostMaterial(Material data) : ICadMaterial
+    {
+        public List<Material> Written { get; } = [];
+        public ICadDocument Document => null!;
+        public string Name => data.Name;
+        public Cad.Materials.MaterialPreview Preview => data.CreatePreview();
+        public Task<Material> ReadAsync(TextureSourceOption textureSourceOption = TextureSourceOption.BitmapReadInlineOrCache) => Task.FromResult(data);
+
+        public Task WriteAsync(Material material)
+        {
+            Written.Add(material);
+            return Task.CompletedTask;
+        }
+    }
+
+    /// <summary>The host's custom objects: keeps what is placed and written, and selects objects.</summary>
+    private sealed class HostCustomObjects : ICadCustomObjects
+    {
+        public List<CustomObject> Placed { get; } = [];
+        public List<CustomObject> Written { get; } = [];
+        public event EventHandler<AsyncEventArgs>? OpenCustomObjectsDialogRequested;
+        public event EventHandler<SelectedObjectChangedEventArgs>? SelectedObjectChanged;
+        public event EventHandler<SaveNativeObjectAsExternalDocumentRequestEventArgs>? SaveNativeObjectAsExternalDocumentRequested;
+
+        public void Select(CustomObject data) => SelectedObjectChanged?.Invoke(this, new SelectedObjectChangedEventArgs { CustomObjectData = data });
+
+        public Task RequestOpenCustomObjectsDialogAsync() => Task.CompletedTask;
+
+        public Task PlaceNewObjectAsync(CustomObject data)
+        {
+            Placed.Add(data);
+            return Task.CompletedTask;
+        }
+
+        public Task SetPreviewOfSelectedObjectAsync(CustomObject data) => Task.CompletedTask;
+
+        public Task WriteSelectedObjectAsync(CustomObject data)
+        {
+            Written.Add(data);
+            return Task.CompletedTask;
+        }
+
+        public Task EnterEditToolAsync() => Task.CompletedTask;
+
+        public Task SaveNativeObjectAsExternalDocumentAsync(ICadDocument document, string nativeObjectId, string filepath) => Task.CompletedTask;
+    }
+}
