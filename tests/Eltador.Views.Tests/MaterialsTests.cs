@@ -17,7 +17,9 @@ using Eltador.Localization;
 using Eltador.ViewModels;
 using Eltador.ViewModels.CustomObjects;
 using Eltador.ViewModels.Materials;
+using Eltador.ViewModels.Materials.Listing;
 using Eltador.ViewModels.Materials.Textures;
+using Eltador.Views.Materials.Listing;
 using Eltador.Views.CustomObjects;
 using GlmSharp;
 using static Eltador.Views.Tests.TestViews;
@@ -98,6 +100,30 @@ public class MaterialsTests
     }
 
     [AvaloniaFact]
+    public async Task MaterialListFollowsTheDocumentAndSelectsInTheHost()
+    {
+        await using var views = await StartAsync();
+        LoadViewThemes();
+        var document = FakeCad.Create<ICadDocument>();
+        var brick = new HostMaterial(new DefaultMaterial { Name = "Brick" }, document);
+        var materials = new HostMaterials(brick);
+        var viewModel = new MaterialListViewModel(materials, document);
+        await viewModel.LoadTask;
+        var window = new Window { Content = new MaterialList { DataContext = viewModel } };
+        window.Show();
+
+        var list = window.GetVisualDescendants().OfType<ListBox>().Single();
+        list.SelectedItem = viewModel.MaterialEntries.Single();
+        Assert.Same(brick, materials.Selected);
+
+        var glass = new HostMaterial(new GlassMaterial { Name = "Glass" }, document);
+        materials.Add(glass);
+        materials.Remove(brick);
+        Assert.Equal(["Glass"], viewModel.MaterialEntries.Select(e => e.Name));
+        window.Close();
+    }
+
+    [AvaloniaFact]
     public async Task PlacingALightWithoutLicenceShowsThePendingBox()
     {
         var customObjects = new HostCustomObjects();
@@ -165,10 +191,10 @@ public class MaterialsTests
     }
 
     /// <summary>A material of the host: it hands out its data and keeps what the editor writes.</summary>
-    private sealed class HostMaterial(Material data) : ICadMaterial
+    private sealed class HostMaterial(Material data, ICadDocument? document = null) : ICadMaterial
     {
         public List<Material> Written { get; } = [];
-        public ICadDocument Document => null!;
+        public ICadDocument Document => document!;
         public string Name => data.Name;
         public Cad.Materials.MaterialPreview Preview => data.CreatePreview();
         public Task<Material> ReadAsync(TextureSourceOption textureSourceOption = TextureSourceOption.BitmapReadInlineOrCache) => Task.FromResult(data);
@@ -178,6 +204,48 @@ public class MaterialsTests
             Written.Add(material);
             return Task.CompletedTask;
         }
+    }
+
+    /// <summary>The host's materials of one document: adds, removes and keeps the selection.</summary>
+    private sealed class HostMaterials(params ICadMaterial[] materials) : ICadMaterials
+    {
+        private readonly List<ICadMaterial> _materials = [.. materials];
+        public ICadMaterial? Selected { get; private set; }
+        public bool AreMaterialEventsSupported => true;
+        public TextureTransformationUnit TextureTransformationUnit => TextureTransformationUnit.METERS;
+        public event EventHandler<MaterialAddedEventArgs>? MaterialAdded;
+        public event EventHandler<MaterialRemovedEventArgs>? MaterialRemoved;
+        public event EventHandler<MaterialChangedEventArgs>? MaterialChanged;
+        public event EventHandler<SelectedMaterialChangedEventArgs>? SelectedMaterialChanged;
+        public event EventHandler<MaterialEditorOpenEventArgs>? OpenMaterialEditorRequested;
+        public event EventHandler<AsyncEventArgs>? OpenMaterialLibraryRequested;
+
+        public void Add(ICadMaterial material)
+        {
+            _materials.Add(material);
+            MaterialAdded?.Invoke(this, new MaterialAddedEventArgs { Material = material });
+        }
+
+        public void Remove(ICadMaterial material)
+        {
+            _materials.Remove(material);
+            MaterialRemoved?.Invoke(this, new MaterialRemovedEventArgs { Material = material });
+        }
+
+        public Task<ICadMaterial[]> GetAllMaterialsAsync(ICadDocument document) => Task.FromResult(_materials.Where(m => m.Document == document).ToArray());
+        public Task<(ICadMaterial, MaterialImportResult)> ImportMaterialAsync(ICadDocument document, string name, Material material) => throw new NotSupportedException();
+        public Task<string> SanitizeMaterialNameAsync(string materialName) => Task.FromResult(materialName);
+        public Task<MaterialNameValidationResult> ValidateMaterialNameAsync(ICadDocument document, string materialName) => throw new NotSupportedException();
+        public Task<ICadMaterial[]> GetAppearanceGroupAsync(ICadMaterial material) => Task.FromResult(new[] { material });
+
+        public Task SelectMaterialAsync(ICadMaterial? material)
+        {
+            Selected = material;
+            return Task.CompletedTask;
+        }
+
+        public Task RequestOpenMaterialEditorAsync() => Task.CompletedTask;
+        public Task RequestOpenMaterialLibraryAsync() => Task.CompletedTask;
     }
 
     /// <summary>The host's custom objects: keeps what is placed and written, and selects objects.</summary>
