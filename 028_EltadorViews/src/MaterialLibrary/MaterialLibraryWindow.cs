@@ -530,8 +530,8 @@ namespace Eltador.Views.MaterialLibrary
                   _logger.LogException(e);
                   // After a failed material the user chooses: OK continues with the rest of the
                   // batch, Cancel stops it.
-                  bool isContinuationCanceled = !await MessageBox.ShowAsync(this, Localization.MaterialLibrary.Import_NotAllMaterialsImported_Title, string.Format(Localization.MaterialLibrary.Import_NotAllMaterialsImported_Body, name), footerBuilder =>
-                     footerBuilder.WithCancelButton().WithOkButton(b => b.IsDefault = true));
+                  bool isContinuationCanceled = await MessageBox.ShowAsync(this, Localization.MaterialLibrary.Import_NotAllMaterialsImported_Title, string.Format(Localization.MaterialLibrary.Import_NotAllMaterialsImported_Body, name), footerBuilder =>
+                     footerBuilder.WithCancelButton().WithOkButton(b => b.IsDefault = true)) != DialogResult.Ok;
 
                   if (isContinuationCanceled)
                   {
