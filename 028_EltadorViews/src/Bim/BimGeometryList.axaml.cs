@@ -21,7 +21,7 @@ namespace Eltador.Views.Bim {
 			
 			// Registered as a class handler, so it fires for every TreeViewItem in the app;
 			// OnMouseOverHeader filters out items not inside this list.
-			EltadorApp.IsMouseOverHeaderProperty.Changed.AddClassHandler<TreeViewItem>(OnMouseOverHeader);
+			EltadorApp.IsMouseOverHeaderProperty.Changed.AddClassHandler<TreeViewItem, bool>(OnMouseOverHeader);
 		}
 		
 		private void TreeViewItemContainerPrepared(object sender, ContainerPreparedEventArgs e) {
