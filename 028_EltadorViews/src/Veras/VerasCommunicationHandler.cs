@@ -1,5 +1,4 @@
 using System;
-using Eltador.CADStateSynchronizer;
 using Eltador.ViewModels;
 using Eltador.Views.WebView;
 using JetBrains.Annotations;
