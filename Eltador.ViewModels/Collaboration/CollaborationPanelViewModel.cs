@@ -1,0 +1,201 @@
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using Eltador.Cad.Documents;
+using Eltador.Cad.EmbeddedData;
+using Eltador.ViewModels.Collaboration.Bcf;
+
+namespace Eltador.ViewModels.Collaboration;
+
+/// <summary>
+/// The issues of the active document, the one opened for editing and the one under the pointer;
+/// new issues, deletion and the BCF import go through the document's issue provider (its embedded
+/// data).
+/// </summary>
+public class CollaborationPanelViewModel : ObservableObject, IDisposable
+{
+    private readonly ICadDocuments _documents;
+    private readonly ICadEmbeddedData _embeddedData;
+    private readonly IBcfImporterExporter _bcfImporterExporter;
+    private Task<ReadOnlyObservableCollection<ICollaborationIssue>> _issues = Task.FromResult(new ReadOnlyObservableCollection<ICollaborationIssue>([]));
+    private ObservableCollection<ICollaborationIssue> _loadedIssues = [];
+    private ICollaborationIssuesProvider? _issuesProvider;
+    private ICollaborationIssue? _activeIssue;
+    private ICollaborationIssue? _hoveredIssue;
+    private Exception? _loadError;
+
+    public CollaborationPanelViewModel(ICadDocuments documents, ICadEmbeddedData embeddedData, IBcfImporterExporter bcfImporterExporter)
+    {
+        _documents = documents;
+        _embeddedData = embeddedData;
+        _bcfImporterExporter = bcfImporterExporter;
+    }
+
+    public static ListSortDescription DefaultSortDescription { get; } =
+        new(TypeDescriptor.GetProperties(typeof(CollaborationIssue))[nameof(CollaborationIssue.Id)]!, ListSortDirection.Ascending);
+
+    public IssueValidator IssueValidator { get; } = new();
+
+    public CollaborationSnapshotData CollaborationSnapshotData { get; } = new();
+
+    /// <summary>The issues open for editing.</summary>
+    public ObservableCollection<CollaborationIssueViewModel> CollaborationIssues { get; } = [];
+
+    public CollaborationIssuesScope IssuesScope { get; set; } = CollaborationIssuesScope.Unarchived;
+
+    public Task<ReadOnlyObservableCollection<ICollaborationIssue>> Issues
+    {
+        get => _issues;
+        private set => SetProperty(ref _issues, value);
+    }
+
+    public bool AreIssuesLoaded => Issues.IsCompletedSuccessfully;
+
+    public Exception? LoadError
+    {
+        get => _loadError;
+        private set => SetProperty(ref _loadError, value);
+    }
+
+    public ICollaborationIssuesProvider? IssuesProvider
+    {
+        get => _issuesProvider;
+        private set => SetProperty(ref _issuesProvider, value);
+    }
+
+    public ICollaborationImageProvider? CollaborationImageProvider => IssuesProvider as ICollaborationImageProvider;
+
+    public bool HasExternalIssueSource => IssuesProvider is { Source: CollaborationIssuesSource.Cloud or CollaborationIssuesSource.BimTrack };
+
+    public bool CanAccessIssuesStorage => IssuesProvider?.Document is { IsClosed: false, SupportsEmbeddedData: true };
+
+    /// <summary>A new issue can be opened unless the one being edited has changes not saved.</summary>
+    public bool CanReceiveNewIssue => !CollaborationIssues.Any(i => i.UnsavedChanges && i.IsValid);
+
+    public ICollaborationIssue? ActiveIssue
+    {
+        get => _activeIssue;
+        set => SetProperty(ref _activeIssue, value);
+    }
+
+    public ICollaborationIssue? HoveredIssue
+    {
+        get => _hoveredIssue;
+        set => SetProperty(ref _hoveredIssue, value);
+    }
+
+    /// <summary>Loads the issues of the active document again; <see cref="Issues"/> tells when they are there.</summary>
+    public void BeginLoadIssues(ListSortDescription sortDescription)
+    {
+        LoadError = null;
+        if (_documents.ActiveDocument is { } document && IssuesProvider?.Document != document)
+        {
+            IssuesProvider = new EmbeddedCollaborationIssuesProvider(_embeddedData, document);
+        }
+        Issues = LoadIssuesAsync(sortDescription);
+        RaisePropertyChanged(nameof(AreIssuesLoaded));
+    }
+
+    public async Task<ICollaborationIssue> CreateNewIssueAsync(ICollaborationIssue? template)
+    {
+        var provider = IssuesProvider ?? throw new InvalidOperationException("No document to add an issue to.");
+        var issue = provider.CreateIssue();
+        template?.CopyValuesTo(issue);
+        await Task.CompletedTask;
+        return issue;
+    }
+
+    /// <summary>The view model of an issue opened for editing, made and listed on first use.</summary>
+    public CollaborationIssueViewModel OpenIssue(ICollaborationIssue issue)
+    {
+        var viewModel = CollaborationIssues.FirstOrDefault(i => i.Issue == issue);
+        if (viewModel == null)
+        {
+            viewModel = new CollaborationIssueViewModel(issue, IssuesProvider, IssueValidator, CollaborationSnapshotData);
+            CollaborationIssues.Add(viewModel);
+        }
+        return viewModel;
+    }
+
+    /// <summary>
+    /// Ends the editing of the active issue: a new issue that was saved joins the list; edits not
+    /// saved are dropped.
+    /// </summary>
+    public void FinalizeOrCancelIssueEditing()
+    {
+        foreach (var editing in CollaborationIssues.ToArray())
+        {
+            if (editing.UnsavedChanges && editing.IsCreatingNew == false)
+            {
+                editing.Revert();
+            }
+            if (editing.IsCreatingNew == true && !_loadedIssues.Contains(editing.Issue))
+            {
+                _loadedIssues.Add(editing.Issue);
+            }
+            if (editing.Issue != ActiveIssue)
+            {
+                CollaborationIssues.Remove(editing);
+            }
+        }
+    }
+
+    public async Task DeleteIssueAsync(ICollaborationIssue issue)
+    {
+        var provider = IssuesProvider ?? throw new InvalidOperationException("No document to delete the issue from.");
+        if (!issue.IsNewIssue())
+        {
+            await provider.DeleteIssueAsync(issue, CancellationToken.None);
+        }
+        _loadedIssues.Remove(issue);
+        CollaborationIssues.Remove(CollaborationIssues.FirstOrDefault(i => i.Issue == issue)!);
+        if (ActiveIssue == issue)
+        {
+            ActiveIssue = null;
+        }
+    }
+
+    /// <summary>Imports the issues of BCF files into the active document's issues, then lists them again.</summary>
+    public async Task<IReadOnlyList<BcfImportResult>> ImportViaBcf(IEnumerable<string> files, ICollaborationIssuesProvider issuesProvider)
+    {
+        var results = new List<BcfImportResult>();
+        foreach (var file in files)
+        {
+            results.Add(await _bcfImporterExporter.ImportAsync((IEmbeddedCollaborationIssuesProvider)issuesProvider, issuesProvider.Document.Name ?? string.Empty, file));
+        }
+        BeginLoadIssues(DefaultSortDescription);
+        await Issues;
+        return results;
+    }
+
+    public Task ExportAllIssuesToBcfAsync(string filename)
+    {
+        var provider = IssuesProvider ?? throw new InvalidOperationException("No document to export the issues of.");
+        return _bcfImporterExporter.ExportAsync(_loadedIssues, provider, provider.Document.Name ?? string.Empty, filename);
+    }
+
+    public void Dispose()
+    {
+        CollaborationIssues.Clear();
+        ActiveIssue = null;
+        HoveredIssue = null;
+    }
+
+    private async Task<ReadOnlyObservableCollection<ICollaborationIssue>> LoadIssuesAsync(ListSortDescription sortDescription)
+    {
+        try
+        {
+            var issues = IssuesProvider == null ? [] : await IssuesProvider.LoadIssuesAsync(IssuesScope, CancellationToken.None);
+            _loadedIssues = new ObservableCollection<ICollaborationIssue>(issues);
+            return new ReadOnlyObservableCollection<ICollaborationIssue>(_loadedIssues);
+        }
+        catch (Exception ex)
+        {
+            LoadError = ex;
+            throw;
+        }
+        finally
+        {
+            RaisePropertyChanged(nameof(AreIssuesLoaded));
+        }
+    }
+}

@@ -1,0 +1,218 @@
+using System.Collections.Immutable;
+using Avalonia.Headless.XUnit;
+using Eltador.Cad.Documents;
+using Eltador.Cad.EmbeddedData;
+using Eltador.Execution;
+using Eltador.ViewModels;
+using Eltador.ViewModels.Collaboration;
+using Eltador.ViewModels.Collaboration.Bcf;
+using Eltador.Views.Veras;
+using Eltador.Views.WebView;
+using GlmSharp;
+using SkiaSharp;
+
+namespace Eltador.Views.Tests;
+
+/// <summary>Collaboration issues kept in the document, their BCF files, and the Veras page bridge.</summary>
+public class CollaborationTests
+{
+    [Fact]
+    public async Task ANewIssueWithAScreenshotIsSavedInTheDocumentAndListed()
+    {
+        var (viewModel, store, document) = Panel("House");
+        viewModel.BeginLoadIssues(CollaborationPanelViewModel.DefaultSortDescription);
+        Assert.Empty(await viewModel.Issues);
+
+        var provider = (IEmbeddedCollaborationIssuesProvider)viewModel.IssuesProvider!;
+        viewModel.ActiveIssue = await viewModel.CreateNewIssueAsync(null);
+        var editing = viewModel.OpenIssue(viewModel.ActiveIssue);
+        editing.Issue.Title = "Crack in the wall";
+        editing.Issue.DefaultViewport.Image = await provider.StoreImageAsync(Bitmap(64, 32));
+        Assert.True(editing.IsValid && editing.UnsavedChanges);
+        editing.Save();
+        viewModel.FinalizeOrCancelIssueEditing();
+        await provider.SaveIssueAsync(editing.Issue, default);
+
+        Assert.Equal(2, store.GetAllStoredData(document).Length);
+        viewModel.BeginLoadIssues(CollaborationPanelViewModel.DefaultSortDescription);
+        var listed = Assert.Single(await viewModel.Issues);
+        Assert.Equal((1UL, "Crack in the wall"), (listed.Id, listed.Title));
+        using var thumbnail = await provider.GetThumbnailAsync(listed.DefaultViewport.Image, default);
+        Assert.Equal((96, 48), (thumbnail!.Width, thumbnail.Height));
+    }
+
+    [Fact]
+    public async Task EditsNotSavedAreDroppedAndArchivedIssuesLeaveTheDefaultList()
+    {
+        var (viewModel, _, _) = Panel("House");
+        viewModel.BeginLoadIssues(CollaborationPanelViewModel.DefaultSortDescription);
+        await viewModel.Issues;
+        var provider = viewModel.IssuesProvider!;
+        var issue = provider.CreateIssue();
+        issue.Title = "Door";
+        await provider.SaveIssueAsync(issue, default);
+
+        var editing = viewModel.OpenIssue(issue);
+        issue.Title = "Window";
+        Assert.True(editing.UnsavedChanges);
+        viewModel.FinalizeOrCancelIssueEditing();
+        Assert.Equal("Door", issue.Title);
+
+        await provider.ArchiveIssue((IArchivableCollaborationIssue)issue);
+        viewModel.BeginLoadIssues(CollaborationPanelViewModel.DefaultSortDescription);
+        Assert.Empty(await viewModel.Issues);
+        viewModel.IssuesScope = CollaborationIssuesScope.All;
+        viewModel.BeginLoadIssues(CollaborationPanelViewModel.DefaultSortDescription);
+        Assert.True(Assert.IsAssignableFrom<IArchivableCollaborationIssue>(Assert.Single(await viewModel.Issues)).IsArchived);
+    }
+
+    [Fact]
+    public async Task ABcfFileExportedAndImportedBackGivesTheSameIssues()
+    {
+        var (source, _, _) = Panel("House");
+        source.BeginLoadIssues(CollaborationPanelViewModel.DefaultSortDescription);
+        await source.Issues;
+        var provider = (IEmbeddedCollaborationIssuesProvider)source.IssuesProvider!;
+        var first = provider.CreateIssue();
+        first.Title = "Roof";
+        first.Description = "Leaks";
+        first.State = CollaborationIssueState.Done;
+        first.DefaultViewport.CameraPosition = new IssueCamera(new dvec3(1, 2, 3), new dvec3(0, 1, 0), new dvec3(0, 0, 1));
+        first.DefaultViewport.Image = await provider.StoreImageAsync(Bitmap(40, 20));
+        var second = provider.CreateIssue();
+        second.Title = "Stairs";
+        await provider.SaveIssueAsync(first, default);
+        await provider.SaveIssueAsync(second, default);
+        source.BeginLoadIssues(CollaborationPanelViewModel.DefaultSortDescription);
+        await source.Issues;
+        var file = Path.Combine(Path.GetTempPath(), $"{Guid.NewGuid()}.bcfzip");
+        try
+        {
+            await source.ExportAllIssuesToBcfAsync(file);
+
+            var (target, _, _) = Panel("House");
+            target.BeginLoadIssues(CollaborationPanelViewModel.DefaultSortDescription);
+            await target.Issues;
+            var result = Assert.Single(await target.ImportViaBcf([file], target.IssuesProvider!));
+            Assert.Equal(BcfImportStates.Success, result.State);
+            var imported = (await target.Issues).OrderBy(i => i.Title).ToArray();
+            Assert.Equal(["Roof", "Stairs"], imported.Select(i => i.Title));
+            Assert.Equal(("Leaks", CollaborationIssueState.Done), (imported[0].Description, imported[0].State));
+            Assert.Equal(first.DefaultViewport.CameraPosition, imported[0].DefaultViewport.CameraPosition);
+            using var snapshot = await target.CollaborationImageProvider!.GetImageAsync(imported[0].DefaultViewport.Image, default);
+            Assert.Equal((40, 20), (snapshot!.Width, snapshot.Height));
+            Assert.Equal(Guid.Empty, imported[1].DefaultViewport.Image);
+
+            var (other, _, _) = Panel("Barn");
+            other.BeginLoadIssues(CollaborationPanelViewModel.DefaultSortDescription);
+            await other.Issues;
+            Assert.Equal(BcfImportStates.IncompatibleWithActiveDocument, Assert.Single(await other.ImportViaBcf([file], other.IssuesProvider!)).State);
+            Assert.Empty(await other.Issues);
+        }
+        finally
+        {
+            File.Delete(file);
+        }
+    }
+
+    [AvaloniaFact]
+    public async Task AVerasPageMessageReachesItsHandlerAndRepliesGoBackAsScript()
+    {
+        var webView = new RecordingWebView();
+        var settings = FakeCad.Create<IProjectSettings>(new() { ["VerasEndpoint"] = "http://127.0.0.1:1/veras" });
+        using var session = new VerasCommunicationSession(webView, settings, new AvaloniaUIThreadDispatcher(), new ShellExecutor(FakeCad.Create<IProcessProvider>()));
+        VerasImageRequest? request = null;
+        session.ImageRequested += (_, e) => request = e.Request;
+        var registrations = 0;
+        session.RegisterAppRequested += (_, _) => registrations++;
+
+        webView.Receive("""{"action":"getImage","payload":{"callbackAction":"render","forceRefresh":true}}""");
+        webView.Receive("""{"action":"registerAppRequest"}""");
+        webView.Receive("""{"action":"RegisterAppRequest"}""");
+        await session.StartVerasAsync();
+        await session.RegisterAppAsync(new VerasRegisterAppRequest { AppName = "Eltador" });
+
+        Assert.Equal(("render", true), (request!.CallbackAction, request.ForceRefresh));
+        Assert.Equal(1, registrations);
+        Assert.Equal("http://127.0.0.1:1/veras", webView.Url);
+        Assert.Equal("""dispatchWebViewEvent({"action":"RegisterAppRequest","payload":{"appName":"Eltador"}})""", Assert.Single(webView.Scripts));
+    }
+
+    private static (CollaborationPanelViewModel ViewModel, ICadEmbeddedDataObjects Store, ICadDocument Document) Panel(string documentName)
+    {
+        var document = FakeCad.Create<ICadDocument>(new() { ["Name"] = documentName, ["IsClosed"] = false, ["SupportsEmbeddedData"] = true });
+        var documents = FakeCad.Create<ICadDocuments>(new() { ["ActiveDocument"] = document });
+        var store = new MemoryDataObjects();
+        var embeddedData = FakeCad.Create<ICadEmbeddedData>(new() { ["CollaborationIssues"] = store });
+        return (new CollaborationPanelViewModel(documents, embeddedData, new BcfImporterExporter()), store, document);
+    }
+
+    private static SKBitmap Bitmap(int width, int height)
+    {
+        var bitmap = new SKBitmap(width, height);
+        bitmap.Erase(SKColors.Orange);
+        return bitmap;
+    }
+
+    /// <summary>A document's embedded data kept in memory, as the host keeps it in the model.</summary>
+    private sealed class MemoryDataObjects : ICadEmbeddedDataObjects
+    {
+        private readonly Dictionary<DataObjectIdentifier, DataObject> _objects = [];
+
+        public event EventHandler<DataObjectsModifiedEventArgs>? DataObjectsModified;
+
+        public DataObject[] GetAllStoredData(ICadDocument document) => _objects.Values.ToArray();
+
+        public DataObject? GetStoredData(ICadDocument document, DataObjectIdentifier identifier) => _objects.GetValueOrDefault(identifier);
+
+        public Task ExecuteOperationsAsync(ICadDocument document, CadEmbeddedDataOperation[] operations)
+        {
+            foreach (var operation in operations)
+            {
+                if (operation is SetEmbeddedDataOperation set)
+                {
+                    _objects[set.Identifier] = set.DataObject;
+                }
+                else
+                {
+                    _objects.Remove(operation.Identifier);
+                }
+            }
+            DataObjectsModified?.Invoke(this, new DataObjectsModifiedEventArgs { Document = document });
+            return Task.CompletedTask;
+        }
+    }
+
+    /// <summary>The page side of a web view: records navigation and scripts, and delivers page messages.</summary>
+    private sealed class RecordingWebView : IWebView
+    {
+        public event EventHandler<WebMessageReceivedEventArgs>? WebMessageReceived;
+        public event EventHandler<OpenExternalLinkEventArgs>? OpenExternalLink;
+
+        public string Url { get; private set; } = string.Empty;
+
+        public List<string> Scripts { get; } = [];
+
+        public void Receive(string message) => WebMessageReceived?.Invoke(this, new WebMessageReceivedEventArgs(message));
+
+        public Task NavigateAsync(Uri source, ImmutableDictionary<string, string>? requestHeaders = null)
+        {
+            Url = source.ToString();
+            return Task.CompletedTask;
+        }
+
+        public Task SetFileInputAsync(string elementId, string[] files) => Task.CompletedTask;
+
+        public Task SendMessageAsync(string data) => Task.CompletedTask;
+
+        public Task ExecuteScriptAsync(string script)
+        {
+            Scripts.Add(script);
+            return Task.CompletedTask;
+        }
+
+        public void StartDevTools()
+        {
+        }
+    }
+}
