@@ -1,5 +1,8 @@
 using System.Collections.Immutable;
+using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
+using Avalonia.Markup.Xaml.Styling;
+using Avalonia.VisualTree;
 using Eltador.Cad.Documents;
 using Eltador.Cad.EmbeddedData;
 using Eltador.Execution;
@@ -113,6 +116,32 @@ public class CollaborationTests
         {
             File.Delete(file);
         }
+    }
+
+    [AvaloniaFact]
+    public async Task TheEmbeddedIssueEditorEditsTheIssueAndTellsUnsavedChanges()
+    {
+        var (viewModel, _, _) = Panel("House");
+        viewModel.BeginLoadIssues(CollaborationPanelViewModel.DefaultSortDescription);
+        await viewModel.Issues;
+        var issue = viewModel.IssuesProvider!.CreateIssue();
+        issue.Title = "Door";
+        await viewModel.IssuesProvider.SaveIssueAsync(issue, default);
+        var editing = viewModel.OpenIssue(issue);
+        var window = new Window { Content = new Eltador.Views.Collaboration.CollaborationIssueEmbeddedView(editing) };
+        window.Styles.Add(new StyleInclude(new Uri("avares://Eltador.Views/")) { Source = new Uri("/Collaboration/CollaborationStyles.axaml", UriKind.Relative) });
+        window.Show();
+
+        var title = window.GetVisualDescendants().OfType<TextBox>().First(t => t.Name == "TitleText");
+        Assert.Equal("Door", title.Text);
+        var states = window.GetVisualDescendants().OfType<ComboBox>().Single();
+        Assert.Equal(CollaborationIssueState.All, states.ItemsSource);
+        title.Text = "Front door";
+        states.SelectedItem = CollaborationIssueState.Done;
+
+        Assert.Equal(("Front door", CollaborationIssueState.Done), (issue.Title, issue.State));
+        Assert.True(editing.UnsavedChanges);
+        window.Close();
     }
 
     [AvaloniaFact]

@@ -14,8 +14,8 @@ namespace Eltador.Views.Collaboration
 		public IssueViewTemplate()
 		{
 			// Both view factories come from the application container when the template is built.
-			AvaloniaContext.Current.Value.Resolve(out _embeddedViewFactory);
-			AvaloniaContext.Current.Value.Resolve(out _bimTrackViewFactory);
+			AvaloniaContext.Current.Resolve(out _embeddedViewFactory);
+			AvaloniaContext.Current.Resolve(out _bimTrackViewFactory);
 		}
 
 		/// <summary>
