@@ -25,6 +25,15 @@ public partial class ProjectSettings : IProjectSettings
         set => _data.LightPresetClosePromptEnabled = value;
     }
 
+    public bool ShowCustomerSatisfactionSurvey
+    {
+        get => _data.ShowCustomerSatisfactionSurvey;
+        set => _data.ShowCustomerSatisfactionSurvey = value;
+    }
+
+    /// <summary>The Veras web app's address; the settings file can point it elsewhere.</summary>
+    public string VerasEndpoint => _data.VerasEndpoint;
+
     public string? GetLastUsedPath(string settingName) => _data.LastUsedPaths.GetValueOrDefault(settingName);
 
     public void SetLastUsedPath(string settingName, string? path)
@@ -51,6 +60,8 @@ public partial class ProjectSettings : IProjectSettings
     private sealed class Data
     {
         public bool LightPresetClosePromptEnabled { get; set; } = true;
+        public bool ShowCustomerSatisfactionSurvey { get; set; } = true;
+        public string VerasEndpoint { get; set; } = "https://veras.vendor.example/";
         public Dictionary<string, string> LastUsedPaths { get; set; } = [];
     }
 }

@@ -57,10 +57,10 @@ namespace Eltador.Views.Help
             switch (guiMode)
             {
                 case GuiMode.Bim:
-                    modusTitle = Bim.ModusTitle + " [" + PhysicalKeyToStringConverter.Convert(Avalonia.Input.PhysicalKey.B) + "]";
+                    modusTitle = Eltador.Localization.Bim.ModusTitle + " [" + PhysicalKeyToStringConverter.Convert(Avalonia.Input.PhysicalKey.B) + "]";
                     break;
                 case GuiMode.Collaboration:
-                    modusTitle = Collaboration.ModusTitle + " [" + PhysicalKeyToStringConverter.Convert(Avalonia.Input.PhysicalKey.C) + "]";
+                    modusTitle = Eltador.Localization.Collaboration.ModusTitle + " [" + PhysicalKeyToStringConverter.Convert(Avalonia.Input.PhysicalKey.C) + "]";
                     break;
                 case GuiMode.Video:
                     modusTitle = Commands.VideoEditor_Title + " [" + PhysicalKeyToStringConverter.Convert(Avalonia.Input.PhysicalKey.V) + "]";
