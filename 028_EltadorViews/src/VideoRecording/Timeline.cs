@@ -29,7 +29,7 @@ public partial class Timeline : Control
             AvaloniaProperty.Register<Timeline, Geometry>(
                 nameof(InsertKeyframeGeometry),
                 Geometry.Parse("M0,8 H16 M8,0 V16"));
-        BackgroundProperty = Border.BackgroundProperty.AddOwner<Timeline>(new StyledPropertyMetadata<IBrush>((IBrush)Brushes.Transparent));
+        BackgroundProperty = Border.BackgroundProperty.AddOwner<Timeline>(new StyledPropertyMetadata<IBrush?>(new Optional<IBrush?>(Brushes.Transparent)));
         KeyframeFillProperty = AvaloniaProperty.Register<Timeline, IBrush>(nameof(KeyframeFill), Brushes.White);
         KeyframeStrokeProperty = AvaloniaProperty.Register<Timeline, IPen>(
             nameof(KeyframeStroke),

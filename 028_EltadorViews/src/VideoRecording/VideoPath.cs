@@ -1,6 +1,4 @@
 using Eltador.Cad.Documents;
-using Eltador.CADStateSynchronizer;
-using Eltador.Diagnostics;
 
 namespace Eltador.Views.VideoRecording;
 

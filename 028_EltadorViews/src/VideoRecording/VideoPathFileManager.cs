@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using Eltador.Cad.Documents;
-using Eltador.DomainCore.FileSystem;
 using Eltador.FileSystem;
 using Eltador.Localization;
 using Eltador.ViewModels;

@@ -9,5 +9,6 @@ namespace Eltador.Views.VideoRecording
         Loading,
         Clean,
         Modified,
+        Reset,
     }
 }

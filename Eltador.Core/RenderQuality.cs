@@ -1,0 +1,11 @@
+namespace Eltador.BasicTypes;
+
+public enum RenderQuality
+{
+    Draft,
+    Medium,
+    High,
+    Ultra,
+    GPU,
+    CPU,
+}

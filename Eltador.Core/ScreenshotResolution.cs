@@ -1,0 +1,13 @@
+namespace Eltador.BasicTypes;
+
+/// <summary>The size of captured images and videos; Custom takes the width and height settings.</summary>
+public enum ScreenshotResolution
+{
+    Current,
+    WindowSize,
+    FullWindowSize,
+    HD,
+    FullHD,
+    FourKUHD,
+    Custom,
+}

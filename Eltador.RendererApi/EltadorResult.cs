@@ -1,0 +1,13 @@
+namespace Eltador.RendererApi;
+
+/// <summary>The outcome of a renderer API call.</summary>
+public enum EltadorResult
+{
+    Success,
+    Failure,
+    NotRunning,
+    Cancel,
+    Error,
+    InvalidParameter,
+    InvalidOperation,
+}

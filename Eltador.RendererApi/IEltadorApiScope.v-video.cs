@@ -1,0 +1,6 @@
+namespace Eltador.RendererApi;
+
+public partial interface IEltadorApiScope
+{
+    bool TryGetCaptureApi(out ICaptureApi api);
+}
