@@ -24,12 +24,15 @@ public sealed partial class VideoEditorViewModel : ObservableObject
         };
         _videoEditor.PreviewStarted += (_, _) => RaisePropertyChanged(nameof(IsPreviewing));
         _videoEditor.PreviewStopped += (_, _) => RaisePropertyChanged(nameof(IsPreviewing));
-        _videoEditor.PathPropertiesChanged += (_, _) =>
-        {
-            RaisePropertyChanged(nameof(PathLength));
-            RaisePropertyChanged(nameof(EaseInOut));
-            RaisePropertyChanged(nameof(ShakyCam));
-        };
+        _videoEditor.PathChanged += (_, _) => RaisePathPropertiesChanged();
+        _videoEditor.PathPropertiesChanged += (_, _) => RaisePathPropertiesChanged();
+    }
+
+    private void RaisePathPropertiesChanged()
+    {
+        RaisePropertyChanged(nameof(PathLength));
+        RaisePropertyChanged(nameof(EaseInOut));
+        RaisePropertyChanged(nameof(ShakyCam));
     }
 
     public IList<VideoPathKeyframe> Keyframes => _videoEditor.Keyframes;

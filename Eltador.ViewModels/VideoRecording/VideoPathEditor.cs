@@ -119,9 +119,8 @@ public sealed partial class VideoPathEditor : IVideoEditor
         foreach (var keyframe in keyframes)
             _keyframes.Add(keyframe);
         UpdateTimestamps();
-        // A path set from outside is not an edit, so no action is given.
-        PathChanged?.Invoke(this, new VideoPathChangedEventArgs(null));
-        PathPropertiesChanged?.Invoke(this, EventArgs.Empty);
+        // The whole path was replaced: the capture state reads it back as Reset, not as an edit.
+        PathChanged?.Invoke(this, new VideoPathChangedEventArgs(NotifyCollectionChangedAction.Reset));
     }
 
     public void InsertKeyframe(int index)
