@@ -6,7 +6,7 @@ using Eltador.RendererApi;
 
 namespace Eltador.RendererApi.StandIn;
 
-public class EltadorInstance : IEltadorInstance
+public partial class EltadorInstance : IEltadorInstance
 {
     private readonly KeyboardInputApi _keyboard = new();
 
@@ -49,7 +49,7 @@ public class EltadorInstance : IEltadorInstance
         }
     }
 
-    private sealed class ApiScope(EltadorInstance instance) : IEltadorApiScope
+    private sealed partial class ApiScope(EltadorInstance instance) : IEltadorApiScope
     {
         public IHardwareApi GetHardwareApi() => new HardwareApi(instance);
 
