@@ -6,4 +6,8 @@ public enum EltadorResult
     Success,
     Failure,
     NotRunning,
+    Cancel,
+    Error,
+    InvalidParameter,
+    InvalidOperation,
 }
