@@ -4,7 +4,7 @@ using System.Runtime.CompilerServices;
 namespace Eltador;
 
 /// <summary>Base of bindable objects: raises PropertyChanged when a property is set to a new value.</summary>
-public abstract class ObservableObject : INotifyPropertyChanged
+public abstract class ObservableObject : INotifyPropertyChanged, IWeakSubscriptionLifetime
 {
     public event PropertyChangedEventHandler? PropertyChanged;
 

@@ -1,3 +1,5 @@
+using System.Diagnostics.CodeAnalysis;
+
 namespace Eltador.License.Services;
 
 /// <summary>
@@ -17,6 +19,7 @@ public enum ChaosLicenseError
     NamedLicenseLicenseNameDoesntMatch,
     SingleLicenseWrongUsername,
     SingleLicenseWrongAccount,
+    Authorized,
 }
 
 public enum ProductSessionState
@@ -36,6 +39,9 @@ public enum ProductSessionChangeReason
 public class ProductLicense
 {
     public string? Type { get; init; }
+    public bool IsCommercial { get; init; }
+    public bool IsTrial { get; init; }
+    public DateTime? ExpirationDate { get; init; }
 }
 
 /// <summary>A licence session of one product; disposing it gives the licence back.</summary>
@@ -60,7 +66,12 @@ public interface IChaosSessionManager
 {
     event EventHandler<ProductSessionChangedEventArgs>? ProductSessionChanged;
 
+    event EventHandler<LicenseSessionChangedEventArgs>? LicenseSessionChanged;
+
     Task<IProductSession> BeginSessionAsync(ProductId productId, CancellationToken cancellationToken);
+
+    /// <summary>The licence session of the product, when one was opened.</summary>
+    bool TryGetLicenseSession(ProductId productId, [NotNullWhen(true)] out ILicenseSession? session);
 }
 
 public class CgAuthSettings

@@ -1,7 +1,7 @@
 namespace Eltador.ViewModels.Licensing;
 
 /// <summary>Whether the user has accepted the licence agreement.</summary>
-public interface ILicenseAcceptanceProvider
+public partial interface ILicenseAcceptanceProvider
 {
-    bool IsLicenseAccepted { get; }
+    bool IsLicenseAccepted { get; set; }
 }

@@ -1,6 +1,7 @@
 // Stand-in for the licence server and the licence service that talks to it (outside, not rebuilt):
 // it always refuses. Every session it opens ends terminated with NoValidLicense; there is no way to
 // get a valid one.
+using System.Diagnostics.CodeAnalysis;
 using Eltador.License;
 using Eltador.License.Services;
 
@@ -8,7 +9,11 @@ namespace Eltador.LicenseServer.StandIn;
 
 public class RefusingSessionManager : IChaosSessionManager, ICgAuthInfoProvider
 {
+    private readonly Dictionary<ProductId, RefusedSession> _sessions = new();
+
     public event EventHandler<ProductSessionChangedEventArgs>? ProductSessionChanged;
+
+    public event EventHandler<LicenseSessionChangedEventArgs>? LicenseSessionChanged;
 
     public CgAuthSettings? Settings => null;
 
@@ -16,11 +21,25 @@ public class RefusingSessionManager : IChaosSessionManager, ICgAuthInfoProvider
     {
         cancellationToken.ThrowIfCancellationRequested();
         var session = new RefusedSession(productId);
+        lock (_sessions)
+        {
+            _sessions[productId] = session;
+        }
         ProductSessionChanged?.Invoke(this, new(session, ProductSessionState.Engaged, ProductSessionChangeReason.None));
+        LicenseSessionChanged?.Invoke(this, new(session));
         return Task.FromResult<IProductSession>(session);
     }
 
-    private sealed class RefusedSession(ProductId productId) : IProductSession
+    public bool TryGetLicenseSession(ProductId productId, [NotNullWhen(true)] out ILicenseSession? session)
+    {
+        lock (_sessions)
+        {
+            session = _sessions.GetValueOrDefault(productId);
+        }
+        return session is not null;
+    }
+
+    private sealed class RefusedSession(ProductId productId) : IProductSession, ILicenseSession
     {
         public ProductId ProductId { get; } = productId;
         public ProductSessionState State => ProductSessionState.Terminated;

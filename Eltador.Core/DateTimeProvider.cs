@@ -1,0 +1,6 @@
+namespace Eltador.Time;
+
+public class DateTimeProvider : IDateTimeProvider
+{
+    public DateTime UtcNow => DateTime.UtcNow;
+}
