@@ -3,6 +3,7 @@ using Eltador.Cad;
 using Eltador.Core.Logging;
 using Eltador.RendererApi.StandIn;
 using Eltador.Views;
+using Eltador.Views.GeneralSettings;
 
 namespace Eltador.Gui;
 
@@ -17,6 +18,7 @@ public class CadRequestOpeners(
     SingleInstanceWindowManager<FeedbackWindow> feedbackWindow,
     Func<DocumentSelectWindow> documentSelectWindowFactory,
     SingleInstanceWindowManager<RendererWindow> rendererWindow,
+    SingleInstanceWindowManager<GeneralSettingsWindow> generalSettingsWindow,
     EltadorInstance renderer,
     ShellExecutor shellExecutor,
     ILogger logger)
@@ -28,6 +30,7 @@ public class CadRequestOpeners(
         cad.RenderingSync.OpenDocumentPanelRequested += (_, _) => OnUiThread("Document select", () => documentSelectWindowFactory().Show());
         cad.RenderingSync.StartRendererRequested += (_, _) => OnUiThread("Start renderer", () =>
             _ = rendererWindow.ShowAsync(onActivated: _ => renderer.Start(), onClosed: _ => renderer.Stop()));
+        cad.Settings.OpenGeneralSettingsDialogRequested += (_, _) => OnUiThread("General settings", () => _ = generalSettingsWindow.ShowAsync());
         cad.License.OpenEltadorStoreRequested += (_, _) =>
             OnUiThread("Store", () => shellExecutor.Execute(ExternalLinks.EltadorStoreToolbar(cad.Environment.HostCad)));
     }

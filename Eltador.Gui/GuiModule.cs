@@ -30,6 +30,16 @@ using Eltador.Hmd;
 using Eltador.Progress;
 using Eltador.ViewModels.ViewManagement;
 using Avalonia.Controls;
+using Eltador.EltadorSettings;
+using Eltador.FileSystem;
+using Eltador.License;
+using Eltador.SystemInformation;
+using Eltador.ViewModels.GeneralSettings;
+using Eltador.ViewModels.License;
+using Eltador.ViewModels.Licensing;
+using Eltador.ViewModels.Renderer;
+using Eltador.Views.GeneralSettings;
+using Eltador.Views.Hotkeys;
 
 namespace Eltador.Gui;
 
@@ -99,6 +109,31 @@ public class GuiModule(ICad cad, ILogger logger) : Module
         builder.RegisterType<RendererSurface>().Keyed<Control>("RendererSurface");
 
         builder.RegisterType<CadRequestOpeners>().SingleInstance();
+
+        // Settings, licensing, hotkeys and the general settings window (v-settings).
+        builder.RegisterType<SettingsDataProvider>().AsSelf().As<ISettingsDataProvider>().SingleInstance();
+        builder.Register(c => new ProjectSettings(Path.Combine(c.Resolve<IApplicationDirectories>().LocalUserData, "ProjectSettings.json")))
+            .As<IProjectSettings>().SingleInstance();
+        builder.RegisterType<ApplicationDirectories>().As<IApplicationDirectories>().SingleInstance();
+        builder.RegisterType<Eltador.Time.DateTimeProvider>().As<Eltador.Time.IDateTimeProvider>().SingleInstance();
+        builder.RegisterType<ComputerStatsInquirer>().As<IComputerStatsInquirer>().SingleInstance();
+        builder.RegisterType<ApiCaptureState>().As<IApiCaptureState>().SingleInstance();
+        builder.RegisterType<LicenseLogic>().As<ILicenseLogic>().SingleInstance();
+        builder.RegisterType<LicenseExpirationChecker>().As<ILicenseExpirationChecker>().SingleInstance();
+        builder.RegisterType<LicensingWindow>();
+        builder.RegisterType<LicensingViewModel>();
+        builder.RegisterType<LicenseAcceptanceWindow>();
+        builder.RegisterType<LicenseAcceptanceViewModel>();
+        builder.RegisterType<LicenseAcceptanceProvider>().As<ILicenseAcceptanceProvider>().SingleInstance();
+        builder.RegisterType<HotKeySelector>();
+        builder.RegisterType<HotKeySelectionHelper>().As<IHotKeySelectHelper>().InstancePerDependency();
+        builder.RegisterType<GeneralSettingsWindow>();
+        builder.RegisterType<AdditionalSettingsProvider>();
+        builder.RegisterType<RenderingSettingsViewModel>();
+        builder.RegisterType<NetworkSettingsViewModel>();
+        builder.RegisterType<PreferencesSettingsViewModel>();
+        builder.RegisterType<RevitSettingsViewModel>();
+        builder.RegisterType<DeveloperSettingsViewModel>();
     }
 
     /// <summary>The feature flags the views filter by; none is set in this build.</summary>

@@ -4,6 +4,7 @@ namespace Eltador.RendererApi;
 public enum EltadorResult
 {
     Success,
+    Ok = Success,
     Failure,
     NotRunning,
 }

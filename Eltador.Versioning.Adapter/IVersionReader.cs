@@ -6,4 +6,10 @@ public interface IVersionReader
     string ReadTechnicalVersion();
 
     string ReadBuildDate();
+
+    /// <summary>The product version users see (major.minor).</summary>
+    string ReadProductVersion();
+
+    /// <summary>When the product's assembly was built (UTC).</summary>
+    DateTime BuildTime { get; }
 }

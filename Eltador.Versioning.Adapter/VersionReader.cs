@@ -13,6 +13,9 @@ public class VersionReader(Assembly productAssembly) : IVersionReader
         return version.Split('+')[0];
     }
 
-    public string ReadBuildDate() =>
-        File.GetLastWriteTimeUtc(productAssembly.Location).ToString("yyyy-MM-dd");
+    public string ReadBuildDate() => BuildTime.ToString("yyyy-MM-dd");
+
+    public string ReadProductVersion() => string.Join('.', ReadTechnicalVersion().Split('.').Take(2));
+
+    public DateTime BuildTime => File.GetLastWriteTimeUtc(productAssembly.Location);
 }

@@ -98,15 +98,15 @@ public partial class GraphicsDriversRecommendation : UserControl
         string gpuVendor = gpuInfo.Vendor;
         if (gpuVendor.Contains("NVidia", StringComparison.OrdinalIgnoreCase))
         {
-            gpuVendor = GeneralSettings.Rendering_Vendor_NVidia_Name;
+            gpuVendor = Localization.GeneralSettings.Rendering_Vendor_NVidia_Name;
         }
         else if (gpuVendor.Contains("AMD", StringComparison.OrdinalIgnoreCase))
         {
-            gpuVendor = GeneralSettings.Rendering_Vendor_Amd_Name;
+            gpuVendor = Localization.GeneralSettings.Rendering_Vendor_Amd_Name;
         }
         else if (gpuVendor.Contains("Intel", StringComparison.OrdinalIgnoreCase))
         {
-            gpuVendor = GeneralSettings.Rendering_Vendor_Intel_Name;
+            gpuVendor = Localization.GeneralSettings.Rendering_Vendor_Intel_Name;
         }
 
         var version = _versionReader.ReadProductVersion();
@@ -114,7 +114,7 @@ public partial class GraphicsDriversRecommendation : UserControl
 
         var innerContent = new FlowingText
         {
-            BaseText = GeneralSettings.Rendering_OutdatedDriverWarning_Text,
+            BaseText = Localization.GeneralSettings.Rendering_OutdatedDriverWarning_Text,
             TextWrapping = TextWrapping.Wrap
         };
         var gpuVendorContent = new global::Avalonia.Controls.Documents.Run(gpuVendor);
@@ -122,7 +122,7 @@ public partial class GraphicsDriversRecommendation : UserControl
 
         var hyperlinkButton = new Eltador.AvaloniaTheme.HyperlinkButton
         {
-            Content = GeneralSettings.Rendering_OutdatedDriverWarning_Link,
+            Content = Localization.GeneralSettings.Rendering_OutdatedDriverWarning_Link,
             NavigateUri = new Uri(docsUri)
         };
 

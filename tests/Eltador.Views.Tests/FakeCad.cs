@@ -29,6 +29,7 @@ public class FakeCad : DispatchProxy
         ["FeedbackDialog"] = Create<ICadFeedbackDialog>(),
         ["RenderingSync"] = Create<ICadRenderingSync>(),
         ["License"] = Create<ICadLicense>(),
+        ["Settings"] = Create<ICadSettings>(),
     });
 
     /// <summary>Raises an event of the given interface object, as the plug-in does.</summary>

@@ -12,7 +12,6 @@ using Eltador.BuildingPerformance;
 using Eltador.Cad.Documents;
 using Eltador.RendererApi;
 using Eltador.ViewModels;
-using Eltador.ViewModels.BuildingPerformance;
 using Eltador.ViewModels.GeneralSettings;
 using EltadorScene = Eltador.ViewModels.EltadorScene;
 

@@ -52,9 +52,10 @@ public partial class LicensingWindow : DialogWindow
 
         if (e.Cancel == false)
         {
-            // Completes the task handed out by ShowDialogAsync; runs once, after base handlers had
-            // their chance to cancel, so a cancelled close leaves the awaiting caller pending.
-            _resultTask.SetResult(_dialogResult);
+            // Completes the task handed out by ShowDialogAsync after base handlers had their chance
+            // to cancel, so a cancelled close leaves the awaiting caller pending; a second close
+            // (the owner closing it, then its own) keeps the first result.
+            _resultTask.TrySetResult(_dialogResult);
         }
     }
 
