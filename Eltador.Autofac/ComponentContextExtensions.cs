@@ -5,6 +5,6 @@ namespace Eltador;
 public static class ComponentContextExtensions
 {
     /// <summary>Resolves a service into a variable, so that a readonly field can be filled from a container.</summary>
-    public static void Resolve<T>(this IComponentContext context, out T instance) where T : notnull =>
+    public static T Resolve<T>(this IComponentContext context, out T instance) where T : notnull =>
         instance = context.Resolve<T>();
 }

@@ -1,7 +1,7 @@
 namespace Eltador.Versioning.Adapter;
 
 /// <summary>The product's own version and build date.</summary>
-public interface IVersionReader
+public partial interface IVersionReader
 {
     string ReadTechnicalVersion();
 

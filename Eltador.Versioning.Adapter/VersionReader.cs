@@ -3,7 +3,7 @@ using System.Reflection;
 namespace Eltador.Versioning.Adapter;
 
 /// <summary>Reads the version and build date of the product's assembly.</summary>
-public class VersionReader(Assembly productAssembly) : IVersionReader
+public partial class VersionReader(Assembly productAssembly) : IVersionReader
 {
     public string ReadTechnicalVersion()
     {

@@ -1,4 +1,5 @@
 using Avalonia;
+using Avalonia.Controls;
 
 using Eltador.AvaloniaTheme;
 
@@ -12,5 +13,10 @@ namespace Eltador.Views
         PixelRect RendererScreenGeometry { get; }
 
         EltadorWindow Window { get; }
+
+        /// <summary>
+        /// The area the renderer draws in; toasts over the renderer follow its size.
+        /// </summary>
+        Control RendererPanel { get; }
     }
 }

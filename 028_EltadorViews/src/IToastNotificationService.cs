@@ -13,7 +13,7 @@ namespace Eltador.Views
             string message,
             string header = null,
             int duration = -1,
-            ControlTheme iconTheme = null,
+            ControlTheme icon = null,
             ToastOverlayWindowOptions overlayWindowOptions = null,
             params ToastControl.ToastActionButton[] buttons);
     }

@@ -12,7 +12,7 @@ using Eltador.BuildingPerformance;
 using Eltador.Cad;
 using Eltador.Localization;
 using Eltador.Progress;
-using Eltador.Utilities;
+using ProgressInfo = Eltador.Progress.ProgressInfo;
 using Eltador.ViewModels;
 using Eltador.ViewModels.BuildingPerformance;
 using static Eltador.Localization.BuildingPerformance;

@@ -3,6 +3,7 @@ using Eltador.BasicTypes;
 using Eltador.BuildingPerformance;
 using Eltador.EltadorSettings;
 using S = Eltador.EltadorSettings.Setting;
+using Eltador.Renderer;
 using Eltador.RendererApi;
 using Eltador.RendererApi.DataModel;
 using Eltador.ViewModels;
@@ -22,7 +23,7 @@ namespace Eltador.Views.BuildingPerformance {
     private readonly IEltadorInstance _eltador;
     private readonly EltadorViewIdManager _eltadorViewIdManager;
     private readonly RendererSettingsSetter _rendererSettingsSetter;
-    private readonly ObservableSettingsData _settingsData;
+    private readonly ISettingsData _settingsData;
     private readonly BuildingPerformanceState _state;
     private readonly ILogger _logger;
 

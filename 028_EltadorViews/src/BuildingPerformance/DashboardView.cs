@@ -2,6 +2,7 @@ using Autofac;
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Threading;
+using Eltador.BuildingPerformance;
 using Eltador.ViewModels;
 using Eltador.ViewModels.BuildingPerformance;
 using System;

@@ -4,6 +4,7 @@ using Avalonia.Interactivity;
 using Avalonia.Media;
 using Avalonia.Platform.Storage;
 using Avalonia.Styling;
+using Eltador.FileSystem;
 using Eltador.ViewModels.BuildingPerformance;
 using BP = Eltador.Localization.BuildingPerformance;
 using AvaloniaTheme = Eltador.AvaloniaTheme;

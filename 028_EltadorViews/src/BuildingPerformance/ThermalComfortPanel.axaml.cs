@@ -27,7 +27,7 @@ public partial class ThermalComfortPanel : UserControl
     /// Bound in the XAML to the detach icon, whose CanExecute turns false while the room list
     /// window is open, so this command can open the window but never closes it.
     /// </summary>
-    private static readonly RoutedCommand ToggleRoomListWindowCommand = new("ToggleRoomListWindow");
+    public static readonly RoutedCommand ToggleRoomListWindowCommand = new("ToggleRoomListWindow");
 
     /// <summary>
     /// Registered under the name of IsRoomListOpen, so change notifications raised through this

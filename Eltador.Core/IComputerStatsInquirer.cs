@@ -1,0 +1,6 @@
+namespace Eltador.SystemInformation;
+
+public partial interface IComputerStatsInquirer
+{
+    IReadOnlyList<VideoProcessorInfo> GetVideoProcessorInfo();
+}

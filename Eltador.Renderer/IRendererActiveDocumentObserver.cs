@@ -1,0 +1,12 @@
+using System.ComponentModel;
+using Eltador.Cad.Documents;
+
+namespace Eltador.Renderer;
+
+/// <summary>The CAD document the renderer shows, and whether it can still be read.</summary>
+public partial interface IRendererActiveDocumentObserver : INotifyPropertyChanged
+{
+    ICadDocument? Source { get; }
+
+    bool IsSourceAccessible { get; }
+}
