@@ -27,6 +27,8 @@ public enum AssetSourceType
 {
     Remote,
     Local,
+    Offline,
+    Custom,
 }
 
 /// <summary>A library asset with the proxy mesh (metres, Y up) that stands for it in the model.</summary>
@@ -71,6 +73,7 @@ public record TransformationCapabilities
     public bool Mirroring { get; init; }
     public bool NonUniformScaling { get; init; }
     public bool ArbitraryMatrix { get; init; }
+    public bool UniformScaling { get; init; }
 }
 
 /// <summary>A change of placed assets the renderer asks for; instances are named by their flat-world id.</summary>

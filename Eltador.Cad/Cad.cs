@@ -55,6 +55,7 @@ public enum HostCad
     Archicad,
     Rhino,
     Vectorworks,
+    None,
 }
 
 public interface ICadEnvironment

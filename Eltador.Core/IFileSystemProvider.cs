@@ -1,6 +1,6 @@
 namespace Eltador.FileSystem;
 
-public interface IFileSystemProvider
+public partial interface IFileSystemProvider
 {
     bool Exists(string path);
 

@@ -1,6 +1,6 @@
 namespace Eltador.Execution;
 
 /// <summary>Starts other programs.</summary>
-public interface IProcessProvider
+public partial interface IProcessProvider
 {
 }

@@ -1,6 +1,9 @@
 namespace Eltador.EltadorSettings;
 
-public interface ISettingsDataProvider
+public partial interface ISettingsDataProvider
 {
     ISettingsData CurrentSettingsData { get; }
+
+    /// <summary>Writes the general settings to the settings file, so the next start reads them back.</summary>
+    void SaveGeneralSettings();
 }

@@ -3,7 +3,7 @@ using Eltador.Core.Logging;
 namespace Eltador.FileSystem;
 
 /// <summary>The machine's own file system.</summary>
-public class NativeFileSystemProvider(ILogger logger) : IFileSystemProvider
+public partial class NativeFileSystemProvider(ILogger logger) : IFileSystemProvider
 {
     protected ILogger Logger { get; } = logger;
 

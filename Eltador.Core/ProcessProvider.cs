@@ -1,5 +1,5 @@
 namespace Eltador.Execution;
 
-public class ProcessProvider : IProcessProvider
+public partial class ProcessProvider : IProcessProvider
 {
 }

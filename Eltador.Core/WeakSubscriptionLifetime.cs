@@ -1,7 +1,7 @@
 namespace Eltador;
 
 /// <summary>Holds the unsubscribe actions of weak subscriptions; disposing it detaches them all.</summary>
-public sealed class WeakSubscriptionLifetime : IDisposable
+public sealed class WeakSubscriptionLifetime : IWeakSubscriptionLifetime, IDisposable
 {
     private readonly List<Action> _unsubscribes = [];
     private bool _disposed;

@@ -14,7 +14,7 @@ public class AssetsTheme : IAssetsTheme
     /// </summary>
     public AssetsTheme()
     {
-        var resource = new ResourceInclude(null)
+        var resource = new ResourceInclude((Uri?)null)
         {
             Source = new("avares://Eltador.AvaloniaTheme/Themes/SharedColors.axaml")
         };

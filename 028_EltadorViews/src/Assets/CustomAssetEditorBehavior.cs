@@ -5,20 +5,18 @@ namespace Eltador.Views.Assets
 	using System.Windows.Input;
 	using Avalonia;
 	using Eltador.EltadorSettings;
-	using Eltador.EltadorSettings.Setting;
+	using static Eltador.EltadorSettings.Setting;
     using Eltador.Localization;
 	using Eltador.ViewModels.RendererAssetLibrary;
 	using Eltador.Views.CustomAssetEditor;
     using Eltador.ViewModels.Assets;
     using Eltador.AvaloniaTheme;
-	using Eltador.AvaloniaTheme.Controls;
-	using Eltador.AvaloniaTheme.Dialogs;
 
 	/// <summary>
 	/// Exposes one command per editor launch mode and forwards the controller's State changes as
 	/// StateChanged.
 	/// </summary>
-	public class CustomAssetEditorBehavior
+	public class CustomAssetEditorBehavior : IWeakSubscriptionLifetime
 	{
 		private CustomAssetEditorController _customAssetEditorController;
 		private ISettingsDataProvider _settingsDataProvider;

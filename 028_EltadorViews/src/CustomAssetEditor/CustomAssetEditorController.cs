@@ -10,7 +10,7 @@ using Eltador.AvaloniaTheme.WindowsInterop;
 using Eltador.EltadorSettings.Localization;
 using Eltador.Execution;
 using Eltador.MacInterop.AppKit;
-using Eltador.Panorama.Adapter;
+using Eltador.FileSystem;
 using Eltador.ViewModels.RendererAssetLibrary;
 using Eltador.Views.CustomAssetEditor.Settings;
 

@@ -7,7 +7,6 @@ using Avalonia.Platform.Storage;
 using Avalonia.Threading;
 using Eltador.AvaloniaTheme;
 using Eltador.Cad.Assets;
-using Eltador.FileFormats;
 using Eltador.ViewModels.Assets;
 using Eltador.ViewModels.Assets.Cosmos;
 using Eltador.ViewModels.Assets.Placement;

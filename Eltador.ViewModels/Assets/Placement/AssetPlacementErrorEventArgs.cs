@@ -1,0 +1,7 @@
+namespace Eltador.ViewModels.Assets.Placement;
+
+/// <summary>A placement failed.</summary>
+public class AssetPlacementErrorEventArgs(Exception exception) : EventArgs
+{
+    public Exception Exception { get; } = exception;
+}
