@@ -336,7 +336,7 @@ namespace Eltador.Views.RendererAssetLibrary
 
             // A failed confirm or discard is retried without end when the prompt cannot be
             // cancelled; when it can, the first failure cancels.
-            while (!await (saveChanges == DialogResult.Yes ? ConfirmPendingAssetDistributionAsync() : DiscardPendingAssetDistributionAsync()))
+            while (!await (saveChanges == DialogResult.Save ? ConfirmPendingAssetDistributionAsync() : DiscardPendingAssetDistributionAsync()))
             {
                 if (cancellable)
                 {
@@ -346,7 +346,7 @@ namespace Eltador.Views.RendererAssetLibrary
 
             switch (saveChanges)
             {
-                case DialogResult.Yes:
+                case DialogResult.Save:
                     try
                     {
                         await SaveChangesAsync();

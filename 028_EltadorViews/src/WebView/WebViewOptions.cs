@@ -20,7 +20,3 @@ public class WebViewOptions
 
     public PickFilesForUploadCallback? PickFilesForUploadCallback { get; init; } = null;
 }
-
-public delegate void DownloadLocationCallback(string suggestedFilename, Action<string, bool> downloadLocationAction);
-
-public delegate void PickFilesForUploadCallback();
