@@ -22,7 +22,7 @@ public sealed class VideoTests : IDisposable
     private readonly ApiCaptureState _apiCaptureState = new();
     private readonly ICadDocument _document = FakeCad.Create<ICadDocument>(new() { ["Name"] = "House" });
     private readonly ApplicationState _applicationState = new(new ContainerBuilder().Build());
-    private readonly ProjectSettings _projectSettings = new();
+    private readonly Eltador.ViewModels.ProjectSettings _projectSettings = new();
     private readonly VideoCaptureState _captureState;
 
     public VideoTests()
@@ -98,19 +98,4 @@ public sealed class VideoTests : IDisposable
     }
 
     public void Dispose() => Directory.Delete(_folder, true);
-
-    private sealed class ProjectSettings : IProjectSettings
-    {
-        private readonly Dictionary<string, string?> _paths = [];
-
-        public string? GetLastUsedPath(string settingName) => _paths.GetValueOrDefault(settingName);
-
-        public void SetLastUsedPath(string settingName, string? path) => _paths[settingName] = path;
-
-        public bool LightPresetClosePromptEnabled { get; set; }
-
-        public void Save()
-        {
-        }
-    }
 }

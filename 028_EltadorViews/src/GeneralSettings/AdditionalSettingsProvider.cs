@@ -36,7 +36,7 @@ namespace Eltador.Views.GeneralSettings {
         }
 
         private static TabItem CreateRevitTabItem() {
-            return CreateTabItem(Revit.Revit_Settings_Title, new RevitSettingsTab());
+            return CreateTabItem(Eltador.Localization.Revit.Revit_Settings_Title, new RevitSettingsTab());
         }
 
         private static TabItem CreateDeveloperTabItem() {
