@@ -1,6 +1,5 @@
 using Avalonia.Controls;
 using Avalonia.Layout;
-using Eltador.AvaloniaTheme;
 
 namespace Eltador.Views.CustomAssetEditor;
 
@@ -14,7 +13,7 @@ public class CustomAssetEditorModalMessage : UserControl
     {
         var switchButton = new Button
         {
-            Content = Localization.Assets.Library_CustomAssetEditor_Switch_Button,
+            Content = Localization.Assets.AssetEditor_Switch_Button,
             HorizontalAlignment = HorizontalAlignment.Center,
         };
         switchButton.Click += (_, _) => controller.ActivateEditorWindow();
@@ -25,8 +24,7 @@ public class CustomAssetEditorModalMessage : UserControl
             VerticalAlignment = VerticalAlignment.Center,
             Children =
             {
-                new Heading2 { Text = Localization.Assets.Library_CustomAssetEditor_Running_Title, HorizontalAlignment = HorizontalAlignment.Center },
-                new TextBlock { Text = Localization.Assets.Library_CustomAssetEditor_Running_Body, TextWrapping = Avalonia.Media.TextWrapping.Wrap, MaxWidth = 320 },
+                new TextBlock { Text = Localization.Assets.AssetEditor_Running_Body, TextWrapping = Avalonia.Media.TextWrapping.Wrap, MaxWidth = 320 },
                 switchButton,
             },
         };

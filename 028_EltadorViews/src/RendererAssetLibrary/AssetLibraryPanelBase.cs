@@ -26,6 +26,8 @@ using Eltador.Views.RendererInput;
 
 namespace Eltador.Views.RendererAssetLibrary
 {
+    using Assets = Eltador.Localization.Assets;
+
     /// <summary>
     /// Base class for <see cref="RendererAssetLibraryPanel"/> and <see cref="RendererDboLibraryPanel"/>.
     /// </summary>
