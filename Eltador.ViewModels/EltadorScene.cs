@@ -1,3 +1,4 @@
+using Eltador.Cad.FlatWorld;
 using Eltador.SceneModel;
 
 namespace Eltador.ViewModels;
@@ -13,6 +14,9 @@ public partial class EltadorScene : Scene
     private bool _isInteractionEnabled = true;
     private bool _isPlaceholderCreationInProgress;
     private float _placeholderRotationSnappingDegrees;
+
+    /// <summary>The flat world handed to the renderer.</summary>
+    public IFlatWorldHandle? FlatWorldHandle { get; set; }
 
     public EltadorScene(AssetsSceneModel assets)
     {
