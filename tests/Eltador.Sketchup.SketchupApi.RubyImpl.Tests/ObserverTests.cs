@@ -129,6 +129,7 @@ public class ApplicationObserverTests
         var observer = new AppEvents();
         sketchup.AddObserver((IAppObserver)observer);
         var id = sketchup.AddObserver((IFrameChangeObserver)observer);
+        Host.Eval("SketchupHost.advance(0)"); // the start-up model is reported on the host's event loop
         var path = Path.Combine(Path.GetTempPath(), $"house-{Guid.NewGuid():N}.skp");
         File.WriteAllText(path, "");
 

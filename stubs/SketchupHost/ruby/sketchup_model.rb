@@ -460,8 +460,10 @@ module Sketchup
 
     def add_observer(observer)
       @app_observers << observer
+      # The start-up model is reported once the host's start-up has ended (its event loop runs),
+      # not inside this call.
       if observer.respond_to?(:expectsStartupModelNotifications) && observer.expectsStartupModelNotifications
-        observer.onNewModel(active_model) if observer.respond_to?(:onNewModel)
+        UI.start_timer(0) { observer.onNewModel(active_model) if observer.respond_to?(:onNewModel) && @app_observers.include?(observer) }
       end
       true
     end
