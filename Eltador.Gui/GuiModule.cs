@@ -42,6 +42,10 @@ using Eltador.ViewModels.Licensing;
 using Eltador.ViewModels.Renderer;
 using Eltador.Views.GeneralSettings;
 using Eltador.Views.Hotkeys;
+using Eltador.Cad.EmbeddedData;
+using Eltador.Renderer;
+using Eltador.ViewModels.Collaboration;
+using Eltador.ViewModels.Collaboration.Bcf;
 
 namespace Eltador.Gui;
 
@@ -144,6 +148,30 @@ public class GuiModule(ICad cad, ILogger logger) : Module
         builder.RegisterType<PreferencesSettingsViewModel>();
         builder.RegisterType<RevitSettingsViewModel>();
         builder.RegisterType<DeveloperSettingsViewModel>();
+
+        // Collaboration (v-collab): the issue panel of the Collaboration mode with its settings and
+        // issue editors, and the BIM panel of the Bim mode.
+        builder.RegisterInstance(cad.EmbeddedData).As<ICadEmbeddedData>();
+        builder.RegisterType<RendererActiveDocumentObserver>().As<IRendererActiveDocumentObserver>().SingleInstance();
+        builder.RegisterType<BcfImporterExporter>().As<IBcfImporterExporter>().SingleInstance();
+        builder.RegisterType<RendererIssueMarkers>().AsSelf().As<IRendererIssuesManager>().SingleInstance();
+        builder.RegisterType<RendererCamera>().AsSelf().As<ICollaborationIssueCameraAdapter>().SingleInstance();
+        builder.RegisterType<RendererThumbnailCreator>().As<IThumbnailCreator>().SingleInstance();
+        builder.RegisterType<CollaborationPanelViewModel>();
+        builder.RegisterType<CollaborationSettingsViewModel>();
+        builder.RegisterType<Eltador.Views.Collaboration.CollaborationPanel>();
+        builder.RegisterType<Eltador.Views.Collaboration.CollaborationSettingsWindow>();
+        builder.RegisterType<Eltador.Views.Collaboration.CollaborationIssueView>();
+        builder.RegisterType<Eltador.Views.Collaboration.CollaborationIssueEmbeddedView>();
+        builder.RegisterType<Eltador.Views.Collaboration.CollaborationIssueBimTrackView>();
+        builder.RegisterType<Eltador.Views.Collaboration.CollaborationUserControl>();
+        builder.RegisterType<Eltador.Views.Collaboration.ProjectSelect>();
+        builder.RegisterInstance(new RendererModePanels(GuiMode.Collaboration, typeof(Eltador.Views.Collaboration.CollaborationPanel), null));
+        builder.RegisterType<Eltador.ViewModels.Bim.BimPanelViewModel>();
+        builder.RegisterType<Eltador.Views.Bim.BimElementDetail>();
+        builder.RegisterType<Eltador.Views.Bim.BimGeometryList>();
+        builder.RegisterType<Eltador.Views.Bim.BimPanel>();
+        builder.RegisterInstance(new RendererModePanels(GuiMode.Bim, typeof(Eltador.Views.Bim.BimPanel), null));
     }
 
     /// <summary>The feature flags the views filter by; none is set in this build.</summary>

@@ -3,6 +3,8 @@ using System.ComponentModel;
 using Eltador.Cad.Documents;
 using Eltador.Cad.EmbeddedData;
 using Eltador.ViewModels.Collaboration.Bcf;
+using Eltador.ViewModels.Renderer;
+using SkiaSharp;
 
 namespace Eltador.ViewModels.Collaboration;
 
@@ -16,18 +18,25 @@ public class CollaborationPanelViewModel : ObservableObject, IDisposable
     private readonly ICadDocuments _documents;
     private readonly ICadEmbeddedData _embeddedData;
     private readonly IBcfImporterExporter _bcfImporterExporter;
+    private readonly ICollaborationIssueCameraAdapter? _cameraAdapter;
+    private readonly IThumbnailCreator? _thumbnailCreator;
+    private readonly IApiCaptureState? _captureState;
     private Task<ReadOnlyObservableCollection<ICollaborationIssue>> _issues = Task.FromResult(new ReadOnlyObservableCollection<ICollaborationIssue>([]));
     private ObservableCollection<ICollaborationIssue> _loadedIssues = [];
-    private ICollaborationIssuesProvider? _issuesProvider;
+    private IEmbeddedCollaborationIssuesProvider? _issuesProvider;
     private ICollaborationIssue? _activeIssue;
     private ICollaborationIssue? _hoveredIssue;
     private Exception? _loadError;
 
-    public CollaborationPanelViewModel(ICadDocuments documents, ICadEmbeddedData embeddedData, IBcfImporterExporter bcfImporterExporter)
+    public CollaborationPanelViewModel(ICadDocuments documents, ICadEmbeddedData embeddedData, IBcfImporterExporter bcfImporterExporter,
+        ICollaborationIssueCameraAdapter? cameraAdapter = null, IThumbnailCreator? thumbnailCreator = null, IApiCaptureState? captureState = null)
     {
         _documents = documents;
         _embeddedData = embeddedData;
         _bcfImporterExporter = bcfImporterExporter;
+        _cameraAdapter = cameraAdapter;
+        _thumbnailCreator = thumbnailCreator;
+        _captureState = captureState;
     }
 
     public static ListSortDescription DefaultSortDescription { get; } =
@@ -37,7 +46,7 @@ public class CollaborationPanelViewModel : ObservableObject, IDisposable
 
     public CollaborationSnapshotData CollaborationSnapshotData { get; } = new();
 
-    /// <summary>The issues open for editing.</summary>
+    /// <summary>The editing view models of the listed issues, and of a new issue not saved yet.</summary>
     public ObservableCollection<CollaborationIssueViewModel> CollaborationIssues { get; } = [];
 
     public CollaborationIssuesScope IssuesScope { get; set; } = CollaborationIssuesScope.Unarchived;
@@ -56,11 +65,36 @@ public class CollaborationPanelViewModel : ObservableObject, IDisposable
         private set => SetProperty(ref _loadError, value);
     }
 
-    public ICollaborationIssuesProvider? IssuesProvider
+    public IEmbeddedCollaborationIssuesProvider? IssuesProvider
     {
         get => _issuesProvider;
-        private set => SetProperty(ref _issuesProvider, value);
+        private set
+        {
+            if (SetProperty(ref _issuesProvider, value))
+            {
+                RaisePropertyChanged(nameof(HasExternalIssueSource));
+                RaisePropertyChanged(nameof(CanCreateViewportScreenshot));
+                RaisePropertyChanged(nameof(CanImportIssuesFromBcf));
+            }
+        }
     }
+
+    /// <summary>The provider, when its issues are kept on a server.</summary>
+    public IExternalCollaborationIssuesProvider? ExternalIssueProvider => IssuesProvider as IExternalCollaborationIssuesProvider;
+
+    /// <summary>The provider's sign-in, when it needs one.</summary>
+    public ICollaborationAuthenticator? Authenticator => IssuesProvider as ICollaborationAuthenticator;
+
+    /// <summary>A screenshot of the renderer can be taken and kept with the document.</summary>
+    public bool CanCreateViewportScreenshot => _thumbnailCreator != null && CanAccessIssuesStorage;
+
+    public CollaborationOperationAvailability CanExportAllIssuesToBcf => AreIssuesLoaded && _loadedIssues.Count > 0 && IssuesProvider != null
+        ? new(true, null)
+        : new(false, Eltador.Localization.Collaboration.Issue_ExportButton_Disabled_Help);
+
+    public CollaborationOperationAvailability CanImportIssuesFromBcf => CanAccessIssuesStorage
+        ? new(true, null)
+        : new(false, Eltador.Localization.Collaboration.Issue_ImportButton_Disabled_Help);
 
     public ICollaborationImageProvider? CollaborationImageProvider => IssuesProvider as ICollaborationImageProvider;
 
@@ -132,7 +166,7 @@ public class CollaborationPanelViewModel : ObservableObject, IDisposable
             {
                 _loadedIssues.Add(editing.Issue);
             }
-            if (editing.Issue != ActiveIssue)
+            if (editing.Issue != ActiveIssue && !_loadedIssues.Contains(editing.Issue))
             {
                 CollaborationIssues.Remove(editing);
             }
@@ -167,6 +201,34 @@ public class CollaborationPanelViewModel : ObservableObject, IDisposable
         return results;
     }
 
+    /// <summary>
+    /// Takes a screenshot of the renderer for the viewport and keeps it with the document; a viewport
+    /// without a camera gets the renderer's current one.
+    /// </summary>
+    public async Task CreateViewportScreenshotAsync(IViewport viewport)
+    {
+        var provider = IssuesProvider ?? throw new InvalidOperationException("No document to keep the screenshot with.");
+        var thumbnailCreator = _thumbnailCreator ?? throw new InvalidOperationException("The renderer takes no screenshots.");
+        if (_captureState is { IsAvailable: false } captureState)
+        {
+            throw new CaptureStateCouldNotOccupyException(captureState.State);
+        }
+        var png = await thumbnailCreator.CreateViewportScreenshotAsync();
+        using var bitmap = SKBitmap.Decode(png) ?? throw new InvalidDataException("The renderer's screenshot could not be read.");
+        if (viewport.CameraPosition == null)
+        {
+            _cameraAdapter?.SetCameraToCurrentEltadorCamera(viewport);
+        }
+        viewport.Image = await provider.StoreImageAsync(bitmap);
+    }
+
+    /// <summary>Marks the point at the centre of the renderer's view as the issue's position.</summary>
+    public void SetIssuePosition(IViewport viewport)
+    {
+        var cameraAdapter = _cameraAdapter ?? throw new InvalidOperationException("The renderer's camera is not available.");
+        viewport.Position = cameraAdapter.GetViewCenterPosition();
+    }
+
     public Task ExportAllIssuesToBcfAsync(string filename)
     {
         var provider = IssuesProvider ?? throw new InvalidOperationException("No document to export the issues of.");
@@ -186,16 +248,25 @@ public class CollaborationPanelViewModel : ObservableObject, IDisposable
         {
             var issues = IssuesProvider == null ? [] : await IssuesProvider.LoadIssuesAsync(IssuesScope, CancellationToken.None);
             _loadedIssues = new ObservableCollection<ICollaborationIssue>(issues);
+            foreach (var stale in CollaborationIssues.Where(i => i.Issue != ActiveIssue && !i.Issue.IsNewIssue() && !_loadedIssues.Contains(i.Issue)).ToArray())
+            {
+                CollaborationIssues.Remove(stale);
+            }
+            foreach (var issue in _loadedIssues)
+            {
+                OpenIssue(issue);
+            }
             return new ReadOnlyObservableCollection<ICollaborationIssue>(_loadedIssues);
         }
         catch (Exception ex)
         {
-            LoadError = ex;
+            LoadError = ex as UserFriendlyException ?? new UserFriendlyException(ex.Message, ex);
             throw;
         }
         finally
         {
             RaisePropertyChanged(nameof(AreIssuesLoaded));
+            RaisePropertyChanged(nameof(CanExportAllIssuesToBcf));
         }
     }
 }

@@ -70,10 +70,5 @@ namespace Eltador.Views.Collaboration
 
         return panel;
       });
-
-    public CollaborationPanel()
-    {
-      AvaloniaXamlLoader.Load(this);
-    }
   }
 }

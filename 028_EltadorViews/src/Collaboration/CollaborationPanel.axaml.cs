@@ -10,42 +10,14 @@ using Avalonia.Media;
 using Avalonia.Media.Imaging;
 using Avalonia.Platform.Storage;
 using Eltador.AvaloniaTheme;
-using Eltador.Cad.Abstractions;
-using Eltador.Cad.Abstractions.Timers;
 using Eltador.Cad.Documents;
-using Eltador.Cad.Events;
-using Eltador.Cad.LockingHelpers;
-using Eltador.Common.Logging;
-using Eltador.Common.Modern;
-using Eltador.Common.Utilities;
 using Eltador.Core;
-using Eltador.CustomUrlHelpers.Models;
-using Eltador.CustomUrlHelpers.Services;
 using Eltador.ExtensionMethods;
-using Eltador.FeatureFlag.Enum;
-using Eltador.FileFormats.Bcf.Merge;
-using Eltador.FileFormats.Bcf.V3;
 using Eltador.Localization;
-using Eltador.Note.Adapter.Extensions;
-using Eltador.RendererContract;
-using Eltador.RendererContract.Settings;
-using Eltador.RendererInterop.Common;
-using Eltador.Rest;
-using Eltador.Rest.Models;
-using Eltador.Services;
-using Eltador.Services.ImportAndExport;
-using Eltador.SettingsBridge.Enums;
-using Eltador.SettingsBridge.Extensions;
-using Eltador.SettingsBridge.Services;
-using Eltador.ViewModels.Backstage;
 using Eltador.ViewModels.Collaboration;
 using Eltador.ViewModels.Renderer;
-using Eltador.ViewModels.Shared;
-using Eltador.ViewModels.Shared.CommonEvents;
-using Eltador.ViewModels.Shared.Extensions;
 using Eltador.Views;
 using Eltador.Views.Collaboration;
-using Eltador.Views.Settings.General;
 using SkiaSharp;
 using System;
 using System.Collections.Generic;
@@ -540,7 +512,7 @@ namespace Eltador.Views.Collaboration
             // Allow exporting issues, which are being edited, but not newly created issues.
             var issues =
                 // when we are editing existing issue and have changes, we are editing a clone, so we need to export the cloned issue
-                _viewModel.CollaborationIssues.Select(issue => issue.IsCreatingNew ? issue.Issue : issue.Model).ToArray();
+                _viewModel.CollaborationIssues.Select(issue => issue.IsCreatingNew == true ? issue.Issue : issue.Model).OfType<IEmbeddedCollaborationIssue>().ToArray();
 
             if (await ExportAllIssuesToBcfAsync(issues, _viewModel.IssuesProvider))
             {

@@ -140,7 +140,7 @@ public partial class CollaborationSettingsWindow : DialogWindow
         {
             // Arriving on the login tab while already signed in skips straight past it, so users
             // never re-enter credentials.
-            NavigationCommands.NextPage.Execute(CommandParameter: null, target: ConfigurationPage);
+            NavigationCommands.NextPage.Execute(parameter: null, target: ConfigurationPage);
         }
 
         // Tab changes affect whether Logout can execute, so commands are asked to re-evaluate.

@@ -1,0 +1,85 @@
+// Stand-in for the renderer's side of the collaboration mode (the native renderer draws the issue
+// markers, owns the camera and takes the screenshots): it keeps the markers it is asked to show, a
+// camera that issues read and move, and takes its screenshots of its one plain frame.
+using Avalonia;
+using Avalonia.Media.Imaging;
+using Avalonia.Platform;
+using Eltador.ViewModels.Collaboration;
+using Eltador.ViewModels.Renderer;
+using GlmSharp;
+
+namespace Eltador.RendererApi.StandIn;
+
+/// <summary>The issue markers shown, by viewport: where each stands.</summary>
+public class RendererIssueMarkers : IRendererIssuesManager
+{
+    private readonly Dictionary<IViewport, dvec3?> _markers = new();
+
+    public IReadOnlyDictionary<IViewport, dvec3?> Markers => _markers;
+
+    public void Add(IViewport viewport) => _markers[viewport] = viewport.Position;
+
+    public void Remove(IViewport viewport) => _markers.Remove(viewport);
+
+    public void Clear() => _markers.Clear();
+
+    public void Update(IViewport viewport)
+    {
+        if (_markers.ContainsKey(viewport))
+        {
+            _markers[viewport] = viewport.Position;
+        }
+    }
+}
+
+/// <summary>The renderer's camera: where it stands, where it looks and which way is up.</summary>
+public class RendererCamera : ICollaborationIssueCameraAdapter
+{
+    /// <summary>How far ahead of the camera the centre of the view is taken to lie, in metres.</summary>
+    public const double FocusDistance = 5.0;
+
+    private IssueCamera? _beforeIssue;
+
+    public IssueCamera Current { get; private set; } = new(new dvec3(0, 1.7, 0), new dvec3(0, 0, -1), new dvec3(0, 1, 0));
+
+    public void SetCameraToCurrentEltadorCamera(IViewport viewport) => viewport.CameraPosition = Current;
+
+    public void ResetCamera()
+    {
+        if (_beforeIssue is { } camera)
+        {
+            Current = camera;
+            _beforeIssue = null;
+        }
+    }
+
+    public Task MoveCameraToAsync(IViewport viewport)
+    {
+        if (viewport.CameraPosition is { } camera)
+        {
+            _beforeIssue ??= Current;
+            Current = camera;
+        }
+        return Task.CompletedTask;
+    }
+
+    public dvec3 GetViewCenterPosition() => Current.Position + Current.Direction.Normalized * FocusDistance;
+}
+
+/// <summary>Screenshots of the renderer: its plain grey frame as a PNG.</summary>
+public class RendererThumbnailCreator : IThumbnailCreator
+{
+    public Task<byte[]> CreateViewportScreenshotAsync()
+    {
+        using var bitmap = new WriteableBitmap(new PixelSize(640, 360), new Vector(96, 96), PixelFormat.Bgra8888, AlphaFormat.Opaque);
+        using (var buffer = bitmap.Lock())
+        {
+            var pixels = new int[640 * 360];
+            Array.Fill(pixels, unchecked((int)0xFF505050));
+            System.Runtime.InteropServices.Marshal.Copy(pixels, 0, buffer.Address, pixels.Length);
+        }
+        using var stream = new MemoryStream();
+        bitmap.Save(stream);
+        return Task.FromResult(stream.ToArray());
+    }
+}
