@@ -150,8 +150,8 @@ public class GuiModule(ICad cad, ILogger logger) : Module
         builder.RegisterType<DeveloperSettingsViewModel>();
 
         // Collaboration (v-collab): the issue panel of the Collaboration mode with its settings and
-        // issue editors, and the BIM panel of the Bim mode.
-        builder.RegisterInstance(cad.EmbeddedData).As<ICadEmbeddedData>();
+        // issue editors, and the BIM panel's views.
+        builder.Register(_ => cad.EmbeddedData).As<ICadEmbeddedData>();
         builder.RegisterType<RendererActiveDocumentObserver>().As<IRendererActiveDocumentObserver>().SingleInstance();
         builder.RegisterType<BcfImporterExporter>().As<IBcfImporterExporter>().SingleInstance();
         builder.RegisterType<RendererIssueMarkers>().AsSelf().As<IRendererIssuesManager>().SingleInstance();
@@ -171,7 +171,6 @@ public class GuiModule(ICad cad, ILogger logger) : Module
         builder.RegisterType<Eltador.Views.Bim.BimElementDetail>();
         builder.RegisterType<Eltador.Views.Bim.BimGeometryList>();
         builder.RegisterType<Eltador.Views.Bim.BimPanel>();
-        builder.RegisterInstance(new RendererModePanels(GuiMode.Bim, typeof(Eltador.Views.Bim.BimPanel), null));
     }
 
     /// <summary>The feature flags the views filter by; none is set in this build.</summary>

@@ -1,12 +1,10 @@
 // Stand-in for the renderer's side of the collaboration mode (the native renderer draws the issue
 // markers, owns the camera and takes the screenshots): it keeps the markers it is asked to show, a
 // camera that issues read and move, and takes its screenshots of its one plain frame.
-using Avalonia;
-using Avalonia.Media.Imaging;
-using Avalonia.Platform;
 using Eltador.ViewModels.Collaboration;
 using Eltador.ViewModels.Renderer;
 using GlmSharp;
+using SkiaSharp;
 
 namespace Eltador.RendererApi.StandIn;
 
@@ -71,15 +69,9 @@ public class RendererThumbnailCreator : IThumbnailCreator
 {
     public Task<byte[]> CreateViewportScreenshotAsync()
     {
-        using var bitmap = new WriteableBitmap(new PixelSize(640, 360), new Vector(96, 96), PixelFormat.Bgra8888, AlphaFormat.Opaque);
-        using (var buffer = bitmap.Lock())
-        {
-            var pixels = new int[640 * 360];
-            Array.Fill(pixels, unchecked((int)0xFF505050));
-            System.Runtime.InteropServices.Marshal.Copy(pixels, 0, buffer.Address, pixels.Length);
-        }
-        using var stream = new MemoryStream();
-        bitmap.Save(stream);
-        return Task.FromResult(stream.ToArray());
+        using var bitmap = new SKBitmap(640, 360);
+        bitmap.Erase(new SKColor(0x50, 0x50, 0x50));
+        using var data = bitmap.Encode(SKEncodedImageFormat.Png, 100);
+        return Task.FromResult(data.ToArray());
     }
 }

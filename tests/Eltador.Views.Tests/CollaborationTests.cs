@@ -1,4 +1,5 @@
 using System.Collections.Immutable;
+using Autofac;
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using Avalonia.Markup.Xaml.Styling;
@@ -9,6 +10,7 @@ using Eltador.Execution;
 using Eltador.ViewModels;
 using Eltador.ViewModels.Collaboration;
 using Eltador.ViewModels.Collaboration.Bcf;
+using Eltador.Views.Collaboration;
 using Eltador.Views.Veras;
 using Eltador.Views.WebView;
 using GlmSharp;
@@ -165,6 +167,37 @@ public class CollaborationTests
         Assert.Equal(1, registrations);
         Assert.Equal("http://127.0.0.1:1/veras", webView.Url);
         Assert.Equal("""dispatchWebViewEvent({"action":"RegisterAppRequest","payload":{"appName":"Eltador"}})""", Assert.Single(webView.Scripts));
+    }
+
+    [AvaloniaFact]
+    public async Task TheCollaborationModeCreatesAnIssueAtTheRenderersCameraAndSavesItInTheDocument()
+    {
+        var document = FakeCad.Create<ICadDocument>(new() { ["Name"] = "House", ["IsClosed"] = false, ["SupportsEmbeddedData"] = true, ["IsAccessible"] = true });
+        var store = new MemoryDataObjects();
+        var embeddedData = FakeCad.Create<ICadEmbeddedData>(new() { ["CollaborationIssues"] = store });
+        await using var views = await TestViews.StartAsync(builder => builder.RegisterInstance(embeddedData).As<ICadEmbeddedData>(), document);
+        FakeCad.Raise(views.Cad.RenderingSync, nameof(Eltador.Cad.RenderingSync.ICadRenderingSync.StartRendererRequested));
+        var window = await TestViews.WaitForWindow<RendererWindow>();
+
+        await window.SwitchGuiModeAsync(GuiMode.Collaboration);
+        await TestViews.WaitFor(() => window.SidePanel is CollaborationPanel { Issues: not null });
+        var panel = (CollaborationPanel)window.SidePanel!;
+        Assert.Empty(panel.Issues!);
+
+        Eltador.AvaloniaTheme.ApplicationCommands.New.Execute(null, panel);
+        await TestViews.WaitFor(() => panel.EditingIssue?.Issue.DefaultViewport.Image is { } image && image != Guid.Empty);
+        var camera = views.Container.Resolve<Eltador.RendererApi.StandIn.RendererCamera>();
+        Assert.Equal(camera.Current, panel.EditingIssue!.Issue.DefaultViewport.CameraPosition);
+        Assert.True(panel.SavePromptRequired is false);
+
+        panel.EditingIssue.Issue.Title = "Door too narrow";
+        Assert.True(panel.SavePromptRequired);
+        Eltador.AvaloniaTheme.ApplicationCommands.Save.Execute(null, panel);
+        await TestViews.WaitFor(() => panel.EditingIssue == null);
+
+        var saved = store.GetAllStoredData(document).Where(d => d.Identifier.Scope == EmbeddedCollaborationIssuesProvider.IssueScope).ToArray();
+        Assert.Contains("Door too narrow", Assert.Single(saved).Data);
+        Assert.Single(store.GetAllStoredData(document), d => d.Identifier.Scope == EmbeddedCollaborationIssuesProvider.ImageScope);
     }
 
     private static (CollaborationPanelViewModel ViewModel, ICadEmbeddedDataObjects Store, ICadDocument Document) Panel(string documentName)

@@ -45,9 +45,9 @@ namespace Eltador.Views.Collaboration
           Width = 24,
           VerticalAlignment = VerticalAlignment.Center
         };
-        border.Bind(Border.BackgroundProperty, new TemplateBinding(TemplatedControl.BackgroundProperty));
+        border.Bind(Border.BackgroundProperty, (IBinding)new TemplateBinding(TemplatedControl.BackgroundProperty));
         border.BorderThickness = new Thickness(1, 1, 1, 1);
-        border.Bind(Border.BorderBrushProperty, new TemplateBinding(TemplatedControl.BorderBrushProperty));
+        border.Bind(Border.BorderBrushProperty, (IBinding)new TemplateBinding(TemplatedControl.BorderBrushProperty));
 
         var icon = new EltadorIcon
         {
@@ -55,7 +55,7 @@ namespace Eltador.Views.Collaboration
           Width = 24,
           Theme = parent.FindResource("AddItem") as ControlTheme
         };
-        icon.Bind(TemplatedControl.ForegroundProperty, new TemplateBinding(TemplatedControl.ForegroundProperty));
+        icon.Bind(TemplatedControl.ForegroundProperty, (IBinding)new TemplateBinding(TemplatedControl.ForegroundProperty));
         border.Child = icon;
         panel.Children.Add(border);
 
