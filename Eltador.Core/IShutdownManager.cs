@@ -5,5 +5,8 @@ public interface IShutdownManager
 {
     event EventHandler<EventArgs>? ShutdownRequested;
 
+    /// <summary>Whether the application was asked to end.</summary>
+    bool IsShutdownRequested { get; }
+
     IDisposable BeginKeepAliveScope(string name);
 }

@@ -7,6 +7,8 @@ public class ShutdownManager : IShutdownManager
 
     public event EventHandler<EventArgs>? ShutdownRequested;
 
+    public bool IsShutdownRequested { get; private set; }
+
     public bool IsKeptAlive => Volatile.Read(ref _keepAliveCount) > 0;
 
     public IDisposable BeginKeepAliveScope(string name)
@@ -16,7 +18,11 @@ public class ShutdownManager : IShutdownManager
     }
 
     /// <summary>Asks every window to close (the host is ending).</summary>
-    public void RequestShutdown() => ShutdownRequested?.Invoke(this, EventArgs.Empty);
+    public void RequestShutdown()
+    {
+        IsShutdownRequested = true;
+        ShutdownRequested?.Invoke(this, EventArgs.Empty);
+    }
 
     private sealed class KeepAliveScope(ShutdownManager owner) : Disposable
     {

@@ -167,6 +167,8 @@ public class GuiModule(ICad cad, ILogger logger) : Module
         builder.RegisterType<Eltador.Views.Collaboration.CollaborationUserControl>();
         builder.RegisterType<Eltador.Views.Collaboration.ProjectSelect>();
         builder.RegisterInstance(new RendererModePanels(GuiMode.Collaboration, typeof(Eltador.Views.Collaboration.CollaborationPanel), null));
+        builder.RegisterType<Eltador.Views.WebView.CloudCollaboration.CloudCollaborationCommunicationHandler>().AsImplementedInterfaces();
+        builder.RegisterType<Eltador.Views.CloudCollaboration.CloudCollaborationExportDialog>();
         builder.RegisterType<Eltador.ViewModels.Bim.BimPanelViewModel>();
         builder.RegisterType<Eltador.Views.Bim.BimElementDetail>();
         builder.RegisterType<Eltador.Views.Bim.BimGeometryList>();

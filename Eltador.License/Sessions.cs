@@ -36,9 +36,17 @@ public enum ProductSessionChangeReason
     Conflict,
 }
 
+/// <summary>The kind of a licence; its number is what the product reports to its web pages.</summary>
+public enum LicenseType
+{
+    None,
+    Trial,
+    Commercial,
+}
+
 public class ProductLicense
 {
-    public string? Type { get; init; }
+    public LicenseType? Type { get; init; }
     public bool IsCommercial { get; init; }
     public bool IsTrial { get; init; }
     public DateTime? ExpirationDate { get; init; }

@@ -3,7 +3,7 @@ using Avalonia;
 using Avalonia.Markup.Xaml;
 using Eltador.AvaloniaTheme;
 using Eltador.EltadorSettings;
-using Eltador.EltadorSettings.Setting;
+using static Eltador.EltadorSettings.Setting;
 using Eltador.Views.WebView;
 using Eltador.Views.WebView.CloudCollaboration;
 using Avalonia.Controls;
@@ -41,10 +41,10 @@ public partial class CloudCollaborationExportDialog : DialogWindow, IWeakSubscri
     {
         InitializeComponent();
 
-        AvaloniaContext.Current.Value.Resolve(out _cloudCollaborationHandler);
-        AvaloniaContext.Current.Value.Resolve(out _shellExecutor);
-        AvaloniaContext.Current.Value.Resolve(out _settingsDataProvider);
-        AvaloniaContext.Current.Value.Resolve(out _shutdownManager);
+        AvaloniaContext.Current.Resolve(out _cloudCollaborationHandler);
+        AvaloniaContext.Current.Resolve(out _shellExecutor);
+        AvaloniaContext.Current.Resolve(out _settingsDataProvider);
+        AvaloniaContext.Current.Resolve(out _shutdownManager);
 
         // Restores the saved size but never below the minimum from the markup, 362 by 600.
         double width = _settingsDataProvider.CurrentSettingsData.GetValue<CloudCollaborationExportDialogWidth, double>();

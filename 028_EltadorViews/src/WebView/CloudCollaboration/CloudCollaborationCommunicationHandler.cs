@@ -10,6 +10,7 @@ using Eltador.Cad;
 using Eltador.License.Services;
 using Eltador.Localization;
 using Eltador.Versioning;
+using Eltador.Versioning.Adapter;
 
 namespace Eltador.Views.WebView.CloudCollaboration
 {
@@ -48,7 +49,7 @@ namespace Eltador.Views.WebView.CloudCollaboration
         /// Login page address per environment; the constructor resolves the one in use into
         /// _endpoint.
         /// </summary>
-        private static ChaosEnvironmentDependant<string> Endpoint { get; } = new ChaosEnvironmentDependant<string>
+        private static EnvironmentDependant<string> Endpoint { get; } = new EnvironmentDependant<string>
         {
             Staging    = "https://staging.cloud.chaos.com/unified-login",
             Production = "https://cloud.chaos.com/unified-login"
@@ -64,7 +65,7 @@ namespace Eltador.Views.WebView.CloudCollaboration
             ICadEnvironment cadEnvironment,
             IDispatcher dispatcher,
             ILogger logger,
-            IChaosEnvironments environments)
+            IEnvironments environments)
         {
             _accountManager = accountManager;
             _webViewFactory = webViewFactory;
@@ -87,7 +88,7 @@ namespace Eltador.Views.WebView.CloudCollaboration
                     Version = versionReader.ProductVersion.ToString(3),
                     Build = versionReader.ProductVersion.Build.ToString(),
                     HostBrand = cadEnvironment.HostBrandName,
-                    CadVersion = cadEnvironment.CadVersionInformation.ToInformationalString(),
+                    CadVersion = cadEnvironment.SemanticHostVersion.ToInformationalString(),
                     License = (int?)licenseSession.License?.Type ?? 0,
                     Container = "enhancement"
                 }
