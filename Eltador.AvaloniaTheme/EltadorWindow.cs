@@ -11,7 +11,7 @@ namespace Eltador.AvaloniaTheme;
 /// The product's window: themed, with a <see cref="ModalOperationPresenter"/> over its content that
 /// blocks it while a <see cref="AvaloniaTheme.ModalOperation"/> is set on the window.
 /// </summary>
-public class EltadorWindow : Window
+public partial class EltadorWindow : Window
 {
     public static readonly StyledProperty<EltadorTheme> EltadorThemeProperty =
         AvaloniaProperty.Register<EltadorWindow, EltadorTheme>(nameof(EltadorTheme));

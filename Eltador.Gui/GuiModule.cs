@@ -169,6 +169,9 @@ public class GuiModule(ICad cad, ILogger logger) : Module
         builder.RegisterInstance(new RendererModePanels(GuiMode.Collaboration, typeof(Eltador.Views.Collaboration.CollaborationPanel), null));
         builder.RegisterType<Eltador.Views.WebView.CloudCollaboration.CloudCollaborationCommunicationHandler>().AsImplementedInterfaces();
         builder.RegisterType<Eltador.Views.CloudCollaboration.CloudCollaborationExportDialog>();
+        builder.RegisterType<Eltador.Gui.WindowManagement.WindowStateStore>().SingleInstance();
+        builder.RegisterType<Eltador.Views.Veras.VerasCommunicationHandler>().AsImplementedInterfaces().SingleInstance();
+        builder.RegisterType<Eltador.Views.Veras.VerasWindow>();
         builder.RegisterType<Eltador.ViewModels.Bim.BimPanelViewModel>();
         builder.RegisterType<Eltador.Views.Bim.BimElementDetail>();
         builder.RegisterType<Eltador.Views.Bim.BimGeometryList>();

@@ -18,7 +18,7 @@ namespace Eltador.Views.Veras;
 public partial class VerasWindow : EltadorStoredStateWindow
 {
     private readonly IVerasCommunicationHandler _communicationHandler;
-    private readonly Eltador.Common.ILogger _logger;
+    private readonly ILogger _logger;
     private readonly IWebView _webView;
     private readonly IVerasCommunicationSession _session;
 
