@@ -200,6 +200,68 @@ public class CollaborationTests
         Assert.Single(store.GetAllStoredData(document), d => d.Identifier.Scope == EmbeddedCollaborationIssuesProvider.ImageScope);
     }
 
+    [Fact]
+    public void TheCloudCollaborationPageGetsTheAccessTokenAndReportsItsUploadStates()
+    {
+        var webView = new RecordingWebView();
+        var accounts = FakeCad.Create<Chaos.Accounts.Services.IChaosAccountManager>(new()
+        {
+            ["State"] = Chaos.Accounts.Services.AccountState.Authenticated,
+            ["AccessToken"] = "token-1",
+        });
+        var environment = FakeCad.Create<Eltador.Cad.ICadEnvironment>(new() { ["HostBrandName"] = "SketchUp", ["SemanticHostVersion"] = new HostVersion("24.0.553") });
+        var endpoint = FakeCad.Create<Chaos.WebServices.Endpoints.IEndpoint>(new() { ["Uri"] = new Uri("https://cloud.example/unified-login") });
+        var handler = new Eltador.Views.WebView.CloudCollaboration.CloudCollaborationCommunicationHandler(
+            accounts,
+            new LicensedSessions(),
+            FakeCad.Create<IWebViewFactory>(new() { ["CreateWebView"] = webView }),
+            FakeCad.Create<Eltador.Versioning.Adapter.IVersionReader>(new() { ["ProductVersion"] = new Version(7, 1, 2, 345) }),
+            environment,
+            FakeCad.Create<Eltador.Common.Dispatching.IDispatcher>(new() { ["CheckAccess"] = true }),
+            new Eltador.Core.EmptyLogger(),
+            FakeCad.Create<Chaos.WebServices.Endpoints.IEnvironments>(new() { ["CreateEndpoint"] = endpoint }));
+        var states = new List<Eltador.Views.WebView.CloudCollaboration.CloudCollaborationStateChangedEventArgs>();
+        handler.StateChanged += (_, e) => states.Add(e);
+
+        Assert.Same(webView, handler.CreateWebView("<p>offline</p>"));
+        Assert.Equal("https://cloud.example/unified-login", webView.Url);
+        Assert.Contains("\"License\":2", webView.Headers!["X-Maui-Agent"]);
+        Assert.Contains("\"Build\":\"2\"", webView.Headers["X-Maui-Agent"]);
+
+        webView.Receive("""{"type":"VFBAction","data":{"action":"getAccessToken"}}""");
+        Assert.Contains("\"accessToken\":\"token-1\"", Assert.Single(webView.Messages));
+
+        webView.Receive("""{"type":"stateChanged","data":{"state":"ready","inputId":"drop"}}""");
+        webView.Receive("""{"type":"stateChanged","data":{"state":"uploadComplete"}}""");
+        Assert.Equal([Eltador.Views.WebView.CloudCollaboration.CloudCollaborationState.Ready, Eltador.Views.WebView.CloudCollaboration.CloudCollaborationState.UploadComplete], states.Select(e => e.State));
+        Assert.Equal("drop", states[0].InputId);
+    }
+
+    private sealed record HostVersion(string Version) : Eltador.Cad.CadVersion(Version)
+    {
+        public override string ToSemanticString() => GetThreeDigitString();
+    }
+
+    /// <summary>A licence service that has given the product a commercial licence.</summary>
+    private sealed class LicensedSessions : Eltador.License.Services.IChaosSessionManager
+    {
+        public event EventHandler<Eltador.License.Services.ProductSessionChangedEventArgs>? ProductSessionChanged { add { } remove { } }
+
+        public event EventHandler<Eltador.License.Services.LicenseSessionChangedEventArgs>? LicenseSessionChanged { add { } remove { } }
+
+        public Task<Eltador.License.Services.IProductSession> BeginSessionAsync(Eltador.License.Services.ProductId productId, CancellationToken cancellationToken) =>
+            throw new NotSupportedException();
+
+        public bool TryGetLicenseSession(Eltador.License.Services.ProductId productId, out Eltador.License.Services.ILicenseSession? session)
+        {
+            session = FakeCad.Create<Eltador.License.Services.ILicenseSession>(new()
+            {
+                ["License"] = new Eltador.License.Services.ProductLicense { Type = Eltador.License.Services.LicenseType.Commercial, IsCommercial = true },
+            });
+            return true;
+        }
+    }
+
     private static (CollaborationPanelViewModel ViewModel, ICadEmbeddedDataObjects Store, ICadDocument Document) Panel(string documentName)
     {
         var document = FakeCad.Create<ICadDocument>(new() { ["Name"] = documentName, ["IsClosed"] = false, ["SupportsEmbeddedData"] = true });
@@ -260,12 +322,21 @@ public class CollaborationTests
         public Task NavigateAsync(Uri source, ImmutableDictionary<string, string>? requestHeaders = null)
         {
             Url = source.ToString();
+            Headers = requestHeaders;
             return Task.CompletedTask;
         }
 
         public Task SetFileInputAsync(string elementId, string[] files) => Task.CompletedTask;
 
-        public Task SendMessageAsync(string data) => Task.CompletedTask;
+        public List<string> Messages { get; } = [];
+
+        public ImmutableDictionary<string, string>? Headers { get; private set; }
+
+        public Task SendMessageAsync(string data)
+        {
+            Messages.Add(data);
+            return Task.CompletedTask;
+        }
 
         public Task ExecuteScriptAsync(string script)
         {
