@@ -71,6 +71,9 @@ public enum Comparison
     GreaterThan,
     GreaterThanOrEqual,
     GreaterOrEqual = GreaterThanOrEqual,
+
+    /// <summary>Not a comparison: a share (0..1) scaled to a whole percent, through TrueExpression's converter; null gives FalseExpression's null text.</summary>
+    Scaling,
 }
 
 /// <summary>Compares the value with the parameter; gives TrueExpression or FalseExpression (true/false when unset).</summary>
@@ -93,6 +96,11 @@ public class CompareConverter : MarkupValueConverter
 
     public override object? Convert(object? value, Type targetType, object? parameter, CultureInfo culture)
     {
+        if (Comparison == Comparison.Scaling)
+        {
+            return Scale(value, targetType, culture);
+        }
+
         int? order = null;
         if (value is not null && parameter is not null)
         {
@@ -116,6 +124,17 @@ public class CompareConverter : MarkupValueConverter
             _ => order >= 0,
         };
         return result ? TrueExpression : FalseExpression;
+    }
+
+    private object? Scale(object? value, Type targetType, CultureInfo culture)
+    {
+        if (value is null)
+        {
+            return FalseExpression is Binding { TargetNullValue: var nullText } ? nullText : FalseExpression;
+        }
+
+        var percent = Math.Round(System.Convert.ToDouble(value, culture) * 100);
+        return TrueExpression is Binding { Converter: { } converter } ? converter.Convert(percent, targetType, null, culture) : percent;
     }
 }
 
@@ -245,7 +264,10 @@ public class NumberFormatConverter : MarkupValueConverter
     public string NumberStyle { get; set; } = "N0";
 
     public override object? Convert(object? value, Type targetType, object? parameter, CultureInfo culture) =>
-        value is IFormattable number ? number.ToString(parameter as string ?? NumberStyle, culture) : value;
+        value is IFormattable number ? number.ToString(ToFormat(parameter as string ?? NumberStyle), culture) : value;
+
+    /// <summary>The style "Number" stands for a whole number with group separators.</summary>
+    private static string ToFormat(string style) => style == "Number" ? "N0" : style;
 }
 
 /// <summary>Multiplies a number by <see cref="Scale"/> (or by the parameter).</summary>

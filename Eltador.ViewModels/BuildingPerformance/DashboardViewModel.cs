@@ -3,7 +3,7 @@ using Eltador.BuildingPerformance;
 
 namespace Eltador.ViewModels.BuildingPerformance;
 
-/// <summary>One end use of energy on the dashboard: its yearly kWh and share of the total.</summary>
+/// <summary>One end use of energy on the dashboard: its yearly kWh and share of the total (0..1).</summary>
 public record EnergyEndUseItem(string Name, double Value, double Percentage);
 
 /// <summary>The energy dashboard: the last analysis' end uses, intensity, peak loads and yearly heating
@@ -35,6 +35,21 @@ public class DashboardViewModel : ObservableObject
 
     public double? EnergyUseIntensity => _model?.EnergyUseIntensity;
 
+    /// <summary>The intensity the dial is full at, in kWh/m² a year.</summary>
+    public const double EnergyUseIntensityDialMaximum = 300;
+
+    /// <summary>The dial's sweep: the intensity's share of the dial's maximum over its 270 degrees.</summary>
+    public double EnergyUseIntensityDialSweep => 270 * Math.Clamp((EnergyUseIntensity ?? 0) / EnergyUseIntensityDialMaximum, 0, 1);
+
+    /// <summary>The dial's colour class: Low below a third of the maximum, Mid below two thirds, else High.</summary>
+    public string? EnergyUseIntensityLevel => EnergyUseIntensity switch
+    {
+        null => null,
+        < EnergyUseIntensityDialMaximum / 3 => "Low",
+        < 2 * EnergyUseIntensityDialMaximum / 3 => "Mid",
+        _ => "High",
+    };
+
     public double? TotalEnergy => _model?.TotalEnergy;
 
     public double? HeatingPeakLoad => _model?.HeatingEnergyPeak;
@@ -59,10 +74,10 @@ public class DashboardViewModel : ObservableObject
                      (Localization.BuildingPerformance.Dashboard_EnergyEndUse_Equipment, model.EquipmentEnergy),
                  })
         {
-            EnergyEndUse.Add(new EnergyEndUseItem(name, value, total > 0 ? 100 * value / total : 0));
+            EnergyEndUse.Add(new EnergyEndUseItem(name, value, total > 0 ? value / total : 0));
         }
 
-        foreach (var name in new[] { nameof(HasResult), nameof(EnergyUseIntensity), nameof(TotalEnergy), nameof(HeatingPeakLoad), nameof(CoolingPeakLoad), nameof(AnnualHeating), nameof(AnnualCooling) })
+        foreach (var name in new[] { nameof(HasResult), nameof(EnergyUseIntensity), nameof(EnergyUseIntensityDialSweep), nameof(EnergyUseIntensityLevel), nameof(TotalEnergy), nameof(HeatingPeakLoad), nameof(CoolingPeakLoad), nameof(AnnualHeating), nameof(AnnualCooling) })
         {
             RaisePropertyChanged(name);
         }

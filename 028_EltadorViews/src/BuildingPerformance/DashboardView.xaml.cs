@@ -17,7 +17,7 @@ public partial class DashboardView : UserControl
     /// </summary>
     private void InitializeComponent()
     {
-        Avalonia.Markup.Xaml.AvaloniaXamlLoader.Load(this);
+        InitializeComponent(loadXaml: true);
         Resources["DialArchSegmentTheme"] = CreateDialArchSegmentTheme();
         Resources["InactiveArchSegmentTheme"] = CreateInactiveArchSegmentTheme();
     }
