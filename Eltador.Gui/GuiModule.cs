@@ -42,6 +42,12 @@ using Eltador.ViewModels.Licensing;
 using Eltador.ViewModels.Renderer;
 using Eltador.Views.GeneralSettings;
 using Eltador.Views.Hotkeys;
+using Eltador.BuildingPerformance;
+using Eltador.BuildingPerformance.StandIn;
+using Eltador.Export.Pdf;
+using Eltador.Export.Xlsx;
+using Eltador.ViewModels.BuildingPerformance;
+using Eltador.Views.BuildingPerformance;
 
 namespace Eltador.Gui;
 
@@ -144,6 +150,33 @@ public class GuiModule(ICad cad, ILogger logger) : Module
         builder.RegisterType<PreferencesSettingsViewModel>();
         builder.RegisterType<RevitSettingsViewModel>();
         builder.RegisterType<DeveloperSettingsViewModel>();
+
+        // Building performance (v-bp): the panel of the N mode, its view models (one set shared by
+        // the panel's tabs, the section tool and the room list), the report export, the
+        // per-document storage; the analysis engine is a stand-in.
+        builder.RegisterInstance(new RendererModePanels(GuiMode.BuildingPerformance, typeof(BuildingPerformancePanel), null));
+        builder.RegisterType<BuildingPerformancePanel>();
+        builder.RegisterType<DashboardView>();
+        builder.RegisterType<RoomComfortReportPanel>();
+        builder.RegisterType<ReportExportDialog>();
+        builder.RegisterType<RoomListWindow>();
+        builder.RegisterType<SectionToolWindow>();
+        builder.RegisterType<BuildingPerformancePanelViewModel>();
+        builder.RegisterType<ReportExportDialogViewModel>();
+        builder.RegisterType<BuildingPerformanceSettingsViewModel>().SingleInstance();
+        builder.RegisterType<ThermalComfortPanelViewModel>().SingleInstance();
+        builder.RegisterType<DashboardViewModel>().SingleInstance();
+        builder.RegisterType<SectionToolWindowViewModel>().SingleInstance();
+        builder.RegisterType<RoomDetectionHandler>().SingleInstance();
+        builder.RegisterType<BuildingPerformanceState>().SingleInstance();
+        builder.RegisterType<BuildingPerformanceRoomVisualizator>().As<IBuildingPerformanceRoomVisualizator>().SingleInstance();
+        builder.RegisterType<ReportExportService>().As<IReportExportService>();
+        builder.RegisterType<ReportExportSnapshotProvider>().As<IReportExportSnapshotProvider>().SingleInstance();
+        builder.RegisterType<PdfDocumentFactory>().As<IPdfDocumentFactory>().SingleInstance();
+        builder.RegisterType<XlsxExporter>().As<IXlsxExporter>().SingleInstance();
+        builder.RegisterType<BuildingPerformanceStorage>().As<IBuildingPerformanceStorage>().SingleInstance();
+        builder.RegisterType<BuildingPerformanceEngine>().AsSelf().As<IBuildingPerformanceEngine>().SingleInstance();
+        builder.RegisterType<BuildingPerformanceReportGenerator>().AsSelf().As<IBuildingPerformanceReportGenerator>().SingleInstance();
     }
 
     /// <summary>The feature flags the views filter by; none is set in this build.</summary>
