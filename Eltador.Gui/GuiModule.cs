@@ -170,6 +170,8 @@ public class GuiModule(ICad cad, ILogger logger) : Module
         builder.RegisterType<RoomDetectionHandler>().SingleInstance();
         builder.RegisterType<BuildingPerformanceState>().SingleInstance();
         builder.RegisterType<BuildingPerformanceRoomVisualizator>().As<IBuildingPerformanceRoomVisualizator>().SingleInstance();
+        builder.RegisterType<EltadorViewIdManager>().SingleInstance().IfNotRegistered(typeof(EltadorViewIdManager));
+        builder.RegisterType<Eltador.Renderer.RendererSettingsSetter>().SingleInstance().IfNotRegistered(typeof(Eltador.Renderer.RendererSettingsSetter));
         builder.RegisterType<ReportExportService>().As<IReportExportService>();
         builder.RegisterType<ReportExportSnapshotProvider>().As<IReportExportSnapshotProvider>().SingleInstance();
         builder.RegisterType<PdfDocumentFactory>().As<IPdfDocumentFactory>().SingleInstance();

@@ -28,7 +28,7 @@ public class RendererWindowTests
         await WaitFor(() => renderer.IsRunning);
         Assert.Same(window, views.Container.Resolve<IRendererWindow>());
         Assert.IsType<RendererSurface>(((ContentControl)window.RendererPanel).Content);
-        Assert.Equal(["Bim", "Video"], Tabs(window).Select(t => ((GuiMode)t.Tag!).ToString()));
+        Assert.Equal(["Bim", "Video", "BuildingPerformance"], Tabs(window).Select(t => ((GuiMode)t.Tag!).ToString()));
 
         window.Close();
         await WaitFor(() => !renderer.IsRunning);
