@@ -83,6 +83,47 @@ public class BuildingPerformanceTests
         Assert.Null(section.SelectedFloor);
     }
 
+    [AvaloniaFact]
+    public async Task TheDetailedReportIsASpreadsheetOfTheOverviewTheBuildingByMonthAndTheRooms()
+    {
+        var document = FakeCad.Create<Eltador.Cad.Documents.ICadDocument>(new() { ["Name"] = "House" });
+        var reports = FakeCad.Create<IBuildingPerformanceReportGenerator>(new() { ["ReportDetailedAsync"] = Task.FromResult(Detailed) });
+        await using var views = await StartAsync(builder =>
+        {
+            builder.RegisterInstance(reports).As<IBuildingPerformanceReportGenerator>();
+            builder.RegisterInstance(FakeCad.Create<IThumbnailCreator>(new() { ["CreateViewportScreenshotAsync"] = Task.FromResult(Png) })).As<IThumbnailCreator>();
+            builder.RegisterInstance(FakeCad.Create<IRendererActiveDocumentObserver>(new() { ["Source"] = document })).As<IRendererActiveDocumentObserver>();
+            RegisterOutside(builder);
+        }, document);
+        views.Container.Resolve<BuildingPerformanceEngine>().Complete(Detection, Result);
+        views.Container.Resolve<IBuildingPerformanceStorage>().BuildingPerformanceData.Store(document, new BuildingPerformanceData(
+            new Eltador.SiteContext.GeoLocationAddress(new Eltador.SiteContext.GeoLocation(48.2m, 16.4m), new GeocodingAddress("Vienna", null, null, "Austria")),
+            BuildingType.Office, 1990, null));
+        var path = Path.Combine(Path.GetTempPath(), $"report-{Guid.NewGuid():N}.xlsx");
+
+        var service = views.Container.Resolve<IReportExportService>();
+        await service.ExportAsync(new ReportExportSettings { ReportType = ReportType.Detailed, UnitSystem = UnitSystem.Metric, FilePath = path },
+            views.Container.Resolve<RoomDetectionHandler>(), new Eltador.Progress.ProgressInfo(), CancellationToken.None);
+
+        using var workbook = new ClosedXML.Excel.XLWorkbook(path);
+        Assert.Equal(3, workbook.Worksheets.Count);
+        var cells = workbook.Worksheets.SelectMany(w => w.CellsUsed()).Select(c => c.GetString()).ToList();
+        Assert.Contains(cells, c => c.Contains("Vienna"));
+        Assert.Contains("r1", cells);
+        File.Delete(path);
+    }
+
+    private static readonly byte[] Png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR4nGP4z8DwHwAFAAH/iZk9HQAAAABJRU5ErkJggg==");
+
+    private static readonly RoomAssumptions Assumptions = new("Office hours", 21, 0.2, "Office hours", 24, 0.2, 1, "Office", 10, "Office", 0.1, 75, 55, "Office", 15, 0, "Office", 0.5, "Always");
+
+    private static readonly DetailedReport Detailed = new(
+        new ReportOverview(DateTime.UtcNow, BuildingType.Office, 1990, null, 100, 300, 1, 2, 20, 120),
+        new DetailedModelReport(new ModelAssumptions(ClimateZone.Cool, ["ASHRAE 90.1"], 1.4, 0.3, 0.2),
+            [.. Enumerable.Range(0, 12).Select(m => new ModelPeriodReport(20, 2000, 12, 0, 1000, 0, 500, 300, 200, 10))]),
+        [new RoomReport("r1", "0", 0, RoomType.PrivateOffice, 50, Assumptions, [.. Enumerable.Range(0, 12).Select(m => new RoomMonthlyReport(6, 0, 500, 0, 1, 1, new ThermalComfort(0.9, 0.05, 0.05)))])]);
+
+
     private static readonly BuildingPerformanceRoomDetection Detection = new(
         [new DetectedBuilding(0, "", [new DetectedFloor(0, 0), new DetectedFloor(1, 3)])],
         [Room("r1", 0), Room("r2", 1)]);
