@@ -86,8 +86,36 @@ public class BuildingPerformanceTests
     [AvaloniaFact]
     public async Task TheDetailedReportIsASpreadsheetOfTheOverviewTheBuildingByMonthAndTheRooms()
     {
+        var path = await ExportAsync(ReportType.Detailed, "xlsx");
+
+        using var workbook = new ClosedXML.Excel.XLWorkbook(path);
+        Assert.Equal(3, workbook.Worksheets.Count);
+        var cells = workbook.Worksheets.SelectMany(w => w.CellsUsed()).Select(c => c.GetString()).ToList();
+        Assert.Contains(cells, c => c.Contains("Vienna"));
+        Assert.Contains("r1", cells);
+        File.Delete(path);
+    }
+
+    [AvaloniaFact]
+    public async Task TheSummaryReportIsAPdfWithTheDashboardAndComfortSnapshots()
+    {
+        var path = await ExportAsync(ReportType.Summary, "pdf");
+
+        var text = System.Text.Encoding.Latin1.GetString(File.ReadAllBytes(path));
+        Assert.StartsWith("%PDF", text);
+        Assert.True(System.Text.RegularExpressions.Regex.Matches(text, @"/Type\s*/Page\b").Count >= 4);
+        File.Delete(path);
+    }
+
+    /// <summary>Exports the report of an analysed two-room office in Vienna and gives the file's path.</summary>
+    private static async Task<string> ExportAsync(ReportType type, string extension)
+    {
         var document = FakeCad.Create<Eltador.Cad.Documents.ICadDocument>(new() { ["Name"] = "House" });
-        var reports = FakeCad.Create<IBuildingPerformanceReportGenerator>(new() { ["ReportDetailedAsync"] = Task.FromResult(Detailed) });
+        var reports = FakeCad.Create<IBuildingPerformanceReportGenerator>(new()
+        {
+            ["ReportDetailedAsync"] = Task.FromResult(Detailed),
+            ["ReportSummaryAsync"] = Task.FromResult(new SummaryReport(Detailed.Overview, Detailed.Model.Monthly[0])),
+        });
         await using var views = await StartAsync(builder =>
         {
             builder.RegisterInstance(reports).As<IBuildingPerformanceReportGenerator>();
@@ -99,18 +127,12 @@ public class BuildingPerformanceTests
         views.Container.Resolve<IBuildingPerformanceStorage>().BuildingPerformanceData.Store(document, new BuildingPerformanceData(
             new Eltador.SiteContext.GeoLocationAddress(new Eltador.SiteContext.GeoLocation(48.2m, 16.4m), new GeocodingAddress("Vienna", null, null, "Austria")),
             BuildingType.Office, 1990, null));
-        var path = Path.Combine(Path.GetTempPath(), $"report-{Guid.NewGuid():N}.xlsx");
+        var path = Path.Combine(Path.GetTempPath(), $"report-{Guid.NewGuid():N}.{extension}");
 
         var service = views.Container.Resolve<IReportExportService>();
-        await service.ExportAsync(new ReportExportSettings { ReportType = ReportType.Detailed, UnitSystem = UnitSystem.Metric, FilePath = path },
+        await service.ExportAsync(new ReportExportSettings { ReportType = type, UnitSystem = UnitSystem.Metric, FilePath = path },
             views.Container.Resolve<RoomDetectionHandler>(), new Eltador.Progress.ProgressInfo(), CancellationToken.None);
-
-        using var workbook = new ClosedXML.Excel.XLWorkbook(path);
-        Assert.Equal(3, workbook.Worksheets.Count);
-        var cells = workbook.Worksheets.SelectMany(w => w.CellsUsed()).Select(c => c.GetString()).ToList();
-        Assert.Contains(cells, c => c.Contains("Vienna"));
-        Assert.Contains("r1", cells);
-        File.Delete(path);
+        return path;
     }
 
     private static readonly byte[] Png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR4nGP4z8DwHwAFAAH/iZk9HQAAAABJRU5ErkJggg==");
