@@ -200,6 +200,26 @@ public class CollaborationTests
         Assert.Single(store.GetAllStoredData(document), d => d.Identifier.Scope == EmbeddedCollaborationIssuesProvider.ImageScope);
     }
 
+    [AvaloniaFact]
+    public void TheCollaborationSettingsKeepTheChosenSourceWithTheDocument()
+    {
+        var (_, store, document) = Panel("House");
+        var documents = FakeCad.Create<ICadDocuments>(new() { ["ActiveDocument"] = document });
+        var embeddedData = FakeCad.Create<ICadEmbeddedData>(new() { ["CollaborationIssues"] = store });
+        var viewModel = new CollaborationSettingsViewModel(documents, embeddedData);
+        Assert.Equal([CollaborationIssuesSource.Embedded], viewModel.AvailableSources);
+        Assert.True(viewModel.IsValid);
+
+        var window = new CollaborationSettingsWindow(viewModel);
+        window.Show();
+        Eltador.AvaloniaTheme.ApplicationCommands.Save.Execute(null, window);
+
+        Assert.True(window.ChoseSave);
+        Assert.False(window.IsVisible);
+        Assert.Equal(CollaborationIssuesSource.Embedded, CollaborationSettingsViewModel.ReadSettings(embeddedData, document).Source);
+        Assert.Single(store.GetAllStoredData(document), d => d.Identifier.Scope == CollaborationSettingsViewModel.SettingsScope);
+    }
+
     [Fact]
     public void TheCloudCollaborationPageGetsTheAccessTokenAndReportsItsUploadStates()
     {
