@@ -198,6 +198,16 @@ public class CollaborationTests
         var saved = store.GetAllStoredData(document).Where(d => d.Identifier.Scope == EmbeddedCollaborationIssuesProvider.IssueScope).ToArray();
         Assert.Contains("Door too narrow", Assert.Single(saved).Data);
         Assert.Single(store.GetAllStoredData(document), d => d.Identifier.Scope == EmbeddedCollaborationIssuesProvider.ImageScope);
+
+        var viewModel = (CollaborationPanelViewModel)panel.DataContext!;
+        var issue = (IArchivableCollaborationIssue)viewModel.ActiveIssue!;
+        viewModel.ActiveIssue = null;
+        viewModel.ActiveIssue = issue;
+        await TestViews.WaitFor(() => panel.EditingIssue?.Issue == issue);
+        CollaborationIssueView.ArchiveIssueCommand.Execute(null, panel);
+        await TestViews.WaitFor(() => viewModel.ActiveIssue == null);
+        Assert.True(issue.IsArchived);
+        Assert.Contains("\"IsArchived\":true", store.GetAllStoredData(document).Single(d => d.Identifier.Scope == EmbeddedCollaborationIssuesProvider.IssueScope).Data);
     }
 
     [AvaloniaFact]

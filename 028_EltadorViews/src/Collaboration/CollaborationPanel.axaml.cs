@@ -75,7 +75,7 @@ namespace Eltador.Views.Collaboration
                 }
 
                 // Make sure ActiveIssue is still the same and no other issue was opened.
-                if (issueBeingEdited == _viewModel.ActiveIssue)
+                if (archivedIssue == _viewModel.ActiveIssue)
                 {
                     _viewModel.ActiveIssue = null;
                 }
