@@ -11,7 +11,7 @@ namespace Eltador.AvaloniaTheme;
 /// left and the buttons a <see cref="MessageBoxFooterBuilder"/> adds; each button closes the box
 /// with its <see cref="DialogResult"/>.
 /// </summary>
-public static class MessageBox
+public static partial class MessageBox
 {
     public static EltadorIcon ErrorIcon => EltadorIcon.FromKey("Error");
 

@@ -40,6 +40,9 @@ public class DocumentRenamedEventArgs : EventArgs
 public class DocumentAccessChangedEventArgs : EventArgs
 {
     public ICadDocument Document { get; set; } = null!;
+
+    /// <summary>The documents whose access changed (the one <see cref="Document"/>).</summary>
+    public ICadDocument[] Documents => [Document];
 }
 
 public class ActiveDocumentChangedEventArgs : EventArgs

@@ -1,4 +1,4 @@
 namespace Eltador.SiteContext;
 
 /// <summary>A point on the earth in degrees.</summary>
-public readonly record struct GeoLocation(decimal Latitude, decimal Longitude);
+public readonly partial record struct GeoLocation(decimal Latitude, decimal Longitude);

@@ -76,7 +76,7 @@ public partial class SiteContextImportDialog : EltadorWindow
         // active document changes to none. The close is posted so that it runs after the
         // property-change notification has finished.
         if (e.PropertyName == nameof(IRendererActiveDocumentObserver.Source)
-            && !_rendererActiveDocumentObserver.IsSourceAccessible.GetValueOrDefault())
+            && !_rendererActiveDocumentObserver.IsSourceAccessible)
         {
             Dispatcher.UIThread.Post(Close);
         }

@@ -22,6 +22,7 @@ using Eltador.MacInterop;
 using Eltador.SceneModel;
 using Eltador.ViewModels;
 using Eltador.ViewModels.SiteContext;
+using ProgressInfo = Eltador.Progress.ProgressInfo;
 
 namespace Eltador.Views.SiteContext;
 
@@ -634,7 +635,7 @@ public partial class SiteContextPanel : UserControl, IKeyInput, IPromptSave
 	{
 		// Discard is only offered when no progress operation is running. _progressInfo is replaced
 		// by each operation.
-		e.CanExecute = _progressInfo.Completed;
+		e.CanExecute = _progressInfo.IsCompleted;
 	}
 
 	private void DiscardChanges_Executed(object? sender, ExecutedRoutedEventArgs e)
