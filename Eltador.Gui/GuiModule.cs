@@ -144,6 +144,23 @@ public class GuiModule(ICad cad, ILogger logger) : Module
         builder.RegisterType<PreferencesSettingsViewModel>();
         builder.RegisterType<RevitSettingsViewModel>();
         builder.RegisterType<DeveloperSettingsViewModel>();
+
+        // The site context (O mode): its panel and tool strip, the import dialog, the controller over
+        // the document's embedded data, and the geocoding and map-data stand-ins.
+        builder.Register(_ => cad.EmbeddedData).As<Eltador.Cad.EmbeddedData.ICadEmbeddedData>().SingleInstance();
+        builder.Register(_ => cad.SiteLocations).As<Eltador.Cad.SiteLocations.ICadSiteLocations>().SingleInstance();
+        builder.RegisterType<Eltador.GeoServices.StandIn.GeocodingStandIn>().As<Eltador.SiteContext.Geocoding.IGeocodingService>().SingleInstance();
+        builder.RegisterType<Eltador.GeoServices.StandIn.SiteDataStandIn>().As<Eltador.SiteContext.MapData.ISiteDataService>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.SiteContext.SiteContextController>().As<Eltador.ViewModels.SiteContext.ISiteContextController>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.SiteContext.SiteContextPanelViewModel>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.SiteContext.SiteContextImportDialogViewModel>();
+        builder.RegisterType<Eltador.Progress.ProgressInfo>().As<IProgressInfo>();
+        builder.RegisterType<Eltador.Views.SiteContext.SiteContextPanel>();
+        builder.RegisterType<Eltador.Views.SiteContext.SiteContextContextualPanel>();
+        builder.RegisterType<Eltador.Views.SiteContext.SiteContextImportDialog>();
+        builder.RegisterType<Eltador.Views.SiteContext.SiteContextMap>();
+        builder.RegisterType<Eltador.Views.SiteContext.RemoveSiteContextPrompt>();
+        builder.RegisterInstance(new RendererModePanels(GuiMode.SiteContext, typeof(Eltador.Views.SiteContext.SiteContextPanel), typeof(Eltador.Views.SiteContext.SiteContextContextualPanel)));
     }
 
     /// <summary>The feature flags the views filter by; none is set in this build.</summary>
