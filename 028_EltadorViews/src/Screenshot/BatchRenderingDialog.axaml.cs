@@ -14,7 +14,7 @@ using Eltador.AvaloniaTheme;
 using Eltador.BasicTypes;
 using Eltador.Cad.Views;
 using Eltador.EltadorSettings;
-using Eltador.EltadorSettings.Setting;
+using static Eltador.EltadorSettings.Setting;
 using Eltador.RendererApi;
 using Eltador.ViewModels;
 using Eltador.ViewModels.EltadorViews;

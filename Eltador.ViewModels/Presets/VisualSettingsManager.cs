@@ -1,0 +1,36 @@
+using Eltador.Cad.EmbeddedData;
+using Eltador.Renderer;
+
+namespace Eltador.EltadorSettings;
+
+/// <summary>
+/// The visual-settings presets of the renderer's document, kept in its embedded data (one object a
+/// preset: the settings' JSON); loading a preset puts its values into the current settings.
+/// </summary>
+public class VisualSettingsManager(ICadEmbeddedData embeddedData, IRendererActiveDocumentObserver activeDocument, ISettingsDataProvider settingsDataProvider)
+{
+    private const string PresetScope = "VisualSettingPresets";
+
+    public bool TryGetPresetSettingsById(Guid id, out EltadorSettingsData settings)
+    {
+        settings = null!;
+        if (activeDocument.Source is not { IsClosed: false } document
+            || embeddedData.VisualSettingPresets.GetStoredData(document, new DataObjectIdentifier(id, PresetScope)) is not { } stored)
+        {
+            return false;
+        }
+        settings = EltadorSettingsData.FromJson(stored.Data);
+        return true;
+    }
+
+    /// <summary>Puts the preset's values into the current settings; false when the document has no such preset.</summary>
+    public bool LoadPresetSettings(Guid id)
+    {
+        if (!TryGetPresetSettingsById(id, out var preset) || settingsDataProvider.CurrentSettingsData is not EltadorSettingsData current)
+        {
+            return false;
+        }
+        current.Apply(preset);
+        return true;
+    }
+}
