@@ -149,6 +149,34 @@ public class GuiModule(ICad cad, ILogger logger) : Module
         builder.RegisterType<RevitSettingsViewModel>();
         builder.RegisterType<DeveloperSettingsViewModel>();
 
+        // The site context (O mode): its panel and tool strip, the import dialog, the controller over
+        // the document's embedded data, and the geocoding and map-data stand-ins.
+        builder.Register(_ => cad.SiteLocations).As<Eltador.Cad.SiteLocations.ICadSiteLocations>().SingleInstance();
+        builder.RegisterType<Eltador.GeoServices.StandIn.GeocodingStandIn>().As<Eltador.SiteContext.Geocoding.IGeocodingService>().SingleInstance();
+        builder.RegisterType<Eltador.GeoServices.StandIn.SiteDataStandIn>().As<Eltador.SiteContext.MapData.ISiteDataService>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.SiteContext.SiteContextController>().As<Eltador.ViewModels.SiteContext.ISiteContextController>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.SiteContext.SiteContextPanelViewModel>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.SiteContext.SiteContextImportDialogViewModel>();
+        builder.RegisterType<Eltador.Progress.ProgressInfo>().As<IProgressInfo>();
+        builder.RegisterType<Eltador.Views.SiteContext.SiteContextPanel>();
+        builder.RegisterType<Eltador.Views.SiteContext.SiteContextContextualPanel>();
+        builder.RegisterType<Eltador.Views.SiteContext.SiteContextImportDialog>();
+        builder.RegisterType<Eltador.Views.SiteContext.SiteContextMap>();
+        builder.RegisterType<Eltador.Views.SiteContext.RemoveSiteContextPrompt>();
+        builder.RegisterInstance(new RendererModePanels(GuiMode.SiteContext, typeof(Eltador.Views.SiteContext.SiteContextPanel), typeof(Eltador.Views.SiteContext.SiteContextContextualPanel)));
+
+        // Batch rendering's view picker (v-site): the renderer's data of the host's views and the
+        // document's visual-settings presets, both in the document's embedded data.
+        builder.Register(_ => cad.Views).As<Eltador.Cad.Views.ICadViews>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.ViewManagement.EltadorViewDataManager>().As<Eltador.ViewModels.ViewManagement.IEltadorViewDataManager>().SingleInstance();
+        builder.RegisterType<Eltador.EltadorSettings.VisualSettingsManager>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.UploadsMigration.UploadsMigrationState>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.Screenshot.PerspectiveViewsProvider>();
+        builder.RegisterType<Eltador.ViewModels.Screenshot.ViewSelectorViewModel>();
+        builder.RegisterType<Eltador.ViewModels.Screenshot.BatchRenderingViewModel>();
+        builder.RegisterType<Eltador.Views.Screenshot.ViewSelectorControl>();
+        builder.RegisterType<Eltador.Views.Screenshot.BatchRenderingDialog>();
+
         // Collaboration (v-collab): the issue panel of the Collaboration mode with its settings and
         // issue editors, and the BIM panel's views.
         builder.Register(_ => cad.EmbeddedData).As<ICadEmbeddedData>();
