@@ -200,6 +200,7 @@ public class GuiModule(ICad cad, ILogger logger) : Module
         builder.RegisterType<Eltador.Gui.WindowManagement.WindowStateStore>().SingleInstance();
         builder.RegisterType<Eltador.Views.Veras.VerasCommunicationHandler>().AsImplementedInterfaces().SingleInstance();
         builder.RegisterType<Eltador.Views.Veras.VerasWindow>();
+        builder.RegisterType<Eltador.Views.VrayScene.VraySceneDialog>();
         builder.RegisterType<Eltador.ViewModels.Bim.BimPanelViewModel>();
         builder.RegisterType<Eltador.Views.Bim.BimElementDetail>();
         builder.RegisterType<Eltador.Views.Bim.BimGeometryList>();

@@ -230,6 +230,38 @@ public class CollaborationTests
         Assert.Single(store.GetAllStoredData(document), d => d.Identifier.Scope == CollaborationSettingsViewModel.SettingsScope);
     }
 
+    [AvaloniaFact]
+    public async Task TheVraySceneDialogExportsThePickedViews()
+    {
+        var document = FakeCad.Create<ICadDocument>(new() { ["Name"] = "House", ["IsClosed"] = false, ["SupportsEmbeddedData"] = true, ["IsAccessible"] = true });
+        var embeddedData = FakeCad.Create<ICadEmbeddedData>(new() { ["EltadorViews"] = new MemoryDataObjects(), ["CollaborationIssues"] = new MemoryDataObjects() });
+        Eltador.Cad.Views.ICadView View(string name) => FakeCad.Create<Eltador.Cad.Views.ICadView>(new()
+        {
+            ["Document"] = document,
+            ["Name"] = name,
+            ["GetSunPositionAsync"] = Task.FromResult<Eltador.Cad.Views.SunPosition>(new Eltador.Cad.Views.ExplicitSunPosition()),
+            ["GetCameraAsync"] = Task.FromResult<Eltador.Cad.Views.Camera>(new Eltador.Cad.Views.PerspectiveCamera()),
+        });
+        var views = FakeCad.Create<Eltador.Cad.Views.ICadViews>(new() { ["GetAllViewsAsync"] = Task.FromResult(new[] { View("Front"), View("Garden") }) });
+        await using var app = await TestViews.StartAsync(builder =>
+        {
+            builder.RegisterInstance(embeddedData).As<ICadEmbeddedData>();
+            builder.RegisterInstance(views).As<Eltador.Cad.Views.ICadViews>();
+        }, document);
+
+        var dialog = app.Container.Resolve<Eltador.Views.VrayScene.VraySceneDialog>();
+        dialog.Show();
+        await TestViews.WaitFor(() => dialog.FindControl<Eltador.Views.Screenshot.ViewSelectorControl>("ViewSelectorControl")!.ViewModel.Views is { Count: 2 });
+        var selector = dialog.FindControl<Eltador.Views.Screenshot.ViewSelectorControl>("ViewSelectorControl")!.ViewModel;
+        Assert.False(Eltador.Views.VrayScene.VraySceneDialog.ExportCommand.CanExecute(null, dialog));
+
+        selector.Views!.Single(v => v.Name == "Garden").IsSelected = true;
+        Assert.True(Eltador.Views.VrayScene.VraySceneDialog.ExportCommand.CanExecute(null, dialog));
+        Assert.Equal(["Garden"], dialog.SelectedViews!.Select(v => v.Name));
+        Eltador.Views.VrayScene.VraySceneDialog.ExportCommand.Execute(null, dialog);
+        Assert.False(dialog.IsVisible);
+    }
+
     [Fact]
     public void TheCloudCollaborationPageGetsTheAccessTokenAndReportsItsUploadStates()
     {
