@@ -198,6 +198,68 @@ public class CollaborationTests
         var saved = store.GetAllStoredData(document).Where(d => d.Identifier.Scope == EmbeddedCollaborationIssuesProvider.IssueScope).ToArray();
         Assert.Contains("Door too narrow", Assert.Single(saved).Data);
         Assert.Single(store.GetAllStoredData(document), d => d.Identifier.Scope == EmbeddedCollaborationIssuesProvider.ImageScope);
+
+        var viewModel = (CollaborationPanelViewModel)panel.DataContext!;
+        var issue = (IArchivableCollaborationIssue)viewModel.ActiveIssue!;
+        viewModel.ActiveIssue = null;
+        viewModel.ActiveIssue = issue;
+        await TestViews.WaitFor(() => panel.EditingIssue?.Issue == issue);
+        CollaborationIssueView.ArchiveIssueCommand.Execute(null, panel);
+        await TestViews.WaitFor(() => viewModel.ActiveIssue == null);
+        Assert.True(issue.IsArchived);
+        Assert.Contains("\"IsArchived\":true", store.GetAllStoredData(document).Single(d => d.Identifier.Scope == EmbeddedCollaborationIssuesProvider.IssueScope).Data);
+    }
+
+    [AvaloniaFact]
+    public void TheCollaborationSettingsKeepTheChosenSourceWithTheDocument()
+    {
+        var (_, store, document) = Panel("House");
+        var documents = FakeCad.Create<ICadDocuments>(new() { ["ActiveDocument"] = document });
+        var embeddedData = FakeCad.Create<ICadEmbeddedData>(new() { ["CollaborationIssues"] = store });
+        var viewModel = new CollaborationSettingsViewModel(documents, embeddedData);
+        Assert.Equal([CollaborationIssuesSource.Embedded], viewModel.AvailableSources);
+        Assert.True(viewModel.IsValid);
+
+        var window = new CollaborationSettingsWindow(viewModel);
+        window.Show();
+        Eltador.AvaloniaTheme.ApplicationCommands.Save.Execute(null, window);
+
+        Assert.True(window.ChoseSave);
+        Assert.False(window.IsVisible);
+        Assert.Equal(CollaborationIssuesSource.Embedded, CollaborationSettingsViewModel.ReadSettings(embeddedData, document).Source);
+        Assert.Single(store.GetAllStoredData(document), d => d.Identifier.Scope == CollaborationSettingsViewModel.SettingsScope);
+    }
+
+    [AvaloniaFact]
+    public async Task TheVraySceneDialogExportsThePickedViews()
+    {
+        var document = FakeCad.Create<ICadDocument>(new() { ["Name"] = "House", ["IsClosed"] = false, ["SupportsEmbeddedData"] = true, ["IsAccessible"] = true });
+        var embeddedData = FakeCad.Create<ICadEmbeddedData>(new() { ["EltadorViews"] = new MemoryDataObjects(), ["CollaborationIssues"] = new MemoryDataObjects() });
+        Eltador.Cad.Views.ICadView View(string name) => FakeCad.Create<Eltador.Cad.Views.ICadView>(new()
+        {
+            ["Document"] = document,
+            ["Name"] = name,
+            ["GetSunPositionAsync"] = Task.FromResult<Eltador.Cad.Views.SunPosition>(new Eltador.Cad.Views.ExplicitSunPosition()),
+            ["GetCameraAsync"] = Task.FromResult<Eltador.Cad.Views.Camera>(new Eltador.Cad.Views.PerspectiveCamera()),
+        });
+        var views = FakeCad.Create<Eltador.Cad.Views.ICadViews>(new() { ["GetAllViewsAsync"] = Task.FromResult(new[] { View("Front"), View("Garden") }) });
+        await using var app = await TestViews.StartAsync(builder =>
+        {
+            builder.RegisterInstance(embeddedData).As<ICadEmbeddedData>();
+            builder.RegisterInstance(views).As<Eltador.Cad.Views.ICadViews>();
+        }, document);
+
+        var dialog = app.Container.Resolve<Eltador.Views.VrayScene.VraySceneDialog>();
+        dialog.Show();
+        await TestViews.WaitFor(() => dialog.FindControl<Eltador.Views.Screenshot.ViewSelectorControl>("ViewSelectorControl")!.ViewModel.Views is { Count: 2 });
+        var selector = dialog.FindControl<Eltador.Views.Screenshot.ViewSelectorControl>("ViewSelectorControl")!.ViewModel;
+        Assert.False(Eltador.Views.VrayScene.VraySceneDialog.ExportCommand.CanExecute(null, dialog));
+
+        selector.Views!.Single(v => v.Name == "Garden").IsSelected = true;
+        Assert.True(Eltador.Views.VrayScene.VraySceneDialog.ExportCommand.CanExecute(null, dialog));
+        Assert.Equal(["Garden"], dialog.SelectedViews!.Select(v => v.Name));
+        Eltador.Views.VrayScene.VraySceneDialog.ExportCommand.Execute(null, dialog);
+        Assert.False(dialog.IsVisible);
     }
 
     [Fact]
