@@ -66,6 +66,13 @@ public class BuildingPerformanceTests
         Assert.Null(engine.LastResult);
         var toast = await WaitForWindow<ToastOverlayWindow>();
         Assert.Same(window, toast.OwnerWindow);
+
+        // Detected rooms bring the section tool over the renderer; leaving the mode closes it.
+        engine.Complete(Detection, Result);
+        var section = await WaitForWindow<SectionToolWindow>();
+        Assert.Same(window, section.OwnerWindow);
+        surface.RaiseEvent(new KeyEventArgs { RoutedEvent = InputElement.KeyDownEvent, PhysicalKey = PhysicalKey.Escape });
+        await WaitFor(() => window.SidePanel is null && !section.IsVisible);
     }
 
     [AvaloniaFact]
