@@ -8,4 +8,6 @@ public enum EltadorTheme
     Dark,
     Renderer,
     Prohibited,
+    /// <summary>The light scheme of the older dialogs (the trial survey).</summary>
+    Classic,
 }

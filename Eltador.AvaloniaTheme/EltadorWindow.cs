@@ -151,7 +151,7 @@ public class EltadorWindow : Window
     {
         RequestedThemeVariant = EltadorTheme switch
         {
-            EltadorTheme.Light => ThemeVariant.Light,
+            EltadorTheme.Light or EltadorTheme.Classic => ThemeVariant.Light,
             EltadorTheme.Dark or EltadorTheme.Renderer => ThemeVariant.Dark,
             _ => ThemeVariant.Default,
         };

@@ -10,6 +10,8 @@ public class GuiApplication : Application
     public override void Initialize()
     {
         Styles.Add(new FluentTheme());
+        Styles.Add(new StyleInclude((Uri?)null) { Source = new Uri("avares://Avalonia.Controls.DataGrid/Themes/Fluent.xaml") });
+        Styles.Add(new StyleInclude((Uri?)null) { Source = new Uri("avares://Avalonia.Controls.ColorPicker/Themes/Fluent/Fluent.xaml") });
         Styles.Add(new StyleInclude((Uri?)null) { Source = new Uri("avares://Eltador.AvaloniaTheme/Styles.axaml") });
         Resources.MergedDictionaries.Add(new ResourceInclude((Uri?)null) { Source = new Uri("avares://Eltador.AvaloniaTheme/Theme.axaml") });
     }

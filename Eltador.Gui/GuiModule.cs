@@ -144,6 +144,14 @@ public class GuiModule(ICad cad, ILogger logger) : Module
         builder.RegisterType<PreferencesSettingsViewModel>();
         builder.RegisterType<RevitSettingsViewModel>();
         builder.RegisterType<DeveloperSettingsViewModel>();
+
+        // The account, upload, help, prompt and survey views (v-settings).
+        builder.RegisterType<Eltador.Views.Feedback.TrialSurveyWindow>();
+        builder.RegisterType<TrialSurveyViewModel>().WithParameter("surveyLink", ExternalLinks.TrialSurvey);
+        builder.RegisterType<Eltador.Views.Settings.SettingsExportFailedView>();
+        builder.RegisterType<Eltador.Views.Help.HelpPanel>().Keyed<Control>(nameof(Eltador.Views.Help.HelpPanel));
+        builder.RegisterType<Eltador.ViewModels.Renderer.Help.HelpPanelViewModel>();
+        builder.RegisterType<EltadorCameraProjectionState>().As<IEltadorCameraProjectionState>().AsSelf().SingleInstance();
     }
 
     /// <summary>The feature flags the views filter by; none is set in this build.</summary>

@@ -8,3 +8,12 @@ public partial interface IProjectSettings
     /// <summary>Opens the developer tab of the general settings in release builds.</summary>
     bool IsDeveloper { get; }
 }
+
+public partial interface IProjectSettings
+{
+    /// <summary>Whether the trial survey is still to be offered.</summary>
+    bool ShowTrialSurvey { get; set; }
+
+    /// <summary>When the trial survey is offered again (UTC); null when no reminder is set.</summary>
+    DateTime? TrialSurveyReminderDate { get; set; }
+}

@@ -57,7 +57,7 @@ public partial class ProjectSettings : IProjectSettings
         }
     }
 
-    private sealed class Data
+    private sealed partial class Data
     {
         public bool LightPresetClosePromptEnabled { get; set; } = true;
         public bool ShowCustomerSatisfactionSurvey { get; set; } = true;

@@ -9,3 +9,24 @@ public partial class ProjectSettings
 
     public bool IsDeveloper => Environment.GetEnvironmentVariable(DeveloperVariable) == "1";
 }
+
+public partial class ProjectSettings
+{
+    public bool ShowTrialSurvey
+    {
+        get => _data.ShowTrialSurvey;
+        set => _data.ShowTrialSurvey = value;
+    }
+
+    public DateTime? TrialSurveyReminderDate
+    {
+        get => _data.TrialSurveyReminderDate;
+        set => _data.TrialSurveyReminderDate = value;
+    }
+
+    private sealed partial class Data
+    {
+        public bool ShowTrialSurvey { get; set; } = true;
+        public DateTime? TrialSurveyReminderDate { get; set; }
+    }
+}
