@@ -152,6 +152,8 @@ public class GuiModule(ICad cad, ILogger logger) : Module
         builder.RegisterType<Eltador.Views.Help.HelpPanel>().Keyed<Control>(nameof(Eltador.Views.Help.HelpPanel));
         builder.RegisterType<Eltador.ViewModels.Renderer.Help.HelpPanelViewModel>();
         builder.RegisterType<EltadorCameraProjectionState>().As<IEltadorCameraProjectionState>().AsSelf().SingleInstance();
+        builder.RegisterType<FeatureFlagProvider>().As<IFeatureFlagProvider>().SingleInstance();
+        builder.RegisterType<Eltador.Views.ProductPrompts.ProductPrompter>().SingleInstance();
     }
 
     /// <summary>The feature flags the views filter by; none is set in this build.</summary>

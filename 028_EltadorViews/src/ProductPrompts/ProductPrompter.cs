@@ -3,8 +3,6 @@ using System.Collections.Immutable;
 using Autofac;
 using Autofac.Core;
 using Avalonia.Controls;
-using Eltador.Analytics;
-using Eltador.Extension.AvaloniaCommon;
 using Eltador.FeatureFlags;
 
 namespace Eltador.Views.ProductPrompts;
@@ -33,10 +31,10 @@ public class ProductPrompter
 		}
 
 		var prompt = new ProductPrompt(
-			headerText: "Hello world",
-			bodyText: "Please read this",
-			imageUrl: new Uri("avares://Eltador.Views/Resources/HowToGetStarted.png"),
-			additionalActions: Array.Empty<Button>());
+			title: "Hello world",
+			body: "Please read this",
+			imageUri: new Uri("avares://Eltador.Views/Resources/HowToGetStarted.png"),
+			buttons: Array.Empty<Button>());
 		prompt.Closed += (_, _) => _ = prompt.SuppressPromptCheckbox.IsChecked == true;
 		// Hands the prompt to the overlay for display.
 		_overlayWindow.SetToast(prompt);
