@@ -6,13 +6,11 @@ using Avalonia.Threading;
 using Eltador.AvaloniaTheme;
 using Eltador.Localization;
 using Eltador.ViewModels.Panorama;
-using Eltador.Views.Abstractions;
 using Eltador.ViewModels.Uploads;
-using Eltador.Accounts.Services;
+using Chaos.Accounts.Services;
 using Avalonia.Interactivity;
 using UploadManagement = Eltador.Localization.UploadManagement;
 using Eltador.EltadorSettings;
-using Eltador.Views.Extensions;
 using Eltador.Panorama.Dto;
 using Eltador.WebStandalone.Dto;
 using System;
@@ -60,7 +58,7 @@ public sealed class UploadMigrationDialogs(
         var shouldShowPrompt = _settingsDataProvider.CurrentSettingsData.GetValue<Setting.ShowLoginRequiredForUpload, bool>();
         // When the account manager is offline the prompt is skipped and upload proceeds as if
         // confirmed.
-        var isAccountManagerInitialized = _chaosAccountManager.State != AccountState.Offline;
+        var isAccountManagerInitialized = _chaosAccountManager.State != AccountState.Unavailable;
         if (!shouldShowPrompt || !isAccountManagerInitialized)
         {
             return true;
