@@ -155,6 +155,7 @@ public class GuiModule(ICad cad, ILogger logger) : Module
         builder.RegisterType<FeatureFlagProvider>().As<IFeatureFlagProvider>().SingleInstance();
         builder.RegisterType<Eltador.Views.ProductPrompts.ProductPrompter>().SingleInstance();
         builder.RegisterType<Eltador.Views.UploadsMigration.UploadMigrationDialogs>().As<Eltador.Views.UploadsMigration.IUploadMigrationDialogs>().SingleInstance();
+        builder.RegisterType<Eltador.Account.Authentication.AuthenticationManager>().As<Eltador.Account.Authentication.IAuthenticationManager>().SingleInstance();
     }
 
     /// <summary>The feature flags the views filter by; none is set in this build.</summary>

@@ -2,7 +2,6 @@ using System;
 using Avalonia.Controls;
 using Avalonia.Platform;
 using Eltador.Account.Authentication;
-using Eltador.Common.Utilities;
 
 namespace Eltador.Views.Settings.Account;
 
