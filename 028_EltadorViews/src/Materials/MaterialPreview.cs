@@ -11,16 +11,10 @@ using Avalonia.Media.Imaging;
 using Eltador.Views;
 
 using Eltador.AvaloniaTheme;
-using Eltador.AvaloniaTheme.Styles;
-using Eltador.AvaloniaTheme.Resources;
 using Eltador.Common;
-using Eltador.Common.Extensions;
-using Eltador.Common.Modern.Abstractions;
 using Eltador.SceneModel;
-using Eltador.Resources;
 using Eltador.ViewModels;
 using Eltador.ViewModels.Materials;
-using Eltador.Views.Editors;
 using Eltador.EltadorSettings;
 using Eltador.RendererApi;
 

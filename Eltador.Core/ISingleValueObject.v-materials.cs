@@ -1,0 +1,5 @@
+namespace Eltador.EltadorSettings;
+
+public partial interface ISingleValueObject : IRendererSetting
+{
+}
