@@ -10,6 +10,7 @@ using Eltador.RendererApi;
 using Eltador.RendererApi.StandIn;
 using Avalonia.Threading;
 using Eltador.ViewModels;
+using Eltador.Views.RendererInput;
 using static Eltador.Views.Tests.TestViews;
 
 namespace Eltador.Views.Tests;
@@ -28,7 +29,9 @@ public class RendererWindowTests
         await WaitFor(() => renderer.IsRunning);
         Assert.Same(window, views.Container.Resolve<IRendererWindow>());
         Assert.IsType<RendererSurface>(((ContentControl)window.RendererPanel).Content);
-        Assert.Equal(["Bim", "Collaboration", "Video"], Tabs(window).Select(t => ((GuiMode)t.Tag!).ToString()));
+        var tabs = Tabs(window).Select(t => ((GuiMode)t.Tag!).ToString()).ToList();
+        // The test's modes in the strip's order, among the modes the areas register.
+        Assert.Equal(["Bim", "Video"], tabs.Where(m => m is "Bim" or "Video"));
 
         window.Close();
         await WaitFor(() => !renderer.IsRunning);
@@ -58,7 +61,15 @@ public class RendererWindowTests
         Assert.Equal(GuiMode.Idle, state.GuiMode);
 
         // A key of a mode whose panels are not in the build does nothing.
-        Press(window, PhysicalKey.O);
+        var registered = views.Container.Resolve<IEnumerable<RendererModePanels>>().Select(p => p.Mode).ToHashSet();
+        var (_, unbuiltKey) = new[]
+        {
+            (GuiMode.LightManagement, KeyInputMap.LightManagementKey),
+            (GuiMode.BuildingPerformance, KeyInputMap.BuildingPerformanceKey),
+            (GuiMode.ViewManager, KeyInputMap.ViewManagementKey),
+            (GuiMode.AssetLibrary, KeyInputMap.AssetPlacementKey),
+        }.First(m => !registered.Contains(m.Item1));
+        Press(window, unbuiltKey);
         Dispatcher.UIThread.RunJobs();
         Assert.Equal(GuiMode.Idle, state.GuiMode);
     }
