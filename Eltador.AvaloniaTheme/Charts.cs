@@ -27,8 +27,8 @@ public class ArchSegment : Control
     public static readonly StyledProperty<double> SweepAngleProperty =
         AvaloniaProperty.Register<ArchSegment, double>(nameof(SweepAngle), 360);
 
-    public static readonly StyledProperty<IBrush?> FillProperty =
-        AvaloniaProperty.Register<ArchSegment, IBrush?>(nameof(Fill));
+    /// <summary>The shapes' fill, so themes written for shapes (<c>Shape.FillProperty</c>) fill a segment too.</summary>
+    public static readonly StyledProperty<IBrush?> FillProperty = Shape.FillProperty.AddOwner<ArchSegment>();
 
     static ArchSegment()
     {
@@ -107,6 +107,13 @@ public class DonutControl : Panel
     {
         Children.Add(_hole);
         Children.CollectionChanged += (_, _) => Arrange();
+
+        // The hole's content stays inside the hole: within the square the inner circle holds.
+        SizeChanged += (_, e) =>
+        {
+            var inner = Children.OfType<ArchSegment>().Select(i => i.InnerRadius).DefaultIfEmpty(0.7).Min();
+            _hole.MaxWidth = _hole.MaxHeight = Math.Min(e.NewSize.Width, e.NewSize.Height) * inner / Math.Sqrt(2);
+        };
         _hole.Bind(ContentPresenter.ContentProperty, this.GetObservable(HoleContentProperty));
         _hole.Bind(ContentPresenter.ContentTemplateProperty, this.GetObservable(HoleContentTemplateProperty));
     }
