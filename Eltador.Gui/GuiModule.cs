@@ -42,6 +42,10 @@ using Eltador.ViewModels.Licensing;
 using Eltador.ViewModels.Renderer;
 using Eltador.Views.GeneralSettings;
 using Eltador.Views.Hotkeys;
+using Eltador.Cad.EmbeddedData;
+using Eltador.Renderer;
+using Eltador.ViewModels.Collaboration;
+using Eltador.ViewModels.Collaboration.Bcf;
 using Eltador.BuildingPerformance;
 using Eltador.BuildingPerformance.StandIn;
 using Eltador.Export.Pdf;
@@ -151,6 +155,62 @@ public class GuiModule(ICad cad, ILogger logger) : Module
         builder.RegisterType<RevitSettingsViewModel>();
         builder.RegisterType<DeveloperSettingsViewModel>();
 
+        // The site context (O mode): its panel and tool strip, the import dialog, the controller over
+        // the document's embedded data, and the geocoding and map-data stand-ins.
+        builder.Register(_ => cad.SiteLocations).As<Eltador.Cad.SiteLocations.ICadSiteLocations>().SingleInstance();
+        builder.RegisterType<Eltador.GeoServices.StandIn.GeocodingStandIn>().As<Eltador.SiteContext.Geocoding.IGeocodingService>().SingleInstance();
+        builder.RegisterType<Eltador.GeoServices.StandIn.SiteDataStandIn>().As<Eltador.SiteContext.MapData.ISiteDataService>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.SiteContext.SiteContextController>().As<Eltador.ViewModels.SiteContext.ISiteContextController>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.SiteContext.SiteContextPanelViewModel>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.SiteContext.SiteContextImportDialogViewModel>();
+        builder.RegisterType<Eltador.Progress.ProgressInfo>().As<IProgressInfo>();
+        builder.RegisterType<Eltador.Views.SiteContext.SiteContextPanel>();
+        builder.RegisterType<Eltador.Views.SiteContext.SiteContextContextualPanel>();
+        builder.RegisterType<Eltador.Views.SiteContext.SiteContextImportDialog>();
+        builder.RegisterType<Eltador.Views.SiteContext.SiteContextMap>();
+        builder.RegisterType<Eltador.Views.SiteContext.RemoveSiteContextPrompt>();
+        builder.RegisterInstance(new RendererModePanels(GuiMode.SiteContext, typeof(Eltador.Views.SiteContext.SiteContextPanel), typeof(Eltador.Views.SiteContext.SiteContextContextualPanel)));
+
+        // Batch rendering's view picker (v-site): the renderer's data of the host's views and the
+        // document's visual-settings presets, both in the document's embedded data.
+        builder.Register(_ => cad.Views).As<Eltador.Cad.Views.ICadViews>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.ViewManagement.EltadorViewDataManager>().As<Eltador.ViewModels.ViewManagement.IEltadorViewDataManager>().SingleInstance();
+        builder.RegisterType<Eltador.EltadorSettings.VisualSettingsManager>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.UploadsMigration.UploadsMigrationState>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.Screenshot.PerspectiveViewsProvider>();
+        builder.RegisterType<Eltador.ViewModels.Screenshot.ViewSelectorViewModel>();
+        builder.RegisterType<Eltador.ViewModels.Screenshot.BatchRenderingViewModel>();
+        builder.RegisterType<Eltador.Views.Screenshot.ViewSelectorControl>();
+        builder.RegisterType<Eltador.Views.Screenshot.BatchRenderingDialog>();
+
+        // Collaboration (v-collab): the issue panel of the Collaboration mode with its settings and
+        // issue editors, and the BIM panel's views.
+        builder.Register(_ => cad.EmbeddedData).As<ICadEmbeddedData>();
+        builder.RegisterType<RendererActiveDocumentObserver>().As<IRendererActiveDocumentObserver>().SingleInstance();
+        builder.RegisterType<BcfImporterExporter>().As<IBcfImporterExporter>().SingleInstance();
+        builder.RegisterType<RendererIssueMarkers>().AsSelf().As<IRendererIssuesManager>().SingleInstance();
+        builder.RegisterType<RendererCamera>().AsSelf().As<ICollaborationIssueCameraAdapter>().SingleInstance();
+        builder.RegisterType<RendererThumbnailCreator>().As<IThumbnailCreator>().SingleInstance();
+        builder.RegisterType<CollaborationPanelViewModel>();
+        builder.RegisterType<CollaborationSettingsViewModel>();
+        builder.RegisterType<Eltador.Views.Collaboration.CollaborationPanel>();
+        builder.RegisterType<Eltador.Views.Collaboration.CollaborationSettingsWindow>();
+        builder.RegisterType<Eltador.Views.Collaboration.CollaborationIssueView>();
+        builder.RegisterType<Eltador.Views.Collaboration.CollaborationIssueEmbeddedView>();
+        builder.RegisterType<Eltador.Views.Collaboration.CollaborationIssueBimTrackView>();
+        builder.RegisterType<Eltador.Views.Collaboration.CollaborationUserControl>();
+        builder.RegisterType<Eltador.Views.Collaboration.ProjectSelect>();
+        builder.RegisterInstance(new RendererModePanels(GuiMode.Collaboration, typeof(Eltador.Views.Collaboration.CollaborationPanel), null));
+        builder.RegisterType<Eltador.Views.WebView.CloudCollaboration.CloudCollaborationCommunicationHandler>().AsImplementedInterfaces();
+        builder.RegisterType<Eltador.Views.CloudCollaboration.CloudCollaborationExportDialog>();
+        builder.RegisterType<Eltador.Gui.WindowManagement.WindowStateStore>().SingleInstance();
+        builder.RegisterType<Eltador.Views.Veras.VerasCommunicationHandler>().AsImplementedInterfaces().SingleInstance();
+        builder.RegisterType<Eltador.Views.Veras.VerasWindow>();
+        builder.RegisterType<Eltador.Views.VrayScene.VraySceneDialog>();
+        builder.RegisterType<Eltador.ViewModels.Bim.BimPanelViewModel>();
+        builder.RegisterType<Eltador.Views.Bim.BimElementDetail>();
+        builder.RegisterType<Eltador.Views.Bim.BimGeometryList>();
+        builder.RegisterType<Eltador.Views.Bim.BimPanel>();
         // Building performance (v-bp): the panel of the N mode, its view models (one set shared by
         // the panel's tabs, the section tool and the room list), the report export, the
         // per-document storage; the analysis engine is a stand-in.
@@ -179,6 +239,17 @@ public class GuiModule(ICad cad, ILogger logger) : Module
         builder.RegisterType<BuildingPerformanceStorage>().As<IBuildingPerformanceStorage>().SingleInstance();
         builder.RegisterType<BuildingPerformanceEngine>().AsSelf().As<IBuildingPerformanceEngine>().SingleInstance();
         builder.RegisterType<BuildingPerformanceReportGenerator>().AsSelf().As<IBuildingPerformanceReportGenerator>().SingleInstance();
+        // The account, upload, help, prompt and survey views (v-settings).
+        builder.RegisterType<Eltador.Views.Feedback.TrialSurveyWindow>();
+        builder.RegisterType<TrialSurveyViewModel>().WithParameter("surveyLink", ExternalLinks.TrialSurvey);
+        builder.RegisterType<Eltador.Views.Settings.SettingsExportFailedView>();
+        builder.RegisterType<Eltador.Views.Help.HelpPanel>().Keyed<Control>(nameof(Eltador.Views.Help.HelpPanel));
+        builder.RegisterType<Eltador.ViewModels.Renderer.Help.HelpPanelViewModel>();
+        builder.RegisterType<EltadorCameraProjectionState>().As<IEltadorCameraProjectionState>().AsSelf().SingleInstance();
+        builder.RegisterType<FeatureFlagProvider>().As<IFeatureFlagProvider>().SingleInstance();
+        builder.RegisterType<Eltador.Views.ProductPrompts.ProductPrompter>().SingleInstance();
+        builder.RegisterType<Eltador.Views.UploadsMigration.UploadMigrationDialogs>().As<Eltador.Views.UploadsMigration.IUploadMigrationDialogs>().SingleInstance();
+        builder.RegisterType<Eltador.Account.Authentication.AuthenticationManager>().As<Eltador.Account.Authentication.IAuthenticationManager>().SingleInstance();
     }
 
     /// <summary>The feature flags the views filter by; none is set in this build.</summary>
