@@ -231,6 +231,7 @@ public class GuiModule(ICad cad, ILogger logger) : Module
         builder.RegisterType<BuildingPerformanceState>().SingleInstance();
         builder.RegisterType<BuildingPerformanceRoomVisualizator>().As<IBuildingPerformanceRoomVisualizator>().SingleInstance();
         builder.RegisterType<EltadorViewIdManager>().SingleInstance().IfNotRegistered(typeof(EltadorViewIdManager));
+        builder.RegisterType<Eltador.EltadorSettings.Localization.LanguagesProvider>().As<Eltador.EltadorSettings.Localization.ILanguagesProvider>().SingleInstance();
         builder.RegisterType<Eltador.Renderer.RendererSettingsSetter>().SingleInstance().IfNotRegistered(typeof(Eltador.Renderer.RendererSettingsSetter));
         builder.RegisterType<ReportExportService>().As<IReportExportService>();
         builder.RegisterType<ReportExportSnapshotProvider>().As<IReportExportSnapshotProvider>().SingleInstance();

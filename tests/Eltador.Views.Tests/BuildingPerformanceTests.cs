@@ -23,7 +23,7 @@ public class BuildingPerformanceTests
     [AvaloniaFact]
     public async Task TheDashboardShowsTheAnalysisAndColoursTheRoomsByTheChosenValue()
     {
-        await using var views = await StartAsync(RegisterOutside);
+        await using var views = await StartAsync();
         var engine = views.Container.Resolve<BuildingPerformanceEngine>();
         var dashboard = views.Container.Resolve<DashboardView>();
         var window = new Window { Content = dashboard };
@@ -48,7 +48,7 @@ public class BuildingPerformanceTests
     [AvaloniaFact]
     public async Task TheNKeyOpensThePanelAndTheStandInEngineReportsItCouldNotAnalyse()
     {
-        await using var views = await StartAsync(RegisterOutside);
+        await using var views = await StartAsync();
         FakeCad.Raise(views.Cad.RenderingSync, nameof(ICadRenderingSync.StartRendererRequested));
         var window = await WaitForWindow<RendererWindow>();
         var surface = (Control)((ContentControl)window.RendererPanel).Content!;
@@ -78,7 +78,7 @@ public class BuildingPerformanceTests
     [AvaloniaFact]
     public async Task TheSectionToolStepsThroughTheFloorsOfTheBuilding()
     {
-        await using var views = await StartAsync(RegisterOutside);
+        await using var views = await StartAsync();
         views.Container.Resolve<BuildingPerformanceEngine>().Complete(Detection, Result);
         var section = views.Container.Resolve<SectionToolWindowViewModel>();
         Assert.False(section.CanSelectBuilding);
@@ -128,7 +128,6 @@ public class BuildingPerformanceTests
             builder.RegisterInstance(reports).As<IBuildingPerformanceReportGenerator>();
             builder.RegisterInstance(FakeCad.Create<IThumbnailCreator>(new() { ["CreateViewportScreenshotAsync"] = Task.FromResult(Png) })).As<IThumbnailCreator>();
             builder.RegisterInstance(FakeCad.Create<IRendererActiveDocumentObserver>(new() { ["Source"] = document })).As<IRendererActiveDocumentObserver>();
-            RegisterOutside(builder);
         }, document);
         views.Container.Resolve<BuildingPerformanceEngine>().Complete(Detection, Result);
         views.Container.Resolve<IBuildingPerformanceStorage>().BuildingPerformanceData.Store(document, new BuildingPerformanceData(
@@ -167,13 +166,4 @@ public class BuildingPerformanceTests
 
     private static AnalyzedRoom Analyzed(string id) =>
         new(id, 100, 0, 12, 0, 1, 1, new ThermalComfort(0.9, 0.05, 0.05), null, null, [.. Enumerable.Repeat(new ThermalComfort(0.9, 0.05, 0.05), 12)]);
-
-    /// <summary>The outside services the panel takes that other parts of the build provide.</summary>
-    private static void RegisterOutside(ContainerBuilder builder)
-    {
-        builder.RegisterInstance(FakeCad.Create<IGeocodingService>()).As<IGeocodingService>().IfNotRegistered(typeof(IGeocodingService));
-        builder.RegisterInstance(FakeCad.Create<ILanguagesProvider>(new() { ["ActiveLanguage"] = System.Globalization.CultureInfo.InvariantCulture })).As<ILanguagesProvider>().IfNotRegistered(typeof(ILanguagesProvider));
-        builder.RegisterInstance(FakeCad.Create<IThumbnailCreator>()).As<IThumbnailCreator>().IfNotRegistered(typeof(IThumbnailCreator));
-        builder.RegisterInstance(FakeCad.Create<IRendererActiveDocumentObserver>()).As<IRendererActiveDocumentObserver>().IfNotRegistered(typeof(IRendererActiveDocumentObserver));
-    }
 }
