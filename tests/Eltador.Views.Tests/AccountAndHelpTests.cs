@@ -3,6 +3,9 @@ using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using Avalonia.Input;
 using Avalonia.LogicalTree;
+using Avalonia.Media;
+using Avalonia.Threading;
+using Avalonia.VisualTree;
 using Eltador.AvaloniaTheme;
 using Eltador.Cad.RenderingSync;
 using Eltador.RendererApi.StandIn;
@@ -84,5 +87,65 @@ public class AccountAndHelpTests
         Assert.Equal(["House", "Office"], rows.Select(r => r.ProjectName));
         Assert.Equal(Localization.Panorama.Type_Stereo_Name, rows[0].TypeName);
         window.Close();
+    }
+}
+
+/// <summary>The colour picker writing the setting behind it.</summary>
+public class ColorPickerTests
+{
+    [AvaloniaFact]
+    public async Task PickedColourIsWrittenAtOnceOrWhenTheFlyoutCloses()
+    {
+        var direct = new ColorSetting { ActiveValue = new GlmSharp.vec4(0, 0, 1, 1) };
+        var onClose = new ColorSetting { ActiveValue = new GlmSharp.vec4(0, 1, 0, 1) };
+        var directPicker = new Settings.ColorPicker { DataContext = direct, TargetType = typeof(GlmSharp.vec4), BindingDelay = 0 };
+        var onClosePicker = new Settings.ColorPicker { DataContext = onClose, TargetType = typeof(GlmSharp.vec4), ChangeValueOnClose = true };
+        var window = new Window { Content = new StackPanel { Children = { directPicker, onClosePicker } } };
+        window.Show();
+        Dispatcher.UIThread.RunJobs();
+
+        var directColor = directPicker.GetVisualDescendants().OfType<ColorPicker>().First();
+        Assert.Equal(Colors.Blue, directColor.Color);
+        directColor.Color = Colors.Red;
+        Dispatcher.UIThread.RunJobs();
+        Assert.Equal(new GlmSharp.vec4(1, 0, 0, 1).ToString(), direct.ActiveValue.ToString());
+
+        var onCloseColor = onClosePicker.GetVisualDescendants().OfType<ColorPicker>().First();
+        Assert.Equal(Color.FromRgb(0, 255, 0), onCloseColor.Color);
+        var button = onCloseColor.GetVisualDescendants().OfType<DropDownButton>().First();
+        button.Flyout!.ShowAt(button);
+        onCloseColor.Color = Colors.Red;
+        Dispatcher.UIThread.RunJobs();
+        Assert.Equal(new GlmSharp.vec4(0, 1, 0, 1).ToString(), onClose.ActiveValue.ToString());
+        button.Flyout.Hide();
+        // The write-back waits the picker's binding delay.
+        await WaitFor(() => onClose.ActiveValue.ToString() == new GlmSharp.vec4(1, 0, 0, 1).ToString());
+        window.Close();
+    }
+
+    [AvaloniaFact]
+    public void SettingsExportErrorsAreListedInTheGrid()
+    {
+        var view = new Settings.SettingsExportFailedView();
+        var window = new Window { Content = view };
+        window.Show();
+        view.ErrorsList = [new Settings.ExportSettingsError { Setting = "Sky", FilePath = "/tmp/sky.hdr" }];
+        Dispatcher.UIThread.RunJobs();
+
+        var grid = view.GetLogicalDescendants().OfType<DataGrid>().Single();
+        Assert.Equal("Sky", grid.ItemsSource!.Cast<Settings.ExportSettingsError>().Single().Setting);
+        Assert.Contains(grid.GetVisualDescendants().OfType<TextBlock>(), t => t.Text == "/tmp/sky.hdr");
+        window.Close();
+    }
+
+    private sealed class ColorSetting : ObservableObject
+    {
+        private GlmSharp.vec4 _activeValue;
+
+        public GlmSharp.vec4 ActiveValue
+        {
+            get => _activeValue;
+            set => SetProperty(ref _activeValue, value);
+        }
     }
 }
