@@ -153,7 +153,7 @@ public class GuiModule(ICad cad, ILogger logger) : Module
         builder.RegisterType<Eltador.ViewModels.Renderer.Help.HelpPanelViewModel>();
         builder.RegisterType<EltadorCameraProjectionState>().As<IEltadorCameraProjectionState>().AsSelf().SingleInstance();
         builder.RegisterType<FeatureFlagProvider>().As<IFeatureFlagProvider>().SingleInstance();
-        builder.RegisterType<Eltador.Views.ProductPrompts.ProductPrompter>().SingleInstance();
+        builder.RegisterType<Eltador.Views.ProductPrompts.ProductPrompter>();
         builder.RegisterType<Eltador.Views.UploadsMigration.UploadMigrationDialogs>().As<Eltador.Views.UploadsMigration.IUploadMigrationDialogs>().SingleInstance();
         builder.RegisterType<Eltador.Account.Authentication.AuthenticationManager>().As<Eltador.Account.Authentication.IAuthenticationManager>().SingleInstance();
     }
