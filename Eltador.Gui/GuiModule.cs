@@ -42,6 +42,16 @@ using Eltador.ViewModels.Licensing;
 using Eltador.ViewModels.Renderer;
 using Eltador.Views.GeneralSettings;
 using Eltador.Views.Hotkeys;
+using Eltador.Cad.EmbeddedData;
+using Eltador.Renderer;
+using Eltador.ViewModels.Collaboration;
+using Eltador.ViewModels.Collaboration.Bcf;
+using Eltador.BuildingPerformance;
+using Eltador.BuildingPerformance.StandIn;
+using Eltador.Export.Pdf;
+using Eltador.Export.Xlsx;
+using Eltador.ViewModels.BuildingPerformance;
+using Eltador.Views.BuildingPerformance;
 
 namespace Eltador.Gui;
 
@@ -145,6 +155,90 @@ public class GuiModule(ICad cad, ILogger logger) : Module
         builder.RegisterType<RevitSettingsViewModel>();
         builder.RegisterType<DeveloperSettingsViewModel>();
 
+        // The site context (O mode): its panel and tool strip, the import dialog, the controller over
+        // the document's embedded data, and the geocoding and map-data stand-ins.
+        builder.Register(_ => cad.SiteLocations).As<Eltador.Cad.SiteLocations.ICadSiteLocations>().SingleInstance();
+        builder.RegisterType<Eltador.GeoServices.StandIn.GeocodingStandIn>().As<Eltador.SiteContext.Geocoding.IGeocodingService>().SingleInstance();
+        builder.RegisterType<Eltador.GeoServices.StandIn.SiteDataStandIn>().As<Eltador.SiteContext.MapData.ISiteDataService>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.SiteContext.SiteContextController>().As<Eltador.ViewModels.SiteContext.ISiteContextController>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.SiteContext.SiteContextPanelViewModel>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.SiteContext.SiteContextImportDialogViewModel>();
+        builder.RegisterType<Eltador.Progress.ProgressInfo>().As<IProgressInfo>();
+        builder.RegisterType<Eltador.Views.SiteContext.SiteContextPanel>();
+        builder.RegisterType<Eltador.Views.SiteContext.SiteContextContextualPanel>();
+        builder.RegisterType<Eltador.Views.SiteContext.SiteContextImportDialog>();
+        builder.RegisterType<Eltador.Views.SiteContext.SiteContextMap>();
+        builder.RegisterType<Eltador.Views.SiteContext.RemoveSiteContextPrompt>();
+        builder.RegisterInstance(new RendererModePanels(GuiMode.SiteContext, typeof(Eltador.Views.SiteContext.SiteContextPanel), typeof(Eltador.Views.SiteContext.SiteContextContextualPanel)));
+
+        // Batch rendering's view picker (v-site): the renderer's data of the host's views and the
+        // document's visual-settings presets, both in the document's embedded data.
+        builder.Register(_ => cad.Views).As<Eltador.Cad.Views.ICadViews>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.ViewManagement.EltadorViewDataManager>().As<Eltador.ViewModels.ViewManagement.IEltadorViewDataManager>().SingleInstance();
+        builder.RegisterType<Eltador.EltadorSettings.VisualSettingsManager>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.UploadsMigration.UploadsMigrationState>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.Screenshot.PerspectiveViewsProvider>();
+        builder.RegisterType<Eltador.ViewModels.Screenshot.ViewSelectorViewModel>();
+        builder.RegisterType<Eltador.ViewModels.Screenshot.BatchRenderingViewModel>();
+        builder.RegisterType<Eltador.Views.Screenshot.ViewSelectorControl>();
+        builder.RegisterType<Eltador.Views.Screenshot.BatchRenderingDialog>();
+
+        // Collaboration (v-collab): the issue panel of the Collaboration mode with its settings and
+        // issue editors, and the BIM panel's views.
+        builder.Register(_ => cad.EmbeddedData).As<ICadEmbeddedData>();
+        builder.RegisterType<RendererActiveDocumentObserver>().As<IRendererActiveDocumentObserver>().SingleInstance();
+        builder.RegisterType<BcfImporterExporter>().As<IBcfImporterExporter>().SingleInstance();
+        builder.RegisterType<RendererIssueMarkers>().AsSelf().As<IRendererIssuesManager>().SingleInstance();
+        builder.RegisterType<RendererCamera>().AsSelf().As<ICollaborationIssueCameraAdapter>().SingleInstance();
+        builder.RegisterType<RendererThumbnailCreator>().As<IThumbnailCreator>().SingleInstance();
+        builder.RegisterType<CollaborationPanelViewModel>();
+        builder.RegisterType<CollaborationSettingsViewModel>();
+        builder.RegisterType<Eltador.Views.Collaboration.CollaborationPanel>();
+        builder.RegisterType<Eltador.Views.Collaboration.CollaborationSettingsWindow>();
+        builder.RegisterType<Eltador.Views.Collaboration.CollaborationIssueView>();
+        builder.RegisterType<Eltador.Views.Collaboration.CollaborationIssueEmbeddedView>();
+        builder.RegisterType<Eltador.Views.Collaboration.CollaborationIssueBimTrackView>();
+        builder.RegisterType<Eltador.Views.Collaboration.CollaborationUserControl>();
+        builder.RegisterType<Eltador.Views.Collaboration.ProjectSelect>();
+        builder.RegisterInstance(new RendererModePanels(GuiMode.Collaboration, typeof(Eltador.Views.Collaboration.CollaborationPanel), null));
+        builder.RegisterType<Eltador.Views.WebView.CloudCollaboration.CloudCollaborationCommunicationHandler>().AsImplementedInterfaces();
+        builder.RegisterType<Eltador.Views.CloudCollaboration.CloudCollaborationExportDialog>();
+        builder.RegisterType<Eltador.Gui.WindowManagement.WindowStateStore>().SingleInstance();
+        builder.RegisterType<Eltador.Views.Veras.VerasCommunicationHandler>().AsImplementedInterfaces().SingleInstance();
+        builder.RegisterType<Eltador.Views.Veras.VerasWindow>();
+        builder.RegisterType<Eltador.Views.VrayScene.VraySceneDialog>();
+        builder.RegisterType<Eltador.ViewModels.Bim.BimPanelViewModel>();
+        builder.RegisterType<Eltador.Views.Bim.BimElementDetail>();
+        builder.RegisterType<Eltador.Views.Bim.BimGeometryList>();
+        builder.RegisterType<Eltador.Views.Bim.BimPanel>();
+        // Building performance (v-bp): the panel of the N mode, its view models (one set shared by
+        // the panel's tabs, the section tool and the room list), the report export, the
+        // per-document storage; the analysis engine is a stand-in.
+        builder.RegisterInstance(new RendererModePanels(GuiMode.BuildingPerformance, typeof(BuildingPerformancePanel), null));
+        builder.RegisterType<BuildingPerformancePanel>();
+        builder.RegisterType<DashboardView>();
+        builder.RegisterType<RoomComfortReportPanel>();
+        builder.RegisterType<ReportExportDialog>();
+        builder.RegisterType<RoomListWindow>();
+        builder.RegisterType<SectionToolWindow>();
+        builder.RegisterType<BuildingPerformancePanelViewModel>();
+        builder.RegisterType<ReportExportDialogViewModel>();
+        builder.RegisterType<BuildingPerformanceSettingsViewModel>().SingleInstance();
+        builder.RegisterType<ThermalComfortPanelViewModel>().SingleInstance();
+        builder.RegisterType<DashboardViewModel>().SingleInstance();
+        builder.RegisterType<SectionToolWindowViewModel>().SingleInstance();
+        builder.RegisterType<RoomDetectionHandler>().SingleInstance();
+        builder.RegisterType<BuildingPerformanceState>().SingleInstance();
+        builder.RegisterType<BuildingPerformanceRoomVisualizator>().As<IBuildingPerformanceRoomVisualizator>().SingleInstance();
+        builder.RegisterType<EltadorViewIdManager>().SingleInstance().IfNotRegistered(typeof(EltadorViewIdManager));
+        builder.RegisterType<Eltador.Renderer.RendererSettingsSetter>().SingleInstance().IfNotRegistered(typeof(Eltador.Renderer.RendererSettingsSetter));
+        builder.RegisterType<ReportExportService>().As<IReportExportService>();
+        builder.RegisterType<ReportExportSnapshotProvider>().As<IReportExportSnapshotProvider>().SingleInstance();
+        builder.RegisterType<PdfDocumentFactory>().As<IPdfDocumentFactory>().SingleInstance();
+        builder.RegisterType<XlsxExporter>().As<IXlsxExporter>().SingleInstance();
+        builder.RegisterType<BuildingPerformanceStorage>().As<IBuildingPerformanceStorage>().SingleInstance();
+        builder.RegisterType<BuildingPerformanceEngine>().AsSelf().As<IBuildingPerformanceEngine>().SingleInstance();
+        builder.RegisterType<BuildingPerformanceReportGenerator>().AsSelf().As<IBuildingPerformanceReportGenerator>().SingleInstance();
         // The account, upload, help, prompt and survey views (v-settings).
         builder.RegisterType<Eltador.Views.Feedback.TrialSurveyWindow>();
         builder.RegisterType<TrialSurveyViewModel>().WithParameter("surveyLink", ExternalLinks.TrialSurvey);
