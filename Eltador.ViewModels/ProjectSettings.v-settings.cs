@@ -5,7 +5,11 @@ public partial class ProjectSettings
     /// <summary>Names the switch that opens the developer tab of the general settings.</summary>
     public const string DeveloperVariable = "ELTADOR_DEVELOPER";
 
-    public bool ShowLicenseExpirationWindow { get; set; } = true;
+    public bool ShowLicenseExpirationWindow
+    {
+        get => _data.ShowLicenseExpirationWindow;
+        set => _data.ShowLicenseExpirationWindow = value;
+    }
 
     public bool IsDeveloper => Environment.GetEnvironmentVariable(DeveloperVariable) == "1";
 }
@@ -26,6 +30,7 @@ public partial class ProjectSettings
 
     private sealed partial class Data
     {
+        public bool ShowLicenseExpirationWindow { get; set; } = true;
         public bool ShowTrialSurvey { get; set; } = true;
         public DateTime? TrialSurveyReminderDate { get; set; }
     }
