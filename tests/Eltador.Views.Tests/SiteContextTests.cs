@@ -1,0 +1,131 @@
+using Eltador.Cad.Documents;
+using Eltador.Cad.EmbeddedData;
+using Eltador.GeoServices.StandIn;
+using Eltador.Progress;
+using Eltador.Renderer;
+using Eltador.SiteContext;
+using Eltador.ViewModels.SiteContext;
+
+namespace Eltador.Views.Tests;
+
+/// <summary>The site context: finding a place, importing its map data into the document, and hiding elements.</summary>
+public class SiteContextTests
+{
+    private readonly ICadDocument _document = FakeCad.Create<ICadDocument>(new() { ["Name"] = "House", ["IsClosed"] = false, ["IsAccessible"] = true });
+    private readonly MemoryStore _store = new();
+    private readonly ICadEmbeddedData _embeddedData;
+    private readonly IRendererActiveDocumentObserver _observer;
+
+    public SiteContextTests()
+    {
+        _embeddedData = FakeCad.Create<ICadEmbeddedData>(new() { ["SiteContextData"] = _store });
+        _observer = FakeCad.Create<IRendererActiveDocumentObserver>(new() { ["Source"] = _document, ["IsSourceAccessible"] = true });
+    }
+
+    [Fact]
+    public async Task PlacesAreFoundByNameStreetAndLandmark()
+    {
+        var geocoding = new GeocodingStandIn();
+
+        var city = Assert.Single(await geocoding.SearchAsync("vienna", CancellationToken.None));
+        var street = Assert.Single(await geocoding.SearchAsync("Graben Vienna", CancellationToken.None));
+
+        Assert.Equal("Austria", city.Address!.Country);
+        Assert.Equal("Graben", street.Address!.Road);
+        Assert.NotEqual(city.GeoLocation, street.GeoLocation);
+        Assert.Empty(await geocoding.SearchAsync("Atlantis", CancellationToken.None));
+    }
+
+    [Fact]
+    public async Task ImportStoresTheAreaInTheDocumentAndHiddenElementsStayHidden()
+    {
+        var controller = new SiteContextController(new SiteDataStandIn(), _embeddedData, _observer);
+        var parameters = new SiteContextImportParameters { CurrentGeoLocation = new GeoLocation(48.2082m, 16.3738m), AreaCenter = new GeoLocation(48.2082m, 16.3738m), AreaSize = 300 };
+
+        await controller.ImportAsync(parameters, new ProgressInfo(), Access(), CancellationToken.None);
+
+        var panel = new SiteContextPanelViewModel(controller);
+        Assert.NotEmpty(panel.Buildings);
+        Assert.Contains(panel.Streets, s => s.DisplayName == "Graben");
+        Assert.NotNull(panel.Terrain);
+        Assert.All(panel.Buildings, b => Assert.All(b.Item.Building.Footprint, p => Assert.True(Math.Abs(p.X) <= 150 && Math.Abs(p.Y) <= 150)));
+        Assert.False(panel.HasUnsavedVisibilityChanges);
+
+        panel.Buildings[0].IsSelected = true;
+        panel.Streets[0].IsSelected = true;
+        panel.HideSelectedElements();
+        Assert.True(panel.HasUnsavedVisibilityChanges);
+        await panel.SaveVisibilityAsync();
+        Assert.False(panel.HasUnsavedVisibilityChanges);
+
+        // Another session over the same document reads the stored site context back.
+        var reopened = new SiteContextPanelViewModel(new SiteContextController(new SiteDataStandIn(), _embeddedData, _observer));
+        Assert.Equal(panel.Buildings.Count, reopened.Buildings.Count);
+        Assert.True(reopened.Buildings.Single(b => b.Item.Id == panel.Buildings[0].Item.Id).IsHidden);
+        Assert.True(reopened.AnyHiddenItems());
+        reopened.ResetVisibility();
+        Assert.False(reopened.AnyHiddenItems());
+    }
+
+    [Fact]
+    public async Task TerrainIsMissingBeyondTheElevationModels()
+    {
+        var controller = new SiteContextController(new SiteDataStandIn(), _embeddedData, _observer);
+        var reykjavik = new GeoLocation(64.1466m, -21.9426m);
+        var parameters = new SiteContextImportParameters { CurrentGeoLocation = reykjavik, AreaCenter = reykjavik };
+
+        await Assert.ThrowsAsync<ElevationException>(() => controller.ImportAsync(parameters, new ProgressInfo(), Access(), CancellationToken.None));
+        Assert.Null(controller.Data);
+
+        parameters.ImportTopography = false;
+        await controller.ImportAsync(parameters, new ProgressInfo(), Access(), CancellationToken.None);
+        Assert.NotNull(controller.Data);
+        Assert.Null(controller.Data!.Data.Terrain);
+        Assert.Contains(controller.Data.Data.Landmarks, l => l.Name == "Hallgrímskirkja");
+    }
+
+    [Fact]
+    public async Task RemovingTheSiteContextEmptiesThePanel()
+    {
+        var controller = new SiteContextController(new SiteDataStandIn(), _embeddedData, _observer);
+        var vienna = new GeoLocation(48.2082m, 16.3738m);
+        await controller.ImportAsync(new SiteContextImportParameters { CurrentGeoLocation = vienna, AreaCenter = vienna }, new ProgressInfo(), Access(), CancellationToken.None);
+        var panel = new SiteContextPanelViewModel(controller);
+        Assert.True(panel.AnySiteContextElementVisualized);
+
+        await panel.RemoveSiteContextAsync();
+
+        Assert.Empty(panel.Buildings);
+        Assert.Empty(_store.GetAllStoredData(_document));
+    }
+
+    private IDocumentAccess Access() => FakeCad.Create<IDocumentAccess>(new() { ["Document"] = _document, ["WaitForAccessibilityAsync"] = Task.CompletedTask });
+
+    /// <summary>A document's embedded data objects, kept in memory.</summary>
+    private sealed class MemoryStore : ICadEmbeddedDataObjects
+    {
+        private readonly Dictionary<(ICadDocument, DataObjectIdentifier), DataObject> _objects = new();
+
+        public event EventHandler<DataObjectsModifiedEventArgs>? DataObjectsModified;
+
+        public DataObject[] GetAllStoredData(ICadDocument document) => _objects.Where(o => o.Key.Item1 == document).Select(o => o.Value).ToArray();
+
+        public DataObject? GetStoredData(ICadDocument document, DataObjectIdentifier identifier) => _objects.GetValueOrDefault((document, identifier));
+
+        public Task ExecuteOperationsAsync(ICadDocument document, CadEmbeddedDataOperation[] operations)
+        {
+            foreach (var operation in operations)
+            {
+                if (operation is SetEmbeddedDataOperation set)
+                {
+                    _objects[(document, set.Identifier)] = set.DataObject;
+                }
+                else
+                {
+                    _objects.Remove((document, operation.Identifier));
+                }
+            }
+            return Task.CompletedTask;
+        }
+    }
+}
