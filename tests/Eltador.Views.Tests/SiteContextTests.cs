@@ -102,7 +102,7 @@ public class SiteContextTests
     private IDocumentAccess Access() => FakeCad.Create<IDocumentAccess>(new() { ["Document"] = _document, ["WaitForAccessibilityAsync"] = Task.CompletedTask });
 
     /// <summary>A document's embedded data objects, kept in memory.</summary>
-    private sealed class MemoryStore : ICadEmbeddedDataObjects
+    internal sealed class MemoryStore : ICadEmbeddedDataObjects
     {
         private readonly Dictionary<(ICadDocument, DataObjectIdentifier), DataObject> _objects = new();
 
