@@ -28,7 +28,7 @@ public class RendererWindowTests
         await WaitFor(() => renderer.IsRunning);
         Assert.Same(window, views.Container.Resolve<IRendererWindow>());
         Assert.IsType<RendererSurface>(((ContentControl)window.RendererPanel).Content);
-        Assert.Equal(["Bim", "Collaboration", "Video"], Tabs(window).Select(t => ((GuiMode)t.Tag!).ToString()));
+        Assert.Equal(["Bim", "Collaboration", "Video", "SiteContext"], Tabs(window).Select(t => ((GuiMode)t.Tag!).ToString()));
 
         window.Close();
         await WaitFor(() => !renderer.IsRunning);
@@ -58,7 +58,7 @@ public class RendererWindowTests
         Assert.Equal(GuiMode.Idle, state.GuiMode);
 
         // A key of a mode whose panels are not in the build does nothing.
-        Press(window, PhysicalKey.O);
+        Press(window, PhysicalKey.F);
         Dispatcher.UIThread.RunJobs();
         Assert.Equal(GuiMode.Idle, state.GuiMode);
     }

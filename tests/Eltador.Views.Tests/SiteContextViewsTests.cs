@@ -1,0 +1,66 @@
+using Autofac;
+using Avalonia.Controls;
+using Avalonia.Headless.XUnit;
+using Avalonia.Input;
+using Eltador.Cad.RenderingSync;
+using Eltador.ViewModels;
+using Avalonia.LogicalTree;
+using Eltador.Cad.Documents;
+using Eltador.Cad.EmbeddedData;
+using Eltador.Cad.SiteLocations;
+using Eltador.Cad.Views;
+using Eltador.Views.Screenshot;
+using Eltador.Views.SiteContext;
+using static Eltador.Views.Tests.TestViews;
+
+namespace Eltador.Views.Tests;
+
+/// <summary>The site-context panels, the import dialog and the batch rendering dialog load their XAML and bind.</summary>
+public class SiteContextViewsTests
+{
+    [AvaloniaFact]
+    public async Task SiteContextPanelsAndDialogsOpen()
+    {
+        var document = FakeCad.Create<ICadDocument>(new() { ["Name"] = "House", ["IsClosed"] = false, ["IsAccessible"] = true });
+        await using var views = await StartAsync(Register, document);
+
+        FakeCad.Raise(views.Cad.RenderingSync, nameof(ICadRenderingSync.StartRendererRequested));
+        var window = await WaitForWindow<RendererWindow>();
+        var surface = (Control)((ContentControl)window.RendererPanel).Content!;
+        surface.RaiseEvent(new KeyEventArgs { RoutedEvent = InputElement.KeyDownEvent, PhysicalKey = PhysicalKey.O });
+        await WaitFor(() => window.SidePanel is SiteContextPanel && window.ContextualPanel is SiteContextContextualPanel);
+        var panel = (SiteContextPanel)window.SidePanel!;
+        Assert.Same(panel.ViewModel, ((SiteContextContextualPanel)window.ContextualPanel!).DataContext);
+        Assert.Equal(GuiMode.SiteContext, views.Container.Resolve<IApplicationState>().GuiMode);
+
+        var import = views.Container.Resolve<SiteContextImportDialog>();
+        import.Show();
+        import.ViewModel.SearchText = "Graben Vienna";
+        await WaitFor(() => import.ViewModel.Suggestions.Count > 0);
+        import.ViewModel.ApplySearchSuggestion(import.ViewModel.Suggestions[0].GeoLocationAddress);
+        Assert.Null(import.ViewModel.ImportDisabledReason);
+        Assert.Equal("Graben", import.ViewModel.Address!.Road);
+        import.Close();
+
+        var batch = views.Container.Resolve<BatchRenderingDialog>();
+        batch.Show();
+        await WaitFor(() => batch.ViewSelectorViewModel.Views is not null);
+        Assert.Equal(["Front"], batch.ViewSelectorViewModel.Views!.Select(v => v.Name));
+        batch.Close();
+
+        void Register(ContainerBuilder builder)
+        {
+            var store = new SiteContextTests.MemoryStore();
+            builder.RegisterInstance(FakeCad.Create<ICadEmbeddedData>(new() { ["SiteContextData"] = store, ["EltadorViews"] = store, ["VisualSettingPresets"] = store })).As<ICadEmbeddedData>();
+            builder.RegisterInstance(FakeCad.Create<ICadSiteLocations>(new() { ["GetSiteLocationAsync"] = Task.FromResult(new SiteLocation()) })).As<ICadSiteLocations>();
+            var view = FakeCad.Create<ICadView>(new()
+            {
+                ["Name"] = "Front",
+                ["Document"] = document,
+                ["GetCameraAsync"] = Task.FromResult<Camera>(new PerspectiveCamera()),
+                ["GetSunPositionAsync"] = Task.FromResult<SunPosition>(new PlaceAndTimeSunPosition()),
+            });
+            builder.RegisterInstance(FakeCad.Create<ICadViews>(new() { ["GetAllViewsAsync"] = Task.FromResult(new[] { view }) })).As<ICadViews>();
+        }
+    }
+}
