@@ -251,6 +251,7 @@ public class GuiModule(ICad cad, ILogger logger) : Module
         builder.RegisterType<Eltador.Views.ProductPrompts.ProductPrompter>();
         builder.RegisterType<Eltador.Views.UploadsMigration.UploadMigrationDialogs>().As<Eltador.Views.UploadsMigration.IUploadMigrationDialogs>().SingleInstance();
         builder.RegisterType<Eltador.Account.Authentication.AuthenticationManager>().As<Eltador.Account.Authentication.IAuthenticationManager>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.Settings.AccountSettingsViewModel>();
     }
 
     /// <summary>The feature flags the views filter by; none is set in this build.</summary>

@@ -4,7 +4,7 @@
  * the accounts code reads under {data directory}/Chaos/UnifiedLogin: run/port and config.json.
  * Every api/v1 call needs a bearer token of the ula-token stand-in ("ula1.<issuer>.<expiry>") that
  * has not expired, else 401. It holds one account: POST api/v1/login signs it in with a new access
- * token, GET api/v1/active_account answers 404 while nobody is signed in, GET api/v1/status
+ * token, POST api/v1/logout signs it out, GET api/v1/active_account answers 404 while nobody is signed in, GET api/v1/status
  * reports a healthy back end.
  */
 using System.Globalization;
@@ -42,6 +42,11 @@ public sealed class UlaAgentServer : IAsyncDisposable
             SignIn();
             return Results.NoContent();
         });
+        api.MapPost("/logout", () =>
+        {
+            SignOut();
+            return Results.NoContent();
+        });
         api.MapGet("/active_account", () => ActiveAccount() is { } active ? Results.Json(active) : Results.NotFound());
         api.MapGet("/status", () => Results.Json(new
         {
@@ -74,6 +79,12 @@ public sealed class UlaAgentServer : IAsyncDisposable
         Directory.CreateDirectory(Path.Combine(_directory, "run"));
         await File.WriteAllTextAsync(Path.Combine(_directory, "run", "port"), Port.ToString(CultureInfo.InvariantCulture), cancellationToken);
         await File.WriteAllTextAsync(Path.Combine(_directory, "config.json"), JsonSerializer.Serialize(Settings(), new JsonSerializerOptions { WriteIndented = true }), cancellationToken);
+    }
+
+    public void SignOut()
+    {
+        lock (_lock)
+            _session = null;
     }
 
     public void SignIn()

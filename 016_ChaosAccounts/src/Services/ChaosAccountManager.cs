@@ -127,6 +127,12 @@ public sealed class ChaosAccountManager : IChaosAccountManager
         => _apiClient.LoginAsync(new LoginAccountRequest(), cancellationToken);
 
     /// <summary>
+    /// Asks the agent to sign the user out. Account, AccessToken and State follow on the next poll.
+    /// </summary>
+    public Task LogoutAsync(CancellationToken cancellationToken = default)
+        => _apiClient.LogoutAsync(new LogoutAccountRequest(), cancellationToken);
+
+    /// <summary>
     /// With isWhiteList true it waits for a state in states; with false, for any state outside it.
     /// Returns at once when the current state already qualifies, otherwise subscribes to
     /// StateChanged and awaits a task completed by the first qualifying change or cancelled through

@@ -1,6 +1,6 @@
 /*
  * Account manager contract: the current account, access token and state with their change events,
- * a wait for initialisation, and a sign-in through the agent.
+ * a wait for initialisation, and a sign-in and sign-out through the agent.
  */
 using System;
 using System.Threading;
@@ -23,4 +23,6 @@ public interface IChaosAccountManager : IDisposable
     Task<AccountState> EnsureInitializedAsync(CancellationToken cancellationToken = default);
 
     Task LoginAsync(CancellationToken cancellationToken = default);
+
+    Task LogoutAsync(CancellationToken cancellationToken = default);
 }

@@ -1,6 +1,6 @@
 /*
  * Calls to the local account service: fetch the signed-in account with its access token or the
- * service's health status, or ask it to sign a user in.
+ * service's health status, or ask it to sign a user in or out.
  */
 using System.Threading;
 using System.Threading.Tasks;
@@ -15,4 +15,6 @@ public interface IUlaApiClient
     Task<StatusResponse> GetStatusAsync(CancellationToken cancellationToken = default);
 
     Task LoginAsync(LoginAccountRequest request, CancellationToken cancellationToken = default);
+
+    Task LogoutAsync(LogoutAccountRequest request, CancellationToken cancellationToken = default);
 }

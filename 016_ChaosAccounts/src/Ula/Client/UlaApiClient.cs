@@ -1,6 +1,6 @@
 /*
  * Reads the active account and the agent status from the local account agent, and asks it to sign
- * a user in. All calls go through one ApiClient built over a wrapper around the unauthenticated
+ * a user in or out. All calls go through one ApiClient built over a wrapper around the unauthenticated
  * HTTP provider. Every request therefore first waits for the token manager and then carries its
  * current bearer token. The endpoint supplies the agent's base address.
  */
@@ -41,5 +41,10 @@ public sealed class UlaApiClient(
     public async Task LoginAsync(LoginAccountRequest request, CancellationToken cancellationToken = default)
     {
         await _apiClient.PostAsync("api/v1/login", request, cancellationToken: cancellationToken).ConfigureAwait(false);
+    }
+
+    public async Task LogoutAsync(LogoutAccountRequest request, CancellationToken cancellationToken = default)
+    {
+        await _apiClient.PostAsync("api/v1/logout", request, cancellationToken: cancellationToken).ConfigureAwait(false);
     }
 }
