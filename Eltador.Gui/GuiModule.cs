@@ -252,6 +252,16 @@ public class GuiModule(ICad cad, ILogger logger) : Module
         builder.RegisterType<Eltador.Views.UploadsMigration.UploadMigrationDialogs>().As<Eltador.Views.UploadsMigration.IUploadMigrationDialogs>().SingleInstance();
         builder.RegisterType<Eltador.Account.Authentication.AuthenticationManager>().As<Eltador.Account.Authentication.IAuthenticationManager>().SingleInstance();
         builder.RegisterType<Eltador.ViewModels.Settings.AccountSettingsViewModel>();
+        builder.Register(c =>
+        {
+            var accountManager = c.Resolve<IChaosAccountManager>();
+            return new Eltador.Authentication.HttpProviders(c.Resolve<IHttpProvider>(), _ => Task.FromResult(accountManager.AccessToken));
+        }).As<Eltador.Authentication.IHttpProviders>().SingleInstance();
+        builder.Register(c => new Eltador.WebStandalone.Client.AccountWebStandaloneClient(c.Resolve<Eltador.Authentication.IHttpProviders>(),
+                Eltador.WebStandalone.WebStandaloneWebServiceOptions.UseWebStandaloneEndpoint(c.Resolve<IWebServiceEndpoints>())))
+            .As<Eltador.WebStandalone.Client.IAccountWebStandaloneClient>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.Uploads.WebStandaloneManagementViewModel>();
+        builder.RegisterType<Eltador.Views.Settings.Account.WebStandaloneReplaceWindow>();
     }
 
     /// <summary>The feature flags the views filter by; none is set in this build.</summary>

@@ -38,7 +38,7 @@ public sealed class FailedUploadMigrationViewModel
             isStereo ? Localization.Panorama.Type_Stereo_Name : Localization.Panorama.Type_Mono_Name);
 
     public static FailedUploadMigrationViewModel Standalone(string projectName, DateTime timeOfCreation) =>
-        new(projectName, timeOfCreation, UploadType.Standalone, WebStandalone.Type_Name);
+        new(projectName, timeOfCreation, UploadType.Standalone, Localization.WebStandalone.Type_Name);
 
     public static FailedUploadMigrationViewModel Gallery(string projectName, DateTime timeOfCreation) =>
         new(projectName, timeOfCreation, UploadType.Gallery, Localization.Panorama.Gallery_Type_Name);

@@ -1,0 +1,34 @@
+using Eltador.Account.Authentication;
+
+namespace Eltador.ViewModels.Uploads;
+
+/// <summary>
+/// A list of the account's uploads of one kind: the projects they belong to, whether the user is
+/// signed in, and a reload from the service.
+/// </summary>
+public abstract class ManagementViewModel : ObservableObject, IDisposable
+{
+    private readonly IAuthenticationManager _authenticationManager;
+    private          IReadOnlyList<string>  _projects = [];
+
+    protected ManagementViewModel(IAuthenticationManager authenticationManager)
+    {
+        _authenticationManager = authenticationManager;
+        _authenticationManager.AuthenticationStatusChanged += OnAuthenticationStatusChanged;
+    }
+
+    public bool IsUserLoggedIn => _authenticationManager.AuthenticationStatus == AuthenticationStatus.Authenticated;
+
+    /// <summary>The names of the projects that have uploads of this kind, each once.</summary>
+    public IReadOnlyList<string> Projects
+    {
+        get => _projects;
+        protected set => SetProperty(ref _projects, value);
+    }
+
+    public abstract Task RefreshAsync();
+
+    public virtual void Dispose() => _authenticationManager.AuthenticationStatusChanged -= OnAuthenticationStatusChanged;
+
+    private void OnAuthenticationStatusChanged(AuthenticationStatus status) => RaisePropertyChanged(nameof(IsUserLoggedIn));
+}
