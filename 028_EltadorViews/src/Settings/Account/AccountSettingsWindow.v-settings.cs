@@ -1,0 +1,23 @@
+using System;
+using System.Threading;
+using Eltador.ViewModels.Settings;
+using Eltador.ViewModels.UploadsMigration;
+
+namespace Eltador.Views.Settings.Account;
+
+public partial class AccountSettingsWindow
+{
+    /// <summary>The upload management tab's content, made when the tab is first shown.</summary>
+    private readonly Lazy<UploadManagement> _uploadManagement = new(() => new UploadManagement());
+
+    public AccountSettingsWindow(AccountSettingsViewModel viewModel, EltadorSettings.ISettingsDataProvider settingsDataProvider, ILogger logger, IUploadsMigrationDataProvider uploadsMigrationDataProvider)
+    {
+        _windowCloseCancellationTokenSource = new CancellationTokenSource();
+        _settingsDataProvider               = settingsDataProvider;
+        _logger                             = logger;
+        _uploadsMigrationDataProvider       = uploadsMigrationDataProvider;
+        DataContext = ViewModel             = viewModel;
+        InitializeComponent();
+        Loaded += (sender, e) => OnAccountSettingsWindowLoaded(sender!, e);
+    }
+}
