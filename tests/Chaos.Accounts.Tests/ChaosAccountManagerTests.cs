@@ -25,6 +25,18 @@ public sealed class ChaosAccountManagerTests : AgentTestBase
     }
 
     [Fact]
+    public async Task SignedInAccountSignsOutThroughTheAgent()
+    {
+        Agent.SignIn();
+        using var manager = CreateManager(new UlaTokenFactory());
+        Assert.Equal(AccountState.Authenticated, await InitializedStateAsync(manager));
+
+        await manager.LogoutAsync();
+
+        Assert.False(Agent.IsSignedIn);
+    }
+
+    [Fact]
     public async Task NobodySignedInIsUnauthenticated()
     {
         using var manager = CreateManager(new UlaTokenFactory());
