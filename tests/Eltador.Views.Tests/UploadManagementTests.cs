@@ -48,6 +48,10 @@ public class UploadManagementTests
         Assert.Equal(2, viewModel.FilteredWebStandalones.Count);
 
         var house = viewModel.WebStandalones.Where(s => s.ProjectName == "House").ToArray();
+        var replaceWindow = views.Container.Resolve<Func<WebStandaloneViewModel, WebStandaloneManagementViewModel, Settings.Account.WebStandaloneReplaceWindow>>()(house[0], viewModel);
+        replaceWindow.Show();
+        Assert.True(replaceWindow.IsVisible);
+        replaceWindow.Close();
         var replaced = await viewModel.ReplaceStandaloneAsync(house[0], house[1]);
         Assert.Equal(2, viewModel.WebStandalones.Count);
         Assert.Contains(replaced, viewModel.WebStandalones);
