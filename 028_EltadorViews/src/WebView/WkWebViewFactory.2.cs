@@ -29,7 +29,7 @@ public partial class WkWebViewFactory : IWebViewFactory
         private static readonly Uri EmptyAddress = new("about:blank");
 
         private readonly Eltador.MacInterop.WebKit.WebView _webView;
-        private readonly GCHandle _navigationDelegate;
+        private readonly Eltador.MacInterop.ObjectiveC.Object _navigationDelegate;
         private readonly DownloadLocationCallback? _downloadLocationCallback;
         private readonly PickFilesForUploadCallback? _pickFilesForUploadCallback;
         private readonly ChooseDownloadLocationCallback _chooseDownloadLocationCallback;
