@@ -27,6 +27,7 @@ using Eltador.Views.LicenseAcknowledgement;
 using Eltador.Views.Licensing;
 using Eltador.Views.RendererInput;
 using Eltador.Hmd;
+using Eltador.Integration.Common;
 using Eltador.FileSystem;
 using Eltador.SystemInformation;
 using Eltador.Progress;
@@ -81,10 +82,15 @@ public class GuiModule(ICad cad, ILogger logger) : Module
             .As<IRendererWindow>().As<IRendererProgressOverlay>().ExternallyOwned();
         builder.RegisterType<ApplicationState>().As<IApplicationState>().SingleInstance();
         builder.RegisterType<KeyInputHandler>().SingleInstance();
+        builder.RegisterType<Eltador.Views.Keyboard.EltadorKeyboard>().As<IEltadorKeyboard>().SingleInstance();
         builder.RegisterType<InputDeviceHandler>().SingleInstance();
         builder.RegisterType<ViewExportManager>().As<IViewExportManager>().SingleInstance();
         builder.RegisterType<ToastNotificationService>().As<IToastNotificationService>().SingleInstance();
         builder.RegisterType<GraphicsDriversRecommendation>();
+        builder.RegisterType<FirstStepsWindow>();
+        // The browser of the supported systems (WebView2 on Windows, WebKit on macOS); none elsewhere.
+        builder.RegisterTypeForSupportedOS(typeof(Eltador.Views.WebView.WebView2Factory), typeof(Eltador.Views.WebView.WkWebViewFactory))
+            .As<Eltador.Views.WebView.IWebViewFactory>();
         builder.RegisterType<Eltador.Views.Revit.LinkFamilyToAssetWindow>();
         builder.RegisterType<Eltador.ViewModels.Revit.LinkFamilyToAssetViewModel>();
         builder.RegisterType<ComputerStatsInquirer>().As<IComputerStatsInquirer>().SingleInstance();
@@ -248,6 +254,7 @@ public class GuiModule(ICad cad, ILogger logger) : Module
         builder.RegisterType<Eltador.ViewModels.Renderer.Help.HelpPanelViewModel>();
         builder.RegisterType<EltadorCameraProjectionState>().As<IEltadorCameraProjectionState>().AsSelf().SingleInstance();
         builder.RegisterType<FeatureFlagProvider>().As<IFeatureFlagProvider>().SingleInstance();
+        builder.RegisterBuildCallback(s => IsFeatureFlagEnabled.Initialize(s.Resolve<IFeatureFlagProvider>()));
         builder.RegisterType<Eltador.Views.ProductPrompts.ProductPrompter>();
         builder.RegisterType<Eltador.Views.UploadsMigration.UploadMigrationDialogs>().As<Eltador.Views.UploadsMigration.IUploadMigrationDialogs>().SingleInstance();
         builder.RegisterType<Eltador.Account.Authentication.AuthenticationManager>().As<Eltador.Account.Authentication.IAuthenticationManager>().SingleInstance();
