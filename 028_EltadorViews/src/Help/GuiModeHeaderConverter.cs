@@ -66,7 +66,7 @@ namespace Eltador.Views.Help
                     modusTitle = Commands.VideoEditor_Title + " [" + PhysicalKeyToStringConverter.Convert(Avalonia.Input.PhysicalKey.V) + "]";
                     break;
                 case GuiMode.ViewManager:
-                    modusTitle = ViewManagement.ModusTitle + " [" + PhysicalKeyToStringConverter.Convert(Avalonia.Input.PhysicalKey.F) + "]";
+                    modusTitle = Eltador.Localization.ViewManagement.ModusTitle + " [" + PhysicalKeyToStringConverter.Convert(Avalonia.Input.PhysicalKey.F) + "]";
                     break;
                 case GuiMode.AssetLibrary:
                     modusTitle = Commands.AssetLibrary_Title + " [" + PhysicalKeyToStringConverter.Convert(Avalonia.Input.PhysicalKey.L) + "]";
