@@ -5,8 +5,10 @@ using Avalonia.Input;
 using Eltador.Cad.RenderingSync;
 using Eltador.EltadorSettings;
 using Eltador.FeatureFlags;
+using Eltador.Integration.Common;
 using Eltador.RendererApi.StandIn;
 using Eltador.ViewModels;
+using Eltador.Views.WebView;
 using static Eltador.Views.Tests.TestViews;
 
 namespace Eltador.Views.Tests;
@@ -60,5 +62,20 @@ public class CoreTests
 
         Assert.False(new SettingsDataProvider(file).CurrentSettingsData.GetValue<Setting.ShowFirstSteps, bool>());
         File.Delete(file);
+    }
+
+    [Fact]
+    public void ThePerSystemRegistrationsLeaveOutWhatThisSystemCannotRun()
+    {
+        var builder = new ContainerBuilder();
+        builder.RegisterTypeForSupportedOS(typeof(WebView2Factory), typeof(WkWebViewFactory)).As<IWebViewFactory>();
+        builder.RegisterTypeForWindows(typeof(WebView2Factory));
+        builder.RegisterType<ToastNotificationService>().AsSelfAndImplementedInterfaces();
+        using var container = builder.Build();
+
+        Assert.Equal(OperatingSystem.IsWindows() || OperatingSystem.IsMacOS(), container.IsRegistered<IWebViewFactory>());
+        Assert.Equal(OperatingSystem.IsWindows(), container.IsRegistered<WebView2Factory>());
+        Assert.True(container.IsRegistered<ToastNotificationService>());
+        Assert.True(container.IsRegistered<IToastNotificationService>());
     }
 }
