@@ -23,6 +23,8 @@ using Eltador.Versioning.Client;
 using Eltador.ViewModels;
 using Eltador.ViewModels.Feedback;
 using Eltador.Views;
+using Eltador.Views.LightManagement;
+using Eltador.ViewModels.LightManagement;
 using Eltador.Views.LicenseAcknowledgement;
 using Eltador.Views.Licensing;
 using Eltador.Views.RendererInput;

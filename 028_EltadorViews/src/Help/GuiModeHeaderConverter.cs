@@ -79,7 +79,7 @@ namespace Eltador.Views.Help
                     break;
                 case GuiMode.LightManagement:
                     // Light management also shows a beta marker between the title and the key.
-                    modusTitle = $"{LightManagement.ModusTitle} ({Miscellaneous.Beta_Text}) [{PhysicalKeyToStringConverter.Convert(Avalonia.Input.PhysicalKey.J)}]";
+                    modusTitle = $"{Eltador.Localization.LightManagement.ModusTitle} ({Miscellaneous.Beta_Text}) [{PhysicalKeyToStringConverter.Convert(Avalonia.Input.PhysicalKey.J)}]";
                     break;
                 default:
                     // Any mode not listed gets the default title and no key.

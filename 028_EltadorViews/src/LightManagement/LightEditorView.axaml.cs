@@ -77,5 +77,5 @@ public partial class LightEditorView : UserControl
 	/// The multi-edit slider's label TextBlock references this through x:Static, so it must stay
 	/// static and shared.
 	/// </summary>
-	private static readonly ScaleToMixedLabelConverter ScaleToMixedLabel = new();
+	public static readonly IValueConverter ScaleToMixedLabel = new ScaleToMixedLabelConverter();
 }

@@ -1,5 +1,7 @@
 using System;
 
+using Avalonia;
+
 using Avalonia.Controls;
 using Avalonia.Input;
 

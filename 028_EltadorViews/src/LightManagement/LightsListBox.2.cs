@@ -7,7 +7,7 @@ using System;
 
 namespace Eltador.Views.LightManagement;
 
-public sealed class LightsListBox : ListBox
+public sealed partial class LightsListBox : ListBox
 {
     /// <summary>
     /// Items keep the ListBoxItem style through StyleKeyOverride.
@@ -35,7 +35,7 @@ public sealed class LightsListBox : ListBox
             }
 
             // A new event is raised because the modifiers of the incoming one cannot be changed.
-            base.OnPointerPressed(new PointerPressedEventArgs(e.Source, e.Pointer, this.GetVisualRoot(), e.GetPosition(this.GetVisualRoot()), e.Timestamp, e.Properties, modifiers, e.ClickCount));
+            base.OnPointerPressed(new PointerPressedEventArgs(e.Source, e.Pointer, (Visual?)this.GetVisualRoot(), e.GetPosition((Visual?)this.GetVisualRoot()), e.Timestamp, e.Properties, modifiers, e.ClickCount));
         }
     }
 }
