@@ -19,6 +19,7 @@ public enum ButtonRole
     Cancel,
     Link,
     Text,
+    Flat,
 }
 
 /// <summary>The role of a text; the theme styles each.</summary>

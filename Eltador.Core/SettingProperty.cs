@@ -22,7 +22,7 @@ public partial class SettingProperty<TSetting, TValue> : ICurrentSingleSetting<T
 
     public TValue ActiveValue
     {
-        get => _settingsData.GetValue<TSetting, TValue>();
+        get => _isLocked && _hasLockedValue ? _lockedValue : _settingsData.GetValue<TSetting, TValue>();
         set
         {
             if (!_isLocked)

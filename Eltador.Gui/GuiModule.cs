@@ -120,6 +120,15 @@ public class GuiModule(ICad cad, ILogger logger) : Module
 
         builder.RegisterType<CadRequestOpeners>().SingleInstance();
 
+        // Video export (v-video): the export dialog, its settings and the renderer settings it pushes.
+        builder.RegisterType<Eltador.Renderer.RendererSettingsSetter>().SingleInstance();
+        builder.RegisterType<Eltador.Views.VideoRecording.VideoCaptureState>().SingleInstance();
+        builder.RegisterType<Eltador.Views.VideoRecording.VideoExporter>();
+        builder.RegisterType<Eltador.Views.VideoRecording.VideoExportViewModel>().AsSelf().AsImplementedInterfaces();
+        builder.RegisterType<Eltador.Progress.ProgressInfo>().As<IProgressInfo>();
+        builder.RegisterType<Eltador.Views.VideoRecording.VideoExportWindow>();
+        builder.RegisterType<Eltador.Views.VideoRecording.VideoTimelinePanel>();
+
         // Settings, licensing, hotkeys and the general settings window (v-settings).
         builder.RegisterType<SettingsDataProvider>().AsSelf().As<ISettingsDataProvider>().SingleInstance();
         builder.Register(c => new ProjectSettings(Path.Combine(c.Resolve<IApplicationDirectories>().LocalUserData, "ProjectSettings.json")))

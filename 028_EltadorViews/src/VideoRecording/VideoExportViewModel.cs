@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using Eltador.BasicTypes;
 using Eltador.EltadorSettings;
 using Eltador.EltadorSettings.Converter;
-using Eltador.EltadorSettings.Setting;
+using Eltador.Renderer;
 using Eltador.FileSystem;
 using Eltador.Progress;
 using Eltador.ViewModels.ClickTracking;

@@ -3,7 +3,6 @@ using Autofac;
 using Avalonia.Controls;
 using Avalonia.Controls.Shapes;
 using Eltador.AvaloniaTheme;
-using Eltador.Utilities;
 using Eltador.VideoRecording;
 using Eltador.ViewModels.VideoRecording;
 using Eltador.Views.VideoRecording;

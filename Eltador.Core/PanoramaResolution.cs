@@ -1,0 +1,9 @@
+namespace Eltador.BasicTypes;
+
+/// <summary>The size of exported panoramas.</summary>
+public enum PanoramaResolution
+{
+    Low,
+    Normal,
+    High,
+}
