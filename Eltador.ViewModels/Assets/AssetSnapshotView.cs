@@ -7,4 +7,5 @@ public enum AssetSnapshotView
     Favorite,
     New,
     AssetList,
+    Default = AssetList,
 }

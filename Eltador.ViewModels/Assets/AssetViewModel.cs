@@ -11,4 +11,5 @@ public partial class AssetViewModel(Guid assetId, AssetSourceType source, Guid? 
     public VariantViewModel[] Variants { get; } = variants;
     public VariantViewModel DefaultVariant => Variants[0];
     public string Name => DefaultVariant.Name;
+    public IAssetStaticData StaticData => DefaultVariant.StaticData;
 }

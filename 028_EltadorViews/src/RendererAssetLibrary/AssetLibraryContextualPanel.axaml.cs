@@ -16,6 +16,8 @@ using Eltador.ViewModels.RendererAssetLibrary;
 
 namespace Eltador.Views.RendererAssetLibrary;
 
+using Assets = Eltador.Localization.Assets;
+
 public partial class AssetLibraryContextualPanel : UserControl
 {
     public static readonly RoutedCommand DiscardCommand = new RoutedCommand("Discard");

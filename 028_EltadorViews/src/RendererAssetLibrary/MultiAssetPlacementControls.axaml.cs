@@ -21,6 +21,8 @@ using System.Windows.Input;
 
 namespace Eltador.Views.RendererAssetLibrary
 {
+    using Assets = Eltador.Localization.Assets;
+
     public partial class MultiAssetPlacementControls : UserControl
     {
         /// <summary>

@@ -37,6 +37,9 @@ public partial class CustomAssetLibraryViewModel : ObservableObject
 
     public AssetFilterState FilterState { get; } = new();
 
+    /// <summary>The assets picked in the renderer's side panel (for scatter placement).</summary>
+    public ObservableCollection<AssetViewModel> SelectedAssets { get; } = [];
+
     /// <summary>The tiles of the assets that pass the view and the filter.</summary>
     public ObservableCollection<AssetViewModelLazyLoader> AssetSource { get; } = [];
 

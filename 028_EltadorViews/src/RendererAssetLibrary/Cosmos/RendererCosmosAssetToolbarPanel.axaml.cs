@@ -6,6 +6,7 @@ using Avalonia.Threading;
 using Autofac;
 using Eltador.Cad;
 using Eltador.ViewModels;
+using EltadorSceneAssets = Eltador.ViewModels.AssetsSceneModel;
 
 namespace Eltador.Views.RendererAssetLibrary.Cosmos
 {

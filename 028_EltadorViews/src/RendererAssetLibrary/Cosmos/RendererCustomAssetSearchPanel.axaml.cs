@@ -7,6 +7,8 @@ using Avalonia.Markup.Xaml;
 using Avalonia.VisualTree;
 using Eltador.AvaloniaTheme;
 using Eltador.ViewModels.Assets;
+using Eltador.ViewModels.Assets.Cosmos;
+using AssetLibraryViewModel = Eltador.ViewModels.Assets.Cosmos.CustomAssetLibraryViewModel;
 
 namespace Eltador.Views.RendererAssetLibrary.Cosmos;
 
