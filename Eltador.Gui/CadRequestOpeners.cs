@@ -1,8 +1,11 @@
 using Avalonia.Threading;
 using Eltador.Cad;
+using Eltador.Cad.CustomObjects;
 using Eltador.Core.Logging;
 using Eltador.RendererApi.StandIn;
 using Eltador.Views;
+using Eltador.Views.Assets.Cosmos;
+using Eltador.Views.CustomObjects;
 using Eltador.Views.GeneralSettings;
 
 namespace Eltador.Gui;
@@ -10,7 +13,10 @@ namespace Eltador.Gui;
 /// <summary>
 /// Answers the plug-in's requests by opening their windows on the UI thread: about and feedback as
 /// single instances, the document picker at the cursor, the store in the browser, the renderer's
-/// window with the renderer started while it is open. Each request ends once its window is shown.
+/// window with the renderer started while it is open, the asset library as one window that a user
+/// close only hides, the custom objects as a single instance (the host hands its custom objects
+/// apart from ICad; without them that request has no subscriber). Each request ends once its
+/// window is shown.
 /// </summary>
 public class CadRequestOpeners(
     ICad cad,
@@ -21,7 +27,10 @@ public class CadRequestOpeners(
     SingleInstanceWindowManager<GeneralSettingsWindow> generalSettingsWindow,
     EltadorInstance renderer,
     ShellExecutor shellExecutor,
-    ILogger logger)
+    ILogger logger,
+    IWindowProvider<CosmosAssetLibraryWindow> assetLibraryWindow,
+    SingleInstanceWindowManager<CustomObjectsWindow> customObjectsWindow,
+    ICadCustomObjects? customObjects = null)
 {
     public void Subscribe()
     {
@@ -33,6 +42,11 @@ public class CadRequestOpeners(
         cad.Settings.OpenGeneralSettingsDialogRequested += (_, _) => OnUiThread("General settings", () => _ = generalSettingsWindow.ShowAsync());
         cad.License.OpenEltadorStoreRequested += (_, _) =>
             OnUiThread("Store", () => shellExecutor.Execute(ExternalLinks.EltadorStoreToolbar(cad.Environment.HostCad)));
+        cad.Assets.OpenAssetLibraryRequested += (_, _) => OnUiThread("Asset library", () => assetLibraryWindow.GetOrCreateWindow().ActivateForCadCommand());
+        if (customObjects is not null)
+        {
+            customObjects.OpenCustomObjectsDialogRequested += (_, _) => OnUiThread("Objects", () => _ = customObjectsWindow.ShowAsync());
+        }
     }
 
     private void OnUiThread(string request, Action open) =>

@@ -2,6 +2,7 @@ using Autofac;
 using Avalonia;
 using Avalonia.Threading;
 using Eltador.Cad;
+using Eltador.Cad.CustomObjects;
 using Eltador.Core.Logging;
 
 namespace Eltador.Gui;
@@ -15,14 +16,16 @@ public sealed class GuiHost : IDisposable
 {
     private readonly ICad _cad;
     private readonly ILogger _logger;
+    private readonly ICadCustomObjects? _customObjects;
     private readonly CancellationTokenSource _stop = new();
     private readonly TaskCompletionSource _ready = new(TaskCreationOptions.RunContinuationsAsynchronously);
     private readonly Thread _thread;
 
-    private GuiHost(ICad cad, ILogger logger)
+    private GuiHost(ICad cad, ILogger logger, ICadCustomObjects? customObjects)
     {
         _cad = cad;
         _logger = logger;
+        _customObjects = customObjects;
         _thread = new Thread(Run) { IsBackground = true, Name = "Avalonia UI" };
     }
 
@@ -32,9 +35,9 @@ public sealed class GuiHost : IDisposable
     public static bool HasDisplay => !OperatingSystem.IsLinux() || !string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY"));
 
     /// <summary>Starts the UI thread and returns once the views answer the plug-in's requests.</summary>
-    public static GuiHost Start(ICad cad, ILogger logger)
+    public static GuiHost Start(ICad cad, ILogger logger, ICadCustomObjects? customObjects = null)
     {
-        var host = new GuiHost(cad, logger);
+        var host = new GuiHost(cad, logger, customObjects);
         host._thread.Start();
         host._ready.Task.GetAwaiter().GetResult();
         return host;
@@ -46,7 +49,7 @@ public sealed class GuiHost : IDisposable
         {
             AppBuilder.Configure<GuiApplication>().UsePlatformDetect().SetupWithoutStarting();
             var builder = new ContainerBuilder();
-            builder.RegisterModule(new GuiModule(_cad, _logger));
+            builder.RegisterModule(new GuiModule(_cad, _logger, _customObjects));
             Container = builder.Build();
             Container.Resolve<CadRequestOpeners>().Subscribe();
             _ready.SetResult();

@@ -59,9 +59,10 @@ namespace Eltador.Gui;
 /// The views and the services they resolve, over the CAD host the plug-in reaches: the windows as
 /// plain types (each resolved window gets its own scope from AvaloniaContext), one window manager
 /// per window type, the web-service clients, the accounts library, and the stand-ins of the licence
-/// service and the renderer where those outside programs would be.
+/// service and the renderer where those outside programs would be. The host's custom objects, which
+/// ICad does not carry, come apart.
 /// </summary>
-public class GuiModule(ICad cad, ILogger logger) : Module
+public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadCustomObjects? customObjects = null) : Module
 {
     protected override void Load(ContainerBuilder builder)
     {
@@ -251,6 +252,29 @@ public class GuiModule(ICad cad, ILogger logger) : Module
         builder.RegisterType<Eltador.Views.ProductPrompts.ProductPrompter>().SingleInstance();
         builder.RegisterType<Eltador.Views.UploadsMigration.UploadMigrationDialogs>().As<Eltador.Views.UploadsMigration.IUploadMigrationDialogs>().SingleInstance();
         builder.RegisterType<Eltador.Account.Authentication.AuthenticationManager>().As<Eltador.Account.Authentication.IAuthenticationManager>().SingleInstance();
+
+        // Openers (v-open): the asset library window (one instance, its catalogue browser, its custom
+        // assets and the custom asset editor), the custom objects window over the host's objects.
+        builder.Register(_ => cad.Assets).As<Eltador.Cad.Assets.ICadAssets>().SingleInstance();
+        builder.Register(c => (IWindowProvider<Eltador.Views.Assets.Cosmos.CosmosAssetLibraryWindow>)c.Resolve<SingleInstanceWindowManager<Eltador.Views.Assets.Cosmos.CosmosAssetLibraryWindow>>());
+        builder.RegisterType<Eltador.Views.Assets.Cosmos.CosmosAssetLibraryWindow>();
+        builder.RegisterType<Eltador.Views.Assets.Cosmos.CustomAssetLibraryPanel>();
+        builder.RegisterType<Eltador.Views.Cosmos.CosmosBrowser>().WithParameter(TypedParameter.From(Eltador.ViewModels.Cosmos.CosmosClientType.AssetLibrary))
+            .Named<Eltador.Views.Cosmos.CosmosBrowser>("AssetLibrary").SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.Assets.Cosmos.CosmosBrowserViewModel>();
+        builder.RegisterType<Eltador.ViewModels.Assets.Placement.AssetPlacementController>().As<Eltador.ViewModels.Assets.Placement.IAssetPlacementController>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.Assets.Cosmos.CustomAssetLibraryViewModel>();
+        builder.RegisterType<Eltador.ViewModels.Assets.AssetLibrarySourceState>().AsSelf().As<Eltador.ViewModels.Assets.IAssetLibrarySourceState>().SingleInstance();
+        builder.RegisterType<Eltador.Views.Assets.CustomAssetEditorBehavior>();
+        builder.RegisterType<Eltador.Views.CustomAssetEditor.CustomAssetEditorController>().AsSelf().SingleInstance();
+        builder.RegisterType<Eltador.Views.CustomAssetEditor.Settings.CustomAssetSettingsManager>().As<Eltador.Views.CustomAssetEditor.Settings.ICustomAssetSettingsManager>().SingleInstance();
+        builder.RegisterType<Eltador.Views.CustomObjects.CustomObjectsWindow>();
+        builder.RegisterType<Eltador.ViewModels.CustomObjects.CustomObjectsViewModel>();
+        builder.RegisterType<ActiveLicenseGuard>().SingleInstance();
+        if (customObjects is not null)
+        {
+            builder.RegisterInstance(customObjects).As<Eltador.Cad.CustomObjects.ICadCustomObjects>();
+        }
     }
 
     /// <summary>The feature flags the views filter by; none is set in this build.</summary>

@@ -42,7 +42,8 @@ public static class PluginLoader
             Plugin = SketchupPlugin.Start(registerOutside: services => services.AddSingleton<ILiveViewport>(Renderer));
             if (GuiHost.HasDisplay)
             {
-                Gui = GuiHost.Start(Plugin.Cad, Plugin.Services.GetRequiredService<ILogger>());
+                Gui = GuiHost.Start(Plugin.Cad, Plugin.Services.GetRequiredService<ILogger>(),
+                    Plugin.Services.GetRequiredService<Eltador.Sketchup.Plugin.CustomObjects.ISketchupCustomObjects>());
             }
             return RubyValue.True;
         }

@@ -30,6 +30,7 @@ public class FakeCad : DispatchProxy
         ["RenderingSync"] = Create<ICadRenderingSync>(),
         ["License"] = Create<ICadLicense>(),
         ["Settings"] = Create<ICadSettings>(),
+        ["Assets"] = Create<Eltador.Cad.Assets.ICadAssets>(),
     });
 
     /// <summary>Raises an event of the given interface object, as the plug-in does.</summary>
