@@ -84,6 +84,14 @@ public abstract partial class WindowLicense : Disposable, IWindowLicense
         PropertyChangedWeakEventManager.AddHandler(
             window, Window_OnIsWindowContentLicensedPropertyChanged, WeakSubscriptionLifetime,
             EltadorWindow.IsWindowContentLicensedProperty.Name);
+        // A refusal that came before the window was loaded shows its overlay once the window loads.
+        window.Loaded += (_, _) =>
+        {
+            if (OverlayLayer.GetOverlayLayer(window)?.Children.OfType<LicenseOverlayControl>().Any() != true)
+            {
+                Window_OnIsWindowContentLicensedPropertyChanged(window, new(EltadorWindow.IsWindowContentLicensedProperty.Name));
+            }
+        };
     }
 
     private void Window_OnIsWindowContentLicensedPropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
