@@ -6,6 +6,8 @@ using System.Globalization;
 
 namespace Eltador.Views.Settings.Visual
 {
+	using Panorama = Eltador.Localization.Panorama;
+
 	public class PanoramaResolutionConverter : IValueConverter
 	{
 		/// <summary>
