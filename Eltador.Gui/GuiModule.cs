@@ -97,7 +97,8 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
         builder.RegisterType<Eltador.Views.Revit.LinkFamilyToAssetWindow>();
         builder.RegisterType<Eltador.ViewModels.Revit.LinkFamilyToAssetViewModel>();
         builder.RegisterType<ComputerStatsInquirer>().As<IComputerStatsInquirer>().SingleInstance();
-        builder.RegisterType<SkyboxProvider>().SingleInstance();
+        // The views' own themes (Themes.axaml) and the skybox provider, merged into the application's resources once built.
+        builder.RegisterModule<ViewThemesModule>();
         builder.RegisterType<ApplicationDirectories>().As<IApplicationDirectories>().SingleInstance();
         builder.RegisterType<NativeFileSystemProvider>().As<IFileSystemProvider>().SingleInstance();
 

@@ -34,7 +34,6 @@ public class MaterialsTests
     public async Task EditorAlbedoColourReachesTheHostMaterial()
     {
         await using var views = await StartAsync(b => b.RegisterType<TextureSlotFileValidator>().As<ITextureSlotFileValidator>());
-        LoadViewThemes();
         var material = new HostMaterial(new DefaultMaterial { Name = "Brick", Albedo = new ColorAlbedoSettings { Color = new dvec3(0.5, 0.5, 0.5) } });
         var viewModel = new MaterialEditorViewModel(material);
         await viewModel.LoadAsync();
@@ -103,7 +102,6 @@ public class MaterialsTests
     public async Task MaterialListFollowsTheDocumentAndSelectsInTheHost()
     {
         await using var views = await StartAsync();
-        LoadViewThemes();
         var document = FakeCad.Create<ICadDocument>();
         var brick = new HostMaterial(new DefaultMaterial { Name = "Brick" }, document);
         var materials = new HostMaterials(brick);
@@ -136,7 +134,6 @@ public class MaterialsTests
             b.RegisterType<NativeFileSystemProvider>().As<IFileSystemProvider>();
             b.RegisterInstance(new ProjectSettings()).As<IProjectSettings>();
         });
-        LoadViewThemes();
         var window = views.Container.Resolve<CustomObjectsWindow>();
         window.Show();
 
@@ -180,15 +177,6 @@ public class MaterialsTests
         Assert.IsType<IesLightEditStrategy>(viewModel.LightViewModel.Strategy);
     }
 
-    /// <summary>The views' own resources, which ViewThemesModule merges into the application's.</summary>
-    private static void LoadViewThemes()
-    {
-        var themes = new Uri("avares://Eltador.Views/Themes.axaml");
-        if (!Application.Current!.Resources.MergedDictionaries.OfType<ResourceInclude>().Any(r => r.Source == themes))
-        {
-            Application.Current.Resources.MergedDictionaries.Add(new ResourceInclude((Uri?)null) { Source = themes });
-        }
-    }
 
     /// <summary>A material of the host: it hands out its data and keeps what the editor writes.</summary>
     private sealed class HostMaterial(Material data, ICadDocument? document = null) : ICadMaterial

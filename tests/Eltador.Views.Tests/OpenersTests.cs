@@ -21,7 +21,6 @@ public class OpenersTests
     public async Task AssetLibraryOpensOnceShowsTheRefusalAndAUserCloseOnlyHidesIt()
     {
         await using var views = await StartAsync();
-        LoadViewThemes();
         FakeCad.Raise(views.Cad.Assets, nameof(ICadAssets.OpenAssetLibraryRequested));
         var window = await WaitForWindow<CosmosAssetLibraryWindow>();
         await AssertRefused(window);
@@ -40,7 +39,6 @@ public class OpenersTests
     {
         var customObjects = FakeCad.Create<ICadCustomObjects>();
         await using var views = await StartAsync(b => b.RegisterInstance(customObjects).As<ICadCustomObjects>());
-        LoadViewThemes();
         FakeCad.Raise(customObjects, nameof(ICadCustomObjects.OpenCustomObjectsDialogRequested));
         await AssertRefused(await WaitForWindow<CustomObjectsWindow>());
     }
@@ -53,12 +51,4 @@ public class OpenersTests
         Assert.Equal(Localization.Licensing.LicenseWindow_Chaos_InvalidLicense_Error, overlay!.ErrorText);
     }
 
-    private static void LoadViewThemes()
-    {
-        var themes = new Uri("avares://Eltador.Views/Themes.axaml");
-        if (!Application.Current!.Resources.MergedDictionaries.OfType<ResourceInclude>().Any(r => r.Source == themes))
-        {
-            Application.Current.Resources.MergedDictionaries.Add(new ResourceInclude((Uri?)null) { Source = themes });
-        }
-    }
 }
