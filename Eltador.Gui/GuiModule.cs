@@ -220,6 +220,14 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
         builder.RegisterType<Eltador.Views.Collaboration.CollaborationUserControl>();
         builder.RegisterType<Eltador.Views.Collaboration.ProjectSelect>();
         builder.RegisterInstance(new RendererModePanels(GuiMode.Collaboration, typeof(Eltador.Views.Collaboration.CollaborationPanel), null));
+
+        // Light management (v-materials): the J mode's panel over the renderer's scene and its lights.
+        builder.RegisterType<AssetsSceneModel>().SingleInstance();
+        builder.RegisterType<EltadorScene>().SingleInstance();
+        builder.RegisterType<SceneLightManagement>().As<ILightManagement>().SingleInstance();
+        builder.RegisterType<LightManagementViewModel>();
+        builder.RegisterType<LightManagementPanel>();
+        builder.RegisterInstance(new RendererModePanels(GuiMode.LightManagement, typeof(LightManagementPanel), null));
         builder.RegisterType<Eltador.Views.WebView.CloudCollaboration.CloudCollaborationCommunicationHandler>().AsImplementedInterfaces();
         builder.RegisterType<Eltador.Views.CloudCollaboration.CloudCollaborationExportDialog>();
         builder.RegisterType<Eltador.Gui.WindowManagement.WindowStateStore>().SingleInstance();
