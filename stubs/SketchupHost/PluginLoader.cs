@@ -44,6 +44,9 @@ public static class PluginLoader
             {
                 Gui = GuiHost.Start(Plugin.Cad, Plugin.Services.GetRequiredService<ILogger>(),
                     Plugin.Services.GetRequiredService<Eltador.Sketchup.Plugin.CustomObjects.ISketchupCustomObjects>());
+                // The renderer holds the views' scene: its latest world is the scene's flat world.
+                var scene = Autofac.ResolutionExtensions.Resolve<Eltador.ViewModels.EltadorScene>(Gui.Container);
+                Renderer.Received += (_, call) => { if (call is "InitializeContext" or "SetWorld") scene.FlatWorldHandle = Renderer.Worlds[^1]; };
             }
             return RubyValue.True;
         }
