@@ -10,20 +10,19 @@ namespace Eltador;
 public static partial class PropertyChangedWeakEventManager
 {
     public static void AddHandler(INotifyPropertyChanged source, EventHandler<PropertyChangedEventArgs> handler,
-        IWeakSubscriptionLifetime lifetime, params string[] propertyNames)
-    {
-        PropertyChangedEventHandler? filtered = null;
-        var weakHandler = WeakEventHandler.Build(handler, lifetime, _ => source.PropertyChanged -= filtered);
-        filtered = Filter(weakHandler, propertyNames);
-        source.PropertyChanged += filtered;
-    }
+        IWeakSubscriptionLifetime lifetime, params string[] propertyNames) =>
+        Subscribe(source, propertyNames, unsubscribe => WeakEventHandler.Build(handler, lifetime, unsubscribe));
 
     public static void AddHandler(INotifyPropertyChanged source, EventHandler<PropertyChangedEventArgs> handler,
-        ILifetimeScope lifetime, params string[] propertyNames)
+        ILifetimeScope lifetime, params string[] propertyNames) =>
+        Subscribe(source, propertyNames, unsubscribe => WeakEventHandler.Build(handler, lifetime, unsubscribe));
+
+    /// <summary>Subscribes the weak handler that <paramref name="buildWeak"/> makes, filtered to the names; its unsubscribe detaches it.</summary>
+    private static void Subscribe(INotifyPropertyChanged source, string[] propertyNames,
+        Func<Action<EventHandler<PropertyChangedEventArgs>>, EventHandler<PropertyChangedEventArgs>> buildWeak)
     {
         PropertyChangedEventHandler? filtered = null;
-        var weakHandler = WeakEventHandler.Build(handler, lifetime, _ => source.PropertyChanged -= filtered);
-        filtered = Filter(weakHandler, propertyNames);
+        filtered = Filter(buildWeak(_ => source.PropertyChanged -= filtered), propertyNames);
         source.PropertyChanged += filtered;
     }
 

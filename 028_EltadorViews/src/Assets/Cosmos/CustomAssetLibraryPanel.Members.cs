@@ -32,24 +32,29 @@ public partial class CustomAssetLibraryPanel : IWeakSubscriptionLifetime
     public RelayCommand BrowseFolderCommand { get; }
 
     /// <summary>Reads the local assets folder again, cancelling a read still running; a failed read shows its error.</summary>
-    private async void StartAssetUpdate()
+    private void StartAssetUpdate()
     {
         CancelAssetUpdate();
-        var cancellationTokenSource = new CancellationTokenSource();
-        _cancellationTokenSource = cancellationTokenSource;
+        _cancellationTokenSource = new CancellationTokenSource();
+        UpdateAssets(this, _viewModel, _logger, _cancellationTokenSource);
+    }
+
+    /// <summary>Reads the custom assets; a failed read (not a cancelled one) is logged and shown over the owner's window.</summary>
+    internal static async void UpdateAssets(Control owner, CustomAssetLibraryViewModel viewModel, ILogger logger, CancellationTokenSource cancellationTokenSource)
+    {
         try
         {
-            await _viewModel.UpdateAssetsAsync(cancellationTokenSource.Token);
+            await viewModel.UpdateAssetsAsync(cancellationTokenSource.Token);
         }
         catch (OperationCanceledException) when (cancellationTokenSource.IsCancellationRequested)
         {
         }
         catch (Exception ex)
         {
-            _logger.LogException(ex);
-            if (EltadorWindow.GetWindow(this) is { } window)
+            logger.LogException(ex);
+            if (EltadorWindow.GetWindow(owner) is { } window)
             {
-                await AssetLibraryDialogs.HandleLoadingErrorsAsync(window, ex, _viewModel.LocalAssetsDirectory ?? string.Empty, AssetSourceType.Custom);
+                await AssetLibraryDialogs.HandleLoadingErrorsAsync(window, ex, viewModel.LocalAssetsDirectory ?? string.Empty, AssetSourceType.Custom);
             }
         }
     }

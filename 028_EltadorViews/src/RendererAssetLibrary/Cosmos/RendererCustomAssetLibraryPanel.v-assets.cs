@@ -54,26 +54,11 @@ public partial class RendererCustomAssetLibraryPanel
     }
 
     /// <summary>Reads the local assets folder again, cancelling a read still running; a failed read shows its error.</summary>
-    private async void StartAssetUpdate()
+    private void StartAssetUpdate()
     {
         CancelAssetUpdate();
-        var cancellationTokenSource = new CancellationTokenSource();
-        _cancellationTokenSource = cancellationTokenSource;
-        try
-        {
-            await _viewModel.UpdateAssetsAsync(cancellationTokenSource.Token);
-        }
-        catch (OperationCanceledException) when (cancellationTokenSource.IsCancellationRequested)
-        {
-        }
-        catch (Exception ex)
-        {
-            _logger.LogException(ex);
-            if (EltadorWindow.GetWindow(this) is { } window)
-            {
-                await AssetLibraryDialogs.HandleLoadingErrorsAsync(window, ex, _viewModel.LocalAssetsDirectory ?? string.Empty, AssetSourceType.Custom);
-            }
-        }
+        _cancellationTokenSource = new CancellationTokenSource();
+        Eltador.Views.Assets.Cosmos.CustomAssetLibraryPanel.UpdateAssets(this, _viewModel, _logger, _cancellationTokenSource);
     }
 
     private async void ExecutePlaceAsset(object? parameter)
