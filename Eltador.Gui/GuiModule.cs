@@ -36,9 +36,7 @@ using Eltador.Progress;
 using Eltador.ViewModels.ViewManagement;
 using Avalonia.Controls;
 using Eltador.EltadorSettings;
-using Eltador.FileSystem;
 using Eltador.License;
-using Eltador.SystemInformation;
 using Eltador.ViewModels.GeneralSettings;
 using Eltador.ViewModels.License;
 using Eltador.ViewModels.Licensing;
@@ -153,9 +151,7 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
         builder.RegisterType<SettingsDataProvider>().AsSelf().As<ISettingsDataProvider>().SingleInstance();
         builder.Register(c => new ProjectSettings(Path.Combine(c.Resolve<IApplicationDirectories>().LocalUserData, "ProjectSettings.json")))
             .As<IProjectSettings>().SingleInstance();
-        builder.RegisterType<ApplicationDirectories>().As<IApplicationDirectories>().SingleInstance();
         builder.RegisterType<Eltador.Time.DateTimeProvider>().As<Eltador.Time.IDateTimeProvider>().SingleInstance();
-        builder.RegisterType<ComputerStatsInquirer>().As<IComputerStatsInquirer>().SingleInstance();
         builder.RegisterType<ApiCaptureState>().As<IApiCaptureState>().SingleInstance();
         builder.RegisterType<LicenseLogic>().As<ILicenseLogic>().SingleInstance();
         builder.RegisterType<LicenseExpirationChecker>().As<ILicenseExpirationChecker>().SingleInstance();
@@ -182,7 +178,6 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
         builder.RegisterType<Eltador.ViewModels.SiteContext.SiteContextController>().As<Eltador.ViewModels.SiteContext.ISiteContextController>().SingleInstance();
         builder.RegisterType<Eltador.ViewModels.SiteContext.SiteContextPanelViewModel>().SingleInstance();
         builder.RegisterType<Eltador.ViewModels.SiteContext.SiteContextImportDialogViewModel>();
-        builder.RegisterType<Eltador.Progress.ProgressInfo>().As<IProgressInfo>();
         builder.RegisterType<Eltador.Views.SiteContext.SiteContextPanel>();
         builder.RegisterType<Eltador.Views.SiteContext.SiteContextContextualPanel>();
         builder.RegisterType<Eltador.Views.SiteContext.SiteContextImportDialog>();
