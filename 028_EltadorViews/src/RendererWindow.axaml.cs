@@ -59,7 +59,7 @@ public partial class RendererWindow : EltadorWindow, IRendererWindow, IRendererP
         AvaloniaContext.Current.Resolve(out _logger);
         AvaloniaContext.Current.Resolve(out IEnumerable<RendererModePanels> modePanels);
         AvaloniaContext.Current.Resolve(out KeyInputHandler keyInputHandler);
-        _modePanels = modePanels.ToDictionary(p => p.Mode);
+        _modePanels = modePanels.GroupBy(p => p.Mode).ToDictionary(g => g.Key, g => g.Last());
 
         InitializeComponent();
 
