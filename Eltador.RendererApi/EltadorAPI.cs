@@ -3,7 +3,7 @@ using GlmSharp;
 namespace Eltador.RendererApi;
 
 /// <summary>The renderer API's camera vocabulary.</summary>
-public static class EltadorAPI
+public static partial class EltadorAPI
 {
     /// <summary>Which fields of <see cref="CameraParams"/> carry a value.</summary>
     [Flags]

@@ -12,4 +12,5 @@ public enum CaptureStates
     RecordingFramesForCapture,
     VideoPreview,
     VideoExporting,
+    StandaloneExporting,
 }
