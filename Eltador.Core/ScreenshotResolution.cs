@@ -9,5 +9,6 @@ public enum ScreenshotResolution
     HD,
     FullHD,
     FourKUHD,
+    Resolution4_8K,
     Custom,
 }

@@ -6,7 +6,7 @@ public static partial class SettingsResolutionConverter
 {
     /// <summary>
     /// The capture size a resolution setting stands for: Custom is the given width and height; HD,
-    /// Full HD and 4K UHD are 1280, 1920 and 3840 wide with the height of the aspect ratio (16:9 when
+    /// Full HD, 4K UHD and 4.8K are 1280, 1920, 3840 and 4800 wide with the height of the aspect ratio (16:9 when
     /// none is given); the window sizes give null, the renderer then captures at its own size.
     /// </summary>
     public static Tuple<uint, uint>? ConvertResolution(ScreenshotResolution resolution, uint customX, uint customY, double? aspectRatio = null)
@@ -16,6 +16,7 @@ public static partial class SettingsResolutionConverter
             ScreenshotResolution.HD => 1280,
             ScreenshotResolution.FullHD => 1920,
             ScreenshotResolution.FourKUHD => 3840,
+            ScreenshotResolution.Resolution4_8K => 4800,
             _ => null,
         };
         if (width is { } presetWidth)
