@@ -146,6 +146,14 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
         builder.RegisterType<Eltador.Progress.ProgressInfo>().As<IProgressInfo>();
         builder.RegisterType<Eltador.Views.VideoRecording.VideoExportWindow>();
         builder.RegisterType<Eltador.Views.VideoRecording.VideoTimelinePanel>();
+        // The video mode (V): the path editor panel and the timeline strip share one path editor
+        // view model over the path, whose keyframes record the renderer's camera.
+        builder.RegisterType<Eltador.VideoRecording.VideoPathEditor>().As<Eltador.VideoRecording.IVideoEditor>().SingleInstance();
+        builder.Register(c => c.Resolve<RendererCamera>()).As<IRendererCamera>();
+        builder.RegisterType<Eltador.ViewModels.VideoRecording.VideoEditorViewModel>().SingleInstance();
+        builder.RegisterType<Eltador.Views.VideoRecording.VideoPathFileManager>().SingleInstance();
+        builder.RegisterType<Eltador.Views.VideoRecording.VideoEditPanel>();
+        builder.RegisterInstance(new RendererModePanels(GuiMode.Video, typeof(Eltador.Views.VideoRecording.VideoEditPanel), typeof(Eltador.Views.VideoRecording.VideoTimelinePanel)));
 
         // Settings, licensing, hotkeys and the general settings window (v-settings).
         builder.RegisterType<SettingsDataProvider>().AsSelf().As<ISettingsDataProvider>().SingleInstance();

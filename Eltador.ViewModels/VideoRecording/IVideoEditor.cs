@@ -33,12 +33,16 @@ public partial interface IVideoEditor
     /// <summary>Replaces the path with the given data (null clears it).</summary>
     void SetVideoPath(byte[]? data, bool isDocumentSwitch);
 
+    /// <summary>Adds a keyframe at the renderer's current camera.</summary>
     void InsertKeyframe(int index);
 
     void DeleteKeyframe(VideoPathKeyframe keyframe);
 
     /// <summary>Tells that a keyframe's values changed, so the path is modified.</summary>
     void UpdateKeyframe(VideoPathKeyframe keyframe);
+
+    /// <summary>Takes the renderer's current camera into the keyframe.</summary>
+    void ReplaceKeyframeCamera(VideoPathKeyframe keyframe);
 
     void Clear();
 

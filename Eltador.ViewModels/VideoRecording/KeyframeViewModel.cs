@@ -71,7 +71,7 @@ public sealed partial class KeyframeViewModel : ObservableObject
     }
 
     /// <summary>Takes the renderer's current camera into the keyframe.</summary>
-    public void UpdateCamera() => _videoEditor.UpdateKeyframe(Keyframe);
+    public void UpdateCamera() => _videoEditor.ReplaceKeyframeCamera(Keyframe);
 
     private void Update(Action set, params string[] properties)
     {

@@ -2,13 +2,17 @@ using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Globalization;
 using System.Xml.Linq;
+using Eltador.ViewModels.Collaboration;
+using Eltador.ViewModels.Renderer;
+using GlmSharp;
 
 namespace Eltador.VideoRecording;
 
 /// <summary>
 /// Holds the video path of the active document: keyframes, length and options. The path is
 /// stored as XML (the format of <c>Eltador_VideoPath.xml</c>): a VideoPath element with the
-/// length and options, holding one Keyframe element per keyframe with its overrides.
+/// length and options, holding one Keyframe element per keyframe with its overrides and the
+/// camera it records (a keyframe takes the renderer's camera when it is added or replaced).
 /// </summary>
 public sealed partial class VideoPathEditor : IVideoEditor
 {
@@ -18,9 +22,11 @@ public sealed partial class VideoPathEditor : IVideoEditor
     private TimeSpan _pathLength = DefaultPathLength;
     private bool _easeInOut;
     private bool _shakyCam;
+    private readonly IRendererCamera? _camera;
 
-    public VideoPathEditor()
+    public VideoPathEditor(IRendererCamera? camera = null)
     {
+        _camera = camera;
         Keyframes = new ReadOnlyObservableCollection<VideoPathKeyframe>(_keyframes);
     }
 
@@ -79,7 +85,10 @@ public sealed partial class VideoPathEditor : IVideoEditor
                 Attribute("timestamp", kf.Timestamp?.Ticks),
                 Attribute("timeOfDay", kf.TimeOfDay?.Ticks),
                 Attribute("focalDistance", kf.FocalDistance),
-                Attribute("fieldOfView", kf.FieldOfView))));
+                Attribute("fieldOfView", kf.FieldOfView),
+                kf.Camera is { } camera
+                    ? new XElement("Camera", Vector("position", camera.Position), Vector("direction", camera.Direction), Vector("up", camera.Up))
+                    : null)));
         using var stream = new MemoryStream();
         new XDocument(root).Save(stream);
         return stream.ToArray();
@@ -108,6 +117,9 @@ public sealed partial class VideoPathEditor : IVideoEditor
                     TimeOfDay = Ticks(element, "timeOfDay"),
                     FocalDistance = (double?)element.Attribute("focalDistance"),
                     FieldOfView = (double?)element.Attribute("fieldOfView"),
+                    Camera = element.Element("Camera") is { } camera
+                        ? new IssueCamera(Vector(camera, "position"), Vector(camera, "direction"), Vector(camera, "up"))
+                        : null,
                 });
             }
         }
@@ -125,7 +137,7 @@ public sealed partial class VideoPathEditor : IVideoEditor
 
     public void InsertKeyframe(int index)
     {
-        _keyframes.Insert(Math.Clamp(index, 0, _keyframes.Count), new VideoPathKeyframe());
+        _keyframes.Insert(Math.Clamp(index, 0, _keyframes.Count), new VideoPathKeyframe { Camera = _camera?.Current });
         UpdateTimestamps();
         PathChanged?.Invoke(this, new VideoPathChangedEventArgs(NotifyCollectionChangedAction.Add));
     }
@@ -141,6 +153,12 @@ public sealed partial class VideoPathEditor : IVideoEditor
     public void UpdateKeyframe(VideoPathKeyframe keyframe)
     {
         UpdateTimestamps();
+        PathChanged?.Invoke(this, new VideoPathChangedEventArgs(NotifyCollectionChangedAction.Replace));
+    }
+
+    public void ReplaceKeyframeCamera(VideoPathKeyframe keyframe)
+    {
+        keyframe.Camera = _camera?.Current;
         PathChanged?.Invoke(this, new VideoPathChangedEventArgs(NotifyCollectionChangedAction.Replace));
     }
 
@@ -182,6 +200,15 @@ public sealed partial class VideoPathEditor : IVideoEditor
 
     private static XAttribute? Attribute(string name, object? value) =>
         value is null ? null : new XAttribute(name, Convert.ToString(value, CultureInfo.InvariantCulture)!);
+
+    private static XAttribute Vector(string name, dvec3 value) =>
+        new(name, string.Join(" ", new[] { value.x, value.y, value.z }.Select(v => v.ToString("R", CultureInfo.InvariantCulture))));
+
+    private static dvec3 Vector(XElement element, string name)
+    {
+        var values = ((string)element.Attribute(name)!).Split(' ').Select(v => double.Parse(v, CultureInfo.InvariantCulture)).ToArray();
+        return new dvec3(values[0], values[1], values[2]);
+    }
 
     private static TimeSpan? Ticks(XElement element, string name) =>
         (long?)element.Attribute(name) is { } ticks ? TimeSpan.FromTicks(ticks) : null;

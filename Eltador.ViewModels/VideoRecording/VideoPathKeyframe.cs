@@ -1,10 +1,11 @@
 using Eltador.ViewModels;
+using Eltador.ViewModels.Collaboration;
 
 namespace Eltador.VideoRecording;
 
 /// <summary>
 /// One keyframe of a video path: its place in the path, its time and the values it overrides
-/// (a null override keeps the value the path interpolates there).
+/// (a null override keeps the value the path interpolates there), and the camera it was taken with.
 /// </summary>
 public sealed class VideoPathKeyframe : ObservableObject
 {
@@ -14,6 +15,7 @@ public sealed class VideoPathKeyframe : ObservableObject
     private TimeSpan? _timeOfDay;
     private double? _focalDistance;
     private double? _fieldOfView;
+    private IssueCamera? _camera;
 
     public int Index
     {
@@ -50,5 +52,12 @@ public sealed class VideoPathKeyframe : ObservableObject
     {
         get => _fieldOfView;
         set => SetProperty(ref _fieldOfView, value);
+    }
+
+    /// <summary>The renderer's camera when the keyframe was added or last replaced.</summary>
+    public IssueCamera? Camera
+    {
+        get => _camera;
+        internal set => SetProperty(ref _camera, value);
     }
 }

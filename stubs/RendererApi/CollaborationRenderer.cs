@@ -1,5 +1,5 @@
 // Stand-in for the renderer's side of the collaboration mode (the native renderer draws the issue
-// markers, owns the camera and takes the screenshots): it keeps the markers it is asked to show, a
+// markers, owns the camera, which video keyframes also record, and takes the screenshots): it keeps the markers it is asked to show, a
 // camera that issues read and move, and takes its screenshots of its one plain frame.
 using Eltador.ViewModels.Collaboration;
 using Eltador.ViewModels.Renderer;
@@ -31,7 +31,7 @@ public class RendererIssueMarkers : IRendererIssuesManager
 }
 
 /// <summary>The renderer's camera: where it stands, where it looks and which way is up.</summary>
-public class RendererCamera : ICollaborationIssueCameraAdapter
+public class RendererCamera : ICollaborationIssueCameraAdapter, IRendererCamera
 {
     /// <summary>How far ahead of the camera the centre of the view is taken to lie, in metres.</summary>
     public const double FocusDistance = 5.0;
