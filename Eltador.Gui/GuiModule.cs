@@ -153,6 +153,7 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
         builder.RegisterType<Eltador.ViewModels.VideoRecording.VideoEditorViewModel>().SingleInstance();
         builder.RegisterType<Eltador.Views.VideoRecording.VideoPathFileManager>().SingleInstance();
         builder.RegisterType<Eltador.Views.VideoRecording.VideoEditPanel>();
+        builder.RegisterType<Eltador.ViewModels.WorldTransfer.LiveUpdatesState>().As<Eltador.ViewModels.WorldTransfer.ILiveUpdatesState>().SingleInstance();
         builder.RegisterInstance(new RendererModePanels(GuiMode.Video, typeof(Eltador.Views.VideoRecording.VideoEditPanel), typeof(Eltador.Views.VideoRecording.VideoTimelinePanel)));
 
         // Settings, licensing, hotkeys and the general settings window (v-settings).
