@@ -155,6 +155,11 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
         builder.RegisterType<Eltador.Views.VideoRecording.VideoEditPanel>();
         builder.RegisterType<Eltador.ViewModels.WorldTransfer.LiveUpdatesState>().As<Eltador.ViewModels.WorldTransfer.ILiveUpdatesState>().SingleInstance();
         builder.RegisterInstance(new RendererModePanels(GuiMode.Video, typeof(Eltador.Views.VideoRecording.VideoEditPanel), typeof(Eltador.Views.VideoRecording.VideoTimelinePanel)));
+        // The paper model's custom selection (v-video): its strip over the renderer while the user
+        // picks objects in the viewport, and the picks it applies or discards.
+        builder.RegisterType<Eltador.ViewModels.PaperModel.PaperModelCustomizationState>().SingleInstance();
+        builder.RegisterType<Eltador.Views.PaperModel.PaperModelCustomizationContextualPanel>();
+        builder.RegisterInstance(new RendererModePanels(GuiMode.CustomSelection, null, typeof(Eltador.Views.PaperModel.PaperModelCustomizationContextualPanel)));
 
         // Settings, licensing, hotkeys and the general settings window (v-settings).
         builder.RegisterType<SettingsDataProvider>().AsSelf().As<ISettingsDataProvider>().SingleInstance();

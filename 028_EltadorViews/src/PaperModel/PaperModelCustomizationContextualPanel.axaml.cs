@@ -85,7 +85,7 @@ public partial class PaperModelCustomizationContextualPanel : UserControl
 	{
 		// Drag selection is on only while both hold, so releasing Shift or switching tools turns
 		// it off at the next Shift key event.
-		_scene.IsDragSelectionEnabled = _scene.Assets.ActiveTool == RendererAssetLibrary.AssetInteractionTool.SelectTarget && _keyboard.IsShiftPressed;
+		_scene.IsDragSelectionEnabled = _scene.Assets.ActiveTool == ViewModels.RendererAssetLibrary.AssetInteractionTool.SelectTarget && _keyboard.IsShiftPressed;
 	}
 
 	/// <summary>
