@@ -6,14 +6,16 @@ using Eltador.Cad.Documents;
 using Eltador.Cad.RenderingSync;
 using Eltador.RendererApi.StandIn;
 using Eltador.ViewModels;
+using Eltador.ViewModels.PaperModel;
 using Eltador.ViewModels.VideoRecording;
+using Eltador.Views.PaperModel;
 using Eltador.Views.VideoRecording;
 using static Eltador.Views.Tests.TestViews;
 
 namespace Eltador.Views.Tests;
 
-/// <summary>The video mode of the renderer window.</summary>
-public class VideoModeTests
+/// <summary>The video mode and the paper model's custom selection in the renderer window.</summary>
+public class VideoAreaTests
 {
     [AvaloniaFact]
     public async Task TheVKeyOpensThePathEditorAndAKeyframeRecordsTheCamera()
@@ -35,6 +37,31 @@ public class VideoModeTests
         var path = views.Container.Resolve<VideoCaptureState>().ActiveVideoPath!;
         Assert.Equal((1, VideoPathState.Modified), (path.KeyframeCount, path.State));
         Assert.True(((VideoEditPanel)window.SidePanel!).SavePromptRequired);
+    }
+
+    [AvaloniaFact]
+    public async Task TheCustomSelectionStripAppliesThePicksAndLeavesTheMode()
+    {
+        await using var views = await StartAsync();
+        FakeCad.Raise(views.Cad.RenderingSync, nameof(ICadRenderingSync.StartRendererRequested));
+        var window = await WaitForWindow<RendererWindow>();
+        var state = views.Container.Resolve<IApplicationState>();
+        var customization = views.Container.Resolve<PaperModelCustomizationState>();
+        var selection = views.Container.Resolve<EltadorScene>().Assets.SelectedAssets;
+
+        await state.TryEnterGuiModeAsync(GuiMode.CustomSelection);
+        await WaitFor(() => window.ContextualPanel is PaperModelCustomizationContextualPanel);
+        var item = new InteractiveSceneItem(7, "chair");
+        selection.Add(item);
+        Assert.True(PaperModelCustomizationContextualPanel.ApplyChangesCommand.CanExecute(null, window.ContextualPanel!));
+        PaperModelCustomizationContextualPanel.ApplyChangesCommand.Execute(null, window.ContextualPanel!);
+
+        await WaitFor(() => state.GuiMode == GuiMode.Idle && window.ContextualPanel is null);
+        Assert.Equal([item], customization.AppliedItems);
+        Assert.Empty(selection);
+        await state.TryEnterGuiModeAsync(GuiMode.CustomSelection);
+        Assert.Equal([item], selection);
+        Assert.False(customization.HasChanges);
     }
 
     private static void Press(RendererWindow window, PhysicalKey key) =>
