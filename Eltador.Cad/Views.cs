@@ -155,4 +155,15 @@ public class ViewChangedEventArgs : EventArgs
 
 public class OpenViewPanelRequestedEventArgs : EventArgs
 {
+    /// <summary>Where the host's UI element the request came from sits, when known.</summary>
+    public WindowPositionOnVirtualScreen? PositionOfHoveredElement { get; init; }
+}
+
+/// <summary>A rectangle on the virtual screen (all monitors), in pixels.</summary>
+public record WindowPositionOnVirtualScreen
+{
+    public int Left { get; init; }
+    public int Top { get; init; }
+    public int Width { get; init; }
+    public int Height { get; init; }
 }

@@ -85,7 +85,7 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
         builder.RegisterType<KeyInputHandler>().SingleInstance();
         builder.RegisterType<Eltador.Views.Keyboard.EltadorKeyboard>().As<IEltadorKeyboard>().SingleInstance();
         builder.RegisterType<InputDeviceHandler>().SingleInstance();
-        builder.RegisterType<ViewExportManager>().As<IViewExportManager>().SingleInstance();
+        builder.RegisterType<ViewExportManager>().AsSelf().As<IViewExportManager>().SingleInstance();
         builder.RegisterType<ToastNotificationService>().As<IToastNotificationService>().SingleInstance();
         builder.RegisterType<GraphicsDriversRecommendation>();
         builder.RegisterType<FirstStepsWindow>();
@@ -196,6 +196,18 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
         builder.RegisterType<Eltador.ViewModels.Screenshot.BatchRenderingViewModel>();
         builder.RegisterType<Eltador.Views.Screenshot.ViewSelectorControl>();
         builder.RegisterType<Eltador.Views.Screenshot.BatchRenderingDialog>();
+
+        // The view management (F mode, v-site): the panel with its edit panel over the host's views,
+        // the renderer's camera and sun it moves (a stand-in), and the host's view list popup (Windows).
+        builder.RegisterType<ViewItemViewModelAggregator>().SingleInstance();
+        builder.RegisterType<ViewManagementPanelViewModel>().SingleInstance();
+        builder.RegisterType<FavoriteViewNavigationHandler>().SingleInstance();
+        builder.RegisterType<RendererViewCamera>().AsSelf().As<IRendererViewCamera>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.ViewManagement.Cad.ViewListViewModel>();
+        builder.RegisterType<Eltador.Views.ViewManagement.ViewManagementPanel>();
+        builder.RegisterType<Eltador.Views.ViewManagement.ViewEditPanel>();
+        builder.RegisterTypeForWindows(typeof(Eltador.Views.ViewManagement.Cad.ViewListWindow));
+        builder.RegisterInstance(new RendererModePanels(GuiMode.ViewManager, typeof(Eltador.Views.ViewManagement.ViewManagementPanel), null));
 
         // Collaboration (v-collab): the issue panel of the Collaboration mode with its settings and
         // issue editors, and the BIM panel's views.

@@ -1,3 +1,4 @@
+using System.Text.Json.Nodes;
 using Eltador.Cad.EmbeddedData;
 using Eltador.Renderer;
 
@@ -21,6 +22,20 @@ public class VisualSettingsManager(ICadEmbeddedData embeddedData, IRendererActiv
         }
         settings = EltadorSettingsData.FromJson(stored.Data);
         return true;
+    }
+
+    /// <summary>The presets of the renderer's document, each named by its stored "Name" (its id when it has none).</summary>
+    public IReadOnlyList<PresetReference> GetPresets()
+    {
+        if (activeDocument.Source is not { IsClosed: false } document)
+        {
+            return [];
+        }
+        return embeddedData.VisualSettingPresets.GetAllStoredData(document)
+            .Where(d => d.Identifier.Scope == PresetScope)
+            .Select(d => new PresetReference(d.Identifier.Id, (JsonNode.Parse(d.Data) as JsonObject)?["Name"]?.GetValue<string>() ?? d.Identifier.Id.ToString()))
+            .OrderBy(p => p.Name, StringComparer.CurrentCultureIgnoreCase)
+            .ToList();
     }
 
     /// <summary>Puts the preset's values into the current settings; false when the document has no such preset.</summary>

@@ -9,7 +9,6 @@ using Avalonia.LogicalTree;
 using Autofac;
 using Eltador.AvaloniaTheme;
 using Eltador.Cad;
-using Eltador.Cad.Abstractions;
 using Eltador.EltadorSettings;
 using Eltador.RendererApi;
 using Eltador.ViewModels.ViewManagement;

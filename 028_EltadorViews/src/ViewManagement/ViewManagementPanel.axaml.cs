@@ -23,6 +23,7 @@ using Eltador.ViewModels.LightManagement;
 using Eltador.ViewModels.ViewManagement;
 using Eltador.Views.LightManagement;
 using Eltador.Views.RendererInput;
+using ViewProperty = Eltador.ViewModels.ViewManagement.ViewProperty;
 
 namespace Eltador.Views.ViewManagement
 {
@@ -703,7 +704,7 @@ namespace Eltador.Views.ViewManagement
                         NavigationCommands.BrowseBack.Execute(null, this);
                     }
                 }
-                catch (Cad.Documents.DocumentClosedException ex)
+                catch (Eltador.Cad.Documents.DocumentClosedException ex)
                 {
                     _logger.LogException(ex);
                     ShowError(
@@ -732,7 +733,7 @@ namespace Eltador.Views.ViewManagement
                     NavigationCommands.BrowseBack.Execute(null, this);
                 }
             }
-            catch (Cad.Documents.DocumentClosedException ex)
+            catch (Eltador.Cad.Documents.DocumentClosedException ex)
             {
                 _logger.LogException(ex);
                 ShowError(

@@ -13,11 +13,9 @@ using Avalonia.Media;
 using Avalonia.Platform;
 using Avalonia.Threading;
 using Eltador.AvaloniaTheme;
-using Eltador.AvaloniaTheme.Events;
 using Eltador.Cad.Views;
 using Eltador.ViewModels.ViewManagement;
 using Eltador.ViewModels.ViewManagement.Cad;
-using Eltador.WebStandalone.Adapter;
 
 namespace Eltador.Views.ViewManagement.Cad;
 

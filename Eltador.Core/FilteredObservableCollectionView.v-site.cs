@@ -1,0 +1,5 @@
+namespace Eltador.Collections;
+
+public partial class FilteredObservableCollectionView<T> : IFilteredCollectionView<T>
+{
+}

@@ -1,0 +1,39 @@
+// Stand-in for the renderer's camera and sun as the view management moves them (the native renderer
+// owns both): it keeps the latest of each, counts the changes it receives, and reports the camera's
+// projection the way the renderer does.
+using Eltador.Cad.Views;
+using Eltador.ViewModels.Renderer;
+using Eltador.ViewModels.ViewManagement;
+using GlmSharp;
+
+namespace Eltador.RendererApi.StandIn;
+
+public class RendererViewCamera(EltadorCameraProjectionState projectionState) : IRendererViewCamera
+{
+    /// <summary>Eye height above the origin, looking along -Z, as the renderer starts.</summary>
+    public Camera Camera { get; private set; } = new PerspectiveCamera
+    {
+        Position = new dvec3(0, 1.7, 0),
+        Orientation = new dquat(0, 0, 0, 1),
+        FieldOfView = new FieldOfView { Angle = Math.PI / 3, Orientation = FieldOfViewOrientation.Horizontal },
+    };
+
+    public SunPosition? SunPosition { get; private set; }
+
+    public int CameraChanges { get; private set; }
+
+    public int SunChanges { get; private set; }
+
+    public void SetCamera(Camera camera)
+    {
+        Camera = camera;
+        CameraChanges++;
+        projectionState.IsInOrthographicMode = camera is OrthogonalCamera;
+    }
+
+    public void SetSunPosition(SunPosition? sunPosition)
+    {
+        SunPosition = sunPosition;
+        SunChanges++;
+    }
+}
