@@ -1,3 +1,4 @@
+using Autofac;
 using Avalonia.Threading;
 using Eltador.Cad;
 using Eltador.Cad.CustomObjects;
@@ -13,7 +14,7 @@ namespace Eltador.Gui;
 /// <summary>
 /// Answers the plug-in's requests by opening their windows on the UI thread: about and feedback as
 /// single instances, the document picker at the cursor, the store in the browser, the renderer's
-/// window with the renderer started while it is open, the asset library as one window that a user
+/// window with the renderer started while it is open, the host's view list popup (Windows), the asset library as one window that a user
 /// close only hides, the custom objects as a single instance (the host hands its custom objects
 /// apart from ICad; without them that request has no subscriber). Each request ends once its
 /// window is shown.
@@ -30,6 +31,7 @@ public class CadRequestOpeners(
     ILogger logger,
     IWindowProvider<CosmosAssetLibraryWindow> assetLibraryWindow,
     SingleInstanceWindowManager<CustomObjectsWindow> customObjectsWindow,
+    ILifetimeScope scope,
     ICadCustomObjects? customObjects = null)
 {
     public void Subscribe()
@@ -43,6 +45,17 @@ public class CadRequestOpeners(
         cad.License.OpenEltadorStoreRequested += (_, _) =>
             OnUiThread("Store", () => shellExecutor.Execute(ExternalLinks.EltadorStoreToolbar(cad.Environment.HostCad)));
         cad.Assets.OpenAssetLibraryRequested += (_, _) => OnUiThread("Asset library", () => assetLibraryWindow.GetOrCreateWindow().ActivateForCadCommand());
+        // The host's view list popup is made for Windows only; its scope carries the request (where it opens).
+        if (OperatingSystem.IsWindows())
+        {
+            cad.Views.OpenViewPanelRequested += (_, e) => OnUiThread("View list", () =>
+            {
+                var viewListScope = scope.BeginLifetimeScope(b => b.RegisterInstance(e));
+                var window = viewListScope.Resolve<Eltador.Views.ViewManagement.Cad.ViewListWindow>();
+                window.Closed += (_, _) => viewListScope.Dispose();
+                window.Show();
+            });
+        }
         if (customObjects is not null)
         {
             customObjects.OpenCustomObjectsDialogRequested += (_, _) => OnUiThread("Objects", () => _ = customObjectsWindow.ShowAsync());
