@@ -28,7 +28,7 @@ public class ViewManagementTests
         var viewData = new SiteContextTests.MemoryStore();
         var presets = new SiteContextTests.MemoryStore();
         var dusk = Guid.NewGuid();
-        await presets.ExecuteOperationsAsync(document, [new SetEmbeddedDataOperation(new DataObject(new(dusk, "VisualSettingPresets"), "{\"Name\": \"Dusk\"}"))]);
+        await presets.ExecuteOperationsAsync(document, [new SetEmbeddedDataOperation(new Eltador.Cad.EmbeddedData.DataObject(new(dusk, "VisualSettingPresets"), "{\"Name\": \"Dusk\"}"))]);
         var embeddedData = FakeCad.Create<ICadEmbeddedData>(new() { ["EltadorViews"] = viewData, ["VisualSettingPresets"] = presets });
         await using var views = await StartAsync(b =>
         {
