@@ -325,6 +325,7 @@ public record MaterialNameValidationResult
 {
     public bool IsNameValid { get; init; }
     public int NumberOfNameDuplicates { get; init; }
+    public bool NameExists => NumberOfNameDuplicates > 0;
 }
 
 public interface ICadMaterial

@@ -2,10 +2,21 @@ using Eltador.Cad.Materials;
 
 namespace Eltador.ViewModels.Materials;
 
-/// <summary>Edits one material of the CAD: reads it, and writes it back after each edit.</summary>
-public class MaterialEditorViewModel(ICadMaterial material) : MaterialEditorViewModelBase
+/// <summary>
+/// Edits one material of the CAD: reads it, and writes it back after each edit, or, with deferred
+/// writes, keeps the edits until <see cref="SaveAsync"/>.
+/// </summary>
+public class MaterialEditorViewModel(ICadMaterial material, bool deferWrites = false) : MaterialEditorViewModelBase
 {
     private bool _isShowing;
+    private bool _hasUnsavedChanges;
+
+    /// <summary>Edits not written to the CAD yet (deferred writes only).</summary>
+    public bool HasUnsavedChanges
+    {
+        get => _hasUnsavedChanges;
+        private set => SetProperty(ref _hasUnsavedChanges, value);
+    }
 
     public ICadMaterial Material { get; } = material;
 
@@ -32,7 +43,23 @@ public class MaterialEditorViewModel(ICadMaterial material) : MaterialEditorView
         {
             return;
         }
+        if (deferWrites)
+        {
+            HasUnsavedChanges = true;
+            return;
+        }
         LastWrite = WriteAsync(BuildMaterial(Material.Name));
+    }
+
+    /// <summary>Writes the kept edits to the CAD.</summary>
+    public Task SaveAsync()
+    {
+        if (HasUnsavedChanges)
+        {
+            HasUnsavedChanges = false;
+            LastWrite = WriteAsync(BuildMaterial(Material.Name));
+        }
+        return LastWrite;
     }
 
     private async Task WriteAsync(Material data)

@@ -8,6 +8,12 @@ public class MaterialEntry(ICadMaterial material) : ObservableObject
 {
     private bool _recentlyImported;
 
+    public MaterialEntry(MaterialEntryId id) : this(id.Material)
+    {
+    }
+
+    public MaterialEntryId Id => new(Material);
+
     public ICadMaterial Material { get; } = material;
 
     public string Name => Material.Name;

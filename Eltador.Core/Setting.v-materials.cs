@@ -1,0 +1,7 @@
+namespace Eltador.EltadorSettings;
+
+public static partial class Setting
+{
+    // Materials: the folder the textures of imported materials are written to (empty until chosen).
+    public record ImportedTexturesPath(string Value = "");
+}

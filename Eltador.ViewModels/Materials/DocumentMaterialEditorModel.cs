@@ -1,0 +1,77 @@
+using Eltador.Cad.Materials;
+using Eltador.ViewModels.Materials.ExchangeableImport;
+using Eltador.ViewModels.Materials.Listing;
+
+namespace Eltador.ViewModels.Materials;
+
+/// <summary>
+/// The editor of the material list's selection in the editor window: it follows the selection
+/// (writing the kept edits of the material left first) and keeps edits until saved.
+/// </summary>
+public class DocumentMaterialEditorModel : ObservableObject
+{
+    private readonly IMaterialImporter _importer;
+    private readonly MaterialListViewModel _list;
+    private MaterialEditorViewModel? _editor;
+
+    public DocumentMaterialEditorModel(MaterialListViewModel list, IMaterialImporter importer)
+    {
+        _list = list;
+        _importer = importer;
+        list.PropertyChanged += (_, e) =>
+        {
+            if (e.PropertyName == nameof(MaterialListViewModel.SelectedEntry))
+            {
+                SwitchTask = SwitchAsync(list.SelectedEntry);
+            }
+        };
+    }
+
+    /// <summary>The selected material's editor; null while none is selected.</summary>
+    public MaterialEditorViewModel? Editor
+    {
+        get => _editor;
+        private set
+        {
+            if (SetProperty(ref _editor, value))
+            {
+                RaisePropertyChanged(nameof(MaterialEditingEnabled));
+            }
+        }
+    }
+
+    /// <summary>The last change of the edited material, for callers that wait for it.</summary>
+    public Task SwitchTask { get; private set; } = Task.CompletedTask;
+
+    public bool MaterialEditingEnabled => Editor is { DataIsLoaded: true };
+
+    public bool HasUnsavedChanges => Editor?.HasUnsavedChanges == true;
+
+    public Task SaveAsync() => Editor?.SaveAsync() ?? Task.CompletedTask;
+
+    /// <summary>Imports the material into the document under the name and selects it.</summary>
+    public async Task ImportMaterialAsync(Material material, string materialName)
+    {
+        var imported = await _importer.ImportMaterialAsync(material, materialName);
+        _list.SelectMaterial(imported);
+    }
+
+    private async Task SwitchAsync(MaterialEntry? entry)
+    {
+        if (Editor is { } previous)
+        {
+            await previous.SaveAsync();
+        }
+        if (entry is null)
+        {
+            Editor = null;
+            return;
+        }
+        var editor = new MaterialEditorViewModel(entry.Material, deferWrites: true);
+        await editor.LoadAsync();
+        if (_list.SelectedEntry == entry)
+        {
+            Editor = editor;
+        }
+    }
+}
