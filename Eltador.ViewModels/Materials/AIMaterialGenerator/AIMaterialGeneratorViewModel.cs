@@ -25,7 +25,7 @@ public class AIMaterialGeneratorViewModel : CosmosBrowserViewModel
     public event EventHandler? MaterialImportFailed;
 
     /// <summary>Handles a message of the page: "import:" followed by the package's address.</summary>
-    public async Task HandlePageMessageAsync(string message, Func<string, bool> confirmTextureOverwrite)
+    public async Task HandlePageMessageAsync(string message, Func<string, Task<bool>> confirmTextureOverwrite)
     {
         const string ImportPrefix = "import:";
         if (!message.StartsWith(ImportPrefix, StringComparison.Ordinal))

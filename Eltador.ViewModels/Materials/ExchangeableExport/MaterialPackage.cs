@@ -52,7 +52,7 @@ public static class MaterialPackage
     /// Reads the material and writes its texture files into the folder; a file that is already there
     /// is overwritten only when <paramref name="confirmOverwrite"/> agrees, otherwise the one there is used.
     /// </summary>
-    public static async Task<Material> ReadAsync(string packagePath, string textureDirectory, Func<string, bool> confirmOverwrite)
+    public static async Task<Material> ReadAsync(string packagePath, string textureDirectory, Func<string, Task<bool>> confirmOverwrite)
     {
         using var zip = ZipFile.OpenRead(packagePath);
         var materialEntry = zip.GetEntry(MaterialEntry) ?? throw new InvalidDataException($"{packagePath} holds no {MaterialEntry}.");
@@ -63,20 +63,20 @@ public static class MaterialPackage
                 ?? throw new InvalidDataException($"{packagePath} holds no material.");
         }
 
-        return Rewrite(material, source =>
+        var targets = new Dictionary<string, string>();
+        foreach (var entry in zip.Entries.Where(e => e.FullName.StartsWith(TextureFolder, StringComparison.Ordinal) && e.Name.Length > 0))
         {
-            if (source is not FilepathTextureSource { Filepath: var entryName } file || zip.GetEntry(entryName) is not { } entry)
-            {
-                return source;
-            }
             Directory.CreateDirectory(textureDirectory);
             var target = Path.Combine(textureDirectory, entry.Name[(entry.Name.IndexOf('_') + 1)..]);
-            if (!File.Exists(target) || confirmOverwrite(target))
+            if (!File.Exists(target) || await confirmOverwrite(target))
             {
                 entry.ExtractToFile(target, overwrite: true);
             }
-            return file with { Filepath = target };
-        });
+            targets[entry.FullName] = target;
+        }
+        return Rewrite(material, source => source is FilepathTextureSource { Filepath: var entryName } file && targets.TryGetValue(entryName, out var target)
+            ? file with { Filepath = target }
+            : source);
     }
 
     /// <summary>The material with each texture's image source replaced.</summary>

@@ -22,7 +22,7 @@ public class MaterialImporter(ICadMaterials materials, ICadDocument document, IE
     public async Task<MaterialImportOutcome> ImportPackageAsync(string packagePath, string materialName, Func<string, bool> confirmTextureOverwrite)
     {
         licenseGuard.EnsureActive();
-        var material = await MaterialPackage.ReadAsync(packagePath, exporter.ImportedTexturesPath, confirmTextureOverwrite);
+        var material = await MaterialPackage.ReadAsync(packagePath, exporter.ImportedTexturesPath, path => Task.FromResult(confirmTextureOverwrite(path)));
         var imported = await ImportMaterialAsync(material, materialName);
         return new MaterialImportOutcome(true, new MaterialEntryId(imported));
     }
