@@ -6,7 +6,7 @@ using Avalonia.Interactivity;
 using Avalonia.Platform.Storage;
 using Eltador.AvaloniaTheme;
 using Eltador.EltadorSettings;
-using Eltador.EltadorSettings.Setting;
+using static Eltador.EltadorSettings.Setting;
 using Eltador.Localization;
 using Eltador.ViewModels.Materials.ExchangeableExport;
 
@@ -54,7 +54,7 @@ public partial class ImportedTexturePathWindow : DialogWindow, INotifyPropertyCh
 
         var options = new FolderPickerOpenOptions
         {
-            Title = MaterialLibrary.ImportTexturePath_Title,
+            Title = Localization.MaterialLibrary.ImportTexturePath_Title,
             SuggestedStartLocation = await storageProvider.TryGetFolderFromPathAsync(TextureFilePath.Filepath),
             AllowMultiple = false,
         };

@@ -12,12 +12,6 @@ namespace Eltador.Views.MaterialLibrary;
 
 public partial class MaterialLibraryWindow : EltadorWindow
 {
-    /// <summary>
-    /// Read-only direct property exposing NoActiveDocument so bindings can react to it.
-    /// </summary>
-    public static readonly DirectProperty<MaterialLibraryWindow, bool> NoActiveDocumentProperty = AvaloniaProperty.RegisterDirect<MaterialLibraryWindow, bool>(
-        nameof(NoActiveDocument), o => o.NoActiveDocument);
-
     public static RoutedCommand ImportMaterialsCommand { get; } = new RoutedCommand("ImportMaterials");
 
     public static RoutedCommand DeselectAllMaterialsCommand { get; } = new RoutedCommand("DeselectAllMaterials");

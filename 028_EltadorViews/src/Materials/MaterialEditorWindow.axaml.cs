@@ -22,6 +22,7 @@ using Eltador.Gui.WindowManagement;
 using Eltador.IO;
 using Eltador.Localization;
 using Eltador.License.Services;
+using Eltador.RendererApi;
 using Eltador.ViewModels;
 using Eltador.ViewModels.Materials;
 using Eltador.ViewModels.Materials.Listing;
@@ -160,7 +161,7 @@ namespace Eltador.Views.Materials
             }
             else
             {
-                Title = MaterialEditor.Title;
+                Title = Localization.MaterialEditor.Title;
             }
             RoutedCommand.InvalidateRequerySuggested();
         }
@@ -215,7 +216,7 @@ namespace Eltador.Views.Materials
             // closes.
             if (task.IsFaulted)
             {
-                string errorMessage = string.Format(MaterialEditor.Loading_Error_Text,
+                string errorMessage = string.Format(Localization.MaterialEditor.Loading_Error_Text,
                     (_documentLifetimeScope?.Tag as ICadDocument)?.Name);
                 await MessageBox.ShowAsync(this, Title, errorMessage,
                     builder => builder.WithOkButton(),
@@ -366,8 +367,8 @@ namespace Eltador.Views.Materials
                     // so the message box has a visible owner and the user can keep editing.
                     Show();
                     await MessageBox.ShowAsync(this,
-                        MaterialEditor.Save_Failed_Title,
-                        MaterialEditor.Save_Failed_Body,
+                        Localization.MaterialEditor.Save_Failed_Title,
+                        Localization.MaterialEditor.Save_Failed_Body,
                         builder => builder.WithOkButton());
                 }
                 return false;
@@ -390,8 +391,8 @@ namespace Eltador.Views.Materials
 
             var file = await storageProvider.SaveFilePickerAsync(new FilePickerSaveOptions()
             {
-                Title = MaterialEditor.ContextMenu_ExportButton_Text,
-                FileTypeChoices = MaterialPackageFileFilter.GetFilePickerTypesList(MaterialEditor.ContextMenu_FileType),
+                Title = Localization.MaterialEditor.ContextMenu_ExportButton_Text,
+                FileTypeChoices = MaterialPackageFileFilter.GetFilePickerTypesList(Localization.MaterialEditor.ContextMenu_FileType),
                 SuggestedFileName = suggestedFilename,
                 DefaultExtension = ".matpkg"
             });
@@ -404,8 +405,8 @@ namespace Eltador.Views.Materials
                 catch (Exception ex)
                 {
                     await MessageBox.ShowAsync(this,
-                        MaterialEditor.Material_ExportFailed_Title,
-                        MaterialEditor.Material_ExportFailed_Body,
+                        Localization.MaterialEditor.Material_ExportFailed_Title,
+                        Localization.MaterialEditor.Material_ExportFailed_Body,
                         builder => builder.WithOkButton());
                     _logger.LogException(ex);
                 }
@@ -414,7 +415,7 @@ namespace Eltador.Views.Materials
 
         private void ImportMaterial_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = ViewModel?.MaterialEditorModel.MaterialEditingEnabled;
+            e.CanExecute = ViewModel?.MaterialEditorModel.MaterialEditingEnabled == true;
         }
 
         /// <summary>
@@ -432,8 +433,8 @@ namespace Eltador.Views.Materials
 
             var files = await storageProvider.OpenFilePickerAsync(new FilePickerOpenOptions
             {
-                Title = MaterialEditor.ContextMenu_ImportButton_Text,
-                FileTypeFilter = MaterialPackageFileFilter.GetFilePickerTypesList(MaterialEditor.ContextMenu_FileType),
+                Title = Localization.MaterialEditor.ContextMenu_ImportButton_Text,
+                FileTypeFilter = MaterialPackageFileFilter.GetFilePickerTypesList(Localization.MaterialEditor.ContextMenu_FileType),
                 AllowMultiple = false
             });
 
@@ -450,8 +451,8 @@ namespace Eltador.Views.Materials
                 catch (Exception ex)
                 {
                     await MessageBox.ShowAsync(this,
-                        MaterialEditor.Material_ImportFailed_Title,
-                        MaterialEditor.Material_ImportFailed_Body,
+                        Localization.MaterialEditor.Material_ImportFailed_Title,
+                        Localization.MaterialEditor.Material_ImportFailed_Body,
                         builder => builder.WithOkButton());
                     _logger.LogException(ex);
                 }
@@ -487,7 +488,7 @@ namespace Eltador.Views.Materials
             var storageProvider = TopLevel.GetTopLevel(this).StorageProvider;
             var files = await storageProvider.OpenFilePickerAsync(new FilePickerOpenOptions
             {
-                FileTypeFilter = MaterialPackageFileFilter.GetFilePickerTypesList(MaterialEditor.ContextMenu_FileType),
+                FileTypeFilter = MaterialPackageFileFilter.GetFilePickerTypesList(Localization.MaterialEditor.ContextMenu_FileType),
                 AllowMultiple = true
             });
 
@@ -499,7 +500,7 @@ namespace Eltador.Views.Materials
                     Width = 300
                 };
                 var recentlyImportedEntryIds = new List<MaterialEntryId>();
-                this.SetModalOperation(new ModalOperation(Assets.Library_CustomAssets_BatchImport_Button, progressBar));
+                this.SetModalOperation(new ModalOperation(Localization.Assets.Library_CustomAssets_BatchImport_Button, progressBar));
                 try
                 {
                     foreach (string pack in files.Select(s => s.TryGetLocalPath()!))
@@ -548,8 +549,8 @@ namespace Eltador.Views.Materials
                 catch (Exception ex)
                 {
                     await MessageBox.ShowAsync(this,
-                        MaterialEditor.Material_ImportFailed_Title,
-                        MaterialEditor.Material_ImportFailed_Body,
+                        Localization.MaterialEditor.Material_ImportFailed_Title,
+                        Localization.MaterialEditor.Material_ImportFailed_Body,
                         builder => builder.WithOkButton(),
                         MessageBox.ErrorIcon);
                     _logger.LogException(ex);
@@ -626,7 +627,7 @@ namespace Eltador.Views.Materials
                     }
                     await ViewModel.MaterialEditorModel.ImportMaterialAsync(eventArgs.Material, materialName);
                     StatusBar.Classes.Add(SuccessStatus);
-                    StatusBar.Content = MaterialEditor.AIMaterialGenerator_ImportSuccess_Text;
+                    StatusBar.Content = Localization.MaterialEditor.AIMaterialGenerator_ImportSuccess_Text;
                 });
             }
 
@@ -637,8 +638,8 @@ namespace Eltador.Views.Materials
                     window.Close();
                     await MessageBox.ShowAsync(
                         this,
-                        MaterialEditor.AIMaterialGenerator_ImportError_Title,
-                        MaterialEditor.AIMaterialGenerator_ImportError_Body,
+                        Localization.MaterialEditor.AIMaterialGenerator_ImportError_Title,
+                        Localization.MaterialEditor.AIMaterialGenerator_ImportError_Body,
                         builder => builder.WithOkButton(),
                         MessageBox.ErrorIcon);
                 });

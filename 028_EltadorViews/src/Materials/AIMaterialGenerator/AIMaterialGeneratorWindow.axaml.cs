@@ -3,6 +3,7 @@ using Avalonia.Controls;
 using Avalonia.Threading;
 using Chaos.Cosmos.Client;
 using Eltador.Gui.WindowManagement;
+using Eltador.ViewModels.Assets.Cosmos;
 using Eltador.ViewModels.Materials.AIMaterialGenerator;
 using Eltador.Views.Licensing;
 
