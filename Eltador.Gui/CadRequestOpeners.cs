@@ -1,12 +1,15 @@
 using Avalonia.Threading;
 using Eltador.Cad;
 using Eltador.Cad.CustomObjects;
+using Eltador.Cad.Materials;
 using Eltador.Core.Logging;
 using Eltador.RendererApi.StandIn;
 using Eltador.Views;
 using Eltador.Views.Assets.Cosmos;
 using Eltador.Views.CustomObjects;
 using Eltador.Views.GeneralSettings;
+using Eltador.Views.MaterialLibrary;
+using Eltador.Views.Materials;
 
 namespace Eltador.Gui;
 
@@ -15,8 +18,9 @@ namespace Eltador.Gui;
 /// single instances, the document picker at the cursor, the store in the browser, the renderer's
 /// window with the renderer started while it is open, the asset library as one window that a user
 /// close only hides, the custom objects as a single instance (the host hands its custom objects
-/// apart from ICad; without them that request has no subscriber). Each request ends once its
-/// window is shown.
+/// apart from ICad; without them that request has no subscriber), the material library and the
+/// material editor as single instances, the editor on the material the host names. Each request
+/// ends once its window is shown.
 /// </summary>
 public class CadRequestOpeners(
     ICad cad,
@@ -30,6 +34,9 @@ public class CadRequestOpeners(
     ILogger logger,
     IWindowProvider<CosmosAssetLibraryWindow> assetLibraryWindow,
     SingleInstanceWindowManager<CustomObjectsWindow> customObjectsWindow,
+    ICadMaterials materials,
+    SingleInstanceWindowManager<MaterialEditorWindow> materialEditorWindow,
+    SingleInstanceWindowManager<MaterialLibraryWindow> materialLibraryWindow,
     ICadCustomObjects? customObjects = null)
 {
     public void Subscribe()
@@ -43,6 +50,12 @@ public class CadRequestOpeners(
         cad.License.OpenEltadorStoreRequested += (_, _) =>
             OnUiThread("Store", () => shellExecutor.Execute(ExternalLinks.EltadorStoreToolbar(cad.Environment.HostCad)));
         cad.Assets.OpenAssetLibraryRequested += (_, _) => OnUiThread("Asset library", () => assetLibraryWindow.GetOrCreateWindow().ActivateForCadCommand());
+        materials.OpenMaterialLibraryRequested += (_, _) => OnUiThread("Material library", () => _ = materialLibraryWindow.ShowAsync());
+        materials.OpenMaterialEditorRequested += (_, e) => OnUiThread("Material editor", () =>
+        {
+            _ = materialEditorWindow.ShowAsync();
+            materialEditorWindow.CurrentWindow.SetInitiallySelectedMaterial(e.SelectedMaterial);
+        });
         if (customObjects is not null)
         {
             customObjects.OpenCustomObjectsDialogRequested += (_, _) => OnUiThread("Objects", () => _ = customObjectsWindow.ShowAsync());

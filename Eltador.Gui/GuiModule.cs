@@ -223,6 +223,32 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
         builder.RegisterType<LightManagementViewModel>();
         builder.RegisterType<LightManagementPanel>();
         builder.RegisterInstance(new RendererModePanels(GuiMode.LightManagement, typeof(LightManagementPanel), null));
+        // Materials (v-materials): the editor and library windows the plug-in asks for, their per-document
+        // view models, the library's web client, the AI material generator's page.
+        builder.Register(_ => cad.Materials).As<Eltador.Cad.Materials.ICadMaterials>().SingleInstance();
+        builder.RegisterType<Eltador.Views.Materials.MaterialEditorWindow>();
+        builder.RegisterType<Eltador.Views.MaterialLibrary.MaterialLibraryWindow>();
+        builder.RegisterType<Eltador.Views.MaterialLibrary.ImportedTexturePathWindow>();
+        builder.RegisterType<Eltador.Views.Materials.MaterialTextureOverwriteConfirmationDialog>();
+        builder.RegisterType<Eltador.Views.Materials.ReplaceExistingMaterialWindow>();
+        builder.RegisterType<Eltador.Views.Materials.AIMaterialGenerator.AIMaterialGeneratorWindow>();
+        builder.RegisterType<Eltador.Views.Cosmos.CosmosBrowser>().WithParameter(TypedParameter.From(Eltador.ViewModels.Cosmos.CosmosClientType.AIMaterialGenerator))
+            .Named<Eltador.Views.Cosmos.CosmosBrowser>(nameof(Eltador.ViewModels.Cosmos.CosmosClientType.AIMaterialGenerator));
+        builder.RegisterType<Eltador.ViewModels.Materials.AIMaterialGenerator.AIMaterialGeneratorViewModel>();
+        builder.RegisterType<Eltador.ViewModels.Materials.MaterialEditorWindowViewModel>();
+        builder.RegisterType<Eltador.ViewModels.Materials.Listing.SelectedMaterialCache>().As<Eltador.ViewModels.Materials.Listing.ISelectedMaterialCache>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.Materials.Listing.RecentlyImportedMaterialCache>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.Materials.ExchangeableExport.ExchangeableMaterialExporter>().As<Eltador.ViewModels.Materials.ExchangeableExport.IExchangeableMaterialExporter>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.MaterialLibrary.MaterialLibraryViewModel>();
+        builder.Register(c => new Eltador.ViewModels.MaterialLibrary.MaterialLibraryClient(
+            Eltador.ViewModels.MaterialLibrary.MaterialLibraryEndpoints.UseMaterialLibraryEndpoint(c.Resolve<IWebServiceEndpoints>()))).SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.MaterialLibrary.MaterialLoadingOperationManager>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.MaterialLibrary.MaterialFavoritesManager>().SingleInstance();
+        builder.Register<TryGetRenderingSession>(c =>
+        {
+            var renderer = c.Resolve<EltadorInstance>();
+            return () => renderer.IsRunning ? renderer : null;
+        });
         builder.RegisterType<Eltador.Views.WebView.CloudCollaboration.CloudCollaborationCommunicationHandler>().AsImplementedInterfaces();
         builder.RegisterType<Eltador.Views.CloudCollaboration.CloudCollaborationExportDialog>();
         builder.RegisterType<Eltador.Gui.WindowManagement.WindowStateStore>().SingleInstance();

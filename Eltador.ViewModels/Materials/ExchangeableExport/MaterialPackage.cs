@@ -127,8 +127,13 @@ public static class MaterialPackage
         {
             return;
         }
-        typeInfo.PolymorphismOptions = new JsonPolymorphismOptions { UnknownDerivedTypeHandling = System.Text.Json.Serialization.JsonUnknownDerivedTypeHandling.FailSerialization };
-        foreach (var type in typeof(Material).Assembly.GetTypes().Where(t => !t.IsAbstract && typeInfo.Type.IsAssignableFrom(t)))
+        var kinds = typeof(Material).Assembly.GetTypes().Where(t => !t.IsAbstract && typeInfo.Type.IsAssignableFrom(t)).ToList();
+        if (kinds.Count == 0)
+        {
+            return;
+        }
+        typeInfo.PolymorphismOptions = new JsonPolymorphismOptions();
+        foreach (var type in kinds)
         {
             typeInfo.PolymorphismOptions.DerivedTypes.Add(new JsonDerivedType(type, type.Name));
         }
