@@ -54,7 +54,9 @@ public sealed class TestViews : IAsyncDisposable
         var builder = new ContainerBuilder();
         builder.RegisterModule(new GuiModule(cad, new EmptyLogger()));
         builder.RegisterInstance(new WebServicesEndpoints(EndpointType.Production, server.BaseAddress.ToString())).As<IWebServiceEndpoints>();
-        register?.Invoke(builder);
+        // A module too, so the test's registrations are made after GuiModule's and come last in
+        // enumerations (the renderer window takes a mode's last panels), not only as defaults.
+        builder.RegisterModule(new TestRegistrations(register));
         var container = builder.Build();
         container.Resolve<CadRequestOpeners>().Subscribe();
         OpenedWindows.Clear();
@@ -93,6 +95,11 @@ public sealed class TestViews : IAsyncDisposable
         Dispatcher.UIThread.RunJobs();
         Container.Dispose();
         await Server.DisposeAsync();
+    }
+
+    private sealed class TestRegistrations(Action<ContainerBuilder>? register) : Module
+    {
+        protected override void Load(ContainerBuilder builder) => register?.Invoke(builder);
     }
 
     private sealed record TestVersion(string Version) : CadVersion(Version)
