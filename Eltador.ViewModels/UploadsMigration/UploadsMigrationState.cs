@@ -1,7 +1,7 @@
 namespace Eltador.ViewModels.UploadsMigration;
 
 /// <summary>Whether the uploads are being moved to the cloud account; renders and uploads wait meanwhile.</summary>
-public class UploadsMigrationState : ObservableObject
+public partial class UploadsMigrationState : ObservableObject
 {
     private bool _isMigrating;
 
