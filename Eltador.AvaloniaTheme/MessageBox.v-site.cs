@@ -24,8 +24,7 @@ public static partial class MessageBox
         }
 
         var window = Create(owner, title, content ?? string.Empty, footer ?? (b => b.WithOkButton()), icon);
-        var uri = new Uri(windowIconUri);
-        if (AssetLoader.Exists(uri))
+        if (Uri.TryCreate(windowIconUri, UriKind.Absolute, out var uri) && AssetLoader.Exists(uri))
         {
             using var stream = AssetLoader.Open(uri);
             window.Icon = new WindowIcon(stream);

@@ -3,8 +3,8 @@ namespace Eltador;
 public static partial class WeakEventHandler
 {
     /// <summary>Detaches once the owner (for example the control that subscribes) is collected.</summary>
-    public static EventHandler<TArgs> Build<TArgs>(EventHandler<TArgs> handler, object owner, Action<EventHandler<TArgs>> unsubscribe) =>
-        Build(handler, new WeakReference(owner), unsubscribe, _ => { });
+    public static EventHandler<TArgs> Build<TArgs>(EventHandler<TArgs> handler, object owner, Action<EventHandler<TArgs>> onDetach) =>
+        Build(handler, new WeakReference(owner), onDetach, _ => { });
 
     public static EventHandler Build(EventHandler handler, object owner, Action<EventHandler> unsubscribe)
     {

@@ -12,7 +12,6 @@ using Eltador.MacInterop;
 using Eltador.Settings;
 using Eltador.ViewModels.UploadsMigration;
 using Eltador.ViewModels.Settings;
-using Chaos.Core.Cloud;
 
 #if MAC
 using Eltador.WebStandalone.Adapter;

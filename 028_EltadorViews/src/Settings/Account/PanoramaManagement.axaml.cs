@@ -6,7 +6,7 @@ using Autofac;
 using Eltador.AvaloniaTheme;
 using Eltador.Views.UploadsMigration;
 using Avalonia;
-using Eltador.Accounts.Services;
+using Chaos.Accounts.Services;
 using Eltador.Localization;
 using Eltador.Progress;
 using Eltador.ViewModels.Uploads;
@@ -14,6 +14,9 @@ using System.Net;
 using System.Threading.Tasks;
 
 namespace Eltador.Views.Settings.Account;
+
+using Panorama = Eltador.Localization.Panorama;
+using Visual = Avalonia.Visual;
 
 public partial class PanoramaManagement : UserControl
 {
@@ -139,7 +142,7 @@ public partial class PanoramaManagement : UserControl
     // Enabled only when no targeted panorama is processing and at least one is not yet in the
     // cloud. For example, a selection of three with one local item is enabled, but it becomes
     // disabled as soon as any of the three is processing.
-    e.CanExecute = new bool?(!flag1 && !flag2 && (flag3 | flag4));
+    e.CanExecute = (!flag1 && !flag2 && (flag3 | flag4));
   }
 
   private async void UploadToCloud_Executed(object? sender, ExecutedRoutedEventArgs e)
@@ -147,7 +150,7 @@ public partial class PanoramaManagement : UserControl
     // The account state is read only after initialisation has completed. If the user is not logged
     // in and declines the prompt, nothing is uploaded.
     await this._accountManager.EnsureInitializedAsync(new CancellationToken());
-    if (this._accountManager.State != AccountState.LoggedIn && !await this._uploadMigrationDialogs.ShowPromptToLoginDialogAsync(EltadorWindow.GetWindow((Visual) this), new CancellationToken()))
+    if (this._accountManager.State != AccountState.Authenticated && !await this._uploadMigrationDialogs.ShowPromptToLoginDialogAsync(EltadorWindow.GetWindow((Visual) this), new CancellationToken()))
       return;
     PanoramaViewModel panorama = (PanoramaViewModel) e.Parameter;
     Control control = this._uploadModalOperationTemplate.Build((object) null);
@@ -269,7 +272,7 @@ public partial class PanoramaManagement : UserControl
   {
     bool flag1 = e.Parameter is PanoramaViewModel parameter && parameter.CanRemoveFromCloud();
     bool flag2 = e.Parameter is IEnumerable<object> source && source.Cast<PanoramaViewModel>().Any<PanoramaViewModel>((Func<PanoramaViewModel, bool>) (p => p.CanRemoveFromCloud()));
-    e.CanExecute = new bool?(flag1 | flag2);
+    e.CanExecute = (flag1 | flag2);
   }
 
   private async void RemoveFromCloud_Executed(object sender, ExecutedRoutedEventArgs e)
@@ -367,7 +370,7 @@ public partial class PanoramaManagement : UserControl
     // as the replacement target.
     if (this.ViewModel.IsUserLoggedIn && this.ViewModel.SupportsCloudModification && e.Parameter is PanoramaViewModel parameter && parameter.CanRemoveFromCloud() && !parameter.IsInCloud)
       flag = this.ViewModel.Panoramas.Any<PanoramaViewModel>((Func<PanoramaViewModel, bool>) (p => p.IsInCloud));
-    e.CanExecute = new bool?(flag);
+    e.CanExecute = (flag);
   }
 
   private void Replace_Executed(object? sender, ExecutedRoutedEventArgs e)

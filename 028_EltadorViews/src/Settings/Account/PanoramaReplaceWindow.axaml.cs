@@ -25,6 +25,9 @@ using Avalonia.Markup.Xaml;
 
 namespace Eltador.Views.Settings.Account
 {
+	using Panorama = Eltador.Localization.Panorama;
+	using WebStandalone = Eltador.Localization.WebStandalone;
+
 	public partial class PanoramaReplaceWindow : EltadorWindow
 	{
 		private readonly IDispatcher _dispatcher;
@@ -120,7 +123,7 @@ namespace Eltador.Views.Settings.Account
 		{
 			PanoramaReplaceWindow panoramaReplaceWindow = (PanoramaReplaceWindow) sender;
 			// Closing is blocked while a replace is running.
-			e.CanExecute = new bool?(ModalOperation.GetModalOperation(panoramaReplaceWindow) == null);
+			e.CanExecute = (ModalOperation.GetModalOperation(panoramaReplaceWindow) == null);
 			e.Handled = true;
 		}
 
@@ -238,7 +241,7 @@ namespace Eltador.Views.Settings.Account
 		{
 			PanoramaReplaceWindow panoramaReplaceWindow = (PanoramaReplaceWindow) sender;
 			// Save is only offered on the confirmation page and only once a target is chosen.
-			e.CanExecute = new bool?(panoramaReplaceWindow.TargetPanorama != null && panoramaReplaceWindow.Tabs.SelectedItem == panoramaReplaceWindow.ConfirmReplace);
+			e.CanExecute = (panoramaReplaceWindow.TargetPanorama != null && panoramaReplaceWindow.Tabs.SelectedItem == panoramaReplaceWindow.ConfirmReplace);
 			e.Handled = true;
 		}
 

@@ -16,6 +16,8 @@ using SkiaSharp;
 
 namespace Eltador.Views.Settings.Account;
 
+using Panorama = Eltador.Localization.Panorama;
+
 public partial class PanoramaTile : UserControl
 {
     private async Task WaitAndClosePopup()

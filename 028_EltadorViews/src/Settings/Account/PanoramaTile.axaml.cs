@@ -21,10 +21,12 @@ using System.Threading.Tasks;
 
 namespace Eltador.Views.Settings.Account;
 
+using Panorama = Eltador.Localization.Panorama;
+
 /// A control representing a Panorama in Eltador CLOUD.
 public partial class PanoramaTile : UserControl
 {
-    public static readonly FilePickerFileType[] SaveFileDialogFilterOfSupportedFormats = "JPEG Image|*.jpg;*.jpeg|Portable Network Graphics|*.png|Windows Bitmap|*.bmp".GetFilePickerTypesList();
+    public static readonly FilePickerFileType[] SaveFileDialogFilterOfSupportedFormats = "JPEG Image|*.jpg;*.jpeg|Portable Network Graphics|*.png|Windows Bitmap|*.bmp".GetFilePickerTypesList().ToArray();
     public static readonly RoutedCommand CopyLinkCommand = new("CopyLink");
     public static readonly RoutedCommand CopyQrCommand = new("CopyQr");
     public static readonly RoutedCommand ViewInCloudCommand = new("ViewInCloud");

@@ -8,6 +8,8 @@ using Eltador.ViewModels.Uploads;
 
 namespace Eltador.Views.Settings.Account.Converters;
 
+using Panorama = Eltador.Localization.Panorama;
+
 public class PanoramaTypeConverter : IValueConverter
 {
     public static PanoramaTypeConverter Instance { get; } = new PanoramaTypeConverter();

@@ -1,0 +1,8 @@
+using Eltador.ViewModels.Uploads;
+
+namespace Eltador.Views.Settings.Account;
+
+public partial class PanoramaManagement
+{
+  public PanoramaManagementViewModel ViewModel { get; }
+}
