@@ -285,6 +285,21 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
             .As<Eltador.WebStandalone.Client.IAccountWebStandaloneClient>().SingleInstance();
         builder.RegisterType<Eltador.ViewModels.Uploads.WebStandaloneManagementViewModel>();
         builder.RegisterType<Eltador.Views.Settings.Account.WebStandaloneReplaceWindow>();
+        builder.RegisterType<Eltador.Views.Settings.Account.WebStandaloneTile>();
+        builder.Register(c => new Eltador.WebStandalone.Client.WebStandaloneMigrationClient(c.Resolve<Eltador.Authentication.IHttpProviders>(),
+                Eltador.WebStandalone.WebStandaloneWebServiceOptions.UseWebStandaloneEndpoint(c.Resolve<IWebServiceEndpoints>())))
+            .As<Eltador.WebStandalone.Client.IWebStandaloneMigrationClient>().SingleInstance();
+        builder.Register(c => new Eltador.Panorama.Client.PanoramaClient(c.Resolve<Eltador.Authentication.IHttpProviders>(),
+                Eltador.Panorama.PanoramaWebServiceOptions.UsePanoramaEndpoint(c.Resolve<IWebServiceEndpoints>())))
+            .As<Eltador.Panorama.Client.IPanoramaClient>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.Panorama.LocalPanoramas>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.Uploads.PanoramaManagementViewModel>();
+        builder.RegisterType<Eltador.Views.Settings.Account.PanoramaReplaceWindow>();
+        builder.RegisterType<SafeClipboard>().As<ISafeClipboard>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.UploadsMigration.UploadsMigrationDataProvider>().AsSelf()
+            .As<Eltador.ViewModels.UploadsMigration.IUploadsMigrationDataProvider>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.UploadsMigration.UploadsMigrationController>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.Uploads.UploadManagementViewModel>().WithParameter("uploadsUri", ExternalLinks.CloudClientApp);
 
         // Openers (v-open): the asset library window (one instance, its catalogue browser, its custom
         // assets and the custom asset editor), the custom objects window over the host's objects.

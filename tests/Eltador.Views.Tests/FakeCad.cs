@@ -31,6 +31,7 @@ public class FakeCad : DispatchProxy
         ["License"] = Create<ICadLicense>(),
         ["Settings"] = Create<ICadSettings>(),
         ["Assets"] = Create<Eltador.Cad.Assets.ICadAssets>(),
+        ["UploadManagement"] = Create<ICadUploadManagement>(),
     });
 
     /// <summary>Raises an event of the given interface object, as the plug-in does.</summary>

@@ -1,0 +1,91 @@
+using Autofac;
+using Avalonia.Controls;
+using Avalonia.Headless.XUnit;
+using Avalonia.LogicalTree;
+using Eltador.Account.Authentication;
+using Eltador.Authentication;
+using Eltador.Cad;
+using Eltador.Cad.Documents;
+using Eltador.Network;
+using Eltador.Panorama.Client;
+using Eltador.Panorama.Dto;
+using Eltador.ViewModels.Panorama;
+using Eltador.ViewModels.Uploads;
+using Eltador.Views.Settings.Account;
+using Eltador.WebStandalone.Client;
+using Eltador.WebStandalone.Dto;
+using SkiaSharp;
+using static Eltador.Views.Tests.TestViews;
+
+namespace Eltador.Views.Tests;
+
+/// <summary>The account window the plug-in's upload-management request opens, on the account's uploads from the web stand-in.</summary>
+public class SettingsAccountTests
+{
+    private sealed class SignedIn : IAuthenticationManager
+    {
+        public AuthenticationStatus AuthenticationStatus => AuthenticationStatus.Authenticated;
+
+        public event Action<AuthenticationStatus>? AuthenticationStatusChanged { add { } remove { } }
+    }
+
+    [AvaloniaFact]
+    public async Task UploadManagementRequestOpensTheAccountWindowOnTheProjectsUploadsAndDeletesALocalPanorama()
+    {
+        var folder = Directory.CreateTempSubdirectory().FullName;
+        var localPanoramas = new LocalPanoramas(Path.Combine(folder, "Panoramas.json"));
+        var document = FakeCad.Create<ICadDocument>(new() { ["Name"] = "House" });
+        await using var views = await StartAsync(b =>
+        {
+            b.RegisterInstance(new SignedIn()).As<IAuthenticationManager>();
+            b.Register(c => new HttpProviders(c.Resolve<IHttpProvider>(), _ => Task.FromResult<string?>("user-a"))).As<IHttpProviders>();
+            b.RegisterInstance(localPanoramas);
+        }, document);
+
+        var image = Jpeg();
+        var panoramas = views.Container.Resolve<IPanoramaClient>();
+        var upload = await panoramas.RequestAccountPanoramaUploadAsync();
+        await panoramas.UploadPanoramaImageAsync(image, upload.ImageUploadUrl, new Progress<ByteCountProgress>(), default);
+        await panoramas.UploadPanoramaImageAsync(image, upload.ThumbnailUploadUrl, new Progress<ByteCountProgress>(), default);
+        await panoramas.FinishAccountPanoramaUploadAsync(new AccountPanoramaMetaData { PanoramaGuid = upload.Guid, ProjectName = "House", Width = 64, Height = 32, CreatedAt = DateTime.UtcNow });
+        var standalones = views.Container.Resolve<IAccountWebStandaloneClient>();
+        var target = await standalones.RequestUploadAsync();
+        await standalones.UploadAsync(target.UploadUrl, [1, 2], null!);
+        await standalones.FinishUploadAsync(target.Id, new AccountUploadPackageData { ProjectName = "House", EltadorVersion = "26.1", Title = "web" });
+        var imagePath = Path.Combine(folder, "local.jpg");
+        File.WriteAllBytes(imagePath, image);
+        localPanoramas.Add(new LocalPanorama(Guid.NewGuid(), "House", DateTime.UtcNow, false, 64, 32, imagePath));
+
+        FakeCad.Raise(views.Cad.UploadManagement, nameof(ICadUploadManagement.OpenUploadManagementDialogRequested));
+        var window = await WaitForWindow<AccountSettingsWindow>();
+        Assert.True(window.GetLogicalDescendants().OfType<TabItem>().Single(t => t.Name == "UploadManagementTab").IsSelected);
+        var panoramaManagement = await WaitForDescendant<PanoramaManagement>(window);
+        await WaitFor(() => panoramaManagement.ViewModel.FilteredPanoramas.Count == 2);
+        Assert.Single(panoramaManagement.ViewModel.FilteredPanoramas, p => p.IsInCloud && p.ViewLink != null);
+        var webStandalones = await WaitForDescendant<WebStandaloneManagement>(window);
+        await WaitFor(() => webStandalones.ViewModel.FilteredWebStandalones.SingleOrDefault()?.Id == target.Id);
+
+        var local = panoramaManagement.ViewModel.Panoramas.Single(p => !p.IsInCloud);
+        PanoramaManagement.DeletePanoramaCommand.Execute(local, panoramaManagement);
+        var confirm = await WaitForWindow<Window>(w => w.Owner == window);
+        Click(confirm.GetLogicalDescendants().OfType<Button>().First(b => Equals(b.Content, Localization.Miscellaneous.Generic_Delete_Button)));
+        await WaitFor(() => panoramaManagement.ViewModel.Panoramas.Count == 1);
+        Assert.Empty(localPanoramas.Panoramas);
+        Assert.False(File.Exists(imagePath));
+    }
+
+    private static async Task<T> WaitForDescendant<T>(Window window) where T : Control
+    {
+        T? control = null;
+        await WaitFor(() => (control = window.GetLogicalDescendants().OfType<T>().FirstOrDefault()) is not null);
+        return control!;
+    }
+
+    private static byte[] Jpeg()
+    {
+        using var bitmap = new SKBitmap(64, 32);
+        bitmap.Erase(SKColors.SteelBlue);
+        using var data = bitmap.Encode(SKEncodedImageFormat.Jpeg, 90);
+        return data.ToArray();
+    }
+}
