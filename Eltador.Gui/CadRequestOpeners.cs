@@ -9,6 +9,7 @@ using Eltador.Views;
 using Eltador.Views.Assets.Cosmos;
 using Eltador.Views.CustomObjects;
 using Eltador.Views.GeneralSettings;
+using Eltador.Views.Settings.Account;
 using Eltador.Views.MaterialLibrary;
 using Eltador.Views.Materials;
 
@@ -35,6 +36,7 @@ public class CadRequestOpeners(
     ILogger logger,
     IWindowProvider<CosmosAssetLibraryWindow> assetLibraryWindow,
     SingleInstanceWindowManager<CustomObjectsWindow> customObjectsWindow,
+    SingleInstanceWindowManager<AccountSettingsWindow> accountWindow,
     ILifetimeScope scope,
     ICadMaterials materials,
     SingleInstanceWindowManager<MaterialEditorWindow> materialEditorWindow,
@@ -51,6 +53,9 @@ public class CadRequestOpeners(
         cad.Settings.OpenGeneralSettingsDialogRequested += (_, _) => OnUiThread("General settings", () => _ = generalSettingsWindow.ShowAsync());
         cad.License.OpenEltadorStoreRequested += (_, _) =>
             OnUiThread("Store", () => shellExecutor.Execute(ExternalLinks.EltadorStoreToolbar(cad.Environment.HostCad)));
+        cad.UploadManagement.OpenUploadManagementDialogRequested += (_, _) =>
+            OnUiThread("Upload management", () => _ = accountWindow.ShowAsync(onActivated: w => w.NavigateToUploadManagement()));
+        cad.License.OpenUserAreaRequested += (_, _) => OnUiThread("User area", () => _ = accountWindow.ShowAsync(onActivated: w => w.NavigateToAccount()));
         cad.Assets.OpenAssetLibraryRequested += (_, _) => OnUiThread("Asset library", () => assetLibraryWindow.GetOrCreateWindow().ActivateForCadCommand());
         // The host's view list popup is made for Windows only; its scope carries the request (where it opens).
         if (OperatingSystem.IsWindows())

@@ -352,6 +352,8 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
             .As<Eltador.ViewModels.UploadsMigration.IUploadsMigrationDataProvider>().SingleInstance();
         builder.RegisterType<Eltador.ViewModels.UploadsMigration.UploadsMigrationController>().SingleInstance();
         builder.RegisterType<Eltador.ViewModels.Uploads.UploadManagementViewModel>().WithParameter("uploadsUri", ExternalLinks.CloudClientApp);
+        builder.RegisterType<Eltador.ViewModels.Standalone.StandaloneExportState>().SingleInstance().IfNotRegistered(typeof(Eltador.ViewModels.Standalone.StandaloneExportState));
+        builder.RegisterType<Eltador.Views.Settings.Account.AccountSettingsWindow>();
 
         // Openers (v-open): the asset library window (one instance, its catalogue browser, its custom
         // assets and the custom asset editor), the custom objects window over the host's objects.
