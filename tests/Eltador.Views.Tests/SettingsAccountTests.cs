@@ -2,6 +2,7 @@ using Autofac;
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using Avalonia.LogicalTree;
+using Avalonia.VisualTree;
 using Eltador.Account.Authentication;
 using Eltador.Authentication;
 using Eltador.Cad;
@@ -68,7 +69,9 @@ public class SettingsAccountTests
         var local = panoramaManagement.ViewModel.Panoramas.Single(p => !p.IsInCloud);
         PanoramaManagement.DeletePanoramaCommand.Execute(local, panoramaManagement);
         var confirm = await WaitForWindow<Window>(w => w.Owner == window);
-        Click(confirm.GetLogicalDescendants().OfType<Button>().First(b => Equals(b.Content, Localization.Miscellaneous.Generic_Delete_Button)));
+        Button? delete = null;
+        await WaitFor(() => (delete = confirm.GetVisualDescendants().OfType<Button>().FirstOrDefault(b => Equals(b.Content, Localization.Miscellaneous.Generic_Delete_Button))) is not null);
+        Click(delete!);
         await WaitFor(() => panoramaManagement.ViewModel.Panoramas.Count == 1);
         Assert.Empty(localPanoramas.Panoramas);
         Assert.False(File.Exists(imagePath));
