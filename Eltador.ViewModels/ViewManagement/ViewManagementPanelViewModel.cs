@@ -65,6 +65,7 @@ public class ViewManagementPanelViewModel : ObservableObject
         _views.ViewAdded += WeakEventHandler.Build<ViewAddedEventArgs>(OnViewsChanged, this, h => _views.ViewAdded -= h);
         _views.ViewRemoved += WeakEventHandler.Build<ViewRemovedEventArgs>(OnViewsChanged, this, h => _views.ViewRemoved -= h);
         _views.ViewChanged += WeakEventHandler.Build<ViewChangedEventArgs>(OnViewsChanged, this, h => _views.ViewChanged -= h);
+        _applicationState.GuiModeChanged += WeakEventHandler.Build<GuiModeChangedEventArgs>(OnGuiModeChanged, this, h => _applicationState.GuiModeChanged -= h);
         PropertyChangedWeakEventManager.AddHandler(_activeDocument, OnActiveDocumentChanged, this);
         PropertyChangedWeakEventManager.AddHandler(_projectionState, (_, _) => _ = UpdateCanCreateViewWithCurrentSettingsAsync(), this);
         PropertyChangedWeakEventManager.AddHandler(_viewExportManager, (_, _) => RaisePropertyChanged(nameof(ViewInteractionsAreEnabled)), this);
@@ -273,6 +274,15 @@ public class ViewManagementPanelViewModel : ObservableObject
             return;
         }
         Post(() => LoadTask = ReloadAsync());
+    }
+
+    /// <summary>An edit does not outlive the mode: leaving it (after the panel's save question) drops the edit.</summary>
+    private void OnGuiModeChanged(object? sender, GuiModeChangedEventArgs e)
+    {
+        if (e.NewMode != GuiMode.ViewManager && EditingView is not null)
+        {
+            Post(StopEditing);
+        }
     }
 
     private void OnActiveDocumentChanged(object? sender, PropertyChangedEventArgs e)
