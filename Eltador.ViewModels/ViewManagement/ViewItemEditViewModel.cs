@@ -26,6 +26,7 @@ public class ViewItemEditViewModel : ObservableObject
     private string? _nameError;
     private IReadOnlyCollection<ViewProperty> _failedProperties = [];
     private int _validation;
+    private bool _isSaved;
 
     public ViewItemEditViewModel(
         ViewItemViewModel? view,
@@ -133,15 +134,15 @@ public class ViewItemEditViewModel : ObservableObject
     /// <summary>The properties the last save could not apply to the host's view.</summary>
     public IReadOnlyCollection<ViewProperty> FailedProperties => _failedProperties;
 
-    public bool HasUnsavedChanges => IsNew || _state != _saved;
+    public bool HasUnsavedChanges => (IsNew && !_isSaved) || _state != _saved;
 
     /// <summary>Only the projection differs from the saved view.</summary>
     public bool HasOnlyProjectionModeChanged =>
         !IsNew && _state.IsPerspective != _saved.IsPerspective && _state with { IsPerspective = _saved.IsPerspective } == _saved;
 
-    public bool CameraChanged => IsNew || (_state.X, _state.Y, _state.Z, _state.Pitch, _state.Yaw, _state.IsPerspective) != (_saved.X, _saved.Y, _saved.Z, _saved.Pitch, _saved.Yaw, _saved.IsPerspective);
+    public bool CameraChanged => (IsNew && !_isSaved) || (_state.X, _state.Y, _state.Z, _state.Pitch, _state.Yaw, _state.IsPerspective) != (_saved.X, _saved.Y, _saved.Z, _saved.Pitch, _saved.Yaw, _saved.IsPerspective);
 
-    public bool SunChanged => IsNew || (_state.HasExplicitSun, _state.Azimuth, _state.Altitude) != (_saved.HasExplicitSun, _saved.Azimuth, _saved.Altitude);
+    public bool SunChanged => (IsNew && !_isSaved) || (_state.HasExplicitSun, _state.Azimuth, _state.Altitude) != (_saved.HasExplicitSun, _saved.Azimuth, _saved.Altitude);
 
     public void SetErrorState(IEnumerable<ViewProperty> failedProperties)
     {
@@ -153,6 +154,7 @@ public class ViewItemEditViewModel : ObservableObject
     public void AcceptChanges()
     {
         _saved = _state;
+        _isSaved = true;
         SetErrorState([]);
         RaisePropertyChanged(nameof(HasUnsavedChanges));
     }

@@ -6,6 +6,7 @@ using Avalonia.VisualTree;
 using Eltador.Cad.Documents;
 using Eltador.Cad.EmbeddedData;
 using Eltador.Cad.RenderingSync;
+using Eltador.AvaloniaTheme;
 using Eltador.Cad.Views;
 using Eltador.RendererApi.StandIn;
 using Eltador.ViewModels.ViewManagement;
@@ -70,8 +71,68 @@ public class ViewManagementTests
         Assert.Equal("Plan", viewModel.ActiveView!.Name);
     }
 
+    [AvaloniaFact]
+    public async Task ANewViewIsMadeFromTheRenderersCameraWithTheNextFreeName()
+    {
+        var document = FakeCad.Create<ICadDocument>(new() { ["Name"] = "House", ["IsClosed"] = false, ["IsAccessible"] = true });
+        var hostViews = new HostViews();
+        hostViews.Views.Add(View("View 2", document, new PerspectiveCamera()));
+        var embeddedData = FakeCad.Create<ICadEmbeddedData>(new() { ["EltadorViews"] = new SiteContextTests.MemoryStore(), ["VisualSettingPresets"] = new SiteContextTests.MemoryStore() });
+        await using var views = await StartAsync(b =>
+        {
+            b.RegisterInstance(hostViews).As<ICadViews>();
+            b.RegisterInstance(embeddedData).As<ICadEmbeddedData>();
+        }, document);
+        FakeCad.Raise(views.Cad.RenderingSync, nameof(ICadRenderingSync.StartRendererRequested));
+        var window = await WaitForWindow<RendererWindow>();
+        var rendererCamera = new OrthogonalCamera { Position = new dvec3(1, 2, 3), Orientation = new dquat(0, 0, 0, 1) };
+        views.Container.Resolve<RendererViewCamera>().SetCamera(rendererCamera);
+        await window.SwitchGuiModeAsync(ViewModels.GuiMode.ViewManager);
+        await WaitFor(() => window.SidePanel is ViewManagementPanel);
+        var panel = (ViewManagementPanel)window.SidePanel!;
+        var viewModel = (ViewManagementPanelViewModel)panel.DataContext!;
+        await WaitFor(() => viewModel.CanCreateViewWithCurrentSettings);
+
+        ViewManagementPanel.StartViewCreationCommand.Execute(null, panel);
+        await WaitFor(() => viewModel.EditingView is not null);
+        Assert.Equal("View 3", viewModel.EditingView!.Name);
+        viewModel.EditingView.IsFavorite = true;
+        ApplicationCommands.Save.Execute(null, panel);
+        await WaitFor(() => viewModel.EditingView is null);
+
+        var created = hostViews.Views.Last();
+        Assert.Equal("View 3", created.Name);
+        Assert.Equal(rendererCamera, await created.GetCameraAsync());
+        Assert.True(new EltadorViewDataManager(embeddedData).GetViewData(created).IsFavorite);
+        Assert.Equal("View 3", viewModel.ActiveView!.Name);
+    }
+
     private static List<Button> EditButtons(ViewManagementPanel panel) =>
         panel.GetVisualDescendants().OfType<Button>().Where(b => b.Name == "ViewEditButton").ToList();
+
+    /// <summary>The host's views: new ones are made from the snapshot's camera.</summary>
+    private sealed class HostViews : ICadViews
+    {
+        public List<ICadView> Views { get; } = [];
+
+        public Task<ICadView[]> GetAllViewsAsync(ICadDocument document) => Task.FromResult(Views.ToArray());
+
+        public Task<bool> CanCreateViewAsync(ICadDocument document, ProjectionState projectionState) => Task.FromResult(true);
+
+        public Task CreateViewAsync(ViewportSnapshot viewportSnapshot, string viewName)
+        {
+            Views.Add(View(viewName, viewportSnapshot.Document, viewportSnapshot.Camera));
+            return Task.CompletedTask;
+        }
+
+        public Task<ViewNameValidationResult> ValidateViewNameAsync(string name) =>
+            Task.FromResult(new ViewNameValidationResult { IsNameValid = Views.All(v => v.Name != name) });
+
+        public event EventHandler<ViewAddedEventArgs>? ViewAdded { add { } remove { } }
+        public event EventHandler<ViewRemovedEventArgs>? ViewRemoved { add { } remove { } }
+        public event EventHandler<ViewChangedEventArgs>? ViewChanged { add { } remove { } }
+        public event EventHandler<OpenViewPanelRequestedEventArgs>? OpenViewPanelRequested { add { } remove { } }
+    }
 
     private static ICadView View(string name, ICadDocument document, Camera camera) => FakeCad.Create<ICadView>(new()
     {
