@@ -75,6 +75,10 @@ public class SettingsAccountTests
         await WaitFor(() => panoramaManagement.ViewModel.Panoramas.Count == 1);
         Assert.Empty(localPanoramas.Panoramas);
         Assert.False(File.Exists(imagePath));
+
+        FakeCad.Raise(views.Cad.License, nameof(ICadLicense.OpenUserAreaRequested));
+        await WaitFor(() => window.GetLogicalDescendants().OfType<TabItem>().Single(t => t.Name == "AccountTab").IsSelected);
+        Assert.Same(window, await WaitForWindow<AccountSettingsWindow>());
     }
 
     private static async Task<T> WaitForDescendant<T>(Window window) where T : Control
