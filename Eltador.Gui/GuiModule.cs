@@ -233,6 +233,18 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
         builder.RegisterType<Eltador.Views.Bim.BimElementDetail>();
         builder.RegisterType<Eltador.Views.Bim.BimGeometryList>();
         builder.RegisterType<Eltador.Views.Bim.BimPanel>();
+        builder.RegisterInstance(new RendererModePanels(GuiMode.Bim, typeof(Eltador.Views.Bim.BimPanel), null));
+        // The scene upload to the cloud client app: the screenshot, the standalone export and the
+        // scene data it hands the app, which is a stand-in uploading to the web-standalone service.
+        builder.RegisterType<Eltador.Views.CloudCollaboration.SceneUploadDialog>();
+        builder.RegisterType<Eltador.Screenshot.ScreenshotExecutor>().As<Eltador.Screenshot.IScreenshotExecutor>().SingleInstance();
+        builder.RegisterType<Eltador.Standalone.StandaloneExporter>().As<Eltador.Standalone.IStandaloneExporter>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.Standalone.StandaloneExportState>().SingleInstance();
+        builder.RegisterType<SceneDataExporter>().SingleInstance();
+        builder.RegisterType<DeletionQueue>().As<IDeletionQueue>().SingleInstance();
+        builder.Register(c => new Chaos.CloudClient.StandIn.CloudClientApp(
+                Eltador.WebStandalone.WebStandaloneWebServiceOptions.UseWebStandaloneEndpoint(c.Resolve<IWebServiceEndpoints>()).Uri))
+            .AsSelf().As<Chaos.CloudClient.Adapter.Client.ISceneUploadApiClientFactory>().SingleInstance();
         // Building performance (v-bp): the panel of the N mode, its view models (one set shared by
         // the panel's tabs, the section tool and the room list), the report export, the
         // per-document storage; the analysis engine is a stand-in.

@@ -1,0 +1,91 @@
+using System.Collections.Immutable;
+using Autofac;
+using Avalonia.Controls;
+using Avalonia.Headless.XUnit;
+using Avalonia.Input;
+using Chaos.CloudClient.StandIn;
+using Eltador.Cad.Documents;
+using Eltador.Cad.RenderingSync;
+using Eltador.EltadorSettings;
+using Eltador.RendererApi.StandIn;
+using Eltador.ViewModels;
+using Eltador.ViewModels.Standalone;
+using Eltador.Views.CloudCollaboration;
+using Eltador.Views.WebView;
+using static Eltador.Views.Tests.TestViews;
+
+namespace Eltador.Views.Tests;
+
+/// <summary>The scene upload to the cloud client app, and the BIM mode of the renderer window.</summary>
+public class CollabTests
+{
+    [AvaloniaFact]
+    public async Task TheRequestedSceneIsExportedWithItsScreenshotAndUploaded()
+    {
+        var webView = new PageView();
+        var document = FakeCad.Create<ICadDocument>(new() { ["Name"] = "House", ["IsClosed"] = false, ["IsAccessible"] = true });
+        await using var views = await StartAsync(b => b.RegisterInstance(FakeCad.Create<IWebViewFactory>(new() { ["CreateWebView"] = webView })), document);
+        var renderer = views.Container.Resolve<EltadorInstance>();
+        renderer.Start();
+        var app = views.Container.Resolve<CloudClientApp>();
+
+        var dialog = views.Container.Resolve<SceneUploadDialog>();
+        dialog.Show();
+        await WaitFor(() => webView.Url != null && app.IsConnected);
+        Assert.Equal("House", app.SceneName);
+
+        app.RequestUpload();
+        await WaitFor(() => app.UploadedPackage != null);
+        Assert.Equal("House", views.Server.Store.Packages[app.UploadedPackage!.Value].Details!.ProjectName);
+        Assert.Equal(["CollaborationThumbnails/scene.exr", "CollaborationThumbnails/scene.png", "SceneData.json", "index.html", "standalone.json"], app.ExportedFiles);
+        Assert.Equal(100, app.Progress[^1]);
+        Assert.Equal((4800u, 2700u, true), (renderer.Screenshots.Taken[0].Width, renderer.Screenshots.Taken[0].Height, renderer.Screenshots.Taken[0].RawHdr));
+        // The user's capture size comes back, and the export no longer holds the renderer's capture.
+        var settings = views.Container.Resolve<ISettingsDataProvider>().CurrentSettingsData;
+        Assert.Equal(BasicTypes.ScreenshotResolution.Current, settings.GetValue<Setting.ScreenshotResolution, BasicTypes.ScreenshotResolution>());
+        Assert.False(views.Container.Resolve<StandaloneExportState>().IsRunning);
+
+        dialog.Close();
+        await WaitFor(() => !app.IsConnected);
+    }
+
+    [AvaloniaFact]
+    public async Task PressingBShowsTheBimPanel()
+    {
+        await using var views = await StartAsync();
+        FakeCad.Raise(views.Cad.RenderingSync, nameof(ICadRenderingSync.StartRendererRequested));
+        var window = await WaitForWindow<RendererWindow>();
+        var surface = (Control)((ContentControl)window.RendererPanel).Content!;
+        await WaitFor(() => views.Container.Resolve<EltadorInstance>().IsRunning);
+
+        surface.RaiseEvent(new KeyEventArgs { RoutedEvent = InputElement.KeyDownEvent, PhysicalKey = PhysicalKey.B });
+        surface.RaiseEvent(new KeyEventArgs { RoutedEvent = InputElement.KeyUpEvent, PhysicalKey = PhysicalKey.B });
+        await WaitFor(() => window.SidePanel is Bim.BimPanel);
+        Assert.Equal(GuiMode.Bim, views.Container.Resolve<IApplicationState>().GuiMode);
+    }
+
+    /// <summary>The app's page in a web view: where it was sent.</summary>
+    private sealed class PageView : IWebView
+    {
+        public event EventHandler<WebMessageReceivedEventArgs>? WebMessageReceived { add { } remove { } }
+        public event EventHandler<OpenExternalLinkEventArgs>? OpenExternalLink { add { } remove { } }
+
+        public string Url { get; private set; } = null!;
+
+        public Task NavigateAsync(Uri source, ImmutableDictionary<string, string>? requestHeaders = null)
+        {
+            Url = source.ToString();
+            return Task.CompletedTask;
+        }
+
+        public Task SetFileInputAsync(string elementId, string[] files) => Task.CompletedTask;
+
+        public Task SendMessageAsync(string data) => Task.CompletedTask;
+
+        public Task ExecuteScriptAsync(string script) => Task.CompletedTask;
+
+        public void StartDevTools()
+        {
+        }
+    }
+}
