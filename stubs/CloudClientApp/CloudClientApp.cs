@@ -49,7 +49,7 @@ public sealed class CloudClientApp(Uri? uploadService = null) : ISceneUploadApiC
     private async Task UploadAsync(string directory, CancellationToken cancellationToken)
     {
         ExportedFiles.AddRange(Directory.GetFiles(directory, "*", SearchOption.AllDirectories)
-            .Select(f => Path.GetRelativePath(directory, f).Replace('\\', '/')).Order());
+            .Select(f => Path.GetRelativePath(directory, f).Replace('\\', '/')).Order(StringComparer.Ordinal));
         if (uploadService is null)
             return;
         using var zip = new MemoryStream();
