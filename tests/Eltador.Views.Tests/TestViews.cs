@@ -54,7 +54,11 @@ public sealed class TestViews : IAsyncDisposable
         var builder = new ContainerBuilder();
         builder.RegisterModule(new GuiModule(cad, new EmptyLogger()));
         builder.RegisterInstance(new WebServicesEndpoints(EndpointType.Production, server.BaseAddress.ToString())).As<IWebServiceEndpoints>();
-        register?.Invoke(builder);
+        // As a module after GuiModule, so a test's registrations also come after its ones in a collection.
+        if (register is not null)
+        {
+            builder.RegisterModule(new TestRegistrations(register));
+        }
         var container = builder.Build();
         container.Resolve<CadRequestOpeners>().Subscribe();
         OpenedWindows.Clear();
@@ -93,6 +97,11 @@ public sealed class TestViews : IAsyncDisposable
         Dispatcher.UIThread.RunJobs();
         Container.Dispose();
         await Server.DisposeAsync();
+    }
+
+    private sealed class TestRegistrations(Action<ContainerBuilder> register) : Module
+    {
+        protected override void Load(ContainerBuilder builder) => register(builder);
     }
 
     private sealed record TestVersion(string Version) : CadVersion(Version)
