@@ -50,6 +50,25 @@ public class CollabTests
     }
 
     [AvaloniaFact]
+    public async Task AnExportFailureIsReportedAsFatalAndTheDialogCloses()
+    {
+        var webView = new PageView();
+        await using var views = await StartAsync(b => b.RegisterInstance(FakeCad.Create<IWebViewFactory>(new() { ["CreateWebView"] = webView })));
+        var app = views.Container.Resolve<CloudClientApp>();
+        var dialog = views.Container.Resolve<SceneUploadDialog>();
+        dialog.Show();
+        await WaitFor(() => app.IsConnected);
+
+        // The renderer is not running, so the screenshot fails.
+        app.RequestUpload();
+        await WaitFor(() => !dialog.IsVisible);
+        Assert.Equal(Chaos.CloudClient.Adapter.Dto.SceneErrorSeverity.Fatal, app.Error!.Severity);
+        Assert.Null(app.UploadedPackage);
+        Assert.Equal(BasicTypes.ScreenshotResolution.Current,
+            views.Container.Resolve<ISettingsDataProvider>().CurrentSettingsData.GetValue<Setting.ScreenshotResolution, BasicTypes.ScreenshotResolution>());
+    }
+
+    [AvaloniaFact]
     public async Task PressingBShowsTheBimPanel()
     {
         await using var views = await StartAsync();
