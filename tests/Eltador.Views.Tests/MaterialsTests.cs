@@ -20,6 +20,9 @@ using Eltador.ViewModels.Materials;
 using Eltador.ViewModels.Materials.Listing;
 using Eltador.ViewModels.Materials.Textures;
 using Eltador.Views.Materials.Listing;
+using Eltador.ViewModels.MaterialLibrary;
+using Eltador.Views.MaterialLibrary;
+using MaterialEditorWindow = Eltador.Views.Materials.MaterialEditorWindow;
 using Eltador.Views.CustomObjects;
 using GlmSharp;
 using static Eltador.Views.Tests.TestViews;
@@ -178,6 +181,57 @@ public class MaterialsTests
     }
 
 
+    [AvaloniaFact]
+    public async Task EditorRequestOpensTheEditorOnTheSelectedMaterialAndItsEditIsSavedToIt()
+    {
+        var document = FakeCad.Create<ICadDocument>(new() { ["Name"] = "House" });
+        var brick = new HostMaterial(new DefaultMaterial { Name = "Brick" }, document);
+        var glass = new HostMaterial(new DefaultMaterial { Name = "Glass", Albedo = new ColorAlbedoSettings { Color = new dvec3(0.2, 0.4, 0.6) } }, document);
+        var materials = new HostMaterials(brick, glass);
+        await using var views = await StartAsync(b =>
+        {
+            b.RegisterInstance(materials).As<ICadMaterials>();
+            b.RegisterType<TextureSlotFileValidator>().As<ITextureSlotFileValidator>();
+        }, document);
+
+        materials.RequestEditor(glass);
+        var window = await WaitForWindow<MaterialEditorWindow>();
+        var viewModel = Assert.IsType<MaterialEditorWindowViewModel>(window.DataContext);
+        await WaitFor(() => viewModel.MaterialEditorModel.Editor is { DataIsLoaded: true } editor && editor.Material == glass);
+        Assert.Same(glass, materials.Selected);
+
+        viewModel.MaterialEditorModel.Editor!.Type.ActiveValue = MaterialType.Grass;
+        Assert.Empty(glass.Written);
+        // The platform reports the window lost focus: the editor saves its edits.
+        ((Action)window.PlatformImpl!.GetType().GetProperty("Deactivated")!.GetValue(window.PlatformImpl)!)();
+        await WaitFor(() => glass.Written.Count > 0);
+        var written = Assert.IsType<GrassMaterial>(glass.Written.Single());
+        Assert.Equal(("Glass", new dvec3(0.2, 0.4, 0.6)), (written.Name, Assert.IsType<ColorAlbedoSettings>(written.Albedo).Color));
+    }
+
+    [AvaloniaFact]
+    public async Task LibraryRequestOpensTheLibraryListingTheServicesMaterials()
+    {
+        var document = FakeCad.Create<ICadDocument>(new() { ["Name"] = "House" });
+        var materials = new HostMaterials();
+        await using var views = await StartAsync(b => b.RegisterInstance(materials).As<ICadMaterials>(), document);
+
+        materials.RequestLibrary();
+        var window = await WaitForWindow<MaterialLibraryWindow>();
+        var viewModel = Assert.IsType<MaterialLibraryViewModel>(window.DataContext);
+        await WaitFor(() => viewModel.Materials.Count == 3 && !viewModel.IsLoading);
+        Assert.Equal(["Wood", "Stone"], viewModel.Categories.Select(c => c.Name));
+        Assert.Equal((3, 2), (viewModel.TotalMaterialCount, viewModel.NewMaterialCount));
+
+        viewModel.SelectedCategory = viewModel.Categories[1].Id;
+        await WaitFor(() => viewModel.Materials.Count == 1 && viewModel.Materials[0].LoadingState == LoadingState.Success);
+        Assert.Equal("Polished Marble", viewModel.Materials[0].Name);
+
+        // The licence stand-in refuses: importing needs an active licence.
+        await Assert.ThrowsAsync<InactiveLicenseException>(() =>
+            viewModel.ImportSingleMaterial(viewModel.Materials[0].Id, CancellationToken.None, _ => Task.FromResult(true), true));
+    }
+
     /// <summary>A material of the host: it hands out its data and keeps what the editor writes.</summary>
     private sealed class HostMaterial(Material data, ICadDocument? document = null) : ICadMaterial
     {
@@ -234,6 +288,11 @@ public class MaterialsTests
 
         public Task RequestOpenMaterialEditorAsync() => Task.CompletedTask;
         public Task RequestOpenMaterialLibraryAsync() => Task.CompletedTask;
+
+        public void RequestEditor(ICadMaterial? material) =>
+            OpenMaterialEditorRequested?.Invoke(this, new MaterialEditorOpenEventArgs { SelectedMaterial = material });
+
+        public void RequestLibrary() => OpenMaterialLibraryRequested?.Invoke(this, new AsyncEventArgs());
     }
 
     /// <summary>The host's custom objects: keeps what is placed and written, and selects objects.</summary>

@@ -412,7 +412,7 @@ namespace Eltador.Views.MaterialLibrary
          // Import is blocked while an import runs, when nothing is selected, when there is no
          // document, and when the replace target is of a different category.
          e.CanExecute = ViewModel != null && _importCancellationTokenSource == null &&
-           MaterialList.SelectedItems?.Count > 0 && !NoActiveDocument &&
+           MaterialList?.SelectedItems?.Count > 0 && !NoActiveDocument &&
            ViewModel.ReplacingMaterialState != ReplacingMaterialStates.DifferentCategory;
       }
 
@@ -632,7 +632,7 @@ namespace Eltador.Views.MaterialLibrary
 
       private void SelectAll_CanExecute(object sender, CanExecuteRoutedEventArgs e)
       {
-         e.CanExecute = ViewModel != null && MaterialList.SelectionMode != SelectionMode.Single && MaterialList.Items.Count > 0;
+         e.CanExecute = ViewModel != null && MaterialList != null && MaterialList.SelectionMode != SelectionMode.Single && MaterialList.Items.Count > 0;
       }
 
       private void SelectAll_Executed(object sender, ExecutedRoutedEventArgs e)
@@ -643,7 +643,7 @@ namespace Eltador.Views.MaterialLibrary
 
       private void DeselectAll_CanExecute(object sender, CanExecuteRoutedEventArgs e)
       {
-         e.CanExecute = ViewModel != null && MaterialList.SelectedItems?.Count > 0;
+         e.CanExecute = ViewModel != null && MaterialList?.SelectedItems?.Count > 0;
       }
 
       private void DeselectAllMaterials_Executed(object sender, ExecutedRoutedEventArgs e)
