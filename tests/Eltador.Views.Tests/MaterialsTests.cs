@@ -196,6 +196,8 @@ public class MaterialsTests
 
         materials.RequestEditor(glass);
         var window = await WaitForWindow<MaterialEditorWindow>();
+        // The licence stand-in refuses: the window shows its licence overlay over the editor.
+        await WaitFor(() => OverlayLayer.GetOverlayLayer(window)?.Children.OfType<Eltador.Views.Licensing.LicenseOverlayControl>().Any() == true);
         var viewModel = Assert.IsType<MaterialEditorWindowViewModel>(window.DataContext);
         await WaitFor(() => viewModel.MaterialEditorModel.Editor is { DataIsLoaded: true } editor && editor.Material == glass);
         Assert.Same(glass, materials.Selected);
