@@ -1,3 +1,4 @@
+using Autofac;
 using Avalonia.Threading;
 using Eltador.Cad;
 using Eltador.Cad.CustomObjects;
@@ -8,6 +9,7 @@ using Eltador.Views;
 using Eltador.Views.Assets.Cosmos;
 using Eltador.Views.CustomObjects;
 using Eltador.Views.GeneralSettings;
+using Eltador.Views.Settings.Account;
 using Eltador.Views.MaterialLibrary;
 using Eltador.Views.Materials;
 
@@ -16,7 +18,7 @@ namespace Eltador.Gui;
 /// <summary>
 /// Answers the plug-in's requests by opening their windows on the UI thread: about and feedback as
 /// single instances, the document picker at the cursor, the store in the browser, the renderer's
-/// window with the renderer started while it is open, the asset library as one window that a user
+/// window with the renderer started while it is open, the host's view list popup (Windows), the asset library as one window that a user
 /// close only hides, the custom objects as a single instance (the host hands its custom objects
 /// apart from ICad; without them that request has no subscriber), the material library and the
 /// material editor as single instances, the editor on the material the host names. Each request
@@ -34,6 +36,8 @@ public class CadRequestOpeners(
     ILogger logger,
     IWindowProvider<CosmosAssetLibraryWindow> assetLibraryWindow,
     SingleInstanceWindowManager<CustomObjectsWindow> customObjectsWindow,
+    SingleInstanceWindowManager<AccountSettingsWindow> accountWindow,
+    ILifetimeScope scope,
     ICadMaterials materials,
     SingleInstanceWindowManager<MaterialEditorWindow> materialEditorWindow,
     SingleInstanceWindowManager<MaterialLibraryWindow> materialLibraryWindow,
@@ -49,7 +53,21 @@ public class CadRequestOpeners(
         cad.Settings.OpenGeneralSettingsDialogRequested += (_, _) => OnUiThread("General settings", () => _ = generalSettingsWindow.ShowAsync());
         cad.License.OpenEltadorStoreRequested += (_, _) =>
             OnUiThread("Store", () => shellExecutor.Execute(ExternalLinks.EltadorStoreToolbar(cad.Environment.HostCad)));
+        cad.UploadManagement.OpenUploadManagementDialogRequested += (_, _) =>
+            OnUiThread("Upload management", () => _ = accountWindow.ShowAsync(onActivated: w => w.NavigateToUploadManagement()));
+        cad.License.OpenUserAreaRequested += (_, _) => OnUiThread("User area", () => _ = accountWindow.ShowAsync(onActivated: w => w.NavigateToAccount()));
         cad.Assets.OpenAssetLibraryRequested += (_, _) => OnUiThread("Asset library", () => assetLibraryWindow.GetOrCreateWindow().ActivateForCadCommand());
+        // The host's view list popup is made for Windows only; its scope carries the request (where it opens).
+        if (OperatingSystem.IsWindows())
+        {
+            cad.Views.OpenViewPanelRequested += (_, e) => OnUiThread("View list", () =>
+            {
+                var viewListScope = scope.BeginLifetimeScope(b => b.RegisterInstance(e));
+                var window = viewListScope.Resolve<Eltador.Views.ViewManagement.Cad.ViewListWindow>();
+                window.Closed += (_, _) => viewListScope.Dispose();
+                window.Show();
+            });
+        }
         materials.OpenMaterialLibraryRequested += (_, _) => OnUiThread("Material library", () => _ = materialLibraryWindow.ShowAsync());
         materials.OpenMaterialEditorRequested += (_, e) => OnUiThread("Material editor", () =>
         {
