@@ -12,6 +12,7 @@ using Eltador.AvaloniaTheme;
 using Eltador.ViewModels;
 using Eltador.ViewModels.Assets.Placement;
 using Eltador.ViewModels.Cosmos;
+using Eltador.ViewModels.Assets.Cosmos;
 using Eltador.ViewModels.RendererAssetLibrary;
 using Eltador.ViewModels.RendererAssetLibrary.Cosmos;
 using Eltador.Views.Cosmos;
