@@ -304,6 +304,22 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
         builder.RegisterType<Eltador.Views.CustomObjects.CustomObjectsWindow>();
         builder.RegisterType<Eltador.ViewModels.CustomObjects.CustomObjectsViewModel>();
         builder.RegisterType<ActiveLicenseGuard>().SingleInstance();
+
+        // The asset library mode (L, v-assets): the side panel with the catalogue's browser, the
+        // custom assets and the selection, the strip over the renderer with the scatter placement.
+        builder.RegisterType<CadAssetModificator>().As<IAssetModificator>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.RendererAssetLibrary.AssetSelectionViewModel>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.RendererAssetLibrary.AssetTransformationViewModel>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.RendererAssetLibrary.AssetLibraryPanelViewModel>();
+        builder.RegisterType<Eltador.ViewModels.RendererAssetLibrary.MultiAssetPlacementControlsViewModel>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.RendererAssetLibrary.Cosmos.RendererCosmosBrowserViewModel>();
+        builder.RegisterType<Eltador.Views.RendererAssetLibrary.AssetPlacementUiCommands>();
+        builder.RegisterType<Eltador.Views.Cosmos.CosmosBrowser>().WithParameter(TypedParameter.From(Eltador.ViewModels.Cosmos.CosmosClientType.RendererAssetLibrary))
+            .Named<Eltador.Views.Cosmos.CosmosBrowser>("RendererAssetLibrary").SingleInstance();
+        builder.RegisterType<Eltador.Views.RendererAssetLibrary.Cosmos.RendererCosmosAssetLibraryPanel>();
+        builder.RegisterType<Eltador.Views.RendererAssetLibrary.AssetLibraryContextualPanel>();
+        builder.RegisterInstance(new RendererModePanels(GuiMode.AssetLibrary, typeof(Eltador.Views.RendererAssetLibrary.Cosmos.RendererCosmosAssetLibraryPanel),
+            typeof(Eltador.Views.RendererAssetLibrary.AssetLibraryContextualPanel)));
         if (customObjects is not null)
         {
             builder.RegisterInstance(customObjects).As<Eltador.Cad.CustomObjects.ICadCustomObjects>();
