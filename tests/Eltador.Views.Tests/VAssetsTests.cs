@@ -20,7 +20,11 @@ public class VAssetsTests
     [AvaloniaFact]
     public async Task L_shows_the_asset_library_and_a_selected_placed_asset_shows_the_selection()
     {
-        await using var views = await StartAsync();
+        await using var views = await StartAsync(builder => builder.RegisterInstance(FakeCad.Create<ICadAssets>(new()
+        {
+            ["AssetTransformationCapabilities"] = new TransformationCapabilities { UniformScaling = true },
+            ["PlacementStrategies"] = Array.Empty<IAssetPlacementStrategy>(),
+        })));
         FakeCad.Raise(views.Cad.RenderingSync, nameof(ICadRenderingSync.StartRendererRequested));
         var window = await WaitForWindow<RendererWindow>();
         var surface = (Control)((ContentControl)window.RendererPanel).Content!;
