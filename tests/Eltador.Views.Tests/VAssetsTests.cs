@@ -42,9 +42,15 @@ public class VAssetsTests
         var group = Assert.IsType<AssetInstanceGroupViewModel>(Assert.Single(detail.FindControl<ListBox>("AssetGroupsListBox")!.Items));
         Assert.Equal(("Oak tree", 1), (group.Asset.Name, group.Count));
 
-        views.Container.Resolve<AssetSelectionViewModel>().DeleteAll();
+        var selection = views.Container.Resolve<AssetSelectionViewModel>();
+        selection.EditGroup(group);
+        var groupDetail = panel.GetLogicalDescendants().OfType<AssetInstanceGroupDetailPanel>().Single();
+        await WaitFor(() => groupDetail.IsVisible && !detail.IsVisible);
+        Assert.Equal(tree.VariantId, Assert.IsType<VariantViewModel>(groupDetail.FindControl<ListBox>("VariantSelector")!.SelectedItem).VariantId);
+
+        selection.DeleteAll();
         Assert.Empty(assets.SelectedAssets);
         Assert.IsType<DeleteAssetOperation>(Assert.Single(assets.PendingChanges));
-        await WaitFor(() => !detail.IsVisible);
+        await WaitFor(() => !detail.IsVisible && !groupDetail.IsVisible);
     }
 }
