@@ -60,16 +60,9 @@ public class RendererWindowTests
         await WaitFor(() => window.SidePanel is null && window.ContextualPanel is null);
         Assert.Equal(GuiMode.Idle, state.GuiMode);
 
-        // A key of a mode whose panels are not in the build does nothing.
-        var registered = views.Container.Resolve<IEnumerable<RendererModePanels>>().Select(p => p.Mode).ToHashSet();
-        var (_, unbuiltKey) = new[]
-        {
-            (GuiMode.LightManagement, KeyInputMap.LightManagementKey),
-            (GuiMode.BuildingPerformance, KeyInputMap.BuildingPerformanceKey),
-            (GuiMode.ViewManager, KeyInputMap.ViewManagementKey),
-            (GuiMode.AssetLibrary, KeyInputMap.AssetPlacementKey),
-        }.First(m => !registered.Contains(m.Item1));
-        Press(window, unbuiltKey);
+        // A key of a mode that is not available now does nothing.
+        state.SetGuiModeAvailability(GuiMode.LightManagement, false);
+        Press(window, KeyInputMap.LightManagementKey);
         Dispatcher.UIThread.RunJobs();
         Assert.Equal(GuiMode.Idle, state.GuiMode);
     }
