@@ -5,4 +5,7 @@ public enum ArtMode
 {
     WorkMode,
     Artistic,
+    Sketch,
+    Watercolor,
+    None = WorkMode,
 }

@@ -15,7 +15,7 @@ public partial class EltadorSettingsData : ISettingsData
 
     public event EventHandler<SettingChangedEventArgs>? SettingChanged;
 
-    public ISetting<T> GetSetting<T>() => new StoredSetting<T>((T)ReadRecord(typeof(T)));
+    public ISetting<T> GetSetting<T>() => new LiveSetting<T>(this);
 
     public TValue GetValue<TSetting, TValue>() => (TValue)ReadValue(typeof(TSetting), typeof(TValue))!;
 
@@ -113,5 +113,4 @@ public partial class EltadorSettingsData : ISettingsData
     private static ConstructorInfo SingleValueConstructor(Type settingType) =>
         settingType.GetConstructors().First(c => c.GetParameters().Length == 1);
 
-    private sealed record StoredSetting<T>(T Value) : ISetting<T>;
 }

@@ -1,6 +1,7 @@
 namespace Eltador.EltadorSettings;
 
-public interface ISetting<out T>
+/// <summary>A setting's record; tells when the setting changes.</summary>
+public interface ISetting<out T> : System.ComponentModel.INotifyPropertyChanged
 {
     T Value { get; }
 }

@@ -6,6 +6,6 @@ public static partial class PropertyChangedWeakEventManager
 {
     /// <summary>Detaches once the owner (for example the control that subscribes) is collected.</summary>
     public static void AddHandler(INotifyPropertyChanged source, EventHandler<PropertyChangedEventArgs> handler,
-        object owner, params string[] propertyNames) =>
-        Subscribe(source, propertyNames, unsubscribe => WeakEventHandler.Build(handler, owner, unsubscribe));
+        object optionalState, params string[] propertyNames) =>
+        Subscribe(source, propertyNames, unsubscribe => WeakEventHandler.Build(handler, optionalState, unsubscribe));
 }

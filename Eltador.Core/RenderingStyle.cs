@@ -6,4 +6,5 @@ public enum RenderingStyle
     Normal,
     Illumination,
     Polystyrol,
+    PaperModel,
 }

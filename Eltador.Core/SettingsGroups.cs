@@ -4,5 +4,5 @@ namespace Eltador.EltadorSettings;
 public static partial class SettingsGroups
 {
     /// <summary>The settings of the rendered picture (a skybox's settings name only these).</summary>
-    public static IReadOnlyList<Type> Visual { get; } = [typeof(Setting.SkyboxFile)];
+    public static IReadOnlyList<Type> Visual { get; } = [typeof(Setting.SkyboxFile), .. VisualPageSettings];
 }

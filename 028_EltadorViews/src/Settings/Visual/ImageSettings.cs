@@ -16,15 +16,15 @@ public partial class ImageSettings : UserControl
     /// AXAML reads these through x:Static, so they must stay static. Chromatic aberration has no
     /// Mac variant, so it binds directly.
     /// </summary>
-    private static string MotionBlurHelpText { get; } =
+    public static string MotionBlurHelpText { get; } =
         OperatingSystem.IsMacOS() ? VisualSettings.Image_MotionBlur_HelpText_Mac : VisualSettings.Image_MotionBlur_HelpText;
 
-    private static string ImageLensFlareHelpText { get; } =
+    public static string ImageLensFlareHelpText { get; } =
         OperatingSystem.IsMacOS() ? VisualSettings.Image_LensFlare_HelpText_Mac : VisualSettings.Image_LensFlare_HelpText;
 
-    private static string ImageBloomHelpText { get; } =
+    public static string ImageBloomHelpText { get; } =
         OperatingSystem.IsMacOS() ? VisualSettings.Image_Bloom_HelpText_Mac : VisualSettings.Image_Bloom_HelpText;
 
-    private static string VignetteHelpText { get; } =
+    public static string VignetteHelpText { get; } =
         OperatingSystem.IsMacOS() ? VisualSettings.Image_Vignette_HelpText_Mac : VisualSettings.Image_Vignette_HelpText;
 }

@@ -8,13 +8,11 @@ using Avalonia.Threading;
 using Eltador.AvaloniaTheme;
 using Eltador.BasicTypes;
 using Eltador.Cad;
-using Eltador.Commands;
-using Eltador.EltadorSettings.Setting;
+using static Eltador.EltadorSettings.Setting;
 using Eltador.Hmd;
 using Eltador.Localization;
 using Eltador.RendererApi;
 using Eltador.Threading;
-using Eltador.Utilities;
 using Eltador.ViewModels.Renderer;
 using Eltador.ViewModels.Settings.Visual;
 using Eltador.Views.Settings.Visual;
@@ -35,7 +33,7 @@ public partial class RenderingSettings : UserControl
     public static readonly string VerticalFovUnit = $"° ({VisualSettings.Rendering_FieldOfView_Vertical_Name})";
     public static readonly EltadorAPI.FovType VerticalFov = EltadorAPI.FovType.Vertical;
 
-    private static readonly RoutedCommand RenderingQualityHelpCommand = new("RenderingQualityHelpCommand");
+    public static readonly RoutedCommand RenderingQualityHelpCommand = new("RenderingQualityHelpCommand");
 
     public static readonly IEnumerable<BasicTypes.RenderQuality> RenderQualities = Enum.GetValues<BasicTypes.RenderQuality>();
     public static readonly IEnumerable<BasicTypes.ProjectionModes> ProjectionModes = Enum.GetValues<BasicTypes.ProjectionModes>();
@@ -46,8 +44,8 @@ public partial class RenderingSettings : UserControl
     private readonly IHmdState _hmdState;
     private readonly ICadEnvironment _cadEnvironment;
     private readonly ShellExecutor _shellExecutor;
-    private readonly EltadorSettings.Setting.StereoMode _stereoModeSetting;
-    private readonly EltadorSettings.Setting.RenderingStyle _renderingStyleSetting;
+    private readonly ISetting<EltadorSettings.Setting.StereoMode> _stereoModeSetting;
+    private readonly ISetting<EltadorSettings.Setting.RenderingStyle> _renderingStyleSetting;
 
     public IReadOnlyList<RenderModeViewModel> RenderModes { get; }
 

@@ -8,7 +8,7 @@ using Avalonia.Platform.Storage;
 using Eltador.AvaloniaTheme;
 using Eltador.Cad;
 using Eltador.EltadorSettings;
-using Eltador.EltadorSettings.Setting;
+using static Eltador.EltadorSettings.Setting;
 using Eltador.Localization;
 using Eltador.ViewModels.Settings.Visual;
 using Autofac;
@@ -44,7 +44,7 @@ namespace Eltador.Views.Settings.Visual
             MimeTypes = new[] { "image/*" }
         };
 
-        private readonly EltadorSettingsData _settingsData;
+        private readonly ISettingsData _settingsData;
         private readonly SkyboxValidator _skyboxValidator;
         private readonly ICadEnvironment _cadEnvironment;
         private readonly ShellExecutor _shellExecutor;
