@@ -304,6 +304,17 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
         builder.RegisterType<Eltador.Views.CustomObjects.CustomObjectsWindow>();
         builder.RegisterType<Eltador.ViewModels.CustomObjects.CustomObjectsViewModel>();
         builder.RegisterType<ActiveLicenseGuard>().SingleInstance();
+        // Visual settings (v-visual): the window with the document's presets and the renderer's visual
+        // settings pages, their view models (the changes reach the renderer) and the paper-model filter.
+        builder.RegisterType<Eltador.Views.Settings.Visual.VisualSettingsWindow>();
+        builder.RegisterType<Eltador.ViewModels.Settings.Visual.RenderingSettingsViewModel>();
+        builder.RegisterType<Eltador.ViewModels.Settings.Visual.SkySettingsViewModel>();
+        builder.RegisterType<Eltador.ViewModels.Settings.Visual.AtmosphereSettingsViewModel>();
+        builder.RegisterType<Eltador.ViewModels.Settings.Visual.ImageSettingsViewModel>();
+        builder.RegisterType<Eltador.ViewModels.Settings.Visual.CaptureSettingsViewModel>();
+        builder.RegisterType<Eltador.ViewModels.Settings.Visual.SkyboxValidator>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.PaperModel.PaperModelViewModel>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.Presets.PresetsPanelViewModel>();
         if (customObjects is not null)
         {
             builder.RegisterInstance(customObjects).As<Eltador.Cad.CustomObjects.ICadCustomObjects>();
