@@ -85,7 +85,7 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
         builder.RegisterType<KeyInputHandler>().SingleInstance();
         builder.RegisterType<Eltador.Views.Keyboard.EltadorKeyboard>().As<IEltadorKeyboard>().SingleInstance();
         builder.RegisterType<InputDeviceHandler>().SingleInstance();
-        builder.RegisterType<ViewExportManager>().As<IViewExportManager>().SingleInstance();
+        builder.RegisterType<ViewExportManager>().AsSelf().As<IViewExportManager>().SingleInstance();
         builder.RegisterType<ToastNotificationService>().As<IToastNotificationService>().SingleInstance();
         builder.RegisterType<GraphicsDriversRecommendation>();
         builder.RegisterType<FirstStepsWindow>();
@@ -146,6 +146,20 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
         builder.RegisterType<Eltador.Progress.ProgressInfo>().As<IProgressInfo>();
         builder.RegisterType<Eltador.Views.VideoRecording.VideoExportWindow>();
         builder.RegisterType<Eltador.Views.VideoRecording.VideoTimelinePanel>();
+        // The video mode (V): the path editor panel and the timeline strip share one path editor
+        // view model over the path, whose keyframes record the renderer's camera.
+        builder.RegisterType<Eltador.VideoRecording.VideoPathEditor>().As<Eltador.VideoRecording.IVideoEditor>().SingleInstance();
+        builder.Register(c => c.Resolve<RendererCamera>()).As<IRendererCamera>();
+        builder.RegisterType<Eltador.ViewModels.VideoRecording.VideoEditorViewModel>().SingleInstance();
+        builder.RegisterType<Eltador.Views.VideoRecording.VideoPathFileManager>().SingleInstance();
+        builder.RegisterType<Eltador.Views.VideoRecording.VideoEditPanel>();
+        builder.RegisterType<Eltador.ViewModels.WorldTransfer.LiveUpdatesState>().As<Eltador.ViewModels.WorldTransfer.ILiveUpdatesState>().SingleInstance();
+        builder.RegisterInstance(new RendererModePanels(GuiMode.Video, typeof(Eltador.Views.VideoRecording.VideoEditPanel), typeof(Eltador.Views.VideoRecording.VideoTimelinePanel)));
+        // The paper model's custom selection (v-video): its strip over the renderer while the user
+        // picks objects in the viewport, and the picks it applies or discards.
+        builder.RegisterType<Eltador.ViewModels.PaperModel.PaperModelCustomizationState>().SingleInstance();
+        builder.RegisterType<Eltador.Views.PaperModel.PaperModelCustomizationContextualPanel>();
+        builder.RegisterInstance(new RendererModePanels(GuiMode.CustomSelection, null, typeof(Eltador.Views.PaperModel.PaperModelCustomizationContextualPanel)));
 
         // Settings, licensing, hotkeys and the general settings window (v-settings).
         builder.RegisterType<SettingsDataProvider>().AsSelf().As<ISettingsDataProvider>().SingleInstance();
@@ -197,6 +211,18 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
         builder.RegisterType<Eltador.Views.Screenshot.ViewSelectorControl>();
         builder.RegisterType<Eltador.Views.Screenshot.BatchRenderingDialog>();
 
+        // The view management (F mode, v-site): the panel with its edit panel over the host's views,
+        // the renderer's camera and sun it moves (a stand-in), and the host's view list popup (Windows).
+        builder.RegisterType<ViewItemViewModelAggregator>().SingleInstance();
+        builder.RegisterType<ViewManagementPanelViewModel>().SingleInstance();
+        builder.RegisterType<FavoriteViewNavigationHandler>().SingleInstance();
+        builder.RegisterType<RendererViewCamera>().AsSelf().As<IRendererViewCamera>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.ViewManagement.Cad.ViewListViewModel>();
+        builder.RegisterType<Eltador.Views.ViewManagement.ViewManagementPanel>();
+        builder.RegisterType<Eltador.Views.ViewManagement.ViewEditPanel>();
+        builder.RegisterTypeForWindows(typeof(Eltador.Views.ViewManagement.Cad.ViewListWindow));
+        builder.RegisterInstance(new RendererModePanels(GuiMode.ViewManager, typeof(Eltador.Views.ViewManagement.ViewManagementPanel), null));
+
         // Collaboration (v-collab): the issue panel of the Collaboration mode with its settings and
         // issue editors, and the BIM panel's views.
         builder.Register(_ => cad.EmbeddedData).As<ICadEmbeddedData>();
@@ -223,6 +249,32 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
         builder.RegisterType<LightManagementViewModel>();
         builder.RegisterType<LightManagementPanel>();
         builder.RegisterInstance(new RendererModePanels(GuiMode.LightManagement, typeof(LightManagementPanel), null));
+        // Materials (v-materials): the editor and library windows the plug-in asks for, their per-document
+        // view models, the library's web client, the AI material generator's page.
+        builder.Register(_ => cad.Materials).As<Eltador.Cad.Materials.ICadMaterials>().SingleInstance();
+        builder.RegisterType<Eltador.Views.Materials.MaterialEditorWindow>();
+        builder.RegisterType<Eltador.Views.MaterialLibrary.MaterialLibraryWindow>();
+        builder.RegisterType<Eltador.Views.MaterialLibrary.ImportedTexturePathWindow>();
+        builder.RegisterType<Eltador.Views.Materials.MaterialTextureOverwriteConfirmationDialog>();
+        builder.RegisterType<Eltador.Views.Materials.ReplaceExistingMaterialWindow>();
+        builder.RegisterType<Eltador.Views.Materials.AIMaterialGenerator.AIMaterialGeneratorWindow>();
+        builder.RegisterType<Eltador.Views.Cosmos.CosmosBrowser>().WithParameter(TypedParameter.From(Eltador.ViewModels.Cosmos.CosmosClientType.AIMaterialGenerator))
+            .Named<Eltador.Views.Cosmos.CosmosBrowser>(nameof(Eltador.ViewModels.Cosmos.CosmosClientType.AIMaterialGenerator));
+        builder.RegisterType<Eltador.ViewModels.Materials.AIMaterialGenerator.AIMaterialGeneratorViewModel>();
+        builder.RegisterType<Eltador.ViewModels.Materials.MaterialEditorWindowViewModel>();
+        builder.RegisterType<Eltador.ViewModels.Materials.Listing.SelectedMaterialCache>().As<Eltador.ViewModels.Materials.Listing.ISelectedMaterialCache>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.Materials.Listing.RecentlyImportedMaterialCache>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.Materials.ExchangeableExport.ExchangeableMaterialExporter>().As<Eltador.ViewModels.Materials.ExchangeableExport.IExchangeableMaterialExporter>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.MaterialLibrary.MaterialLibraryViewModel>();
+        builder.Register(c => new Eltador.ViewModels.MaterialLibrary.MaterialLibraryClient(
+            Eltador.ViewModels.MaterialLibrary.MaterialLibraryEndpoints.UseMaterialLibraryEndpoint(c.Resolve<IWebServiceEndpoints>()))).SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.MaterialLibrary.MaterialLoadingOperationManager>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.MaterialLibrary.MaterialFavoritesManager>().SingleInstance();
+        builder.Register<TryGetRenderingSession>(c =>
+        {
+            var renderer = c.Resolve<EltadorInstance>();
+            return () => renderer.IsRunning ? renderer : null;
+        });
         builder.RegisterType<Eltador.Views.WebView.CloudCollaboration.CloudCollaborationCommunicationHandler>().AsImplementedInterfaces();
         builder.RegisterType<Eltador.Views.CloudCollaboration.CloudCollaborationExportDialog>();
         builder.RegisterType<Eltador.Gui.WindowManagement.WindowStateStore>().SingleInstance();
@@ -233,6 +285,18 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
         builder.RegisterType<Eltador.Views.Bim.BimElementDetail>();
         builder.RegisterType<Eltador.Views.Bim.BimGeometryList>();
         builder.RegisterType<Eltador.Views.Bim.BimPanel>();
+        builder.RegisterInstance(new RendererModePanels(GuiMode.Bim, typeof(Eltador.Views.Bim.BimPanel), null));
+        // The scene upload to the cloud client app: the screenshot, the standalone export and the
+        // scene data it hands the app, which is a stand-in uploading to the web-standalone service.
+        builder.RegisterType<Eltador.Views.CloudCollaboration.SceneUploadDialog>();
+        builder.RegisterType<Eltador.Screenshot.ScreenshotExecutor>().As<Eltador.Screenshot.IScreenshotExecutor>().SingleInstance();
+        builder.RegisterType<Eltador.Standalone.StandaloneExporter>().As<Eltador.Standalone.IStandaloneExporter>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.Standalone.StandaloneExportState>().SingleInstance();
+        builder.RegisterType<SceneDataExporter>().SingleInstance();
+        builder.RegisterType<DeletionQueue>().As<IDeletionQueue>().SingleInstance();
+        builder.Register(c => new Chaos.CloudClient.StandIn.CloudClientApp(
+                Eltador.WebStandalone.WebStandaloneWebServiceOptions.UseWebStandaloneEndpoint(c.Resolve<IWebServiceEndpoints>()).Uri))
+            .AsSelf().As<Chaos.CloudClient.Adapter.Client.ISceneUploadApiClientFactory>().SingleInstance();
         // Building performance (v-bp): the panel of the N mode, its view models (one set shared by
         // the panel's tabs, the section tool and the room list), the report export, the
         // per-document storage; the analysis engine is a stand-in.
@@ -285,6 +349,23 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
             .As<Eltador.WebStandalone.Client.IAccountWebStandaloneClient>().SingleInstance();
         builder.RegisterType<Eltador.ViewModels.Uploads.WebStandaloneManagementViewModel>();
         builder.RegisterType<Eltador.Views.Settings.Account.WebStandaloneReplaceWindow>();
+        builder.RegisterType<Eltador.Views.Settings.Account.WebStandaloneTile>();
+        builder.Register(c => new Eltador.WebStandalone.Client.WebStandaloneMigrationClient(c.Resolve<Eltador.Authentication.IHttpProviders>(),
+                Eltador.WebStandalone.WebStandaloneWebServiceOptions.UseWebStandaloneEndpoint(c.Resolve<IWebServiceEndpoints>())))
+            .As<Eltador.WebStandalone.Client.IWebStandaloneMigrationClient>().SingleInstance();
+        builder.Register(c => new Eltador.Panorama.Client.PanoramaClient(c.Resolve<Eltador.Authentication.IHttpProviders>(),
+                Eltador.Panorama.PanoramaWebServiceOptions.UsePanoramaEndpoint(c.Resolve<IWebServiceEndpoints>())))
+            .As<Eltador.Panorama.Client.IPanoramaClient>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.Panorama.LocalPanoramas>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.Uploads.PanoramaManagementViewModel>();
+        builder.RegisterType<Eltador.Views.Settings.Account.PanoramaReplaceWindow>();
+        builder.RegisterType<SafeClipboard>().As<ISafeClipboard>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.UploadsMigration.UploadsMigrationDataProvider>().AsSelf()
+            .As<Eltador.ViewModels.UploadsMigration.IUploadsMigrationDataProvider>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.UploadsMigration.UploadsMigrationController>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.Uploads.UploadManagementViewModel>().WithParameter("uploadsUri", ExternalLinks.CloudClientApp);
+        builder.RegisterType<Eltador.ViewModels.Standalone.StandaloneExportState>().SingleInstance().IfNotRegistered(typeof(Eltador.ViewModels.Standalone.StandaloneExportState));
+        builder.RegisterType<Eltador.Views.Settings.Account.AccountSettingsWindow>();
 
         // Openers (v-open): the asset library window (one instance, its catalogue browser, its custom
         // assets and the custom asset editor), the custom objects window over the host's objects.
