@@ -70,10 +70,8 @@ public static partial class Setting
 
     // Capture
     public record ScreenshotViewportAspectRatio(bool Value = false);
-    public record ExportBackgroundMask(bool Value = false);
     public record ScreenshotDepthRange(double Value = 100);
     public record ScreenshotDefaultExtension(string Value = "png");
-    public record ApplyAlphaChannelDuringImageExport(bool Value = false);
     public record ScreenshotAutoFolder(string Value = "");
     public record ScreenshotAutoFileNameEnabled(bool Value = false);
     public record PanoramaResolution(BasicTypes.PanoramaResolution Value = BasicTypes.PanoramaResolution.Normal);

@@ -23,7 +23,9 @@ public class CaptureSettingsViewModel : VisualSettingsViewModelBase
         ScreenshotResolutionX = Create<Setting.ScreenshotResolutionX, uint>();
         ScreenshotResolutionY = Create<Setting.ScreenshotResolutionY, uint>();
         ScreenshotViewportAspectRatio = Create<Setting.ScreenshotViewportAspectRatio, bool>();
+        ExportBackgroundMask = Create<Setting.ExportBackgroundMask, bool>("r_screenshotLayered");
         ScreenshotDepthRange = Create<Setting.ScreenshotDepthRange, double>();
+        ApplyAlphaChannelDuringImageExport = Create<Setting.ApplyAlphaChannelDuringImageExport, bool>("r_screenshotApplyAlphaMask");
         ScreenshotDefaultExtension = Create<Setting.ScreenshotDefaultExtension, string>();
         ScreenshotAutoFolder = Create<Setting.ScreenshotAutoFolder, string>();
         ScreenshotAutoFileNameEnabled = Create<Setting.ScreenshotAutoFileNameEnabled, bool>();
@@ -41,7 +43,9 @@ public class CaptureSettingsViewModel : VisualSettingsViewModelBase
     public ICurrentSingleSetting<uint> ScreenshotResolutionX { get; }
     public ICurrentSingleSetting<uint> ScreenshotResolutionY { get; }
     public ICurrentSingleSetting<bool> ScreenshotViewportAspectRatio { get; }
+    public ICurrentSingleSetting<bool> ExportBackgroundMask { get; }
     public ICurrentSingleSetting<double> ScreenshotDepthRange { get; }
+    public ICurrentSingleSetting<bool> ApplyAlphaChannelDuringImageExport { get; }
     public ICurrentSingleSetting<string> ScreenshotDefaultExtension { get; }
     public ICurrentSingleSetting<string> ScreenshotAutoFolder { get; }
     public ICurrentSingleSetting<bool> ScreenshotAutoFileNameEnabled { get; }
