@@ -285,6 +285,18 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
         builder.RegisterType<Eltador.Views.Bim.BimElementDetail>();
         builder.RegisterType<Eltador.Views.Bim.BimGeometryList>();
         builder.RegisterType<Eltador.Views.Bim.BimPanel>();
+        builder.RegisterInstance(new RendererModePanels(GuiMode.Bim, typeof(Eltador.Views.Bim.BimPanel), null));
+        // The scene upload to the cloud client app: the screenshot, the standalone export and the
+        // scene data it hands the app, which is a stand-in uploading to the web-standalone service.
+        builder.RegisterType<Eltador.Views.CloudCollaboration.SceneUploadDialog>();
+        builder.RegisterType<Eltador.Screenshot.ScreenshotExecutor>().As<Eltador.Screenshot.IScreenshotExecutor>().SingleInstance();
+        builder.RegisterType<Eltador.Standalone.StandaloneExporter>().As<Eltador.Standalone.IStandaloneExporter>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.Standalone.StandaloneExportState>().SingleInstance();
+        builder.RegisterType<SceneDataExporter>().SingleInstance();
+        builder.RegisterType<DeletionQueue>().As<IDeletionQueue>().SingleInstance();
+        builder.Register(c => new Chaos.CloudClient.StandIn.CloudClientApp(
+                Eltador.WebStandalone.WebStandaloneWebServiceOptions.UseWebStandaloneEndpoint(c.Resolve<IWebServiceEndpoints>()).Uri))
+            .AsSelf().As<Chaos.CloudClient.Adapter.Client.ISceneUploadApiClientFactory>().SingleInstance();
         // Building performance (v-bp): the panel of the N mode, its view models (one set shared by
         // the panel's tabs, the section tool and the room list), the report export, the
         // per-document storage; the analysis engine is a stand-in.
@@ -337,6 +349,23 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
             .As<Eltador.WebStandalone.Client.IAccountWebStandaloneClient>().SingleInstance();
         builder.RegisterType<Eltador.ViewModels.Uploads.WebStandaloneManagementViewModel>();
         builder.RegisterType<Eltador.Views.Settings.Account.WebStandaloneReplaceWindow>();
+        builder.RegisterType<Eltador.Views.Settings.Account.WebStandaloneTile>();
+        builder.Register(c => new Eltador.WebStandalone.Client.WebStandaloneMigrationClient(c.Resolve<Eltador.Authentication.IHttpProviders>(),
+                Eltador.WebStandalone.WebStandaloneWebServiceOptions.UseWebStandaloneEndpoint(c.Resolve<IWebServiceEndpoints>())))
+            .As<Eltador.WebStandalone.Client.IWebStandaloneMigrationClient>().SingleInstance();
+        builder.Register(c => new Eltador.Panorama.Client.PanoramaClient(c.Resolve<Eltador.Authentication.IHttpProviders>(),
+                Eltador.Panorama.PanoramaWebServiceOptions.UsePanoramaEndpoint(c.Resolve<IWebServiceEndpoints>())))
+            .As<Eltador.Panorama.Client.IPanoramaClient>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.Panorama.LocalPanoramas>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.Uploads.PanoramaManagementViewModel>();
+        builder.RegisterType<Eltador.Views.Settings.Account.PanoramaReplaceWindow>();
+        builder.RegisterType<SafeClipboard>().As<ISafeClipboard>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.UploadsMigration.UploadsMigrationDataProvider>().AsSelf()
+            .As<Eltador.ViewModels.UploadsMigration.IUploadsMigrationDataProvider>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.UploadsMigration.UploadsMigrationController>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.Uploads.UploadManagementViewModel>().WithParameter("uploadsUri", ExternalLinks.CloudClientApp);
+        builder.RegisterType<Eltador.ViewModels.Standalone.StandaloneExportState>().SingleInstance().IfNotRegistered(typeof(Eltador.ViewModels.Standalone.StandaloneExportState));
+        builder.RegisterType<Eltador.Views.Settings.Account.AccountSettingsWindow>();
 
         // Openers (v-open): the asset library window (one instance, its catalogue browser, its custom
         // assets and the custom asset editor), the custom objects window over the host's objects.
@@ -356,6 +385,34 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
         builder.RegisterType<Eltador.Views.CustomObjects.CustomObjectsWindow>();
         builder.RegisterType<Eltador.ViewModels.CustomObjects.CustomObjectsViewModel>();
         builder.RegisterType<ActiveLicenseGuard>().SingleInstance();
+
+        // The asset library mode (L, v-assets): the side panel with the catalogue's browser, the
+        // custom assets and the selection, the strip over the renderer with the scatter placement.
+        builder.RegisterType<CadAssetModificator>().As<IAssetModificator>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.RendererAssetLibrary.AssetSelectionViewModel>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.RendererAssetLibrary.AssetTransformationViewModel>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.RendererAssetLibrary.AssetLibraryPanelViewModel>();
+        builder.RegisterType<Eltador.ViewModels.RendererAssetLibrary.MultiAssetPlacementControlsViewModel>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.RendererAssetLibrary.Cosmos.RendererCosmosBrowserViewModel>();
+        builder.RegisterType<Eltador.Views.RendererAssetLibrary.AssetPlacementUiCommands>();
+        builder.RegisterType<Eltador.Views.Cosmos.CosmosBrowser>().WithParameter(TypedParameter.From(Eltador.ViewModels.Cosmos.CosmosClientType.RendererAssetLibrary))
+            .Named<Eltador.Views.Cosmos.CosmosBrowser>("RendererAssetLibrary").SingleInstance();
+        builder.RegisterType<Eltador.Views.RendererAssetLibrary.Cosmos.RendererCosmosAssetLibraryPanel>();
+        builder.RegisterType<Eltador.Views.RendererAssetLibrary.AssetLibraryContextualPanel>();
+        builder.RegisterInstance(new RendererModePanels(GuiMode.AssetLibrary, typeof(Eltador.Views.RendererAssetLibrary.Cosmos.RendererCosmosAssetLibraryPanel),
+            typeof(Eltador.Views.RendererAssetLibrary.AssetLibraryContextualPanel)));
+
+        // Visual settings (v-visual): the window with the document's presets and the renderer's visual
+        // settings pages, their view models (the changes reach the renderer) and the paper-model filter.
+        builder.RegisterType<Eltador.Views.Settings.Visual.VisualSettingsWindow>();
+        builder.RegisterType<Eltador.ViewModels.Settings.Visual.RenderingSettingsViewModel>();
+        builder.RegisterType<Eltador.ViewModels.Settings.Visual.SkySettingsViewModel>();
+        builder.RegisterType<Eltador.ViewModels.Settings.Visual.AtmosphereSettingsViewModel>();
+        builder.RegisterType<Eltador.ViewModels.Settings.Visual.ImageSettingsViewModel>();
+        builder.RegisterType<Eltador.ViewModels.Settings.Visual.CaptureSettingsViewModel>();
+        builder.RegisterType<Eltador.ViewModels.Settings.Visual.SkyboxValidator>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.PaperModel.PaperModelViewModel>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.Presets.PresetsPanelViewModel>();
         if (customObjects is not null)
         {
             builder.RegisterInstance(customObjects).As<Eltador.Cad.CustomObjects.ICadCustomObjects>();

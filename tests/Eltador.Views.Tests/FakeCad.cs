@@ -31,6 +31,7 @@ public class FakeCad : DispatchProxy
         ["License"] = Create<ICadLicense>(),
         ["Settings"] = Create<ICadSettings>(),
         ["Assets"] = Create<Eltador.Cad.Assets.ICadAssets>(),
+        ["UploadManagement"] = Create<ICadUploadManagement>(),
         ["Materials"] = Create<Eltador.Cad.Materials.ICadMaterials>(),
     });
 

@@ -54,9 +54,11 @@ public sealed class TestViews : IAsyncDisposable
         var builder = new ContainerBuilder();
         builder.RegisterModule(new GuiModule(cad, new EmptyLogger()));
         builder.RegisterInstance(new WebServicesEndpoints(EndpointType.Production, server.BaseAddress.ToString())).As<IWebServiceEndpoints>();
-        // A module too, so the test's registrations are made after GuiModule's and come last in
-        // enumerations (the renderer window takes a mode's last panels), not only as defaults.
-        builder.RegisterModule(new TestRegistrations(register));
+        // As a module after GuiModule, so a test's registrations also come after its ones in a collection.
+        if (register is not null)
+        {
+            builder.RegisterModule(new TestRegistrations(register));
+        }
         var container = builder.Build();
         container.Resolve<CadRequestOpeners>().Subscribe();
         OpenedWindows.Clear();
@@ -97,9 +99,9 @@ public sealed class TestViews : IAsyncDisposable
         await Server.DisposeAsync();
     }
 
-    private sealed class TestRegistrations(Action<ContainerBuilder>? register) : Module
+    private sealed class TestRegistrations(Action<ContainerBuilder> register) : Module
     {
-        protected override void Load(ContainerBuilder builder) => register?.Invoke(builder);
+        protected override void Load(ContainerBuilder builder) => register(builder);
     }
 
     private sealed record TestVersion(string Version) : CadVersion(Version)
