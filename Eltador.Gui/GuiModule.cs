@@ -160,6 +160,14 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
         builder.RegisterType<Eltador.ViewModels.PaperModel.PaperModelCustomizationState>().SingleInstance();
         builder.RegisterType<Eltador.Views.PaperModel.PaperModelCustomizationContextualPanel>();
         builder.RegisterInstance(new RendererModePanels(GuiMode.CustomSelection, null, typeof(Eltador.Views.PaperModel.PaperModelCustomizationContextualPanel)));
+        // The renderer window's own settings (v-video), opened from its settings button.
+        builder.RegisterType<Eltador.Views.Settings.RendererWindow.EltadorWindowSettings>();
+        builder.RegisterType<Eltador.ViewModels.Settings.RendererWindow.CustomizationSettingsViewModel>();
+        builder.RegisterType<Eltador.ViewModels.Settings.RendererWindow.DevicesSettingsViewModel>();
+        builder.RegisterType<Eltador.ViewModels.Settings.RendererWindow.PreferencesSettingsViewModel>();
+        builder.RegisterType<Eltador.ViewModels.Settings.RendererWindow.AuralizationLogic>().SingleInstance();
+        builder.RegisterType<LoadingPanelViewModel>();
+        builder.RegisterType<EltadorWindowCaptionManager>().As<IEltadorWindowCaptionManager>().SingleInstance();
 
         // Settings, licensing, hotkeys and the general settings window (v-settings).
         builder.RegisterType<SettingsDataProvider>().AsSelf().As<ISettingsDataProvider>().SingleInstance();

@@ -9,6 +9,10 @@ using Eltador.ViewModels;
 using Eltador.ViewModels.PaperModel;
 using Eltador.ViewModels.VideoRecording;
 using Eltador.Views.PaperModel;
+using Eltador.Views.Settings.RendererWindow;
+using Avalonia.Layout;
+using Avalonia.LogicalTree;
+using Eltador.BasicTypes;
 using Eltador.Views.VideoRecording;
 using static Eltador.Views.Tests.TestViews;
 
@@ -62,6 +66,26 @@ public class VideoAreaTests
         await state.TryEnterGuiModeAsync(GuiMode.CustomSelection);
         Assert.Equal([item], selection);
         Assert.False(customization.HasChanges);
+    }
+
+    [AvaloniaFact]
+    public async Task TheWindowSettingsPlaceTheOverlayAnchorsAndKeepCustomisingBehindTheLicence()
+    {
+        await using var views = await StartAsync();
+        FakeCad.Raise(views.Cad.RenderingSync, nameof(ICadRenderingSync.StartRendererRequested));
+        var window = await WaitForWindow<RendererWindow>();
+        Click(window.FindControl<Button>("WindowSettingsButton")!);
+        var settings = await WaitForWindow<EltadorWindowSettings>();
+        var anchors = new List<RadioButton>();
+        await WaitFor(() => (anchors = settings.GetLogicalDescendants().OfType<RadioButton>().Where(b => b.Tag is AnchorPoint).Distinct().ToList()).Count == 9);
+        Avalonia.Threading.Dispatcher.UIThread.RunJobs();
+
+        Assert.Equal(9, anchors.Select(b => (b.HorizontalAlignment, b.VerticalAlignment)).Distinct().Count());
+        var bottomLeft = anchors.Single(b => (b.HorizontalAlignment, b.VerticalAlignment) == (HorizontalAlignment.Left, VerticalAlignment.Bottom));
+        bottomLeft.IsChecked = true;
+        Assert.Equal((int)AnchorPoint.BottomLeft, settings.CustomizationSettingsViewModel.CustomUiOverlayAnchor.ActiveValue);
+        // The licence-server stand-in refuses: no commercial licence, no customising.
+        Assert.False(settings.CustomizationSettingsViewModel.CustomizationEnabled);
     }
 
     private static void Press(RendererWindow window, PhysicalKey key) =>
