@@ -245,10 +245,6 @@ public partial class RendererWindow : EltadorWindow, IRendererWindow, IRendererP
         }
     }
 
-    /// <summary>Opens the renderer window's own settings (input, devices, customisation), one window at a time.</summary>
-    private void WindowSettingsButton_Click(object? sender, RoutedEventArgs e) =>
-        _ = _scope.Resolve<SingleInstanceWindowManager<Settings.RendererWindow.EltadorWindowSettings>>().ShowAsync();
-
     private void ProgressCancelButton_Click(object? sender, RoutedEventArgs e) =>
         (ProgressHost.DataContext as IProgressInfo)?.Cancel();
 }

@@ -73,8 +73,8 @@ public class VideoAreaTests
     {
         await using var views = await StartAsync();
         FakeCad.Raise(views.Cad.RenderingSync, nameof(ICadRenderingSync.StartRendererRequested));
-        var window = await WaitForWindow<RendererWindow>();
-        Click(window.FindControl<Button>("WindowSettingsButton")!);
+        await WaitForWindow<RendererWindow>();
+        _ = views.Container.Resolve<SingleInstanceWindowManager<EltadorWindowSettings>>().ShowAsync();
         var settings = await WaitForWindow<EltadorWindowSettings>();
         var anchors = new List<RadioButton>();
         await WaitFor(() => (anchors = settings.GetLogicalDescendants().OfType<RadioButton>().Where(b => b.Tag is AnchorPoint).Distinct().ToList()).Count == 9);
