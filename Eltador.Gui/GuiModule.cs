@@ -67,14 +67,9 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
 {
     protected override void Load(ContainerBuilder builder)
     {
-        builder.RegisterModule<AvaloniaContext.Module>();
-
-        builder.RegisterType<AboutWindow>();
-        builder.RegisterType<UpdateAvailableWindow>();
-        builder.RegisterType<FeedbackWindow>();
-        builder.RegisterType<DocumentSelectWindow>();
-        builder.RegisterType<LicenseAcknowledgementWindow>();
-        builder.RegisterType<LicenseOverlayControl>();
+        // The views as ViewsModule registers them; the registrations below add what they resolve, and
+        // where one repeats a view's type it sets the lifetime this start needs.
+        builder.RegisterModule<ViewsModule>();
         builder.RegisterGeneric(typeof(SingleInstanceWindowManager<>)).SingleInstance();
 
         // The renderer window with the GUI modes, and the renderer's keys.
@@ -82,25 +77,14 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
         builder.Register(c => c.Resolve<SingleInstanceWindowManager<RendererWindow>>().CurrentWindow)
             .As<IRendererWindow>().As<IRendererProgressOverlay>().ExternallyOwned();
         builder.RegisterType<ApplicationState>().As<IApplicationState>().SingleInstance();
-        builder.RegisterType<KeyInputHandler>().SingleInstance();
-        builder.RegisterType<Eltador.Views.Keyboard.EltadorKeyboard>().As<IEltadorKeyboard>().SingleInstance();
-        builder.RegisterType<InputDeviceHandler>().SingleInstance();
         builder.RegisterType<ViewExportManager>().AsSelf().As<IViewExportManager>().SingleInstance();
         builder.RegisterType<ToastNotificationService>().As<IToastNotificationService>().SingleInstance();
         builder.RegisterType<GraphicsDriversRecommendation>();
-        builder.RegisterType<FirstStepsWindow>();
-        // The browser of the supported systems (WebView2 on Windows, WebKit on macOS); none elsewhere.
-        builder.RegisterTypeForSupportedOS(typeof(Eltador.Views.WebView.WebView2Factory), typeof(Eltador.Views.WebView.WkWebViewFactory))
-            .As<Eltador.Views.WebView.IWebViewFactory>();
-        builder.RegisterType<Eltador.Views.Revit.LinkFamilyToAssetWindow>();
         builder.RegisterType<Eltador.ViewModels.Revit.LinkFamilyToAssetViewModel>();
         builder.RegisterType<ComputerStatsInquirer>().As<IComputerStatsInquirer>().SingleInstance();
-        // The views' own themes (Themes.axaml) and the skybox provider, merged into the application's resources once built.
-        builder.RegisterModule<ViewThemesModule>();
         builder.RegisterType<ApplicationDirectories>().As<IApplicationDirectories>().SingleInstance();
         builder.RegisterType<NativeFileSystemProvider>().As<IFileSystemProvider>().SingleInstance();
 
-        builder.RegisterType<LicenseAcknowledgementViewModel>();
         builder.RegisterType<FeedbackViewModel>();
         builder.RegisterType<DocumentSelectViewModel>().SingleInstance();
 
@@ -140,28 +124,20 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
 
         // Video export (v-video): the export dialog, its settings and the renderer settings it pushes.
         builder.RegisterType<Eltador.Renderer.RendererSettingsSetter>().SingleInstance();
-        builder.RegisterType<Eltador.Views.VideoRecording.VideoCaptureState>().SingleInstance();
-        builder.RegisterType<Eltador.Views.VideoRecording.VideoExporter>();
         builder.RegisterType<Eltador.Views.VideoRecording.VideoExportViewModel>().AsSelf().AsImplementedInterfaces();
         builder.RegisterType<Eltador.Progress.ProgressInfo>().As<IProgressInfo>();
-        builder.RegisterType<Eltador.Views.VideoRecording.VideoExportWindow>();
-        builder.RegisterType<Eltador.Views.VideoRecording.VideoTimelinePanel>();
         // The video mode (V): the path editor panel and the timeline strip share one path editor
         // view model over the path, whose keyframes record the renderer's camera.
         builder.RegisterType<Eltador.VideoRecording.VideoPathEditor>().As<Eltador.VideoRecording.IVideoEditor>().SingleInstance();
         builder.Register(c => c.Resolve<RendererCamera>()).As<IRendererCamera>();
         builder.RegisterType<Eltador.ViewModels.VideoRecording.VideoEditorViewModel>().SingleInstance();
-        builder.RegisterType<Eltador.Views.VideoRecording.VideoPathFileManager>().SingleInstance();
-        builder.RegisterType<Eltador.Views.VideoRecording.VideoEditPanel>();
         builder.RegisterType<Eltador.ViewModels.WorldTransfer.LiveUpdatesState>().As<Eltador.ViewModels.WorldTransfer.ILiveUpdatesState>().SingleInstance();
         builder.RegisterInstance(new RendererModePanels(GuiMode.Video, typeof(Eltador.Views.VideoRecording.VideoEditPanel), typeof(Eltador.Views.VideoRecording.VideoTimelinePanel)));
         // The paper model's custom selection (v-video): its strip over the renderer while the user
         // picks objects in the viewport, and the picks it applies or discards.
         builder.RegisterType<Eltador.ViewModels.PaperModel.PaperModelCustomizationState>().SingleInstance();
-        builder.RegisterType<Eltador.Views.PaperModel.PaperModelCustomizationContextualPanel>();
         builder.RegisterInstance(new RendererModePanels(GuiMode.CustomSelection, null, typeof(Eltador.Views.PaperModel.PaperModelCustomizationContextualPanel)));
-        // The renderer window's own settings (v-video), opened from its settings button.
-        builder.RegisterType<Eltador.Views.Settings.RendererWindow.EltadorWindowSettings>();
+        // The renderer window's own settings (v-video): their view models.
         builder.RegisterType<Eltador.ViewModels.Settings.RendererWindow.CustomizationSettingsViewModel>();
         builder.RegisterType<Eltador.ViewModels.Settings.RendererWindow.DevicesSettingsViewModel>();
         builder.RegisterType<Eltador.ViewModels.Settings.RendererWindow.PreferencesSettingsViewModel>();
@@ -175,17 +151,9 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
             .As<IProjectSettings>().SingleInstance();
         builder.RegisterType<Eltador.Time.DateTimeProvider>().As<Eltador.Time.IDateTimeProvider>().SingleInstance();
         builder.RegisterType<ApiCaptureState>().As<IApiCaptureState>().SingleInstance();
-        builder.RegisterType<LicenseLogic>().As<ILicenseLogic>().SingleInstance();
-        builder.RegisterType<LicenseExpirationChecker>().As<ILicenseExpirationChecker>().SingleInstance();
-        builder.RegisterType<LicensingWindow>();
         builder.RegisterType<LicensingViewModel>();
-        builder.RegisterType<LicenseAcceptanceWindow>();
         builder.RegisterType<LicenseAcceptanceViewModel>();
         builder.RegisterType<LicenseAcceptanceProvider>().As<ILicenseAcceptanceProvider>().SingleInstance();
-        builder.RegisterType<HotKeySelector>();
-        builder.RegisterType<HotKeySelectionHelper>().As<IHotKeySelectHelper>().InstancePerDependency();
-        builder.RegisterType<GeneralSettingsWindow>();
-        builder.RegisterType<AdditionalSettingsProvider>();
         builder.RegisterType<RenderingSettingsViewModel>();
         builder.RegisterType<NetworkSettingsViewModel>();
         builder.RegisterType<PreferencesSettingsViewModel>();
@@ -200,11 +168,6 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
         builder.RegisterType<Eltador.ViewModels.SiteContext.SiteContextController>().As<Eltador.ViewModels.SiteContext.ISiteContextController>().SingleInstance();
         builder.RegisterType<Eltador.ViewModels.SiteContext.SiteContextPanelViewModel>().SingleInstance();
         builder.RegisterType<Eltador.ViewModels.SiteContext.SiteContextImportDialogViewModel>();
-        builder.RegisterType<Eltador.Views.SiteContext.SiteContextPanel>();
-        builder.RegisterType<Eltador.Views.SiteContext.SiteContextContextualPanel>();
-        builder.RegisterType<Eltador.Views.SiteContext.SiteContextImportDialog>();
-        builder.RegisterType<Eltador.Views.SiteContext.SiteContextMap>();
-        builder.RegisterType<Eltador.Views.SiteContext.RemoveSiteContextPrompt>();
         builder.RegisterInstance(new RendererModePanels(GuiMode.SiteContext, typeof(Eltador.Views.SiteContext.SiteContextPanel), typeof(Eltador.Views.SiteContext.SiteContextContextualPanel)));
 
         // Batch rendering's view picker (v-site): the renderer's data of the host's views and the
@@ -216,8 +179,6 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
         builder.RegisterType<Eltador.ViewModels.Screenshot.PerspectiveViewsProvider>();
         builder.RegisterType<Eltador.ViewModels.Screenshot.ViewSelectorViewModel>();
         builder.RegisterType<Eltador.ViewModels.Screenshot.BatchRenderingViewModel>();
-        builder.RegisterType<Eltador.Views.Screenshot.ViewSelectorControl>();
-        builder.RegisterType<Eltador.Views.Screenshot.BatchRenderingDialog>();
 
         // The view management (F mode, v-site): the panel with its edit panel over the host's views,
         // the renderer's camera and sun it moves (a stand-in), and the host's view list popup (Windows).
@@ -226,9 +187,6 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
         builder.RegisterType<FavoriteViewNavigationHandler>().SingleInstance();
         builder.RegisterType<RendererViewCamera>().AsSelf().As<IRendererViewCamera>().SingleInstance();
         builder.RegisterType<Eltador.ViewModels.ViewManagement.Cad.ViewListViewModel>();
-        builder.RegisterType<Eltador.Views.ViewManagement.ViewManagementPanel>();
-        builder.RegisterType<Eltador.Views.ViewManagement.ViewEditPanel>();
-        builder.RegisterTypeForWindows(typeof(Eltador.Views.ViewManagement.Cad.ViewListWindow));
         builder.RegisterInstance(new RendererModePanels(GuiMode.ViewManager, typeof(Eltador.Views.ViewManagement.ViewManagementPanel), null));
 
         // Collaboration (v-collab): the issue panel of the Collaboration mode with its settings and
@@ -241,13 +199,6 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
         builder.RegisterType<RendererThumbnailCreator>().As<IThumbnailCreator>().SingleInstance();
         builder.RegisterType<CollaborationPanelViewModel>();
         builder.RegisterType<CollaborationSettingsViewModel>();
-        builder.RegisterType<Eltador.Views.Collaboration.CollaborationPanel>();
-        builder.RegisterType<Eltador.Views.Collaboration.CollaborationSettingsWindow>();
-        builder.RegisterType<Eltador.Views.Collaboration.CollaborationIssueView>();
-        builder.RegisterType<Eltador.Views.Collaboration.CollaborationIssueEmbeddedView>();
-        builder.RegisterType<Eltador.Views.Collaboration.CollaborationIssueBimTrackView>();
-        builder.RegisterType<Eltador.Views.Collaboration.CollaborationUserControl>();
-        builder.RegisterType<Eltador.Views.Collaboration.ProjectSelect>();
         builder.RegisterInstance(new RendererModePanels(GuiMode.Collaboration, typeof(Eltador.Views.Collaboration.CollaborationPanel), null));
 
         // Light management (v-materials): the J mode's panel over the renderer's scene and its lights.
@@ -260,12 +211,6 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
         // Materials (v-materials): the editor and library windows the plug-in asks for, their per-document
         // view models, the library's web client, the AI material generator's page.
         builder.Register(_ => cad.Materials).As<Eltador.Cad.Materials.ICadMaterials>().SingleInstance();
-        builder.RegisterType<Eltador.Views.Materials.MaterialEditorWindow>();
-        builder.RegisterType<Eltador.Views.MaterialLibrary.MaterialLibraryWindow>();
-        builder.RegisterType<Eltador.Views.MaterialLibrary.ImportedTexturePathWindow>();
-        builder.RegisterType<Eltador.Views.Materials.MaterialTextureOverwriteConfirmationDialog>();
-        builder.RegisterType<Eltador.Views.Materials.ReplaceExistingMaterialWindow>();
-        builder.RegisterType<Eltador.Views.Materials.AIMaterialGenerator.AIMaterialGeneratorWindow>();
         builder.RegisterType<Eltador.Views.Cosmos.CosmosBrowser>().WithParameter(TypedParameter.From(Eltador.ViewModels.Cosmos.CosmosClientType.AIMaterialGenerator))
             .Named<Eltador.Views.Cosmos.CosmosBrowser>(nameof(Eltador.ViewModels.Cosmos.CosmosClientType.AIMaterialGenerator));
         builder.RegisterType<Eltador.ViewModels.Materials.AIMaterialGenerator.AIMaterialGeneratorViewModel>();
@@ -283,20 +228,11 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
             var renderer = c.Resolve<EltadorInstance>();
             return () => renderer.IsRunning ? renderer : null;
         });
-        builder.RegisterType<Eltador.Views.WebView.CloudCollaboration.CloudCollaborationCommunicationHandler>().AsImplementedInterfaces();
-        builder.RegisterType<Eltador.Views.CloudCollaboration.CloudCollaborationExportDialog>();
         builder.RegisterType<Eltador.Gui.WindowManagement.WindowStateStore>().SingleInstance();
-        builder.RegisterType<Eltador.Views.Veras.VerasCommunicationHandler>().AsImplementedInterfaces().SingleInstance();
-        builder.RegisterType<Eltador.Views.Veras.VerasWindow>();
-        builder.RegisterType<Eltador.Views.VrayScene.VraySceneDialog>();
         builder.RegisterType<Eltador.ViewModels.Bim.BimPanelViewModel>();
-        builder.RegisterType<Eltador.Views.Bim.BimElementDetail>();
-        builder.RegisterType<Eltador.Views.Bim.BimGeometryList>();
-        builder.RegisterType<Eltador.Views.Bim.BimPanel>();
         builder.RegisterInstance(new RendererModePanels(GuiMode.Bim, typeof(Eltador.Views.Bim.BimPanel), null));
         // The scene upload to the cloud client app: the screenshot, the standalone export and the
         // scene data it hands the app, which is a stand-in uploading to the web-standalone service.
-        builder.RegisterType<Eltador.Views.CloudCollaboration.SceneUploadDialog>();
         builder.RegisterType<Eltador.Screenshot.ScreenshotExecutor>().As<Eltador.Screenshot.IScreenshotExecutor>().SingleInstance();
         builder.RegisterType<Eltador.Standalone.StandaloneExporter>().As<Eltador.Standalone.IStandaloneExporter>().SingleInstance();
         builder.RegisterType<Eltador.ViewModels.Standalone.StandaloneExportState>().SingleInstance();
@@ -335,14 +271,11 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
         builder.RegisterType<BuildingPerformanceEngine>().AsSelf().As<IBuildingPerformanceEngine>().SingleInstance();
         builder.RegisterType<BuildingPerformanceReportGenerator>().AsSelf().As<IBuildingPerformanceReportGenerator>().SingleInstance();
         // The account, upload, help, prompt and survey views (v-settings).
-        builder.RegisterType<Eltador.Views.Feedback.TrialSurveyWindow>();
         builder.RegisterType<TrialSurveyViewModel>().WithParameter("surveyLink", ExternalLinks.TrialSurvey);
-        builder.RegisterType<Eltador.Views.Settings.SettingsExportFailedView>();
         builder.RegisterType<Eltador.Views.Help.HelpPanel>().Keyed<Control>(nameof(Eltador.Views.Help.HelpPanel));
         builder.RegisterType<Eltador.ViewModels.Renderer.Help.HelpPanelViewModel>();
         builder.RegisterType<EltadorCameraProjectionState>().As<IEltadorCameraProjectionState>().AsSelf().SingleInstance();
         builder.RegisterType<FeatureFlagProvider>().As<IFeatureFlagProvider>().SingleInstance();
-        builder.RegisterBuildCallback(s => IsFeatureFlagEnabled.Initialize(s.Resolve<IFeatureFlagProvider>()));
         builder.RegisterType<Eltador.Views.ProductPrompts.ProductPrompter>();
         builder.RegisterType<Eltador.Views.UploadsMigration.UploadMigrationDialogs>().As<Eltador.Views.UploadsMigration.IUploadMigrationDialogs>().SingleInstance();
         builder.RegisterType<Eltador.Account.Authentication.AuthenticationManager>().As<Eltador.Account.Authentication.IAuthenticationManager>().SingleInstance();
@@ -356,8 +289,6 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
                 Eltador.WebStandalone.WebStandaloneWebServiceOptions.UseWebStandaloneEndpoint(c.Resolve<IWebServiceEndpoints>())))
             .As<Eltador.WebStandalone.Client.IAccountWebStandaloneClient>().SingleInstance();
         builder.RegisterType<Eltador.ViewModels.Uploads.WebStandaloneManagementViewModel>();
-        builder.RegisterType<Eltador.Views.Settings.Account.WebStandaloneReplaceWindow>();
-        builder.RegisterType<Eltador.Views.Settings.Account.WebStandaloneTile>();
         builder.Register(c => new Eltador.WebStandalone.Client.WebStandaloneMigrationClient(c.Resolve<Eltador.Authentication.IHttpProviders>(),
                 Eltador.WebStandalone.WebStandaloneWebServiceOptions.UseWebStandaloneEndpoint(c.Resolve<IWebServiceEndpoints>())))
             .As<Eltador.WebStandalone.Client.IWebStandaloneMigrationClient>().SingleInstance();
@@ -366,31 +297,21 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
             .As<Eltador.Panorama.Client.IPanoramaClient>().SingleInstance();
         builder.RegisterType<Eltador.ViewModels.Panorama.LocalPanoramas>().SingleInstance();
         builder.RegisterType<Eltador.ViewModels.Uploads.PanoramaManagementViewModel>();
-        builder.RegisterType<Eltador.Views.Settings.Account.PanoramaReplaceWindow>();
         builder.RegisterType<SafeClipboard>().As<ISafeClipboard>().SingleInstance();
         builder.RegisterType<Eltador.ViewModels.UploadsMigration.UploadsMigrationDataProvider>().AsSelf()
             .As<Eltador.ViewModels.UploadsMigration.IUploadsMigrationDataProvider>().SingleInstance();
         builder.RegisterType<Eltador.ViewModels.UploadsMigration.UploadsMigrationController>().SingleInstance();
         builder.RegisterType<Eltador.ViewModels.Uploads.UploadManagementViewModel>().WithParameter("uploadsUri", ExternalLinks.CloudClientApp);
         builder.RegisterType<Eltador.ViewModels.Standalone.StandaloneExportState>().SingleInstance().IfNotRegistered(typeof(Eltador.ViewModels.Standalone.StandaloneExportState));
-        builder.RegisterType<Eltador.Views.Settings.Account.AccountSettingsWindow>();
 
         // Openers (v-open): the asset library window (one instance, its catalogue browser, its custom
         // assets and the custom asset editor), the custom objects window over the host's objects.
         builder.Register(_ => cad.Assets).As<Eltador.Cad.Assets.ICadAssets>().SingleInstance();
         builder.Register(c => (IWindowProvider<Eltador.Views.Assets.Cosmos.CosmosAssetLibraryWindow>)c.Resolve<SingleInstanceWindowManager<Eltador.Views.Assets.Cosmos.CosmosAssetLibraryWindow>>());
-        builder.RegisterType<Eltador.Views.Assets.Cosmos.CosmosAssetLibraryWindow>();
-        builder.RegisterType<Eltador.Views.Assets.Cosmos.CustomAssetLibraryPanel>();
-        builder.RegisterType<Eltador.Views.Cosmos.CosmosBrowser>().WithParameter(TypedParameter.From(Eltador.ViewModels.Cosmos.CosmosClientType.AssetLibrary))
-            .Named<Eltador.Views.Cosmos.CosmosBrowser>("AssetLibrary").SingleInstance();
         builder.RegisterType<Eltador.ViewModels.Assets.Cosmos.CosmosBrowserViewModel>();
         builder.RegisterType<Eltador.ViewModels.Assets.Placement.AssetPlacementController>().As<Eltador.ViewModels.Assets.Placement.IAssetPlacementController>().SingleInstance();
         builder.RegisterType<Eltador.ViewModels.Assets.Cosmos.CustomAssetLibraryViewModel>();
         builder.RegisterType<Eltador.ViewModels.Assets.AssetLibrarySourceState>().AsSelf().As<Eltador.ViewModels.Assets.IAssetLibrarySourceState>().SingleInstance();
-        builder.RegisterType<Eltador.Views.Assets.CustomAssetEditorBehavior>();
-        builder.RegisterType<Eltador.Views.CustomAssetEditor.CustomAssetEditorController>().AsSelf().SingleInstance();
-        builder.RegisterType<Eltador.Views.CustomAssetEditor.Settings.CustomAssetSettingsManager>().As<Eltador.Views.CustomAssetEditor.Settings.ICustomAssetSettingsManager>().SingleInstance();
-        builder.RegisterType<Eltador.Views.CustomObjects.CustomObjectsWindow>();
         builder.RegisterType<Eltador.ViewModels.CustomObjects.CustomObjectsViewModel>();
         builder.RegisterType<ActiveLicenseGuard>().SingleInstance();
 
@@ -402,17 +323,11 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
         builder.RegisterType<Eltador.ViewModels.RendererAssetLibrary.AssetLibraryPanelViewModel>();
         builder.RegisterType<Eltador.ViewModels.RendererAssetLibrary.MultiAssetPlacementControlsViewModel>().SingleInstance();
         builder.RegisterType<Eltador.ViewModels.RendererAssetLibrary.Cosmos.RendererCosmosBrowserViewModel>();
-        builder.RegisterType<Eltador.Views.RendererAssetLibrary.AssetPlacementUiCommands>();
-        builder.RegisterType<Eltador.Views.Cosmos.CosmosBrowser>().WithParameter(TypedParameter.From(Eltador.ViewModels.Cosmos.CosmosClientType.RendererAssetLibrary))
-            .Named<Eltador.Views.Cosmos.CosmosBrowser>("RendererAssetLibrary").SingleInstance();
-        builder.RegisterType<Eltador.Views.RendererAssetLibrary.Cosmos.RendererCosmosAssetLibraryPanel>();
-        builder.RegisterType<Eltador.Views.RendererAssetLibrary.AssetLibraryContextualPanel>();
         builder.RegisterInstance(new RendererModePanels(GuiMode.AssetLibrary, typeof(Eltador.Views.RendererAssetLibrary.Cosmos.RendererCosmosAssetLibraryPanel),
             typeof(Eltador.Views.RendererAssetLibrary.AssetLibraryContextualPanel)));
 
         // Visual settings (v-visual): the window with the document's presets and the renderer's visual
         // settings pages, their view models (the changes reach the renderer) and the paper-model filter.
-        builder.RegisterType<Eltador.Views.Settings.Visual.VisualSettingsWindow>();
         builder.RegisterType<Eltador.ViewModels.Settings.Visual.RenderingSettingsViewModel>();
         builder.RegisterType<Eltador.ViewModels.Settings.Visual.SkySettingsViewModel>();
         builder.RegisterType<Eltador.ViewModels.Settings.Visual.AtmosphereSettingsViewModel>();
