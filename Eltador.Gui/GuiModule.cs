@@ -215,6 +215,7 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
             .Named<Eltador.Views.Cosmos.CosmosBrowser>(nameof(Eltador.ViewModels.Cosmos.CosmosClientType.AIMaterialGenerator));
         builder.RegisterType<Eltador.ViewModels.Materials.AIMaterialGenerator.AIMaterialGeneratorViewModel>();
         builder.RegisterType<Eltador.ViewModels.Materials.MaterialEditorWindowViewModel>();
+        builder.RegisterType<Eltador.ViewModels.Materials.Textures.TextureSlotFileValidator>().As<Eltador.ViewModels.Materials.Textures.ITextureSlotFileValidator>().SingleInstance();
         builder.RegisterType<Eltador.ViewModels.Materials.Listing.SelectedMaterialCache>().As<Eltador.ViewModels.Materials.Listing.ISelectedMaterialCache>().SingleInstance();
         builder.RegisterType<Eltador.ViewModels.Materials.Listing.RecentlyImportedMaterialCache>().SingleInstance();
         builder.RegisterType<Eltador.ViewModels.Materials.ExchangeableExport.ExchangeableMaterialExporter>().As<Eltador.ViewModels.Materials.ExchangeableExport.IExchangeableMaterialExporter>().SingleInstance();

@@ -36,7 +36,7 @@ public class MaterialsTests
     [AvaloniaFact]
     public async Task EditorAlbedoColourReachesTheHostMaterial()
     {
-        await using var views = await StartAsync(b => b.RegisterType<TextureSlotFileValidator>().As<ITextureSlotFileValidator>());
+        await using var views = await StartAsync();
         var material = new HostMaterial(new DefaultMaterial { Name = "Brick", Albedo = new ColorAlbedoSettings { Color = new dvec3(0.5, 0.5, 0.5) } });
         var viewModel = new MaterialEditorViewModel(material);
         await viewModel.LoadAsync();
@@ -188,11 +188,7 @@ public class MaterialsTests
         var brick = new HostMaterial(new DefaultMaterial { Name = "Brick" }, document);
         var glass = new HostMaterial(new DefaultMaterial { Name = "Glass", Albedo = new ColorAlbedoSettings { Color = new dvec3(0.2, 0.4, 0.6) } }, document);
         var materials = new HostMaterials(brick, glass);
-        await using var views = await StartAsync(b =>
-        {
-            b.RegisterInstance(materials).As<ICadMaterials>();
-            b.RegisterType<TextureSlotFileValidator>().As<ITextureSlotFileValidator>();
-        }, document);
+        await using var views = await StartAsync(b => b.RegisterInstance(materials).As<ICadMaterials>(), document);
 
         materials.RequestEditor(glass);
         var window = await WaitForWindow<MaterialEditorWindow>();

@@ -7,11 +7,13 @@ namespace Eltador.Views.Settings.Account;
 
 public partial class AccountSettingsWindow
 {
-    /// <summary>The upload management tab's content, made when the tab is first shown.</summary>
-    private readonly Lazy<UploadManagement> _uploadManagement = new(() => new UploadManagement());
+    /// <summary>The upload management tab's content, made in the window's scope when the tab is first shown.</summary>
+    private readonly Lazy<UploadManagement> _uploadManagement;
 
-    public AccountSettingsWindow(AccountSettingsViewModel viewModel, EltadorSettings.ISettingsDataProvider settingsDataProvider, ILogger logger, IUploadsMigrationDataProvider uploadsMigrationDataProvider)
+    public AccountSettingsWindow(AccountSettingsViewModel viewModel, EltadorSettings.ISettingsDataProvider settingsDataProvider, ILogger logger, IUploadsMigrationDataProvider uploadsMigrationDataProvider,
+        Func<UploadManagement> uploadManagementFactory)
     {
+        _uploadManagement                   = new Lazy<UploadManagement>(uploadManagementFactory);
         _windowCloseCancellationTokenSource = new CancellationTokenSource();
         _settingsDataProvider               = settingsDataProvider;
         _logger                             = logger;
