@@ -337,6 +337,10 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
         builder.RegisterType<Eltador.ViewModels.Settings.Visual.SkyboxValidator>().SingleInstance();
         builder.RegisterType<Eltador.ViewModels.PaperModel.PaperModelViewModel>().SingleInstance();
         builder.RegisterType<Eltador.ViewModels.Presets.PresetsPanelViewModel>();
+        // The web view on Linux (i19w): the browser engine's stand-in; ViewsModule registers the
+        // Windows and macOS factories, so it is left out there.
+        builder.RegisterType<Eltador.Views.WebView.StandIn.StandInWebViewFactory>().As<Eltador.Views.WebView.IWebViewFactory>().SingleInstance()
+            .OnlyIf(_ => OperatingSystem.IsLinux());
         if (customObjects is not null)
         {
             builder.RegisterInstance(customObjects).As<Eltador.Cad.CustomObjects.ICadCustomObjects>();

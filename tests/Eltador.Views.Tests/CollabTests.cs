@@ -1,4 +1,3 @@
-using System.Collections.Immutable;
 using Autofac;
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
@@ -11,7 +10,7 @@ using Eltador.RendererApi.StandIn;
 using Eltador.ViewModels;
 using Eltador.ViewModels.Standalone;
 using Eltador.Views.CloudCollaboration;
-using Eltador.Views.WebView;
+using Eltador.Views.WebView.StandIn;
 using static Eltador.Views.Tests.TestViews;
 
 namespace Eltador.Views.Tests;
@@ -22,15 +21,15 @@ public class CollabTests
     [AvaloniaFact]
     public async Task TheRequestedSceneIsExportedWithItsScreenshotAndUploaded()
     {
-        var webView = new PageView();
         var document = FakeCad.Create<ICadDocument>(new() { ["Name"] = "House", ["IsClosed"] = false, ["IsAccessible"] = true });
-        await using var views = await StartAsync(b => b.RegisterInstance(FakeCad.Create<IWebViewFactory>(new() { ["CreateWebView"] = webView })), document);
+        await using var views = await StartAsync(null, document);
         var renderer = views.Container.Resolve<EltadorInstance>();
         renderer.Start();
         var app = views.Container.Resolve<CloudClientApp>();
 
         var dialog = views.Container.Resolve<SceneUploadDialog>();
         dialog.Show();
+        var webView = (StandInWebView)dialog.Content!;
         await WaitFor(() => webView.Url != null && app.IsConnected);
         Assert.Equal("House", app.SceneName);
 
@@ -52,8 +51,7 @@ public class CollabTests
     [AvaloniaFact]
     public async Task AnExportFailureIsReportedAsFatalAndTheDialogCloses()
     {
-        var webView = new PageView();
-        await using var views = await StartAsync(b => b.RegisterInstance(FakeCad.Create<IWebViewFactory>(new() { ["CreateWebView"] = webView })));
+        await using var views = await StartAsync();
         var app = views.Container.Resolve<CloudClientApp>();
         var dialog = views.Container.Resolve<SceneUploadDialog>();
         dialog.Show();
@@ -81,30 +79,5 @@ public class CollabTests
         surface.RaiseEvent(new KeyEventArgs { RoutedEvent = InputElement.KeyUpEvent, PhysicalKey = PhysicalKey.B });
         await WaitFor(() => window.SidePanel is Bim.BimPanel);
         Assert.Equal(GuiMode.Bim, views.Container.Resolve<IApplicationState>().GuiMode);
-    }
-
-    /// <summary>The app's page in a web view: where it was sent.</summary>
-    private sealed class PageView : IWebView
-    {
-        public event EventHandler<WebMessageReceivedEventArgs>? WebMessageReceived { add { } remove { } }
-        public event EventHandler<OpenExternalLinkEventArgs>? OpenExternalLink { add { } remove { } }
-
-        public string Url { get; private set; } = null!;
-
-        public Task NavigateAsync(Uri source, ImmutableDictionary<string, string>? requestHeaders = null)
-        {
-            Url = source.ToString();
-            return Task.CompletedTask;
-        }
-
-        public Task SetFileInputAsync(string elementId, string[] files) => Task.CompletedTask;
-
-        public Task SendMessageAsync(string data) => Task.CompletedTask;
-
-        public Task ExecuteScriptAsync(string script) => Task.CompletedTask;
-
-        public void StartDevTools()
-        {
-        }
     }
 }

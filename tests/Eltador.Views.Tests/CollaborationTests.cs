@@ -305,7 +305,7 @@ public class CollaborationTests
     }
 
     /// <summary>A licence service that has given the product a commercial licence.</summary>
-    private sealed class LicensedSessions : Eltador.License.Services.IChaosSessionManager
+    internal sealed class LicensedSessions : Eltador.License.Services.IChaosSessionManager
     {
         public event EventHandler<Eltador.License.Services.ProductSessionChangedEventArgs>? ProductSessionChanged { add { } remove { } }
 

@@ -1,0 +1,72 @@
+using Autofac;
+using Avalonia.Headless.XUnit;
+using Chaos.Accounts.Services;
+using Chaos.WebServices.Endpoints;
+using Eltador.AvaloniaTheme;
+using Eltador.Views.CloudCollaboration;
+using Eltador.Views.Veras;
+using Eltador.Views.WebView;
+using Eltador.Views.WebView.CloudCollaboration;
+using Eltador.Views.WebView.StandIn;
+using static Eltador.Views.Tests.TestViews;
+
+namespace Eltador.Views.Tests;
+
+/// <summary>The pages of the views in the Linux web view stand-in, with their handlers.</summary>
+public class WebViewTests
+{
+    [AvaloniaFact]
+    public async Task TheCloudCollaborationHandlerAnswersTheTokenRequestAndRaisesTheUploadRequest()
+    {
+        var page = Path.Combine(Path.GetTempPath(), $"cloud-login-{Guid.NewGuid():N}.html");
+        await File.WriteAllTextAsync(page, "<html><head><title>Cloud login</title></head></html>");
+        var endpoint = FakeCad.Create<IEndpoint>(new() { ["Uri"] = new Uri(page) });
+        await using var views = await StartAsync(b =>
+        {
+            b.RegisterInstance(FakeCad.Create<IEnvironments>(new() { ["CreateEndpoint"] = endpoint }));
+            b.RegisterInstance(FakeCad.Create<IChaosAccountManager>(new() { ["State"] = AccountState.Authenticated, ["AccessToken"] = "token-1" })).ExternallyOwned();
+            b.RegisterType<CollaborationTests.LicensedSessions>().As<Eltador.License.Services.IChaosSessionManager>();
+        });
+        var handler = views.Container.Resolve<ICloudCollaborationCommunicationHandler>();
+        var uploads = 0;
+        handler.UploadToCollaboration += (_, _) => uploads++;
+        var webView = (StandInWebView)handler.CreateWebView("<title>Offline</title>");
+        var toPage = new List<string>();
+        webView.PageMessageReceived += (_, e) => toPage.Add(e.Data);
+        await WaitFor(() => webView.Title == "Cloud login");
+        Assert.Contains("\"HostBrand\":\"SketchUp\"", webView.Navigations[0].Headers!["X-Maui-Agent"]);
+
+        webView.PostMessageFromPage("""{"type":"VFBAction","data":{"action":"getAccessToken"}}""");
+        webView.PostMessageFromPage("""{"type":"VFBAction","data":{"action":"uploadToCollaboration"}}""");
+        await WaitFor(() => uploads == 1);
+        Assert.Contains("\"accessToken\":\"token-1\"", Assert.Single(toPage));
+
+        // The export dialog shows the page; closing it asks the page, whose exit closes it.
+        var dialog = views.Container.Resolve<CloudCollaborationExportDialog>();
+        dialog.Show();
+        var dialogView = (StandInWebView)dialog.Content!;
+        await WaitFor(() => dialogView.Title == "Cloud login");
+        dialog.Close();
+        Assert.Contains("exitRequested", Assert.Single(dialogView.SentMessages));
+        dialogView.PostMessageFromPage("""{"type":"exit","data":{}}""");
+        await WaitFor(() => !dialog.IsVisible);
+        File.Delete(page);
+    }
+
+    [AvaloniaFact]
+    public async Task AVerasPageMessageReachesItsHandlerBehindTheLicenceOverlay()
+    {
+        await using var views = await StartAsync();
+        StandInWebView? webView = null;
+        ((StandInWebViewFactory)views.Container.Resolve<IWebViewFactory>()).WebViewCreated += (_, created) => webView = created;
+        var window = views.Container.Resolve<VerasWindow>();
+        window.Show();
+        await WaitFor(() => !EltadorWindow.GetIsWindowContentLicensed(window));
+        Assert.Null(window.Content);
+
+        var authenticationRequests = 0;
+        window.Session.AuthenticationRequested += (_, _) => authenticationRequests++;
+        webView!.PostMessageFromPage("""{"action":"getChaosLogin"}""");
+        Assert.Equal(1, authenticationRequests);
+    }
+}
