@@ -1,7 +1,0 @@
-using Avalonia.Controls;
-
-namespace Eltador.Views.BuildingPerformance;
-
-public partial class RoomComfortReportPanel : UserControl
-{
-}
