@@ -7,6 +7,7 @@ using Avalonia.Markup.Xaml.Styling;
 using Eltador.AvaloniaTheme;
 using Eltador.Cad.Assets;
 using Eltador.Cad.CustomObjects;
+using Eltador.License.Services;
 using Eltador.Views.Assets.Cosmos;
 using Eltador.Views.CustomObjects;
 using Eltador.Views.Licensing;
@@ -48,6 +49,7 @@ public class OpenersTests
         LicenseOverlayControl? overlay = null;
         await WaitFor(() => (overlay = OverlayLayer.GetOverlayLayer(window)?.Children.OfType<LicenseOverlayControl>().FirstOrDefault()) is not null);
         Assert.False(EltadorWindow.GetIsWindowContentLicensed(window));
+        Assert.Equal(ChaosLicenseError.NoValidLicense, ((LicenseState)overlay!.DataContext!).LicenseError);
         Assert.Equal(Localization.Licensing.LicenseWindow_Chaos_InvalidLicense_Error, overlay!.ErrorText);
     }
 

@@ -3,6 +3,9 @@ using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using Avalonia.LogicalTree;
 using Avalonia.VisualTree;
+using Chaos.Accounts.Utils;
+using Chaos.Diagnostics;
+using Chaos.FileSystem;
 using Eltador.Account.Authentication;
 using Eltador.Authentication;
 using Eltador.Cad;
@@ -16,11 +19,12 @@ using Eltador.Views.Settings.Account;
 using Eltador.WebStandalone.Client;
 using Eltador.WebStandalone.Dto;
 using SkiaSharp;
+using UlaAgent;
 using static Eltador.Views.Tests.TestViews;
 
 namespace Eltador.Views.Tests;
 
-/// <summary>The account window the plug-in's upload-management request opens, on the account's uploads from the web stand-in.</summary>
+/// <summary>The account window the plug-in's upload-management and user-area requests open: the account's uploads from the web stand-in, signing in and out through the account agent.</summary>
 public class SettingsAccountTests
 {
     private sealed class SignedIn : IAuthenticationManager
@@ -68,17 +72,71 @@ public class SettingsAccountTests
 
         var local = panoramaManagement.ViewModel.Panoramas.Single(p => !p.IsInCloud);
         PanoramaManagement.DeletePanoramaCommand.Execute(local, panoramaManagement);
-        var confirm = await WaitForWindow<Window>(w => w.Owner == window);
-        Button? delete = null;
-        await WaitFor(() => (delete = confirm.GetVisualDescendants().OfType<Button>().FirstOrDefault(b => Equals(b.Content, Localization.Miscellaneous.Generic_Delete_Button))) is not null);
-        Click(delete!);
+        await ConfirmAsync(window, Localization.Miscellaneous.Generic_Delete_Button);
         await WaitFor(() => panoramaManagement.ViewModel.Panoramas.Count == 1);
         Assert.Empty(localPanoramas.Panoramas);
         Assert.False(File.Exists(imagePath));
 
+        PanoramaManagement.RemovePanoramaFromCloudCommand.Execute(panoramaManagement.ViewModel.Panoramas.Single(), panoramaManagement);
+        await ConfirmAsync(window, Localization.Miscellaneous.Generic_Remove_Button);
+        await WaitFor(() => panoramaManagement.ViewModel.Panoramas.Count == 0);
+        Assert.Empty(await panoramas.GetAllAccountPanoramasAsync());
+
         FakeCad.Raise(views.Cad.License, nameof(ICadLicense.OpenUserAreaRequested));
         await WaitFor(() => window.GetLogicalDescendants().OfType<TabItem>().Single(t => t.Name == "AccountTab").IsSelected);
         Assert.Same(window, await WaitForWindow<AccountSettingsWindow>());
+    }
+
+    [AvaloniaFact]
+    public async Task SignInAndSignOutThroughTheAccountAgentChangeTheAccountPage()
+    {
+        var folder = Directory.CreateTempSubdirectory().FullName;
+        await using var agent = new UlaAgentServer(folder, new UlaAccount("0d9c4f3a-7b21-4e65-8c0f-5a1e2b3c4d5e", "jane@example.test", "Jane", "Doe"));
+        await agent.StartAsync();
+        await using var views = await StartAsync(b =>
+            b.Register(c => new UlaInfoProvider(new AgentFiles(folder), c.Resolve<ILogSource>())).As<IUlaInfoProvider>().SingleInstance());
+
+        FakeCad.Raise(views.Cad.License, nameof(ICadLicense.OpenUserAreaRequested));
+        var window = await WaitForWindow<AccountSettingsWindow>();
+        var forms = window.FindControl<TabControl>("LoginFormTabs")!;
+        var loginForm = window.FindControl<StackPanel>("LoginForm")!;
+        var accountForm = window.FindControl<StackPanel>("ManageAccountForm")!;
+        Button? login = null;
+        await WaitFor(() => (login = loginForm.GetVisualDescendants().OfType<Button>().FirstOrDefault()) is not null);
+
+        login!.Command!.Execute(null);
+        await WaitFor(() => forms.SelectedItem == accountForm);
+        Assert.True(agent.IsSignedIn);
+        Assert.Equal("Jane Doe", window.FindControl<TextBlock>("UsernameHeadline")!.Text);
+        Assert.Equal("jane@example.test", window.FindControl<TextBlock>("UserEmailText")!.Text);
+
+        Click(accountForm.Children.OfType<Button>().Last());
+        await ConfirmAsync(window, Localization.Authentication.Logout_Button);
+        await WaitFor(() => forms.SelectedItem == loginForm);
+        Assert.False(agent.IsSignedIn);
+    }
+
+    /// <summary>The user's local application data folder, where the accounts code looks for the agent, moved to <paramref name="folder"/>.</summary>
+    private sealed class AgentFiles(string folder) : IFileSystemProvider
+    {
+        private static readonly string LocalData = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+
+        public bool Exists(string path) => File.Exists(Map(path));
+
+        public string ReadAllText(string path) => File.ReadAllText(Map(path));
+
+        public void WriteAllText(string path, string contents) => File.WriteAllText(Map(path), contents);
+
+        private string Map(string path) => Path.Join(folder, Path.GetRelativePath(LocalData, path));
+    }
+
+    private static async Task ConfirmAsync(Window owner, string button)
+    {
+        var confirm = await WaitForWindow<Window>(w => w.Owner == owner);
+        Button? ok = null;
+        await WaitFor(() => (ok = confirm.GetVisualDescendants().OfType<Button>().FirstOrDefault(b => Equals(b.Content, button))) is not null);
+        Click(ok!);
+        await WaitFor(() => !confirm.IsVisible);
     }
 
     private static async Task<T> WaitForDescendant<T>(Window window) where T : Control
