@@ -1,3 +1,4 @@
+using Eltador.Core.Logging;
 using System;
 using System.IO;
 using System.Reflection;
@@ -111,6 +112,7 @@ namespace Eltador.UpdateLogic
                     SyncRoot.Exit();
                 }
             });
+            task.Wait();
 
             return task.IsCompletedSuccessfully && task.Result
                 ? UpdateCheckResult.Success
