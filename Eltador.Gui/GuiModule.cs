@@ -107,15 +107,18 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
         builder.Register(_ => new VersionReader(typeof(AboutWindow).Assembly)).As<IVersionReader>().SingleInstance();
         builder.RegisterType<UpdateStatusProvider>().As<IUpdateStatusProvider>().SingleInstance();
 
-        // The accounts library (016) with the Chaos framework's services it takes.
-        builder.RegisterModule<UlaModule>();
+        // i22: the integration module (017/026) with the licence, accounts (016) and cloud modules it
+        // registers and its startup log, and the last-rendered document over the renderer's; the
+        // Chaos framework's services the accounts library takes follow.
+        builder.RegisterModule<Eltador.Integration.IntegrationModule>();
+        builder.RegisterType<Eltador.Integration.ViewportContextProvider>().As<Eltador.Integration.IViewportContextProvider>().SingleInstance();
+        builder.RegisterType<Eltador.Integration.LastRenderedDocumentProvider>().As<Eltador.Integration.ILastRenderedDocumentProvider>().SingleInstance();
         builder.RegisterType<EmptyLogSource>().As<ILogSource>().SingleInstance();
         builder.RegisterType<Chaos.FileSystem.NativeFileSystemProvider>().As<Chaos.FileSystem.IFileSystemProvider>().SingleInstance();
         builder.RegisterType<NativeTimerFactory>().As<ITimerFactory>().SingleInstance();
         builder.RegisterType<Chaos.WebServices.HttpProvider>().Keyed<Chaos.WebServices.IHttpProvider>(Chaos.WebServices.Authorization.No).SingleInstance();
 
-        // Outside programs: the licence service (always refusing) and the renderer.
-        builder.RegisterType<RefusingSessionManager>().As<IChaosSessionManager>().As<ICgAuthInfoProvider>().SingleInstance();
+        // Outside programs: the renderer (the licence service, always refusing, comes with the integration module).
         builder.RegisterType<EltadorInstance>().AsSelf().As<IEltadorInstance>().SingleInstance();
         builder.RegisterType<HmdState>().As<IHmdState>().SingleInstance();
         builder.RegisterType<RendererSurface>().Keyed<Control>("RendererSurface");
@@ -233,15 +236,12 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
         builder.RegisterType<Eltador.ViewModels.Bim.BimPanelViewModel>();
         builder.RegisterInstance(new RendererModePanels(GuiMode.Bim, typeof(Eltador.Views.Bim.BimPanel), null));
         // The scene upload to the cloud client app: the screenshot, the standalone export and the
-        // scene data it hands the app, which is a stand-in uploading to the web-standalone service.
+        // scene data it hands the app (a stand-in uploading to the web-standalone service, from the integration module).
         builder.RegisterType<Eltador.Screenshot.ScreenshotExecutor>().As<Eltador.Screenshot.IScreenshotExecutor>().SingleInstance();
         builder.RegisterType<Eltador.Standalone.StandaloneExporter>().As<Eltador.Standalone.IStandaloneExporter>().SingleInstance();
         builder.RegisterType<Eltador.ViewModels.Standalone.StandaloneExportState>().SingleInstance();
         builder.RegisterType<SceneDataExporter>().SingleInstance();
         builder.RegisterType<DeletionQueue>().As<IDeletionQueue>().SingleInstance();
-        builder.Register(c => new Chaos.CloudClient.StandIn.CloudClientApp(
-                Eltador.WebStandalone.WebStandaloneWebServiceOptions.UseWebStandaloneEndpoint(c.Resolve<IWebServiceEndpoints>()).Uri))
-            .AsSelf().As<Chaos.CloudClient.Adapter.Client.ISceneUploadApiClientFactory>().SingleInstance();
         // Building performance (v-bp): the panel of the N mode, its view models (one set shared by
         // the panel's tabs, the section tool and the room list), the report export, the
         // per-document storage; the analysis engine is a stand-in.

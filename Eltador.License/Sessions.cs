@@ -88,7 +88,7 @@ public class CgAuthSettings
 }
 
 /// <summary>Where the licence server is, as the licence service's settings say.</summary>
-public interface ICgAuthInfoProvider
+public partial interface ICgAuthInfoProvider
 {
     CgAuthSettings? Settings { get; }
 }

@@ -1,4 +1,5 @@
 using Autofac;
+using Eltador.Core.Logging;
 using Eltador.Integration.Extensions;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
@@ -22,7 +23,7 @@ public class IntegrationModule : Module
         builder.RegisterModule<License.ChaosLicenseModule>();
         builder.RegisterModule<Chaos.CloudClient.CloudClientModule>();
         
-        builder.RegisterModule<Accounts.UlaModule>();
+        builder.RegisterModule<Chaos.Accounts.UlaModule>();
 
         // Registered as a single IStartable instance, so the container starts it once it is built.
         // It is left out whenever the builder has been marked as a test environment.
@@ -34,14 +35,14 @@ public class IntegrationModule : Module
 /// Holds the license, CgAuth and ULA providers so their status and settings can be written to the
 /// log for support.
 /// </summary>
-class IntegrationStartup : IStartable
+partial class IntegrationStartup : IStartable
 {
-    private License.Utils.ICgAuthInfoProvider      _cgAuthInfoProvider;
+    private License.Services.ICgAuthInfoProvider   _cgAuthInfoProvider;
     private License.Utils.ILicenseServerInfoProvider _licenseServerInfoProvider;
-    private Accounts.Utils.IUlaInfoProvider          _ulaInfoProvider;
+    private Chaos.Accounts.Utils.IUlaInfoProvider    _ulaInfoProvider;
     private ILogger                                  _logger;
 
-    public IntegrationStartup( License.Utils.ICgAuthInfoProvider cgAuthInfoProvider, License.Utils.ILicenseServerInfoProvider licenseInfoProvider, Accounts.Utils.IUlaInfoProvider ulaInfoProvider, ILogger logger )
+    public IntegrationStartup( License.Services.ICgAuthInfoProvider cgAuthInfoProvider, License.Utils.ILicenseServerInfoProvider licenseInfoProvider, Chaos.Accounts.Utils.IUlaInfoProvider ulaInfoProvider, ILogger logger )
     {
         _cgAuthInfoProvider        = cgAuthInfoProvider;
         _licenseServerInfoProvider = licenseInfoProvider;

@@ -4,10 +4,11 @@
 using System.Diagnostics.CodeAnalysis;
 using Eltador.License;
 using Eltador.License.Services;
+using Eltador.License.Utils;
 
 namespace Eltador.LicenseServer.StandIn;
 
-public class RefusingSessionManager : IChaosSessionManager, ICgAuthInfoProvider
+public class RefusingSessionManager : IChaosSessionManager, ICgAuthInfoProvider, ILicenseServerInfoProvider
 {
     private readonly Dictionary<ProductId, RefusedSession> _sessions = new();
 
@@ -16,6 +17,15 @@ public class RefusingSessionManager : IChaosSessionManager, ICgAuthInfoProvider
     public event EventHandler<LicenseSessionChangedEventArgs>? LicenseSessionChanged;
 
     public CgAuthSettings? Settings => null;
+
+    /// <summary>The service answers, with refusals.</summary>
+    public CgAuthStatus Status => CgAuthStatus.Running;
+
+    public Task<CgAuthStatus> GetStatusAsync() => Task.FromResult(Status);
+
+    LicenseServerSettings? ILicenseServerInfoProvider.Settings => null;
+
+    public Task EnsureInitializedAsync() => Task.CompletedTask;
 
     public Task<IProductSession> BeginSessionAsync(ProductId productId, CancellationToken cancellationToken)
     {

@@ -3,7 +3,7 @@
  */
 namespace Chaos.Accounts.Utils;
 
-public interface IUlaInfoProvider
+public partial interface IUlaInfoProvider
 {
     UlaSettings Settings { get; }
 
