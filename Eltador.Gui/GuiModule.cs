@@ -269,7 +269,12 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
         builder.RegisterType<PdfDocumentFactory>().As<IPdfDocumentFactory>().SingleInstance();
         builder.RegisterType<XlsxExporter>().As<IXlsxExporter>().SingleInstance();
         builder.RegisterType<BuildingPerformanceStorage>().As<IBuildingPerformanceStorage>().SingleInstance();
-        builder.RegisterType<BuildingPerformanceEngine>().AsSelf().As<IBuildingPerformanceEngine>().SingleInstance();
+        // i20e: the engine stand-in analyses the renderer's world, the scene's flat world.
+        builder.Register(c =>
+        {
+            var scene = c.Resolve<EltadorScene>();
+            return new BuildingPerformanceEngine(() => scene.FlatWorldHandle);
+        }).AsSelf().As<IBuildingPerformanceEngine>().SingleInstance();
         builder.RegisterType<BuildingPerformanceReportGenerator>().AsSelf().As<IBuildingPerformanceReportGenerator>().SingleInstance();
         // The account, upload, help, prompt and survey views (v-settings).
         builder.RegisterType<TrialSurveyViewModel>().WithParameter("surveyLink", ExternalLinks.TrialSurvey);

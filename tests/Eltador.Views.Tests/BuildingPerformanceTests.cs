@@ -5,6 +5,8 @@ using Avalonia.Headless.XUnit;
 using Avalonia.Input;
 using Eltador.BuildingPerformance;
 using Eltador.BuildingPerformance.StandIn;
+using Eltador.Cad.ExportedWorld;
+using Eltador.Cad.FlatWorld;
 using Eltador.Cad.RenderingSync;
 using Eltador.EltadorSettings.Localization;
 using Eltador.Renderer;
@@ -13,6 +15,7 @@ using Eltador.ViewModels;
 using Eltador.ViewModels.BuildingPerformance;
 using Eltador.ViewModels.Renderer;
 using Eltador.Views.BuildingPerformance;
+using GlmSharp;
 using static Eltador.Views.Tests.TestViews;
 
 namespace Eltador.Views.Tests;
@@ -28,14 +31,27 @@ public class BuildingPerformanceTests
         var dashboard = views.Container.Resolve<DashboardView>();
         var window = new Window { Content = dashboard };
         window.Show();
-        engine.Complete(Detection, Result);
-        await WaitFor(() => !dashboard.FindControl<RadioButton>("AnnualEnergyCoolingButton")!.IsEnabled);
-        Assert.True(dashboard.FindControl<RadioButton>("PeakLoadsHeatingButton")!.IsEffectivelyEnabled);
-
+        Analyse(views);
         var viewModel = (DashboardViewModel)dashboard.DataContext!;
-        Assert.Equal(200, viewModel.EnergyUseIntensity);
+        await WaitFor(() => viewModel.HasResult);
+
+        // Two 50 m² offices: lighting 10 W/m² and equipment 12 W/m² for 10 h a day, hot water 3 kWh/m² a year.
+        Assert.Equal([300, 3650, 4380], viewModel.EnergyEndUse.Skip(2).Select(e => Math.Round(e.Value, 6)));
+        Assert.Equal(viewModel.TotalEnergy!.Value / 100, viewModel.EnergyUseIntensity!.Value, 6);
         Assert.Equal("High", viewModel.EnergyUseIntensityLevel);
-        Assert.Equal(0.5, viewModel.EnergyEndUse[0].Percentage);
+        Assert.True(viewModel.AnnualHeating > 0 && viewModel.AnnualCooling > 0 && viewModel.HeatingPeakLoad > 0);
+
+        // January (1.4 °C outside): free-running at about 7 °C, under the comfort band (19.3 ± 3 °C); April (13.2 °C):
+        // about 23.5 °C, in the band (23.2 ± 3 °C).
+        var result = engine.LastResult!.Value;
+        Assert.Equal(1, result.Rooms[0].MonthlyComfort[0].TooCold);
+        Assert.Equal(0, result.Buildings[0].MonthlyComfortableRoomCount[0]);
+        Assert.Equal(2, result.Buildings[0].MonthlyComfortableRoomCount[3]);
+
+        // The lower room as storage: lighting 5 W/m² and equipment 1 W/m² for 12 h a day.
+        Analyse(views, ("2", RoomType.Storage));
+        Assert.Equal(1825 + 1095, viewModel.EnergyEndUse[3].Value, 6);
+        Assert.Equal(2190 + 219, viewModel.EnergyEndUse[4].Value, 6);
 
         var heating = dashboard.FindControl<RadioButton>("AnnualEnergyHeatingButton")!;
         heating.RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Button.ClickEvent));
@@ -68,7 +84,7 @@ public class BuildingPerformanceTests
         Assert.Same(window, toast.OwnerWindow);
 
         // Detected rooms bring the section tool over the renderer; leaving the mode closes it.
-        engine.Complete(Detection, Result);
+        Analyse(views);
         var section = await WaitForWindow<SectionToolWindow>();
         Assert.Same(window, section.OwnerWindow);
         surface.RaiseEvent(new KeyEventArgs { RoutedEvent = InputElement.KeyDownEvent, PhysicalKey = PhysicalKey.Escape });
@@ -79,7 +95,7 @@ public class BuildingPerformanceTests
     public async Task TheSectionToolStepsThroughTheFloorsOfTheBuilding()
     {
         await using var views = await StartAsync();
-        views.Container.Resolve<BuildingPerformanceEngine>().Complete(Detection, Result);
+        Analyse(views);
         var section = views.Container.Resolve<SectionToolWindowViewModel>();
         Assert.False(section.CanSelectBuilding);
         var building = section.SelectedBuilding!;
@@ -99,7 +115,7 @@ public class BuildingPerformanceTests
         Assert.Equal(3, workbook.Worksheets.Count);
         var cells = workbook.Worksheets.SelectMany(w => w.CellsUsed()).Select(c => c.GetString()).ToList();
         Assert.Contains(cells, c => c.Contains("Vienna"));
-        Assert.Contains("r1", cells);
+        Assert.Contains("2", cells);
         File.Delete(path);
     }
 
@@ -118,21 +134,13 @@ public class BuildingPerformanceTests
     private static async Task<string> ExportAsync(ReportType type, string extension)
     {
         var document = FakeCad.Create<Eltador.Cad.Documents.ICadDocument>(new() { ["Name"] = "House" });
-        var reports = FakeCad.Create<IBuildingPerformanceReportGenerator>(new()
-        {
-            ["ReportDetailedAsync"] = Task.FromResult(Detailed),
-            ["ReportSummaryAsync"] = Task.FromResult(new SummaryReport(Detailed.Overview, Detailed.Model.Monthly[0])),
-        });
         await using var views = await StartAsync(builder =>
         {
-            builder.RegisterInstance(reports).As<IBuildingPerformanceReportGenerator>();
             builder.RegisterInstance(FakeCad.Create<IThumbnailCreator>(new() { ["CreateViewportScreenshotAsync"] = Task.FromResult(Png) })).As<IThumbnailCreator>();
             builder.RegisterInstance(FakeCad.Create<IRendererActiveDocumentObserver>(new() { ["Source"] = document })).As<IRendererActiveDocumentObserver>();
         }, document);
-        views.Container.Resolve<BuildingPerformanceEngine>().Complete(Detection, Result);
-        views.Container.Resolve<IBuildingPerformanceStorage>().BuildingPerformanceData.Store(document, new BuildingPerformanceData(
-            new Eltador.SiteContext.GeoLocationAddress(new Eltador.SiteContext.GeoLocation(48.2m, 16.4m), new GeocodingAddress("Vienna", null, null, "Austria")),
-            BuildingType.Office, 1990, null));
+        Analyse(views);
+        views.Container.Resolve<IBuildingPerformanceStorage>().BuildingPerformanceData.Store(document, new BuildingPerformanceData(Vienna, BuildingType.Office, 1990, null));
         var path = Path.Combine(Path.GetTempPath(), $"report-{Guid.NewGuid():N}.{extension}");
 
         var service = views.Container.Resolve<IReportExportService>();
@@ -143,27 +151,22 @@ public class BuildingPerformanceTests
 
     private static readonly byte[] Png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR4nGP4z8DwHwAFAAH/iZk9HQAAAABJRU5ErkJggg==");
 
-    private static readonly RoomAssumptions Assumptions = new("Office hours", 21, 0.2, "Office hours", 24, 0.2, 1, "Office", 10, "Office", 0.1, 75, 55, "Office", 15, 0, "Office", 0.5, "Always");
+    private static readonly Eltador.SiteContext.GeoLocationAddress Vienna =
+        new(new Eltador.SiteContext.GeoLocation(48.2m, 16.4m), new GeocodingAddress("Vienna", null, null, "Austria"));
 
-    private static readonly DetailedReport Detailed = new(
-        new ReportOverview(DateTime.UtcNow, BuildingType.Office, 1990, null, 100, 300, 1, 2, 20, 120),
-        new DetailedModelReport(new ModelAssumptions(ClimateZone.Cool, ["ASHRAE 90.1"], 1.4, 0.3, 0.2),
-            [.. Enumerable.Range(0, 12).Select(m => new ModelPeriodReport(20, 2000, 12, 0, 1000, 0, 500, 300, 200, 10))]),
-        [new RoomReport("r1", "0", 0, RoomType.PrivateOffice, 50, Assumptions, [.. Enumerable.Range(0, 12).Select(m => new RoomMonthlyReport(6, 0, 500, 0, 1, 1, new ThermalComfort(0.9, 0.05, 0.05)))])]);
+    /// <summary>Hands the renderer a world of two 10 m x 3 m x 5 m rooms, one over the other (flat ids 2 and 3), and
+    /// analyses it as an office of 1990 in Vienna with the room types given.</summary>
+    private static void Analyse(TestViews views, params (string Id, RoomType Type)[] types)
+    {
+        static ExportedModelInstance Instance(string id, ExportedModelContent? content, dmat4 transformation, params ExportedModelInstance[] children) =>
+            new() { Id = new(id), IsVisible = true, IsLayerVisible = true, Transformation = transformation, Definition = new() { Id = new(id), Content = content, SubInstances = children } };
+        static ExportedModelInstance Room(double elevation) => Instance($"room {elevation}",
+            new ExportedGeometry { Faces = [new ExportedFace { Points = [new vec3(0, 0, 0), new vec3(10, 3, 5)], IsVisible = true, IsLayerVisible = true }] },
+            dmat4.Translate(new dvec3(0, elevation, 0)));
 
-
-    private static readonly BuildingPerformanceRoomDetection Detection = new(
-        [new DetectedBuilding(0, "", [new DetectedFloor(0, 0), new DetectedFloor(1, 3)])],
-        [Room("r1", 0), Room("r2", 1)]);
-
-    private static readonly BuildingPerformanceAnalysisResult Result = new(
-        [Analyzed("r1"), Analyzed("r2")],
-        [new AnalyzedBuilding(0, [.. Enumerable.Repeat(2, 12)])],
-        new AnalyzedModel(100, 10000, 0, 5000, 3000, 2000, 12, 0, 0));
-
-    private static DetectedRoom Room(string id, int level) =>
-        new(id, id, 0, level, 50, 150, RoomType.PrivateOffice, new RoomGeometry(new RoomMesh([], []), new RoomTransformation([0, 0, 0], [1, 0, 0, 0, 1, 0, 0, 0, 1])));
-
-    private static AnalyzedRoom Analyzed(string id) =>
-        new(id, 100, 0, 12, 0, 1, 1, new ThermalComfort(0.9, 0.05, 0.05), null, null, [.. Enumerable.Repeat(new ThermalComfort(0.9, 0.05, 0.05), 12)]);
+        views.Container.Resolve<EltadorScene>().FlatWorldHandle = new FlatWorldHandle(
+            new ExportedWorld { Geometry = Instance("root", null, dmat4.Identity, Room(0), Room(3)) }, new FlatWorldContext());
+        views.Container.Resolve<BuildingPerformanceEngine>().StartAnalysis(
+            new Eltador.BuildingPerformance.BuildingPerformanceSettings(Vienna, BuildingType.Office, 1990, null, types.ToImmutableDictionary(t => t.Id, t => t.Type)));
+    }
 }
