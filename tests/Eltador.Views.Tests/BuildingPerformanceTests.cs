@@ -62,7 +62,7 @@ public class BuildingPerformanceTests
     }
 
     [AvaloniaFact]
-    public async Task TheNKeyOpensThePanelAndTheStandInEngineReportsItCouldNotAnalyse()
+    public async Task TheNKeyOpensThePanelAndAModelWithoutRoomsGivesAnAnalysisError()
     {
         await using var views = await StartAsync();
         FakeCad.Raise(views.Cad.RenderingSync, nameof(ICadRenderingSync.StartRendererRequested));
@@ -116,6 +116,8 @@ public class BuildingPerformanceTests
         var cells = workbook.Worksheets.SelectMany(w => w.CellsUsed()).Select(c => c.GetString()).ToList();
         Assert.Contains(cells, c => c.Contains("Vienna"));
         Assert.Contains("2", cells);
+        Assert.Contains("100", cells);
+        Assert.Contains("310", cells); // January lighting: 10 W/m² x 100 m² x 10 h x 31 days
         File.Delete(path);
     }
 
