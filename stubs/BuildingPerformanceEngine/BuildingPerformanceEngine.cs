@@ -104,6 +104,7 @@ public sealed class BuildingPerformanceEngine : IBuildingPerformanceEngine
     {
         LastRoomDetection = detection;
         RoomsDetected?.Invoke(this, new BuildingPerformanceRoomDetectionEventArgs(detection));
+        LastSimulation = null;
         LastResult = result;
         AnalysisCompleted?.Invoke(this, new BuildingPerformanceAnalysisCompletedEventArgs(result));
     }
