@@ -15,8 +15,8 @@
 //   office) gives lighting, equipment and people (75 W each) gains over its daily hours, heating and
 //   cooling setpoints and hot water (RoomProfile below).
 // - Month (h hours): loss = H(Th - To)h, gains G = internal + solar; heating = max(0, loss - G),
-//   cooling = max(0, G - H(Tc - To)h). Peaks: heating H(Th - To + 10), cooling all gains at once
-//   plus H(To + 8 - Tc). Energy-use intensity = total / floor area; carbon 0.2 kg/kWh.
+//   cooling = max(0, G - H(Tc - To)h). Peaks: heating H(Th - To + 10), cooling all gains at once (sun
+//   300 W/m2 on glazing) plus H(To + 8 - Tc). Energy-use intensity = total / floor area; carbon 0.2 kg/kWh.
 // - Comfort, without plant: Tfree = To + mean gain / H, swinging +-2 K over a day (sine, lowest at
 //   3 h), against the adaptive band 0.33 To + 18.8 +-3 degC; of the 24 hours, those under it are too
 //   cold, over it too hot. The year is the monthly mean (by days); the coldest and hottest days are
@@ -36,7 +36,8 @@ namespace Eltador.BuildingPerformance.StandIn;
 
 public sealed class BuildingPerformanceEngine : IBuildingPerformanceEngine
 {
-    public const double ComfortThreshold = 0.8;
+    public const double CarbonPerKilowattHour = 0.2;
+    private const double ComfortThreshold = 0.8;
     private static readonly int[] DaysInMonth = [31, 28, 31, 30, 31, 30, 31, 31, 30, 31, 30, 31];
 
     private readonly List<BuildingPerformanceSettings> _requests = new();
@@ -243,8 +244,6 @@ public sealed class BuildingPerformanceEngine : IBuildingPerformanceEngine
         return new Simulation(settings, zone, wallU, roofU, glazingU, rooms,
             new BuildingPerformanceAnalysisResult([.. rooms.Select(r => r.Analyzed)], buildings, model));
     }
-
-    public const double CarbonPerKilowattHour = 0.2;
 
     /// <summary>The shares of the 24 hours of a day, free-running at the outdoor temperature plus the gains' rise (+-2 K),
     /// under, within and over the adaptive comfort band.</summary>
