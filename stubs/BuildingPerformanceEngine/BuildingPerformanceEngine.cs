@@ -100,16 +100,6 @@ public sealed class BuildingPerformanceEngine : IBuildingPerformanceEngine
         }
     }
 
-    /// <summary>Publishes a room detection and its analysis as the engine would after a run.</summary>
-    public void Complete(BuildingPerformanceRoomDetection detection, BuildingPerformanceAnalysisResult result)
-    {
-        LastRoomDetection = detection;
-        RoomsDetected?.Invoke(this, new BuildingPerformanceRoomDetectionEventArgs(detection));
-        LastSimulation = null;
-        LastResult = result;
-        AnalysisCompleted?.Invoke(this, new BuildingPerformanceAnalysisCompletedEventArgs(result));
-    }
-
     private static BuildingPerformanceRoomDetection Detect(IFlatWorldHandle? world, ImmutableDictionary<string, RoomType> roomTypes)
     {
         var found = new List<(string Id, string Name, dvec3 Min, dvec3 Max, RoomGeometry Geometry)>();
