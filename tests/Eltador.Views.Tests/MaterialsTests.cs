@@ -231,7 +231,7 @@ public class MaterialsTests
     }
 
     /// <summary>A material of the host: it hands out its data and keeps what the editor writes.</summary>
-    private sealed class HostMaterial(Material data, ICadDocument? document = null) : ICadMaterial
+    internal sealed class HostMaterial(Material data, ICadDocument? document = null) : ICadMaterial
     {
         public List<Material> Written { get; } = [];
         public ICadDocument Document => document!;
@@ -247,7 +247,7 @@ public class MaterialsTests
     }
 
     /// <summary>The host's materials of one document: adds, removes and keeps the selection.</summary>
-    private sealed class HostMaterials(params ICadMaterial[] materials) : ICadMaterials
+    internal sealed class HostMaterials(params ICadMaterial[] materials) : ICadMaterials
     {
         private readonly List<ICadMaterial> _materials = [.. materials];
         public ICadMaterial? Selected { get; private set; }
@@ -273,7 +273,12 @@ public class MaterialsTests
         }
 
         public Task<ICadMaterial[]> GetAllMaterialsAsync(ICadDocument document) => Task.FromResult(_materials.Where(m => m.Document == document).ToArray());
-        public Task<(ICadMaterial, MaterialImportResult)> ImportMaterialAsync(ICadDocument document, string name, Material material) => throw new NotSupportedException();
+        public Task<(ICadMaterial, MaterialImportResult)> ImportMaterialAsync(ICadDocument document, string name, Material material)
+        {
+            var imported = new HostMaterial(material, document);
+            Add(imported);
+            return Task.FromResult<(ICadMaterial, MaterialImportResult)>((imported, MaterialImportResult.SUCCEEDED));
+        }
         public Task<string> SanitizeMaterialNameAsync(string materialName) => Task.FromResult(materialName);
         public Task<MaterialNameValidationResult> ValidateMaterialNameAsync(ICadDocument document, string materialName) => throw new NotSupportedException();
         public Task<ICadMaterial[]> GetAppearanceGroupAsync(ICadMaterial material) => Task.FromResult(new[] { material });
