@@ -44,8 +44,9 @@ public sealed class Issue21Tests : IDisposable
         editor.InsertKeyframe(1);
         var videoLicence = FakeCad.Create<ILicenseLogic>(new() { ["IsFeatureVideoAvailable"] = true });
         var liveUpdates = new LiveUpdatesState();
-        var exporter = new VideoExporter(instance, videoLicence, captureState, new ApplicationState(new ContainerBuilder().Build()),
-            new ViewModels.ProjectSettings(), liveUpdates);
+        var applicationState = new ApplicationState(new ContainerBuilder().Build());
+        await applicationState.TryEnterGuiModeAsync(GuiMode.Main);
+        var exporter = new VideoExporter(instance, videoLicence, captureState, applicationState, new ViewModels.ProjectSettings(), liveUpdates);
         Assert.True(exporter.CanExport());
 
         var file = Path.Combine(_folder, "movie.png");
