@@ -158,7 +158,7 @@ public class BuildingPerformanceTests
 
     /// <summary>Hands the renderer a world of two 10 m x 3 m x 5 m rooms, one over the other (flat ids 2 and 3), and
     /// analyses it as an office of 1990 in Vienna with the room types given.</summary>
-    private static void Analyse(TestViews views, params (string Id, RoomType Type)[] types)
+    internal static void Analyse(TestViews views, params (string Id, RoomType Type)[] types)
     {
         static ExportedModelInstance Instance(string id, ExportedModelContent? content, dmat4 transformation, params ExportedModelInstance[] children) =>
             new() { Id = new(id), IsVisible = true, IsLayerVisible = true, Transformation = transformation, Definition = new() { Id = new(id), Content = content, SubInstances = children } };
