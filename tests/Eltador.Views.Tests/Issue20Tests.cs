@@ -57,8 +57,7 @@ public class Issue20Tests
         await WaitFor(() => viewModel.LicenseError == Eltador.License.Services.ChaosLicenseError.NoValidLicense);
 
         Assert.False(panel.FindControl<TabControl>("ContentTabControl")!.IsVisible);
-        var page = panel.GetLogicalDescendants().OfType<TextBlock>().Single(t => t.Text == Localization.Licensing.EltadorImpact_InvalidLicense_Error);
-        await WaitFor(() => page.GetVisualRoot() is not null);
-        Assert.True(page.IsEffectivelyVisible);
+        await WaitFor(() => panel.GetLogicalDescendants().OfType<TextBlock>()
+            .Any(t => t.Text == Localization.Licensing.EltadorImpact_InvalidLicense_Error && t.IsEffectivelyVisible && t.GetVisualRoot() is not null));
     }
 }
