@@ -129,6 +129,13 @@ public class BuildingPerformanceTests
         var text = System.Text.Encoding.Latin1.GetString(File.ReadAllBytes(path));
         Assert.StartsWith("%PDF", text);
         Assert.True(System.Text.RegularExpressions.Regex.Matches(text, @"/Type\s*/Page\b").Count >= 4);
+        using (var pdf = PdfSharp.Pdf.IO.PdfReader.Open(path, PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import))
+        {
+            var texts = pdf.Pages.Cast<PdfSharp.Pdf.PdfPage>().SelectMany(p => PdfSharp.Pdf.Content.ContentReader.ReadContent(p).OfType<PdfSharp.Pdf.Content.Objects.COperator>())
+                .SelectMany(o => o.Operands.OfType<PdfSharp.Pdf.Content.Objects.CString>()).Select(c => c.Value).ToList();
+            Assert.StartsWith("House", pdf.Info.Title);
+            Assert.Subset(texts.ToHashSet(), new HashSet<string> { "Vienna", "1990", "100 m²", "2" });
+        }
         File.Delete(path);
     }
 
