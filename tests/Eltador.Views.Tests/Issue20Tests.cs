@@ -61,3 +61,4 @@ public class Issue20Tests
             .Any(t => t.Text == Localization.Licensing.EltadorImpact_InvalidLicense_Error && t.IsEffectivelyVisible && t.GetVisualRoot() is not null));
     }
 }
+
