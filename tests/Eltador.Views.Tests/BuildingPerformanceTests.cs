@@ -129,6 +129,13 @@ public class BuildingPerformanceTests
         var text = System.Text.Encoding.Latin1.GetString(File.ReadAllBytes(path));
         Assert.StartsWith("%PDF", text);
         Assert.True(System.Text.RegularExpressions.Regex.Matches(text, @"/Type\s*/Page\b").Count >= 4);
+        using (var pdf = PdfSharp.Pdf.IO.PdfReader.Open(path, PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import))
+        {
+            var texts = pdf.Pages.Cast<PdfSharp.Pdf.PdfPage>().SelectMany(p => PdfSharp.Pdf.Content.ContentReader.ReadContent(p).OfType<PdfSharp.Pdf.Content.Objects.COperator>())
+                .SelectMany(o => o.Operands.OfType<PdfSharp.Pdf.Content.Objects.CString>()).Select(c => c.Value).ToList();
+            Assert.StartsWith("House", pdf.Info.Title);
+            Assert.Subset(texts.ToHashSet(), new HashSet<string> { "Vienna", "1990", "100 m²", "2" });
+        }
         File.Delete(path);
     }
 
@@ -158,7 +165,7 @@ public class BuildingPerformanceTests
 
     /// <summary>Hands the renderer a world of two 10 m x 3 m x 5 m rooms, one over the other (flat ids 2 and 3), and
     /// analyses it as an office of 1990 in Vienna with the room types given.</summary>
-    private static void Analyse(TestViews views, params (string Id, RoomType Type)[] types)
+    internal static void Analyse(TestViews views, params (string Id, RoomType Type)[] types)
     {
         static ExportedModelInstance Instance(string id, ExportedModelContent? content, dmat4 transformation, params ExportedModelInstance[] children) =>
             new() { Id = new(id), IsVisible = true, IsLayerVisible = true, Transformation = transformation, Definition = new() { Id = new(id), Content = content, SubInstances = children } };
