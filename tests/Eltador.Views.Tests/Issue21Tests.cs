@@ -94,41 +94,6 @@ public sealed class Issue21Tests : IDisposable
         Assert.Equal(90, data.GetValue<Setting.FieldOfView, double>());
     }
 
-    [AvaloniaFact]
-    public async Task AViewCreatedFromTheViewportIsListedAndRenamed()
-    {
-        var hostViews = new HostViews();
-        var embeddedData = FakeCad.Create<ICadEmbeddedData>(new() { ["EltadorViews"] = new SiteContextTests.MemoryStore(), ["VisualSettingPresets"] = new SiteContextTests.MemoryStore() });
-        await using var views = await StartAsync(b =>
-        {
-            b.RegisterInstance(hostViews).As<ICadViews>();
-            b.RegisterInstance(embeddedData).As<ICadEmbeddedData>();
-        }, _document);
-        FakeCad.Raise(views.Cad.RenderingSync, nameof(ICadRenderingSync.StartRendererRequested));
-        var window = await WaitForWindow<RendererWindow>();
-        views.Container.Resolve<RendererViewCamera>().SetCamera(new PerspectiveCamera());
-        await window.SwitchGuiModeAsync(GuiMode.ViewManager);
-        await WaitFor(() => window.SidePanel is ViewManagementPanel);
-        var panel = (ViewManagementPanel)window.SidePanel!;
-        var viewModel = (ViewManagementPanelViewModel)panel.DataContext!;
-        await WaitFor(() => viewModel.CanCreateViewWithCurrentSettings);
-        ViewManagementPanel.StartViewCreationCommand.Execute(null, panel);
-        await WaitFor(() => viewModel.EditingView is not null);
-        viewModel.EditingView!.IsFavorite = true;
-        ApplicationCommands.Save.Execute(null, panel);
-        await WaitFor(() => viewModel.EditingView is null);
-        Assert.Equal(["View 1"], viewModel.Projects.Single().Items.Select(v => v.Name));
-
-        await viewModel.StartEditingAsync(viewModel.Projects.Single().Items.Single());
-        viewModel.EditingView!.Name = "Garden";
-        ApplicationCommands.Save.Execute(null, panel);
-        await WaitFor(() => viewModel.EditingView is null);
-
-        Assert.Equal("Garden", hostViews.Views.Single().Name);
-        Assert.Equal(["Garden"], viewModel.Projects.Single().Items.Select(v => v.Name));
-        Assert.True(new EltadorViewDataManager(embeddedData).GetViewData(hostViews.Views.Single()).IsFavorite);
-    }
-
     [Fact]
     public void TheConvertersHoldAtTheirEdgeValues()
     {
@@ -154,49 +119,4 @@ public sealed class Issue21Tests : IDisposable
     }
 
     public void Dispose() => Directory.Delete(_folder, true);
-
-    /// <summary>The host's views: made from the snapshot, renamed through SetAsync.</summary>
-    private sealed class HostViews : ICadViews
-    {
-        public List<HostView> Views { get; } = [];
-
-        public Task<ICadView[]> GetAllViewsAsync(ICadDocument document) => Task.FromResult(Views.ToArray<ICadView>());
-
-        public Task<bool> CanCreateViewAsync(ICadDocument document, ProjectionState projectionState) => Task.FromResult(true);
-
-        public Task CreateViewAsync(ViewportSnapshot viewportSnapshot, string viewName)
-        {
-            Views.Add(new HostView { Name = viewName, Document = viewportSnapshot.Document, Camera = viewportSnapshot.Camera });
-            return Task.CompletedTask;
-        }
-
-        public Task<ViewNameValidationResult> ValidateViewNameAsync(string name) =>
-            Task.FromResult(new ViewNameValidationResult { IsNameValid = Views.All(v => v.Name != name) });
-
-        public event EventHandler<ViewAddedEventArgs>? ViewAdded { add { } remove { } }
-        public event EventHandler<ViewRemovedEventArgs>? ViewRemoved { add { } remove { } }
-        public event EventHandler<ViewChangedEventArgs>? ViewChanged { add { } remove { } }
-        public event EventHandler<OpenViewPanelRequestedEventArgs>? OpenViewPanelRequested { add { } remove { } }
-    }
-
-    private sealed class HostView : ICadView
-    {
-        public ICadDocument Document { get; init; } = null!;
-        public string Name { get; set; } = "";
-        public Camera Camera { get; set; } = null!;
-
-        public Task<ViewProperty[]> GetLockedPropertiesAsync() => Task.FromResult<ViewProperty[]>([]);
-
-        public Task<(ViewProperty Property, ViewPropertySetResult Result)[]> SetAsync(ViewProperties viewProperties)
-        {
-            Name = viewProperties.Name ?? Name;
-            Camera = viewProperties.Camera ?? Camera;
-            return Task.FromResult<(ViewProperty, ViewPropertySetResult)[]>([]);
-        }
-
-        public Task<Camera> GetCameraAsync() => Task.FromResult(Camera);
-        public Task<SunPosition> GetSunPositionAsync() => Task.FromResult<SunPosition>(new PlaceAndTimeSunPosition());
-        public Task<ViewSectionPlanes> GetViewSectionPlanesAsync() => Task.FromResult(ViewSectionPlanes.NoAssociatedSectionPlanes);
-        public Task<IFlatWorldHandle> ExportWorldAsync(Eltador.Cad.IExportProgress exportProgress) => throw new NotSupportedException();
-    }
 }

@@ -5,6 +5,7 @@ using Avalonia.Input;
 using Avalonia.VisualTree;
 using Eltador.Cad.Documents;
 using Eltador.Cad.EmbeddedData;
+using Eltador.Cad.FlatWorld;
 using Eltador.Cad.RenderingSync;
 using Eltador.AvaloniaTheme;
 using Eltador.Cad.Views;
@@ -12,6 +13,7 @@ using Eltador.RendererApi.StandIn;
 using Eltador.ViewModels.ViewManagement;
 using Eltador.Views.ViewManagement;
 using GlmSharp;
+using ViewProperty = Eltador.Cad.Views.ViewProperty;
 using static Eltador.Views.Tests.TestViews;
 
 namespace Eltador.Views.Tests;
@@ -105,6 +107,15 @@ public class ViewManagementTests
         Assert.Equal(rendererCamera, await created.GetCameraAsync());
         Assert.True(new EltadorViewDataManager(embeddedData).GetViewData(created).IsFavorite);
         Assert.Equal("View 3", viewModel.ActiveView!.Name);
+
+        // Renamed in the edit panel, the host's view and the list take the new name; it stays a favourite.
+        await viewModel.StartEditingAsync(viewModel.Projects.Single().Items.Single(v => v.Name == "View 3"));
+        viewModel.EditingView!.Name = "Garden";
+        ApplicationCommands.Save.Execute(null, panel);
+        await WaitFor(() => viewModel.EditingView is null);
+        Assert.Equal("Garden", created.Name);
+        Assert.Equal(["Garden", "View 2"], viewModel.Projects.Single().Items.Select(v => v.Name).Order());
+        Assert.True(new EltadorViewDataManager(embeddedData).GetViewData(created).IsFavorite);
     }
 
     private static List<Button> EditButtons(ViewManagementPanel panel) =>
@@ -121,7 +132,7 @@ public class ViewManagementTests
 
         public Task CreateViewAsync(ViewportSnapshot viewportSnapshot, string viewName)
         {
-            Views.Add(View(viewName, viewportSnapshot.Document, viewportSnapshot.Camera));
+            Views.Add(new HostView { Name = viewName, Document = viewportSnapshot.Document, Camera = viewportSnapshot.Camera });
             return Task.CompletedTask;
         }
 
@@ -141,4 +152,25 @@ public class ViewManagementTests
         ["GetCameraAsync"] = Task.FromResult(camera),
         ["GetSunPositionAsync"] = Task.FromResult<SunPosition>(new PlaceAndTimeSunPosition()),
     });
+
+    private sealed class HostView : ICadView
+    {
+        public ICadDocument Document { get; init; } = null!;
+        public string Name { get; set; } = "";
+        public Camera Camera { get; set; } = null!;
+
+        public Task<ViewProperty[]> GetLockedPropertiesAsync() => Task.FromResult<ViewProperty[]>([]);
+
+        public Task<(ViewProperty Property, ViewPropertySetResult Result)[]> SetAsync(ViewProperties viewProperties)
+        {
+            Name = viewProperties.Name ?? Name;
+            Camera = viewProperties.Camera ?? Camera;
+            return Task.FromResult<(ViewProperty, ViewPropertySetResult)[]>([]);
+        }
+
+        public Task<Camera> GetCameraAsync() => Task.FromResult(Camera);
+        public Task<SunPosition> GetSunPositionAsync() => Task.FromResult<SunPosition>(new PlaceAndTimeSunPosition());
+        public Task<ViewSectionPlanes> GetViewSectionPlanesAsync() => Task.FromResult(ViewSectionPlanes.NoAssociatedSectionPlanes);
+        public Task<IFlatWorldHandle> ExportWorldAsync(Eltador.Cad.IExportProgress exportProgress) => throw new NotSupportedException();
+    }
 }
