@@ -16,7 +16,7 @@ using static Eltador.Views.Tests.TestViews;
 
 namespace Eltador.Views.Tests;
 
-/// <summary>The library import below the licence gate, and the light presets of the renderer's light manager.</summary>
+/// <summary>The library import below the licence gate: the texture-overwrite question, the material in the model.</summary>
 public class Issue18Tests
 {
     [Fact]
@@ -59,31 +59,5 @@ public class Issue18Tests
         {
             Directory.Delete(folder, true);
         }
-    }
-
-    [AvaloniaFact]
-    public async Task ALightPresetIsRenamedAndDuplicatedWithItsValues()
-    {
-        await using var views = await StartAsync();
-        FakeCad.Raise(views.Cad.RenderingSync, nameof(ICadRenderingSync.StartRendererRequested));
-        var window = await WaitForWindow<RendererWindow>();
-        var surface = (Control)((ContentControl)window.RendererPanel).Content!;
-        surface.RaiseEvent(new KeyEventArgs { RoutedEvent = InputElement.KeyDownEvent, PhysicalKey = PhysicalKey.J });
-        await WaitFor(() => window.SidePanel is LightManagementPanel);
-        var viewModel = (LightManagementViewModel)((LightManagementPanel)window.SidePanel!).DataContext!;
-        var lights = views.Container.Resolve<ILightManagement>();
-
-        viewModel.IsPresetActive = true;
-        var preset = Assert.Single(viewModel.Presets);
-        preset.Name = " Evening ";
-        preset.SaveCommand.Execute(null);
-        var lamp = new LightState("lamp", "Lamp", LightType.Spot, true, new vec4(1, 1, 1, 1), 40);
-        lights.SetLights([lamp]);
-        preset.DuplicateCommand.Execute(null);
-
-        Assert.Equal(["Evening", string.Format(Localization.LightManagement.NewPreset_Name, 2)], lights.Presets.Select(p => p.Name));
-        Assert.Equal(lamp, lights.Presets[1].Lights["lamp"]);
-        Assert.Same(lights.Presets[1], viewModel.SelectedPreset!.Preset);
-        Assert.True(viewModel.SelectedPreset.IsNew);
     }
 }

@@ -4,7 +4,9 @@ using Avalonia.Headless.XUnit;
 using Avalonia.Input;
 using Eltador.Cad.RenderingSync;
 using Eltador.ViewModels;
+using Eltador.ViewModels.LightManagement;
 using Eltador.Views.LightManagement;
+using GlmSharp;
 using static Eltador.Views.Tests.TestViews;
 
 namespace Eltador.Views.Tests;
@@ -12,7 +14,7 @@ namespace Eltador.Views.Tests;
 public class LightManagementViewsTests
 {
     [AvaloniaFact]
-    public async Task TheJKeyOpensTheLightManager()
+    public async Task TheJKeyOpensTheLightManagerWhosePresetsAreRenamedAndDuplicatedWithTheirValues()
     {
         await using var views = await StartAsync();
         FakeCad.Raise(views.Cad.RenderingSync, nameof(ICadRenderingSync.StartRendererRequested));
@@ -21,5 +23,21 @@ public class LightManagementViewsTests
         surface.RaiseEvent(new KeyEventArgs { RoutedEvent = InputElement.KeyDownEvent, PhysicalKey = PhysicalKey.J });
         await WaitFor(() => window.SidePanel is LightManagementPanel);
         Assert.Equal(GuiMode.LightManagement, views.Container.Resolve<IApplicationState>().GuiMode);
+
+        var viewModel = (LightManagementViewModel)((LightManagementPanel)window.SidePanel!).DataContext!;
+        var lights = views.Container.Resolve<ILightManagement>();
+
+        viewModel.IsPresetActive = true;
+        var preset = Assert.Single(viewModel.Presets);
+        preset.Name = " Evening ";
+        preset.SaveCommand.Execute(null);
+        var lamp = new LightState("lamp", "Lamp", LightType.Spot, true, new vec4(1, 1, 1, 1), 40);
+        lights.SetLights([lamp]);
+        preset.DuplicateCommand.Execute(null);
+
+        Assert.Equal(["Evening", string.Format(Localization.LightManagement.NewPreset_Name, 2)], lights.Presets.Select(p => p.Name));
+        Assert.Equal(lamp, lights.Presets[1].Lights["lamp"]);
+        Assert.Same(lights.Presets[1], viewModel.SelectedPreset!.Preset);
+        Assert.True(viewModel.SelectedPreset.IsNew);
     }
 }

@@ -27,13 +27,6 @@ namespace Eltador.Views.Tests;
 /// <summary>The account window the plug-in's upload-management and user-area requests open: the account's uploads from the web stand-in, signing in and out through the account agent.</summary>
 public class SettingsAccountTests
 {
-    private sealed class SignedIn : IAuthenticationManager
-    {
-        public AuthenticationStatus AuthenticationStatus => AuthenticationStatus.Authenticated;
-
-        public event Action<AuthenticationStatus>? AuthenticationStatusChanged { add { } remove { } }
-    }
-
     [AvaloniaFact]
     public async Task UploadManagementRequestOpensTheAccountWindowOnTheProjectsUploadsAndDeletesALocalPanorama()
     {
@@ -42,7 +35,7 @@ public class SettingsAccountTests
         var document = FakeCad.Create<ICadDocument>(new() { ["Name"] = "House" });
         await using var views = await StartAsync(b =>
         {
-            b.RegisterInstance(new SignedIn()).As<IAuthenticationManager>();
+            b.RegisterInstance(new UploadManagementTests.SignedIn()).As<IAuthenticationManager>();
             b.Register(c => new HttpProviders(c.Resolve<IHttpProvider>(), _ => Task.FromResult<string?>("user-a"))).As<IHttpProviders>();
             b.RegisterInstance(localPanoramas);
         }, document);

@@ -13,7 +13,7 @@ namespace Eltador.Views.Tests;
 /// <summary>The account's web exports listed, replaced and deleted through the web-standalone stand-in.</summary>
 public class UploadManagementTests
 {
-    private sealed class SignedIn : IAuthenticationManager
+    internal sealed class SignedIn : IAuthenticationManager
     {
         public AuthenticationStatus AuthenticationStatus => AuthenticationStatus.Authenticated;
 
