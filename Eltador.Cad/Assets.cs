@@ -23,12 +23,13 @@ public interface IAssetPlacementStrategy
     Task<AssetPlacementResult> PlaceAssetAsync(PlaceableAsset asset, string? parametricOptionsData);
 }
 
+/// <summary>Where a library asset comes from; the views' custom assets (the user's local asset folder) are the plug-in's local ones.</summary>
 public enum AssetSourceType
 {
     Remote,
     Local,
     Offline,
-    Custom,
+    Custom = Local,
 }
 
 /// <summary>A library asset with the proxy mesh (metres, Y up) that stands for it in the model.</summary>

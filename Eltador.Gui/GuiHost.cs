@@ -3,6 +3,7 @@ using Avalonia;
 using Avalonia.Threading;
 using Eltador.Cad;
 using Eltador.Cad.CustomObjects;
+using Eltador.Cad.Remote;
 using Eltador.Core.Logging;
 
 namespace Eltador.Gui;
@@ -17,15 +18,17 @@ public sealed class GuiHost : IDisposable
     private readonly ICad _cad;
     private readonly ILogger _logger;
     private readonly ICadCustomObjects? _customObjects;
+    private readonly RemoteCadConsumer? _consumer;
     private readonly CancellationTokenSource _stop = new();
     private readonly TaskCompletionSource _ready = new(TaskCreationOptions.RunContinuationsAsynchronously);
     private readonly Thread _thread;
 
-    private GuiHost(ICad cad, ILogger logger, ICadCustomObjects? customObjects)
+    private GuiHost(ICad cad, ILogger logger, ICadCustomObjects? customObjects, RemoteCadConsumer? consumer)
     {
         _cad = cad;
         _logger = logger;
         _customObjects = customObjects;
+        _consumer = consumer;
         _thread = new Thread(Run) { IsBackground = true, Name = "Avalonia UI" };
     }
 
@@ -35,9 +38,9 @@ public sealed class GuiHost : IDisposable
     public static bool HasDisplay => !OperatingSystem.IsLinux() || !string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY"));
 
     /// <summary>Starts the UI thread and returns once the views answer the plug-in's requests.</summary>
-    public static GuiHost Start(ICad cad, ILogger logger, ICadCustomObjects? customObjects = null)
+    public static GuiHost Start(ICad cad, ILogger logger, ICadCustomObjects? customObjects = null, RemoteCadConsumer? consumer = null)
     {
-        var host = new GuiHost(cad, logger, customObjects);
+        var host = new GuiHost(cad, logger, customObjects, consumer);
         host._thread.Start();
         host._ready.Task.GetAwaiter().GetResult();
         return host;
@@ -49,7 +52,7 @@ public sealed class GuiHost : IDisposable
         {
             AppBuilder.Configure<GuiApplication>().UsePlatformDetect().SetupWithoutStarting();
             var builder = new ContainerBuilder();
-            builder.RegisterModule(new GuiModule(_cad, _logger, _customObjects));
+            builder.RegisterModule(new GuiModule(_cad, _logger, _customObjects, _consumer));
             Container = builder.Build();
             Container.Resolve<CadRequestOpeners>().Subscribe();
             _ready.SetResult();

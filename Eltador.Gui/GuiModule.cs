@@ -61,9 +61,10 @@ namespace Eltador.Gui;
 /// plain types (each resolved window gets its own scope from AvaloniaContext), one window manager
 /// per window type, the web-service clients, the accounts library, and the stand-ins of the licence
 /// service and the renderer where those outside programs would be. The host's custom objects, which
-/// ICad does not carry, come apart.
+/// ICad does not carry, and the renderer's link to the CAD (its live session), come apart.
 /// </summary>
-public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadCustomObjects? customObjects = null) : Module
+public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadCustomObjects? customObjects = null,
+    Eltador.Cad.Remote.RemoteCadConsumer? consumer = null) : Module
 {
     protected override void Load(ContainerBuilder builder)
     {
@@ -89,6 +90,10 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
         builder.RegisterType<DocumentSelectViewModel>().SingleInstance();
 
         builder.RegisterInstance(cad).As<ICad>();
+        if (consumer is not null)
+        {
+            builder.RegisterInstance(consumer);
+        }
         builder.RegisterInstance(cad.Environment).As<ICadEnvironment>();
         builder.RegisterInstance(cad.Documents).As<ICadDocuments>();
         builder.RegisterInstance(logger).As<ILogger>();
@@ -206,6 +211,7 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
 
         // Light management (v-materials): the J mode's panel over the renderer's scene and its lights.
         builder.RegisterType<AssetsSceneModel>().SingleInstance();
+        builder.RegisterType<Eltador.ViewModels.Assets.CadAssetOperationApplier>().As<Eltador.ViewModels.Assets.IAssetOperationApplier>();
         builder.RegisterType<EltadorScene>().SingleInstance();
         builder.RegisterType<SceneLightManagement>().As<ILightManagement>().SingleInstance();
         builder.RegisterType<LightManagementViewModel>();

@@ -1,4 +1,5 @@
 using Eltador.Cad.Assets;
+using GlmSharp;
 
 namespace Eltador.ViewModels.Assets;
 
@@ -8,4 +9,10 @@ public partial class AssetPlaceholder(AssetsSceneModel owner, AssetSourceType so
 {
     public AssetSourceType Source { get; } = source;
     public Guid VariantId { get; } = variantId;
+
+    /// <summary>The proxy mesh that stands for the asset in the CAD model.</summary>
+    public AssetOutline Outline { get; init; } = new();
+
+    /// <summary>Where the renderer put the placeholder (renderer space, metres, Y up).</summary>
+    public dmat4 Transformation { get; set; } = dmat4.Identity;
 }

@@ -43,7 +43,8 @@ public static class PluginLoader
             if (GuiHost.HasDisplay)
             {
                 Gui = GuiHost.Start(Plugin.Cad, Plugin.Services.GetRequiredService<ILogger>(),
-                    Plugin.Services.GetRequiredService<Eltador.Sketchup.Plugin.CustomObjects.ISketchupCustomObjects>());
+                    Plugin.Services.GetRequiredService<Eltador.Sketchup.Plugin.CustomObjects.ISketchupCustomObjects>(),
+                    Plugin.Services.GetRequiredService<Eltador.Cad.Remote.ICadConsumer>() as Eltador.Cad.Remote.RemoteCadConsumer);
                 // The renderer holds the views' scene: its latest world is the scene's flat world.
                 var scene = Autofac.ResolutionExtensions.Resolve<Eltador.ViewModels.EltadorScene>(Gui.Container);
                 Renderer.Received += (_, call) => { if (call is "InitializeContext" or "SetWorld") scene.FlatWorldHandle = Renderer.Worlds[^1]; };

@@ -1,3 +1,5 @@
+using Eltador.Cad.Assets;
+using Eltador.Cad.Remote;
 using Eltador.Cad.RenderingSync;
 using Eltador.Localization;
 using Eltador.Sketchup.Host;
@@ -6,6 +8,9 @@ using Eltador.Sketchup.Plugin.RenderingSync;
 using Eltador.Sketchup.Plugin.UserInterface;
 using Eltador.Bootstrapping;
 using Eltador.Threading;
+using Eltador.ViewModels;
+using Eltador.ViewModels.Assets;
+using GlmSharp;
 
 namespace Eltador.Sketchup.Plugin.Tests;
 
@@ -16,7 +21,7 @@ public class ToolbarTests
     [
         Commands.Start_Title, Commands.LiveUpdates_Title, Commands.CameraSync_Title, SketchUp.Objects_Title,
         Commands.AssetLibrary_Title, Commands.MaterialLibrary_Title, Commands.MaterialEditor_Title, Commands.UploadManagement_Title,
-        Commands.GeneralSettings_Title, Feedback.Feedback_Title, Commands.About_Title, Commands.BuyEltador_Title, Commands.UserArea_Title,
+        Commands.GeneralSettings_Title, Localization.Feedback.Feedback_Title, Commands.About_Title, Commands.BuyEltador_Title, Commands.UserArea_Title,
     ];
 
     [Fact]
@@ -79,6 +84,34 @@ public class ToolbarTests
         var state = PluginHost.Get<CurrentRenderingStateProvider>().CurrentState;
         Assert.Equal(ExportTarget.Eltador, state.ExportTarget);
         PluginHost.Run(() => state.Session!.StopLiveSyncAsync().GetAwaiter().GetResult());
+    }
+
+    [Fact]
+    public async Task A_placement_applied_in_the_asset_library_mode_reaches_the_rendered_model_and_fails_after_the_renderer_stopped()
+    {
+        PluginHost.Eval("Sketchup.file_new");
+        PluginHost.Click(Commands.Start_Title);
+        var consumer = (RemoteCadConsumer)PluginHost.Get<ICadConsumer>();
+        var assets = new AssetsSceneModel(new CadAssetOperationApplier(consumer));
+        async Task<IList<(IAssetOperation, Exception)>> PlaceAsync()
+        {
+            var key = new AssetModelKey(Guid.NewGuid(), AssetSourceType.Custom);
+            await assets.BeginSingleAssetPlacementAsync(key, () => new AssetPlaceholder(assets, key.Source, key.VariantId, "Oak tree")
+            {
+                Outline = new() { Points = [new vec3(0, 0, 0), new vec3(1, 0, 0), new vec3(0, 1, 0)], TriangleIndices = [0, 1, 2] },
+                Transformation = dmat4.Translate(new dvec3(1, 0, 0)),
+            });
+            assets.CompletePlaceholderTransform();
+            return await assets.ApplyChangesAsync(new Progress<int>());
+        }
+
+        Assert.Empty(await PlaceAsync());
+        Assert.Equal("Oak tree 1 39.37", PluginHost.EvalString(
+            "i = Sketchup.active_model.entities.grep(Sketchup::ComponentInstance)[0]; \"#{i.definition.name} #{i.definition.entities.grep(Sketchup::Face).size} #{format('%.2f', i.transformation.to_a[12])}\""));
+
+        PluginHost.Run(() => consumer.Session!.StopLiveSyncAsync().GetAwaiter().GetResult());
+        Assert.Single(await PlaceAsync());
+        Assert.False(assets.HasPendingChanges);
     }
 
     [Fact]

@@ -158,8 +158,9 @@ public partial class RendererCustomAssetLibraryPanel : UserControl
         _scene.Assets.ActiveTool = AssetInteractionTool.Placement;
         var assetModelKey = new AssetModelKey(assetViewModel.DefaultVariant.VariantId, assetViewModel.Source);
         string variantName = assetViewModel.StaticData.GetName(assetModelKey.VariantId);
+        var outline = await assetViewModel.StaticData.GetOutlineAsync(assetModelKey.VariantId);
         await _scene.Assets.BeginSingleAssetPlacementAsync(assetModelKey, () =>
-            new(_scene.Assets, assetModelKey.Source, assetModelKey.VariantId, variantName));
+            new(_scene.Assets, assetModelKey.Source, assetModelKey.VariantId, variantName) { Outline = outline });
     }
 
     private async Task BrowseFolderAsync(IStorageProvider storageProvider)
