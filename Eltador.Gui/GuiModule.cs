@@ -203,6 +203,10 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
         builder.RegisterType<CollaborationPanelViewModel>();
         builder.RegisterType<CollaborationSettingsViewModel>();
         builder.RegisterInstance(new RendererModePanels(GuiMode.Collaboration, typeof(Eltador.Views.Collaboration.CollaborationPanel), null));
+        // b19: BIM-Track for the collaboration settings, signing in with the user's account.
+        builder.Register(c => new Eltador.ViewModels.BimTrack.BimTrackClient(
+            Eltador.ViewModels.BimTrack.BimTrackEndpoints.UseBimTrackEndpoint(c.Resolve<IWebServiceEndpoints>()), c.Resolve<IChaosAccountManager>()))
+            .As<Eltador.ViewModels.BimTrack.IBimTrackClient>().SingleInstance();
 
         // Light management (v-materials): the J mode's panel over the renderer's scene and its lights.
         builder.RegisterType<AssetsSceneModel>().SingleInstance();

@@ -1,6 +1,6 @@
 // Stand-in for the product's web services (panorama, legacy panorama, user account, web-dev
 // account, feedback, click tracking, language reporting, asset deployment, web standalone,
-// versioning, material library), which can't be reached from here. One ASP.NET Core server on loopback mounts each
+// versioning, material library, BIM-Track), which can't be reached from here. One ASP.NET Core server on loopback mounts each
 // service under /{original host}/{original path}, keeps what the clients send in memory and reads
 // its fixed data (keys, users, licences, asset catalogue, releases) from seed.json beside it.
 using System.Text.RegularExpressions;
@@ -70,6 +70,7 @@ public sealed class StandInServer : IAsyncDisposable
         WebStandaloneService.Map(app, store);
         VersioningService.Map(app, store);
         MaterialLibraryService.Map(app, store);
+        BimTrackService.Map(app);
 
         await app.StartAsync();
         return new StandInServer(app, store);

@@ -211,7 +211,7 @@ public class CollaborationTests
     }
 
     [AvaloniaFact]
-    public void TheCollaborationSettingsKeepTheChosenSourceWithTheDocument()
+    public async Task TheCollaborationSettingsKeepTheChosenSourceWithTheDocument()
     {
         var (_, store, document) = Panel("House");
         var documents = FakeCad.Create<ICadDocuments>(new() { ["ActiveDocument"] = document });
@@ -228,6 +228,37 @@ public class CollaborationTests
         Assert.False(window.IsVisible);
         Assert.Equal(CollaborationIssuesSource.Embedded, CollaborationSettingsViewModel.ReadSettings(embeddedData, document).Source);
         Assert.Single(store.GetAllStoredData(document), d => d.Identifier.Scope == CollaborationSettingsViewModel.SettingsScope);
+
+        var account = FakeCad.Create<Chaos.Accounts.Services.IChaosAccountManager>(new()
+        {
+            ["State"] = Chaos.Accounts.Services.AccountState.Authenticated,
+            ["AccessToken"] = "token-1",
+        });
+        await using var views = await TestViews.StartAsync(builder =>
+        {
+            builder.RegisterInstance(embeddedData).As<ICadEmbeddedData>();
+            builder.RegisterInstance(account).ExternallyOwned();
+        }, document);
+        var bimTrack = views.Container.Resolve<CollaborationSettingsViewModel>();
+        Assert.Equal([CollaborationIssuesSource.Embedded, CollaborationIssuesSource.BimTrack], bimTrack.AvailableSources);
+        window = new CollaborationSettingsWindow(bimTrack);
+        window.Show();
+        var pages = window.FindControl<TabControl>("ConfigurationPage")!;
+        bimTrack.IssuesSource = CollaborationIssuesSource.BimTrack;
+        Eltador.AvaloniaTheme.NavigationCommands.NextPage.Execute(null, pages);
+        Assert.Equal("LoginTab", ((TabItem)pages.SelectedItem!).Name);
+        Eltador.AvaloniaTheme.NavigationCommands.NextPage.Execute(null, pages);
+        await TestViews.WaitFor(() => bimTrack.ProjectSelect!.Projects.Count == 3);
+        Assert.True(bimTrack.IsAuthenticated);
+        Assert.Equal("BimTrackProjectSelect", ((TabItem)pages.SelectedItem!).Name);
+        Assert.False(bimTrack.IsValid);
+
+        bimTrack.ProjectSelect!.SelectedProject = bimTrack.ProjectSelect.Projects.Single(p => p.Project.Name == "Harbour Offices");
+        Eltador.AvaloniaTheme.ApplicationCommands.Save.Execute(null, window);
+
+        Assert.True(window.ChoseSave);
+        Assert.Equal(new CollaborationSettingsViewModel.StoredSettings(CollaborationIssuesSource.BimTrack, 1, 12, "North Studio", "Harbour Offices"),
+            CollaborationSettingsViewModel.ReadSettings(embeddedData, document));
     }
 
     [AvaloniaFact]
