@@ -1,6 +1,7 @@
 // Stand-in for the asset deployment service: the read-only asset catalogue of seed.json
 // (assets with their variants, categories, tags, content providers, access groups, languages),
-// filtered, paged (at most maxPageSize per page) and localized as the clients ask.
+// filtered, paged (at most maxPageSize per page) and localized as the clients ask, and a plain page of it
+// standing in for the online catalogue's web page.
 using System.Globalization;
 using Eltador.AssetDeployment2;
 using Eltador.AssetDeployment2.Dto.AccessGroups;
@@ -118,6 +119,9 @@ internal static class AssetDeploymentService
     public static void Map(WebApplication app, StandInStore store)
     {
         var catalogue = store.Catalogue;
+        // The online catalogue's page that the asset libraries show (ELTADOR_COSMOS_URL points at it): its variants by name.
+        app.MapGet("/cosmos.vendor.example/", () => Results.Content("<html><head><title>Asset catalogue</title></head><body>"
+            + string.Concat(catalogue.Variants.Select(v => $"<p>{System.Net.WebUtility.HtmlEncode(v.Name.GetValueOrDefault("en-US"))}</p>")) + "</body></html>", "text/html"));
         MapReadOnly<AssetResponse, FilterAssetRequest>(app, "assets", catalogue.MaxPageSize, () => catalogue.Assets, catalogue.Match);
         MapReadOnly<RenderAssetResponse, FilterAssetRequest>(app, "render-assets", catalogue.MaxPageSize, () => catalogue.RenderAssets,
             (f, r) => catalogue.Match(f, catalogue.Assets.First(a => a.Guid == r.Guid)));
