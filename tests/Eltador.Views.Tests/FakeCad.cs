@@ -7,7 +7,8 @@ namespace Eltador.Views.Tests;
 
 /// <summary>
 /// The CAD host as the plug-in hands it to the views: each interface keeps the handlers of its events
-/// (so a test raises a request as the plug-in does) and answers its properties from a table.
+/// (so a test raises a request as the plug-in does) and answers its properties from a table (a method's
+/// answer may be a function of its arguments).
 /// </summary>
 public class FakeCad : DispatchProxy
 {
@@ -54,7 +55,7 @@ public class FakeCad : DispatchProxy
         }
         if (_properties.TryGetValue(name.StartsWith("get_") ? name[4..] : name, out var value))
         {
-            return value;
+            return value is Func<object?[]?, object?> answer ? answer(args) : value;
         }
         throw new NotSupportedException(name);
     }
