@@ -2,15 +2,21 @@ using Autofac;
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using Avalonia.Input;
+using Avalonia.Platform.Storage;
+using Avalonia.Threading;
+using Eltador.EltadorSettings;
 using Eltador.Cad.Documents;
 using Eltador.Cad.Materials;
 using Eltador.Cad.RenderingSync;
 using Eltador.License.Services;
 using Eltador.ViewModels;
 using Eltador.ViewModels.LightManagement;
+using Eltador.ViewModels.Materials;
 using Eltador.ViewModels.Materials.ExchangeableExport;
 using Eltador.ViewModels.Materials.ExchangeableImport;
 using Eltador.Views.LightManagement;
+using Eltador.Views.Materials;
+using Eltador.Views.Materials.Listing;
 using GlmSharp;
 using static Eltador.Views.Tests.TestViews;
 
@@ -58,6 +64,86 @@ public class Issue18Tests
         finally
         {
             Directory.Delete(folder, true);
+        }
+    }
+
+    [AvaloniaFact]
+    public async Task EditorImportOverAnExistingTextureAsksAndOverwritesIt()
+    {
+        var folder = Directory.CreateTempSubdirectory().FullName;
+        try
+        {
+            var image = Path.Combine(folder, "brick.png");
+            await File.WriteAllTextAsync(image, "package");
+            var package = Path.Combine(folder, "brick.matpkg");
+            await MaterialPackage.WriteAsync(new DefaultMaterial
+            {
+                Albedo = new TextureAlbedoSettings { Texture = new ImageTexture { ImageSource = new FilepathTextureSource { Filepath = image } } },
+            }, package);
+            var texture = Path.Combine(folder, "textures", "brick.png");
+            Directory.CreateDirectory(Path.GetDirectoryName(texture)!);
+            await File.WriteAllTextAsync(texture, "mine");
+            var document = FakeCad.Create<ICadDocument>(new() { ["Name"] = "House" });
+            var brick = new MaterialsTests.HostMaterial(new DefaultMaterial { Name = "Brick" }, document);
+            var materials = new MaterialsTests.HostMaterials(brick);
+            await using var views = await StartAsync(b =>
+            {
+                b.RegisterInstance(materials).As<ICadMaterials>();
+                b.RegisterType<ValidSessions>().As<IChaosSessionManager>().SingleInstance();
+            }, document);
+            views.Container.Resolve<ActiveLicenseGuard>();
+            views.Container.Resolve<ISettingsDataProvider>().CurrentSettingsData.SetValue<Setting.ImportedTexturesPath, string>(Path.GetDirectoryName(texture)!);
+            // The user picks the package in the file dialog.
+            var picked = FakeCad.Create<IStorageFile>(new() { ["Path"] = new Uri(package) });
+            var files = FakeCad.Create<IStorageProvider>(new() { ["OpenFilePickerAsync"] = Task.FromResult<IReadOnlyList<IStorageFile>>([picked]) });
+
+            materials.RequestEditor(brick);
+            var window = await WaitForWindow<MaterialEditorWindow>();
+            var viewModel = Assert.IsType<MaterialEditorWindowViewModel>(window.DataContext);
+            await WaitFor(() => viewModel.MaterialEditorModel.MaterialEditingEnabled);
+            typeof(TopLevel).GetField("_storageProvider", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.SetValue(window, files);
+            // The user answers the question while the import waits on it.
+            using var answer = Window.WindowOpenedEvent.AddClassHandler<MaterialTextureOverwriteConfirmationDialog>((dialog, _) =>
+                Dispatcher.UIThread.Post(() => Click(((StackPanel)dialog.Footer!).Children.OfType<Button>().Single(b => b.IsDefault))));
+            MaterialList.ImportMaterialCommand.Execute("Brick", window);
+
+            await WaitFor(() => materials.GetAllMaterialsAsync(document).Result.Length == 2);
+            Assert.Equal("package", await File.ReadAllTextAsync(texture));
+        }
+        finally
+        {
+            Directory.Delete(folder, true);
+        }
+    }
+
+    /// <summary>A licence service that gives the product a valid session.</summary>
+    private sealed class ValidSessions : IChaosSessionManager
+    {
+        private readonly Session _session = new();
+
+        public event EventHandler<ProductSessionChangedEventArgs>? ProductSessionChanged;
+
+        public event EventHandler<LicenseSessionChangedEventArgs>? LicenseSessionChanged { add { } remove { } }
+
+        public Task<IProductSession> BeginSessionAsync(ProductId productId, CancellationToken cancellationToken)
+        {
+            ProductSessionChanged?.Invoke(this, new(_session, ProductSessionState.Engaged, ProductSessionChangeReason.None));
+            return Task.FromResult<IProductSession>(_session);
+        }
+
+        public bool TryGetLicenseSession(ProductId productId, out ILicenseSession? session)
+        {
+            session = _session;
+            return true;
+        }
+
+        private sealed class Session : IProductSession, ILicenseSession
+        {
+            public ProductId ProductId => ProductId.Eltador;
+            public ProductSessionState State => ProductSessionState.Valid;
+            public ChaosLicenseError Error => ChaosLicenseError.Authorized;
+            public ProductLicense? License { get; } = new() { Type = LicenseType.Commercial, IsCommercial = true };
+            public void Dispose() { }
         }
     }
 }

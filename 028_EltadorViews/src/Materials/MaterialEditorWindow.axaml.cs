@@ -653,9 +653,13 @@ namespace Eltador.Views.Materials
 
         private bool WrapTextureOverridePrompt(string filepath)
         {
-            // Blocks synchronously on the dialog, because the importer takes a bool-returning
-            // callback rather than an async one.
-            return _materialTextureOverwriteConfirmationDialogFactory().ShowDialogAsync(filepath, this).GetAwaiter().GetResult();
+            // The importer takes a bool-returning callback on the UI thread: a nested dispatcher
+            // frame keeps the dialog running until it is answered.
+            var dialog = _materialTextureOverwriteConfirmationDialogFactory().ShowDialogAsync(filepath, this);
+            var frame = new DispatcherFrame();
+            dialog.ContinueWith(_ => frame.Continue = false, TaskContinuationOptions.ExecuteSynchronously);
+            Dispatcher.UIThread.PushFrame(frame);
+            return dialog.GetAwaiter().GetResult();
         }
 
         private Task<string> GenerateUniqueMaterialNameAsync(string originalName)
