@@ -22,7 +22,7 @@ using static Eltador.Views.Tests.TestViews;
 
 namespace Eltador.Views.Tests;
 
-/// <summary>The library import below the licence gate: the texture-overwrite question, the material in the model.</summary>
+/// <summary>The library and editor imports below the licence gate: the texture-overwrite question, the material in the model.</summary>
 public class Issue18Tests
 {
     [Fact]
@@ -116,34 +116,23 @@ public class Issue18Tests
         }
     }
 
-    /// <summary>A licence service that gives the product a valid session.</summary>
-    private sealed class ValidSessions : IChaosSessionManager
+    /// <summary>A licence service that gives the product a valid session (itself).</summary>
+    private sealed class ValidSessions : IChaosSessionManager, IProductSession, ILicenseSession
     {
-        private readonly Session _session = new();
-
         public event EventHandler<ProductSessionChangedEventArgs>? ProductSessionChanged;
-
         public event EventHandler<LicenseSessionChangedEventArgs>? LicenseSessionChanged { add { } remove { } }
+        public ProductId ProductId => ProductId.Eltador;
+        public ProductSessionState State => ProductSessionState.Valid;
+        public ChaosLicenseError Error => ChaosLicenseError.Authorized;
+        public ProductLicense? License { get; } = new() { Type = LicenseType.Commercial, IsCommercial = true };
+        public void Dispose() { }
 
         public Task<IProductSession> BeginSessionAsync(ProductId productId, CancellationToken cancellationToken)
         {
-            ProductSessionChanged?.Invoke(this, new(_session, ProductSessionState.Engaged, ProductSessionChangeReason.None));
-            return Task.FromResult<IProductSession>(_session);
+            ProductSessionChanged?.Invoke(this, new(this, ProductSessionState.Engaged, ProductSessionChangeReason.None));
+            return Task.FromResult<IProductSession>(this);
         }
 
-        public bool TryGetLicenseSession(ProductId productId, out ILicenseSession? session)
-        {
-            session = _session;
-            return true;
-        }
-
-        private sealed class Session : IProductSession, ILicenseSession
-        {
-            public ProductId ProductId => ProductId.Eltador;
-            public ProductSessionState State => ProductSessionState.Valid;
-            public ChaosLicenseError Error => ChaosLicenseError.Authorized;
-            public ProductLicense? License { get; } = new() { Type = LicenseType.Commercial, IsCommercial = true };
-            public void Dispose() { }
-        }
+        public bool TryGetLicenseSession(ProductId productId, out ILicenseSession? session) => (session = this) is not null;
     }
 }
