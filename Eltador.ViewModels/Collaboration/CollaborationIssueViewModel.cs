@@ -19,7 +19,10 @@ public class CollaborationIssueViewModel : CollaborationIssue
         CanBeEdited = provider != null;
         CollaborationSnapshotData = snapshotData ?? new CollaborationSnapshotData();
         _validator = validator ?? new IssueValidator();
-        _model = new EmbeddedCollaborationIssue(issue is IEmbeddedCollaborationIssue embedded ? embedded.StorageId : Guid.NewGuid(), issue.CreationDate) { Id = issue.Id };
+        var storageId = issue is IEmbeddedCollaborationIssue embedded ? embedded.StorageId : Guid.NewGuid();
+        _model = issue is BimTrack.BimTrackIssue
+            ? new BimTrack.BimTrackIssue(storageId, issue.CreationDate) { Id = issue.Id }
+            : new EmbeddedCollaborationIssue(storageId, issue.CreationDate) { Id = issue.Id };
         issue.CopyValuesTo(_model);
         issue.PropertyChanged += Issue_PropertyChanged;
         issue.DefaultViewport.PropertyChanged += Issue_PropertyChanged;

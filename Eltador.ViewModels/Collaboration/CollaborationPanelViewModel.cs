@@ -2,6 +2,8 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using Eltador.Cad.Documents;
 using Eltador.Cad.EmbeddedData;
+using Eltador.ViewModels.BimTrack;
+using Eltador.ViewModels.Collaboration.BimTrack;
 using Eltador.ViewModels.Collaboration.Bcf;
 using Eltador.ViewModels.Renderer;
 using SkiaSharp;
@@ -11,7 +13,7 @@ namespace Eltador.ViewModels.Collaboration;
 /// <summary>
 /// The issues of the active document, the one opened for editing and the one under the pointer;
 /// new issues, deletion and the BCF import go through the document's issue provider (its embedded
-/// data).
+/// data, or the BIM-Track project its collaboration settings name).
 /// </summary>
 public class CollaborationPanelViewModel : ObservableObject, IDisposable
 {
@@ -21,6 +23,7 @@ public class CollaborationPanelViewModel : ObservableObject, IDisposable
     private readonly ICollaborationIssueCameraAdapter? _cameraAdapter;
     private readonly IThumbnailCreator? _thumbnailCreator;
     private readonly IApiCaptureState? _captureState;
+    private readonly IBimTrackClient? _bimTrack;
     private Task<ReadOnlyObservableCollection<ICollaborationIssue>> _issues = Task.FromResult(new ReadOnlyObservableCollection<ICollaborationIssue>([]));
     private ObservableCollection<ICollaborationIssue> _loadedIssues = [];
     private IEmbeddedCollaborationIssuesProvider? _issuesProvider;
@@ -29,7 +32,8 @@ public class CollaborationPanelViewModel : ObservableObject, IDisposable
     private Exception? _loadError;
 
     public CollaborationPanelViewModel(ICadDocuments documents, ICadEmbeddedData embeddedData, IBcfImporterExporter bcfImporterExporter,
-        ICollaborationIssueCameraAdapter? cameraAdapter = null, IThumbnailCreator? thumbnailCreator = null, IApiCaptureState? captureState = null)
+        ICollaborationIssueCameraAdapter? cameraAdapter = null, IThumbnailCreator? thumbnailCreator = null, IApiCaptureState? captureState = null,
+        IBimTrackClient? bimTrack = null)
     {
         _documents = documents;
         _embeddedData = embeddedData;
@@ -37,6 +41,7 @@ public class CollaborationPanelViewModel : ObservableObject, IDisposable
         _cameraAdapter = cameraAdapter;
         _thumbnailCreator = thumbnailCreator;
         _captureState = captureState;
+        _bimTrack = bimTrack;
     }
 
     public static ListSortDescription DefaultSortDescription { get; } =
@@ -44,7 +49,7 @@ public class CollaborationPanelViewModel : ObservableObject, IDisposable
 
     public IssueValidator IssueValidator { get; } = new();
 
-    public CollaborationSnapshotData CollaborationSnapshotData { get; } = new();
+    public CollaborationSnapshotData CollaborationSnapshotData { get; private set; } = new();
 
     /// <summary>The editing view models of the listed issues, and of a new issue not saved yet.</summary>
     public ObservableCollection<CollaborationIssueViewModel> CollaborationIssues { get; } = [];
@@ -121,9 +126,18 @@ public class CollaborationPanelViewModel : ObservableObject, IDisposable
     public void BeginLoadIssues(ListSortDescription sortDescription)
     {
         LoadError = null;
-        if (_documents.ActiveDocument is { } document && IssuesProvider?.Document != document)
+        if (_documents.ActiveDocument is { } document)
         {
-            IssuesProvider = new EmbeddedCollaborationIssuesProvider(_embeddedData, document);
+            var settings = CollaborationSettingsViewModel.ReadSettings(_embeddedData, document);
+            var project = settings is { Source: CollaborationIssuesSource.BimTrack, HubId: { } hubId, ProjectId: { } projectId } && _bimTrack != null
+                ? (hubId, projectId)
+                : ((long HubId, long ProjectId)?)null;
+            if (IssuesProvider?.Document != document || (IssuesProvider as BimTrackIssuesProvider)?.Project != project)
+            {
+                IssuesProvider = project is { } bimTrackProject
+                    ? new BimTrackIssuesProvider(_bimTrack!, document, bimTrackProject.HubId, bimTrackProject.ProjectId)
+                    : new EmbeddedCollaborationIssuesProvider(_embeddedData, document);
+            }
         }
         Issues = LoadIssuesAsync(sortDescription);
         RaisePropertyChanged(nameof(AreIssuesLoaded));
@@ -247,6 +261,7 @@ public class CollaborationPanelViewModel : ObservableObject, IDisposable
         try
         {
             var issues = IssuesProvider == null ? [] : await IssuesProvider.LoadIssuesAsync(IssuesScope, CancellationToken.None);
+            CollaborationSnapshotData = (IssuesProvider as BimTrackIssuesProvider)?.SnapshotData ?? new CollaborationSnapshotData();
             _loadedIssues = new ObservableCollection<ICollaborationIssue>(issues);
             foreach (var stale in CollaborationIssues.Where(i => i.Issue != ActiveIssue && !i.Issue.IsNewIssue() && !_loadedIssues.Contains(i.Issue)).ToArray())
             {

@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using Eltador.ViewModels.Collaboration.BimTrack;
 
 namespace Eltador.ViewModels.Collaboration;
 
@@ -53,6 +54,10 @@ public static class CollaborationIssueExtensions
         {
             archivableTarget.IsArchived = archivableSource.IsArchived;
         }
+        if (source is BimTrackIssue bimTrackSource && target is BimTrackIssue bimTrackTarget)
+        {
+            bimTrackSource.CopyBimTrackValuesTo(bimTrackTarget);
+        }
     }
 
     /// <summary>Whether two issues hold the same editable values.</summary>
@@ -62,5 +67,6 @@ public static class CollaborationIssueExtensions
         && issue.State == other.State
         && issue.DefaultViewport.Image == other.DefaultViewport.Image
         && issue.DefaultViewport.Position == other.DefaultViewport.Position
-        && issue.DefaultViewport.CameraPosition == other.DefaultViewport.CameraPosition;
+        && issue.DefaultViewport.CameraPosition == other.DefaultViewport.CameraPosition
+        && (issue is not BimTrackIssue bimTrackIssue || other is not BimTrackIssue bimTrackOther || bimTrackIssue.HasSameBimTrackValues(bimTrackOther));
 }

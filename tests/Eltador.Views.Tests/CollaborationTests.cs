@@ -9,7 +9,9 @@ using Eltador.Cad.EmbeddedData;
 using Eltador.Execution;
 using Eltador.ViewModels;
 using Eltador.ViewModels.Collaboration;
+using Eltador.ViewModels.BimTrack.DTOs;
 using Eltador.ViewModels.Collaboration.Bcf;
+using Eltador.ViewModels.Collaboration.BimTrack;
 using Eltador.Views.Collaboration;
 using Eltador.Views.Veras;
 using Eltador.Views.WebView;
@@ -259,6 +261,61 @@ public class CollaborationTests
         Assert.True(window.ChoseSave);
         Assert.Equal(new CollaborationSettingsViewModel.StoredSettings(CollaborationIssuesSource.BimTrack, 1, 12, "North Studio", "Harbour Offices"),
             CollaborationSettingsViewModel.ReadSettings(embeddedData, document));
+    }
+
+    [AvaloniaFact]
+    public async Task WithBimTrackSavedTheCollaborationModeKeepsItsIssuesOnBimTrack()
+    {
+        var document = FakeCad.Create<ICadDocument>(new() { ["Name"] = "House", ["IsClosed"] = false, ["SupportsEmbeddedData"] = true, ["IsAccessible"] = true });
+        var store = new MemoryDataObjects();
+        var embeddedData = FakeCad.Create<ICadEmbeddedData>(new() { ["CollaborationIssues"] = store });
+        var account = FakeCad.Create<Chaos.Accounts.Services.IChaosAccountManager>(new()
+        {
+            ["State"] = Chaos.Accounts.Services.AccountState.Authenticated,
+            ["AccessToken"] = "token-1",
+        });
+        await using var views = await TestViews.StartAsync(builder =>
+        {
+            builder.RegisterInstance(embeddedData).As<ICadEmbeddedData>();
+            builder.RegisterInstance(account).ExternallyOwned();
+        }, document);
+        var settings = views.Container.Resolve<CollaborationSettingsViewModel>();
+        settings.IssuesSource = CollaborationIssuesSource.BimTrack;
+        Assert.True(await settings.AuthenticateAsync(default));
+        await settings.ProjectSelect!.RefreshProjectsAsync(default);
+        settings.ProjectSelect.SelectedProject = settings.ProjectSelect.Projects.Single(p => p.Project.Name == "Harbour Offices");
+        settings.ApplySettings();
+
+        FakeCad.Raise(views.Cad.RenderingSync, nameof(Eltador.Cad.RenderingSync.ICadRenderingSync.StartRendererRequested));
+        var window = await TestViews.WaitForWindow<RendererWindow>();
+        await window.SwitchGuiModeAsync(GuiMode.Collaboration);
+        await TestViews.WaitFor(() => window.SidePanel is CollaborationPanel { Issues: not null });
+        var panel = (CollaborationPanel)window.SidePanel!;
+        var viewModel = (CollaborationPanelViewModel)panel.DataContext!;
+        Assert.Equal(CollaborationIssuesSource.BimTrack, viewModel.IssuesProvider!.Source);
+        Eltador.AvaloniaTheme.ApplicationCommands.New.Execute(null, panel);
+        await TestViews.WaitFor(() => panel.EditingIssue?.Issue.DefaultViewport.Image is { } image && image != Guid.Empty);
+        var issue = Assert.IsType<BimTrackIssue>(panel.EditingIssue!.Issue);
+        issue.Title = "Door too narrow";
+        Eltador.AvaloniaTheme.ApplicationCommands.Save.Execute(null, panel);
+        await TestViews.WaitFor(() => panel.EditingIssue == null);
+
+        viewModel.ActiveIssue = null;
+        viewModel.ActiveIssue = issue;
+        await TestViews.WaitFor(() => panel.EditingIssue?.Issue == issue);
+        Assert.False(panel.SavePromptRequired);
+        issue.Priority = viewModel.CollaborationSnapshotData.Priorities.Cast<BimTrackValue>().Single(p => p.Name == "Low");
+        Assert.True(panel.SavePromptRequired);
+        Eltador.AvaloniaTheme.ApplicationCommands.Save.Execute(null, panel);
+        await TestViews.WaitFor(() => panel.EditingIssue == null);
+
+        Assert.Single(store.GetAllStoredData(document));
+        var reloaded = views.Container.Resolve<CollaborationPanelViewModel>();
+        reloaded.BeginLoadIssues(CollaborationPanelViewModel.DefaultSortDescription);
+        var listed = Assert.IsType<BimTrackIssue>(Assert.Single(await reloaded.Issues));
+        Assert.Equal((1UL, "Door too narrow", "Low"), (listed.Id, listed.Title, ((BimTrackValue)listed.Priority!).Name));
+        using var thumbnail = await reloaded.CollaborationImageProvider!.GetThumbnailAsync(listed.DefaultViewport.Image, default);
+        Assert.Equal(96, thumbnail!.Width);
     }
 
     [AvaloniaFact]

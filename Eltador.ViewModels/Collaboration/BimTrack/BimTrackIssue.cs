@@ -1,4 +1,6 @@
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
+using System.ComponentModel;
 
 namespace Eltador.ViewModels.Collaboration.BimTrack;
 
@@ -26,6 +28,10 @@ public class BimTrackIssue : EmbeddedCollaborationIssue, IBimTrackIssue
 
     public BimTrackIssue(Guid storageId, DateTime creationDate) : base(storageId, creationDate)
     {
+        Disciplines.CollectionChanged += (_, _) => RaisePropertyChanged(nameof(Disciplines));
+        Confidentiality.CollectionChanged += (_, _) => RaisePropertyChanged(nameof(Confidentiality));
+        UsersToNotify.CollectionChanged += (_, _) => RaisePropertyChanged(nameof(UsersToNotify));
+        CustomAttributes.CollectionChanged += CustomAttributes_CollectionChanged;
     }
 
     public bool IsRestricted
@@ -83,6 +89,62 @@ public class BimTrackIssue : EmbeddedCollaborationIssue, IBimTrackIssue
     public ObservableCollection<object> UsersToNotify { get; } = [];
 
     public ObservableCollection<object> CustomAttributes { get; } = [];
+
+    /// <summary>Copies the BIM-Track fields onto another issue (its attributes as copies).</summary>
+    public void CopyBimTrackValuesTo(BimTrackIssue target)
+    {
+        target.IsRestricted = IsRestricted;
+        target.Type = Type;
+        target.Priority = Priority;
+        target.Zone = Zone;
+        target.Phase = Phase;
+        target.AssignedTo = AssignedTo;
+        target.DueDate = DueDate;
+        target.Group = Group;
+        Replace(target.Disciplines, Disciplines);
+        Replace(target.Confidentiality, Confidentiality);
+        Replace(target.UsersToNotify, UsersToNotify);
+        Replace(target.CustomAttributes, CustomAttributes.Select(a => a switch
+        {
+            BimTrackCustomPredefinedAttribute p => new BimTrackCustomPredefinedAttribute(p.Name, p.PredefinedValues) { SelectedValue = p.SelectedValue },
+            BimTrackCustomTextAttribute t => new BimTrackCustomTextAttribute(t.Name) { TextValue = t.TextValue },
+            _ => a,
+        }).ToArray());
+    }
+
+    public bool HasSameBimTrackValues(BimTrackIssue other) =>
+        IsRestricted == other.IsRestricted && Equals(Type, other.Type) && Equals(Priority, other.Priority) && Equals(Zone, other.Zone)
+        && Equals(Phase, other.Phase) && Equals(AssignedTo, other.AssignedTo) && DueDate == other.DueDate
+        && (Group ?? string.Empty) == (other.Group ?? string.Empty)
+        && Disciplines.SequenceEqual(other.Disciplines) && Confidentiality.SequenceEqual(other.Confidentiality)
+        && UsersToNotify.SequenceEqual(other.UsersToNotify) && CustomAttributes.Select(ValueOf).SequenceEqual(other.CustomAttributes.Select(ValueOf));
+
+    /// <summary>An attribute's value: the chosen entry, or the text (null when empty).</summary>
+    public static object? ValueOf(object attribute) => attribute switch
+    {
+        BimTrackCustomPredefinedAttribute p => p.SelectedValue,
+        BimTrackCustomTextAttribute t => string.IsNullOrEmpty(t.TextValue) ? null : t.TextValue,
+        _ => null,
+    };
+
+    private static void Replace(ObservableCollection<object> target, IEnumerable<object> values)
+    {
+        var items = values.ToArray();
+        target.Clear();
+        foreach (var item in items)
+        {
+            target.Add(item);
+        }
+    }
+
+    private void CustomAttributes_CollectionChanged(object? sender, NotifyCollectionChangedEventArgs e)
+    {
+        foreach (var attribute in e.NewItems?.OfType<INotifyPropertyChanged>() ?? [])
+        {
+            attribute.PropertyChanged += (_, _) => RaisePropertyChanged(nameof(CustomAttributes));
+        }
+        RaisePropertyChanged(nameof(CustomAttributes));
+    }
 }
 
 /// <summary>A project attribute chosen from set values.</summary>
