@@ -14,7 +14,6 @@ public class EmbeddedCollaborationIssuesProvider(ICadEmbeddedData embeddedData, 
 {
     public const string IssueScope = "Issue";
     public const string ImageScope = "IssueImage";
-    private const int ThumbnailWidth = 96;
 
     private ICadEmbeddedDataObjects Store => embeddedData.CollaborationIssues;
 
@@ -70,18 +69,6 @@ public class EmbeddedCollaborationIssuesProvider(ICadEmbeddedData embeddedData, 
 
     public bool CanRestoreIssue(IArchivableCollaborationIssue issue) => issue.IsArchived && !Document.IsClosed;
 
-    public Task ArchiveIssue(IArchivableCollaborationIssue issue)
-    {
-        issue.IsArchived = true;
-        return SaveIssueAsync(issue, CancellationToken.None);
-    }
-
-    public Task RestoreIssue(IArchivableCollaborationIssue issue)
-    {
-        issue.IsArchived = false;
-        return SaveIssueAsync(issue, CancellationToken.None);
-    }
-
     public void ClearIssueResources(ICollaborationIssue issue)
     {
     }
@@ -99,17 +86,6 @@ public class EmbeddedCollaborationIssuesProvider(ICadEmbeddedData embeddedData, 
     {
         var data = Store.GetStoredData(Document, new DataObjectIdentifier(image, ImageScope));
         return Task.FromResult(data == null ? null : SKBitmap.Decode(Convert.FromBase64String(data.Data)));
-    }
-
-    public async Task<SKBitmap?> GetThumbnailAsync(Guid image, CancellationToken cancellationToken)
-    {
-        using var full = await GetImageAsync(image, cancellationToken).ConfigureAwait(false);
-        if (full == null)
-        {
-            return null;
-        }
-        var height = Math.Max(1, full.Height * ThumbnailWidth / Math.Max(1, full.Width));
-        return full.Resize(new SKImageInfo(ThumbnailWidth, height), SKFilterQuality.Medium);
     }
 
     private static EmbeddedCollaborationIssue Read(DataObject dataObject)

@@ -25,9 +25,19 @@ public interface ICollaborationIssuesProvider
 
     bool CanRestoreIssue(IArchivableCollaborationIssue issue);
 
-    Task ArchiveIssue(IArchivableCollaborationIssue issue);
+    /// <summary>Archives the issue and saves it.</summary>
+    Task ArchiveIssue(IArchivableCollaborationIssue issue)
+    {
+        issue.IsArchived = true;
+        return SaveIssueAsync(issue, CancellationToken.None);
+    }
 
-    Task RestoreIssue(IArchivableCollaborationIssue issue);
+    /// <summary>Restores the archived issue and saves it.</summary>
+    Task RestoreIssue(IArchivableCollaborationIssue issue)
+    {
+        issue.IsArchived = false;
+        return SaveIssueAsync(issue, CancellationToken.None);
+    }
 
     /// <summary>Drops what was loaded for an issue's editing (its full-size screenshot).</summary>
     void ClearIssueResources(ICollaborationIssue issue);
@@ -45,5 +55,16 @@ public interface ICollaborationImageProvider
 {
     Task<SKBitmap?> GetImageAsync(Guid image, CancellationToken cancellationToken);
 
-    Task<SKBitmap?> GetThumbnailAsync(Guid image, CancellationToken cancellationToken);
+    /// <summary>The screenshot scaled to the issue list's width.</summary>
+    async Task<SKBitmap?> GetThumbnailAsync(Guid image, CancellationToken cancellationToken)
+    {
+        const int thumbnailWidth = 96;
+        using var full = await GetImageAsync(image, cancellationToken).ConfigureAwait(false);
+        if (full == null)
+        {
+            return null;
+        }
+        var height = Math.Max(1, full.Height * thumbnailWidth / Math.Max(1, full.Width));
+        return full.Resize(new SKImageInfo(thumbnailWidth, height), SKFilterQuality.Medium);
+    }
 }

@@ -17,7 +17,6 @@ namespace Eltador.ViewModels.Collaboration.BimTrack;
 public class BimTrackIssuesProvider(IBimTrackClient client, ICadDocument document, long hubId, long projectId)
     : IEmbeddedCollaborationIssuesProvider, IExternalCollaborationIssuesProvider, ICollaborationAuthenticator
 {
-    private const int ThumbnailWidth = 96;
     private readonly ConcurrentDictionary<Guid, byte[]> _snapshots = new();
     private BimTrackProjectMetadata _metadata = new([], [], [], [], [], [], [], [], []);
 
@@ -116,18 +115,6 @@ public class BimTrackIssuesProvider(IBimTrackClient client, ICadDocument documen
 
     public bool CanRestoreIssue(IArchivableCollaborationIssue issue) => issue.IsArchived && client.IsAuthenticated;
 
-    public Task ArchiveIssue(IArchivableCollaborationIssue issue)
-    {
-        issue.IsArchived = true;
-        return SaveIssueAsync(issue, CancellationToken.None);
-    }
-
-    public Task RestoreIssue(IArchivableCollaborationIssue issue)
-    {
-        issue.IsArchived = false;
-        return SaveIssueAsync(issue, CancellationToken.None);
-    }
-
     /// <summary>Drops the issue's screenshot fetched for its editing.</summary>
     public void ClearIssueResources(ICollaborationIssue issue) => _snapshots.TryRemove(issue.DefaultViewport.Image, out _);
 
@@ -150,17 +137,6 @@ public class BimTrackIssuesProvider(IBimTrackClient client, ICadDocument documen
             png = _snapshots[image] = await client.GetSnapshotAsync(hubId, projectId, image, cancellationToken).ConfigureAwait(false);
         }
         return SKBitmap.Decode(png);
-    }
-
-    public async Task<SKBitmap?> GetThumbnailAsync(Guid image, CancellationToken cancellationToken)
-    {
-        using var full = await GetImageAsync(image, cancellationToken).ConfigureAwait(false);
-        if (full == null)
-        {
-            return null;
-        }
-        var height = Math.Max(1, full.Height * ThumbnailWidth / Math.Max(1, full.Width));
-        return full.Resize(new SKImageInfo(ThumbnailWidth, height), SKFilterQuality.Medium);
     }
 
     private BimTrackIssue Read(BimTrackIssueData data)
