@@ -231,16 +231,7 @@ public class CollaborationTests
         Assert.Equal(CollaborationIssuesSource.Embedded, CollaborationSettingsViewModel.ReadSettings(embeddedData, document).Source);
         Assert.Single(store.GetAllStoredData(document), d => d.Identifier.Scope == CollaborationSettingsViewModel.SettingsScope);
 
-        var account = FakeCad.Create<Chaos.Accounts.Services.IChaosAccountManager>(new()
-        {
-            ["State"] = Chaos.Accounts.Services.AccountState.Authenticated,
-            ["AccessToken"] = "token-1",
-        });
-        await using var views = await TestViews.StartAsync(builder =>
-        {
-            builder.RegisterInstance(embeddedData).As<ICadEmbeddedData>();
-            builder.RegisterInstance(account).ExternallyOwned();
-        }, document);
+        await using var views = await StartSignedInAsync(embeddedData, document);
         var bimTrack = views.Container.Resolve<CollaborationSettingsViewModel>();
         Assert.Equal([CollaborationIssuesSource.Embedded, CollaborationIssuesSource.BimTrack], bimTrack.AvailableSources);
         window = new CollaborationSettingsWindow(bimTrack);
@@ -269,16 +260,7 @@ public class CollaborationTests
         var document = FakeCad.Create<ICadDocument>(new() { ["Name"] = "House", ["IsClosed"] = false, ["SupportsEmbeddedData"] = true, ["IsAccessible"] = true });
         var store = new MemoryDataObjects();
         var embeddedData = FakeCad.Create<ICadEmbeddedData>(new() { ["CollaborationIssues"] = store });
-        var account = FakeCad.Create<Chaos.Accounts.Services.IChaosAccountManager>(new()
-        {
-            ["State"] = Chaos.Accounts.Services.AccountState.Authenticated,
-            ["AccessToken"] = "token-1",
-        });
-        await using var views = await TestViews.StartAsync(builder =>
-        {
-            builder.RegisterInstance(embeddedData).As<ICadEmbeddedData>();
-            builder.RegisterInstance(account).ExternallyOwned();
-        }, document);
+        await using var views = await StartSignedInAsync(embeddedData, document);
         var settings = views.Container.Resolve<CollaborationSettingsViewModel>();
         settings.IssuesSource = CollaborationIssuesSource.BimTrack;
         Assert.True(await settings.AuthenticateAsync(default));
@@ -316,6 +298,21 @@ public class CollaborationTests
         Assert.Equal((1UL, "Door too narrow", "Low"), (listed.Id, listed.Title, ((BimTrackValue)listed.Priority!).Name));
         using var thumbnail = await reloaded.CollaborationImageProvider!.GetThumbnailAsync(listed.DefaultViewport.Image, default);
         Assert.Equal(96, thumbnail!.Width);
+    }
+
+    /// <summary>The start's container over the document's embedded data, with the product account signed in.</summary>
+    private static Task<TestViews> StartSignedInAsync(ICadEmbeddedData embeddedData, ICadDocument document)
+    {
+        var account = FakeCad.Create<Chaos.Accounts.Services.IChaosAccountManager>(new()
+        {
+            ["State"] = Chaos.Accounts.Services.AccountState.Authenticated,
+            ["AccessToken"] = "token-1",
+        });
+        return TestViews.StartAsync(builder =>
+        {
+            builder.RegisterInstance(embeddedData).As<ICadEmbeddedData>();
+            builder.RegisterInstance(account).ExternallyOwned();
+        }, document);
     }
 
     [AvaloniaFact]
