@@ -12,7 +12,7 @@ namespace Eltador.ViewModels;
 /// </summary>
 public partial class AssetsSceneModel : ObservableObject
 {
-    private readonly IAssetOperationApplier? _applier;
+    private readonly IAssetOperationApplier _applier;
     private readonly List<IAssetOperation> _pendingChanges = [];
     private AssetInteractionTool? _activeTool;
     private bool _isProcessingPendingChanges;
@@ -21,7 +21,7 @@ public partial class AssetsSceneModel : ObservableObject
 
     public AssetsSceneModel(IAssetOperationApplier? applier = null)
     {
-        _applier = applier;
+        _applier = applier ?? new CadAssetOperationApplier();
         SelectedAssets.CollectionChanged += (sender, e) => SelectedAssetsChanged?.Invoke(sender, e);
     }
 
@@ -102,9 +102,7 @@ public partial class AssetsSceneModel : ObservableObject
         IsProcessingPendingChanges = true;
         try
         {
-            IList<(IAssetOperation, Exception)> errors = _applier is null
-                ? operations.Select(operation => (operation, (Exception)new InvalidOperationException("No CAD document takes asset changes."))).ToList()
-                : (await _applier.ApplyAsync(operations, progress)).Select(e => (e.Operation, e.Error)).ToList();
+            var errors = await _applier.ApplyAsync(operations, progress);
             lock (_pendingChanges)
             {
                 _pendingChanges.RemoveAll(operations.Contains);
