@@ -2,7 +2,8 @@
  * Answers the CAD's live-link request: connects the link to the viewer (with the host, the
  * product's version and the document), then exports the open document to it with its views and
  * keeps both in sync: the views' changes are sent, a switch to another document starts over on
- * that document, and the viewer ending the connection stops the session.
+ * that document, and the viewer ending the connection stops the session. A viewer refusing the
+ * connection is told to the user through the CAD's message box.
  */
 using Autofac;
 using Chaos.Envision.LiveLink;
@@ -14,7 +15,10 @@ using Eltador.Versioning.Adapter;
 
 namespace Chaos.Envision;
 
-public class EnvisionLiveLinkStarter(ICad cad, IEnvisionLiveLink link, IVersionReader versionReader, ILogger logger) : IStartable
+/// <summary>Shows a message to the user in the CAD's message box.</summary>
+public delegate void ShowCadMessage(string message);
+
+public class EnvisionLiveLinkStarter(ICad cad, IEnvisionLiveLink link, IVersionReader versionReader, ILogger logger, ShowCadMessage showMessage) : IStartable
 {
     public ICadRenderingSession? Session { get; private set; }
 
@@ -25,8 +29,16 @@ public class EnvisionLiveLinkStarter(ICad cad, IEnvisionLiveLink link, IVersionR
         cad.RenderingSync.StartEnvisionLiveLinkRequested += async (_, _) =>
         {
             var document = cad.Documents.ActiveDocument;
-            await link.ConnectAsync(new LiveLinkMetadata(cad.Environment.HostBrandName, cad.Environment.SemanticHostVersion.Version,
-                versionReader.ReadTechnicalVersion(), document?.Name ?? string.Empty, document?.Filepath ?? string.Empty));
+            try
+            {
+                await link.ConnectAsync(new LiveLinkMetadata(cad.Environment.HostBrandName, cad.Environment.SemanticHostVersion.Version,
+                    versionReader.ReadTechnicalVersion(), document?.Name ?? string.Empty, document?.Filepath ?? string.Empty));
+            }
+            catch (ConnectionRejectedException ex)
+            {
+                showMessage(ex.Message);
+                return;
+            }
             if (!link.IsConnected)
             {
                 logger.LogWarning("The live-link viewer is not running");

@@ -1,9 +1,9 @@
 /*
  * The viewer as a live viewport: turns each exported world into the link's scene messages
- * (materials, one model per definition and inherited material, one instance per placed model with
- * its transformation from the root, one light per placed light) and sends what changed since the
- * last world, the camera, the sun as the environment, and the markers that end the first export
- * and each later change.
+ * (materials, the renderer's default material for faces that have none, one model per definition
+ * and inherited material, one instance per placed model with its transformation from the root,
+ * one light per placed light) and sends what changed since the last world, the camera, the sun as
+ * the environment, and the markers that end the first export and each later change.
  */
 using Chaos.Envision.LiveLink;
 using CyreLor;
@@ -11,6 +11,7 @@ using Eltador.Cad;
 using Eltador.Cad.ExportedWorld;
 using Eltador.Cad.FlatWorld;
 using Eltador.Cad.RenderingSync;
+using Eltador.Materials;
 using Eltador.Threading;
 using GlmSharp;
 using Google.Protobuf;
@@ -114,6 +115,9 @@ public class EnvisionLiveViewport(IEnvisionLiveLink link) : ILiveViewport
         var instances = new Dictionary<string, Instance>();
         var lights = new Dictionary<string, Light>();
         Collect(world, world.World.Geometry, [], dmat4.Identity, default, models, instances, lights);
+        // Faces with no material of their own nor an inherited one name the empty id: the renderer's default material.
+        if (models.Values.Any(model => model.Meshes.Any(mesh => mesh.Submeshes.Any(submesh => submesh.MaterialId.Length == 0))))
+            materials[string.Empty] = ToMaterial(string.Empty, MaterialConstants.CreateFallbackMaterial("Default"));
 
         _materials = Sync(_materials, materials, link.AddMaterial, link.AddMaterial, link.RemoveMaterial);
         _models = Sync(_models, models, link.AddModel, link.AddModel, link.RemoveModel);

@@ -37,7 +37,7 @@ public class CommandBinding
         if (CanExecute is not null)
         {
             CanExecute(sender, e);
-            if (e.CanExecute)
+            if (e.CanExecute == true)
             {
                 e.Handled = true;
             }

@@ -30,5 +30,6 @@ public class CanExecuteRoutedEventArgs : CommandRoutedEventArgs
     {
     }
 
-    public bool CanExecute { get; set; }
+    /// <summary>Null until a handler answers; an unanswered query counts as false.</summary>
+    public bool? CanExecute { get; set; }
 }

@@ -12,7 +12,8 @@ public enum DialogResult
     No,
     Save,
     Discard,
-    Delete,
     Abort,
     Close,
+    /// <summary>A removal confirmed: the prompt's Yes.</summary>
+    Delete = Yes,
 }

@@ -15,7 +15,6 @@ public class NamedControlThemes : ResourceDictionary
     private static readonly Dictionary<string, Type> s_targets = new()
     {
         ["BlueTabItem"] = typeof(TabItem),
-        ["CategoryTreeViewItemTheme"] = typeof(TreeViewItem),
         ["CentralReplaceIconTheme"] = typeof(Control),
         ["CheckBoxSettingTheme"] = typeof(HeaderedContentControl),
         ["CheckMarkIconPathTheme"] = typeof(Path),
@@ -56,7 +55,6 @@ public class NamedControlThemes : ResourceDictionary
         ["TextureThumbnailTheme"] = typeof(Image),
         ["TitleText"] = typeof(TextBlock),
         ["TitledContentTheme"] = typeof(HeaderedContentControl),
-        ["TreeViewItemTheme"] = typeof(TreeViewItem),
         ["VerticalItemsSlider"] = typeof(ItemsSlider),
     };
 

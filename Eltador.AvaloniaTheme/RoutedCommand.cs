@@ -36,6 +36,10 @@ public class RoutedCommand : ICommand
     {
         CommandProperty.Changed.AddClassHandler<Interactive>(OnCommandChanged);
 
+        // The commands' state is asked again when the focus or a list's selection moves in a window.
+        InputElement.GotFocusEvent.AddClassHandler<TopLevel>((_, _) => InvalidateRequerySuggested(), RoutingStrategies.Bubble, true);
+        SelectingItemsControl.SelectionChangedEvent.AddClassHandler<TopLevel>((_, _) => InvalidateRequerySuggested(), RoutingStrategies.Bubble, true);
+
         // A routed command given straight to a button or menu item routes from that element, as
         // the attached Command does.
         Button.CommandProperty.Changed.AddClassHandler<Button>((button, e) =>
@@ -97,7 +101,8 @@ public class RoutedCommand : ICommand
         {
             bindings = new AvaloniaList<CommandBinding>();
             element.SetValue(CommandBindingsProperty, bindings);
-            bindings.CollectionChanged += (_, _) => InvalidateRequerySuggested(element);
+            // Asked once the element is built: bindings are added while its window's InitializeComponent runs.
+            bindings.CollectionChanged += (_, _) => Dispatcher.UIThread.Post(() => InvalidateRequerySuggested(element));
         }
 
         return bindings;
@@ -188,14 +193,17 @@ public class RoutedCommand : ICommand
             binding.RaiseCanExecute(element, args);
             if (args.Handled)
             {
-                return args.CanExecute;
+                return args.CanExecute == true;
             }
         }
 
         return false;
     }
 
-    /// <summary>Runs the first binding on the route from <paramref name="target"/> that can execute.</summary>
+    /// <summary>
+    /// Runs the first binding on the route from <paramref name="target"/> that can execute, and the
+    /// further bindings of the same element for this command that can execute, in their order.
+    /// </summary>
     public void Execute(object? parameter, IInputElement? target)
     {
         if (_execute is not null)
@@ -210,8 +218,14 @@ public class RoutedCommand : ICommand
             return;
         }
 
+        Interactive? executedOn = null;
         foreach (var (element, binding) in BindingsOnRoute(source))
         {
+            if (executedOn is not null && element != executedOn)
+            {
+                return;
+            }
+
             if (!binding.HasExecuted)
             {
                 continue;
@@ -219,9 +233,9 @@ public class RoutedCommand : ICommand
 
             var canExecute = new CanExecuteRoutedEventArgs(this, parameter) { Source = source };
             binding.RaiseCanExecute(element, canExecute);
-            if (!canExecute.CanExecute)
+            if (canExecute.CanExecute != true)
             {
-                if (canExecute.Handled)
+                if (canExecute.Handled && executedOn is null)
                 {
                     return;
                 }
@@ -231,7 +245,7 @@ public class RoutedCommand : ICommand
 
             var executed = new ExecutedRoutedEventArgs(this, parameter) { Source = source };
             binding.RaiseExecuted(element, executed);
-            return;
+            executedOn = element;
         }
     }
 
@@ -370,8 +384,13 @@ internal sealed class RoutedCommandSource : ICommand
 
     public void RaiseCanExecuteChanged() => CanExecuteChanged?.Invoke(this, EventArgs.Empty);
 
+    /// <summary>
+    /// A button still being built (in its window's InitializeComponent) cannot run yet: the window's
+    /// handlers may read what its constructor sets afterwards. It is asked again once in its tree.
+    /// </summary>
     public bool CanExecute(object? parameter) =>
-        _target.TryGetTarget(out var target) && _command.CanExecute(parameter, target as IInputElement);
+        _target.TryGetTarget(out var target) && target is not StyledElement { IsInitialized: false } &&
+        _command.CanExecute(parameter, target as IInputElement);
 
     public void Execute(object? parameter)
     {

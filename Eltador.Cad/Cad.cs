@@ -63,6 +63,8 @@ public interface ICadEnvironment
     HostCad HostCad { get; }
     string HostBrandName { get; }
     CadVersion SemanticHostVersion { get; }
+    /// <summary>The host's version information, whose informational form names the host and its version.</summary>
+    CadVersion CadVersionInformation { get; }
     nint GetHostWindowHandle();
     Task SetEltadorVersionAsync(string version);
 }
@@ -76,6 +78,8 @@ public abstract class CadEnvironment(ICadDispatcher dispatcher, ILogger logger) 
     public abstract HostCad HostCad { get; }
     public abstract string HostBrandName { get; }
     public abstract CadVersion SemanticHostVersion { get; }
+    /// <summary>A host with one version record gives it here too.</summary>
+    public virtual CadVersion CadVersionInformation => SemanticHostVersion;
     public abstract nint GetHostWindowHandle();
     public abstract Task SetEltadorVersionAsync(string version);
 }

@@ -16,6 +16,9 @@ public abstract class Material
     public AlbedoSettings? Albedo { get; set; }
     public HeightSettings? Height { get; set; }
 
+    /// <summary>Whether both sides of the surfaces are drawn; null where the host keeps no such flag for the material.</summary>
+    public bool? DoubleSided { get; set; }
+
     /// <summary>The preview the material lists show: the material's colour and first image.</summary>
     public MaterialPreview CreatePreview() => MaterialPreview.Create(this);
 }

@@ -10,10 +10,10 @@ public partial interface IProgressInfo : INotifyPropertyChanged
     int Value { get; }
     int Maximum { get; }
     bool IsIndeterminate { get; }
-    bool IsCompleted { get; }
+    bool Completed { get; }
     bool CanCancel { get; }
 
-    event EventHandler? Completed;
+    event EventHandler? Finished;
 
     void SetProgress(int percent, string? title, string? text = null);
     void SetProgress(int value, int maximum, string? title, string? text = null);

@@ -15,10 +15,10 @@ public partial class ProgressInfo : ObservableObject, IProgressInfo
     public int Value { get => _value; private set => SetProperty(ref _value, value); }
     public int Maximum { get => _maximum; private set => SetProperty(ref _maximum, value); }
     public bool IsIndeterminate { get => _isIndeterminate; private set => SetProperty(ref _isIndeterminate, value); }
-    public bool IsCompleted { get => _isCompleted; private set => SetProperty(ref _isCompleted, value); }
-    public bool CanCancel => _cancellationTokenSource is { IsCancellationRequested: false } && !IsCompleted;
+    public bool Completed { get => _isCompleted; private set => SetProperty(ref _isCompleted, value); }
+    public bool CanCancel => _cancellationTokenSource is { IsCancellationRequested: false } && !Completed;
 
-    public event EventHandler? Completed;
+    public event EventHandler? Finished;
 
     public void SetProgress(int percent, string? title, string? text = null) => SetProgress(percent, 100, title, text);
 
@@ -52,12 +52,12 @@ public partial class ProgressInfo : ObservableObject, IProgressInfo
 
     public void Complete()
     {
-        if (IsCompleted)
+        if (Completed)
         {
             return;
         }
-        IsCompleted = true;
+        Completed = true;
         RaisePropertyChanged(nameof(CanCancel));
-        Completed?.Invoke(this, EventArgs.Empty);
+        Finished?.Invoke(this, EventArgs.Empty);
     }
 }

@@ -34,8 +34,8 @@ public interface IPdfPage
 
     TextSize MeasureText(string text, TextStyle? style = null, double? wrapWidth = null, bool wrap = false, TextAlignment alignment = TextAlignment.Left, double lineSpacing = 0);
 
-    /// <summary>Draws a PNG or JPEG image; without a height it keeps the image's aspect ratio.
-    /// Returns the height drawn.</summary>
+    /// <summary>Draws a PNG or JPEG image; without a height it is drawn at its own size (two pixels a
+    /// unit, as the report's snapshots are rendered), scaled down to width where wider. Returns the height drawn.</summary>
     double DrawImage(byte[] image, double x, double y, double width, double? height = null);
 
     void DrawRectangle(double x, double y, double width, double height, ShapeStyle style, double? strokeWidth = null);

@@ -5,6 +5,10 @@ namespace Eltador.Export.Pdf;
 /// <summary>An <see cref="IPdfPage"/> drawing with PDFsharp's XGraphics; text is broken into lines at spaces.</summary>
 internal sealed class PdfPage : IPdfPage, IDisposable
 {
+    /// <summary>The pixels a unit of an image drawn at its own size: the report's snapshots are rendered at 192 DPI,
+    /// twice the 96 DPI of their layout, whose units the page's are.</summary>
+    private const double PixelsPerUnit = 2;
+
     private readonly XGraphics _graphics;
     private readonly double _margin;
 
@@ -59,8 +63,11 @@ internal sealed class PdfPage : IPdfPage, IDisposable
     {
         using var stream = new MemoryStream(image);
         using var xImage = XImage.FromStream(stream);
-        var drawnHeight = height ?? width * xImage.PixelHeight / Math.Max(1, xImage.PixelWidth);
-        _graphics.DrawImage(xImage, _margin + x, _margin + y, width, drawnHeight);
+        // Without a height the image keeps its own size at two pixels a unit, scaled down only where it is wider than width.
+        var scale = Math.Min(1 / PixelsPerUnit, width / Math.Max(1, xImage.PixelWidth));
+        var drawnWidth = height == null ? xImage.PixelWidth * scale : width;
+        var drawnHeight = height ?? xImage.PixelHeight * scale;
+        _graphics.DrawImage(xImage, _margin + x, _margin + y, drawnWidth, drawnHeight);
         return drawnHeight;
     }
 

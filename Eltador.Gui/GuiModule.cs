@@ -53,6 +53,73 @@ using Eltador.Export.Pdf;
 using Eltador.Export.Xlsx;
 using Eltador.ViewModels.BuildingPerformance;
 using Eltador.Views.BuildingPerformance;
+using Eltador.Cad.CustomObjects;
+using Eltador.Cad.Remote;
+using Eltador.ViewModels.Revit;
+using Eltador.Common.Dispatching;
+using Eltador.Integration;
+using Eltador.Views.VideoRecording;
+using Eltador.VideoRecording;
+using Eltador.ViewModels.VideoRecording;
+using Eltador.ViewModels.WorldTransfer;
+using Eltador.ViewModels.PaperModel;
+using Eltador.Views.PaperModel;
+using Eltador.Time;
+using Eltador.Cad.SiteLocations;
+using Eltador.GeoServices.StandIn;
+using Eltador.SiteContext.Geocoding;
+using Eltador.SiteContext.MapData;
+using Eltador.ViewModels.SiteContext;
+using Eltador.Views.SiteContext;
+using Eltador.Cad.Views;
+using Eltador.ViewModels.UploadsMigration;
+using Eltador.ViewModels.Screenshot;
+using Eltador.ViewModels.ViewManagement.Cad;
+using Eltador.Views.ViewManagement;
+using Eltador.Views.Collaboration;
+using Eltador.ViewModels.BimTrack;
+using Eltador.ViewModels.Assets;
+using Eltador.Cad.Materials;
+using Eltador.Views.Cosmos;
+using Eltador.ViewModels.Cosmos;
+using Eltador.ViewModels.Materials.AIMaterialGenerator;
+using Eltador.ViewModels.Materials;
+using Eltador.ViewModels.Materials.Textures;
+using Eltador.ViewModels.Materials.Listing;
+using Eltador.ViewModels.Materials.ExchangeableExport;
+using Eltador.ViewModels.MaterialLibrary;
+using Eltador.Gui.WindowManagement;
+using Eltador.ViewModels.Bim;
+using Eltador.Views.Bim;
+using Eltador.Screenshot;
+using Eltador.Standalone;
+using Eltador.ViewModels.Standalone;
+using Eltador.EltadorSettings.Localization;
+using Eltador.Views.Help;
+using Eltador.ViewModels.Renderer.Help;
+using Eltador.Views.ProductPrompts;
+using Eltador.Views.UploadsMigration;
+using Eltador.Account.Authentication;
+using Eltador.ViewModels.Settings;
+using Eltador.Authentication;
+using Eltador.WebStandalone.Client;
+using Eltador.WebStandalone;
+using Eltador.ViewModels.Uploads;
+using Eltador.Panorama.Client;
+using Eltador.Panorama;
+using Eltador.ViewModels.Panorama;
+using Eltador.Cad.Assets;
+using Eltador.Views.Assets.Cosmos;
+using Eltador.ViewModels.Assets.Cosmos;
+using Eltador.ViewModels.Assets.Placement;
+using Eltador.ViewModels.CustomObjects;
+using Eltador.ViewModels.RendererAssetLibrary;
+using Eltador.ViewModels.RendererAssetLibrary.Cosmos;
+using Eltador.Views.RendererAssetLibrary.Cosmos;
+using Eltador.Views.RendererAssetLibrary;
+using Eltador.ViewModels.Presets;
+using Eltador.Views.WebView.StandIn;
+using Eltador.Views.WebView;
 
 namespace Eltador.Gui;
 
@@ -63,8 +130,8 @@ namespace Eltador.Gui;
 /// service and the renderer where those outside programs would be. The host's custom objects, which
 /// ICad does not carry, and the renderer's link to the CAD (its live session), come apart.
 /// </summary>
-public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadCustomObjects? customObjects = null,
-    Eltador.Cad.Remote.RemoteCadConsumer? consumer = null) : Module
+public class GuiModule(ICad cad, ILogger logger, ICadCustomObjects? customObjects = null,
+    RemoteCadConsumer? consumer = null) : Module
 {
     protected override void Load(ContainerBuilder builder)
     {
@@ -81,7 +148,7 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
         builder.RegisterType<ViewExportManager>().AsSelf().As<IViewExportManager>().SingleInstance();
         builder.RegisterType<ToastNotificationService>().As<IToastNotificationService>().SingleInstance();
         builder.RegisterType<GraphicsDriversRecommendation>();
-        builder.RegisterType<Eltador.ViewModels.Revit.LinkFamilyToAssetViewModel>();
+        builder.RegisterType<LinkFamilyToAssetViewModel>();
         builder.RegisterType<ComputerStatsInquirer>().As<IComputerStatsInquirer>().SingleInstance();
         builder.RegisterType<ApplicationDirectories>().As<IApplicationDirectories>().SingleInstance();
         builder.RegisterType<NativeFileSystemProvider>().As<IFileSystemProvider>().SingleInstance();
@@ -100,7 +167,7 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
         builder.RegisterType<ShellExecutor>().SingleInstance();
         builder.RegisterType<ProcessProvider>().As<IProcessProvider>().SingleInstance();
         builder.RegisterType<ShutdownManager>().As<IShutdownManager>().AsSelf().SingleInstance();
-        builder.RegisterType<AvaloniaUIThreadDispatcher>().As<Eltador.Common.Dispatching.IDispatcher>().SingleInstance();
+        builder.RegisterType<AvaloniaUIThreadDispatcher>().As<IDispatcher>().SingleInstance();
         builder.RegisterInstance(new FeatureFlags([])).As<IFeatureFlagProviderBase>();
 
         builder.RegisterType<WebServicesEndpoints>().As<IWebServiceEndpoints>().SingleInstance();
@@ -112,12 +179,12 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
         builder.Register(_ => new VersionReader(typeof(AboutWindow).Assembly)).As<IVersionReader>().SingleInstance();
         builder.RegisterType<UpdateStatusProvider>().As<IUpdateStatusProvider>().SingleInstance();
 
-        // i22: the integration module (017/026) with the licence, accounts (016) and cloud modules it
+        // The integration module (017/026) with the licence, accounts (016) and cloud modules it
         // registers and its startup log, and the last-rendered document over the renderer's; the
         // Chaos framework's services the accounts library takes follow.
-        builder.RegisterModule<Eltador.Integration.IntegrationModule>();
-        builder.RegisterType<Eltador.Integration.ViewportContextProvider>().As<Eltador.Integration.IViewportContextProvider>().SingleInstance();
-        builder.RegisterType<Eltador.Integration.LastRenderedDocumentProvider>().As<Eltador.Integration.ILastRenderedDocumentProvider>().SingleInstance();
+        builder.RegisterModule<IntegrationModule>();
+        builder.RegisterType<ViewportContextProvider>().As<IViewportContextProvider>().SingleInstance();
+        builder.RegisterType<LastRenderedDocumentProvider>().As<ILastRenderedDocumentProvider>().SingleInstance();
         builder.RegisterType<EmptyLogSource>().As<ILogSource>().SingleInstance();
         builder.RegisterType<Chaos.FileSystem.NativeFileSystemProvider>().As<Chaos.FileSystem.IFileSystemProvider>().SingleInstance();
         builder.RegisterType<NativeTimerFactory>().As<ITimerFactory>().SingleInstance();
@@ -130,22 +197,22 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
 
         builder.RegisterType<CadRequestOpeners>().SingleInstance();
 
-        // Video export (v-video): the export dialog, its settings and the renderer settings it pushes.
-        builder.RegisterType<Eltador.Renderer.RendererSettingsSetter>().SingleInstance();
-        builder.RegisterType<Eltador.Views.VideoRecording.VideoExportViewModel>().AsSelf().AsImplementedInterfaces();
+        // Video export: the export dialog, its settings and the renderer settings it pushes.
+        builder.RegisterType<RendererSettingsSetter>().SingleInstance();
+        builder.RegisterType<VideoExportViewModel>().AsSelf().AsImplementedInterfaces();
         builder.RegisterType<Eltador.Progress.ProgressInfo>().As<IProgressInfo>();
         // The video mode (V): the path editor panel and the timeline strip share one path editor
         // view model over the path, whose keyframes record the renderer's camera.
-        builder.RegisterType<Eltador.VideoRecording.VideoPathEditor>().As<Eltador.VideoRecording.IVideoEditor>().SingleInstance();
+        builder.RegisterType<VideoPathEditor>().As<IVideoEditor>().SingleInstance();
         builder.Register(c => c.Resolve<RendererCamera>()).As<IRendererCamera>();
-        builder.RegisterType<Eltador.ViewModels.VideoRecording.VideoEditorViewModel>().SingleInstance();
-        builder.RegisterType<Eltador.ViewModels.WorldTransfer.LiveUpdatesState>().As<Eltador.ViewModels.WorldTransfer.ILiveUpdatesState>().SingleInstance();
-        builder.RegisterInstance(new RendererModePanels(GuiMode.Video, typeof(Eltador.Views.VideoRecording.VideoEditPanel), typeof(Eltador.Views.VideoRecording.VideoTimelinePanel)));
-        // The paper model's custom selection (v-video): its strip over the renderer while the user
+        builder.RegisterType<VideoEditorViewModel>().SingleInstance();
+        builder.RegisterType<LiveUpdatesState>().As<ILiveUpdatesState>().SingleInstance();
+        builder.RegisterInstance(new RendererModePanels(GuiMode.Video, typeof(VideoEditPanel), typeof(VideoTimelinePanel)));
+        // The paper model's custom selection: its strip over the renderer while the user
         // picks objects in the viewport, and the picks it applies or discards.
-        builder.RegisterType<Eltador.ViewModels.PaperModel.PaperModelCustomizationState>().SingleInstance();
-        builder.RegisterInstance(new RendererModePanels(GuiMode.CustomSelection, null, typeof(Eltador.Views.PaperModel.PaperModelCustomizationContextualPanel)));
-        // The renderer window's own settings (v-video): their view models.
+        builder.RegisterType<PaperModelCustomizationState>().SingleInstance();
+        builder.RegisterInstance(new RendererModePanels(GuiMode.CustomSelection, null, typeof(PaperModelCustomizationContextualPanel)));
+        // The renderer window's own settings: their view models.
         builder.RegisterType<Eltador.ViewModels.Settings.RendererWindow.CustomizationSettingsViewModel>();
         builder.RegisterType<Eltador.ViewModels.Settings.RendererWindow.DevicesSettingsViewModel>();
         builder.RegisterType<Eltador.ViewModels.Settings.RendererWindow.PreferencesSettingsViewModel>();
@@ -153,11 +220,11 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
         builder.RegisterType<LoadingPanelViewModel>();
         builder.RegisterType<EltadorWindowCaptionManager>().As<IEltadorWindowCaptionManager>().SingleInstance();
 
-        // Settings, licensing, hotkeys and the general settings window (v-settings).
+        // Settings, licensing, hotkeys and the general settings window.
         builder.RegisterType<SettingsDataProvider>().AsSelf().As<ISettingsDataProvider>().SingleInstance();
         builder.Register(c => new ProjectSettings(Path.Combine(c.Resolve<IApplicationDirectories>().LocalUserData, "ProjectSettings.json")))
             .As<IProjectSettings>().SingleInstance();
-        builder.RegisterType<Eltador.Time.DateTimeProvider>().As<Eltador.Time.IDateTimeProvider>().SingleInstance();
+        builder.RegisterType<DateTimeProvider>().As<Eltador.Time.IDateTimeProvider>().SingleInstance();
         builder.RegisterType<ApiCaptureState>().As<IApiCaptureState>().SingleInstance();
         builder.RegisterType<LicensingViewModel>();
         builder.RegisterType<LicenseAcceptanceViewModel>();
@@ -170,34 +237,34 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
 
         // The site context (O mode): its panel and tool strip, the import dialog, the controller over
         // the document's embedded data, and the geocoding and map-data stand-ins.
-        builder.Register(_ => cad.SiteLocations).As<Eltador.Cad.SiteLocations.ICadSiteLocations>().SingleInstance();
-        builder.RegisterType<Eltador.GeoServices.StandIn.GeocodingStandIn>().As<Eltador.SiteContext.Geocoding.IGeocodingService>().SingleInstance();
-        builder.RegisterType<Eltador.GeoServices.StandIn.SiteDataStandIn>().As<Eltador.SiteContext.MapData.ISiteDataService>().SingleInstance();
-        builder.RegisterType<Eltador.ViewModels.SiteContext.SiteContextController>().As<Eltador.ViewModels.SiteContext.ISiteContextController>().SingleInstance();
-        builder.RegisterType<Eltador.ViewModels.SiteContext.SiteContextPanelViewModel>().SingleInstance();
-        builder.RegisterType<Eltador.ViewModels.SiteContext.SiteContextImportDialogViewModel>();
-        builder.RegisterInstance(new RendererModePanels(GuiMode.SiteContext, typeof(Eltador.Views.SiteContext.SiteContextPanel), typeof(Eltador.Views.SiteContext.SiteContextContextualPanel)));
+        builder.Register(_ => cad.SiteLocations).As<ICadSiteLocations>().SingleInstance();
+        builder.RegisterType<GeocodingStandIn>().As<IGeocodingService>().SingleInstance();
+        builder.RegisterType<SiteDataStandIn>().As<ISiteDataService>().SingleInstance();
+        builder.RegisterType<SiteContextController>().As<ISiteContextController>().SingleInstance();
+        builder.RegisterType<SiteContextPanelViewModel>().SingleInstance();
+        builder.RegisterType<SiteContextImportDialogViewModel>();
+        builder.RegisterInstance(new RendererModePanels(GuiMode.SiteContext, typeof(SiteContextPanel), typeof(SiteContextContextualPanel)));
 
-        // Batch rendering's view picker (v-site): the renderer's data of the host's views and the
+        // Batch rendering's view picker: the renderer's data of the host's views and the
         // document's visual-settings presets, both in the document's embedded data.
-        builder.Register(_ => cad.Views).As<Eltador.Cad.Views.ICadViews>().SingleInstance();
-        builder.RegisterType<Eltador.ViewModels.ViewManagement.EltadorViewDataManager>().As<Eltador.ViewModels.ViewManagement.IEltadorViewDataManager>().SingleInstance();
-        builder.RegisterType<Eltador.EltadorSettings.VisualSettingsManager>().SingleInstance();
-        builder.RegisterType<Eltador.ViewModels.UploadsMigration.UploadsMigrationState>().SingleInstance();
-        builder.RegisterType<Eltador.ViewModels.Screenshot.PerspectiveViewsProvider>();
-        builder.RegisterType<Eltador.ViewModels.Screenshot.ViewSelectorViewModel>();
-        builder.RegisterType<Eltador.ViewModels.Screenshot.BatchRenderingViewModel>();
+        builder.Register(_ => cad.Views).As<ICadViews>().SingleInstance();
+        builder.RegisterType<EltadorViewDataManager>().As<IEltadorViewDataManager>().SingleInstance();
+        builder.RegisterType<VisualSettingsManager>().SingleInstance();
+        builder.RegisterType<UploadsMigrationState>().SingleInstance();
+        builder.RegisterType<PerspectiveViewsProvider>();
+        builder.RegisterType<ViewSelectorViewModel>();
+        builder.RegisterType<BatchRenderingViewModel>();
 
-        // The view management (F mode, v-site): the panel with its edit panel over the host's views,
+        // The view management (F): the panel with its edit panel over the host's views,
         // the renderer's camera and sun it moves (a stand-in), and the host's view list popup (Windows).
         builder.RegisterType<ViewItemViewModelAggregator>().SingleInstance();
         builder.RegisterType<ViewManagementPanelViewModel>().SingleInstance();
         builder.RegisterType<FavoriteViewNavigationHandler>().SingleInstance();
         builder.RegisterType<RendererViewCamera>().AsSelf().As<IRendererViewCamera>().SingleInstance();
-        builder.RegisterType<Eltador.ViewModels.ViewManagement.Cad.ViewListViewModel>();
-        builder.RegisterInstance(new RendererModePanels(GuiMode.ViewManager, typeof(Eltador.Views.ViewManagement.ViewManagementPanel), null));
+        builder.RegisterType<ViewListViewModel>();
+        builder.RegisterInstance(new RendererModePanels(GuiMode.ViewManager, typeof(ViewManagementPanel), null));
 
-        // Collaboration (v-collab): the issue panel of the Collaboration mode with its settings and
+        // Collaboration: the issue panel of the Collaboration mode with its settings and
         // issue editors, and the BIM panel's views.
         builder.Register(_ => cad.EmbeddedData).As<ICadEmbeddedData>();
         builder.RegisterType<RendererActiveDocumentObserver>().As<IRendererActiveDocumentObserver>().SingleInstance();
@@ -207,52 +274,52 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
         builder.RegisterType<RendererThumbnailCreator>().As<IThumbnailCreator>().SingleInstance();
         builder.RegisterType<CollaborationPanelViewModel>();
         builder.RegisterType<CollaborationSettingsViewModel>();
-        builder.RegisterInstance(new RendererModePanels(GuiMode.Collaboration, typeof(Eltador.Views.Collaboration.CollaborationPanel), null));
-        // b19: BIM-Track for the collaboration settings, signing in with the user's account.
-        builder.Register(c => new Eltador.ViewModels.BimTrack.BimTrackClient(
-            Eltador.ViewModels.BimTrack.BimTrackEndpoints.UseBimTrackEndpoint(c.Resolve<IWebServiceEndpoints>()), c.Resolve<IChaosAccountManager>()))
-            .As<Eltador.ViewModels.BimTrack.IBimTrackClient>().SingleInstance();
+        builder.RegisterInstance(new RendererModePanels(GuiMode.Collaboration, typeof(CollaborationPanel), null));
+        // BIM-Track for the collaboration settings, signing in with the user's account.
+        builder.Register(c => new BimTrackClient(
+            BimTrackEndpoints.UseBimTrackEndpoint(c.Resolve<IWebServiceEndpoints>()), c.Resolve<IChaosAccountManager>()))
+            .As<IBimTrackClient>().SingleInstance();
 
-        // Light management (v-materials): the J mode's panel over the renderer's scene and its lights.
+        // Light management: the J mode's panel over the renderer's scene and its lights.
         builder.RegisterType<AssetsSceneModel>().SingleInstance();
-        builder.RegisterType<Eltador.ViewModels.Assets.CadAssetOperationApplier>().As<Eltador.ViewModels.Assets.IAssetOperationApplier>();
+        builder.RegisterType<CadAssetOperationApplier>().As<IAssetOperationApplier>();
         builder.RegisterType<EltadorScene>().SingleInstance();
         builder.RegisterType<SceneLightManagement>().As<ILightManagement>().SingleInstance();
         builder.RegisterType<LightManagementViewModel>();
         builder.RegisterType<LightManagementPanel>();
         builder.RegisterInstance(new RendererModePanels(GuiMode.LightManagement, typeof(LightManagementPanel), null));
-        // Materials (v-materials): the editor and library windows the plug-in asks for, their per-document
+        // Materials: the editor and library windows the plug-in asks for, their per-document
         // view models, the library's web client, the AI material generator's page.
-        builder.Register(_ => cad.Materials).As<Eltador.Cad.Materials.ICadMaterials>().SingleInstance();
-        builder.RegisterType<Eltador.Views.Cosmos.CosmosBrowser>().WithParameter(TypedParameter.From(Eltador.ViewModels.Cosmos.CosmosClientType.AIMaterialGenerator))
-            .Named<Eltador.Views.Cosmos.CosmosBrowser>(nameof(Eltador.ViewModels.Cosmos.CosmosClientType.AIMaterialGenerator));
-        builder.RegisterType<Eltador.ViewModels.Materials.AIMaterialGenerator.AIMaterialGeneratorViewModel>();
-        builder.RegisterType<Eltador.ViewModels.Materials.MaterialEditorWindowViewModel>();
-        builder.RegisterType<Eltador.ViewModels.Materials.Textures.TextureSlotFileValidator>().As<Eltador.ViewModels.Materials.Textures.ITextureSlotFileValidator>().SingleInstance();
-        builder.RegisterType<Eltador.ViewModels.Materials.Listing.SelectedMaterialCache>().As<Eltador.ViewModels.Materials.Listing.ISelectedMaterialCache>().SingleInstance();
-        builder.RegisterType<Eltador.ViewModels.Materials.Listing.RecentlyImportedMaterialCache>().SingleInstance();
-        builder.RegisterType<Eltador.ViewModels.Materials.ExchangeableExport.ExchangeableMaterialExporter>().As<Eltador.ViewModels.Materials.ExchangeableExport.IExchangeableMaterialExporter>().SingleInstance();
-        builder.RegisterType<Eltador.ViewModels.MaterialLibrary.MaterialLibraryViewModel>();
-        builder.Register(c => new Eltador.ViewModels.MaterialLibrary.MaterialLibraryClient(
-            Eltador.ViewModels.MaterialLibrary.MaterialLibraryEndpoints.UseMaterialLibraryEndpoint(c.Resolve<IWebServiceEndpoints>()))).SingleInstance();
-        builder.RegisterType<Eltador.ViewModels.MaterialLibrary.MaterialLoadingOperationManager>().SingleInstance();
-        builder.RegisterType<Eltador.ViewModels.MaterialLibrary.MaterialFavoritesManager>().SingleInstance();
+        builder.Register(_ => cad.Materials).As<ICadMaterials>().SingleInstance();
+        builder.RegisterType<CosmosBrowser>().WithParameter(TypedParameter.From(CosmosClientType.AIMaterialGenerator))
+            .Named<CosmosBrowser>(nameof(CosmosClientType.AIMaterialGenerator));
+        builder.RegisterType<AIMaterialGeneratorViewModel>();
+        builder.RegisterType<MaterialEditorWindowViewModel>();
+        builder.RegisterType<TextureSlotFileValidator>().As<ITextureSlotFileValidator>().SingleInstance();
+        builder.RegisterType<SelectedMaterialCache>().As<ISelectedMaterialCache>().SingleInstance();
+        builder.RegisterType<RecentlyImportedMaterialCache>().SingleInstance();
+        builder.RegisterType<ExchangeableMaterialExporter>().As<IExchangeableMaterialExporter>().SingleInstance();
+        builder.RegisterType<MaterialLibraryViewModel>();
+        builder.Register(c => new MaterialLibraryClient(
+            MaterialLibraryEndpoints.UseMaterialLibraryEndpoint(c.Resolve<IWebServiceEndpoints>()))).SingleInstance();
+        builder.RegisterType<MaterialLoadingOperationManager>().SingleInstance();
+        builder.RegisterType<MaterialFavoritesManager>().SingleInstance();
         builder.Register<TryGetRenderingSession>(c =>
         {
             var renderer = c.Resolve<EltadorInstance>();
             return () => renderer.IsRunning ? renderer : null;
         });
-        builder.RegisterType<Eltador.Gui.WindowManagement.WindowStateStore>().SingleInstance();
-        builder.RegisterType<Eltador.ViewModels.Bim.BimPanelViewModel>();
-        builder.RegisterInstance(new RendererModePanels(GuiMode.Bim, typeof(Eltador.Views.Bim.BimPanel), null));
+        builder.RegisterType<WindowStateStore>().SingleInstance();
+        builder.RegisterType<BimPanelViewModel>();
+        builder.RegisterInstance(new RendererModePanels(GuiMode.Bim, typeof(BimPanel), null));
         // The scene upload to the cloud client app: the screenshot, the standalone export and the
         // scene data it hands the app (a stand-in uploading to the web-standalone service, from the integration module).
-        builder.RegisterType<Eltador.Screenshot.ScreenshotExecutor>().As<Eltador.Screenshot.IScreenshotExecutor>().SingleInstance();
-        builder.RegisterType<Eltador.Standalone.StandaloneExporter>().As<Eltador.Standalone.IStandaloneExporter>().SingleInstance();
-        builder.RegisterType<Eltador.ViewModels.Standalone.StandaloneExportState>().SingleInstance();
+        builder.RegisterType<ScreenshotExecutor>().As<IScreenshotExecutor>().SingleInstance();
+        builder.RegisterType<StandaloneExporter>().As<IStandaloneExporter>().SingleInstance();
+        builder.RegisterType<StandaloneExportState>().SingleInstance();
         builder.RegisterType<SceneDataExporter>().SingleInstance();
         builder.RegisterType<DeletionQueue>().As<IDeletionQueue>().SingleInstance();
-        // Building performance (v-bp): the panel of the N mode, its view models (one set shared by
+        // Building performance: the panel of the N mode, its view models (one set shared by
         // the panel's tabs, the section tool and the room list), the report export, the
         // per-document storage; the analysis engine is a stand-in.
         builder.RegisterInstance(new RendererModePanels(GuiMode.BuildingPerformance, typeof(BuildingPerformancePanel), null));
@@ -272,77 +339,78 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
         builder.RegisterType<BuildingPerformanceState>().SingleInstance();
         builder.RegisterType<BuildingPerformanceRoomVisualizator>().As<IBuildingPerformanceRoomVisualizator>().SingleInstance();
         builder.RegisterType<EltadorViewIdManager>().SingleInstance().IfNotRegistered(typeof(EltadorViewIdManager));
-        builder.RegisterType<Eltador.EltadorSettings.Localization.LanguagesProvider>().As<Eltador.EltadorSettings.Localization.ILanguagesProvider>().SingleInstance();
-        builder.RegisterType<Eltador.Renderer.RendererSettingsSetter>().SingleInstance().IfNotRegistered(typeof(Eltador.Renderer.RendererSettingsSetter));
+        builder.RegisterType<LanguagesProvider>().As<ILanguagesProvider>().SingleInstance();
+        builder.RegisterType<RendererSettingsSetter>().SingleInstance().IfNotRegistered(typeof(RendererSettingsSetter));
         builder.RegisterType<ReportExportService>().As<IReportExportService>();
         builder.RegisterType<ReportExportSnapshotProvider>().As<IReportExportSnapshotProvider>().SingleInstance();
         builder.RegisterType<PdfDocumentFactory>().As<IPdfDocumentFactory>().SingleInstance();
         builder.RegisterType<XlsxExporter>().As<IXlsxExporter>().SingleInstance();
         builder.RegisterType<BuildingPerformanceStorage>().As<IBuildingPerformanceStorage>().SingleInstance();
-        // i20e: the engine stand-in analyses the renderer's world, the scene's flat world.
+        // Building performance: the engine stand-in analyses the renderer's world, the scene's flat world.
         builder.Register(c =>
         {
             var scene = c.Resolve<EltadorScene>();
             return new BuildingPerformanceEngine(() => scene.FlatWorldHandle);
         }).AsSelf().As<IBuildingPerformanceEngine>().SingleInstance();
         builder.RegisterType<BuildingPerformanceReportGenerator>().AsSelf().As<IBuildingPerformanceReportGenerator>().SingleInstance();
-        // The account, upload, help, prompt and survey views (v-settings).
+        // The account, upload, help, prompt and survey views.
         builder.RegisterType<TrialSurveyViewModel>().WithParameter("surveyLink", ExternalLinks.TrialSurvey);
-        builder.RegisterType<Eltador.Views.Help.HelpPanel>().Keyed<Control>(nameof(Eltador.Views.Help.HelpPanel));
-        builder.RegisterType<Eltador.ViewModels.Renderer.Help.HelpPanelViewModel>();
+        builder.RegisterType<HelpPanel>().Keyed<Control>(nameof(HelpPanel));
+        builder.RegisterType<HelpPanelViewModel>();
         builder.RegisterType<EltadorCameraProjectionState>().As<IEltadorCameraProjectionState>().AsSelf().SingleInstance();
         builder.RegisterType<FeatureFlagProvider>().As<IFeatureFlagProvider>().SingleInstance();
-        builder.RegisterType<Eltador.Views.ProductPrompts.ProductPrompter>();
-        builder.RegisterType<Eltador.Views.UploadsMigration.UploadMigrationDialogs>().As<Eltador.Views.UploadsMigration.IUploadMigrationDialogs>().SingleInstance();
-        builder.RegisterType<Eltador.Account.Authentication.AuthenticationManager>().As<Eltador.Account.Authentication.IAuthenticationManager>().SingleInstance();
-        builder.RegisterType<Eltador.ViewModels.Settings.AccountSettingsViewModel>();
+        builder.RegisterType<ProductPrompter>();
+        builder.RegisterType<UploadMigrationDialogs>().As<IUploadMigrationDialogs>().SingleInstance();
+        builder.RegisterType<AuthenticationManager>().As<IAuthenticationManager>().SingleInstance();
+        builder.RegisterType<AccountSettingsViewModel>();
         builder.Register(c =>
         {
             var accountManager = c.Resolve<IChaosAccountManager>();
-            return new Eltador.Authentication.HttpProviders(c.Resolve<IHttpProvider>(), _ => Task.FromResult(accountManager.AccessToken));
-        }).As<Eltador.Authentication.IHttpProviders>().SingleInstance();
-        builder.Register(c => new Eltador.WebStandalone.Client.AccountWebStandaloneClient(c.Resolve<Eltador.Authentication.IHttpProviders>(),
-                Eltador.WebStandalone.WebStandaloneWebServiceOptions.UseWebStandaloneEndpoint(c.Resolve<IWebServiceEndpoints>())))
-            .As<Eltador.WebStandalone.Client.IAccountWebStandaloneClient>().SingleInstance();
-        builder.RegisterType<Eltador.ViewModels.Uploads.WebStandaloneManagementViewModel>();
-        builder.Register(c => new Eltador.WebStandalone.Client.WebStandaloneMigrationClient(c.Resolve<Eltador.Authentication.IHttpProviders>(),
-                Eltador.WebStandalone.WebStandaloneWebServiceOptions.UseWebStandaloneEndpoint(c.Resolve<IWebServiceEndpoints>())))
-            .As<Eltador.WebStandalone.Client.IWebStandaloneMigrationClient>().SingleInstance();
-        builder.Register(c => new Eltador.Panorama.Client.PanoramaClient(c.Resolve<Eltador.Authentication.IHttpProviders>(),
-                Eltador.Panorama.PanoramaWebServiceOptions.UsePanoramaEndpoint(c.Resolve<IWebServiceEndpoints>())))
-            .As<Eltador.Panorama.Client.IPanoramaClient>().SingleInstance();
-        builder.RegisterType<Eltador.ViewModels.Panorama.LocalPanoramas>().SingleInstance();
-        builder.RegisterType<Eltador.ViewModels.Uploads.PanoramaManagementViewModel>();
+            return new HttpProviders(c.Resolve<IHttpProvider>(), _ => Task.FromResult(accountManager.AccessToken));
+        }).As<IHttpProviders>().SingleInstance();
+        builder.Register(c => new AccountWebStandaloneClient(c.Resolve<IHttpProviders>(),
+                WebStandaloneWebServiceOptions.UseWebStandaloneEndpoint(c.Resolve<IWebServiceEndpoints>())))
+            .As<IAccountWebStandaloneClient>().SingleInstance();
+        builder.RegisterType<WebStandaloneManagementViewModel>();
+        builder.Register(c => new WebStandaloneMigrationClient(c.Resolve<IHttpProviders>(),
+                WebStandaloneWebServiceOptions.UseWebStandaloneEndpoint(c.Resolve<IWebServiceEndpoints>())))
+            .As<IWebStandaloneMigrationClient>().SingleInstance();
+        builder.Register(c => new PanoramaClient(c.Resolve<IHttpProviders>(),
+                PanoramaWebServiceOptions.UsePanoramaEndpoint(c.Resolve<IWebServiceEndpoints>())))
+            .As<IPanoramaClient>().SingleInstance();
+        builder.RegisterType<LocalPanoramas>().SingleInstance();
+        builder.RegisterType<PanoramaManagementViewModel>();
         builder.RegisterType<SafeClipboard>().As<ISafeClipboard>().SingleInstance();
-        builder.RegisterType<Eltador.ViewModels.UploadsMigration.UploadsMigrationDataProvider>().AsSelf()
-            .As<Eltador.ViewModels.UploadsMigration.IUploadsMigrationDataProvider>().SingleInstance();
-        builder.RegisterType<Eltador.ViewModels.UploadsMigration.UploadsMigrationController>().SingleInstance();
-        builder.RegisterType<Eltador.ViewModels.Uploads.UploadManagementViewModel>().WithParameter("uploadsUri", ExternalLinks.CloudClientApp);
-        builder.RegisterType<Eltador.ViewModels.Standalone.StandaloneExportState>().SingleInstance().IfNotRegistered(typeof(Eltador.ViewModels.Standalone.StandaloneExportState));
+        builder.RegisterType<UploadsMigrationDataProvider>().AsSelf()
+            .As<IUploadsMigrationDataProvider>().SingleInstance();
+        builder.RegisterType<UploadsMigrationController>().SingleInstance();
+        builder.RegisterType<UploadManagementViewModel>().WithParameter("uploadsUri", ExternalLinks.CloudClientApp);
+        builder.RegisterType<StandaloneExportState>().SingleInstance().IfNotRegistered(typeof(StandaloneExportState));
 
-        // Openers (v-open): the asset library window (one instance, its catalogue browser, its custom
+        // Openers: the asset library window (one instance, its catalogue browser, its custom
         // assets and the custom asset editor), the custom objects window over the host's objects.
-        builder.Register(_ => cad.Assets).As<Eltador.Cad.Assets.ICadAssets>().SingleInstance();
-        builder.Register(c => (IWindowProvider<Eltador.Views.Assets.Cosmos.CosmosAssetLibraryWindow>)c.Resolve<SingleInstanceWindowManager<Eltador.Views.Assets.Cosmos.CosmosAssetLibraryWindow>>());
-        builder.RegisterType<Eltador.ViewModels.Assets.Cosmos.CosmosBrowserViewModel>();
-        builder.RegisterType<Eltador.ViewModels.Assets.Placement.AssetPlacementController>().As<Eltador.ViewModels.Assets.Placement.IAssetPlacementController>().SingleInstance();
-        builder.RegisterType<Eltador.ViewModels.Assets.Cosmos.CustomAssetLibraryViewModel>();
-        builder.RegisterType<Eltador.ViewModels.Assets.AssetLibrarySourceState>().AsSelf().As<Eltador.ViewModels.Assets.IAssetLibrarySourceState>().SingleInstance();
-        builder.RegisterType<Eltador.ViewModels.CustomObjects.CustomObjectsViewModel>();
+        builder.Register(_ => cad.Assets).As<ICadAssets>().SingleInstance();
+        builder.Register(c => (IWindowProvider<CosmosAssetLibraryWindow>)c.Resolve<SingleInstanceWindowManager<CosmosAssetLibraryWindow>>());
+        builder.RegisterType<CosmosBrowserViewModel>();
+        builder.RegisterType<AssetPlacementController>().As<IAssetPlacementController>().SingleInstance();
+        builder.RegisterType<CustomAssetLibraryViewModel>();
+        builder.RegisterType<AssetLibrarySourceState>().AsSelf().As<IAssetLibrarySourceState>().SingleInstance();
+        builder.RegisterType<CustomObjectsViewModel>();
         builder.RegisterType<ActiveLicenseGuard>().SingleInstance();
 
-        // The asset library mode (L, v-assets): the side panel with the catalogue's browser, the
+        // The asset library mode (L): the side panel with the catalogue's browser, the
         // custom assets and the selection, the strip over the renderer with the scatter placement.
         builder.RegisterType<CadAssetModificator>().As<IAssetModificator>().SingleInstance();
-        builder.RegisterType<Eltador.ViewModels.RendererAssetLibrary.AssetSelectionViewModel>().SingleInstance();
-        builder.RegisterType<Eltador.ViewModels.RendererAssetLibrary.AssetTransformationViewModel>().SingleInstance();
-        builder.RegisterType<Eltador.ViewModels.RendererAssetLibrary.AssetLibraryPanelViewModel>();
-        builder.RegisterType<Eltador.ViewModels.RendererAssetLibrary.MultiAssetPlacementControlsViewModel>().SingleInstance();
-        builder.RegisterType<Eltador.ViewModels.RendererAssetLibrary.Cosmos.RendererCosmosBrowserViewModel>();
-        builder.RegisterInstance(new RendererModePanels(GuiMode.AssetLibrary, typeof(Eltador.Views.RendererAssetLibrary.Cosmos.RendererCosmosAssetLibraryPanel),
-            typeof(Eltador.Views.RendererAssetLibrary.AssetLibraryContextualPanel)));
+        builder.RegisterType<AssetLibraryAssets>().SingleInstance();
+        builder.RegisterType<AssetSelectionViewModel>().SingleInstance();
+        builder.RegisterType<AssetTransformationViewModel>().SingleInstance();
+        builder.RegisterType<AssetLibraryPanelViewModel>();
+        builder.RegisterType<MultiAssetPlacementControlsViewModel>().SingleInstance();
+        builder.RegisterType<RendererCosmosBrowserViewModel>();
+        builder.RegisterInstance(new RendererModePanels(GuiMode.AssetLibrary, typeof(RendererCosmosAssetLibraryPanel),
+            typeof(AssetLibraryContextualPanel)));
 
-        // Visual settings (v-visual): the window with the document's presets and the renderer's visual
+        // Visual settings: the window with the document's presets and the renderer's visual
         // settings pages, their view models (the changes reach the renderer) and the paper-model filter.
         builder.RegisterType<Eltador.ViewModels.Settings.Visual.RenderingSettingsViewModel>();
         builder.RegisterType<Eltador.ViewModels.Settings.Visual.SkySettingsViewModel>();
@@ -350,15 +418,15 @@ public class GuiModule(ICad cad, ILogger logger, Eltador.Cad.CustomObjects.ICadC
         builder.RegisterType<Eltador.ViewModels.Settings.Visual.ImageSettingsViewModel>();
         builder.RegisterType<Eltador.ViewModels.Settings.Visual.CaptureSettingsViewModel>();
         builder.RegisterType<Eltador.ViewModels.Settings.Visual.SkyboxValidator>().SingleInstance();
-        builder.RegisterType<Eltador.ViewModels.PaperModel.PaperModelViewModel>().SingleInstance();
-        builder.RegisterType<Eltador.ViewModels.Presets.PresetsPanelViewModel>();
-        // The web view on Linux (i19w): the browser engine's stand-in; ViewsModule registers the
+        builder.RegisterType<PaperModelViewModel>().SingleInstance();
+        builder.RegisterType<PresetsPanelViewModel>();
+        // The web view on Linux: the browser engine's stand-in; ViewsModule registers the
         // Windows and macOS factories, so it is left out there.
-        builder.RegisterType<Eltador.Views.WebView.StandIn.StandInWebViewFactory>().As<Eltador.Views.WebView.IWebViewFactory>().SingleInstance()
+        builder.RegisterType<StandInWebViewFactory>().As<IWebViewFactory>().SingleInstance()
             .OnlyIf(_ => OperatingSystem.IsLinux());
         if (customObjects is not null)
         {
-            builder.RegisterInstance(customObjects).As<Eltador.Cad.CustomObjects.ICadCustomObjects>();
+            builder.RegisterInstance(customObjects).As<ICadCustomObjects>();
         }
     }
 

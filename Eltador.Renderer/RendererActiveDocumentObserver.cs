@@ -26,7 +26,7 @@ public class RendererActiveDocumentObserver : IRendererActiveDocumentObserver, I
 
     public ICadDocument? Source => _source;
 
-    public bool IsSourceAccessible => _source is { IsClosed: false, IsAccessible: true };
+    public bool? IsSourceAccessible => _source is null ? null : _source is { IsClosed: false, IsAccessible: true };
 
     public void Dispose()
     {

@@ -84,3 +84,13 @@ public interface IImageRep
     int RowPadding { get; }
     byte[] GetData();
 }
+
+public static class TextureExtensions
+{
+    /// <summary>Writes the texture's image to the file, replacing a file already there when overwrite is set.</summary>
+    public static void Write(this ITexture texture, string filename, bool overwrite)
+    {
+        if (overwrite) File.Delete(filename);
+        texture.Write(filename);
+    }
+}

@@ -49,7 +49,7 @@ public interface IModel : IEntitiesHost, IDisposable
     dmat4[] GetSkatteredInstances(IComponentDefinition definition);
     IComponentDefinition CreateDefinition(string name);
     IComponentInstance CreateInstance(IComponentDefinition definition, dmat4 transformation);
-    void PlaceComponent(IComponentDefinition definition, bool repeat);
+    void PlaceComponent(IComponentDefinition definition, bool placeImmediately);
     bool StartOperation(string name, bool transparent);
     bool AbortOperation();
     bool CommitOperation();

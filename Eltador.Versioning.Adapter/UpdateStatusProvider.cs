@@ -14,6 +14,6 @@ public class UpdateStatusProvider(IVersioningClient versioningClient, IVersionRe
             Platform = OperatingSystem.IsMacOS() ? Platform.Mac : Platform.Win,
             CurrentVersion = versionReader.ReadTechnicalVersion(),
             HostProgramName = cadEnvironment.HostCad.ToString(),
-            HostProgramVersion = cadEnvironment.SemanticHostVersion.ToString(),
+            HostProgramVersion = cadEnvironment.SemanticHostVersion.ToSemanticString(),
         }).ConfigureAwait(false);
 }

@@ -2,13 +2,13 @@ namespace Eltador.ViewModels;
 
 /// <summary>
 /// The mode of the renderer's user interface: which side panel it shows. <see cref="Idle"/> shows
-/// none; the window states Docked, Undocked and Deactivated are modes as well.
+/// none; the window states Docked, Undocked and Deactivated are modes as well. The video mode is
+/// also named <see cref="Main"/> (the video export runs in it) and <see cref="Visualization"/> (path
+/// files open in it).
 /// </summary>
 public enum GuiMode
 {
     Idle,
-    Main,
-    Visualization,
     Docked,
     Undocked,
     Deactivated,
@@ -21,4 +21,6 @@ public enum GuiMode
     BuildingPerformance,
     LightManagement,
     CustomSelection,
+    Main = Video,
+    Visualization = Video,
 }

@@ -221,10 +221,11 @@ public sealed class IpcClient : IAsyncDisposable
             _completedCts.Token
         );
 
-        // MoveNext returns false when the peer closes the stream. Cancellation instead surfaces as
-        // an exception from MoveNext, which is outside the try and ends the method without
-        // reaching CompleteAsync.
-        while (await Reader.MoveNext(cts.Token)
+        // MoveNext returns false when the peer closes the stream, and MoveNextAsync also when the
+        // stream fails (the peer stopped without closing it). Cancellation instead surfaces as an
+        // exception from MoveNext, which is outside the try and ends the method without reaching
+        // CompleteAsync.
+        while (await MoveNextAsync(cts.Token)
                            .ConfigureAwait(false))
         {
             var message = Reader.Current;
@@ -277,6 +278,25 @@ public sealed class IpcClient : IAsyncDisposable
         // CompleteCoreAsync does nothing if completion already happened.
         await CompleteAsync(CancellationToken.None)
             .ConfigureAwait(false);
+    }
+
+    /// <summary>
+    /// Reads the next message; a read that fails with the call's error (the peer gone without
+    /// closing the stream) rather than the cancellation ends the stream as the peer's closing
+    /// does, so that the read loop completes the channel.
+    /// </summary>
+    private async Task<bool> MoveNextAsync(CancellationToken cancellationToken)
+    {
+        try
+        {
+            return await Reader.MoveNext(cancellationToken)
+                               .ConfigureAwait(false);
+        }
+        catch (RpcException e) when (!cancellationToken.IsCancellationRequested)
+        {
+            Logger.Error(e, "Failed to read rpc message.");
+            return false;
+        }
     }
 
     /// <summary>

@@ -16,6 +16,7 @@ using Eltador.AvaloniaTheme;
 using Eltador.Progress;
 using Eltador.ViewModels;
 using Eltador.Views.Help;
+using Eltador.Views.Licensing;
 using Eltador.Views.RendererInput;
 
 namespace Eltador.Views;
@@ -26,6 +27,7 @@ namespace Eltador.Views;
 /// running on the renderer. A mode's panels are created when the mode is entered and dropped when it
 /// is left. The renderer's keys go to the side panel first, then switch the modes.
 /// </summary>
+[LicenseRequired]
 public partial class RendererWindow : EltadorWindow, IRendererWindow, IRendererProgressOverlay
 {
     /// <summary>The modes the tab strip and the keys switch to, in the strip's order, with their fixed keys.</summary>
@@ -106,8 +108,8 @@ public partial class RendererWindow : EltadorWindow, IRendererWindow, IRendererP
     {
         Dispatcher.UIThread.VerifyAccess();
         ProgressHost.DataContext = progressInfo;
-        ProgressHost.IsVisible = !progressInfo.IsCompleted;
-        progressInfo.Completed += (_, _) => Dispatcher.UIThread.Post(() =>
+        ProgressHost.IsVisible = !progressInfo.Completed;
+        progressInfo.Finished += (_, _) => Dispatcher.UIThread.Post(() =>
         {
             if (ProgressHost.DataContext == progressInfo)
             {

@@ -94,7 +94,7 @@ namespace Eltador.UpdateLogic
                                 Fingerprint = new(fingerprintPtr, request.Fingerprint.Length)
                             };
 
-                            return ((byte)Native.CheckUpToDate(&payload) & 40) > 0;
+                            return ((byte)Native.CheckUpToDate(&payload) & 0x40) > 0;
                         }
                     }
                 }

@@ -29,7 +29,28 @@ public class BimTrackClient(IWebServiceEndpoint endpoint, IChaosAccountManager a
     {
         if (accountManager.State != AccountState.Authenticated)
         {
-            await accountManager.LoginAsync(cancellationToken).ConfigureAwait(false);
+            // The account manager takes the new account on its next poll: wait for its signed-in state.
+            var signedIn = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
+            void OnStateChanged(object? sender, AccountStateChangedEventArgs e)
+            {
+                if (e.State == AccountState.Authenticated)
+                {
+                    signedIn.TrySetResult();
+                }
+            }
+            accountManager.StateChanged += OnStateChanged;
+            try
+            {
+                await accountManager.LoginAsync(cancellationToken).ConfigureAwait(false);
+                if (accountManager.State != AccountState.Authenticated)
+                {
+                    await signedIn.Task.WaitAsync(cancellationToken).ConfigureAwait(false);
+                }
+            }
+            finally
+            {
+                accountManager.StateChanged -= OnStateChanged;
+            }
         }
         if (accountManager.AccessToken is not { } accountToken)
         {

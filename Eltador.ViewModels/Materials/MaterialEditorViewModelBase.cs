@@ -27,8 +27,14 @@ public abstract class MaterialEditorViewModelBase : ObservableObject
         Enum.GetValues<MaterialType>().Where(t => t != MaterialType.Default).Select(t => new MaterialTypeViewModel(t)).ToArray();
 
     public MaterialProperty<bool> DoubleSided { get; }
-    public bool CanEditSurfaceFlags => false;
-    public bool IsSingleMaterial => true;
+
+    /// <summary>Whether the edited material keeps a surface flag (double-sided) of its own to edit.</summary>
+    public bool CanEditSurfaceFlags { get; private set; }
+
+    /// <summary>The edited material is one setting (its sections shown at once) rather than several shown as tabs.</summary>
+    public bool IsSingleMaterial => MaterialSettings.Count == 0;
+
+    /// <summary>The settings of a material made of several, each with its own editor; none for a material of one kind.</summary>
     public IReadOnlyList<object> MaterialSettings { get; } = [];
     public object? SelectedMaterialSetting { get; set; }
     public virtual string? PlaceholderText => null;
@@ -73,6 +79,9 @@ public abstract class MaterialEditorViewModelBase : ObservableObject
     protected void Show(Material material)
     {
         Type.Load(TypeOf(material));
+        DoubleSided.Load(material.DoubleSided == true);
+        CanEditSurfaceFlags = material.DoubleSided is not null;
+        RaisePropertyChanged(nameof(CanEditSurfaceFlags));
         CreateSections(Type.ActiveValue);
         Albedo?.Load(material.Albedo);
         Bump?.Load(material.Height);
@@ -138,6 +147,7 @@ public abstract class MaterialEditorViewModelBase : ObservableObject
             material.Albedo = Albedo!.ToSettings();
         }
         material.Height = Bump?.ToSettings();
+        material.DoubleSided = CanEditSurfaceFlags ? DoubleSided.ActiveValue : null;
         return material;
     }
 

@@ -11,12 +11,13 @@ public class AssetInstanceGroupEditingViewModel : ObservableObject
     private readonly AssetsSceneModel _assets;
     private VariantViewModel? _selectedVariant;
 
-    public AssetInstanceGroupEditingViewModel(AssetInstanceGroupViewModel group, AssetsSceneModel assets)
+    /// <param name="asset">The group's asset as the asset library knows it, with its variants; null when no library read it (the group's own variant is then the only one).</param>
+    public AssetInstanceGroupEditingViewModel(AssetInstanceGroupViewModel group, AssetsSceneModel assets, AssetViewModel? asset = null)
     {
         Group = group;
         _assets = assets;
-        ActiveVariant = new VariantViewModel(group.Key.VariantId, group.Asset.Name, null, null, false, new GroupStaticData(group.Asset.Name));
-        Variants = [ActiveVariant];
+        Variants = asset?.Variants ?? [new VariantViewModel(group.Key.VariantId, group.Asset.Name, null, null, false, new GroupStaticData(group.Asset.Name))];
+        ActiveVariant = Variants.First(variant => variant.VariantId == group.Key.VariantId);
         _selectedVariant = ActiveVariant;
     }
 
@@ -44,23 +45,23 @@ public class AssetInstanceGroupEditingViewModel : ObservableObject
         return ids.Length == 1 ? ids[0] : null;
     }
 
-    /// <summary>Replaces each instance by one of the selected variant, and selects the new instances.</summary>
-    public Task SwitchVariantAsync()
+    /// <summary>Replaces each instance by one of the selected variant where it stands, and selects the new instances.</summary>
+    public async Task SwitchVariantAsync()
     {
         if (SelectedVariant is not { } variant || variant.VariantId == ActiveVariant.VariantId)
         {
-            return Task.CompletedTask;
+            return;
         }
+        var outline = await variant.StaticData.GetOutlineAsync(variant.VariantId);
         ActiveVariant = variant;
         RaisePropertyChanged(nameof(ActiveVariant));
         foreach (var instance in Group.Instances)
         {
-            var replacement = new AssetPlaceholder(_assets, instance.Source, variant.VariantId, variant.Name);
+            var replacement = new AssetPlaceholder(_assets, instance.Source, variant.VariantId, variant.Name) { Outline = outline, Transformation = instance.Transformation };
             _assets.AddPlacedAsset(replacement);
             _assets.SelectedAssets.Add(replacement);
         }
         _assets.InteractiveAssetDelete(Group.Instances);
-        return Task.CompletedTask;
     }
 
     public void ResetCustomizations()

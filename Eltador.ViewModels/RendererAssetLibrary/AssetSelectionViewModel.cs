@@ -11,11 +11,13 @@ namespace Eltador.ViewModels.RendererAssetLibrary;
 public class AssetSelectionViewModel : ObservableObject
 {
     private readonly AssetsSceneModel _assets;
+    private readonly AssetLibraryAssets? _libraryAssets;
     private AssetInstanceGroupEditingViewModel? _activeGroup;
 
-    public AssetSelectionViewModel(EltadorScene scene)
+    public AssetSelectionViewModel(EltadorScene scene, AssetLibraryAssets? libraryAssets = null)
     {
         _assets = scene.Assets;
+        _libraryAssets = libraryAssets;
         _assets.SelectedAssetsChanged += OnSelectedAssetsChanged;
         UpdateGroups();
     }
@@ -42,7 +44,7 @@ public class AssetSelectionViewModel : ObservableObject
     public AssetInstanceGroupViewModel? SelectedAssetGroup => ActiveGroup?.Group;
 
     public void EditGroup(AssetInstanceGroupViewModel? group) =>
-        ActiveGroup = group is null ? null : new AssetInstanceGroupEditingViewModel(group, _assets);
+        ActiveGroup = group is null ? null : new AssetInstanceGroupEditingViewModel(group, _assets, _libraryAssets?.Find(group.Key));
 
     public void DeselectAll() => _assets.SelectedAssets.Clear();
 

@@ -108,7 +108,7 @@ public class ViewManagementPanelViewModel : ObservableObject
     public string ActiveDocumentName => _activeDocument.Source?.Name ?? string.Empty;
 
     /// <summary>New views go into the renderer's document, which must be open and accessible.</summary>
-    public bool CanCreateViewInActiveDocument => _activeDocument.IsSourceAccessible;
+    public bool CanCreateViewInActiveDocument => _activeDocument.IsSourceAccessible == true;
 
     /// <summary>The host takes a view with the renderer's current projection.</summary>
     public bool CanCreateViewWithCurrentSettings

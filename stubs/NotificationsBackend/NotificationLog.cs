@@ -101,10 +101,16 @@ public sealed class NotificationLog
         return response;
     }
 
+    /// <summary>
+    /// Raised with each interaction report received, after it is kept.
+    /// </summary>
+    public event Action<ReportEventsRequest>? Reported;
+
     public void Report(ReportEventsRequest request)
     {
         lock (_lock)
             _reports.Add(request);
+        Reported?.Invoke(request);
     }
 
     private static bool Targets(Entry entry, PollRequest request)

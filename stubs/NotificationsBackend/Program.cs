@@ -1,11 +1,13 @@
 /*
  * Stand-in for the notifications back end, run by hand:
- *   serve [--port N] [--poll-after SECONDS]       serves until Ctrl+C and prints its address
+ *   serve [--port N] [--poll-after SECONDS]       serves until Ctrl+C, prints its address and each
+ *                                                 interaction reported to it
  *   publish --url URL --title T --body B [--id ID] [--severity informational|important|critical]
  *           [--display passive|normal|banner|attention] [--expires-in-minutes M] [--action-url URL]
- *   tombstone --url URL --id ID [--reason R]
+ *   tombstone --url URL --id ID [--reason R]      an unknown id: prints the server's message, exits 1
  */
 using System.Globalization;
+using Grpc.Core;
 using Grpc.Net.Client;
 using NotificationsBackend;
 using NotificationsBackend.Grpc;
@@ -20,6 +22,12 @@ switch (args.FirstOrDefault())
     case "serve":
     {
         var log = new NotificationLog { PollAfterSeconds = int.Parse(Option("poll-after") ?? "30", CultureInfo.InvariantCulture) };
+        log.Reported += report =>
+        {
+            foreach (var e in report.Events)
+                Console.WriteLine($"Reported by {report.Product} on {report.DeviceId}: {e.Type} {e.NotificationId}"
+                                  + (e.HasActionId ? $" action {e.ActionId}" : "") + (e.HasSnoozedUntil ? $" snoozed until {e.SnoozedUntil}" : ""));
+        };
         await using var server = new NotificationsBackendServer(log, int.Parse(Option("port") ?? "0", CultureInfo.InvariantCulture));
         await server.StartAsync();
         Console.WriteLine($"Notifications back-end stand-in listening on {server.Address}");
@@ -53,7 +61,15 @@ switch (args.FirstOrDefault())
         var request = new PublishTombstoneRequest { ExternalId = id };
         if (Option("reason") is { } reason)
             request.Reason = reason;
-        await new Notifications.NotificationsClient(channel).PublishTombstoneAsync(request);
+        try
+        {
+            await new Notifications.NotificationsClient(channel).PublishTombstoneAsync(request);
+        }
+        catch (RpcException e)
+        {
+            Console.Error.WriteLine(e.Status.Detail);
+            return 1;
+        }
         return 0;
     }
     default:

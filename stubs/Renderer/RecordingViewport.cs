@@ -49,10 +49,15 @@ public class RecordingViewport : ILiveViewport
     {
         Context = viewportContext;
         Content = viewContent;
-        Camera = viewContent.Camera;
-        SunPosition = viewContent.SunPosition;
+        // A scene's transition sends its world and camera on one frame and its sun on another: what a
+        // frame does not carry stays as it was.
+        Camera = viewContent.Camera ?? Camera;
+        SunPosition = viewContent.SunPosition ?? SunPosition;
         SectionPlane = viewContent.GlobalSectionPlanes;
-        Add(viewContent.World);
+        if (viewContent.World is not null)
+        {
+            Add(viewContent.World);
+        }
         Notify(nameof(InitializeContext));
     }
 

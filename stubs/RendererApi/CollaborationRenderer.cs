@@ -1,6 +1,6 @@
 // Stand-in for the renderer's side of the collaboration mode (the native renderer draws the issue
 // markers, owns the camera, which video keyframes also record, and takes the screenshots): it keeps the markers it is asked to show, a
-// camera that issues read and move, and takes its screenshots of its one plain frame.
+// camera that issues read and move and that the live session's camera sets, and takes its screenshots of its one plain frame.
 using Eltador.ViewModels.Collaboration;
 using Eltador.ViewModels.Renderer;
 using GlmSharp;
@@ -59,6 +59,13 @@ public class RendererCamera : ICollaborationIssueCameraAdapter, IRendererCamera
             Current = camera;
         }
         return Task.CompletedTask;
+    }
+
+    /// <summary>Takes the camera the live session sent: its orientation turns the camera's right, direction and up (X, Y, Z) into the world's.</summary>
+    public void SetCamera(Eltador.Cad.Views.Camera camera)
+    {
+        var axes = camera.Orientation.ToMat3;
+        Current = new IssueCamera(camera.Position, axes.Column1, axes.Column2);
     }
 
     public dvec3 GetViewCenterPosition() => Current.Position + Current.Direction.Normalized * FocusDistance;

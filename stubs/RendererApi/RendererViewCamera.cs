@@ -10,15 +10,17 @@ namespace Eltador.RendererApi.StandIn;
 
 public class RendererViewCamera(EltadorCameraProjectionState projectionState) : IRendererViewCamera
 {
-    /// <summary>Eye height above the origin, looking along -Z, as the renderer starts.</summary>
+    /// <summary>Eye height above the origin, looking along -Z, as the renderer starts, with its 1280 x 800 surface's aspect ratio.</summary>
     public Camera Camera { get; private set; } = new PerspectiveCamera
     {
         Position = new dvec3(0, 1.7, 0),
         Orientation = new dquat(0, 0, 0, 1),
         FieldOfView = new FieldOfView { Angle = Math.PI / 3, Orientation = FieldOfViewOrientation.Horizontal },
+        AspectRatio = 1280.0 / 800,
     };
 
-    public SunPosition? SunPosition { get; private set; }
+    /// <summary>The sun of the place and time the renderer starts with: noon at the origin.</summary>
+    public SunPosition? SunPosition { get; private set; } = new PlaceAndTimeSunPosition { LocalTime = new DateTimeOffset(2026, 6, 21, 12, 0, 0, TimeSpan.Zero) };
 
     public int CameraChanges { get; private set; }
 

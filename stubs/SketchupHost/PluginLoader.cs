@@ -48,6 +48,9 @@ public static class PluginLoader
                 // The renderer holds the views' scene: its latest world is the scene's flat world.
                 var scene = Autofac.ResolutionExtensions.Resolve<Eltador.ViewModels.EltadorScene>(Gui.Container);
                 Renderer.Received += (_, call) => { if (call is "InitializeContext" or "SetWorld") scene.FlatWorldHandle = Renderer.Worlds[^1]; };
+                // The renderer has one camera: the views read the one the live session last sent.
+                var camera = Autofac.ResolutionExtensions.Resolve<Eltador.RendererApi.StandIn.RendererCamera>(Gui.Container);
+                Renderer.Received += (_, call) => { if (call is "InitializeContext" or "SetCamera" && Renderer.Camera is { } sent) camera.SetCamera(sent); };
             }
             return RubyValue.True;
         }

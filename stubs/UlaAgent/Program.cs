@@ -3,7 +3,8 @@
  *   [--port N] [--data-dir DIR] [--email E]
  * serves until Ctrl+C on 127.0.0.1 (port 0, the default, picks a free one) and writes its port and
  * config files under DIR/Chaos/UnifiedLogin, DIR being the user's local application data folder
- * (where the accounts code looks) unless given. Nobody is signed in until a login.
+ * (where the accounts code looks) unless given; the port file goes when it stops. Nobody is signed
+ * in until a login.
  */
 using System.Globalization;
 using UlaAgent;

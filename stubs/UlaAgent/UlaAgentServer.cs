@@ -1,7 +1,8 @@
 /*
  * Stand-in for the local account agent ("ULA") that the accounts code (016) calls over HTTP on
  * localhost. It listens on 127.0.0.1 (port 0 picks a free one) and, once started, writes the files
- * the accounts code reads under {data directory}/Chaos/UnifiedLogin: run/port and config.json.
+ * the accounts code reads under {data directory}/Chaos/UnifiedLogin: run/port and config.json; run/port
+ * goes when it stops.
  * Every api/v1 call needs a bearer token of the ula-token stand-in ("ula1.<issuer>.<expiry>") that
  * has not expired, else 401. It holds one account: POST api/v1/login signs it in with a new access
  * token, POST api/v1/logout signs it out, GET api/v1/active_account answers 404 while nobody is signed in, GET api/v1/status
@@ -95,7 +96,12 @@ public sealed class UlaAgentServer : IAsyncDisposable
 
     public Task WaitForShutdownAsync(CancellationToken cancellationToken = default) => _app.WaitForShutdownAsync(cancellationToken);
 
-    public async ValueTask DisposeAsync() => await _app.DisposeAsync();
+    /// <summary>Stops serving and removes run/port, so the accounts code no longer sees the agent running.</summary>
+    public async ValueTask DisposeAsync()
+    {
+        await _app.DisposeAsync();
+        File.Delete(Path.Combine(_directory, "run", "port"));
+    }
 
     private object? ActiveAccount()
     {

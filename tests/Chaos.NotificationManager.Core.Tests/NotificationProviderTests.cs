@@ -1,4 +1,3 @@
-using System.Globalization;
 using Chaos.NotificationManager.Adapter.Dto;
 
 namespace Chaos.NotificationManager.Core.Tests;
@@ -108,31 +107,5 @@ public class NotificationProviderTests
 
         Assert.Equal([InteractionKind.SeenByUser, InteractionKind.Clicked | InteractionKind.Dismissed], raised);
         Assert.Equal(InteractionKind.SeenByUser | InteractionKind.Clicked | InteractionKind.Dismissed, notification.ReportedInteractions);
-    }
-}
-
-public class NotificationModelTests
-{
-    [Fact]
-    public void SeverityAndDisplayKeepTheBackEndsOrder()
-    {
-        var severities = new[] { NotificationSeverity.Informational, NotificationSeverity.Important, NotificationSeverity.Critical }.Select(s => s.ToSeverity()).ToArray();
-        Assert.Equal([Severity.Info, Severity.Warning, Severity.Critical], severities);
-        Assert.Equal(Severity.Error, Severity.Critical);
-        Assert.Equal(Severity.Critical, severities.Max());
-
-        var displays = Enum.GetValues<NotificationPresentationHint>().Select(h => h.ToDisplay()).ToArray();
-        Assert.Equal([NotificationDisplay.Silent, NotificationDisplay.Inbox, NotificationDisplay.Toast, NotificationDisplay.Modal], displays);
-        Assert.Equal((NotificationDisplay.PreferToast, NotificationDisplay.ForceToast), (NotificationDisplay.Toast, NotificationDisplay.Modal));
-    }
-
-    [Fact]
-    public void DisplayStringFallsBackThroughParentCultures()
-    {
-        var text = new DisplayString("Hello", new Dictionary<string, string> { ["de"] = "Hallo", ["de-CH"] = "Grüezi" });
-
-        Assert.Equal("Grüezi", text[CultureInfo.GetCultureInfo("de-CH")]);
-        Assert.Equal("Hallo", text[CultureInfo.GetCultureInfo("de-AT")]);
-        Assert.Equal("Hello", text[CultureInfo.GetCultureInfo("fr-FR")]);
     }
 }

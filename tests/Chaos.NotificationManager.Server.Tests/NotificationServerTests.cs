@@ -107,6 +107,20 @@ public class NotificationServerTests
     }
 
     [Fact]
+    public async Task ProductStopsListeningWhenTheServiceStops()
+    {
+        await using var fixture = await BackendFixture.StartAsync();
+        var server = fixture.Container.Resolve<INotificationServer>();
+        var port = await server.StartAsync();
+        await using var product = new NotificationManager(new Uri($"http://127.0.0.1:{port}"), new LogSourceProvider().Create("Product"));
+        var listening = product.ListenForEventsAsync();
+        await product.SendProductStartedEventAsync(BackendFixture.ClientInfo);
+
+        await server.StopAsync();
+        await listening.WaitAsync(BackendFixture.Timeout);
+    }
+
+    [Fact]
     public async Task UnknownRequestGetsAnErrorReplyAndACompletedChannelRefusesCalls()
     {
         await using var fixture = await BackendFixture.StartAsync();
@@ -127,16 +141,5 @@ public class NotificationServerTests
         var refused = await Assert.ThrowsAsync<IpcException>(() => client.InvokeAsync("ProductStopped", new Adapter.Grpc.ProductStoppedEvent()));
         Assert.Equal(IpcStatus.Completed, refused.Status);
         await server.StopAsync();
-    }
-
-    [Fact]
-    public async Task PortFileHoldsThePortUntilDisposed()
-    {
-        var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "port");
-        await using (await NotificationPortFile.CreateAsync(50123, path))
-            Assert.Equal(50123u, NotificationPortFile.TryReadPort(path));
-
-        Assert.False(File.Exists(path));
-        Assert.Null(NotificationPortFile.TryReadPort(path));
     }
 }

@@ -123,6 +123,22 @@ public class NotificationCenterTests(ServiceFixture fixture)
     }
 
     [Fact]
+    public async Task InboxClosesWhenItLosesTheFocus()
+    {
+        await using var product = await fixture.ConnectProductAsync();
+        var closed = new TaskCompletionSource();
+        product.MainWindowClosed += (_, _) => closed.TrySetResult();
+        Assert.True((await product.RequestMainWindowAsync(7, new PlacementRect { Right = 1280, Bottom = 800 }, Theme.Light).WaitAsync(WaitTimeout)).WindowOpened);
+        var inbox = await WaitForAsync(() => GetWindows().OfType<InboxWindow>().FirstOrDefault());
+        using var closeInbox = new CloseOnDispose(inbox);
+
+        // The headless platform tells the window that another window took the focus, as a desktop
+        // platform does (its Deactivated callback is not public).
+        await OnUiThread(() => { ((Action)inbox.PlatformImpl!.GetType().GetProperty("Deactivated")!.GetValue(inbox.PlatformImpl)!)(); return 0; });
+        await closed.Task.WaitAsync(WaitTimeout);
+    }
+
+    [Fact]
     public async Task SnoozingAToastConfirmsItAndHidesTheNotification()
     {
         await using var product = await fixture.ConnectProductAsync();

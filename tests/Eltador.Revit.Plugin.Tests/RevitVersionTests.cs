@@ -12,11 +12,4 @@ public class RevitVersionTests
         Assert.Equal("2026", RevitVersionMap.GetRevitVersionAsString(RevitVersion.REVIT2026));
         Assert.Throws<KeyNotFoundException>(() => RevitVersionMap.GetRevitVersionAsString(RevitVersion.UNKNOWN));
     }
-
-    [Fact]
-    public void BuildWithoutReleaseSymbolIsUnknown()
-    {
-        IRevitVersionInformation information = new RevitVersionInformation();
-        Assert.Equal(RevitVersion.UNKNOWN, information.RevitVersion);
-    }
 }

@@ -88,6 +88,35 @@ public class EnvisionLiveLinkTests
         }
     }
 
+    [Fact]
+    public async Task Faces_without_a_material_get_the_renderers_default_material()
+    {
+        await using var viewer = new ViewerServer();
+        await viewer.StartAsync();
+        PluginHost.Eval("Sketchup.file_new; Sketchup.active_model.entities.add_face([0, 0, 0], [100, 0, 0], [100, 100, 0])");
+        var scene = viewer.Scene;
+
+        await WithLiveLink(scene, () =>
+        {
+            Assert.Equal("Default", Assert.Single(scene.Materials.Values).Name);
+            Assert.Empty(scene.Problems.Concat(scene.ReferenceProblems()));
+            return Task.CompletedTask;
+        });
+    }
+
+    [Fact]
+    public async Task A_viewer_refusing_the_connection_shows_its_message_in_a_message_box()
+    {
+        await using var viewer = new ViewerServer(HandshakeAnswer.Reject);
+        await viewer.StartAsync();
+        PluginHost.Eval("Sketchup.file_new; UI.messages.clear");
+
+        await RequestLiveLink();
+
+        await WaitFor(() => PluginHost.EvalString("UI.messages.last.to_s") == "Connection rejected by Envision.");
+        await PluginHost.Plugin.LiveLink.Resolve<IEnvisionLiveLink>().DisconnectAsync();
+    }
+
     /// <summary>Starts the link on the open model, runs the test, and stops the session and the link.</summary>
     private static async Task WithLiveLink(ViewerScene scene, Func<Task> test)
     {

@@ -217,6 +217,40 @@ public class LiveSyncTests
     }
 
     [Fact]
+    public async Task A_model_holding_an_external_document_starts_the_renderer_with_the_documents_faces_and_materials()
+    {
+        var path = Path.Combine(Path.GetTempPath(), $"external-{Guid.NewGuid():N}.model");
+        File.WriteAllText(path, """
+            material Glass 100 150 200 51
+            face - 0 0 0 10 0 0 10 10 0 0 10 0
+            instance Pane 1 0 0 0 0 1 0 0 0 0 1 0 39.37007874015748 0 0 1
+            definition Pane
+            face Glass 0 0 0 10 0 0 10 0 20 0 0 20
+            """);
+        try
+        {
+            await Render($"d = Sketchup.active_model.definitions.add('Window'); d.attribute_dictionary('Eltador.Proxy', true)['FileName'] = '{path}'; Sketchup.active_model.entities.add_instance(d, Geom::Transformation.new)", renderer =>
+            {
+                var instances = Flatten(LastWorld).ToArray();
+                var document = instances.Select(i => i.Instance.Definition.Content).OfType<ExportedGeometryFromExternalDocument>().First(c => c.Faces.Single().MaterialFront == default);
+                Assert.Equal(path, document.FileName);
+                Assert.Equal([0, 1, 2, 0, 2, 3], document.Faces[0].TriangleIndices);
+                var pane = instances.Single(i => i.Instance.Definition.Content?.Faces.SingleOrDefault() is { } face && face.MaterialFront != default);
+                var corner = pane.Instance.Definition.Content!.Faces[0].Points[2];
+                Assert.Equal(new dvec3(1.254, 0.508, 0), (pane.Transformation * new dvec4(corner.x, corner.y, corner.z, 1)).xyz, new Vec3Comparer());
+                var glass = Assert.Single(document.Materials).Value.Material;
+                Assert.Equal("Glass", glass.Name);
+                Assert.Equal(0.2, Assert.IsAssignableFrom<AlphaTransparencySettings>(((DefaultMaterial)glass).Transparency).Opacity, 3);
+                return Task.CompletedTask;
+            });
+        }
+        finally
+        {
+            File.Delete(path);
+        }
+    }
+
+    [Fact]
     public async Task Sun_section_plane_and_scene_changes_reach_the_renderer()
     {
         await Render("$top = Sketchup.active_model.pages.add('Top')", renderer =>
@@ -243,6 +277,7 @@ public class LiveSyncTests
 
             Assert.Equal("Top", renderer.Context!.View?.Name);
             Assert.Equal(new dvec3(0, 500 * 0.0254, 1000 * 0.0254), renderer.Content!.Camera!.Position, new Vec3Comparer());
+            Assert.Equal(sun, renderer.SunPosition);   // the page's shadow info, from before the time was changed
 
             PluginHost.Eval("Sketchup.active_model.pages.selected_page = $side");
 

@@ -139,7 +139,7 @@ public class ApplicationObserverTests
         model.Pages.SelectedPage = page;
         Assert.True(sketchup.OpenFile(path));
 
-        Assert.Equal(["new True", "frame Garden 1", $"open {Path.GetFileNameWithoutExtension(path)}"], observer.Events);
+        Assert.Equal(["new True", "frame Garden 0", "frame Garden 1", $"open {Path.GetFileNameWithoutExtension(path)}"], observer.Events);
         Assert.Equal(Path.GetFileNameWithoutExtension(path), sketchup.ActiveModel!.Title);
         File.Delete(path);
     });

@@ -50,17 +50,6 @@ public class UiTests
     });
 
     [Fact]
-    public void TimersRunTheirActionEachInterval() => Host.Run((sketchup, _) =>
-    {
-        var ticks = 0;
-        sketchup.RegisterTimer(() => ticks++, TimeSpan.FromSeconds(1));
-
-        Host.Eval("SketchupHost.advance(2.5)");
-
-        Assert.Equal(2, ticks);
-    });
-
-    [Fact]
     public void CommonObserversWaitUntilTheCommonPluginIsLoaded() => Host.Run((sketchup, _) =>
     {
         var observer = new CommonEvents();

@@ -1,7 +1,6 @@
 /*
  * The update check over the native stand-in (stubs/UpdateLogicNative), which answers 'R' for a
- * version not older than ELTADOR_LATEST_VERSION and '\'' for an older one. UpdateCheck's mask
- * (& 40) maps 'R' to Failure and '\'' to Success, as written.
+ * version not older than ELTADOR_LATEST_VERSION and '\'' for an older one.
  */
 using System.Runtime.InteropServices;
 using System.Runtime.Loader;
@@ -18,14 +17,14 @@ public class UpdateCheckTests
         new([1, 2, 3], "machine", "user", "SketchUp", "2024", version, "/tmp/house.skp");
 
     [Fact]
-    public void CurrentAndOldVersionsGiveTheMappedAnswers()
+    public void CurrentVersionGivesSuccessAndOlderOneFailure()
     {
         SetEnv("ELTADOR_LATEST_VERSION", "6.2.10", 1);
         var check = new UpdateCheck();
 
-        Assert.Equal(UpdateCheckResult.Failure, check.CheckUpToDate(Request("6.2.10")));
-        Assert.Equal(UpdateCheckResult.Failure, check.CheckUpToDate(Request("7.0")));
-        Assert.Equal(UpdateCheckResult.Success, check.CheckUpToDate(Request("6.2.9")));
+        Assert.Equal(UpdateCheckResult.Success, check.CheckUpToDate(Request("6.2.10")));
+        Assert.Equal(UpdateCheckResult.Success, check.CheckUpToDate(Request("7.0")));
+        Assert.Equal(UpdateCheckResult.Failure, check.CheckUpToDate(Request("6.2.9")));
     }
 
     [Fact]

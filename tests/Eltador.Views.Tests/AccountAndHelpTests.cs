@@ -35,7 +35,8 @@ public class AccountAndHelpTests
         surface.RaiseEvent(new KeyEventArgs { RoutedEvent = InputElement.KeyDownEvent, PhysicalKey = PhysicalKey.H });
         await WaitFor(() => window.HelpPanel is HelpPanel { IsLoaded: true });
         var panel = (HelpPanel)window.HelpPanel!;
-        Assert.Contains(panel.GetLogicalDescendants().OfType<BulletedList>(), l => l.ItemCount > 0);
+        var shortcut = Localization.Help.HelpPanel_General_Items.Split('\n')[0].Trim();
+        await WaitFor(() => panel.GetVisualDescendants().OfType<BulletedList>().SelectMany(l => l.GetVisualDescendants().OfType<TextBlock>()).Any(t => t.Text == shortcut));
 
         HelpPanel.CloseHelpPanelCommand.Execute(null, panel);
         await WaitFor(() => window.HelpPanel is null);

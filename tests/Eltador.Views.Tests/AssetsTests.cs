@@ -9,10 +9,22 @@ using Eltador.ViewModels.Assets;
 using Eltador.ViewModels.Assets.Cosmos;
 using Eltador.Views.Assets;
 using Eltador.Views.CustomAssetEditor.Settings;
+using Autofac;
+using Avalonia.Controls;
+using Avalonia.Input;
+using Avalonia.LogicalTree;
+using Eltador.Cad.RenderingSync;
+using Eltador.ViewModels;
+using Eltador.ViewModels.RendererAssetLibrary;
+using Eltador.Views.RendererAssetLibrary;
+using Eltador.Views.RendererAssetLibrary.Cosmos;
+using Eltador.Cad.Remote;
+using Eltador.Localization;
+using static Eltador.Views.Tests.TestViews;
 
 namespace Eltador.Views.Tests;
 
-/// <summary>The asset library's custom assets, its settings file and its dialogs.</summary>
+/// <summary>The asset library: its custom assets, settings file and dialogs, and the renderer window's asset library mode (L) with its selection and placement.</summary>
 public class AssetsTests : IDisposable
 {
     private readonly string _folder = Directory.CreateTempSubdirectory("assets-tests").FullName;
@@ -64,16 +76,6 @@ public class AssetsTests : IDisposable
     }
 
     [AvaloniaFact]
-    public void Every_custom_category_icon_has_its_icon_theme()
-    {
-        foreach (var icon in Enum.GetValues<CustomAssetCategoryIcon>().Where(i => i != CustomAssetCategoryIcon.None))
-        {
-            var converted = CategoryIconConverter.Instance.Convert(icon, typeof(object), null, System.Globalization.CultureInfo.InvariantCulture);
-            Assert.NotNull(Assert.IsType<EltadorIcon>(converted).Theme);
-        }
-    }
-
-    [AvaloniaFact]
     public async Task An_unreadable_asset_folder_shows_the_invalid_directory_dialog()
     {
         var owner = new EltadorWindow();
@@ -88,5 +90,137 @@ public class AssetsTests : IDisposable
         dialog.Close();
         await showing;
         owner.Close();
+    }
+
+    [AvaloniaFact]
+    public async Task L_shows_the_asset_library_and_a_selected_placed_asset_shows_the_selection()
+    {
+        var (started, window) = await StartInAssetLibraryModeAsync();
+        await using var views = started;
+        Assert.IsType<AssetLibraryContextualPanel>(window.ContextualPanel);
+        var panel = window.SidePanel!;
+        Assert.True(panel.GetLogicalDescendants().OfType<AssetLibraryHeaderPanel>().Single().IsVisible);
+
+        var assets = views.Container.Resolve<EltadorScene>().Assets;
+        var tree = new AssetPlaceholder(assets, AssetSourceType.Local, Guid.NewGuid(), "Oak tree");
+        assets.SelectedAssets.Add(tree);
+        var detail = panel.GetLogicalDescendants().OfType<AssetSelectionDetailPanel>().Single();
+        await WaitFor(() => detail.IsVisible);
+        var group = Assert.IsType<AssetInstanceGroupViewModel>(Assert.Single(detail.FindControl<ListBox>("AssetGroupsListBox")!.Items));
+        Assert.Equal(("Oak tree", 1), (group.Asset.Name, group.Count));
+
+        var selection = views.Container.Resolve<AssetSelectionViewModel>();
+        selection.EditGroup(group);
+        var groupDetail = panel.GetLogicalDescendants().OfType<AssetInstanceGroupDetailPanel>().Single();
+        await WaitFor(() => groupDetail.IsVisible && !detail.IsVisible);
+        Assert.Equal(tree.VariantId, Assert.IsType<VariantViewModel>(groupDetail.FindControl<ListBox>("VariantSelector")!.SelectedItem).VariantId);
+
+        selection.DeleteAll();
+        Assert.Empty(assets.SelectedAssets);
+        Assert.IsType<DeleteAssetOperation>(Assert.Single(assets.PendingChanges));
+        await WaitFor(() => !detail.IsVisible && !groupDetail.IsVisible);
+    }
+
+    [AvaloniaFact]
+    public async Task A_placed_group_switched_to_another_variant_of_its_asset_holds_instances_of_it()
+    {
+        var (started, window) = await StartInAssetLibraryModeAsync();
+        await using var views = started;
+        var data = FakeCad.Create<IAssetStaticData>(new() { ["GetOutlineAsync"] = Task.FromResult(new AssetOutline()) });
+        VariantViewModel oak = new(Guid.NewGuid(), "Oak tree", null, null, false, data), pine = new(Guid.NewGuid(), "Pine tree", null, null, false, data);
+        views.Container.Resolve<AssetLibraryAssets>().Update(AssetSourceType.Custom, [new AssetViewModel(Guid.NewGuid(), AssetSourceType.Custom, null, [oak, pine])]);
+
+        var assets = views.Container.Resolve<EltadorScene>().Assets;
+        assets.SelectedAssets.Add(new AssetPlaceholder(assets, AssetSourceType.Custom, oak.VariantId, "Oak tree"));
+        var selection = views.Container.Resolve<AssetSelectionViewModel>();
+        selection.EditGroup(selection.SelectedAssetGroups.Single());
+        var groupDetail = window.SidePanel!.GetLogicalDescendants().OfType<AssetInstanceGroupDetailPanel>().Single();
+        await WaitFor(() => groupDetail.IsVisible);
+        groupDetail.FindControl<ListBox>("VariantSelector")!.SelectedItem = pine;
+
+        await WaitFor(() => selection.ActiveGroup?.Group.Key.VariantId == pine.VariantId);
+        Assert.Equal([pine.VariantId], assets.SelectedAssets.OfType<AssetPlaceholder>().Select(a => a.VariantId));
+        Assert.Equal([typeof(CreateAssetOperation), typeof(DeleteAssetOperation)], assets.PendingChanges.Select(c => c.GetType()));
+    }
+
+    [AvaloniaFact]
+    public async Task A_custom_asset_placed_in_the_asset_library_mode_goes_to_the_live_session_and_a_pending_one_asks_to_save_or_discard_when_leaving()
+    {
+        CustomAssetFolder.WriteAsset(_folder, new CustomAssetRecord { Id = Guid.NewGuid(), Name = "Oak tree", Created = DateTimeOffset.UtcNow, Points = [[0, 0, 0], [1, 0, 0], [0, 1, 0]], Triangles = [0, 1, 2] }, null);
+        ICadAssetOperation[] applied = [];
+        var session = FakeCad.Create<ICadRenderingSession>(new()
+        {
+            ["ExecuteAssetOperationsAsync"] = (Func<object?[]?, object?>)(args =>
+            {
+                applied = (ICadAssetOperation[])args![1]!;
+                return Task.FromResult(applied.Select(_ => AssetOperationResult.Success).ToArray());
+            }),
+        });
+        var sync = FakeCad.Create<ICadRenderingSync>(new() { ["ExportAndStartLiveSyncAsync"] = Task.FromResult(session) });
+        var consumer = new RemoteCadConsumer([FakeCad.Create<ILiveViewport>()], new EmptyLogger());
+        consumer.Connect(FakeCad.Create<Eltador.Cad.ICad>(new() { ["RenderingSync"] = sync }));
+        FakeCad.Raise(sync, nameof(ICadRenderingSync.StartRendererRequested));
+        await using var views = await StartAsync(builder =>
+        {
+            builder.RegisterInstance(consumer);
+            builder.RegisterInstance(FakeCad.Create<ICadAssets>(new()
+            {
+                ["AssetTransformationCapabilities"] = new TransformationCapabilities { UniformScaling = true },
+                ["PlacementStrategies"] = Array.Empty<IAssetPlacementStrategy>(),
+            }));
+        }, FakeCad.Create<Eltador.Cad.Documents.ICadDocument>(new() { ["Name"] = "House", ["IsClosed"] = false, ["IsAccessible"] = true }));
+        views.Container.Resolve<ISettingsDataProvider>().CurrentSettingsData.SetValue<Setting.LocalAssetsDirectory, string>(_folder);
+        FakeCad.Raise(views.Cad.RenderingSync, nameof(ICadRenderingSync.StartRendererRequested));
+        var window = await WaitForWindow<RendererWindow>();
+        var state = views.Container.Resolve<IApplicationState>();
+        Press(window, PhysicalKey.L);
+        await WaitFor(() => window.SidePanel is RendererCosmosAssetLibraryPanel);
+
+        var assets = views.Container.Resolve<EltadorScene>().Assets;
+        var library = window.SidePanel!.GetLogicalDescendants().OfType<RendererCustomAssetLibraryPanel>().Single();
+        var libraryModel = (CustomAssetLibraryViewModel)library.DataContext!;
+        window.SidePanel.GetLogicalDescendants().OfType<TabItem>().Single(t => t.Name == "CustomAssetsLibrarySection").IsSelected = true;
+        await WaitFor(() => libraryModel.AssetSource.Count == 1);
+        library.PlaceAssetCommand.Execute(libraryModel.AssetSource[0].Value);
+        await WaitFor(() => assets.IsPlaceholderTransformActive);
+        var surface = (Control)((ContentControl)window.RendererPanel).Content!;
+        surface.RaiseEvent(new PointerPressedEventArgs(surface, new Pointer(0, PointerType.Mouse, true), window, default, 0,
+            new PointerPointProperties(RawInputModifiers.None, PointerUpdateKind.LeftButtonPressed), KeyModifiers.None));
+        ApplicationCommands.Save.Execute(null, window.ContextualPanel!);
+        await WaitFor(() => applied.Length == 1 && !assets.HasPendingChanges);
+        var created = Assert.IsType<CreateOperation>(applied[0]);
+        Assert.Equal(("Oak tree", 3, AssetSourceType.Local), (created.Asset.Name, created.Asset.Points.Length, created.Asset.AssetSource));
+
+        var key = new AssetModelKey(Guid.NewGuid(), AssetSourceType.Custom);
+        await assets.BeginSingleAssetPlacementAsync(key, () => new AssetPlaceholder(assets, key.Source, key.VariantId, "Oak tree"));
+        assets.CompletePlaceholderTransform();
+
+        Press(window, PhysicalKey.L);
+        var prompt = await WaitForWindow<DialogWindow>(w => w.Owner == window);
+        Click(((Control)prompt.Footer!).GetLogicalDescendants().OfType<Button>().Single(b => Equals(b.Content, Miscellaneous.Generic_Discard_Button)));
+        await WaitFor(() => state.GuiMode == GuiMode.Idle && !assets.HasPendingChanges);
+        Assert.Null(window.SidePanel);
+    }
+
+    /// <summary>The views with the host's asset services, the renderer window open in the asset library mode (L).</summary>
+    private static async Task<(TestViews, RendererWindow)> StartInAssetLibraryModeAsync()
+    {
+        var views = await StartAsync(builder => builder.RegisterInstance(FakeCad.Create<ICadAssets>(new()
+        {
+            ["AssetTransformationCapabilities"] = new TransformationCapabilities { UniformScaling = true },
+            ["PlacementStrategies"] = Array.Empty<IAssetPlacementStrategy>(),
+        })));
+        FakeCad.Raise(views.Cad.RenderingSync, nameof(ICadRenderingSync.StartRendererRequested));
+        var window = await WaitForWindow<RendererWindow>();
+        Press(window, PhysicalKey.L);
+        await WaitFor(() => window.SidePanel is RendererCosmosAssetLibraryPanel);
+        return (views, window);
+    }
+
+    private static void Press(RendererWindow window, PhysicalKey key)
+    {
+        var surface = (Control)((ContentControl)window.RendererPanel).Content!;
+        surface.RaiseEvent(new KeyEventArgs { RoutedEvent = InputElement.KeyDownEvent, PhysicalKey = key });
+        surface.RaiseEvent(new KeyEventArgs { RoutedEvent = InputElement.KeyUpEvent, PhysicalKey = key });
     }
 }

@@ -16,11 +16,13 @@ using Eltador.ViewModels.BuildingPerformance;
 using Eltador.ViewModels.Renderer;
 using Eltador.Views.BuildingPerformance;
 using GlmSharp;
+using Avalonia.LogicalTree;
+using Avalonia.VisualTree;
 using static Eltador.Views.Tests.TestViews;
 
 namespace Eltador.Views.Tests;
 
-/// <summary>The building-performance mode: its panel, the energy dashboard and the section tool.</summary>
+/// <summary>The building-performance mode: its panel and licence page, the energy dashboard, the room grid's filters and room types, the section tool and the reports.</summary>
 public class BuildingPerformanceTests
 {
     [AvaloniaFact]
@@ -62,7 +64,7 @@ public class BuildingPerformanceTests
     }
 
     [AvaloniaFact]
-    public async Task TheNKeyOpensThePanelAndAModelWithoutRoomsGivesAnAnalysisError()
+    public async Task TheNKeyOpensThePanelOnItsLicencePageAndAModelWithoutRoomsGivesAnAnalysisError()
     {
         await using var views = await StartAsync();
         FakeCad.Raise(views.Cad.RenderingSync, nameof(ICadRenderingSync.StartRendererRequested));
@@ -71,6 +73,15 @@ public class BuildingPerformanceTests
         surface.RaiseEvent(new KeyEventArgs { RoutedEvent = InputElement.KeyDownEvent, PhysicalKey = PhysicalKey.N });
         await WaitFor(() => window.SidePanel is BuildingPerformancePanel);
         Assert.Equal(GuiMode.BuildingPerformance, views.Container.Resolve<IApplicationState>().GuiMode);
+
+        // The licence stand-in refuses: the panel shows its licence page instead of its tabs.
+        var panel = (BuildingPerformancePanel)window.SidePanel!;
+        var viewModel = (BuildingPerformancePanelViewModel)panel.DataContext!;
+        await viewModel.LicenseTask;
+        await WaitFor(() => viewModel.LicenseError == Eltador.License.Services.ChaosLicenseError.NoValidLicense);
+        Assert.False(panel.FindControl<TabControl>("ContentTabControl")!.IsVisible);
+        await WaitFor(() => panel.GetLogicalDescendants().OfType<TextBlock>()
+            .Any(t => t.Text == Localization.Licensing.EltadorImpact_InvalidLicense_Error && t.IsEffectivelyVisible && t.GetVisualRoot() is not null));
 
         var engine = views.Container.Resolve<BuildingPerformanceEngine>();
         var errors = 0;
@@ -137,6 +148,32 @@ public class BuildingPerformanceTests
             Assert.Subset(texts.ToHashSet(), new HashSet<string> { "Vienna", "1990", "100 m²", "2" });
         }
         File.Delete(path);
+    }
+
+    [AvaloniaFact]
+    public async Task FiltersAndBulkRoomTypeAssignmentChangeTheRoomGrid()
+    {
+        await using var views = await StartAsync();
+        Analyse(views);
+        var viewModel = views.Container.Resolve<ThermalComfortPanelViewModel>();
+        await WaitFor(() => viewModel.RoomsData.Count == 2);
+
+        viewModel.MainFilter = viewModel.RoomsData[1].Name;
+        Assert.Equal(viewModel.MainFilter, Assert.Single(viewModel.RoomsData).Name);
+        viewModel.ClearFiltersCommand.Execute(null);
+        var storage = viewModel.RoomTypes.Single(t => t.RoomType == RoomType.Storage);
+        storage.IsChecked = true;
+        Assert.Empty(viewModel.RoomsData);
+        Assert.True(viewModel.IsFiltered);
+
+        storage.IsChecked = false;
+        viewModel.SelectDeselectAllRooms = true;
+        viewModel.BulkRoomType = RoomType.Storage;
+        viewModel.AssignRoomTypeCommand.Execute(null);
+        Assert.Equal(0, viewModel.SelectedRoomCount);
+        storage.IsChecked = true;
+        Assert.Equal(2, viewModel.RoomsData.Count);
+        Assert.All(viewModel.RoomsData, r => Assert.Equal(RoomType.Storage, r.Type));
     }
 
     /// <summary>Exports the report of an analysed two-room office in Vienna and gives the file's path.</summary>

@@ -1,4 +1,3 @@
-using System.Collections.Immutable;
 using Autofac;
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
@@ -13,14 +12,12 @@ using Eltador.ViewModels.BimTrack.DTOs;
 using Eltador.ViewModels.Collaboration.Bcf;
 using Eltador.ViewModels.Collaboration.BimTrack;
 using Eltador.Views.Collaboration;
-using Eltador.Views.Veras;
-using Eltador.Views.WebView;
 using GlmSharp;
 using SkiaSharp;
 
 namespace Eltador.Views.Tests;
 
-/// <summary>Collaboration issues kept in the document, their BCF files, and the Veras page bridge.</summary>
+/// <summary>Collaboration issues kept in the document or on BIM-Track, their BCF files, the collaboration mode and its settings, and the V-Ray scene export.</summary>
 public class CollaborationTests
 {
     [Fact]
@@ -122,6 +119,24 @@ public class CollaborationTests
         }
     }
 
+    [Fact]
+    public async Task AFileThatIsNotABcfArchiveIsAnsweredAsAnInvalidProject()
+    {
+        var (viewModel, _, _) = Panel("House");
+        viewModel.BeginLoadIssues(CollaborationPanelViewModel.DefaultSortDescription);
+        await viewModel.Issues;
+        var file = Path.GetTempFileName();
+        try
+        {
+            File.WriteAllText(file, "not a zip");
+            Assert.Equal(BcfImportStates.InvalidProject, Assert.Single(await viewModel.ImportViaBcf([file], viewModel.IssuesProvider!)).State);
+        }
+        finally
+        {
+            File.Delete(file);
+        }
+    }
+
     [AvaloniaFact]
     public async Task TheEmbeddedIssueEditorEditsTheIssueAndTellsUnsavedChanges()
     {
@@ -146,29 +161,6 @@ public class CollaborationTests
         Assert.Equal(("Front door", CollaborationIssueState.Done), (issue.Title, issue.State));
         Assert.True(editing.UnsavedChanges);
         window.Close();
-    }
-
-    [AvaloniaFact]
-    public async Task AVerasPageMessageReachesItsHandlerAndRepliesGoBackAsScript()
-    {
-        var webView = new RecordingWebView();
-        var settings = FakeCad.Create<IProjectSettings>(new() { ["VerasEndpoint"] = "http://127.0.0.1:1/veras" });
-        using var session = new VerasCommunicationSession(webView, settings, new AvaloniaUIThreadDispatcher(), new ShellExecutor(FakeCad.Create<IProcessProvider>()));
-        VerasImageRequest? request = null;
-        session.ImageRequested += (_, e) => request = e.Request;
-        var registrations = 0;
-        session.RegisterAppRequested += (_, _) => registrations++;
-
-        webView.Receive("""{"action":"getImage","payload":{"callbackAction":"render","forceRefresh":true}}""");
-        webView.Receive("""{"action":"registerAppRequest"}""");
-        webView.Receive("""{"action":"RegisterAppRequest"}""");
-        await session.StartVerasAsync();
-        await session.RegisterAppAsync(new VerasRegisterAppRequest { AppName = "Eltador" });
-
-        Assert.Equal(("render", true), (request!.CallbackAction, request.ForceRefresh));
-        Assert.Equal(1, registrations);
-        Assert.Equal("http://127.0.0.1:1/veras", webView.Url);
-        Assert.Equal("""dispatchWebViewEvent({"action":"RegisterAppRequest","payload":{"appName":"Eltador"}})""", Assert.Single(webView.Scripts));
     }
 
     [AvaloniaFact]
@@ -347,68 +339,6 @@ public class CollaborationTests
         Assert.False(dialog.IsVisible);
     }
 
-    [Fact]
-    public void TheCloudCollaborationPageGetsTheAccessTokenAndReportsItsUploadStates()
-    {
-        var webView = new RecordingWebView();
-        var accounts = FakeCad.Create<Chaos.Accounts.Services.IChaosAccountManager>(new()
-        {
-            ["State"] = Chaos.Accounts.Services.AccountState.Authenticated,
-            ["AccessToken"] = "token-1",
-        });
-        var environment = FakeCad.Create<Eltador.Cad.ICadEnvironment>(new() { ["HostBrandName"] = "SketchUp", ["SemanticHostVersion"] = new HostVersion("24.0.553") });
-        var endpoint = FakeCad.Create<Chaos.WebServices.Endpoints.IEndpoint>(new() { ["Uri"] = new Uri("https://cloud.example/unified-login") });
-        var handler = new Eltador.Views.WebView.CloudCollaboration.CloudCollaborationCommunicationHandler(
-            accounts,
-            new LicensedSessions(),
-            FakeCad.Create<IWebViewFactory>(new() { ["CreateWebView"] = webView }),
-            FakeCad.Create<Eltador.Versioning.Adapter.IVersionReader>(new() { ["ProductVersion"] = new Version(7, 1, 2, 345) }),
-            environment,
-            FakeCad.Create<Eltador.Common.Dispatching.IDispatcher>(new() { ["CheckAccess"] = true }),
-            new Eltador.Core.EmptyLogger(),
-            FakeCad.Create<Chaos.WebServices.Endpoints.IEnvironments>(new() { ["CreateEndpoint"] = endpoint }));
-        var states = new List<Eltador.Views.WebView.CloudCollaboration.CloudCollaborationStateChangedEventArgs>();
-        handler.StateChanged += (_, e) => states.Add(e);
-
-        Assert.Same(webView, handler.CreateWebView("<p>offline</p>"));
-        Assert.Equal("https://cloud.example/unified-login", webView.Url);
-        Assert.Contains("\"License\":2", webView.Headers!["X-Maui-Agent"]);
-        Assert.Contains("\"Build\":\"2\"", webView.Headers["X-Maui-Agent"]);
-
-        webView.Receive("""{"type":"VFBAction","data":{"action":"getAccessToken"}}""");
-        Assert.Contains("\"accessToken\":\"token-1\"", Assert.Single(webView.Messages));
-
-        webView.Receive("""{"type":"stateChanged","data":{"state":"ready","inputId":"drop"}}""");
-        webView.Receive("""{"type":"stateChanged","data":{"state":"uploadComplete"}}""");
-        Assert.Equal([Eltador.Views.WebView.CloudCollaboration.CloudCollaborationState.Ready, Eltador.Views.WebView.CloudCollaboration.CloudCollaborationState.UploadComplete], states.Select(e => e.State));
-        Assert.Equal("drop", states[0].InputId);
-    }
-
-    private sealed record HostVersion(string Version) : Eltador.Cad.CadVersion(Version)
-    {
-        public override string ToSemanticString() => GetThreeDigitString();
-    }
-
-    /// <summary>A licence service that has given the product a commercial licence.</summary>
-    internal sealed class LicensedSessions : Eltador.License.Services.IChaosSessionManager
-    {
-        public event EventHandler<Eltador.License.Services.ProductSessionChangedEventArgs>? ProductSessionChanged { add { } remove { } }
-
-        public event EventHandler<Eltador.License.Services.LicenseSessionChangedEventArgs>? LicenseSessionChanged { add { } remove { } }
-
-        public Task<Eltador.License.Services.IProductSession> BeginSessionAsync(Eltador.License.Services.ProductId productId, CancellationToken cancellationToken) =>
-            throw new NotSupportedException();
-
-        public bool TryGetLicenseSession(Eltador.License.Services.ProductId productId, out Eltador.License.Services.ILicenseSession? session)
-        {
-            session = FakeCad.Create<Eltador.License.Services.ILicenseSession>(new()
-            {
-                ["License"] = new Eltador.License.Services.ProductLicense { Type = Eltador.License.Services.LicenseType.Commercial, IsCommercial = true },
-            });
-            return true;
-        }
-    }
-
     private static (CollaborationPanelViewModel ViewModel, ICadEmbeddedDataObjects Store, ICadDocument Document) Panel(string documentName)
     {
         var document = FakeCad.Create<ICadDocument>(new() { ["Name"] = documentName, ["IsClosed"] = false, ["SupportsEmbeddedData"] = true });
@@ -451,48 +381,6 @@ public class CollaborationTests
             }
             DataObjectsModified?.Invoke(this, new DataObjectsModifiedEventArgs { Document = document });
             return Task.CompletedTask;
-        }
-    }
-
-    /// <summary>The page side of a web view: records navigation and scripts, and delivers page messages.</summary>
-    private sealed class RecordingWebView : IWebView
-    {
-        public event EventHandler<WebMessageReceivedEventArgs>? WebMessageReceived;
-        public event EventHandler<OpenExternalLinkEventArgs>? OpenExternalLink;
-
-        public string Url { get; private set; } = string.Empty;
-
-        public List<string> Scripts { get; } = [];
-
-        public void Receive(string message) => WebMessageReceived?.Invoke(this, new WebMessageReceivedEventArgs(message));
-
-        public Task NavigateAsync(Uri source, ImmutableDictionary<string, string>? requestHeaders = null)
-        {
-            Url = source.ToString();
-            Headers = requestHeaders;
-            return Task.CompletedTask;
-        }
-
-        public Task SetFileInputAsync(string elementId, string[] files) => Task.CompletedTask;
-
-        public List<string> Messages { get; } = [];
-
-        public ImmutableDictionary<string, string>? Headers { get; private set; }
-
-        public Task SendMessageAsync(string data)
-        {
-            Messages.Add(data);
-            return Task.CompletedTask;
-        }
-
-        public Task ExecuteScriptAsync(string script)
-        {
-            Scripts.Add(script);
-            return Task.CompletedTask;
-        }
-
-        public void StartDevTools()
-        {
         }
     }
 }

@@ -2,6 +2,9 @@ using Autofac;
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using Avalonia.Input;
+using Avalonia.VisualTree;
+using Eltador.Cad.ExportedWorld;
+using Eltador.Cad.FlatWorld;
 using Eltador.Cad.RenderingSync;
 using Eltador.ViewModels;
 using Eltador.ViewModels.LightManagement;
@@ -39,5 +42,29 @@ public class LightManagementViewsTests
         Assert.Equal(lamp, lights.Presets[1].Lights["lamp"]);
         Assert.Same(lights.Presets[1], viewModel.SelectedPreset!.Preset);
         Assert.True(viewModel.SelectedPreset.IsNew);
+    }
+
+    [AvaloniaFact]
+    public async Task TheJKeyShowsTheLightsOfTheModel()
+    {
+        await using var views = await StartAsync();
+        static ExportedModelInstance Light(string id, ExportedLight light) =>
+            new() { Id = new(id), IsVisible = true, IsLayerVisible = true, Definition = new() { Id = new(id), Content = light } };
+        views.Container.Resolve<EltadorScene>().FlatWorldHandle = new FlatWorldHandle(new ExportedWorld
+        {
+            Geometry = new() { Id = new("root"), Definition = new() { Id = new("root"), SubInstances = [
+                Light("lamp", new ExportedPointLight { Name = "Lamp", Intensity = 40 }),
+                Light("spot", new ExportedSpotLight { Name = "Spot", Intensity = 80 })] } },
+        }, new FlatWorldContext());
+        FakeCad.Raise(views.Cad.RenderingSync, nameof(ICadRenderingSync.StartRendererRequested));
+        var window = await WaitForWindow<RendererWindow>();
+        var surface = (Control)((ContentControl)window.RendererPanel).Content!;
+        surface.RaiseEvent(new KeyEventArgs { RoutedEvent = InputElement.KeyDownEvent, PhysicalKey = PhysicalKey.J });
+        await WaitFor(() => window.SidePanel is LightManagementPanel);
+
+        var names = () => window.SidePanel!.GetVisualDescendants().OfType<LightItemView>()
+            .Select(v => v.GetVisualDescendants().OfType<TextBlock>().First(t => t.Text is "Lamp" or "Spot").Text).ToList();
+        await WaitFor(() => names().Count == 2);
+        Assert.Equal(["Lamp", "Spot"], names());
     }
 }

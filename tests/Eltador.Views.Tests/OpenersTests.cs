@@ -2,11 +2,15 @@ using Autofac;
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Controls.Primitives;
+using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
 using Avalonia.Markup.Xaml.Styling;
+using Avalonia.Input;
+using Avalonia.VisualTree;
 using Eltador.AvaloniaTheme;
 using Eltador.Cad.Assets;
 using Eltador.Cad.CustomObjects;
+using Eltador.Cad.RenderingSync;
 using Eltador.License.Services;
 using Eltador.Views.Assets.Cosmos;
 using Eltador.Views.CustomObjects;
@@ -15,7 +19,7 @@ using static Eltador.Views.Tests.TestViews;
 
 namespace Eltador.Views.Tests;
 
-/// <summary>The licensed windows the plug-in's requests open: shown, and refused under the refusing licence.</summary>
+/// <summary>The licensed windows the plug-in's requests open: shown, and covered by the refusal under the refusing licence.</summary>
 public class OpenersTests
 {
     [AvaloniaFact]
@@ -44,13 +48,26 @@ public class OpenersTests
         await AssertRefused(await WaitForWindow<CustomObjectsWindow>());
     }
 
+    [AvaloniaFact]
+    public async Task StartRendererShowsTheRefusalOverTheRendererWindow()
+    {
+        await using var views = await StartAsync();
+        FakeCad.Raise(views.Cad.RenderingSync, nameof(ICadRenderingSync.StartRendererRequested));
+        await AssertRefused(await WaitForWindow<RendererWindow>());
+    }
+
     private static async Task AssertRefused(Window window)
     {
         LicenseOverlayControl? overlay = null;
         await WaitFor(() => (overlay = OverlayLayer.GetOverlayLayer(window)?.Children.OfType<LicenseOverlayControl>().FirstOrDefault()) is not null);
         Assert.False(EltadorWindow.GetIsWindowContentLicensed(window));
         Assert.Equal(ChaosLicenseError.NoValidLicense, ((LicenseState)overlay!.DataContext!).LicenseError);
-        Assert.Equal(Localization.Licensing.LicenseWindow_Chaos_InvalidLicense_Error, overlay!.ErrorText);
+        Assert.Equal(Localization.Licensing.LicenseWindow_Chaos_LicenseNotice_Title, overlay!.Title);
+        Assert.Equal(Localization.Licensing.LicenseWindow_Chaos_InvalidLicense_Error, overlay.ErrorText);
+        // The overlay covers the window over a background that takes the pointer, its texts above its links.
+        await WaitFor(() => overlay.Bounds == new Rect(window.ClientSize));
+        window.CaptureRenderedFrame();
+        Assert.Same(overlay, (window.InputHitTest(new Point(2, window.ClientSize.Height - 2)) as Visual)?.FindAncestorOfType<LicenseOverlayControl>(true));
+        Assert.Equal([overlay.Title, overlay.ErrorText], overlay.GetVisualDescendants().OfType<TextBlock>().Where(t => t.IsEffectivelyVisible).Select(t => t.Text).Take(2));
     }
-
 }

@@ -10,6 +10,9 @@ using Eltador.RendererApi;
 using Eltador.RendererApi.StandIn;
 using Avalonia.Threading;
 using Eltador.ViewModels;
+using Eltador.ViewModels.Licensing;
+using Eltador.Views.Licensing;
+using Eltador.Core.Logging;
 using Eltador.Views.RendererInput;
 using static Eltador.Views.Tests.TestViews;
 
@@ -35,6 +38,23 @@ public class RendererWindowTests
 
         window.Close();
         await WaitFor(() => !renderer.IsRunning);
+    }
+
+    [AvaloniaFact]
+    public async Task ADeclinedLicenceAgreementLeavesTheRendererStopped()
+    {
+        var log = new Log();
+        await using var views = await StartAsync(b =>
+        {
+            b.RegisterInstance(FakeCad.Create<ILicenseAcceptanceProvider>(new() { ["IsLicenseAccepted"] = false }));
+            b.RegisterInstance(log).As<ILogger>();
+        });
+        FakeCad.Raise(views.Cad.RenderingSync, nameof(ICadRenderingSync.StartRendererRequested));
+        LicenseAcceptanceWindow.CancelCommand.Execute(null, await WaitForWindow<LicenseAcceptanceWindow>());
+
+        await WaitFor(() => log.Any(m => m.StartsWith("The Start renderer request failed.")));
+        Assert.False(views.Container.Resolve<EltadorInstance>().IsRunning);
+        Assert.Null(views.Container.Resolve<SingleInstanceWindowManager<RendererWindow>>().CurrentWindow);
     }
 
     [AvaloniaFact]
@@ -139,4 +159,9 @@ public class RendererWindowTests
     }
 
     public class Strip : UserControl;
+
+    private sealed class Log : List<string>, ILogger
+    {
+        void ILogger.Log(LogLevel level, string message) => Add(message);
+    }
 }

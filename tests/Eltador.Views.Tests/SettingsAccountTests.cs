@@ -95,13 +95,16 @@ public class SettingsAccountTests
         var loginForm = window.FindControl<StackPanel>("LoginForm")!;
         var accountForm = window.FindControl<StackPanel>("ManageAccountForm")!;
         Button? login = null;
-        await WaitFor(() => (login = loginForm.GetVisualDescendants().OfType<Button>().FirstOrDefault()) is not null);
+        await WaitFor(() => (login = loginForm.GetVisualDescendants().OfType<Button>().FirstOrDefault(b => b is not Eltador.AvaloniaTheme.HyperlinkButton)) is not null);
 
         login!.Command!.Execute(null);
         await WaitFor(() => forms.SelectedItem == accountForm);
         Assert.True(agent.IsSignedIn);
         Assert.Equal("Jane Doe", window.FindControl<TextBlock>("UsernameHeadline")!.Text);
         Assert.Equal("jane@example.test", window.FindControl<TextBlock>("UserEmailText")!.Text);
+        Assert.DoesNotContain(forms.GetVisualDescendants().OfType<TabItem>(), t => t.IsEffectivelyVisible);
+        var myAccount = accountForm.Children.OfType<Eltador.AvaloniaTheme.HyperlinkButton>().First();
+        await WaitFor(() => myAccount.GetVisualDescendants().OfType<TextBlock>().Any(t => t.Inlines?.Text == Localization.Authentication.LoggedIn_MyAccount_Hyperlink_Text));
 
         Click(accountForm.Children.OfType<Button>().Last());
         await ConfirmAsync(window, Localization.Authentication.Logout_Button);

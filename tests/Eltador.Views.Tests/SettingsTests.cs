@@ -14,11 +14,16 @@ using Eltador.ViewModels.GeneralSettings;
 using Eltador.Views.GeneralSettings;
 using Eltador.Views.Hotkeys;
 using Eltador.Views.Licensing;
+using Avalonia.Controls;
+using Avalonia.Layout;
+using Eltador.BasicTypes;
+using Eltador.Cad.RenderingSync;
+using Eltador.Views.Settings.RendererWindow;
 using static Eltador.Views.Tests.TestViews;
 
 namespace Eltador.Views.Tests;
 
-/// <summary>The general settings, the hotkey capture and the licence expiry notice.</summary>
+/// <summary>The general settings, the renderer window's settings, the hotkey capture and the licence expiry notice.</summary>
 public class SettingsTests
 {
     [AvaloniaFact]
@@ -98,6 +103,26 @@ public class SettingsTests
         await WaitForWindow<LicensingWindow>();
         checker.CheckLicenseExpiration(owner, new Session(clock.UtcNow.AddDays(1)));
         Assert.Equal(1, shown);
+    }
+
+    [AvaloniaFact]
+    public async Task TheWindowSettingsPlaceTheOverlayAnchorsAndKeepCustomisingBehindTheLicence()
+    {
+        await using var views = await StartAsync();
+        FakeCad.Raise(views.Cad.RenderingSync, nameof(ICadRenderingSync.StartRendererRequested));
+        await WaitForWindow<RendererWindow>();
+        _ = views.Container.Resolve<SingleInstanceWindowManager<EltadorWindowSettings>>().ShowAsync();
+        var settings = await WaitForWindow<EltadorWindowSettings>();
+        var anchors = new List<RadioButton>();
+        await WaitFor(() => (anchors = settings.GetLogicalDescendants().OfType<RadioButton>().Where(b => b.Tag is AnchorPoint).Distinct().ToList()).Count == 9);
+        Avalonia.Threading.Dispatcher.UIThread.RunJobs();
+
+        Assert.Equal(9, anchors.Select(b => (b.HorizontalAlignment, b.VerticalAlignment)).Distinct().Count());
+        var bottomLeft = anchors.Single(b => (b.HorizontalAlignment, b.VerticalAlignment) == (HorizontalAlignment.Left, VerticalAlignment.Bottom));
+        bottomLeft.IsChecked = true;
+        Assert.Equal((int)AnchorPoint.BottomLeft, settings.CustomizationSettingsViewModel.CustomUiOverlayAnchor.ActiveValue);
+        // The licence-server stand-in refuses: no commercial licence, no customising.
+        Assert.False(settings.CustomizationSettingsViewModel.CustomizationEnabled);
     }
 
     private sealed class Clock : IDateTimeProvider

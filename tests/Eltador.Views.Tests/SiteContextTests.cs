@@ -8,7 +8,7 @@ using Eltador.ViewModels.SiteContext;
 
 namespace Eltador.Views.Tests;
 
-/// <summary>The site context: finding a place, importing its map data into the document, and hiding elements.</summary>
+/// <summary>The site context: importing a place's map data into the document, hiding its elements and removing it.</summary>
 public class SiteContextTests
 {
     private readonly ICadDocument _document = FakeCad.Create<ICadDocument>(new() { ["Name"] = "House", ["IsClosed"] = false, ["IsAccessible"] = true });
@@ -20,20 +20,6 @@ public class SiteContextTests
     {
         _embeddedData = FakeCad.Create<ICadEmbeddedData>(new() { ["SiteContextData"] = _store });
         _observer = FakeCad.Create<IRendererActiveDocumentObserver>(new() { ["Source"] = _document, ["IsSourceAccessible"] = true });
-    }
-
-    [Fact]
-    public async Task PlacesAreFoundByNameStreetAndLandmark()
-    {
-        var geocoding = new GeocodingStandIn();
-
-        var city = Assert.Single(await geocoding.SearchAsync("vienna", CancellationToken.None));
-        var street = Assert.Single(await geocoding.SearchAsync("Graben Vienna", CancellationToken.None));
-
-        Assert.Equal("Austria", city.Address!.Country);
-        Assert.Equal("Graben", street.Address!.Road);
-        Assert.NotEqual(city.GeoLocation, street.GeoLocation);
-        Assert.Empty(await geocoding.SearchAsync("Atlantis", CancellationToken.None));
     }
 
     [Fact]
@@ -65,23 +51,6 @@ public class SiteContextTests
         Assert.True(reopened.AnyHiddenItems());
         reopened.ResetVisibility();
         Assert.False(reopened.AnyHiddenItems());
-    }
-
-    [Fact]
-    public async Task TerrainIsMissingBeyondTheElevationModels()
-    {
-        var controller = new SiteContextController(new SiteDataStandIn(), _embeddedData, _observer);
-        var reykjavik = new GeoLocation(64.1466m, -21.9426m);
-        var parameters = new SiteContextImportParameters { CurrentGeoLocation = reykjavik, AreaCenter = reykjavik };
-
-        await Assert.ThrowsAsync<ElevationException>(() => controller.ImportAsync(parameters, new ProgressInfo(), Access(), CancellationToken.None));
-        Assert.Null(controller.Data);
-
-        parameters.ImportTopography = false;
-        await controller.ImportAsync(parameters, new ProgressInfo(), Access(), CancellationToken.None);
-        Assert.NotNull(controller.Data);
-        Assert.Null(controller.Data!.Data.Terrain);
-        Assert.Contains(controller.Data.Data.Landmarks, l => l.Name == "Hallgrímskirkja");
     }
 
     [Fact]

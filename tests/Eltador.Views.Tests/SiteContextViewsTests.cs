@@ -15,11 +15,11 @@ using static Eltador.Views.Tests.TestViews;
 
 namespace Eltador.Views.Tests;
 
-/// <summary>The site-context panels, the import dialog and the batch rendering dialog load their XAML and bind.</summary>
+/// <summary>The site-context panels, the import from the mode and the batch rendering dialog load their XAML and bind.</summary>
 public class SiteContextViewsTests
 {
     [AvaloniaFact]
-    public async Task SiteContextPanelsAndDialogsOpen()
+    public async Task SiteContextIsImportedFromTheModeAndTheDialogsOpen()
     {
         var document = FakeCad.Create<ICadDocument>(new() { ["Name"] = "House", ["IsClosed"] = false, ["IsAccessible"] = true });
         await using var views = await StartAsync(Register, document);
@@ -33,14 +33,17 @@ public class SiteContextViewsTests
         Assert.Same(panel.ViewModel, ((SiteContextContextualPanel)window.ContextualPanel!).DataContext);
         Assert.Equal(GuiMode.SiteContext, views.Container.Resolve<IApplicationState>().GuiMode);
 
-        var import = views.Container.Resolve<SiteContextImportDialog>();
-        import.Show();
+        // The panel's import button opens the import dialog; the place found is imported into the panel.
+        panel.GetLogicalDescendants().OfType<Button>().Single(b => Equals(b.Content, Localization.Actions.Import_Title)).Command!.Execute(null);
+        var import = await WaitForWindow<SiteContextImportDialog>();
         import.ViewModel.SearchText = "Graben Vienna";
         await WaitFor(() => import.ViewModel.Suggestions.Count > 0);
         import.ViewModel.ApplySearchSuggestion(import.ViewModel.Suggestions[0].GeoLocationAddress);
         Assert.Null(import.ViewModel.ImportDisabledReason);
         Assert.Equal("Graben", import.ViewModel.Address!.Road);
-        import.Close();
+        import.FindControl<Button>("ImportButton")!.Command!.Execute(null);
+        await WaitFor(() => !import.IsVisible && panel.ViewModel.Streets.Any(s => s.DisplayName == "Graben"));
+        Assert.NotEmpty(panel.ViewModel.Buildings);
 
         var batch = views.Container.Resolve<BatchRenderingDialog>();
         batch.Show();

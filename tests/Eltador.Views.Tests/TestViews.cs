@@ -8,6 +8,8 @@ using Eltador.Cad.Documents;
 using Eltador.Core;
 using Eltador.Endpoints;
 using Eltador.Gui;
+using Eltador.ViewModels.Licensing;
+using Eltador.Views.Licensing;
 using WebServicesStandIn;
 
 namespace Eltador.Views.Tests;
@@ -43,6 +45,7 @@ public sealed class TestViews : IAsyncDisposable
             ["HostCad"] = HostCad.SketchUp,
             ["HostBrandName"] = "SketchUp",
             ["SemanticHostVersion"] = new TestVersion("24.0.553"),
+            ["CadVersionInformation"] = new TestVersion("24.0.553"),
         });
         var cadDocuments = FakeCad.Create<ICadDocuments>(new()
         {
@@ -54,6 +57,10 @@ public sealed class TestViews : IAsyncDisposable
         var builder = new ContainerBuilder();
         builder.RegisterModule(new GuiModule(cad, new EmptyLogger()));
         builder.RegisterInstance(new WebServicesEndpoints(EndpointType.Production, server.BaseAddress.ToString())).As<IWebServiceEndpoints>();
+        // The licence agreement accepted, unless a test registers another answer; the answer the
+        // agreement keeps for the process is cleared, so each test starts from its own.
+        builder.RegisterInstance(FakeCad.Create<ILicenseAcceptanceProvider>(new() { ["IsLicenseAccepted"] = true }));
+        typeof(LicenseAcceptanceWindow).GetField("_licenseAccepted", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)!.SetValue(null, null);
         // As a module after GuiModule, so a test's registrations also come after its ones in a collection.
         if (register is not null)
         {

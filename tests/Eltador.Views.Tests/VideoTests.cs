@@ -1,19 +1,28 @@
 using Autofac;
+using Avalonia.Controls;
+using Avalonia.Headless.XUnit;
+using Avalonia.Input;
+using Avalonia.LogicalTree;
+using Avalonia.Platform.Storage;
 using Eltador.Cad.Documents;
+using Eltador.Cad.RenderingSync;
 using Eltador.Core;
 using Eltador.FileSystem;
 using Eltador.License;
+using Eltador.License.Services;
 using Eltador.Renderer;
 using Eltador.RendererApi.StandIn;
 using Eltador.VideoRecording;
 using Eltador.ViewModels;
 using Eltador.ViewModels.Renderer;
+using Eltador.ViewModels.VideoRecording;
 using Eltador.ViewModels.WorldTransfer;
 using Eltador.Views.VideoRecording;
+using static Eltador.Views.Tests.TestViews;
 
 namespace Eltador.Views.Tests;
 
-/// <summary>The video mode's path files and export, over the renderer stand-in.</summary>
+/// <summary>The video mode: its path editor and keyframes in the renderer window, its path files and export, over the renderer stand-in.</summary>
 public sealed class VideoTests : IDisposable
 {
     private readonly string _folder = Directory.CreateTempSubdirectory("video-tests").FullName;
@@ -97,5 +106,66 @@ public sealed class VideoTests : IDisposable
         Assert.False(liveUpdates.IsBlocked);
     }
 
+    [AvaloniaFact]
+    public async Task APathMadeInTheVideoModeIsExportedFromItsStrip()
+    {
+        var document = FakeCad.Create<ICadDocument>(new() { ["Name"] = "House", ["IsClosed"] = false, ["IsAccessible"] = true });
+        await using var views = await StartAsync(b => b.RegisterType<MaterialsTests.ValidSessions>().As<IChaosSessionManager>().SingleInstance(), document);
+        views.Container.Resolve<ActiveLicenseGuard>();
+        FakeCad.Raise(views.Cad.RenderingSync, nameof(ICadRenderingSync.StartRendererRequested));
+        var window = await WaitForWindow<RendererWindow>();
+        await WaitFor(() => views.Container.Resolve<EltadorInstance>().IsRunning);
+
+        // From the window's own mode without a panel: V, two keyframes (Esc leaves the first), then the strip's Export.
+        Press(window, PhysicalKey.V);
+        await WaitFor(() => window.ContextualPanel is VideoTimelinePanel);
+        var editor = views.Container.Resolve<VideoEditorViewModel>();
+        Press(window, PhysicalKey.K);
+        await WaitFor(() => editor.Keyframes.Count == 1);
+        Press(window, PhysicalKey.Escape);
+        Press(window, PhysicalKey.K);
+        await WaitFor(() => editor.Keyframes.Count == 2);
+        await WaitFor(() => VideoTimelinePanel.ExportVideoCommand.CanExecute(null, window.ContextualPanel));
+        VideoTimelinePanel.ExportVideoCommand.Execute(null, window.ContextualPanel);
+        var dialog = await WaitForWindow<VideoExportWindow>();
+        var movie = Path.Combine(_folder, "movie.mp4");
+        var picked = FakeCad.Create<IStorageFile>(new() { ["Path"] = new Uri(movie) });
+        var files = FakeCad.Create<IStorageProvider>(new() { ["SaveFilePickerAsync"] = Task.FromResult<IStorageFile?>(picked) });
+        typeof(TopLevel).GetField("_storageProvider", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.SetValue(dialog, files);
+        Click(dialog.GetLogicalDescendants().OfType<Button>().Single(b => Equals(b.Content, Localization.Commands.VideoExport_Title)));
+
+        await WaitFor(() => File.Exists(movie) && !dialog.IsVisible);
+        Assert.StartsWith("frame 0 at", File.ReadAllText(movie));
+    }
+
+    [AvaloniaFact]
+    public async Task TheVKeyOpensThePathEditorAndAKeyframeRecordsTheCamera()
+    {
+        var document = FakeCad.Create<ICadDocument>(new() { ["Name"] = "House", ["IsClosed"] = false, ["IsAccessible"] = true });
+        await using var views = await StartAsync(null, document);
+        FakeCad.Raise(views.Cad.RenderingSync, nameof(ICadRenderingSync.StartRendererRequested));
+        var window = await WaitForWindow<RendererWindow>();
+        await WaitFor(() => views.Container.Resolve<EltadorInstance>().IsRunning);
+
+        Press(window, PhysicalKey.V);
+        await WaitFor(() => window.SidePanel is VideoEditPanel && window.ContextualPanel is VideoTimelinePanel);
+        Assert.Equal(GuiMode.Video, views.Container.Resolve<IApplicationState>().GuiMode);
+
+        Press(window, PhysicalKey.K);
+        var viewModel = views.Container.Resolve<VideoEditorViewModel>();
+        await WaitFor(() => viewModel.Keyframes.Count == 1);
+        Assert.Equal(views.Container.Resolve<RendererCamera>().Current, viewModel.Keyframes[0].Camera);
+        var path = views.Container.Resolve<VideoCaptureState>().ActiveVideoPath!;
+        Assert.Equal((1, VideoPathState.Modified), (path.KeyframeCount, path.State));
+        Assert.True(((VideoEditPanel)window.SidePanel!).SavePromptRequired);
+    }
+
     public void Dispose() => Directory.Delete(_folder, true);
+
+    private static void Press(RendererWindow window, PhysicalKey key)
+    {
+        var surface = (Control)((ContentControl)window.RendererPanel).Content!;
+        surface.RaiseEvent(new KeyEventArgs { RoutedEvent = InputElement.KeyDownEvent, PhysicalKey = key });
+        surface.RaiseEvent(new KeyEventArgs { RoutedEvent = InputElement.KeyUpEvent, PhysicalKey = key });
+    }
 }

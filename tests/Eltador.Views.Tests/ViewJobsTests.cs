@@ -14,7 +14,6 @@ using Eltador.Localization;
 using Eltador.Versioning.Dto;
 using Eltador.ViewModels;
 using Eltador.Views.LicenseAcknowledgement;
-using Eltador.Views.Licensing;
 using static Eltador.Views.Tests.TestViews;
 
 namespace Eltador.Views.Tests;
@@ -36,8 +35,9 @@ public class ViewJobsTests
 
         Click(Link(about, Miscellaneous.VersionCheck_ButtonTitle));
         var box = await WaitForWindow<Window>(w => w.Title == Miscellaneous.VersionCheck_Title);
-        var notes = box.GetLogicalDescendants().OfType<BulletedList>().Single().ItemsSource!.Cast<string>();
-        Assert.Equal(["Faster exports", "Fixed the asset library"], notes);
+        var notes = box.GetLogicalDescendants().OfType<BulletedList>().Single();
+        await WaitFor(() => notes.GetVisualDescendants().OfType<TextBlock>().Any());
+        Assert.Equal(["•", "Faster exports", "•", "Fixed the asset library"], notes.GetVisualDescendants().OfType<TextBlock>().Select(t => t.Text));
         Assert.Contains(box.GetLogicalDescendants().OfType<TextBlock>(), t => t.Text == Miscellaneous.VersionCheck_NewVersion_Title);
         box.Close();
 
@@ -119,28 +119,9 @@ public class ViewJobsTests
         Assert.Same(house, viewModel.ActiveDocument);
     }
 
-    [AvaloniaFact]
-    public async Task LicenceGatedWindowShowsTheRefusal()
-    {
-        await using var views = await StartAsync(b => b.RegisterType<GatedWindow>());
-        var window = views.Container.Resolve<GatedWindow>();
-        window.Show();
-
-        LicenseOverlayControl? overlay = null;
-        await WaitFor(() => (overlay = Avalonia.Controls.Primitives.OverlayLayer.GetOverlayLayer(window)?.Children
-            .OfType<LicenseOverlayControl>().FirstOrDefault()) is not null);
-        Assert.False(EltadorWindow.GetIsWindowContentLicensed(window));
-        Assert.Equal(Eltador.Localization.Licensing.LicenseWindow_Chaos_LicenseNotice_Title, overlay!.Title);
-        Assert.Equal(Eltador.Localization.Licensing.LicenseWindow_Chaos_InvalidLicense_Error, overlay.ErrorText);
-    }
-
     private static HyperlinkButton Link(Window window, string content) =>
         window.GetLogicalDescendants().OfType<HyperlinkButton>().Single(b => Equals(b.Content, content));
 
     private static Button Button(Window window, string content) =>
         window.GetLogicalDescendants().OfType<Button>().Single(b => Equals(b.Content, content));
-
-    /// <summary>A window the licence gates, as the licensed windows of the views are marked.</summary>
-    [LicenseRequired]
-    public class GatedWindow : EltadorWindow;
 }

@@ -1,5 +1,7 @@
 using Autofac;
+using Avalonia;
 using Avalonia.Controls;
+using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
 using Avalonia.Input;
 using Avalonia.VisualTree;
@@ -9,6 +11,7 @@ using Eltador.Cad.FlatWorld;
 using Eltador.Cad.RenderingSync;
 using Eltador.AvaloniaTheme;
 using Eltador.Cad.Views;
+using Eltador.License.Services;
 using Eltador.RendererApi.StandIn;
 using Eltador.ViewModels.ViewManagement;
 using Eltador.Views.ViewManagement;
@@ -84,6 +87,7 @@ public class ViewManagementTests
         {
             b.RegisterInstance(hostViews).As<ICadViews>();
             b.RegisterInstance(embeddedData).As<ICadEmbeddedData>();
+            b.RegisterType<MaterialsTests.ValidSessions>().As<IChaosSessionManager>().SingleInstance();
         }, document);
         FakeCad.Raise(views.Cad.RenderingSync, nameof(ICadRenderingSync.StartRendererRequested));
         var window = await WaitForWindow<RendererWindow>();
@@ -95,7 +99,13 @@ public class ViewManagementTests
         var viewModel = (ViewManagementPanelViewModel)panel.DataContext!;
         await WaitFor(() => viewModel.CanCreateViewWithCurrentSettings);
 
-        ViewManagementPanel.StartViewCreationCommand.Execute(null, panel);
+        // Create view, clicked where it shows: no editor lies over the list until a view is edited.
+        Button? create = null;
+        await WaitFor(() => (create = panel.GetVisualDescendants().OfType<Button>().SingleOrDefault(b => Equals(b.Content, Localization.ViewManagement.CreateView_Button))) is { IsEffectivelyEnabled: true });
+        Assert.Empty(panel.GetVisualDescendants().OfType<ViewEditPanel>());
+        var point = create!.TranslatePoint(new Point(create.Bounds.Width / 2, create.Bounds.Height / 2), window)!.Value;
+        window.MouseDown(point, MouseButton.Left);
+        window.MouseUp(point, MouseButton.Left);
         await WaitFor(() => viewModel.EditingView is not null);
         Assert.Equal("View 3", viewModel.EditingView!.Name);
         viewModel.EditingView.IsFavorite = true;
@@ -107,6 +117,7 @@ public class ViewManagementTests
         Assert.Equal(rendererCamera, await created.GetCameraAsync());
         Assert.True(new EltadorViewDataManager(embeddedData).GetViewData(created).IsFavorite);
         Assert.Equal("View 3", viewModel.ActiveView!.Name);
+        await WaitFor(() => EditButtons(panel).Any(b => ((ViewItemViewModel)b.CommandParameter!).Name == "View 3"));
 
         // Renamed in the edit panel, the host's view and the list take the new name; it stays a favourite.
         await viewModel.StartEditingAsync(viewModel.Projects.Single().Items.Single(v => v.Name == "View 3"));

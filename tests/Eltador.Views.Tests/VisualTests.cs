@@ -15,7 +15,7 @@ using static Eltador.Views.Tests.TestViews;
 
 namespace Eltador.Views.Tests;
 
-/// <summary>The visual settings window: its pages reach the renderer, its presets keep and bring back the settings.</summary>
+/// <summary>The visual settings window: its pages reach the renderer, its presets keep and bring back the settings, also through a preset file.</summary>
 public class VisualTests
 {
     private readonly ICadDocument _document = FakeCad.Create<ICadDocument>(new()
@@ -65,5 +65,31 @@ public class VisualTests
 
         Assert.Equal(90, data.GetValue<Setting.FieldOfView, double>());
         Assert.Equal(["Preset 1", "Wide"], presets.Presets.Select(p => p.Name));
+    }
+
+    [AvaloniaFact]
+    public async Task APresetSavedToAFileIsImportedBack()
+    {
+        var folder = Directory.CreateTempSubdirectory("presets").FullName;
+        await using var views = await StartAsync();
+        var window = views.Container.Resolve<VisualSettingsWindow>();
+        window.Show();
+        var presets = (PresetsPanelViewModel)window.GetLogicalDescendants().OfType<PresetsPanel>().First().DataContext!;
+        var data = views.Container.Resolve<ISettingsDataProvider>().CurrentSettingsData;
+        data.SetValue<Setting.FieldOfView, double>(90);
+        await presets.CreateNewPresetAsync("Wide");
+        var file = Path.Combine(folder, "Wide" + PresetsPanelViewModel.PresetExtension);
+
+        await presets.SavePresetToFileAsync(presets.SelectedPreset!.Id, file);
+        data.SetValue<Setting.FieldOfView, double>(30);
+        await presets.DeletePresetAsync(presets.SelectedPreset!.Id);
+        await presets.ImportPresetAsync(file);
+
+        var imported = presets.Presets.Last();
+        Assert.Equal("Wide", imported.Name);
+        presets.SelectedPreset = imported;
+        await presets.UpdateActivePresetAsync();
+        Assert.Equal(90, data.GetValue<Setting.FieldOfView, double>());
+        Directory.Delete(folder, true);
     }
 }

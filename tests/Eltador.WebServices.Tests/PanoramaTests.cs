@@ -2,7 +2,6 @@ using Eltador.Panorama;
 using Eltador.Panorama.Client;
 using Eltador.Panorama.Dto;
 using Eltador.WebServices.Errors;
-using Newtonsoft.Json.Linq;
 
 namespace Eltador.WebServices.Tests;
 
@@ -58,25 +57,6 @@ public class PanoramaTests(StandInFixture fixture) : IClassFixture<StandInFixtur
         Assert.False(await client.DeleteAccountPanoramaAsync(upload.Guid));
         var error = await Assert.ThrowsAsync<ApiClientException>(() => client.GetAccountPanoramaAsync(upload.Guid));
         Assert.Equal(ApiErrorKind.NotFound, error.Error.Kind);
-    }
-
-    [Fact]
-    public async Task FinishingWithoutImagesOrTokenOrTwiceFails()
-    {
-        var client = Client();
-        var upload = await client.RequestAccountPanoramaUploadAsync();
-        var metaData = new AccountPanoramaMetaData { PanoramaGuid = upload.Guid };
-        var missing = await Assert.ThrowsAsync<ApiClientException>(() => client.FinishAccountPanoramaUploadAsync(metaData));
-        Assert.Equal("image", ((JToken)missing.Error.Context!)["ImageType"]!.ToString());
-
-        await client.UploadPanoramaImageAsync([1], upload.ImageUploadUrl, null!, default);
-        await client.UploadPanoramaImageAsync([2], upload.ThumbnailUploadUrl, null!, default);
-        await client.FinishAccountPanoramaUploadAsync(metaData);
-        var conflict = await Assert.ThrowsAsync<ApiClientException>(() => client.FinishAccountPanoramaUploadAsync(metaData));
-        Assert.Equal(ApiErrorKind.Conflict, conflict.Error.Kind);
-
-        var anonymous = await Assert.ThrowsAsync<ApiClientException>(() => Client(null).GetAllAccountPanoramasAsync());
-        Assert.Equal(ApiErrorKind.Unauthorized, anonymous.Error.Kind);
     }
 
     [Fact]

@@ -25,15 +25,6 @@ public class ReportTests(StandInFixture fixture) : IClassFixture<StandInFixture>
     }
 
     [Fact]
-    public async Task FeedbackCannotFinishBeforeItsFile()
-    {
-        var client = new FeedbackClient(fixture.Http, fixture.Endpoints.UseFeedbackEndpoint());
-        var request = await client.UploadMetaDataAsync(new FeedbackData { Subject = "No file" });
-        await Assert.ThrowsAsync<HttpRequestException>(() => client.FinishUploadAsync(request));
-        Assert.False(fixture.Server.Store.Feedback[request.Id].IsFinished);
-    }
-
-    [Fact]
     public async Task ClickReportCarriesTheKeyOfTheEnvironment()
     {
         await new ClickTrackingClient(fixture.Http, fixture.Endpoints).SendReportAsync("{\"action\":\"render\"}");

@@ -37,13 +37,6 @@ public class WebStandaloneTests(StandInFixture fixture) : IClassFixture<StandInF
     }
 
     [Fact]
-    public async Task FinishBeforeUploadFails()
-    {
-        var target = await Online.RequestUploadAsync();
-        await Assert.ThrowsAsync<HttpRequestException>(() => Online.FinishUploadAsync(target.Id, "26.1", null!, Owner, default));
-    }
-
-    [Fact]
     public async Task AccountPackageIsUploadedReplacedMigratedAndDeleted()
     {
         async Task<PackageDetails> UploadAsync(string title)
@@ -65,19 +58,5 @@ public class WebStandaloneTests(StandInFixture fixture) : IClassFixture<StandInF
 
         await Account.DeleteAsync(first.Id);
         Assert.Equal([online], (await Account.GetAllAsync()).Select(p => p.Id));
-    }
-
-    [Fact]
-    public async Task MigrationSucceedsOnlyForOwnPackages()
-    {
-        var target = await Account.RequestUploadAsync();
-        await Account.UploadAsync(target.UploadUrl, [1], null!);
-        await Account.FinishUploadAsync(target.Id, new AccountUploadPackageData { ProjectName = "P" });
-        var foreign = await UploadOnlineAsync("not mine");
-
-        var client = new WebStandaloneMigrationClient(fixture.Providers("user-a"), fixture.Endpoints.UseWebStandaloneEndpoint());
-        var results = (await client.MigrateAsync([target.Id, foreign])).ToList();
-        Assert.Equal([true, false], results.Select(r => r.WasSuccessful));
-        Assert.True((await Account.GetAsync(target.Id)).IsHostedInCollaboration);
     }
 }

@@ -30,7 +30,7 @@ using Eltador.Localization;
 
 namespace Eltador.Sketchup.Plugin.CustomObjects;
 
-public class SketchupCustomObjects : ISketchupCustomObjects, IModelObserver, ISelectionObserver, ISketchupCustomObjectToolConnector
+public partial class SketchupCustomObjects : ISketchupCustomObjects, IModelObserver, ISelectionObserver, ISketchupCustomObjectToolConnector
 {
     public event EventHandler<AsyncEventArgs>? OpenCustomObjectsDialogRequested;
 
@@ -184,7 +184,7 @@ public class SketchupCustomObjects : ISketchupCustomObjects, IModelObserver, ISe
             return definition;
         });
 
-        model.PlaceComponent(definition, true);
+        model.PlaceComponent(definition, placeImmediately: true);
     }
 
     public async Task SetPreviewOfSelectedObjectAsync(CustomObject data)

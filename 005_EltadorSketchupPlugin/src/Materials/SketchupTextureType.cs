@@ -12,6 +12,7 @@ namespace Eltador.Sketchup.Plugin.Materials
     public enum SketchupTextureType
     {
         Albedo,
+        Diffuse = Albedo,
         Roughness,
         Normal,
     }

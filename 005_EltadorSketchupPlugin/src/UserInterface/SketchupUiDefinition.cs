@@ -313,7 +313,7 @@ public class SketchupUiDefinition
     {
         // One command object is created here and reused every time the context menu is built.
         var saveAsExternalDocumentCommand = _factory.CreateCommand(SketchUp.Commands_ExternalDocument_Title);
-        saveAsExternalDocumentCommand.Executed += (_, _) => { _customObjects.RequestSaveNativeObjectAsExternalDocumentAsync(((IComponentInstance)_sketchup.ActiveModel.Selection.First).Definition); };
+        saveAsExternalDocumentCommand.Executed += (_, _) => { _customObjects.RequestOpenSaveCommonObjectsAsExternalDocumentDialog(); };
         // The handler runs on every context-menu build. It adds the entry only when exactly one
         // object is selected, that object is an IComponentInstance, and its definition is not
         // already an external document. Any other selection leaves the menu unchanged.

@@ -543,7 +543,12 @@ namespace Eltador.Views.Collaboration
                     return;
                 }
 
-                await _viewModel.ImportViaBcf(result, _viewModel.IssuesProvider, _viewModel.ExternalIssueProvider);
+                var importResults = await _viewModel.ImportViaBcf(result, _viewModel.IssuesProvider, _viewModel.ExternalIssueProvider);
+                if (importResults.Any(r => r.State != Eltador.ViewModels.Collaboration.Bcf.BcfImportStates.Success))
+                {
+                    await ShowImportErrorAsync();
+                    return;
+                }
 
                 // When the server reports more issues than one page holds, some imported issues
                 // may not appear until the list is refreshed.

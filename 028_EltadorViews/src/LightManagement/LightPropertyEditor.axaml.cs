@@ -49,7 +49,7 @@ public class LightPropertyEditor : UserControl
     private static void ResetValue_CanExecute(object sender, CanExecuteRoutedEventArgs e)
     {
         LightPropertyEditor lightPropertyEditor = (LightPropertyEditor)sender;
-        e.CanExecute = lightPropertyEditor.Property?.CanSetToDefault == true;
+        e.CanExecute = lightPropertyEditor.Property?.CanSetToDefault;
     }
 
     private static void ResetValue_Executed(object sender, ExecutedRoutedEventArgs e)

@@ -415,7 +415,7 @@ namespace Eltador.Views.Materials
 
         private void ImportMaterial_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = ViewModel?.MaterialEditorModel.MaterialEditingEnabled == true;
+            e.CanExecute = ViewModel?.MaterialEditorModel.MaterialEditingEnabled;
         }
 
         /// <summary>

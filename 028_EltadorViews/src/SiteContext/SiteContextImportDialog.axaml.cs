@@ -76,7 +76,7 @@ public partial class SiteContextImportDialog : EltadorWindow
         // active document changes to none. The close is posted so that it runs after the
         // property-change notification has finished.
         if (e.PropertyName == nameof(IRendererActiveDocumentObserver.Source)
-            && !_rendererActiveDocumentObserver.IsSourceAccessible)
+            && !_rendererActiveDocumentObserver.IsSourceAccessible.GetValueOrDefault())
         {
             Dispatcher.UIThread.Post(Close);
         }
@@ -184,7 +184,7 @@ public partial class SiteContextImportDialog : EltadorWindow
         if (!e.Container.Classes.Contains("isItemClickedEventAdded"))
         {
             e.Container.Classes.Add("isItemClickedEventAdded");
-            e.Container.AddHandler(PointerPressedEvent, OnItemClicked, RoutingStrategies.Bubble);
+            e.Container.AddHandler(PointerPressedEvent, OnItemClicked, RoutingStrategies.Bubble, true);
         }
     }
 

@@ -635,7 +635,7 @@ public partial class SiteContextPanel : UserControl, IKeyInput, IPromptSave
 	{
 		// Discard is only offered when no progress operation is running. _progressInfo is replaced
 		// by each operation.
-		e.CanExecute = _progressInfo.IsCompleted;
+		e.CanExecute = _progressInfo.Completed;
 	}
 
 	private void DiscardChanges_Executed(object? sender, ExecutedRoutedEventArgs e)

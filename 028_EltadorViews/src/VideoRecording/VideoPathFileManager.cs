@@ -19,10 +19,10 @@ public sealed class VideoPathFileManager
 
     /// <summary>
     /// Loading is allowed only when capture is available and the application is in visualization
-    /// mode or the renderer window's video mode.
+    /// mode.
     /// </summary>
     public bool CanLoadPath =>
-        _videoCaptureState.IsAvailable && _applicationState.GuiMode is GuiMode.Visualization or GuiMode.Video;
+        _videoCaptureState.IsAvailable && _applicationState.GuiMode == GuiMode.Visualization;
 
     /// <summary>
     /// Without a stored path, a bare default file name is suggested instead.

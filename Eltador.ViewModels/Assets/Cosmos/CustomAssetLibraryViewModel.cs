@@ -14,14 +14,16 @@ public partial class CustomAssetLibraryViewModel : ObservableObject
 {
     private readonly ISettingsDataProvider _settingsDataProvider;
     private readonly IAssetPlacementController? _placementController;
+    private readonly AssetLibraryAssets? _libraryAssets;
     private AssetSnapshotView _viewMode = AssetSnapshotView.AssetList;
     private AssetLibrarySnapshot? _snapshot;
     private CustomAssetFolder? _folder;
 
-    public CustomAssetLibraryViewModel(ISettingsDataProvider settingsDataProvider, IAssetPlacementController? placementController = null)
+    public CustomAssetLibraryViewModel(ISettingsDataProvider settingsDataProvider, IAssetPlacementController? placementController = null, AssetLibraryAssets? libraryAssets = null)
     {
         _settingsDataProvider = settingsDataProvider;
         _placementController = placementController;
+        _libraryAssets = libraryAssets;
         FilterState.PropertyChanged += (_, _) => Refilter();
         _settingsDataProvider.CurrentSettingsData.SettingChanged += (_, e) =>
         {
@@ -104,6 +106,7 @@ public partial class CustomAssetLibraryViewModel : ObservableObject
             .OrderBy(category => category.Name, StringComparer.CurrentCultureIgnoreCase)
             .ToArray();
         _folder = folder;
+        _libraryAssets?.Update(AssetSourceType.Custom, assets);
         Snapshot = new AssetLibrarySnapshot(assets, categories);
         Refilter();
     }

@@ -59,8 +59,8 @@ public class BcfImporterExporter : IBcfImporterExporter
 
     public async Task<BcfImportResult> ImportAsync(IEmbeddedCollaborationIssuesProvider issuesProvider, string documentName, string filename)
     {
-        using var zip = ZipFile.OpenRead(filename);
-        if (zip.GetEntry("bcf.version") == null)
+        using var zip = OpenZip(filename);
+        if (zip?.GetEntry("bcf.version") == null)
         {
             return new BcfImportResult(BcfImportStates.InvalidProject, null, []);
         }
@@ -101,6 +101,19 @@ public class BcfImporterExporter : IBcfImporterExporter
             await issuesProvider.SaveIssueAsync(issue, CancellationToken.None).ConfigureAwait(false);
         }
         return new BcfImportResult(BcfImportStates.Success, projectName, invalid);
+    }
+
+    /// <summary>The file as a zip archive; null for a file that is not one.</summary>
+    private static ZipArchive? OpenZip(string filename)
+    {
+        try
+        {
+            return ZipFile.OpenRead(filename);
+        }
+        catch (InvalidDataException)
+        {
+            return null;
+        }
     }
 
     private static void Write(ZipArchive zip, string name, XElement root)

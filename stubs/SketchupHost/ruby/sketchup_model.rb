@@ -80,13 +80,33 @@ module Sketchup
       true
     end
 
-    # Selecting a scene moves the view to its camera at once and reports the finished transition.
+    # Selecting a scene shows its hidden layers and folders at once; with scene transitions shown (the
+    # page options' ShowTransition, and the page's transition time, or the options' one where the page
+    # has -1, above 0) that is the transition's first frame, 0.0. Its camera, section plane and shadow
+    # info are then applied and the last frame, 1.0, is reported (without a transition, only 1.0).
     def selected_page=(page)
       from = @selected_page
       @selected_page = page
+      options = model.options['PageOptions']
+      time = page.transition_time.negative? ? options['TransitionTime'] : page.transition_time
+      if page.use_hidden_layers?
+        model.layers.each { |l| l.visible = !page.layers.include?(l) if l.visible? == page.layers.include?(l) }
+        model.layers.all_folders.each { |f| f.visible = !page.layer_folders.include?(f) if f.visible? == page.layer_folders.include?(f) }
+      end
+      frame_change(from, page, 0.0) if options['ShowTransition'] && time.positive?
       model.active_view.camera = page.camera if page.use_camera?
-      model.entities.active_section_plane = page.active_section_plane if page&.use_section_planes?
-      @@frame_change_observers.each_value { |o| o.onFrameChange(from, page, 1.0) if o.respond_to?(:onFrameChange) }
+      model.entities.active_section_plane = page.active_section_plane if page.use_section_planes?
+      if page.use_shadow_info?
+        shadow_info = model.shadow_info
+        (page.shadow_info.keys - ['SunDirection']).each { |k| shadow_info[k] = page.shadow_info[k] unless shadow_info[k] == page.shadow_info[k] }
+      end
+      frame_change(from, page, 1.0)
+    end
+
+    private
+
+    def frame_change(from, page, percent_done)
+      @@frame_change_observers.each_value { |o| o.onFrameChange(from, page, percent_done) if o.respond_to?(:onFrameChange) }
     end
   end
 

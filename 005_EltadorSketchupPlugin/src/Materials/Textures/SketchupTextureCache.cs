@@ -47,13 +47,13 @@ public class SketchupTextureCache
         {
             // Plain entries always match for non-diffuse types; for diffuse they match only while
             // the material is a TextureWriter material.
-            return textureType != SketchupTextureType.Albedo ||
+            return textureType != SketchupTextureType.Diffuse ||
                    material.MaterialType is MaterialType.TextureWriter;
         }
 
         public static CachedTexture Create(IMaterial material, TextureSource textureSource, SketchupTextureType textureType)
         {
-            if (textureType != SketchupTextureType.Albedo || material.MaterialType is MaterialType.TextureWriter)
+            if (textureType != SketchupTextureType.Diffuse || material.MaterialType is MaterialType.TextureWriter)
             {
                 return new CachedTexture()
                 {
@@ -79,7 +79,7 @@ public class SketchupTextureCache
         {
             // All four conditions must hold, so switching the material away from Colorize also
             // turns the entry into a miss.
-            return textureType == SketchupTextureType.Albedo &&
+            return textureType == SketchupTextureType.Diffuse &&
                    material.MaterialType is MaterialType.Colorize &&
                    material.ColorizeType == ColorizeType &&
                    material.Color == Color;

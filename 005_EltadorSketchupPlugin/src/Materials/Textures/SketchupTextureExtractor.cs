@@ -101,7 +101,7 @@ public class SketchupTextureExtractor : ISketchupTextureExtractor
         string tempPath = Path.Combine(_pathToExportedTextures, $"{Guid.NewGuid()}{bitmapEncoding.ToFileExtension()}");
         try
         {
-            texture.Write(tempPath);
+            texture.Write(tempPath, overwrite: true);
             return new FileContentTextureSource
             {
                 Content = _fileSystemProvider.ReadAllBytes(tempPath),
@@ -124,7 +124,7 @@ public class SketchupTextureExtractor : ISketchupTextureExtractor
         string tempPath = Path.Combine(_pathToExportedTextures, $"{Guid.NewGuid()}{bitmapEncoding.ToFileExtension()}");
         try
         {
-            texture.Write(tempPath);
+            texture.Write(tempPath, overwrite: true);
             using var imageStream = _fileSystemProvider.OpenRead(tempPath);
             using var bitmap = BitmapTools.Load(imageStream);
             return bitmap.ToTextureSource(texture.FileName);
@@ -142,7 +142,7 @@ public class SketchupTextureExtractor : ISketchupTextureExtractor
 
         // Only diffuse textures of Colorize materials are sampled with their alpha channel; every
         // other case asks for the image without it.
-        var imageRep = textureType is SketchupTextureType.Albedo
+        var imageRep = textureType is SketchupTextureType.Diffuse
             ? texture.ImageRep(sampleAlphaChannel)
             : texture.ImageRep(false);
 
@@ -160,7 +160,7 @@ public class SketchupTextureExtractor : ISketchupTextureExtractor
 
         // A Colorize diffuse texture with material alpha below 1 and 32-bit pixels is decoded from
         // the written file instead of being taken from SketchUp's pixel data.
-        if (textureType is SketchupTextureType.Albedo && material.Alpha < 1 && bitsPerPixel == 32 && sampleAlphaChannel)
+        if (textureType is SketchupTextureType.Diffuse && material.Alpha < 1 && bitsPerPixel == 32 && sampleAlphaChannel)
         {
             return ExtractAsBitmapFromFile(texture, encoding);
         }

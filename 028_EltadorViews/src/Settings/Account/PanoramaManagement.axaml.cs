@@ -142,7 +142,7 @@ public partial class PanoramaManagement : UserControl
     // Enabled only when no targeted panorama is processing and at least one is not yet in the
     // cloud. For example, a selection of three with one local item is enabled, but it becomes
     // disabled as soon as any of the three is processing.
-    e.CanExecute = (!flag1 && !flag2 && (flag3 | flag4));
+    e.CanExecute = new bool?(!flag1 && !flag2 && (flag3 | flag4));
   }
 
   private async void UploadToCloud_Executed(object? sender, ExecutedRoutedEventArgs e)
@@ -272,7 +272,7 @@ public partial class PanoramaManagement : UserControl
   {
     bool flag1 = e.Parameter is PanoramaViewModel parameter && parameter.CanRemoveFromCloud();
     bool flag2 = e.Parameter is IEnumerable<object> source && source.Cast<PanoramaViewModel>().Any<PanoramaViewModel>((Func<PanoramaViewModel, bool>) (p => p.CanRemoveFromCloud()));
-    e.CanExecute = (flag1 | flag2);
+    e.CanExecute = new bool?(flag1 | flag2);
   }
 
   private async void RemoveFromCloud_Executed(object sender, ExecutedRoutedEventArgs e)
@@ -370,7 +370,7 @@ public partial class PanoramaManagement : UserControl
     // as the replacement target.
     if (this.ViewModel.IsUserLoggedIn && this.ViewModel.SupportsCloudModification && e.Parameter is PanoramaViewModel parameter && parameter.CanRemoveFromCloud() && !parameter.IsInCloud)
       flag = this.ViewModel.Panoramas.Any<PanoramaViewModel>((Func<PanoramaViewModel, bool>) (p => p.IsInCloud));
-    e.CanExecute = (flag);
+    e.CanExecute = new bool?(flag);
   }
 
   private void Replace_Executed(object? sender, ExecutedRoutedEventArgs e)

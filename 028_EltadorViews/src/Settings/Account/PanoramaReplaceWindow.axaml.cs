@@ -123,7 +123,7 @@ namespace Eltador.Views.Settings.Account
 		{
 			PanoramaReplaceWindow panoramaReplaceWindow = (PanoramaReplaceWindow) sender;
 			// Closing is blocked while a replace is running.
-			e.CanExecute = (ModalOperation.GetModalOperation(panoramaReplaceWindow) == null);
+			e.CanExecute = new bool?(ModalOperation.GetModalOperation(panoramaReplaceWindow) == null);
 			e.Handled = true;
 		}
 
@@ -241,7 +241,7 @@ namespace Eltador.Views.Settings.Account
 		{
 			PanoramaReplaceWindow panoramaReplaceWindow = (PanoramaReplaceWindow) sender;
 			// Save is only offered on the confirmation page and only once a target is chosen.
-			e.CanExecute = (panoramaReplaceWindow.TargetPanorama != null && panoramaReplaceWindow.Tabs.SelectedItem == panoramaReplaceWindow.ConfirmReplace);
+			e.CanExecute = new bool?(panoramaReplaceWindow.TargetPanorama != null && panoramaReplaceWindow.Tabs.SelectedItem == panoramaReplaceWindow.ConfirmReplace);
 			e.Handled = true;
 		}
 

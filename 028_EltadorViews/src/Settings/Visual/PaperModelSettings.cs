@@ -60,7 +60,7 @@ public partial class PaperModelSettings : UserControl
 
         // The asset selection can't be used when using the Rhino 7 integration because we don't support sub-object picking
         // with that integration. This is a temporary solution until we add support for this in all our integrations.
-        AssetSelectionPanel.IsEnabled = _cadEnvironment!.HostCad != Cad.HostCad.Rhino || !_cadEnvironment.SemanticHostVersion.ToInformationalString().StartsWith("Rhino 7");
+        AssetSelectionPanel.IsEnabled = _cadEnvironment!.HostCad != Cad.HostCad.Rhino || !_cadEnvironment.CadVersionInformation.ToInformationalString().StartsWith("Rhino 7");
 
         // Setup the data context instead of relying on the implicit data context from the parent view.
         // Otherwise the settings window does not have a data context when the window is restored from a collapsed state.

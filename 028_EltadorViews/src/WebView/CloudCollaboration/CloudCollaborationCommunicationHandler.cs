@@ -88,7 +88,7 @@ namespace Eltador.Views.WebView.CloudCollaboration
                     Version = versionReader.ProductVersion.ToString(3),
                     Build = versionReader.ProductVersion.Build.ToString(),
                     HostBrand = cadEnvironment.HostBrandName,
-                    CadVersion = cadEnvironment.SemanticHostVersion.ToInformationalString(),
+                    CadVersion = cadEnvironment.CadVersionInformation.ToInformationalString(),
                     License = (int?)licenseSession.License?.Type ?? 0,
                     Container = "enhancement"
                 }

@@ -1,5 +1,0 @@
-namespace Eltador.Collections;
-
-public partial class FilteredObservableCollectionView<T> : IFilteredCollectionView<T>
-{
-}

@@ -1,6 +1,0 @@
-namespace Eltador.RendererApi;
-
-public partial interface IEltadorApiScope
-{
-    bool TryGetCaptureApi(out ICaptureApi api);
-}

@@ -1,7 +1,0 @@
-namespace Eltador.ViewModels;
-
-public partial interface IProjectSettings
-{
-    /// <summary>The address of the Veras web app the Veras window loads.</summary>
-    string VerasEndpoint { get; }
-}
