@@ -10,10 +10,7 @@ public static partial class MessageBox
     public static Task<DialogResult> ShowAsync(Window? owner, string title, object? content, Action<MessageBoxFooterBuilder>? footer, Control? icon, string? helpTopic,
                                                CancellationToken cancellationToken) =>
         ShowAsync(owner, title, content, footer, icon, leftContent: null, helpTopic: helpTopic, cancellationToken: cancellationToken);
-}
 
-public static partial class MessageBox
-{
     /// <summary>
     /// Like <see cref="ShowAsync(Window?, string, object?, Action{MessageBoxFooterBuilder}?, Control?, Control?, Control?, string?, Action{MessageBoxFooterBuilder}?, Action{MessageBoxFooterBuilder}?, Action{MessageBoxFooterBuilder}?, object?, CancellationToken)"/>,
     /// with the box's window icon taken from <paramref name="windowIconUri"/> (an avares:// address).

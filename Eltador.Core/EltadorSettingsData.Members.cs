@@ -56,10 +56,7 @@ public partial class EltadorSettingsData
             }
         }
     }
-}
 
-public partial class EltadorSettingsData
-{
     /// <summary>The values of the given settings (stored or default) as a JSON object of setting names and values.</summary>
     public string ToJson(IEnumerable<Type> settingTypes, bool defaults = false)
     {

@@ -1,6 +1,6 @@
 namespace Eltador.Collections;
 
-public partial class FilteredObservableCollectionView<T>
+public partial class FilteredObservableCollectionView<T> : IFilteredCollectionView<T>
 {
     private readonly PredicateHolder? _predicateHolder;
 
@@ -30,8 +30,4 @@ public partial class FilteredObservableCollectionView<T>
     {
         public Func<T, bool> Predicate { get; set; } = _ => true;
     }
-}
-
-public partial class FilteredObservableCollectionView<T> : IFilteredCollectionView<T>
-{
 }

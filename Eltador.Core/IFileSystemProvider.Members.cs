@@ -6,16 +6,10 @@ public partial interface IFileSystemProvider
     bool DirectoryExists(string? path);
 
     void WriteAllText(string path, string content);
-}
 
-public partial interface IFileSystemProvider
-{
     /// <summary>Creates (or empties) the file and opens it for writing.</summary>
     Stream OpenWrite(string path) => File.Create(path);
-}
 
-public partial interface IFileSystemProvider
-{
     /// <summary>The file's size and times.</summary>
     FileInfo GetFileInfo(string path) => new(path);
 }

@@ -6,17 +6,11 @@ public static partial class Setting
 {
     // Assets: the folder the custom asset library lists (the custom asset editor's output folder).
     public record LocalAssetsDirectory(string Value = "");
-}
 
-public static partial class Setting
-{
     // Renderer look the building-performance colouring switches away from and back to.
     public record RenderingStyle(BasicTypes.RenderingStyle Value = BasicTypes.RenderingStyle.Normal);
     public record ArtisticMode(ArtMode Value = ArtMode.WorkMode);
-}
 
-public static partial class Setting
-{
     // Capture: what a screenshot writes besides the image
     public record ExportBackgroundMask(bool Value = false) : ISingleValueObject<bool>;
     public record ScreenshotJsonExport(bool Value = false) : ISingleValueObject<bool>;
@@ -24,41 +18,26 @@ public static partial class Setting
 
     // Sound: whether the renderer draws the sound sources' icons
     public record RenderSoundSources(bool Value = true) : ISingleValueObject<bool>;
-}
 
-public static partial class Setting
-{
     // Cloud collaboration: the size the export dialog was last closed at (its markup's minimum at first).
     public record CloudCollaborationExportDialogWidth(double Value = 362);
     public record CloudCollaborationExportDialogHeight(double Value = 600);
-}
 
-public static partial class Setting
-{
     // Scene export
     public record PromptToVraySceneExport(bool Value = true);
 
     // Visual: the sky
     public record SkyboxFile(string Value = "") : ISingleValueObject<string>;
-}
 
-public static partial class Setting
-{
     // Materials: the folder the textures of imported materials are written to (empty until chosen).
     public record ImportedTexturesPath(string Value = "");
 
     // Materials: the online library materials the user marked as favourites.
     public record MaterialLibraryFavorites(Guid[]? Value = null);
-}
 
-public static partial class Setting
-{
     // Visual settings: camera
     public record ProjectionMode(BasicTypes.ProjectionModes Value = BasicTypes.ProjectionModes.Default);
-}
 
-public static partial class Setting
-{
     // Renderer window: mouse, gamepad and space mouse
     public record MouseSpeedMultiplier(float Value = 1f) : ISingleValueObject<float>;
     public record MouseSmoothing(float Value = 1f) : ISingleValueObject<float>;
@@ -87,10 +66,7 @@ public static partial class Setting
     // Renderer window: kept over other windows; sound
     public record KeepEltadorWindowTopmost(bool Value = false) : ISingleValueObject<bool>;
     public record IsAuralizationEnabled(bool Value = true) : ISingleValueObject<bool>;
-}
 
-public static partial class Setting
-{
     // Capture: the size of screenshots and videos (Custom takes the width and height below)
     public record ScreenshotResolution(BasicTypes.ScreenshotResolution Value = BasicTypes.ScreenshotResolution.Current)
         : ISingleValueObject<BasicTypes.ScreenshotResolution>
@@ -125,10 +101,7 @@ public static partial class Setting
     {
         public RenderQuality() : this(BasicTypes.RenderQuality.High) { }
     }
-}
 
-public static partial class Setting
-{
     // Visual: rendering style and artistic modes
     public record StereoMode(BasicTypes.StereoMode Value = BasicTypes.StereoMode.None);
     public record Outlines(BasicTypes.ArtisticOutlines Value = BasicTypes.ArtisticOutlines.Normal);

@@ -8,10 +8,7 @@ public partial interface IEltadorApiScope
         api = null!;
         return false;
     }
-}
 
-public partial interface IEltadorApiScope
-{
     /// <summary>The renderer's standalone export; a renderer without it answers false.</summary>
     bool TryGetStandaloneApi(out IStandaloneApi api)
     {
@@ -25,9 +22,6 @@ public partial interface IEltadorApiScope
         api = null!;
         return false;
     }
-}
 
-public partial interface IEltadorApiScope
-{
     bool TryGetCaptureApi(out ICaptureApi api);
 }

@@ -22,10 +22,7 @@ public partial class EltadorScene
             scene._updateSuppression.Release();
         }
     }
-}
 
-public partial class EltadorScene
-{
     /// <summary>How the renderer shows the CAD's world.</summary>
     public CadWorldState CadWorld { get; } = new();
 }

@@ -4,25 +4,16 @@ public partial interface IProjectSettings
 {
     /// <summary>The address of the Veras web app the Veras window loads.</summary>
     string VerasEndpoint { get; }
-}
 
-public partial interface IProjectSettings
-{
     /// <summary>Whether the customer satisfaction survey is still to be offered.</summary>
     bool ShowCustomerSatisfactionSurvey { get; set; }
-}
 
-public partial interface IProjectSettings
-{
     /// <summary>Whether the trial and expiry dialog may show when the licence ends within 14 days.</summary>
     bool ShowLicenseExpirationWindow { get; set; }
 
     /// <summary>Opens the developer tab of the general settings in release builds.</summary>
     bool IsDeveloper { get; }
-}
 
-public partial interface IProjectSettings
-{
     /// <summary>Whether the trial survey is still to be offered.</summary>
     bool ShowTrialSurvey { get; set; }
 

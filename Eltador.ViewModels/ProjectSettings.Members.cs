@@ -12,10 +12,7 @@ public partial class ProjectSettings
     }
 
     public bool IsDeveloper => Environment.GetEnvironmentVariable(DeveloperVariable) == "1";
-}
 
-public partial class ProjectSettings
-{
     public bool ShowTrialSurvey
     {
         get => _data.ShowTrialSurvey;

@@ -8,14 +8,31 @@ using Eltador.RendererApi;
 
 namespace Eltador.RendererApi.StandIn;
 
-public partial class EltadorInstance
+public partial class EltadorInstance : IRenderingSession
 {
     public ScreenshotApi Screenshots { get; } = new();
 
     public StandaloneApi Standalone { get; } = new();
 
+    /// <summary>The capture the scopes hand out; its frame rate and path length stand for the renderer's video settings.</summary>
+    public CaptureApi Capture { get; } = new();
+
+    public int ViewportExportCount { get; private set; }
+
+    public Task ExportViewportAsync()
+    {
+        ViewportExportCount++;
+        return Task.CompletedTask;
+    }
+
     private sealed partial class ApiScope
     {
+        public bool TryGetCaptureApi(out ICaptureApi api)
+        {
+            api = instance.Capture;
+            return instance.IsRunning;
+        }
+
         public bool TryGetScreenshotApi(out IScreenshotApi api)
         {
             api = instance.Screenshots;
@@ -69,31 +86,5 @@ public sealed class StandaloneApi : IStandaloneApi
         File.WriteAllText(Path.Combine(targetDirectory, "standalone.json"), JsonSerializer.Serialize(new { name, forWeb }));
         Exports.Add((targetDirectory, name, forWeb));
         return EltadorResult.Success;
-    }
-}
-
-public partial class EltadorInstance : IRenderingSession
-{
-    public int ViewportExportCount { get; private set; }
-
-    public Task ExportViewportAsync()
-    {
-        ViewportExportCount++;
-        return Task.CompletedTask;
-    }
-}
-
-public partial class EltadorInstance
-{
-    /// <summary>The capture the scopes hand out; its frame rate and path length stand for the renderer's video settings.</summary>
-    public CaptureApi Capture { get; } = new();
-
-    private sealed partial class ApiScope
-    {
-        public bool TryGetCaptureApi(out ICaptureApi api)
-        {
-            api = instance.Capture;
-            return instance.IsRunning;
-        }
     }
 }
