@@ -10,10 +10,12 @@ public enum DialogResult
     Cancel,
     Yes,
     No,
-    Save,
-    Discard,
     Abort,
     Close,
+    /// <summary>The leave prompt's Save: its callers read it as Yes.</summary>
+    Save = Yes,
+    /// <summary>The leave prompt's Discard: its callers read it as No.</summary>
+    Discard = No,
     /// <summary>A removal confirmed: the prompt's Yes.</summary>
     Delete = Yes,
 }

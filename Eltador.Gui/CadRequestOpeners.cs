@@ -5,6 +5,7 @@ using Avalonia.Threading;
 using Eltador.Cad;
 using Eltador.Cad.CustomObjects;
 using Eltador.Cad.Materials;
+using Eltador.Cad.Remote;
 using Eltador.Core.Logging;
 using Eltador.ExtensionMethods;
 using Eltador.RendererApi.StandIn;
@@ -22,7 +23,7 @@ namespace Eltador.Gui;
 /// <summary>
 /// Answers the plug-in's requests by opening their windows on the UI thread: about and feedback as
 /// single instances, the document picker at the cursor, the store in the browser, the renderer's
-/// window with the renderer started while it is open (once the user has accepted the licence agreement), the host's view list popup (Windows), the asset library as one window that a user
+/// window with the renderer started while it is open and the live session started on it (once the user has accepted the licence agreement), the host's view list popup (Windows), the asset library as one window that a user
 /// close only hides, the custom objects as a single instance (the host hands its custom objects
 /// apart from ICad; without them their requests have no subscriber), the material library and the
 /// material editor as single instances, the editor on the material the host names, and the save of a
@@ -46,10 +47,16 @@ public class CadRequestOpeners(
     ICadMaterials materials,
     SingleInstanceWindowManager<MaterialEditorWindow> materialEditorWindow,
     SingleInstanceWindowManager<MaterialLibraryWindow> materialLibraryWindow,
-    ICadCustomObjects? customObjects = null)
+    ICadCustomObjects? customObjects = null,
+    RemoteCadConsumer? consumer = null)
 {
     public void Subscribe()
     {
+        if (consumer is not null)
+        {
+            consumer.StartedByRenderer = true;
+        }
+
         cad.AboutDialog.OpenAboutDialogRequested += (_, _) => OnUiThread("About", () => _ = aboutWindow.ShowAsync());
         cad.FeedbackDialog.OpenFeedbackDialogRequested += (_, _) => OnUiThread("Feedback", () => _ = feedbackWindow.ShowAsync());
         cad.RenderingSync.OpenDocumentPanelRequested += (_, _) => OnUiThread("Document select", () => documentSelectWindowFactory().Show());
@@ -58,6 +65,7 @@ public class CadRequestOpeners(
             // Declined, the agreement throws and the renderer does not start.
             await LicenseAcceptanceWindow.EnsureLicenseAcceptanceAsync(scope);
             _ = rendererWindow.ShowAsync(onActivated: _ => renderer.Start(), onClosed: _ => renderer.Stop());
+            _ = consumer?.StartLiveSessionAsync();
         });
         cad.Settings.OpenGeneralSettingsDialogRequested += (_, _) => OnUiThread("General settings", () => _ = generalSettingsWindow.ShowAsync());
         cad.License.OpenEltadorStoreRequested += (_, _) =>

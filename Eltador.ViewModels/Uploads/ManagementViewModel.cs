@@ -1,4 +1,5 @@
 using Eltador.Account.Authentication;
+using Eltador.Common.Dispatching;
 
 namespace Eltador.ViewModels.Uploads;
 
@@ -9,11 +10,13 @@ namespace Eltador.ViewModels.Uploads;
 public abstract class ManagementViewModel : ObservableObject, IDisposable
 {
     private readonly IAuthenticationManager _authenticationManager;
+    private readonly IDispatcher            _dispatcher;
     private          IReadOnlyList<string>  _projects = [];
 
-    protected ManagementViewModel(IAuthenticationManager authenticationManager)
+    protected ManagementViewModel(IAuthenticationManager authenticationManager, IDispatcher dispatcher)
     {
         _authenticationManager = authenticationManager;
+        _dispatcher            = dispatcher;
         _authenticationManager.AuthenticationStatusChanged += OnAuthenticationStatusChanged;
     }
 
@@ -30,5 +33,10 @@ public abstract class ManagementViewModel : ObservableObject, IDisposable
 
     public virtual void Dispose() => _authenticationManager.AuthenticationStatusChanged -= OnAuthenticationStatusChanged;
 
-    private void OnAuthenticationStatusChanged(AuthenticationStatus status) => RaisePropertyChanged(nameof(IsUserLoggedIn));
+    /// <summary>A new sign-in state reloads the list on the UI thread: the account's uploads come or go with it.</summary>
+    private void OnAuthenticationStatusChanged(AuthenticationStatus status) => _dispatcher.Post(() =>
+    {
+        RaisePropertyChanged(nameof(IsUserLoggedIn));
+        _ = RefreshAsync();
+    });
 }

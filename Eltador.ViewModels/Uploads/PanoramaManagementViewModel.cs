@@ -2,6 +2,7 @@ using System.Collections.ObjectModel;
 using Chaos.Accounts.Services;
 using Eltador.Account.Authentication;
 using Eltador.Collections;
+using Eltador.Common.Dispatching;
 using Eltador.Panorama.Client;
 using Eltador.Panorama.Dto;
 using Eltador.ViewModels.Panorama;
@@ -19,7 +20,7 @@ public sealed class PanoramaManagementViewModel : ManagementViewModel
     private readonly IChaosAccountManager _accountManager;
     private          bool                 _supportsCloudModification;
 
-    public PanoramaManagementViewModel(IPanoramaClient client, LocalPanoramas localPanoramas, IChaosAccountManager accountManager, IAuthenticationManager authenticationManager) : base(authenticationManager)
+    public PanoramaManagementViewModel(IPanoramaClient client, LocalPanoramas localPanoramas, IChaosAccountManager accountManager, IAuthenticationManager authenticationManager, IDispatcher dispatcher) : base(authenticationManager, dispatcher)
     {
         _client            = client;
         _localPanoramas    = localPanoramas;

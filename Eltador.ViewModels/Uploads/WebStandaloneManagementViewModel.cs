@@ -1,6 +1,7 @@
 using System.Collections.ObjectModel;
 using Eltador.Account.Authentication;
 using Eltador.Collections;
+using Eltador.Common.Dispatching;
 using Eltador.WebStandalone.Client;
 using Eltador.WebStandalone.Dto;
 
@@ -11,7 +12,7 @@ public sealed class WebStandaloneManagementViewModel : ManagementViewModel
 {
     private readonly IAccountWebStandaloneClient _client;
 
-    public WebStandaloneManagementViewModel(IAccountWebStandaloneClient client, IAuthenticationManager authenticationManager) : base(authenticationManager)
+    public WebStandaloneManagementViewModel(IAccountWebStandaloneClient client, IAuthenticationManager authenticationManager, IDispatcher dispatcher) : base(authenticationManager, dispatcher)
     {
         _client                = client;
         FilteredWebStandalones = new FilteredObservableCollectionView<WebStandaloneViewModel>(WebStandalones);

@@ -5,7 +5,7 @@
  * goes when it stops.
  * Every api/v1 call needs a bearer token of the ula-token stand-in ("ula1.<issuer>.<expiry>") that
  * has not expired, else 401. It holds one account: POST api/v1/login signs it in with a new access
- * token, POST api/v1/logout signs it out, GET api/v1/active_account answers 404 while nobody is signed in, GET api/v1/status
+ * token ("<account uuid>.<random>", so the web services stand-in keys its data by the account), POST api/v1/logout signs it out, GET api/v1/active_account answers 404 while nobody is signed in, GET api/v1/status
  * reports a healthy back end.
  */
 using System.Globalization;
@@ -91,7 +91,7 @@ public sealed class UlaAgentServer : IAsyncDisposable
     public void SignIn()
     {
         lock (_lock)
-            _session = (Guid.NewGuid().ToString("N"), DateTimeOffset.UtcNow + AccessTokenLifetime);
+            _session = ($"{_account.Uuid}.{Guid.NewGuid():N}", DateTimeOffset.UtcNow + AccessTokenLifetime);
     }
 
     public Task WaitForShutdownAsync(CancellationToken cancellationToken = default) => _app.WaitForShutdownAsync(cancellationToken);

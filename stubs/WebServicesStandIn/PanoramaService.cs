@@ -1,5 +1,6 @@
 // Stand-in for the panorama hosting service (current and legacy): online panoramas uploaded with
-// a licence, account panoramas kept per bearer token, replacement and migration.
+// a licence, account panoramas kept per account (the bearer token up to its first dot, as the
+// account agent stand-in makes its tokens), replacement and migration.
 using Eltador.Panorama.Dto;
 using Eltador.Panorama.Dto.Errors;
 using Eltador.WebServices.Errors;
@@ -141,7 +142,7 @@ internal static class PanoramaService
             : new PanoramaServerStateData { ViewId = id, IsValid = false };
 
     private static System.Collections.Concurrent.ConcurrentDictionary<Guid, AccountPanoramaServerStateData> Panoramas(StandInStore store, string token) =>
-        store.AccountPanoramas.GetOrAdd(token, _ => new());
+        store.AccountPanoramas.GetOrAdd(token.Split('.')[0], _ => new());
 
     private static AccountPanoramaUploadData Reserve(StandInStore store, HttpContext context, string token, Guid guid, bool isReplace)
     {

@@ -28,7 +28,7 @@ public class FakeCad : DispatchProxy
         ["Documents"] = documents,
         ["AboutDialog"] = Create<ICadAboutDialog>(),
         ["FeedbackDialog"] = Create<ICadFeedbackDialog>(),
-        ["RenderingSync"] = Create<ICadRenderingSync>(),
+        ["RenderingSync"] = Create<ICadRenderingSync>(new() { ["ExportAndStartLiveSyncAsync"] = Task.FromResult(Create<ICadRenderingSession>()) }),
         ["License"] = Create<ICadLicense>(),
         ["Settings"] = Create<ICadSettings>(),
         ["Assets"] = Create<Eltador.Cad.Assets.ICadAssets>(),

@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using Autofac;
 using Avalonia;
 using Avalonia.Controls;
@@ -11,6 +12,7 @@ using Eltador.AvaloniaTheme;
 using Eltador.Cad.Assets;
 using Eltador.Cad.CustomObjects;
 using Eltador.Cad.RenderingSync;
+using Eltador.Execution;
 using Eltador.License.Services;
 using Eltador.Views.Assets.Cosmos;
 using Eltador.Views.CustomObjects;
@@ -49,11 +51,19 @@ public class OpenersTests
     }
 
     [AvaloniaFact]
-    public async Task StartRendererShowsTheRefusalOverTheRendererWindow()
+    public async Task StartRendererShowsTheRefusalOverTheRendererWindowWhoseLinksOpen()
     {
-        await using var views = await StartAsync();
+        var started = new List<string>();
+        var processes = FakeCad.Create<IProcessProvider>(new() { ["Start"] = (Func<object?[]?, object?>)(args => { started.Add(((ProcessStartInfo)args![0]!).FileName); return null; }) });
+        await using var views = await StartAsync(b => b.RegisterInstance(processes));
         FakeCad.Raise(views.Cad.RenderingSync, nameof(ICadRenderingSync.StartRendererRequested));
-        await AssertRefused(await WaitForWindow<RendererWindow>());
+        var window = await WaitForWindow<RendererWindow>();
+        await AssertRefused(window);
+
+        // The overlay's My account link runs its handler, which opens the account page through the shell.
+        var overlay = OverlayLayer.GetOverlayLayer(window)!.Children.OfType<LicenseOverlayControl>().Single();
+        overlay.GetVisualDescendants().OfType<AvaloniaTheme.HyperlinkButton>().Single(b => Equals(b.Content, Localization.Licensing.LicenseWindow_Chaos_MyAccount_Button)).Command!.Execute(null);
+        Assert.Equal([ExternalLinks.MyChaosAccount], started);
     }
 
     private static async Task AssertRefused(Window window)

@@ -6,6 +6,8 @@ using Avalonia.Input;
 using Avalonia.LogicalTree;
 using Eltador.AvaloniaTheme;
 using Eltador.Cad.RenderingSync;
+using Eltador.Cad.Remote;
+using Eltador.Core;
 using Eltador.RendererApi;
 using Eltador.RendererApi.StandIn;
 using Avalonia.Threading;
@@ -24,12 +26,14 @@ public class RendererWindowTests
     [AvaloniaFact]
     public async Task StartRendererOpensTheWindowOverTheRunningRenderer()
     {
-        await using var views = await StartAsync(RegisterPanels);
+        var consumer = new RemoteCadConsumer([FakeCad.Create<ILiveViewport>()], new EmptyLogger());
+        await using var views = await StartAsync(b => { RegisterPanels(b); b.RegisterInstance(consumer); });
+        consumer.Connect(views.Cad);
         FakeCad.Raise(views.Cad.RenderingSync, nameof(ICadRenderingSync.StartRendererRequested));
         var window = await WaitForWindow<RendererWindow>();
 
         var renderer = views.Container.Resolve<EltadorInstance>();
-        await WaitFor(() => renderer.IsRunning);
+        await WaitFor(() => renderer.IsRunning && consumer.Session is not null);
         Assert.Same(window, views.Container.Resolve<IRendererWindow>());
         Assert.IsType<RendererSurface>(((ContentControl)window.RendererPanel).Content);
         var tabs = Tabs(window).Select(t => ((GuiMode)t.Tag!).ToString()).ToList();
@@ -44,16 +48,21 @@ public class RendererWindowTests
     public async Task ADeclinedLicenceAgreementLeavesTheRendererStopped()
     {
         var log = new Log();
+        var consumer = new RemoteCadConsumer([FakeCad.Create<ILiveViewport>()], new EmptyLogger());
         await using var views = await StartAsync(b =>
         {
             b.RegisterInstance(FakeCad.Create<ILicenseAcceptanceProvider>(new() { ["IsLicenseAccepted"] = false }));
             b.RegisterInstance(log).As<ILogger>();
+            b.RegisterInstance(consumer);
         });
+        consumer.Connect(views.Cad);
         FakeCad.Raise(views.Cad.RenderingSync, nameof(ICadRenderingSync.StartRendererRequested));
         LicenseAcceptanceWindow.CancelCommand.Execute(null, await WaitForWindow<LicenseAcceptanceWindow>());
 
         await WaitFor(() => log.Any(m => m.StartsWith("The Start renderer request failed.")));
         Assert.False(views.Container.Resolve<EltadorInstance>().IsRunning);
+        // No live session: the model was not exported to the renderer.
+        Assert.Null(consumer.Session);
         Assert.Null(views.Container.Resolve<SingleInstanceWindowManager<RendererWindow>>().CurrentWindow);
     }
 

@@ -2,8 +2,10 @@ using Autofac;
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using Avalonia.Input;
+using Eltador.AvaloniaTheme;
 using Eltador.Cad.RenderingSync;
 using Eltador.ViewModels;
+using Eltador.ViewModels.SiteContext;
 using Avalonia.LogicalTree;
 using Eltador.Cad.Documents;
 using Eltador.Cad.EmbeddedData;
@@ -27,7 +29,7 @@ public class SiteContextViewsTests
         FakeCad.Raise(views.Cad.RenderingSync, nameof(ICadRenderingSync.StartRendererRequested));
         var window = await WaitForWindow<RendererWindow>();
         var surface = (Control)((ContentControl)window.RendererPanel).Content!;
-        surface.RaiseEvent(new KeyEventArgs { RoutedEvent = InputElement.KeyDownEvent, PhysicalKey = PhysicalKey.O });
+        PressO();
         await WaitFor(() => window.SidePanel is SiteContextPanel && window.ContextualPanel is SiteContextContextualPanel);
         var panel = (SiteContextPanel)window.SidePanel!;
         Assert.Same(panel.ViewModel, ((SiteContextContextualPanel)window.ContextualPanel!).DataContext);
@@ -45,11 +47,37 @@ public class SiteContextViewsTests
         await WaitFor(() => !import.IsVisible && panel.ViewModel.Streets.Any(s => s.DisplayName == "Graben"));
         Assert.NotEmpty(panel.ViewModel.Buildings);
 
+        // Leaving the mode with the site context moved asks what to do: Save stores the move, Discard drops it.
+        var controller = views.Container.Resolve<ISiteContextController>();
+        var moved = controller.Data!.Transformation with { X = 10 };
+        await LeaveAfterMovingAsync(moved, Localization.Miscellaneous.Generic_Save_Button);
+        Assert.Equal(moved, controller.Data!.Transformation);
+        PressO();
+        await WaitFor(() => window.SidePanel is SiteContextPanel);
+        await LeaveAfterMovingAsync(moved with { X = 20 }, Localization.Miscellaneous.Generic_Discard_Button);
+        Assert.Equal((moved, moved), (controller.Data!.Transformation, controller.PendingTransformation));
+
         var batch = views.Container.Resolve<BatchRenderingDialog>();
         batch.Show();
         await WaitFor(() => batch.ViewSelectorViewModel.Views is not null);
         Assert.Equal(["Front"], batch.ViewSelectorViewModel.Views!.Select(v => v.Name));
         batch.Close();
+
+        async Task LeaveAfterMovingAsync(SiteContextTransformation to, string button)
+        {
+            await panel.ViewModel.EnterEditModeAsync(CancellationToken.None);
+            controller.PendingTransformation = to;
+            PressO();
+            var prompt = await WaitForWindow<DialogWindow>(w => w.Owner == window);
+            Click(((Control)prompt.Footer!).GetLogicalDescendants().OfType<Button>().Single(b => Equals(b.Content, button)));
+            await WaitFor(() => window.SidePanel is null && !panel.ViewModel.IsEditModeEnabled);
+        }
+
+        void PressO()
+        {
+            surface.RaiseEvent(new KeyEventArgs { RoutedEvent = InputElement.KeyDownEvent, PhysicalKey = PhysicalKey.O });
+            surface.RaiseEvent(new KeyEventArgs { RoutedEvent = InputElement.KeyUpEvent, PhysicalKey = PhysicalKey.O });
+        }
 
         void Register(ContainerBuilder builder)
         {

@@ -4,6 +4,7 @@ using Avalonia.Headless.XUnit;
 using Avalonia.Input;
 using Avalonia.LogicalTree;
 using Avalonia.Platform.Storage;
+using Eltador.AvaloniaTheme;
 using Eltador.Cad.Documents;
 using Eltador.Cad.RenderingSync;
 using Eltador.Core;
@@ -158,6 +159,19 @@ public sealed class VideoTests : IDisposable
         var path = views.Container.Resolve<VideoCaptureState>().ActiveVideoPath!;
         Assert.Equal((1, VideoPathState.Modified), (path.KeyframeCount, path.State));
         Assert.True(((VideoEditPanel)window.SidePanel!).SavePromptRequired);
+
+        // Leaving the mode asks to save the path: Save asks for its file and writes it there.
+        var file = Path.Combine(_folder, "path.xml");
+        var files = FakeCad.Create<IStorageProvider>(new()
+        {
+            ["TryGetFolderFromPathAsync"] = Task.FromResult<IStorageFolder?>(null),
+            ["SaveFilePickerAsync"] = Task.FromResult<IStorageFile?>(FakeCad.Create<IStorageFile>(new() { ["Path"] = new Uri(file) })),
+        });
+        typeof(TopLevel).GetField("_storageProvider", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.SetValue(window, files);
+        Press(window, PhysicalKey.V);
+        var prompt = await WaitForWindow<DialogWindow>(w => w.Owner == window);
+        Click(((Control)prompt.Footer!).GetLogicalDescendants().OfType<Button>().Single(b => Equals(b.Content, Localization.Miscellaneous.Generic_Save_Button)));
+        await WaitFor(() => window.SidePanel is null && File.Exists(file));
     }
 
     public void Dispose() => Directory.Delete(_folder, true);

@@ -51,6 +51,7 @@ public partial class LicenseOverlayControl : UserControl
 	private readonly IChaosAccountManager _chaosAccountManager;
 	private readonly ILogger _logger;
 	private readonly ICadEnvironment _cadEnvironment;
+	private readonly CommandBinding[] _commandBindings;
 
 	private LicenseState _currentState;
 	private string _title;
@@ -68,6 +69,34 @@ public partial class LicenseOverlayControl : UserControl
 		AvaloniaContext.Current.Resolve(out _chaosAccountManager);
 		AvaloniaContext.Current.Resolve(out _logger);
 		AvaloniaContext.Current.Resolve(out _cadEnvironment);
+		_commandBindings =
+		[
+			new CommandBinding(PurchaseEltadorCommand, Purchase_Executed),
+			new CommandBinding(MyAccountCommand, MyAccount_Executed),
+			new CommandBinding(ManageLicenseCommand, ManageLicense_Executed, ManageLicense_CanExecute),
+			new CommandBinding(MyChaosLicensesEltadorCommand, MyChaosLicensesEltador_Executed),
+			new CommandBinding(DocumentationCommand, Documentation_Executed),
+			new CommandBinding(SignInCommand, SignIn_Executed),
+			new CommandBinding(ErrorDocs01Command, ErrorDocs01_Executed),
+			new CommandBinding(ErrorDocs02Command, ErrorDocs02_Executed),
+			new CommandBinding(ContactSupportCommand, ContactSupport_Executed)
+		];
+	}
+
+	/// <summary>
+	/// The links' commands are bound on the window the overlay covers, so their handlers get that
+	/// window as the sender.
+	/// </summary>
+	protected override void OnAttachedToVisualTree(VisualTreeAttachmentEventArgs e)
+	{
+		base.OnAttachedToVisualTree(e);
+		(e.Root as EltadorWindow)?.CommandBindings.AddRange(_commandBindings);
+	}
+
+	protected override void OnDetachedFromVisualTree(VisualTreeAttachmentEventArgs e)
+	{
+		base.OnDetachedFromVisualTree(e);
+		(e.Root as EltadorWindow)?.CommandBindings.RemoveAll(_commandBindings);
 	}
 
 	public bool LargeLicenseNotice

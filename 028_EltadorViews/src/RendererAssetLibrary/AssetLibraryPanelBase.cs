@@ -338,7 +338,7 @@ namespace Eltador.Views.RendererAssetLibrary
 
             // A failed confirm or discard is retried without end when the prompt cannot be
             // cancelled; when it can, the first failure cancels.
-            while (!await (saveChanges == DialogResult.Save ? ConfirmPendingAssetDistributionAsync() : DiscardPendingAssetDistributionAsync()))
+            while (!await (saveChanges == DialogResult.Yes ? ConfirmPendingAssetDistributionAsync() : DiscardPendingAssetDistributionAsync()))
             {
                 if (cancellable)
                 {
@@ -348,7 +348,7 @@ namespace Eltador.Views.RendererAssetLibrary
 
             switch (saveChanges)
             {
-                case DialogResult.Save:
+                case DialogResult.Yes:
                     try
                     {
                         await SaveChangesAsync();

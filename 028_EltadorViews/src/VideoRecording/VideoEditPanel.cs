@@ -179,7 +179,7 @@ namespace Eltador.Views.VideoRecording
                                 .WithDiscardButton()
                                 .WithCancelButton(null, bb => bb.OnCondition(cancellable)));
 
-                        if (result == DialogResult.Ok)
+                        if (result == DialogResult.Save)
                         {
                             var saveFilePath = await RequestSaveFilePathAsync(document, _videoPathFileManager.LastUsedFilePath);
                             if (saveFilePath == null)

@@ -20,6 +20,7 @@ public partial class AccountSettingsWindow
         _uploadsMigrationDataProvider       = uploadsMigrationDataProvider;
         DataContext = ViewModel             = viewModel;
         InitializeComponent();
+        this.InstallHyperlinkButtonUriNavigation();
         Loaded += (sender, e) => OnAccountSettingsWindowLoaded(sender!, e);
     }
 }

@@ -160,7 +160,7 @@ namespace Eltador.Views.Settings.Account
             {
                 _logger.LogException(ex);
                 var window = EltadorWindow.GetWindow(this);
-                await MessageBox.ShowAsync(window!, LocalizationModal.UploadManagement.Migration_MigrationFailed_Body, LocalizationModal.UploadManagement.Migration_MigrationFailed_Title, b => b.WithOkButton(), MessageBox.ErrorIcon);
+                await MessageBox.ShowAsync(window!, LocalizationModal.UploadManagement.Migration_MigrationFailed_Title, LocalizationModal.UploadManagement.Migration_MigrationFailed_Body, b => b.WithOkButton(), MessageBox.ErrorIcon);
             }
             finally
             {
