@@ -174,9 +174,12 @@ public class ViewItemEditViewModel : ObservableObject
 
     public Camera BuildCamera()
     {
-        var yaw = Radians(Yaw) / 2;
-        var pitch = Radians(Pitch) / 2;
-        var orientation = new dquat(Math.Cos(yaw) * Math.Sin(pitch), Math.Sin(yaw) * Math.Cos(pitch), -Math.Sin(yaw) * Math.Sin(pitch), Math.Cos(yaw) * Math.Cos(pitch));
+        var yaw = Radians(Yaw);
+        var pitch = Radians(Pitch);
+        // The orientation's columns are the camera's right, viewing direction and up, as the plug-in's view parser builds them.
+        var direction = new dvec3(-Math.Sin(yaw) * Math.Cos(pitch), Math.Sin(pitch), -Math.Cos(yaw) * Math.Cos(pitch));
+        var up = new dvec3(Math.Sin(yaw) * Math.Sin(pitch), Math.Cos(pitch), Math.Cos(yaw) * Math.Sin(pitch));
+        var orientation = dquat.FromMat3(new dmat3(dvec3.Cross(direction, up), direction, up));
         var position = new dvec3(PositionX, PositionY, PositionZ);
         return (IsPerspective, _camera) switch
         {
@@ -265,9 +268,8 @@ public class ViewItemEditViewModel : ObservableObject
         [nameof(State.LightPreset)] = nameof(LinkedLightPreset),
     };
 
-    /// <summary>Where the camera looks: its -Z axis in the world.</summary>
-    private static dvec3 Forward(dquat q) =>
-        new(-2 * (q.x * q.z + q.w * q.y), -2 * (q.y * q.z - q.w * q.x), -(1 - 2 * (q.x * q.x + q.y * q.y)));
+    /// <summary>Where the camera looks: the orientation's second column (its Y axis) in the world.</summary>
+    private static dvec3 Forward(dquat q) => q.ToMat3.Column1;
 
     private static double Degrees(double radians) => radians * 180 / Math.PI;
 

@@ -1,3 +1,4 @@
+using Autofac;
 using Eltador.Cad.Assets;
 using Eltador.Cad.CustomObjects;
 using Eltador.Cad.Views;
@@ -85,6 +86,27 @@ public class PagesAndCustomObjectsTests
             var state = PluginHost.Get<Eltador.Sketchup.Plugin.RenderingSync.CurrentRenderingStateProvider>().CurrentState;
             PluginHost.Run(() => state.Session!.StopLiveSyncAsync().GetAwaiter().GetResult());
         }
+    }
+
+    [Avalonia.Headless.XUnit.AvaloniaFact]
+    public async Task A_view_edited_in_the_view_management_reads_and_writes_its_pages_direction_as_yaw_and_pitch()
+    {
+        PluginHost.Eval("Sketchup.file_new; m = Sketchup.active_model; m.active_view.camera = Sketchup::Camera.new([0, -500, 100], [0, 0, 100], [0, 0, 1]); m.pages.add('North')");
+        var builder = new ContainerBuilder();
+        builder.RegisterModule(new Eltador.Gui.GuiModule(PluginHost.Plugin.Cad, PluginHost.Get<Eltador.Core.Logging.ILogger>(), CustomObjects));
+        using var ui = builder.Build();
+        var panel = ui.Resolve<Eltador.ViewModels.ViewManagement.ViewManagementPanelViewModel>();
+        await panel.LoadTask;
+
+        await panel.StartEditingAsync(panel.Projects.SelectMany(p => p.AllViews).Single(v => v.Name == "North"));
+        var edit = panel.EditingView!;
+        Assert.Equal((0, 0), (edit.Pitch, edit.Yaw));
+        (edit.Pitch, edit.Yaw) = (30, 90);
+        Assert.DoesNotContain(Eltador.ViewModels.ViewManagement.ViewProperty.Camera, await panel.SaveViewAsync(edit));
+
+        // Turned a quarter to the left (west) and raised by 30°, the page's up leaning back east.
+        Assert.Equal("[-0.866, 0.0, 0.5] [0.5, 0.0, 0.866]", PluginHost.EvalString(
+            "c = Sketchup.active_model.pages['North'].camera; [c.direction, c.up].map { |v| v.to_a.map { |x| x.round(3) + 0.0 }.inspect }.join(' ')"));
     }
 
     private sealed class NoProgress : Eltador.Cad.IExportProgress

@@ -91,7 +91,7 @@ public class ViewManagementTests
         }, document);
         FakeCad.Raise(views.Cad.RenderingSync, nameof(ICadRenderingSync.StartRendererRequested));
         var window = await WaitForWindow<RendererWindow>();
-        var rendererCamera = new OrthogonalCamera { Position = new dvec3(1, 2, 3), Orientation = new dquat(0, 0, 0, 1) };
+        var rendererCamera = new OrthogonalCamera { Position = new dvec3(1, 2, 3), Orientation = dquat.FromMat3(new dmat3(dvec3.UnitX, -dvec3.UnitZ, dvec3.UnitY)) };
         views.Container.Resolve<RendererViewCamera>().SetCamera(rendererCamera);
         await window.SwitchGuiModeAsync(ViewModels.GuiMode.ViewManager);
         await WaitFor(() => window.SidePanel is ViewManagementPanel);
