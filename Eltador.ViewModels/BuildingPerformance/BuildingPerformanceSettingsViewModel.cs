@@ -80,6 +80,8 @@ public class BuildingPerformanceSettingsViewModel : ObservableObject
 
     private async Task SearchAsync(string? text)
     {
+        // A suggestion's click clears the text while the list still selects it: the list changes after that.
+        await Task.Yield();
         _searchCancellation?.Cancel();
         SearchResults.Clear();
         if (string.IsNullOrWhiteSpace(text))

@@ -1,6 +1,7 @@
 using System.Collections.Immutable;
 using Autofac;
 using Avalonia.Controls;
+using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
 using Avalonia.Input;
 using Eltador.BuildingPerformance;
@@ -100,6 +101,32 @@ public class BuildingPerformanceTests
         Assert.Same(window, section.OwnerWindow);
         surface.RaiseEvent(new KeyEventArgs { RoutedEvent = InputElement.KeyDownEvent, PhysicalKey = PhysicalKey.Escape });
         await WaitFor(() => window.SidePanel is null && !section.IsVisible);
+    }
+
+    [AvaloniaFact]
+    public async Task APlaceSuggestionClickedInTheOnboardingBecomesTheProjectsLocation()
+    {
+        await using var views = await StartAsync(b => b.RegisterType<MaterialsTests.ValidSessions>().As<Eltador.License.Services.IChaosSessionManager>().SingleInstance());
+        FakeCad.Raise(views.Cad.RenderingSync, nameof(ICadRenderingSync.StartRendererRequested));
+        var window = await WaitForWindow<RendererWindow>();
+        await window.SwitchGuiModeAsync(GuiMode.BuildingPerformance);
+        LocationSearchBox? search = null;
+        await WaitFor(() => (search = window.GetVisualDescendants().OfType<LocationSearchBox>().FirstOrDefault(s => s.IsEffectivelyVisible)) is not null);
+        var box = search!.FindControl<Eltador.AvaloniaTheme.SearchBox>("LocationSearch")!;
+        box.Focus();
+        window.KeyTextInput("Vienna");
+        ListBoxItem? suggestion = null;
+        await WaitFor(() => (suggestion = search.FindControl<ListBox>("LocationSearchResults")!.GetVisualDescendants().OfType<ListBoxItem>().FirstOrDefault()) is { IsEffectivelyVisible: true });
+
+        var popup = (TopLevel)suggestion!.GetVisualRoot()!;
+        var point = Avalonia.VisualExtensions.TranslatePoint(suggestion, new Avalonia.Point(10, suggestion.Bounds.Height / 2), popup)!.Value;
+        popup.MouseMove(point);
+        popup.MouseDown(point, MouseButton.Left);
+        popup.MouseUp(point, MouseButton.Left);
+
+        var settings = views.Container.Resolve<BuildingPerformanceSettingsViewModel>();
+        await WaitFor(() => settings.Location is not null);
+        Assert.Equal("Vienna", settings.Location!.Address!.City);
     }
 
     [AvaloniaFact]
