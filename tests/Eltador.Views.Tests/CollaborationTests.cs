@@ -101,7 +101,7 @@ public class CollaborationTests
             Assert.Equal(BcfImportStates.Success, result.State);
             var imported = (await target.Issues).OrderBy(i => i.Title).ToArray();
             Assert.Equal(["Roof", "Stairs"], imported.Select(i => i.Title));
-            Assert.Equal(("Leaks", CollaborationIssueState.Done), (imported[0].Description, imported[0].State));
+            Assert.Equal(("Leaks", CollaborationIssueState.Done, first.CreationDate), (imported[0].Description, imported[0].State, imported[0].CreationDate));
             Assert.Equal(first.DefaultViewport.CameraPosition, imported[0].DefaultViewport.CameraPosition);
             using var snapshot = await target.CollaborationImageProvider!.GetImageAsync(imported[0].DefaultViewport.Image, default);
             Assert.Equal((40, 20), (snapshot!.Width, snapshot.Height));

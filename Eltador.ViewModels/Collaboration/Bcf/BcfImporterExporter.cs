@@ -80,7 +80,9 @@ public class BcfImporterExporter : IBcfImporterExporter
                 invalid.Add((Guid.TryParse(topic?.Attribute("Guid")?.Value, out var id) ? id : Guid.Empty, title ?? string.Empty));
                 continue;
             }
-            var issue = issuesProvider.CreateIssue();
+            var issue = DateTime.TryParse(topic.Element("CreationDate")?.Value, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out var created)
+                ? new EmbeddedCollaborationIssue(Guid.NewGuid(), created)
+                : issuesProvider.CreateIssue();
             issue.Title = title;
             issue.Description = topic.Element("Description")?.Value ?? string.Empty;
             issue.State = CollaborationIssueState.FromName(topic.Attribute("TopicStatus")?.Value);
