@@ -114,7 +114,7 @@ public class EnvisionLiveViewport(IEnvisionLiveLink link) : ILiveViewport
         var models = new Dictionary<string, Model>();
         var instances = new Dictionary<string, Instance>();
         var lights = new Dictionary<string, Light>();
-        Collect(world, world.World.Geometry, [], dmat4.Identity, default, models, instances, lights);
+        Collect(world, world.World.Geometry, [], dmat4.Identity, default, materials, models, instances, lights);
         // Faces with no material of their own nor an inherited one name the empty id: the renderer's default material.
         if (models.Values.Any(model => model.Meshes.Any(mesh => mesh.Submeshes.Any(submesh => submesh.MaterialId.Length == 0))))
             materials[string.Empty] = ToMaterial(string.Empty, MaterialConstants.CreateFallbackMaterial("Default"));
@@ -141,7 +141,8 @@ public class EnvisionLiveViewport(IEnvisionLiveLink link) : ILiveViewport
     }
 
     private static void Collect(IFlatWorldHandle world, ExportedModelInstance instance, ExportId[] parentPath, dmat4 parentTransformation,
-        ExportId inheritedMaterial, Dictionary<string, Model> models, Dictionary<string, Instance> instances, Dictionary<string, Light> lights)
+        ExportId inheritedMaterial, Dictionary<string, Material> materials, Dictionary<string, Model> models, Dictionary<string, Instance> instances,
+        Dictionary<string, Light> lights)
     {
         var path = new TreePath([.. parentPath, instance.Id]);
         var transformation = parentTransformation * instance.Transformation;
@@ -153,13 +154,17 @@ public class EnvisionLiveViewport(IEnvisionLiveLink link) : ILiveViewport
             var id = world.InstanceIds[path].ToString();
             instances[id] = new Instance { PersistentId = id, ModelId = modelId, Transform = ToTransform(transformation), HierarchyPath = { instance.SceneHierarchyPath } };
         }
+        // An external document's faces name the materials it brings.
+        if (instance.Definition.Content is ExportedGeometryFromExternalDocument document)
+            foreach (var (materialId, documentMaterial) in document.Materials)
+                materials.TryAdd(materialId.ToString(), ToMaterial(materialId.ToString(), documentMaterial.Material));
         if (instance.Definition.Content is ExportedLight light)
         {
             var id = world.InstanceIds[path].ToString();
             lights[id] = ToLight(id, light, transformation, instance.SceneHierarchyPath);
         }
         foreach (var child in instance.Definition.SubInstances)
-            Collect(world, child, path.PathFromRootToLeaf, transformation, material, models, instances, lights);
+            Collect(world, child, path.PathFromRootToLeaf, transformation, material, materials, models, instances, lights);
     }
 
     /// <summary>One submesh per material; faces without their own material take the inherited one.</summary>

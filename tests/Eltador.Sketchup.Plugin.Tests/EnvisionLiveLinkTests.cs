@@ -105,6 +105,26 @@ public class EnvisionLiveLinkTests
     }
 
     [Fact]
+    public async Task A_model_holding_an_external_document_sends_the_documents_materials()
+    {
+        await using var viewer = new ViewerServer();
+        await viewer.StartAsync();
+        var path = Path.Combine(Path.GetTempPath(), $"external-{Guid.NewGuid():N}.model");
+        File.WriteAllText(path, "material Glass 100 150 200 51\nface Glass 0 0 0 10 0 0 10 10 0 0 10 0\n");
+        PluginHost.Eval($"Sketchup.file_new; d = Sketchup.active_model.definitions.add('Window'); d.attribute_dictionary('Eltador.Proxy', true)['FileName'] = '{path}'; " +
+            "Sketchup.active_model.entities.add_instance(d, Geom::Transformation.new)");
+        var scene = viewer.Scene;
+
+        await WithLiveLink(scene, () =>
+        {
+            Assert.Equal(0.2f, scene.Materials.Values.Single(material => material.Name == "Glass").Opacity, 3);
+            Assert.Empty(scene.Problems.Concat(scene.ReferenceProblems()));
+            return Task.CompletedTask;
+        });
+        File.Delete(path);
+    }
+
+    [Fact]
     public async Task A_viewer_refusing_the_connection_shows_its_message_in_a_message_box()
     {
         await using var viewer = new ViewerServer(HandshakeAnswer.Reject);

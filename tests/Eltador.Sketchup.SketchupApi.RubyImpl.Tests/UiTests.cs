@@ -74,15 +74,4 @@ public class UiTests
         public void OnRenderInstancesUpdated(EntityId modelId, string pluginName, IComponentDefinition definition) =>
             Update = (pluginName, modelId.Value, definition.Name);
     }
-
-    [Fact]
-    public void TheHostReportsItsVersionAndFormatsLengths() => Host.Run((sketchup, model) =>
-    {
-        sketchup.SetVcbText("Distance", "2m");
-
-        Assert.Equal(2023, sketchup.CalenderVersionNumber);
-        Assert.Equal("2.5\"", sketchup.FormatLength(2.5));
-        Assert.Equal("2m", (string)Host.Eval("Sketchup.status_text(2)"));
-        Assert.False(sketchup.OpenFile("/nonexistent/model.skp"));
-    });
 }

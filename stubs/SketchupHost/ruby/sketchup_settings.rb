@@ -426,11 +426,12 @@ module Sketchup
       @aspect_ratio = 0.0
     end
 
-    # The target may also be given as a direction from the eye.
+    # The target may also be given as a direction from the eye. Up is kept perpendicular to the
+    # direction, in the plane of the given up, as the host keeps it.
     def set(eye, target, up)
       @eye = Geom::Point3d.new(*eye.to_a)
       @target = target.is_a?(Geom::Vector3d) ? @eye + target : Geom::Point3d.new(*target.to_a)
-      @up = Geom::Vector3d.new(*up.to_a)
+      @up = direction.cross(Geom::Vector3d.new(*up.to_a)).cross(direction).normalize
       self
     end
 

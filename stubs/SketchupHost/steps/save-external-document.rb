@@ -4,4 +4,4 @@ model = Sketchup.active_model
 chair = model.definitions.add('Chair')
 chair.entities.add_face([0, 0, 0], [10, 0, 0], [10, 20, 0])
 model.selection.add(model.entities.add_instance(chair, Geom::Transformation.new))
-SketchupHost.context_menu.items.find { |item| item.menu_text == 'Commands external document' }.invoke
+SketchupHost.context_menu.items.find { |item| item.menu_text == 'Save as external document' }.invoke
