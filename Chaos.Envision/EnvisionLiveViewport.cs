@@ -1,9 +1,10 @@
 /*
  * The viewer as a live viewport: turns each exported world into the link's scene messages
- * (materials, the renderer's default material for faces that have none, one model per definition
- * and inherited material, one instance per placed model with its transformation from the root,
- * one light per placed light) and sends what changed since the last world, the camera, the sun as
- * the environment, and the markers that end the first export and each later change.
+ * (materials, also those external documents bring, the renderer's default material for faces
+ * that have none, one model per definition and inherited material, one instance per placed model
+ * with its transformation from the root, one light per placed light) and sends what changed
+ * since the last world, the camera, the sun as the environment, and the markers that end the
+ * first export and each later change.
  */
 using Chaos.Envision.LiveLink;
 using CyreLor;
