@@ -279,7 +279,18 @@ public class CollaborationTests
         await TestViews.WaitFor(() => panel.EditingIssue?.Issue == issue);
         Assert.False(panel.SavePromptRequired);
         issue.Priority = viewModel.CollaborationSnapshotData.Priorities.Cast<BimTrackValue>().Single(p => p.Name == "Low");
+        issue.Type = viewModel.CollaborationSnapshotData.IssueTypes.Cast<BimTrackValue>().Single(t => t.Name == "Clash");
         Assert.True(panel.SavePromptRequired);
+        Eltador.AvaloniaTheme.ApplicationCommands.Save.Execute(null, panel);
+        await TestViews.WaitFor(() => panel.EditingIssue == null);
+
+        // Opened again, the editor shows the issue's type and priority, and saving keeps them.
+        viewModel.ActiveIssue = null;
+        viewModel.ActiveIssue = issue;
+        CollaborationIssueBimTrackView? editor = null;
+        await TestViews.WaitFor(() => (editor = panel.GetVisualDescendants().OfType<CollaborationIssueBimTrackView>().FirstOrDefault()) is { IsLoaded: true });
+        Assert.Equal(["Clash", "Low"], editor!.GetVisualDescendants().OfType<ComboBox>().Skip(1).Take(2).Select(c => ((BimTrackValue?)c.SelectedItem)?.Name));
+        issue.Title = "Door much too narrow";
         Eltador.AvaloniaTheme.ApplicationCommands.Save.Execute(null, panel);
         await TestViews.WaitFor(() => panel.EditingIssue == null);
 
@@ -287,7 +298,7 @@ public class CollaborationTests
         var reloaded = views.Container.Resolve<CollaborationPanelViewModel>();
         reloaded.BeginLoadIssues(CollaborationPanelViewModel.DefaultSortDescription);
         var listed = Assert.IsType<BimTrackIssue>(Assert.Single(await reloaded.Issues));
-        Assert.Equal((1UL, "Door too narrow", "Low"), (listed.Id, listed.Title, ((BimTrackValue)listed.Priority!).Name));
+        Assert.Equal((1UL, "Door much too narrow", "Low", "Clash"), (listed.Id, listed.Title, ((BimTrackValue?)listed.Priority)?.Name, ((BimTrackValue?)listed.Type)?.Name));
         using var thumbnail = await reloaded.CollaborationImageProvider!.GetThumbnailAsync(listed.DefaultViewport.Image, default);
         Assert.Equal(96, thumbnail!.Width);
     }

@@ -1,29 +1,28 @@
-using Avalonia.LogicalTree;
+using Avalonia;
+using Avalonia.Controls;
 using Eltador.ViewModels.Collaboration.BimTrack;
 
 namespace Eltador.Views.Collaboration;
 
 public partial class CollaborationIssueBimTrackView
 {
-  private object? _detachedDataContext;
-
   /// <summary>The issue the editor's fields are bound to.</summary>
   public BimTrackIssue Issue { get; }
 
   /// <summary>
-  /// Lets go of the issue before the fields are detached: their lists emptying as they leave would
-  /// otherwise write nulls into the issue's state, type, priority, ...
+  /// Lets go of the issue before the fields leave the visual tree: their lists, found through it,
+  /// empty as they leave, and the combo boxes would write nulls into the issue's type, priority, ...
   /// </summary>
-  protected override void OnDetachedFromLogicalTree(LogicalTreeAttachmentEventArgs e)
+  protected override void OnDetachedFromVisualTree(VisualTreeAttachmentEventArgs e)
   {
-    _detachedDataContext = DataContext;
-    DataContext = null;
-    base.OnDetachedFromLogicalTree(e);
+    ((Control)Content!).DataContext = null;
+    base.OnDetachedFromVisualTree(e);
   }
 
-  protected override void OnAttachedToLogicalTree(LogicalTreeAttachmentEventArgs e)
+  /// <summary>Shown again, the fields take the issue back.</summary>
+  protected override void OnAttachedToVisualTree(VisualTreeAttachmentEventArgs e)
   {
-    DataContext ??= _detachedDataContext;
-    base.OnAttachedToLogicalTree(e);
+    base.OnAttachedToVisualTree(e);
+    ((Control)Content!).DataContext ??= Issue;
   }
 }
