@@ -3,7 +3,13 @@ namespace Eltador.AvaloniaTheme;
 /// <summary>The theme's brushes, named by use; <see cref="BrushKeyExtension"/> turns one into its resource key.</summary>
 public enum BrushKeys
 {
-    Accent,
+    // The building-performance onboarding steps name these by number: an open step's background, its
+    // number's circle and that circle under the pointer.
+    StepCircle = 16,
+    StepCirclePointerOver = 32,
+    StepBackground = 102,
+
+    Accent = 200,
     AccentBorder,
     AccentHover,
     ApplicationForeground,

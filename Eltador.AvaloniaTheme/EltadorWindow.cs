@@ -152,7 +152,7 @@ public partial class EltadorWindow : Window
         RequestedThemeVariant = EltadorTheme switch
         {
             EltadorTheme.Light or EltadorTheme.Classic => ThemeVariant.Light,
-            EltadorTheme.Dark or EltadorTheme.Renderer => ThemeVariant.Dark,
+            EltadorTheme.Dark => ThemeVariant.Dark,
             _ => ThemeVariant.Default,
         };
     }

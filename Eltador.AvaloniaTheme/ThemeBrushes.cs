@@ -12,6 +12,9 @@ public class ThemeBrushes : ResourceDictionary
 {
     private static readonly Dictionary<BrushKeys, (string Light, string Dark)> s_colors = new()
     {
+        [BrushKeys.StepCircle] = ("#1E1E1E", "#555555"),
+        [BrushKeys.StepCirclePointerOver] = ("#0078D4", "#3A96DD"),
+        [BrushKeys.StepBackground] = ("#F0F0F0", "#3C3C3C"),
         [BrushKeys.Accent] = ("#0078D4", "#3A96DD"),
         [BrushKeys.AccentBorder] = ("#0078D4", "#3A96DD"),
         [BrushKeys.AccentHover] = ("#0078D4", "#3A96DD"),
