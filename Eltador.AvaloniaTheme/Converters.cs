@@ -270,7 +270,8 @@ public class NumberFormatConverter : MarkupValueConverter
     private static string ToFormat(string style) => style == "Number" ? "N0" : style;
 }
 
-/// <summary>Multiplies a number by <see cref="Scale"/> (or by the parameter).</summary>
+/// <summary>Multiplies a number by <see cref="Scale"/> (or by the parameter) and rounds it to a whole number, as the
+/// views show it (a share of 0.2033 with scale 100 as "20%").</summary>
 public class ScaledValueConverter : MarkupValueConverter
 {
     public double Scale { get; set; } = 1;
@@ -283,7 +284,7 @@ public class ScaledValueConverter : MarkupValueConverter
         }
 
         var scale = parameter is null ? Scale : System.Convert.ToDouble(parameter, CultureInfo.InvariantCulture);
-        return System.Convert.ToDouble(value, culture) * scale;
+        return Math.Round(System.Convert.ToDouble(value, culture) * scale);
     }
 
     public override object? ConvertBack(object? value, Type targetType, object? parameter, CultureInfo culture)

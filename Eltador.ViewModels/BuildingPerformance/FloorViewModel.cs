@@ -31,7 +31,8 @@ public class FloorViewModel : ObservableObject
 
     public string DisplayName => Building.DisplayName + " · " + Name;
 
-    public double Area => Rooms.Sum(r => r.Room.FloorArea);
+    /// <summary>The floor's area in whole square metres, as the room lists show it.</summary>
+    public double Area => Math.Round(Rooms.Sum(r => r.Room.FloorArea));
 
     public int PassedRooms => Rooms.Count(r => r.RoomStatus == RoomStatus.Passed);
 

@@ -127,6 +127,13 @@ public class BuildingPerformanceTests
         var settings = views.Container.Resolve<BuildingPerformanceSettingsViewModel>();
         await WaitFor(() => settings.Location is not null);
         Assert.Equal("Vienna", settings.Location!.Address!.City);
+
+        // Analysed, a room's row shows its name and the share of the year it is comfortable in, in whole percent.
+        Analyse(views);
+        await WaitForWindow<ToastOverlayWindow>();
+        ((BuildingPerformancePanel)window.SidePanel!).FindControl<TabControl>("ContentTabControl")!.SelectedIndex = 1;
+        await WaitFor(() => window.GetVisualDescendants().OfType<TextBox>().Any(t => t.Text == "Room 1" && t.IsEffectivelyVisible));
+        Assert.Contains(window.GetVisualDescendants().OfType<TextBlock>(), t => t.Text == "19%" && t.IsEffectivelyVisible);
     }
 
     [AvaloniaFact]
