@@ -64,6 +64,8 @@ public class NamedControlThemes : ResourceDictionary
         {
             AddDeferred(key, _ => new Avalonia.Styling.ControlTheme(target) { BasedOn = BaseTheme(target) });
         }
+
+        AddDeferred(typeof(SearchBox), _ => new Avalonia.Styling.ControlTheme(typeof(SearchBox)) { BasedOn = BaseTheme(typeof(TextBox)) });
     }
 
     private static Avalonia.Styling.ControlTheme? BaseTheme(Type target)

@@ -279,7 +279,8 @@ public class SearchBox : TextBox
     public static readonly StyledProperty<bool> IsTextBoxFocusedOnPointerPressedProperty =
         AvaloniaProperty.Register<SearchBox, bool>(nameof(IsTextBoxFocusedOnPointerPressed), true);
 
-    protected override Type StyleKeyOverride => typeof(TextBox);
+    // Its own style key, so the views' SearchBox styles apply; its theme is the text box's (NamedControlThemes).
+    protected override Type StyleKeyOverride => typeof(SearchBox);
 
     public System.Windows.Input.ICommand? Command
     {
