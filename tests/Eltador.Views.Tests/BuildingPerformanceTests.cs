@@ -191,6 +191,10 @@ public class BuildingPerformanceTests
         Analyse(views);
         var viewModel = views.Container.Resolve<ThermalComfortPanelViewModel>();
         await WaitFor(() => viewModel.RoomsData.Count == 2);
+        var window = views.Container.Resolve<RoomListWindow>();
+        window.Show();
+        await WaitFor(() => window.GetVisualDescendants().OfType<TextBlock>().Any(t => t.Text == "21%" && t.IsEffectivelyVisible));
+        window.Close();
 
         viewModel.MainFilter = viewModel.RoomsData[1].Name;
         Assert.Equal(viewModel.MainFilter, Assert.Single(viewModel.RoomsData).Name);
