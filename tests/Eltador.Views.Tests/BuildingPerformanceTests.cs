@@ -127,13 +127,6 @@ public class BuildingPerformanceTests
         var settings = views.Container.Resolve<BuildingPerformanceSettingsViewModel>();
         await WaitFor(() => settings.Location is not null);
         Assert.Equal("Vienna", settings.Location!.Address!.City);
-
-        // Analysed, a room's row shows its name and the share of the year it is comfortable in, in whole percent.
-        Analyse(views);
-        await WaitForWindow<ToastOverlayWindow>();
-        ((BuildingPerformancePanel)window.SidePanel!).FindControl<TabControl>("ContentTabControl")!.SelectedIndex = 1;
-        await WaitFor(() => window.GetVisualDescendants().OfType<TextBox>().Any(t => t.Text == "Room 1" && t.IsEffectivelyVisible));
-        Assert.Contains(window.GetVisualDescendants().OfType<TextBlock>(), t => t.Text == "19%" && t.IsEffectivelyVisible);
     }
 
     [AvaloniaFact]
@@ -191,9 +184,12 @@ public class BuildingPerformanceTests
         Analyse(views);
         var viewModel = views.Container.Resolve<ThermalComfortPanelViewModel>();
         await WaitFor(() => viewModel.RoomsData.Count == 2);
+
+        // The detached room list: a room's row shows its name and the share of the year it is comfortable in, in whole percent.
         var window = views.Container.Resolve<RoomListWindow>();
         window.Show();
         await WaitFor(() => window.GetVisualDescendants().OfType<TextBlock>().Any(t => t.Text == "21%" && t.IsEffectivelyVisible));
+        Assert.Contains(window.GetVisualDescendants().OfType<TextBox>(), t => t.Text == "Room 2" && t.IsEffectivelyVisible);
         window.Close();
 
         viewModel.MainFilter = viewModel.RoomsData[1].Name;
