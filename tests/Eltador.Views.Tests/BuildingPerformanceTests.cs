@@ -185,6 +185,13 @@ public class BuildingPerformanceTests
         var viewModel = views.Container.Resolve<ThermalComfortPanelViewModel>();
         await WaitFor(() => viewModel.RoomsData.Count == 2);
 
+        // The detached room list: a room's row shows its name and the share of the year it is comfortable in, in whole percent.
+        var window = views.Container.Resolve<RoomListWindow>();
+        window.Show();
+        await WaitFor(() => window.GetVisualDescendants().OfType<TextBlock>().Any(t => t.Text == "21%" && t.IsEffectivelyVisible));
+        Assert.Contains(window.GetVisualDescendants().OfType<TextBox>(), t => t.Text == "Room 2" && t.IsEffectivelyVisible);
+        window.Close();
+
         viewModel.MainFilter = viewModel.RoomsData[1].Name;
         Assert.Equal(viewModel.MainFilter, Assert.Single(viewModel.RoomsData).Name);
         viewModel.ClearFiltersCommand.Execute(null);
