@@ -14,7 +14,8 @@ public class ClickableIcon : Button
 /// <summary>A flat toggle button showing an icon.</summary>
 public class ClickableToggleIcon : ToggleButton
 {
-    protected override Type StyleKeyOverride => typeof(ClickableIcon);
+    // Its own style key, so the views' ClickableToggleIcon styles apply; its theme is the clickable icon's.
+    protected override Type StyleKeyOverride => typeof(ClickableToggleIcon);
 }
 
 /// <summary>A flat button showing an image; trial and expired states are style hooks.</summary>
