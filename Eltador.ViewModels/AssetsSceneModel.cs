@@ -2,6 +2,7 @@ using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using Eltador.ViewModels.Assets;
 using Eltador.ViewModels.RendererAssetLibrary;
+using GlmSharp;
 
 namespace Eltador.ViewModels;
 
@@ -74,6 +75,17 @@ public partial class AssetsSceneModel : ObservableObject
         {
             AddPendingChange(new CreateAssetOperation(placeholder));
             RaisePropertyChanged(nameof(IsPlaceholderTransformActive));
+        }
+    }
+
+    /// <summary>Moves the placeholder being placed to a point (renderer space), keeping its turn and size.</summary>
+    public void MovePlaceholder(dvec3 position)
+    {
+        if (_placeholder is { } placeholder)
+        {
+            var transformation = placeholder.Transformation;
+            (transformation.m30, transformation.m31, transformation.m32) = (position.x, position.y, position.z);
+            placeholder.Transformation = transformation;
         }
     }
 

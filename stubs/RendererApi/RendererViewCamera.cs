@@ -10,11 +10,14 @@ namespace Eltador.RendererApi.StandIn;
 
 public class RendererViewCamera(EltadorCameraProjectionState projectionState) : IRendererViewCamera
 {
-    /// <summary>Eye height above the origin, looking along -Z, as the renderer starts, with its 1280 x 800 surface's aspect ratio.</summary>
+    /// <summary>
+    /// Eye height above the origin, looking along -Z, as the renderer starts, with its 1280 x 800 surface's
+    /// aspect ratio; the orientation's columns are the camera's right, viewing direction and up.
+    /// </summary>
     public Camera Camera { get; private set; } = new PerspectiveCamera
     {
         Position = new dvec3(0, 1.7, 0),
-        Orientation = new dquat(0, 0, 0, 1),
+        Orientation = dquat.FromMat3(new dmat3(dvec3.UnitX, -dvec3.UnitZ, dvec3.UnitY)),
         FieldOfView = new FieldOfView { Angle = Math.PI / 3, Orientation = FieldOfViewOrientation.Horizontal },
         AspectRatio = 1280.0 / 800,
     };

@@ -10,6 +10,7 @@ using Eltador.ViewModels.Assets.Cosmos;
 using Eltador.Views.Assets;
 using Eltador.Views.CustomAssetEditor.Settings;
 using Autofac;
+using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Input;
 using Avalonia.LogicalTree;
@@ -20,6 +21,7 @@ using Eltador.Views.RendererAssetLibrary;
 using Eltador.Views.RendererAssetLibrary.Cosmos;
 using Eltador.Cad.Remote;
 using Eltador.Localization;
+using Eltador.RendererApi.StandIn;
 using static Eltador.Views.Tests.TestViews;
 
 namespace Eltador.Views.Tests;
@@ -183,13 +185,14 @@ public class AssetsTests : IDisposable
         await WaitFor(() => libraryModel.AssetSource.Count == 1);
         library.PlaceAssetCommand.Execute(libraryModel.AssetSource[0].Value);
         await WaitFor(() => assets.IsPlaceholderTransformActive);
-        var surface = (Control)((ContentControl)window.RendererPanel).Content!;
-        surface.RaiseEvent(new PointerPressedEventArgs(surface, new Pointer(0, PointerType.Mouse, true), window, default, 0,
-            new PointerPointProperties(RawInputModifiers.None, PointerUpdateKind.LeftButtonPressed), KeyModifiers.None));
+        // Clicked on the ground below the middle of the renderer's view: the asset stands where the renderer puts that point.
+        var ground = Surface(window).GroundPointAt(ClickOnSurface(window, 0.5, 0.75));
         ApplicationCommands.Save.Execute(null, window.ContextualPanel!);
         await WaitFor(() => applied.Length == 1 && !assets.HasPendingChanges);
         var created = Assert.IsType<CreateOperation>(applied[0]);
         Assert.Equal(("Oak tree", 3, AssetSourceType.Local), (created.Asset.Name, created.Asset.Points.Length, created.Asset.AssetSource));
+        Assert.True(ground is { z: < -1 });
+        Assert.Equal(ground, created.Transformation.Column3.xyz);
 
         var key = new AssetModelKey(Guid.NewGuid(), AssetSourceType.Custom);
         await assets.BeginSingleAssetPlacementAsync(key, () => new AssetPlaceholder(assets, key.Source, key.VariantId, "Oak tree"));
@@ -217,9 +220,21 @@ public class AssetsTests : IDisposable
         return (views, window);
     }
 
+    private static RendererSurface Surface(RendererWindow window) => (RendererSurface)((ContentControl)window.RendererPanel).Content!;
+
+    /// <summary>A left click at a point of the renderer's surface given as parts of its width and height; returns that point.</summary>
+    private static Point ClickOnSurface(RendererWindow window, double x, double y, KeyModifiers modifiers = KeyModifiers.None)
+    {
+        var surface = Surface(window);
+        var point = new Point(surface.Bounds.Width * x, surface.Bounds.Height * y);
+        surface.RaiseEvent(new PointerPressedEventArgs(surface, new Pointer(0, PointerType.Mouse, true), window, surface.TranslatePoint(point, window)!.Value, 0,
+            new PointerPointProperties(RawInputModifiers.None, PointerUpdateKind.LeftButtonPressed), modifiers));
+        return point;
+    }
+
     private static void Press(RendererWindow window, PhysicalKey key)
     {
-        var surface = (Control)((ContentControl)window.RendererPanel).Content!;
+        var surface = Surface(window);
         surface.RaiseEvent(new KeyEventArgs { RoutedEvent = InputElement.KeyDownEvent, PhysicalKey = key });
         surface.RaiseEvent(new KeyEventArgs { RoutedEvent = InputElement.KeyUpEvent, PhysicalKey = key });
     }
