@@ -1,5 +1,7 @@
 using Autofac;
+using Avalonia;
 using Avalonia.Controls;
+using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
 using Avalonia.Input;
 using Eltador.AvaloniaTheme;
@@ -47,8 +49,31 @@ public class SiteContextViewsTests
         await WaitFor(() => !import.IsVisible && panel.ViewModel.Streets.Any(s => s.DisplayName == "Graben"));
         Assert.NotEmpty(panel.ViewModel.Buildings);
 
-        // Leaving the mode with the site context moved asks what to do: Save stores the move, Discard drops it.
+        // The ☰ menu's Edit enters edit mode, a drag on the surface with the Move tool moves the site
+        // context on the ground (right and away: east and north), and the panel's Save stores the move.
         var controller = views.Container.Resolve<ISiteContextController>();
+        var placed = controller.Data!.Transformation;
+        var burger = panel.FindControl<Button>("Burger")!;
+        Click(burger);
+        burger.ContextMenu!.Items.OfType<MenuItem>().Single(i => Equals(i.Header, Localization.SiteContext.EditSiteContext_Button)).Command!.Execute(null);
+        burger.ContextMenu.Close();
+        await WaitFor(() => panel.ViewModel.IsEditModeEnabled);
+        Point At(double x, double y) => surface.TranslatePoint(new Point(surface.Bounds.Width * x, surface.Bounds.Height * y), window)!.Value;
+        window.MouseDown(At(0.5, 0.8), MouseButton.Left);
+        window.MouseMove(At(0.6, 0.7));
+        window.MouseUp(At(0.6, 0.7), MouseButton.Left);
+        panel.GetLogicalDescendants().OfType<Button>().Single(b => Equals(b.Content, Localization.Miscellaneous.Generic_Save_Button)).Command!.Execute(null);
+        await WaitFor(() => !panel.ViewModel.IsEditModeEnabled);
+        Assert.True(controller.Data!.Transformation.X > placed.X && controller.Data.Transformation.Y > placed.Y);
+
+        // A selected building and Delete pressed on the surface: the building is hidden, and that is stored.
+        var building = panel.ViewModel.Buildings[0];
+        building.IsSelected = true;
+        surface.RaiseEvent(new KeyEventArgs { RoutedEvent = InputElement.KeyDownEvent, PhysicalKey = PhysicalKey.Delete });
+        await WaitFor(() => controller.Data!.HiddenIds.Contains(building.Item.Id));
+        Assert.True(building.IsHidden);
+
+        // Leaving the mode with the site context moved asks what to do: Save stores the move, Discard drops it.
         var moved = controller.Data!.Transformation with { X = 10 };
         await LeaveAfterMovingAsync(moved, Localization.Miscellaneous.Generic_Save_Button);
         Assert.Equal(moved, controller.Data!.Transformation);
@@ -81,6 +106,7 @@ public class SiteContextViewsTests
 
         void Register(ContainerBuilder builder)
         {
+            builder.RegisterType<MaterialsTests.ValidSessions>().As<Eltador.License.Services.IChaosSessionManager>().SingleInstance();
             var store = new SiteContextTests.MemoryStore();
             builder.RegisterInstance(FakeCad.Create<ICadEmbeddedData>(new() { ["SiteContextData"] = store, ["EltadorViews"] = store, ["VisualSettingPresets"] = store })).As<ICadEmbeddedData>();
             builder.RegisterInstance(FakeCad.Create<ICadSiteLocations>(new() { ["GetSiteLocationAsync"] = Task.FromResult(new SiteLocation()) })).As<ICadSiteLocations>();
