@@ -164,7 +164,10 @@ public class EnvisionLiveViewport(IEnvisionLiveLink link) : ILiveViewport
             var id = world.InstanceIds[path].ToString();
             lights[id] = ToLight(id, light, transformation, instance.SceneHierarchyPath);
         }
-        foreach (var child in instance.Definition.SubInstances)
+        // An external document's definition holds its loose faces as its own content and keeps, in place, the
+        // container they came from: they are sent once, as the definition's.
+        foreach (var child in instance.Definition.SubInstances.Where(child => !(instance.Definition.Content is ExportedGeometryFromExternalDocument own
+                     && child.Definition.Content?.Faces is { Length: > 0 } faces && faces.SequenceEqual(own.Faces))))
             Collect(world, child, path.PathFromRootToLeaf, transformation, material, materials, models, instances, lights);
     }
 

@@ -105,23 +105,30 @@ public class EnvisionLiveLinkTests
     }
 
     [Fact]
-    public async Task A_model_holding_an_external_document_sends_the_documents_materials()
+    public async Task A_model_holding_two_external_documents_and_a_face_sends_each_documents_faces_once_with_their_materials()
     {
         await using var viewer = new ViewerServer();
         await viewer.StartAsync();
         var path = Path.Combine(Path.GetTempPath(), $"external-{Guid.NewGuid():N}.model");
+        var other = Path.Combine(Path.GetTempPath(), $"external-{Guid.NewGuid():N}.model");
         File.WriteAllText(path, "material Glass 100 150 200 51\nface Glass 0 0 0 10 0 0 10 10 0 0 10 0\n");
-        PluginHost.Eval($"Sketchup.file_new; d = Sketchup.active_model.definitions.add('Window'); d.attribute_dictionary('Eltador.Proxy', true)['FileName'] = '{path}'; " +
-            "Sketchup.active_model.entities.add_instance(d, Geom::Transformation.new)");
+        File.WriteAllText(other, "face - 0 0 0 10 0 0 10 10 0\n");
+        PluginHost.Eval($"Sketchup.file_new; m = Sketchup.active_model; {{ 'Window' => '{path}', 'Lamp' => '{other}' }}.each {{ |name, file| d = m.definitions.add(name); " +
+            "d.attribute_dictionary('Eltador.Proxy', true)['FileName'] = file; m.entities.add_instance(d, Geom::Transformation.new) }; " +
+            "m.entities.add_face([0, 0, 0], [100, 0, 0], [100, 100, 0]).material = m.materials.add('Paint')");
         var scene = viewer.Scene;
 
         await WithLiveLink(scene, () =>
         {
             Assert.Equal(0.2f, scene.Materials.Values.Single(material => material.Name == "Glass").Opacity, 3);
+            // Each instance's faces: the material's name and the triangle count.
+            Assert.Equal(["Default 1", "Glass 2", "Paint 1"], scene.Instances.Values.SelectMany(instance => scene.Models[instance.ModelId].Meshes[0].Submeshes)
+                .Select(submesh => $"{scene.Materials[submesh.MaterialId].Name} {submesh.Indices.Count / 3}").Order());
             Assert.Empty(scene.Problems.Concat(scene.ReferenceProblems()));
             return Task.CompletedTask;
         });
         File.Delete(path);
+        File.Delete(other);
     }
 
     [Fact]

@@ -60,6 +60,8 @@ module Sketchup
       @deleted = true
       notify(:onEraseEntity, self)
     end
+    # Marks the entity erased and tells its own observers only (what erase_entities and clear! do to each).
+    alias_method :mark_erased, :erase!
   end
 
   class AttributeDictionaries < Entity
@@ -128,6 +130,13 @@ module Sketchup
 
     def bounds = Geom::BoundingBox.new.add(points)
     def points = []
+
+    # An element of an entities collection is erased through it, as erase_entities does: its observers
+    # hear of it and the open operation records it for undo.
+    def erase!
+      entities = parent.entities if parent.respond_to?(:entities)
+      entities&.include?(self) ? entities.erase_entities(self) : super
+    end
 
     def changed!
       super
@@ -378,14 +387,14 @@ module Sketchup
         next if entity.deleted?
         id = entity.entityID
         @model.remember(self, entity, :erased)
-        entity.erase!
+        entity.mark_erased
         notify(:onElementRemoved, self, id)
       end
       nil
     end
 
     def clear!
-      to_a.each(&:erase!)
+      to_a.each(&:mark_erased)
       @edges.clear
       notify(:onEraseEntities, self)
       true
