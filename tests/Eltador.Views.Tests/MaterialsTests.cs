@@ -62,6 +62,22 @@ public class MaterialsTests
         window.Close();
     }
 
+    [AvaloniaFact]
+    public async Task AGlassMaterialsEditorShowsItsOpacitySliderAndNoCarpetSection()
+    {
+        await using var views = await StartAsync();
+        var viewModel = new MaterialEditorViewModel(new HostMaterial(new GlassMaterial { Name = "Window", Transparency = new AlphaTransparencySettings { Opacity = 0.3 } }));
+        await viewModel.LoadAsync();
+        var window = new Window { Content = new MaterialEditorView { DataContext = viewModel } };
+        window.Show();
+
+        var opacity = window.GetVisualDescendants().OfType<Eltador.Views.Materials.GlassMaterialEditor>().Single().GetVisualDescendants()
+            .OfType<HeaderedContentControl>().Single(c => Equals(c.Header, MaterialEditor.Transparency_Opacity_Name));
+        Assert.Equal(0.3, opacity.GetVisualDescendants().OfType<Eltador.AvaloniaTheme.InputSlider>().Single().Value);
+        Assert.False(window.GetVisualDescendants().OfType<Eltador.Views.Materials.CarpetMaterialEditor>().Single().IsVisible);
+        window.Close();
+    }
+
     [Fact]
     public async Task WaterSettingsRoundTripThroughTheEditor()
     {
