@@ -43,7 +43,11 @@ internal static class MaterialLibraryService
                 : Error(404, ApiErrorKind.NotFound, $"No material {id}."));
     }
 
-    /// <summary>A material package holding the material as a plain material of its colour.</summary>
+    /// <summary>
+    /// A material package holding the material as a plain material of the entry's values: its colour
+    /// as the albedo, its roughness and specular as the reflection, its opacity (untinted, a refractive
+    /// index of 1.5) as the transparency.
+    /// </summary>
     private static byte[] Package(LibraryMaterial material)
     {
         var json = new JObject
@@ -53,11 +57,19 @@ internal static class MaterialLibraryService
             ["Albedo"] = new JObject
             {
                 ["$type"] = "ColorAlbedoSettings",
-                ["Color"] = new JObject
-                {
-                    ["$type"] = "ExplicitColor",
-                    ["Color"] = new JObject { ["x"] = material.Color[0], ["y"] = material.Color[1], ["z"] = material.Color[2] },
-                },
+                ["Color"] = Color(material.Color),
+            },
+            ["Reflection"] = new JObject
+            {
+                ["Roughness"] = new JObject { ["$type"] = "PlainRoughnessSettings", ["Roughness"] = material.Roughness },
+                ["Specular"] = material.Specular,
+            },
+            ["Transparency"] = new JObject
+            {
+                ["$type"] = "AlphaTransparencySettings",
+                ["Opacity"] = material.Opacity,
+                ["TintColor"] = Color([1, 1, 1]),
+                ["RefractiveIndex"] = 1.5,
             },
         };
         using var bytes = new MemoryStream();
@@ -67,9 +79,16 @@ internal static class MaterialLibraryService
             writer.Write(json.ToString(Formatting.None));
         }
         return bytes.ToArray();
+
+        static JObject Color(double[] rgb) => new()
+        {
+            ["$type"] = "ExplicitColor",
+            ["Color"] = new JObject { ["x"] = rgb[0], ["y"] = rgb[1], ["z"] = rgb[2] },
+        };
     }
 
     private sealed record Category(Guid Id, string Name);
 
-    private sealed record LibraryMaterial(Guid Id, int Revision, string Name, Guid CategoryId, bool IsNew, bool IsNatural, bool IsSmart, bool IsOwn, double[] Color);
+    private sealed record LibraryMaterial(Guid Id, int Revision, string Name, Guid CategoryId, bool IsNew, bool IsNatural, bool IsSmart, bool IsOwn, double[] Color,
+        double Roughness, double Specular, double Opacity);
 }

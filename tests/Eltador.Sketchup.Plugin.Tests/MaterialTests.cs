@@ -1,4 +1,9 @@
+using Autofac;
 using Eltador.Cad.Materials;
+using Eltador.Endpoints;
+using Eltador.License;
+using Eltador.License.Services;
+using Eltador.ViewModels.MaterialLibrary;
 using GlmSharp;
 
 namespace Eltador.Sketchup.Plugin.Tests;
@@ -262,5 +267,44 @@ public class MaterialTests
         Assert.Null(args.SelectedMaterial.Document);
         Assert.Equal(new dvec3(1, 0, 0), args.SelectedMaterial.Preview.Color);
         await Assert.ThrowsAsync<NotSupportedException>(() => args.SelectedMaterial.ReadAsync());
+    }
+
+    [Avalonia.Headless.XUnit.AvaloniaFact]
+    public async Task A_library_material_imported_from_the_web_services_stand_in_reaches_the_model_with_its_colour()
+    {
+        PluginHost.Eval("Sketchup.file_new");
+        await using var server = await WebServicesStandIn.StandInServer.StartAsync("http://127.0.0.1:0");
+        // The licence server gives a valid session (its stand-in refuses), so the library imports.
+        EventHandler<ProductSessionChangedEventArgs>? sessionChanged = null;
+        var session = ExternalDocumentTests.Answers.Create<IProductSession>(new()
+        {
+            ["get_ProductId"] = _ => ProductId.Eltador, ["get_State"] = _ => ProductSessionState.Valid, ["get_Error"] = _ => ChaosLicenseError.Authorized,
+            ["get_License"] = _ => new ProductLicense { Type = LicenseType.Commercial, IsCommercial = true }, ["Dispose"] = _ => null,
+        });
+        var sessions = ExternalDocumentTests.Answers.Create<IChaosSessionManager>(new()
+        {
+            ["add_ProductSessionChanged"] = args => sessionChanged += (EventHandler<ProductSessionChangedEventArgs>)args![0]!,
+            ["add_LicenseSessionChanged"] = _ => null,
+            ["BeginSessionAsync"] = _ => { sessionChanged?.Invoke(null, new(session, ProductSessionState.Engaged, default)); return Task.FromResult(session); },
+            ["TryGetLicenseSession"] = _ => false,
+        });
+        var builder = new ContainerBuilder();
+        builder.RegisterModule(new Eltador.Gui.GuiModule(PluginHost.Plugin.Cad, PluginHost.Get<Eltador.Core.Logging.ILogger>()));
+        builder.RegisterInstance(new WebServicesEndpoints(EndpointType.Production, server.BaseAddress.ToString())).As<IWebServiceEndpoints>();
+        builder.RegisterInstance(sessions);
+        using var ui = builder.Build();
+        ui.Resolve<Eltador.Gui.CadRequestOpeners>().Subscribe();
+        ui.Resolve<Eltador.ViewModels.ActiveLicenseGuard>();
+
+        Eltador.Views.MaterialLibrary.MaterialLibraryWindow? window = null;
+        using var opened = Avalonia.Controls.Window.WindowOpenedEvent.AddClassHandler<Eltador.Views.MaterialLibrary.MaterialLibraryWindow>((w, _) => window = w);
+
+        await Materials.RequestOpenMaterialLibraryAsync();
+        await PluginHost.Until(() => window?.DataContext is MaterialLibraryViewModel);
+        var marble = new Guid("61000000-0000-0000-0000-000000000003");
+        await ((MaterialLibraryViewModel)window!.DataContext!).ImportSingleMaterial(marble, CancellationToken.None, _ => Task.FromResult(true), true);
+
+        Assert.Equal("[230, 230, 224]", PluginHost.EvalString("c = Sketchup.active_model.materials['Polished Marble'].color; [c.red, c.green, c.blue].inspect"));
+        window.Close();
     }
 }
