@@ -14,9 +14,14 @@ public partial class EltadorScene : Scene
     private bool _isInteractionEnabled = true;
     private bool _isPlaceholderCreationInProgress;
     private float _placeholderRotationSnappingDegrees;
+    private IFlatWorldHandle? _flatWorldHandle;
 
     /// <summary>The flat world handed to the renderer.</summary>
-    public IFlatWorldHandle? FlatWorldHandle { get; set; }
+    public IFlatWorldHandle? FlatWorldHandle
+    {
+        get => _flatWorldHandle;
+        set => SetProperty(ref _flatWorldHandle, value);
+    }
 
     public EltadorScene(AssetsSceneModel assets)
     {

@@ -34,6 +34,9 @@ public class LightManagementViewModel : ObservableObject
 
     public ObservableCollection<LightViewModel> Lights { get; } = new();
 
+    /// <summary>The lights picked in the list, which the editor edits together.</summary>
+    public ObservableCollection<LightViewModel> SelectedLights { get; } = new();
+
     /// <summary>The preset chosen in the list; choosing one applies it.</summary>
     public LightPresetViewModel? SelectedPreset
     {
@@ -174,6 +177,8 @@ public class LightManagementViewModel : ObservableObject
 
     private void RefreshLights()
     {
+        // The picks go first, so the list tells their end (the edit command asks again).
+        SelectedLights.Clear();
         Lights.Clear();
         foreach (var light in _lightManagement.CurrentLights)
         {

@@ -1,6 +1,7 @@
 // Stand-in for the renderer (a program of its own that is not rebuilt): the live viewport the
-// CAD plug-in pushes a session to. It keeps what it receives, the latest of each kind, and counts
-// the worlds and progress reports, and can write the last world as text.
+// CAD plug-in pushes a session to. It keeps what it receives, the latest of each kind (and the
+// session's event queue), and counts the worlds and progress reports, and can write the last world
+// as text.
 using Eltador.Cad;
 using Eltador.Cad.ExportedWorld;
 using Eltador.Cad.FlatWorld;
@@ -17,6 +18,8 @@ public class RecordingViewport : ILiveViewport
     private readonly List<IFlatWorldHandle> _worlds = [];
 
     public bool IsExporting { get; private set; }
+    /// <summary>The event queue of the session that last called.</summary>
+    public ISynchronizedEventQueue? EventQueue { get; private set; }
     public IReadOnlyList<ProgressInfo> Progress { get { lock (_progress) return [.. _progress]; } }
     public ViewportContext? Context { get; private set; }
     public ViewContent? Content { get; private set; }
@@ -34,6 +37,7 @@ public class RecordingViewport : ILiveViewport
 
     public IExportProgress StartExport(ISynchronizedEventQueue eventQueue)
     {
+        EventQueue = eventQueue;
         IsExporting = true;
         Notify(nameof(StartExport));
         return new ExportProgress(this);
@@ -47,6 +51,7 @@ public class RecordingViewport : ILiveViewport
 
     public void InitializeContext(ISynchronizedEventQueue eventQueue, ViewportContext viewportContext, ViewContent viewContent, bool isCsOnly)
     {
+        EventQueue = eventQueue;
         Context = viewportContext;
         Content = viewContent;
         // A scene's transition sends its world and camera on one frame and its sun on another: what a
@@ -105,7 +110,8 @@ public class RecordingViewport : ILiveViewport
 
     /// <summary>
     /// Writes the last world received as text: each instance (flat id, export id, definition) with
-    /// its origin in the renderer's space (metres, Y up), face count and visibility, one a line.
+    /// its origin in the renderer's space (metres, Y up), face count, a light's intensity and
+    /// visibility, one a line.
     /// </summary>
     public void WriteWorld(TextWriter writer)
     {
@@ -124,7 +130,7 @@ public class RecordingViewport : ILiveViewport
             var origin = transformation * new dvec4(0, 0, 0, 1);
             var faces = instance.Definition.Content?.Faces ?? [];
             writer.WriteLine(FormattableString.Invariant(
-                $"{new string(' ', depth * 2)}#{handle.InstanceIds.GetValueOrDefault(path)} {instance.Id} -> {instance.Definition.Id} at ({origin.x:0.###}, {origin.y:0.###}, {origin.z:0.###}), {faces.Length} face(s){(faces.Any(f => !f.IsLayerVisible) ? $", {faces.Count(f => !f.IsLayerVisible)} on hidden layers" : "")}{(instance.IsVisible && instance.IsLayerVisible ? "" : ", hidden")}"));
+                $"{new string(' ', depth * 2)}#{handle.InstanceIds.GetValueOrDefault(path)} {instance.Id} -> {instance.Definition.Id} at ({origin.x:0.###}, {origin.y:0.###}, {origin.z:0.###}), {faces.Length} face(s){(faces.Any(f => !f.IsLayerVisible) ? $", {faces.Count(f => !f.IsLayerVisible)} on hidden layers" : "")}{(instance.Definition.Content is ExportedLight light ? $", light of {light.Intensity:0.###}" : "")}{(instance.IsVisible && instance.IsLayerVisible ? "" : ", hidden")}"));
             foreach (var child in instance.Definition.SubInstances)
             {
                 Write(child, transformation * child.Transformation, path.PathFromRootToLeaf, depth + 1);

@@ -45,12 +45,7 @@ public static class PluginLoader
                 Gui = GuiHost.Start(Plugin.Cad, Plugin.Services.GetRequiredService<ILogger>(),
                     Plugin.Services.GetRequiredService<Eltador.Sketchup.Plugin.CustomObjects.ISketchupCustomObjects>(),
                     Plugin.Services.GetRequiredService<Eltador.Cad.Remote.ICadConsumer>() as Eltador.Cad.Remote.RemoteCadConsumer);
-                // The renderer holds the views' scene: its latest world is the scene's flat world.
-                var scene = Autofac.ResolutionExtensions.Resolve<Eltador.ViewModels.EltadorScene>(Gui.Container);
-                Renderer.Received += (_, call) => { if (call is "InitializeContext" or "SetWorld") scene.FlatWorldHandle = Renderer.Worlds[^1]; };
-                // The renderer has one camera: the views read the one the live session last sent.
-                var camera = Autofac.ResolutionExtensions.Resolve<Eltador.RendererApi.StandIn.RendererCamera>(Gui.Container);
-                Renderer.Received += (_, call) => { if (call is "InitializeContext" or "SetCamera" && Renderer.Camera is { } sent) camera.SetCamera(sent); };
+                JoinRenderer(Gui.Container);
             }
             return RubyValue.True;
         }
@@ -60,5 +55,48 @@ public static class PluginLoader
             Console.Error.WriteLine($"The plug-in failed to start: {ex}");
             return RubyValue.False;
         }
+    }
+
+    /// <summary>
+    /// Joins the views to the renderer: the renderer holds the views' scene (its latest world is the
+    /// scene's flat world, and a world the views hand the scene goes to the renderer in the live
+    /// session), and it has one camera (the views read the one the live session last sent). Disposing
+    /// the result parts them.
+    /// </summary>
+    public static IDisposable JoinRenderer(Autofac.IContainer gui)
+    {
+        var scene = Autofac.ResolutionExtensions.Resolve<Eltador.ViewModels.EltadorScene>(gui);
+        var camera = Autofac.ResolutionExtensions.Resolve<Eltador.RendererApi.StandIn.RendererCamera>(gui);
+        EventHandler<string> received = (_, call) =>
+        {
+            if (call is "InitializeContext" or "SetWorld")
+            {
+                scene.FlatWorldHandle = Renderer.Worlds[^1];
+            }
+            if (call is "InitializeContext" or "SetCamera" && Renderer.Camera is { } sent)
+            {
+                camera.SetCamera(sent);
+            }
+        };
+        System.ComponentModel.PropertyChangedEventHandler handed = (_, e) =>
+        {
+            if (e.PropertyName == nameof(scene.FlatWorldHandle) && scene.FlatWorldHandle is { } world
+                && world != Renderer.Worlds.LastOrDefault() && Renderer.EventQueue is { } queue)
+            {
+                Renderer.SetWorld(queue, world);
+            }
+        };
+        Renderer.Received += received;
+        scene.PropertyChanged += handed;
+        return new Parting(() =>
+        {
+            Renderer.Received -= received;
+            scene.PropertyChanged -= handed;
+        });
+    }
+
+    private sealed class Parting(Action part) : IDisposable
+    {
+        public void Dispose() => part();
     }
 }

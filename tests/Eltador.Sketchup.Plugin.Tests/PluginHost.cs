@@ -39,6 +39,15 @@ internal static class PluginHost
     public static void Click(string title) =>
         Eval($"UI.toolbars.find {{ |t| t.name == 'Eltador' }}.items.compact.find {{ |i| i.menu_text == {System.Text.Json.JsonSerializer.Serialize(title)} }}.invoke");
 
+    /// <summary>Waits until the condition holds (running the UI thread's work meanwhile), at most ten seconds.</summary>
+    public static async Task Until(Func<bool> condition)
+    {
+        for (var deadline = DateTime.UtcNow.AddSeconds(10); !condition() && DateTime.UtcNow < deadline; await Task.Delay(10))
+        {
+            Avalonia.Threading.Dispatcher.UIThread.RunJobs();
+        }
+    }
+
     /// <summary>Waits for the first event a subscription reports, failing after five seconds.</summary>
     public static async Task<T> Next<T>(Action<Action<T>> subscribe, Action trigger)
     {

@@ -3,6 +3,7 @@ using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using Avalonia.Input;
 using Avalonia.VisualTree;
+using Eltador.Cad.EmbeddedData;
 using Eltador.Cad.ExportedWorld;
 using Eltador.Cad.FlatWorld;
 using Eltador.Cad.RenderingSync;
@@ -19,7 +20,7 @@ public class LightManagementViewsTests
     [AvaloniaFact]
     public async Task TheJKeyOpensTheLightManagerWhosePresetsAreRenamedAndDuplicatedWithTheirValues()
     {
-        await using var views = await StartAsync();
+        await using var views = await StartAsync(b => b.RegisterInstance(FakeCad.Create<ICadEmbeddedData>()).As<ICadEmbeddedData>());
         FakeCad.Raise(views.Cad.RenderingSync, nameof(ICadRenderingSync.StartRendererRequested));
         var window = await WaitForWindow<RendererWindow>();
         var surface = (Control)((ContentControl)window.RendererPanel).Content!;
@@ -47,7 +48,7 @@ public class LightManagementViewsTests
     [AvaloniaFact]
     public async Task TheJKeyShowsTheLightsOfTheModel()
     {
-        await using var views = await StartAsync();
+        await using var views = await StartAsync(b => b.RegisterInstance(FakeCad.Create<ICadEmbeddedData>()).As<ICadEmbeddedData>());
         static ExportedModelInstance Light(string id, ExportedLight light) =>
             new() { Id = new(id), IsVisible = true, IsLayerVisible = true, Definition = new() { Id = new(id), Content = light } };
         views.Container.Resolve<EltadorScene>().FlatWorldHandle = new FlatWorldHandle(new ExportedWorld

@@ -27,7 +27,7 @@ public class ViewManagementTests
     [AvaloniaFact]
     public async Task PressingFListsTheViewsAndAnEditedViewKeepsItsFavouriteAndPreset()
     {
-        var document = FakeCad.Create<ICadDocument>(new() { ["Name"] = "House", ["IsClosed"] = false, ["IsAccessible"] = true });
+        var document = FakeCad.Create<ICadDocument>(new() { ["Name"] = "House", ["IsClosed"] = false, ["IsAccessible"] = true, ["SupportsEmbeddedData"] = true });
         var planCamera = new PerspectiveCamera { Position = new dvec3(2, 1.7, 8), Orientation = new dquat(0, 0, 0, 1) };
         ICadView[] hostViews = [View("Front", document, new PerspectiveCamera()), View("Plan", document, planCamera)];
         var cadViews = FakeCad.Create<ICadViews>(new() { ["GetAllViewsAsync"] = Task.FromResult(hostViews), ["CanCreateViewAsync"] = Task.FromResult(true) });
@@ -35,7 +35,7 @@ public class ViewManagementTests
         var presets = new SiteContextTests.MemoryStore();
         var dusk = Guid.NewGuid();
         await presets.ExecuteOperationsAsync(document, [new SetEmbeddedDataOperation(new Eltador.Cad.EmbeddedData.DataObject(new(dusk, "VisualSettingPresets"), "{\"Name\": \"Dusk\"}"))]);
-        var embeddedData = FakeCad.Create<ICadEmbeddedData>(new() { ["EltadorViews"] = viewData, ["VisualSettingPresets"] = presets });
+        var embeddedData = FakeCad.Create<ICadEmbeddedData>(new() { ["EltadorViews"] = viewData, ["VisualSettingPresets"] = presets, ["LightPresets"] = new SiteContextTests.MemoryStore() });
         await using var views = await StartAsync(b =>
         {
             b.RegisterInstance(cadViews).As<ICadViews>();
@@ -79,10 +79,10 @@ public class ViewManagementTests
     [AvaloniaFact]
     public async Task ANewViewIsMadeFromTheRenderersCameraWithTheNextFreeName()
     {
-        var document = FakeCad.Create<ICadDocument>(new() { ["Name"] = "House", ["IsClosed"] = false, ["IsAccessible"] = true });
+        var document = FakeCad.Create<ICadDocument>(new() { ["Name"] = "House", ["IsClosed"] = false, ["IsAccessible"] = true, ["SupportsEmbeddedData"] = true });
         var hostViews = new HostViews();
         hostViews.Views.Add(View("View 2", document, new PerspectiveCamera()));
-        var embeddedData = FakeCad.Create<ICadEmbeddedData>(new() { ["EltadorViews"] = new SiteContextTests.MemoryStore(), ["VisualSettingPresets"] = new SiteContextTests.MemoryStore() });
+        var embeddedData = FakeCad.Create<ICadEmbeddedData>(new() { ["EltadorViews"] = new SiteContextTests.MemoryStore(), ["VisualSettingPresets"] = new SiteContextTests.MemoryStore(), ["LightPresets"] = new SiteContextTests.MemoryStore() });
         await using var views = await StartAsync(b =>
         {
             b.RegisterInstance(hostViews).As<ICadViews>();
