@@ -70,10 +70,9 @@ public class EltadorColorIcon : EltadorIcon
     }
 }
 
-/// <summary>An expandable section.</summary>
+/// <summary>An expandable section; its own style key, so themes made for it apply (its default theme is the expander's).</summary>
 public class Disclosure : Expander
 {
-    protected override Type StyleKeyOverride => typeof(Expander);
 }
 
 /// <summary>A tab of a tab strip bound to a hotkey; when disabled it shows <see cref="DisabledTooltip"/>.</summary>

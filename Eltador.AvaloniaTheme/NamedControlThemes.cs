@@ -66,6 +66,7 @@ public class NamedControlThemes : ResourceDictionary
         }
 
         AddDeferred(typeof(SearchBox), _ => new Avalonia.Styling.ControlTheme(typeof(SearchBox)) { BasedOn = BaseTheme(typeof(TextBox)) });
+        AddDeferred(typeof(Disclosure), _ => new Avalonia.Styling.ControlTheme(typeof(Disclosure)) { BasedOn = BaseTheme(typeof(Expander)) });
     }
 
     private static Avalonia.Styling.ControlTheme? BaseTheme(Type target)

@@ -74,7 +74,8 @@ public record TransformationCapabilities
     public bool Mirroring { get; init; }
     public bool NonUniformScaling { get; init; }
     public bool ArbitraryMatrix { get; init; }
-    public bool UniformScaling { get; init; }
+    /// <summary>Scaling by one factor; a host that scales each axis on its own or takes any matrix scales uniformly too.</summary>
+    public bool UniformScaling { get => field || NonUniformScaling || ArbitraryMatrix; init; }
 }
 
 /// <summary>A change of placed assets the renderer asks for; instances are named by their flat-world id.</summary>

@@ -8,7 +8,7 @@ namespace Eltador.ViewModels;
 
 /// <summary>
 /// The placed assets of the renderer's scene as the asset library edits them: the active tool, the
-/// selection, and the changes (placements, deletions) pending until they are applied to the CAD model
+/// selection, and the changes (placements, modifications, deletions) pending until they are applied to the CAD model
 /// or discarded.
 /// </summary>
 public partial class AssetsSceneModel : ObservableObject
@@ -57,6 +57,9 @@ public partial class AssetsSceneModel : ObservableObject
 
     /// <summary>Whether an asset placeholder follows the mouse to be placed.</summary>
     public bool IsPlaceholderTransformActive => _placeholder is not null;
+
+    /// <summary>The asset placeholder following the mouse to be placed; null while none is.</summary>
+    public AssetPlaceholder? Placeholder => _placeholder;
 
     public long NextItemId() => Interlocked.Increment(ref _lastItemId);
 
@@ -133,6 +136,10 @@ public partial class AssetsSceneModel : ObservableObject
     {
         lock (_pendingChanges)
         {
+            foreach (var modification in _pendingChanges.OfType<ModifyAssetOperation>())
+            {
+                modification.Placeholder.Transformation = modification.OriginalTransformation;
+            }
             _pendingChanges.Clear();
         }
         CancelPlaceholderTransform();

@@ -8,3 +8,9 @@ public partial record CreateAssetOperation(AssetPlaceholder Placeholder) : IAsse
 
 /// <summary>Delete the placed asset <see cref="Item"/> from the CAD model.</summary>
 public partial record DeleteAssetOperation(InteractiveSceneItem Item) : IAssetOperation;
+
+/// <summary>Give the placed asset <see cref="Item"/> its new transformation in the CAD model; discarding puts back the one it had.</summary>
+public partial record ModifyAssetOperation(AssetPlaceholder Placeholder, GlmSharp.dmat4 OriginalTransformation) : IAssetOperation
+{
+    public InteractiveSceneItem Item => Placeholder;
+}

@@ -24,9 +24,10 @@ public class CadAssetOperationApplier(RemoteCadConsumer? consumer = null) : IAss
         return operations.Zip(results).Where(r => r.Second.Error is not null).Select(r => (r.First, r.Second.Error!)).ToList();
     }
 
-    /// <summary>A placed asset is created from its placeholder; any other item is named by its flat-world instance id.</summary>
+    /// <summary>A placed asset is created from its placeholder; a modified or deleted one is named by its flat-world instance id.</summary>
     private static ICadAssetOperation ToCadOperation(IAssetOperation operation) => operation switch
     {
+        ModifyAssetOperation { Placeholder: var placed } => new ModifyOperation(placed.Id, placed.Transformation),
         CreateAssetOperation { Placeholder: var placeholder } => new CreateOperation(new PlaceableAsset
         {
             Id = placeholder.VariantId,

@@ -13,6 +13,10 @@ public class AssetInstanceGroupViewModel : ObservableObject
         Key = key;
         Instances = instances;
         Asset = new AssetInstanceGroupAsset(this, instances[0].LogDescription);
+        foreach (var material in instances[0].Materials)
+        {
+            MaterialCustomizations.Add(new AssetMaterialCustomizationViewModel(material, instances));
+        }
     }
 
     public AssetModelKey Key { get; }

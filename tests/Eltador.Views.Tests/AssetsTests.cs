@@ -12,6 +12,7 @@ using Eltador.Views.CustomAssetEditor.Settings;
 using Autofac;
 using Avalonia;
 using Avalonia.Controls;
+using Avalonia.Controls.Primitives;
 using Avalonia.Input;
 using Avalonia.LogicalTree;
 using Eltador.Cad.RenderingSync;
@@ -20,6 +21,11 @@ using Eltador.ViewModels.RendererAssetLibrary;
 using Eltador.Views.RendererAssetLibrary;
 using Eltador.Views.RendererAssetLibrary.Cosmos;
 using Eltador.Cad.Remote;
+using Eltador.Cad.ExportedWorld;
+using Eltador.Cad.FlatWorld;
+using Eltador.Views.Assets.Cosmos;
+using Avalonia.VisualTree;
+using GlmSharp;
 using Eltador.Localization;
 using Eltador.RendererApi.StandIn;
 using static Eltador.Views.Tests.TestViews;
@@ -148,48 +154,16 @@ public class AssetsTests : IDisposable
     [AvaloniaFact]
     public async Task A_custom_asset_placed_in_the_asset_library_mode_goes_to_the_live_session_and_a_pending_one_asks_to_save_or_discard_when_leaving()
     {
-        CustomAssetFolder.WriteAsset(_folder, new CustomAssetRecord { Id = Guid.NewGuid(), Name = "Oak tree", Created = DateTimeOffset.UtcNow, Points = [[0, 0, 0], [1, 0, 0], [0, 1, 0]], Triangles = [0, 1, 2] }, null);
-        ICadAssetOperation[] applied = [];
-        var session = FakeCad.Create<ICadRenderingSession>(new()
-        {
-            ["ExecuteAssetOperationsAsync"] = (Func<object?[]?, object?>)(args =>
-            {
-                applied = (ICadAssetOperation[])args![1]!;
-                return Task.FromResult(applied.Select(_ => AssetOperationResult.Success).ToArray());
-            }),
-        });
-        var sync = FakeCad.Create<ICadRenderingSync>(new() { ["ExportAndStartLiveSyncAsync"] = Task.FromResult(session) });
-        var consumer = new RemoteCadConsumer([FakeCad.Create<ILiveViewport>()], new EmptyLogger());
-        consumer.Connect(FakeCad.Create<Eltador.Cad.ICad>(new() { ["RenderingSync"] = sync }));
-        FakeCad.Raise(sync, nameof(ICadRenderingSync.StartRendererRequested));
-        await using var views = await StartAsync(builder =>
-        {
-            builder.RegisterInstance(consumer);
-            builder.RegisterInstance(FakeCad.Create<ICadAssets>(new()
-            {
-                ["AssetTransformationCapabilities"] = new TransformationCapabilities { UniformScaling = true },
-                ["PlacementStrategies"] = Array.Empty<IAssetPlacementStrategy>(),
-            }));
-        }, FakeCad.Create<Eltador.Cad.Documents.ICadDocument>(new() { ["Name"] = "House", ["IsClosed"] = false, ["IsAccessible"] = true }));
-        views.Container.Resolve<ISettingsDataProvider>().CurrentSettingsData.SetValue<Setting.LocalAssetsDirectory, string>(_folder);
-        FakeCad.Raise(views.Cad.RenderingSync, nameof(ICadRenderingSync.StartRendererRequested));
-        var window = await WaitForWindow<RendererWindow>();
+        var (started, window, batches) = await StartWithLiveSessionAsync();
+        await using var views = started;
         var state = views.Container.Resolve<IApplicationState>();
-        Press(window, PhysicalKey.L);
-        await WaitFor(() => window.SidePanel is RendererCosmosAssetLibraryPanel);
 
         var assets = views.Container.Resolve<EltadorScene>().Assets;
-        var library = window.SidePanel!.GetLogicalDescendants().OfType<RendererCustomAssetLibraryPanel>().Single();
-        var libraryModel = (CustomAssetLibraryViewModel)library.DataContext!;
-        window.SidePanel.GetLogicalDescendants().OfType<TabItem>().Single(t => t.Name == "CustomAssetsLibrarySection").IsSelected = true;
-        await WaitFor(() => libraryModel.AssetSource.Count == 1);
-        library.PlaceAssetCommand.Execute(libraryModel.AssetSource[0].Value);
-        await WaitFor(() => assets.IsPlaceholderTransformActive);
         // Clicked on the ground below the middle of the renderer's view: the asset stands where the renderer puts that point.
-        var ground = Surface(window).GroundPointAt(ClickOnSurface(window, 0.5, 0.75));
+        var ground = await PlaceCustomAssetAsync(views, window);
         ApplicationCommands.Save.Execute(null, window.ContextualPanel!);
-        await WaitFor(() => applied.Length == 1 && !assets.HasPendingChanges);
-        var created = Assert.IsType<CreateOperation>(applied[0]);
+        await WaitFor(() => batches.Count == 1 && !assets.HasPendingChanges);
+        var created = Assert.IsType<CreateOperation>(Assert.Single(batches[0]));
         Assert.Equal(("Oak tree", 3, AssetSourceType.Local), (created.Asset.Name, created.Asset.Points.Length, created.Asset.AssetSource));
         Assert.True(ground is { z: < -1 });
         Assert.Equal(ground, created.Transformation.Column3.xyz);
@@ -204,6 +178,169 @@ public class AssetsTests : IDisposable
         await WaitFor(() => state.GuiMode == GuiMode.Idle && !assets.HasPendingChanges);
         Assert.Null(window.SidePanel);
     }
+
+    [AvaloniaFact]
+    public async Task The_rotation_chosen_on_the_tool_strip_turns_the_placed_asset_and_a_placed_asset_scaled_there_is_modified()
+    {
+        var (started, window, batches) = await StartWithLiveSessionAsync();
+        await using var views = started;
+        var scene = views.Container.Resolve<EltadorScene>();
+        var tools = window.SidePanel!.GetLogicalDescendants().OfType<RendererCosmosAssetToolbarPanel>().Single();
+        var strip = tools.FindControl<TabStrip>("InteractionTabStrip")!;
+        strip.SelectedItem = tools.FindControl<TabStripItem>("RotationItem");
+        await WaitFor(() => scene.Assets.ActiveTool == AssetInteractionTool.Rotation);
+        var fields = window.ContextualPanel!.GetLogicalDescendants().OfType<NumericTextBox>().ToArray();
+        fields[1].Text = "90";
+
+        // Placed with the typed turn about the vertical (Y): its X axis points along -Z.
+        var ground = await PlaceCustomAssetAsync(views, window);
+        ApplicationCommands.Save.Execute(null, window.ContextualPanel!);
+        await WaitFor(() => batches.Count == 1);
+        var created = Assert.IsType<CreateOperation>(Assert.Single(batches[0]));
+        Assert.Equal(new dvec3(0, 0, -1), Rounded(created.Transformation.Column0.xyz));
+        Assert.Equal(ground, created.Transformation.Column3.xyz);
+
+        // The CAD's world now holds it; selected by a click, scaled to 150 % with the scaling tool: a modification.
+        scene.FlatWorldHandle = World(created.Asset.Id, created.Transformation);
+        strip.SelectedItem = tools.FindControl<TabStripItem>("SelectionItem");
+        await WaitFor(() => scene.Assets.ActiveTool == AssetInteractionTool.Pointer);
+        ClickOnSurface(window, 0.52, 0.74);
+        await WaitFor(() => scene.Assets.SelectedAssets.Count == 1);
+        var scaling = tools.FindControl<TabStripItem>("ScalingItem")!;
+        Assert.True(scaling.IsEnabled);
+        strip.SelectedItem = scaling;
+        await WaitFor(() => scene.Assets.ActiveTool == AssetInteractionTool.Scaling);
+        fields[3].Text = "150";
+        ApplicationCommands.Save.Execute(null, window.ContextualPanel!);
+        await WaitFor(() => batches.Count == 2);
+        var modified = Assert.IsType<ModifyOperation>(Assert.Single(batches[1]));
+        Assert.Equal(2, modified.AssetInstanceId);
+        Assert.Equal((new dvec3(0, 0, -1.5), ground), (Rounded(modified.Transformation.Column0.xyz), modified.Transformation.Column3.xyz));
+    }
+
+    [AvaloniaFact]
+    public async Task A_click_on_a_placed_asset_selects_it_and_its_group_resets_a_colour_changed_there()
+    {
+        var (started, window) = await StartInAssetLibraryModeAsync();
+        await using var views = started;
+        var scene = views.Container.Resolve<EltadorScene>();
+        var surface = Surface(window);
+        var variant = Guid.NewGuid();
+        // A one-metre asset standing on the ground point below the middle of the view, centred on it.
+        var ground = surface.GroundPointAt(new Point(surface.Bounds.Width / 2, surface.Bounds.Height * 0.75))!.Value;
+        scene.FlatWorldHandle = World(variant, dmat4.Translate(ground - new dvec3(0.5, 0, 0.5)));
+        scene.Assets.ActiveTool = AssetInteractionTool.Pointer;
+
+        ClickOnSurface(window, 0.5, 0.25);
+        Assert.Empty(scene.Assets.SelectedAssets);
+        ClickOnSurface(window, 0.5, 0.75);
+        var placed = Assert.IsType<AssetPlaceholder>(Assert.Single(scene.Assets.SelectedAssets));
+        Assert.Equal((2L, variant), (placed.Id, placed.VariantId));
+
+        var selection = views.Container.Resolve<AssetSelectionViewModel>();
+        selection.EditGroup(selection.SelectedAssetGroups.Single());
+        var groupDetail = window.SidePanel!.GetLogicalDescendants().OfType<AssetInstanceGroupDetailPanel>().Single();
+        Eltador.Views.Settings.ColorPicker? picker = null;
+        await WaitFor(() => (picker = groupDetail.GetVisualDescendants().OfType<Eltador.Views.Settings.ColorPicker>().FirstOrDefault()) is not null);
+        var customization = Assert.Single(selection.ActiveGroup!.MaterialCustomizations);
+        picker!.DelayedValue = Avalonia.Media.Colors.Red;
+        await WaitFor(() => customization.IsCustomized);
+        Assert.Equal(new dvec3(1, 0, 0), placed.CustomColors.Values.Single());
+
+        AssetInstanceGroupDetailPanel.ResetCommand.Execute(customization, picker);
+        Assert.False(customization.IsCustomized);
+        Assert.Equal(new dvec3(0.8, 0.8, 0.8), customization.Material.DiffuseColor);
+    }
+
+    [AvaloniaFact]
+    public async Task Showing_the_custom_asset_folder_tooltip_leaves_the_folder_setting_as_it_was()
+    {
+        var (started, window) = await StartInAssetLibraryModeAsync();
+        await using var views = started;
+        var settings = views.Container.Resolve<ISettingsDataProvider>().CurrentSettingsData;
+        var before = settings.GetValue<Setting.LocalAssetsDirectory, string>();
+        window.SidePanel!.GetLogicalDescendants().OfType<TabItem>().Single(t => t.Name == "CustomAssetsLibrarySection").IsSelected = true;
+        ClickableIcon? folder = null;
+        await WaitFor(() => (folder = window.SidePanel.GetLogicalDescendants().OfType<CustomAssetCommandPanel>().FirstOrDefault()?
+            .GetLogicalDescendants().OfType<ClickableIcon>().SingleOrDefault(i => ToolTip.GetTip(i) is TextBlock)) is not null);
+
+        ToolTip.SetIsOpen(folder!, true);
+        var tip = (TextBlock)ToolTip.GetTip(folder!)!;
+        await WaitFor(() => tip.Inlines!.OfType<Avalonia.Controls.Documents.Run>().Any(r => r.Text == Localization.Assets.Library_LocalDirectoryUnset_Text));
+        Assert.Equal(before, settings.GetValue<Setting.LocalAssetsDirectory, string>());
+    }
+
+    /// <summary>The views over a live session that records each batch of asset operations it runs, with the host's asset transforms (SketchUp's) and the custom assets of the test's folder (one), the renderer window open in the asset library mode (L).</summary>
+    private async Task<(TestViews, RendererWindow, List<ICadAssetOperation[]>)> StartWithLiveSessionAsync()
+    {
+        CustomAssetFolder.WriteAsset(_folder, new CustomAssetRecord { Id = Guid.NewGuid(), Name = "Oak tree", Created = DateTimeOffset.UtcNow, Points = [[0, 0, 0], [1, 0, 0], [0, 1, 0]], Triangles = [0, 1, 2] }, null);
+        List<ICadAssetOperation[]> batches = [];
+        var session = FakeCad.Create<ICadRenderingSession>(new()
+        {
+            ["ExecuteAssetOperationsAsync"] = (Func<object?[]?, object?>)(args =>
+            {
+                var operations = (ICadAssetOperation[])args![1]!;
+                batches.Add(operations);
+                return Task.FromResult(operations.Select(_ => AssetOperationResult.Success).ToArray());
+            }),
+        });
+        var sync = FakeCad.Create<ICadRenderingSync>(new() { ["ExportAndStartLiveSyncAsync"] = Task.FromResult(session) });
+        var consumer = new RemoteCadConsumer([FakeCad.Create<ILiveViewport>()], new EmptyLogger());
+        consumer.Connect(FakeCad.Create<Eltador.Cad.ICad>(new() { ["RenderingSync"] = sync }));
+        FakeCad.Raise(sync, nameof(ICadRenderingSync.StartRendererRequested));
+        var views = await StartAsync(builder =>
+        {
+            builder.RegisterInstance(consumer);
+            builder.RegisterInstance(FakeCad.Create<ICadAssets>(new()
+            {
+                ["AssetTransformationCapabilities"] = new TransformationCapabilities { Mirroring = true, NonUniformScaling = true, ArbitraryMatrix = true },
+                ["PlacementStrategies"] = Array.Empty<IAssetPlacementStrategy>(),
+            }));
+        }, FakeCad.Create<Eltador.Cad.Documents.ICadDocument>(new() { ["Name"] = "House", ["IsClosed"] = false, ["IsAccessible"] = true }));
+        views.Container.Resolve<ISettingsDataProvider>().CurrentSettingsData.SetValue<Setting.LocalAssetsDirectory, string>(_folder);
+        FakeCad.Raise(views.Cad.RenderingSync, nameof(ICadRenderingSync.StartRendererRequested));
+        var window = await WaitForWindow<RendererWindow>();
+        Press(window, PhysicalKey.L);
+        await WaitFor(() => window.SidePanel is RendererCosmosAssetLibraryPanel);
+        return (views, window, batches);
+    }
+
+    /// <summary>Places the custom asset with its tile's Place and a click on the ground below the middle of the view; returns that ground point.</summary>
+    private static async Task<dvec3?> PlaceCustomAssetAsync(TestViews views, RendererWindow window)
+    {
+        var library = window.SidePanel!.GetLogicalDescendants().OfType<RendererCustomAssetLibraryPanel>().Single();
+        var libraryModel = (CustomAssetLibraryViewModel)library.DataContext!;
+        window.SidePanel.GetLogicalDescendants().OfType<TabItem>().Single(t => t.Name == "CustomAssetsLibrarySection").IsSelected = true;
+        await WaitFor(() => libraryModel.AssetSource.Count == 1);
+        library.PlaceAssetCommand.Execute(libraryModel.AssetSource[0].Value);
+        var assets = views.Container.Resolve<EltadorScene>().Assets;
+        await WaitFor(() => assets.IsPlaceholderTransformActive);
+        return Surface(window).GroundPointAt(ClickOnSurface(window, 0.5, 0.75));
+    }
+
+    /// <summary>A world as the CAD's live session hands it to the renderer: one placed asset of a variant (flat id 2, after the root's 1).</summary>
+    private static FlatWorldHandle World(Guid variant, dmat4 transformation) => new(new ExportedWorld
+    {
+        Geometry = new ExportedModelInstance
+        {
+            Id = ExportId.SpecialRootInstance,
+            IsVisible = true,
+            IsLayerVisible = true,
+            Definition = new ExportedModelDefinition
+            {
+                SubInstances = [new ExportedModelInstance
+                {
+                    Id = new ExportId(7),
+                    IsVisible = true,
+                    IsLayerVisible = true,
+                    Transformation = transformation,
+                    Definition = new ExportedModelDefinition { Content = new ExportedAsset { Id = variant, Source = AssetSourceType.Custom } },
+                }],
+            },
+        },
+    }, new FlatWorldContext());
+
+    private static dvec3 Rounded(dvec3 v) => new(Math.Round(v.x, 6) + 0.0, Math.Round(v.y, 6) + 0.0, Math.Round(v.z, 6) + 0.0);
 
     /// <summary>The views with the host's asset services, the renderer window open in the asset library mode (L).</summary>
     private static async Task<(TestViews, RendererWindow)> StartInAssetLibraryModeAsync()

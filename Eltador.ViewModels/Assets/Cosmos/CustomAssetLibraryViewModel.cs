@@ -2,28 +2,34 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using Eltador.Cad.Assets;
 using Eltador.EltadorSettings;
+using Eltador.FileSystem;
 using Eltador.ViewModels.Assets.Placement;
 
 namespace Eltador.ViewModels.Assets.Cosmos;
 
 /// <summary>
 /// The custom asset library: the assets of the local assets folder, listed by view (all, new) and
-/// filtered by category and search text; changing the folder suggests a reload.
+/// filtered by category and search text; changing the folder, or the assets in the folder last read
+/// (the custom asset editor writing one), suggests a reload.
 /// </summary>
-public partial class CustomAssetLibraryViewModel : ObservableObject
+public partial class CustomAssetLibraryViewModel : ObservableObject, IDisposable
 {
     private readonly ISettingsDataProvider _settingsDataProvider;
     private readonly IAssetPlacementController? _placementController;
     private readonly AssetLibraryAssets? _libraryAssets;
+    private readonly IFileSystemProvider? _fileSystem;
+    private IFileSystemWatcher? _watcher;
     private AssetSnapshotView _viewMode = AssetSnapshotView.AssetList;
     private AssetLibrarySnapshot? _snapshot;
     private CustomAssetFolder? _folder;
 
-    public CustomAssetLibraryViewModel(ISettingsDataProvider settingsDataProvider, IAssetPlacementController? placementController = null, AssetLibraryAssets? libraryAssets = null)
+    public CustomAssetLibraryViewModel(ISettingsDataProvider settingsDataProvider, IAssetPlacementController? placementController = null,
+        AssetLibraryAssets? libraryAssets = null, IFileSystemProvider? fileSystem = null)
     {
         _settingsDataProvider = settingsDataProvider;
         _placementController = placementController;
         _libraryAssets = libraryAssets;
+        _fileSystem = fileSystem;
         FilterState.PropertyChanged += (_, _) => Refilter();
         _settingsDataProvider.CurrentSettingsData.SettingChanged += (_, e) =>
         {
@@ -106,9 +112,27 @@ public partial class CustomAssetLibraryViewModel : ObservableObject
             .OrderBy(category => category.Name, StringComparer.CurrentCultureIgnoreCase)
             .ToArray();
         _folder = folder;
+        Watch(directory);
         _libraryAssets?.Update(AssetSourceType.Custom, assets);
         Snapshot = new AssetLibrarySnapshot(assets, categories);
         Refilter();
+    }
+
+    public void Dispose() => _watcher?.Dispose();
+
+    /// <summary>Follows the files of the folder read last: a file written, added or removed suggests a reload.</summary>
+    private void Watch(string directory)
+    {
+        if (_fileSystem is null || _watcher?.Path == directory)
+        {
+            return;
+        }
+        _watcher?.Dispose();
+        _watcher = _fileSystem.CreateFileSystemWatcher(directory, "*", WatcherSpecs.IncludeSubdirectories);
+        _watcher.Changed += (_, _) => SuggestReload();
+        _watcher.Created += (_, _) => SuggestReload();
+        _watcher.Deleted += (_, _) => SuggestReload();
+        _watcher.Activate();
     }
 
     private void Refilter()
