@@ -1,9 +1,10 @@
 // Stand-in for the renderer's handles of the site context (the native renderer draws and drags them):
-// while the site-context panel edits the placement, a drag on the surface moves the site context on
+// in the site-context mode, while its panel edits the placement, a drag on the surface moves the site context on
 // the ground (Move) or turns it about the vertical axis through its place (Rotate), from the ground
 // points under the pointer, into the placement being edited.
 using Avalonia.Input;
 using Eltador.SiteContext;
+using Eltador.ViewModels;
 using Eltador.ViewModels.SiteContext;
 using GlmSharp;
 
@@ -12,13 +13,16 @@ namespace Eltador.RendererApi.StandIn;
 public sealed class SiteContextDrag
 {
     private readonly RendererSurface _surface;
-    private readonly SiteContextPanelViewModel _panel;
-    private readonly ISiteContextController _controller;
+    private readonly IApplicationState _applicationState;
+    private readonly Lazy<SiteContextPanelViewModel> _panel;
+    private readonly Lazy<ISiteContextController> _controller;
     private (dvec3 Start, SiteContextTransformation From)? _drag;
 
-    public SiteContextDrag(RendererSurface surface, SiteContextPanelViewModel panel, ISiteContextController controller)
+    /// <summary>The panel and its placement are taken in the site-context mode only, where the mode has made them.</summary>
+    public SiteContextDrag(RendererSurface surface, IApplicationState applicationState, Lazy<SiteContextPanelViewModel> panel, Lazy<ISiteContextController> controller)
     {
         _surface = surface;
+        _applicationState = applicationState;
         _panel = panel;
         _controller = controller;
         surface.PointerPressed += OnPointerPressed;
@@ -28,10 +32,10 @@ public sealed class SiteContextDrag
 
     private void OnPointerPressed(object? sender, PointerPressedEventArgs e)
     {
-        if (_panel.IsEditModeEnabled && _surface.GroundPointAt(e.GetPosition(_surface)) is { } start)
+        if (_applicationState.GuiMode == GuiMode.SiteContext && _panel.Value.IsEditModeEnabled && _surface.GroundPointAt(e.GetPosition(_surface)) is { } start)
         {
-            _drag = (start, _controller.PendingTransformation);
-            _panel.IsTranslating = true;
+            _drag = (start, _controller.Value.PendingTransformation);
+            _panel.Value.IsTranslating = true;
             e.Pointer.Capture(_surface);
         }
     }
@@ -40,7 +44,7 @@ public sealed class SiteContextDrag
     {
         if (_drag is { } drag && _surface.GroundPointAt(e.GetPosition(_surface)) is { } point)
         {
-            _controller.PendingTransformation = Dragged(drag.From, drag.Start, point);
+            _controller.Value.PendingTransformation = Dragged(drag.From, drag.Start, point);
         }
     }
 
@@ -50,7 +54,7 @@ public sealed class SiteContextDrag
         {
             OnPointerMoved(sender, e);
             _drag = null;
-            _panel.IsTranslating = false;
+            _panel.Value.IsTranslating = false;
             e.Pointer.Capture(null);
         }
     }
@@ -61,7 +65,7 @@ public sealed class SiteContextDrag
     /// </summary>
     private SiteContextTransformation Dragged(SiteContextTransformation placement, dvec3 start, dvec3 end)
     {
-        if (_panel.ActiveTool == SiteContextInteractionTool.Translate)
+        if (_panel.Value.ActiveTool == SiteContextInteractionTool.Translate)
         {
             return placement with { X = placement.X + end.x - start.x, Y = placement.Y - (end.z - start.z) };
         }
