@@ -1,5 +1,6 @@
 using Autofac;
 using Avalonia.Controls;
+using Avalonia.Controls.Primitives;
 using Avalonia.Headless.XUnit;
 using Avalonia.LogicalTree;
 using Avalonia.VisualTree;
@@ -8,6 +9,7 @@ using Chaos.Diagnostics;
 using Chaos.FileSystem;
 using Eltador.Account.Authentication;
 using Eltador.Authentication;
+using Eltador.AvaloniaTheme;
 using Eltador.Cad;
 using Eltador.Cad.Documents;
 using Eltador.Network;
@@ -28,7 +30,7 @@ namespace Eltador.Views.Tests;
 public class SettingsAccountTests
 {
     [AvaloniaFact]
-    public async Task UploadManagementRequestOpensTheAccountWindowOnTheProjectsUploadsAndDeletesALocalPanorama()
+    public async Task UploadManagementRequestOpensTheAccountWindowOnTheProjectsUploadsCopiesACloudPanoramasLinkAndDeletesALocalPanorama()
     {
         var folder = Directory.CreateTempSubdirectory().FullName;
         var localPanoramas = new LocalPanoramas(Path.Combine(folder, "Panoramas.json"));
@@ -59,7 +61,16 @@ public class SettingsAccountTests
         Assert.True(window.GetLogicalDescendants().OfType<TabItem>().Single(t => t.Name == "UploadManagementTab").IsSelected);
         var panoramaManagement = await WaitForDescendant<PanoramaManagement>(window);
         await WaitFor(() => panoramaManagement.ViewModel.FilteredPanoramas.Count == 2);
-        Assert.Single(panoramaManagement.ViewModel.FilteredPanoramas, p => p.IsInCloud && p.ViewLink != null);
+        var cloud = Assert.Single(panoramaManagement.ViewModel.FilteredPanoramas, p => p.IsInCloud && p.ViewLink != null);
+        var tile = await WaitForDescendant<PanoramaTile>(window, t => t.DataContext == cloud);
+        var popup = tile.GetVisualDescendants().OfType<Popup>().Single();
+        popup.Open();
+        var kebab = popup.Child!.GetLogicalDescendants().OfType<ClickableIcon>().Single(i => i.Flyout is MenuFlyout);
+        kebab.Flyout!.ShowAt(kebab);
+        var copyLink = ((MenuFlyout)kebab.Flyout).Items.OfType<MenuItem>().Single(i => Equals(i.Header, Localization.Panorama.CopyPanoramaLink_Title));
+        await WaitFor(() => copyLink.Command!.CanExecute(null));
+        copyLink.Command!.Execute(null);
+        await WaitFor(() => window.Clipboard!.GetTextAsync().Result == cloud.ViewLink);
         var webStandalones = await WaitForDescendant<WebStandaloneManagement>(window);
         await WaitFor(() => webStandalones.ViewModel.FilteredWebStandalones.SingleOrDefault()?.Id == target.Id);
 
@@ -135,10 +146,10 @@ public class SettingsAccountTests
         await WaitFor(() => !confirm.IsVisible);
     }
 
-    private static async Task<T> WaitForDescendant<T>(Window window) where T : Control
+    private static async Task<T> WaitForDescendant<T>(Window window, Func<T, bool>? match = null) where T : Control
     {
         T? control = null;
-        await WaitFor(() => (control = window.GetLogicalDescendants().OfType<T>().FirstOrDefault()) is not null);
+        await WaitFor(() => (control = window.GetLogicalDescendants().OfType<T>().FirstOrDefault(c => match?.Invoke(c) ?? true)) is not null);
         return control!;
     }
 
