@@ -16,9 +16,9 @@ public class EltadorIcon : PathIcon
     public static readonly StyledProperty<Size> IconSizeProperty =
         AvaloniaProperty.Register<EltadorIcon, Size>(nameof(IconSize), new Size(16, 16));
 
-    /// <summary>A geometry to draw instead of the icon theme's path.</summary>
-    public static readonly StyledProperty<Geometry?> IconProperty =
-        AvaloniaProperty.Register<EltadorIcon, Geometry?>(nameof(Icon));
+    /// <summary>A geometry to draw instead of the icon theme's path, or the icon theme to show.</summary>
+    public static readonly StyledProperty<object?> IconProperty =
+        AvaloniaProperty.Register<EltadorIcon, object?>(nameof(Icon));
 
     private static readonly Lazy<IResourceDictionary> s_icons = new(() =>
         (IResourceDictionary)new ResourceInclude((Uri?)null) { Source = new Uri("avares://Eltador.AvaloniaTheme/Icons.axaml") }.Loaded);
@@ -31,10 +31,20 @@ public class EltadorIcon : PathIcon
             icon.Width = size.Width;
             icon.Height = size.Height;
         });
-        IconProperty.Changed.AddClassHandler<EltadorIcon>((icon, e) => icon.Data = e.NewValue as Geometry);
+        IconProperty.Changed.AddClassHandler<EltadorIcon>((icon, e) =>
+        {
+            if (e.NewValue is ControlTheme theme)
+            {
+                icon.Theme = theme;
+            }
+            else
+            {
+                icon.Data = e.NewValue as Geometry;
+            }
+        });
     }
 
-    public Geometry? Icon
+    public object? Icon
     {
         get => GetValue(IconProperty);
         set => SetValue(IconProperty, value);

@@ -253,6 +253,47 @@ public class AssetsTests : IDisposable
     }
 
     [AvaloniaFact]
+    public async Task Assets_picked_for_scatter_placement_over_a_dragged_area_are_confirmed_and_applied_through_the_CAD()
+    {
+        CustomAssetFolder.WriteAsset(_folder, new CustomAssetRecord { Id = Guid.NewGuid(), Name = "Pine tree", Created = DateTimeOffset.UtcNow, Points = [[0, 0, 0], [1, 0, 0], [0, 1, 0]], Triangles = [0, 1, 2] }, null);
+        var (started, window, batches) = await StartWithLiveSessionAsync();
+        await using var views = started;
+        var tools = window.SidePanel!.GetLogicalDescendants().OfType<RendererCosmosAssetToolbarPanel>().Single();
+        tools.FindControl<TabStrip>("InteractionTabStrip")!.SelectedItem = tools.FindControl<TabStripItem>("MultiAssetPlacementItem");
+        window.SidePanel.GetLogicalDescendants().OfType<TabItem>().Single(t => t.Name == "CustomAssetsLibrarySection").IsSelected = true;
+        CustomAssetTilePanel[] tiles = [];
+        await WaitFor(() => (tiles = window.SidePanel.GetVisualDescendants().OfType<CustomAssetTilePanel>().Where(t => t.IsSelectable && t.DataContext is AssetViewModelLazyLoader { Value: not null }).ToArray()).Length == 2);
+        foreach (var thumbnail in tiles.Select(t => t.FindControl<Panel>("Thumbnail")!))
+        {
+            thumbnail.RaiseEvent(new PointerReleasedEventArgs(thumbnail, new Pointer(0, PointerType.Mouse, true), window, default, 0,
+                new PointerPointProperties(RawInputModifiers.None, PointerUpdateKind.LeftButtonReleased), KeyModifiers.None, MouseButton.Left));
+        }
+        var controls = window.ContextualPanel!.GetLogicalDescendants().OfType<MultiAssetPlacementControls>().Single();
+        Assert.Equal(["Oak tree", "Pine tree"], controls.ViewModel.SelectedVariants.Select(v => v.Name).Order());
+
+        // A rectangle dragged over the ground below the middle of the renderer's view.
+        controls.ViewModel.AreaSelectionMethod = Eltador.RendererApi.MultiAssetPlacementAreaSelectionMethod.Rectangle;
+        var surface = Surface(window);
+        Point At(double x, double y) => surface.TranslatePoint(new Point(surface.Bounds.Width * x, surface.Bounds.Height * y), window)!.Value;
+        surface.RaiseEvent(new PointerPressedEventArgs(surface, new Pointer(0, PointerType.Mouse, true), window, At(0, 0.6), 0,
+            new PointerPointProperties(RawInputModifiers.None, PointerUpdateKind.LeftButtonPressed), KeyModifiers.None));
+        surface.RaiseEvent(new PointerReleasedEventArgs(surface, new Pointer(0, PointerType.Mouse, true), window, At(1, 0.95), 0,
+            new PointerPointProperties(RawInputModifiers.None, PointerUpdateKind.LeftButtonReleased), KeyModifiers.None, MouseButton.Left));
+        await WaitFor(() => controls.ViewModel.HasUnsavedDistributionData);
+        MultiAssetPlacementControls.ConfirmPlacementCommand.Execute(null, controls);
+        await WaitFor(() => views.Container.Resolve<EltadorScene>().Assets.HasPendingChanges);
+        ApplicationCommands.Save.Execute(null, window.ContextualPanel!);
+
+        await WaitFor(() => batches.Count == 1);
+        Assert.True(batches[0].Length > 1);
+        Assert.All(batches[0].Cast<CreateOperation>(), created =>
+        {
+            Assert.Contains(created.Asset.Name, new[] { "Oak tree", "Pine tree" });
+            Assert.Equal((3, 0.0), (created.Asset.Points.Length, created.Transformation.m31));
+        });
+    }
+
+    [AvaloniaFact]
     public async Task Showing_the_custom_asset_folder_tooltip_leaves_the_folder_setting_as_it_was()
     {
         var (started, window) = await StartInAssetLibraryModeAsync();

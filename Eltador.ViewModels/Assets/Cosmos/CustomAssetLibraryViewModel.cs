@@ -4,6 +4,7 @@ using Eltador.Cad.Assets;
 using Eltador.EltadorSettings;
 using Eltador.FileSystem;
 using Eltador.ViewModels.Assets.Placement;
+using Eltador.ViewModels.RendererAssetLibrary;
 
 namespace Eltador.ViewModels.Assets.Cosmos;
 
@@ -24,8 +25,9 @@ public partial class CustomAssetLibraryViewModel : ObservableObject, IDisposable
     private CustomAssetFolder? _folder;
 
     public CustomAssetLibraryViewModel(ISettingsDataProvider settingsDataProvider, IAssetPlacementController? placementController = null,
-        AssetLibraryAssets? libraryAssets = null, IFileSystemProvider? fileSystem = null)
+        AssetLibraryAssets? libraryAssets = null, IFileSystemProvider? fileSystem = null, MultiAssetPlacementControlsViewModel? multiPlacement = null)
     {
+        SelectedAssets = multiPlacement?.SelectedAssets ?? [];
         _settingsDataProvider = settingsDataProvider;
         _placementController = placementController;
         _libraryAssets = libraryAssets;
@@ -45,8 +47,8 @@ public partial class CustomAssetLibraryViewModel : ObservableObject, IDisposable
 
     public AssetFilterState FilterState { get; } = new();
 
-    /// <summary>The assets picked in the renderer's side panel (for scatter placement).</summary>
-    public ObservableCollection<AssetViewModel> SelectedAssets { get; } = [];
+    /// <summary>The assets picked in the renderer's side panel (for scatter placement): the scatter placement's own.</summary>
+    public ObservableCollection<AssetViewModel> SelectedAssets { get; }
 
     /// <summary>The tiles of the assets that pass the view and the filter.</summary>
     public ObservableCollection<AssetViewModelLazyLoader> AssetSource { get; } = [];
