@@ -29,6 +29,7 @@ using MaterialEditorView = Eltador.Views.Materials.MaterialEditor;
 using Avalonia.Input;
 using Avalonia.Platform.Storage;
 using Avalonia.Threading;
+using Eltador.AvaloniaTheme;
 using Eltador.EltadorSettings;
 using Eltador.Cad.RenderingSync;
 using Eltador.ViewModels.Materials.ExchangeableExport;
@@ -324,7 +325,6 @@ public class MaterialsTests
                 b.RegisterType<ValidSessions>().As<IChaosSessionManager>().SingleInstance();
             }, document);
             views.Container.Resolve<ActiveLicenseGuard>();
-            views.Container.Resolve<ISettingsDataProvider>().CurrentSettingsData.SetValue<Setting.ImportedTexturesPath, string>(Path.GetDirectoryName(texture)!);
             // The user picks the package in the file dialog.
             var picked = FakeCad.Create<IStorageFile>(new() { ["Path"] = new Uri(package) });
             var files = FakeCad.Create<IStorageProvider>(new() { ["OpenFilePickerAsync"] = Task.FromResult<IReadOnlyList<IStorageFile>>([picked]) });
@@ -334,6 +334,13 @@ public class MaterialsTests
             var viewModel = Assert.IsType<MaterialEditorWindowViewModel>(window.DataContext);
             await WaitFor(() => viewModel.MaterialEditorModel.MaterialEditingEnabled);
             typeof(TopLevel).GetField("_storageProvider", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.SetValue(window, files);
+            // No texture folder is set yet: the user gives it in the prompt and saves, and the import goes on.
+            views.Container.Resolve<ISettingsDataProvider>().CurrentSettingsData.SetValue<Setting.ImportedTexturesPath, string>("");
+            using var folderPrompt = Window.WindowOpenedEvent.AddClassHandler<Eltador.Views.MaterialLibrary.ImportedTexturePathWindow>((prompt, _) => Dispatcher.UIThread.Post(() =>
+            {
+                prompt.FindControl<InputFilepath>("TextureFilePath")!.Filepath = Path.GetDirectoryName(texture)!;
+                ApplicationCommands.Save.Execute(null, prompt);
+            }));
             // The user answers the question while the import waits on it.
             using var answer = Window.WindowOpenedEvent.AddClassHandler<Eltador.Views.Materials.MaterialTextureOverwriteConfirmationDialog>((dialog, _) =>
                 Dispatcher.UIThread.Post(() => Click(((StackPanel)dialog.Footer!).Children.OfType<Button>().Single(b => b.IsDefault))));

@@ -461,12 +461,12 @@ namespace Eltador.Views.Materials
 
         private async Task<bool> CanceledTexturePathInitializationAsync()
         {
-            // Returns true only when no texture path is configured and the prompt result is true.
+            // Returns true only when no texture path is configured and the prompt is dismissed.
             // An already configured path always lets the import go ahead.
             var result = string.IsNullOrEmpty(_settingsDataProvider.CurrentSettingsData.GetValue<Setting.ImportedTexturesPath, string>());
             if(result)
             {
-                result = await _texturePathWindowFactory().PromptForInitialTexturePathAsync(this);
+                result = !await _texturePathWindowFactory().PromptForInitialTexturePathAsync(this);
             }
             return result;
         }
