@@ -11,11 +11,9 @@ public class ClickableIcon : Button
     protected override Type StyleKeyOverride => typeof(ClickableIcon);
 }
 
-/// <summary>A flat toggle button showing an icon.</summary>
+/// <summary>A flat toggle button showing an icon; its own style key, so the views' styles for it apply (its theme is the clickable icon's).</summary>
 public class ClickableToggleIcon : ToggleButton
 {
-    // Its own style key, so the views' ClickableToggleIcon styles apply; its theme is the clickable icon's.
-    protected override Type StyleKeyOverride => typeof(ClickableToggleIcon);
 }
 
 /// <summary>A flat button showing an image; trial and expired states are style hooks.</summary>
