@@ -19,6 +19,7 @@ public class SiteContextController : ObservableObject, ISiteContextController
     private readonly IRendererActiveDocumentObserver _activeDocument;
     private SiteContextDocumentData? _data;
     private SiteContextTransformation _pendingTransformation;
+    private readonly SynchronizationContext? _context = SynchronizationContext.Current;
 
     public SiteContextController(ISiteDataService siteDataService, ICadEmbeddedData embeddedData, IRendererActiveDocumentObserver activeDocument)
     {
@@ -63,7 +64,7 @@ public class SiteContextController : ObservableObject, ISiteContextController
         var title = progress.Title;
         var area = new SiteArea(parameters.AreaCenter, parameters.AreaSize, parameters.AreaRotation);
         var siteData = await _siteDataService.GetSiteDataAsync(area, parameters.ImportTopography,
-            new Progress<int>(percent => progress.SetProgress(Math.Clamp(percent * 9 / 10, 0, 90), title)), cancellationToken).ConfigureAwait(false);
+            new Progress<int>(percent => progress.SetProgress(Math.Clamp(percent * 9 / 10, 0, 90), title)), cancellationToken);
         cancellationToken.ThrowIfCancellationRequested();
 
         if (parameters.ImportTopography && siteData.Terrain is null)
@@ -76,9 +77,9 @@ public class SiteContextController : ObservableObject, ISiteContextController
         var data = new SiteContextDocumentData(parameters.CurrentGeoLocation, parameters.AreaSize, parameters.AreaRotation,
             parameters.CadModelRotation, siteData, [], new SiteContextTransformation(offset.X, offset.Y, 0, parameters.CadModelRotation));
 
-        await documentAccess.WaitForAccessibilityAsync(cancellationToken).ConfigureAwait(false);
+        await documentAccess.WaitForAccessibilityAsync(cancellationToken);
         progress.SetProgress(95, title);
-        await StoreAsync(documentAccess.Document, data).ConfigureAwait(false);
+        await StoreAsync(documentAccess.Document, data);
         if (documentAccess.Document == Document)
         {
             Data = data;
@@ -93,7 +94,7 @@ public class SiteContextController : ObservableObject, ISiteContextController
             return;
         }
         var changed = data with { HiddenIds = hiddenIds.ToArray() };
-        await StoreAsync(document, changed).ConfigureAwait(false);
+        await StoreAsync(document, changed);
         _data = changed;
         RaisePropertyChanged(nameof(Data));
     }
@@ -105,7 +106,7 @@ public class SiteContextController : ObservableObject, ISiteContextController
             return;
         }
         var changed = data with { Transformation = PendingTransformation };
-        await StoreAsync(document, changed).ConfigureAwait(false);
+        await StoreAsync(document, changed);
         _data = changed;
         RaisePropertyChanged(nameof(Data));
         RaisePropertyChanged(nameof(HasPendingTransformationChanges));
@@ -123,7 +124,7 @@ public class SiteContextController : ObservableObject, ISiteContextController
         {
             throw new DocumentClosedException(document);
         }
-        await _store.ExecuteOperationsAsync(document, [new DeleteEmbeddedDataOperation(StoredDataIdentifier)]).ConfigureAwait(false);
+        await _store.ExecuteOperationsAsync(document, [new DeleteEmbeddedDataOperation(StoredDataIdentifier)]);
         Data = null;
     }
 
@@ -152,12 +153,20 @@ public class SiteContextController : ObservableObject, ISiteContextController
         if (e.Document == Document
             && (e.Deleted.Contains(StoredDataIdentifier) || e.Created.Concat(e.Modified).Any(o => o.Identifier == StoredDataIdentifier)))
         {
-            var stored = e.Deleted.Contains(StoredDataIdentifier) ? null : _store.GetStoredData(e.Document, StoredDataIdentifier);
-            var data = stored is null ? null : JsonSerializer.Deserialize<SiteContextDocumentData>(stored.Data);
-            if (data != _data)
-            {
-                Data = data;
-            }
+            Post(Load);
+        }
+    }
+
+    /// <summary>The views read the site context on the UI thread; the CAD raises its changes on its own.</summary>
+    private void Post(Action action)
+    {
+        if (_context is null)
+        {
+            action();
+        }
+        else
+        {
+            _context.Post(_ => action(), null);
         }
     }
 

@@ -81,7 +81,13 @@ public class SiteContextTests
 
         public DataObject? GetStoredData(ICadDocument document, DataObjectIdentifier identifier) => _objects.GetValueOrDefault((document, identifier));
 
-        public Task ExecuteOperationsAsync(ICadDocument document, CadEmbeddedDataOperation[] operations)
+        /// <summary>Runs the operations and raises their changes on a thread of its own, as the CAD does.</summary>
+        public bool AsTheCad { get; init; }
+
+        public Task ExecuteOperationsAsync(ICadDocument document, CadEmbeddedDataOperation[] operations) =>
+            AsTheCad ? Task.Run(() => Execute(document, operations)) : Execute(document, operations);
+
+        private Task Execute(ICadDocument document, CadEmbeddedDataOperation[] operations)
         {
             foreach (var operation in operations)
             {
@@ -93,6 +99,15 @@ public class SiteContextTests
                 {
                     _objects.Remove((document, operation.Identifier));
                 }
+            }
+            if (AsTheCad)
+            {
+                DataObjectsModified?.Invoke(this, new DataObjectsModifiedEventArgs
+                {
+                    Document = document,
+                    Modified = operations.OfType<SetEmbeddedDataOperation>().Select(o => o.DataObject).ToArray(),
+                    Deleted = operations.OfType<DeleteEmbeddedDataOperation>().Select(o => o.Identifier).ToArray(),
+                });
             }
             return Task.CompletedTask;
         }

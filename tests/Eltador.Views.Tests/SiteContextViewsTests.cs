@@ -9,6 +9,7 @@ using Eltador.Cad.RenderingSync;
 using Eltador.ViewModels;
 using Eltador.ViewModels.SiteContext;
 using Avalonia.LogicalTree;
+using Avalonia.VisualTree;
 using Eltador.Cad.Documents;
 using Eltador.Cad.EmbeddedData;
 using Eltador.Cad.SiteLocations;
@@ -42,10 +43,13 @@ public class SiteContextViewsTests
         var import = await WaitForWindow<SiteContextImportDialog>();
         import.ViewModel.SearchText = "Graben Vienna";
         await WaitFor(() => import.ViewModel.Suggestions.Count > 0);
-        import.ViewModel.ApplySearchSuggestion(import.ViewModel.Suggestions[0].GeoLocationAddress);
+        // A press on the suggestion chooses it and closes its popup (which so gets no release); one click on Import imports.
+        var suggestion = (Control)import.FindControl<ListBox>("SuggestionList")!.ContainerFromIndex(0)!;
+        var popup = TopLevel.GetTopLevel(suggestion)!;
+        popup.MouseDown(suggestion.TranslatePoint(new Point(5, 5), popup)!.Value, MouseButton.Left);
         Assert.Null(import.ViewModel.ImportDisabledReason);
         Assert.Equal("Graben", import.ViewModel.Address!.Road);
-        import.FindControl<Button>("ImportButton")!.Command!.Execute(null);
+        ClickOn(import.FindControl<Button>("ImportButton")!);
         await WaitFor(() => !import.IsVisible && panel.ViewModel.Streets.Any(s => s.DisplayName == "Graben"));
         Assert.NotEmpty(panel.ViewModel.Buildings);
 
@@ -53,6 +57,24 @@ public class SiteContextViewsTests
         // context on the ground (right and away: east and north), and the panel's Save stores the move.
         var controller = views.Container.Resolve<ISiteContextController>();
         var placed = controller.Data!.Transformation;
+        // A search is shown and an eye change is not saved yet; the store's changes come back from the CAD's thread.
+        panel.ViewModel.SearchQuery = "Rotenturm";
+        var unsaved = panel.ViewModel.Buildings[^1];
+        unsaved.IsHidden = true;
+
+        // The eye of a row whose name is longer than the panel is clicked, and the element is hidden.
+        TreeViewItem? row = null;
+        await WaitFor(() => (row = panel.GetVisualDescendants().OfType<TreeViewItem>().FirstOrDefault(t =>
+            t.DataContext is IMetadataView { DisplayName: var name } && name == "Rotenturmstraße" && t.IsEffectivelyVisible && t.Bounds.Width > 0)) is not null);
+        var rowView = (IMetadataView)row!.DataContext!;
+        window.MouseMove(row.TranslatePoint(new Point(row.Bounds.Width / 2, 10), window)!.Value);
+        var eye = row.GetVisualDescendants().OfType<ClickableToggleIcon>().First();
+        await WaitFor(() => eye.IsEffectivelyVisible && eye.Bounds.Width > 0);
+        var eyeCentre = eye.TranslatePoint(new Point(eye.Bounds.Width / 2, eye.Bounds.Height / 2), window)!.Value;
+        window.MouseMove(eyeCentre);
+        window.MouseDown(eyeCentre, MouseButton.Left);
+        window.MouseUp(eyeCentre, MouseButton.Left);
+        Assert.True(rowView.IsHidden);
         var burger = panel.FindControl<Button>("Burger")!;
         Click(burger);
         burger.ContextMenu!.Items.OfType<MenuItem>().Single(i => Equals(i.Header, Localization.SiteContext.EditSiteContext_Button)).Command!.Execute(null);
@@ -65,6 +87,8 @@ public class SiteContextViewsTests
         panel.GetLogicalDescendants().OfType<Button>().Single(b => Equals(b.Content, Localization.Miscellaneous.Generic_Save_Button)).Command!.Execute(null);
         await WaitFor(() => !panel.ViewModel.IsEditModeEnabled);
         Assert.True(controller.Data!.Transformation.X > placed.X && controller.Data.Transformation.Y > placed.Y);
+        await WaitFor(() => !ReferenceEquals(panel.ViewModel.Buildings[^1], unsaved));
+        Assert.True(panel.ViewModel.Buildings[^1].IsHidden);
 
         // A selected building and Delete pressed on the surface: the building is hidden, and that is stored.
         var building = panel.ViewModel.Buildings[0];
@@ -72,6 +96,8 @@ public class SiteContextViewsTests
         surface.RaiseEvent(new KeyEventArgs { RoutedEvent = InputElement.KeyDownEvent, PhysicalKey = PhysicalKey.Delete });
         await WaitFor(() => controller.Data!.HiddenIds.Contains(building.Item.Id));
         Assert.True(building.IsHidden);
+        Assert.Contains(unsaved.Item.Id, controller.Data!.HiddenIds);
+        Assert.DoesNotContain(OpenedWindows, w => w is DialogWindow { IsVisible: true });
 
         // Leaving the mode with the site context moved asks what to do: Save stores the move, Discard drops it.
         var moved = controller.Data!.Transformation with { X = 10 };
@@ -81,6 +107,12 @@ public class SiteContextViewsTests
         await WaitFor(() => window.SidePanel is SiteContextPanel);
         await LeaveAfterMovingAsync(moved with { X = 20 }, Localization.Miscellaneous.Generic_Discard_Button);
         Assert.Equal((moved, moved), (controller.Data!.Transformation, controller.PendingTransformation));
+
+        // Removed while the search is shown: the panel empties.
+        PressO();
+        await WaitFor(() => window.SidePanel is SiteContextPanel);
+        await panel.ViewModel.RemoveSiteContextAsync();
+        await WaitFor(() => panel.ViewModel.Buildings.Count == 0 && panel.ViewModel.BuildingSearch.Count == 0);
 
         var batch = views.Container.Resolve<BatchRenderingDialog>();
         batch.Show();
@@ -98,6 +130,14 @@ public class SiteContextViewsTests
             await WaitFor(() => window.SidePanel is null && !panel.ViewModel.IsEditModeEnabled);
         }
 
+        static void ClickOn(Control control)
+        {
+            var topLevel = TopLevel.GetTopLevel(control)!;
+            var centre = control.TranslatePoint(control.Bounds.Center - control.Bounds.Position, topLevel)!.Value;
+            topLevel.MouseDown(centre, MouseButton.Left);
+            topLevel.MouseUp(centre, MouseButton.Left);
+        }
+
         void PressO()
         {
             surface.RaiseEvent(new KeyEventArgs { RoutedEvent = InputElement.KeyDownEvent, PhysicalKey = PhysicalKey.O });
@@ -107,7 +147,7 @@ public class SiteContextViewsTests
         void Register(ContainerBuilder builder)
         {
             builder.RegisterType<MaterialsTests.ValidSessions>().As<Eltador.License.Services.IChaosSessionManager>().SingleInstance();
-            var store = new SiteContextTests.MemoryStore();
+            var store = new SiteContextTests.MemoryStore { AsTheCad = true };
             builder.RegisterInstance(FakeCad.Create<ICadEmbeddedData>(new() { ["SiteContextData"] = store, ["EltadorViews"] = store, ["VisualSettingPresets"] = store })).As<ICadEmbeddedData>();
             builder.RegisterInstance(FakeCad.Create<ICadSiteLocations>(new() { ["GetSiteLocationAsync"] = Task.FromResult(new SiteLocation()) })).As<ICadSiteLocations>();
             var view = FakeCad.Create<ICadView>(new()

@@ -20,7 +20,7 @@ namespace Eltador.Views.Tests;
 /// </summary>
 public sealed class TestViews : IAsyncDisposable
 {
-    private static readonly List<Window> OpenedWindows = [];
+    internal static readonly List<Window> OpenedWindows = [];
 
     static TestViews() => Window.WindowOpenedEvent.AddClassHandler<Window>((window, _) => OpenedWindows.Add(window));
 

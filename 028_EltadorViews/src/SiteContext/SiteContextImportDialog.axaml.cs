@@ -192,6 +192,8 @@ public partial class SiteContextImportDialog : EltadorWindow
     {
         if (sender is ListBoxItem item && item.DataContext is AddressSuggestionViewModel viewModel)
         {
+            // The popup closes under the pressed pointer; its capture would swallow the next click.
+            e.Pointer.Capture(null);
             ViewModel.ApplySearchSuggestion(viewModel.GeoLocationAddress);
         }
     }
