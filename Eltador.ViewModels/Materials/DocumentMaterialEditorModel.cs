@@ -6,7 +6,8 @@ namespace Eltador.ViewModels.Materials;
 
 /// <summary>
 /// The editor of the material list's selection in the editor window: it follows the selection
-/// (writing the kept edits of the material left first) and keeps edits until saved.
+/// (writing the kept edits of the material left first), keeps edits until saved, and shows the
+/// material anew when the CAD's material changes (an import over it) while no edits wait.
 /// </summary>
 public class DocumentMaterialEditorModel : ObservableObject
 {
@@ -14,7 +15,7 @@ public class DocumentMaterialEditorModel : ObservableObject
     private readonly MaterialListViewModel _list;
     private MaterialEditorViewModel? _editor;
 
-    public DocumentMaterialEditorModel(MaterialListViewModel list, IMaterialImporter importer)
+    public DocumentMaterialEditorModel(MaterialListViewModel list, IMaterialImporter importer, ICadMaterials materials)
     {
         _list = list;
         _importer = importer;
@@ -23,6 +24,13 @@ public class DocumentMaterialEditorModel : ObservableObject
             if (e.PropertyName == nameof(MaterialListViewModel.SelectedEntry))
             {
                 SwitchTask = SwitchAsync(list.SelectedEntry);
+            }
+        };
+        materials.MaterialChanged += (_, e) =>
+        {
+            if (Editor is { HasUnsavedChanges: false } editor && editor.Material == e.Material)
+            {
+                SwitchTask = editor.LoadAsync();
             }
         };
     }

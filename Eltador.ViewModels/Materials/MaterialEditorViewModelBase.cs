@@ -22,8 +22,13 @@ public abstract class MaterialEditorViewModelBase : ObservableObject
 
     public MaterialProperty<MaterialType> Type { get; }
 
-    /// <summary>The types besides the general-purpose one.</summary>
-    public IReadOnlyList<MaterialTypeViewModel> Types { get; } =
+    /// <summary>
+    /// The types besides the general-purpose one: one list for every editor, so the type box keeps its items (and does
+    /// not hand the type it showed to the next material) when the panel shows another material.
+    /// </summary>
+    public IReadOnlyList<MaterialTypeViewModel> Types => AllTypes;
+
+    private static readonly MaterialTypeViewModel[] AllTypes =
         Enum.GetValues<MaterialType>().Where(t => t != MaterialType.Default).Select(t => new MaterialTypeViewModel(t)).ToArray();
 
     public MaterialProperty<bool> DoubleSided { get; }

@@ -33,7 +33,7 @@ public class MaterialEditorWindowViewModel : ObservableObject
         _selectedMaterialCache = selectedMaterialCache;
         _recentlyImported = recentlyImported;
         MaterialListModel = new MaterialListViewModel(materials, document);
-        MaterialEditorModel = new DocumentMaterialEditorModel(MaterialListModel, importer);
+        MaterialEditorModel = new DocumentMaterialEditorModel(MaterialListModel, importer, materials);
         MaterialListModel.PropertyChanged += (_, e) =>
         {
             if (e.PropertyName == nameof(MaterialListViewModel.SelectedEntry) && MaterialListModel.SelectedEntry is { } entry

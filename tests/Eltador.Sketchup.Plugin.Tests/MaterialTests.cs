@@ -4,6 +4,8 @@ using Eltador.Endpoints;
 using Eltador.License;
 using Eltador.License.Services;
 using Eltador.ViewModels.MaterialLibrary;
+using Eltador.ViewModels.Materials;
+using Eltador.ViewModels.Materials.ExchangeableExport;
 using GlmSharp;
 
 namespace Eltador.Sketchup.Plugin.Tests;
@@ -146,7 +148,7 @@ public class MaterialTests
             Assert.Equal(29990, name.Length);
             Assert.Equal((MaterialImportResult.SUCCEEDED, MaterialImportResult.SAME_NAME_EXISTS), (firstResult, secondResult));
             Assert.Same(first, second);
-            Assert.Contains(name, added);
+            Assert.Equal([name], added);
             Assert.Equal([first], await Materials.GetAllMaterialsAsync(Document));
             Assert.Equal("1", PluginHost.EvalString("Sketchup.active_model.materials.length.to_s"));
             Assert.Equal(name, PluginHost.EvalString("Sketchup.active_model.materials.current.name"));
@@ -269,12 +271,9 @@ public class MaterialTests
         await Assert.ThrowsAsync<NotSupportedException>(() => args.SelectedMaterial.ReadAsync());
     }
 
-    [Avalonia.Headless.XUnit.AvaloniaFact]
-    public async Task A_library_material_imported_from_the_web_services_stand_in_reaches_the_model_with_its_colour()
+    /// <summary>The views on the plug-in's CAD, opening its requests; the licence server gives a valid session (its stand-in refuses), so they import.</summary>
+    private static IContainer LicensedViews(Action<ContainerBuilder>? register = null)
     {
-        PluginHost.Eval("Sketchup.file_new");
-        await using var server = await WebServicesStandIn.StandInServer.StartAsync("http://127.0.0.1:0");
-        // The licence server gives a valid session (its stand-in refuses), so the library imports.
         EventHandler<ProductSessionChangedEventArgs>? sessionChanged = null;
         var session = ExternalDocumentTests.Answers.Create<IProductSession>(new()
         {
@@ -290,11 +289,20 @@ public class MaterialTests
         });
         var builder = new ContainerBuilder();
         builder.RegisterModule(new Eltador.Gui.GuiModule(PluginHost.Plugin.Cad, PluginHost.Get<Eltador.Core.Logging.ILogger>()));
-        builder.RegisterInstance(new WebServicesEndpoints(EndpointType.Production, server.BaseAddress.ToString())).As<IWebServiceEndpoints>();
+        register?.Invoke(builder);
         builder.RegisterInstance(sessions);
-        using var ui = builder.Build();
+        var ui = builder.Build();
         ui.Resolve<Eltador.Gui.CadRequestOpeners>().Subscribe();
         ui.Resolve<Eltador.ViewModels.ActiveLicenseGuard>();
+        return ui;
+    }
+
+    [Avalonia.Headless.XUnit.AvaloniaFact]
+    public async Task A_library_material_imported_from_the_web_services_stand_in_reaches_the_model_with_its_colour()
+    {
+        PluginHost.Eval("Sketchup.file_new");
+        await using var server = await WebServicesStandIn.StandInServer.StartAsync("http://127.0.0.1:0");
+        using var ui = LicensedViews(b => b.RegisterInstance(new WebServicesEndpoints(EndpointType.Production, server.BaseAddress.ToString())).As<IWebServiceEndpoints>());
 
         Eltador.Views.MaterialLibrary.MaterialLibraryWindow? window = null;
         using var opened = Avalonia.Controls.Window.WindowOpenedEvent.AddClassHandler<Eltador.Views.MaterialLibrary.MaterialLibraryWindow>((w, _) => window = w);
@@ -306,5 +314,42 @@ public class MaterialTests
 
         Assert.Equal("[230, 230, 224]", PluginHost.EvalString("c = Sketchup.active_model.materials['Polished Marble'].color; [c.red, c.green, c.blue].inspect"));
         window.Close();
+    }
+
+    [Avalonia.Headless.XUnit.AvaloniaFact]
+    public async Task A_batch_import_in_the_editor_leaves_each_package_in_the_model_and_the_editor_shows_the_model_s_values()
+    {
+        PluginHost.Eval("Sketchup.file_new; ms = Sketchup.active_model.materials; ms.current = ms.add('Plain')");
+        var folder = Directory.CreateTempSubdirectory().FullName;
+        var glass = Path.Combine(folder, "Pane.matpkg");
+        var carpet = Path.Combine(folder, "Rug.matpkg");
+        var reflection = new BasicReflectionSettings { Roughness = new PlainRoughnessSettings { Roughness = 0.5 }, Specular = 0.5 };
+        await MaterialPackage.WriteAsync(new GlassMaterial
+        {
+            Reflection = reflection,
+            Albedo = new ColorAlbedoSettings { Color = (ColorSource)(new dvec3(0x4F, 0x7C, 0x8A) / 255) },
+            Transparency = new AlphaTransparencySettings { Opacity = 0.2, RefractiveIndex = 1.5, TintColor = (ColorSource)dvec3.Ones },
+        }, glass);
+        await MaterialPackage.WriteAsync(new CarpetMaterial { Reflection = reflection, Albedo = new ColorAlbedoSettings { Color = (ColorSource)new dvec3(0.6, 0.2, 0.1) }, CarpetSettings = new CarpetSettings() }, carpet);
+        using var ui = LicensedViews();
+        Eltador.Views.Materials.MaterialEditorWindow? window = null;
+        using var opened = Avalonia.Controls.Window.WindowOpenedEvent.AddClassHandler<Eltador.Views.Materials.MaterialEditorWindow>((w, _) => window = w);
+
+        PluginHost.Click(Eltador.Localization.Commands.MaterialEditor_Title);
+        await PluginHost.Until(() => window?.DataContext is MaterialEditorWindowViewModel { MaterialEditorModel.MaterialEditingEnabled: true });
+        var editor = (MaterialEditorWindowViewModel)window!.DataContext!;
+        // As the batch import goes: each package under its file's name, the last one over the material being edited.
+        foreach (var (package, name) in new[] { (glass, "Pane"), (carpet, "Rug"), (glass, "Rug") })
+        {
+            await editor.TryImportMaterialAsync(package, name, _ => true);
+            await editor.MaterialEditorModel.SwitchTask;
+        }
+        await PluginHost.Until(() => editor.MaterialEditorModel.Editor?.Type.ActiveValue == MaterialType.Glass);
+
+        Assert.Equal(["Plain", "Pane", "Rug"], editor.MaterialListModel.MaterialEntries.Select(e => e.Name));
+        Assert.Equal("[79, 124, 138]", PluginHost.EvalString("c = Sketchup.active_model.materials['Pane'].color; [c.red, c.green, c.blue].inspect"));
+        Assert.Equal(("Rug", MaterialType.Glass), (editor.MaterialEditorModel.Editor!.Material.Name, editor.MaterialEditorModel.Editor.Type.ActiveValue));
+        window.Close();
+        Directory.Delete(folder, true);
     }
 }

@@ -221,6 +221,8 @@ public class MaterialsTests
         var viewModel = Assert.IsType<MaterialEditorWindowViewModel>(window.DataContext);
         await WaitFor(() => viewModel.MaterialEditorModel.Editor is { DataIsLoaded: true } editor && editor.Material == glass);
         Assert.Same(glass, materials.Selected);
+        // The list marks the material the editor opened on.
+        Assert.Same(glass, Assert.IsType<MaterialEntry>(window.GetVisualDescendants().OfType<MaterialList>().Single().FindControl<ListBox>("ListBox")!.SelectedItem).Material);
 
         viewModel.MaterialEditorModel.Editor!.Type.ActiveValue = MaterialType.Grass;
         Assert.Empty(glass.Written);

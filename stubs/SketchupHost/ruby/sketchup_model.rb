@@ -403,6 +403,10 @@ module Sketchup
     def commit_operation = finish(:onTransactionCommit)
     def abort_operation = finish(:onTransactionAbort)
 
+    # The host holds back the observer events of changes made inside an operation until it ends,
+    # after the code that made them has returned; here a material's addition is held back so.
+    def notify_after_operation(owner, *args) = @operation ? (@deferred ||= []) << [owner, args] : owner.notify(*args)
+
     # The nearest face the ray meets: [point, [face]], or nil.
     def raytest(ray, _wysiwyg = true)
       origin, direction = ray
@@ -425,6 +429,7 @@ module Sketchup
       return false unless @operation
       @operation = nil
       @last_undo_log, @last_redo_log = @undo_log, nil if event == :onTransactionCommit
+      @deferred.to_a.tap { @deferred = nil }.each { |owner, args| owner.notify(*args) }
       notify(event, self)
       true
     end

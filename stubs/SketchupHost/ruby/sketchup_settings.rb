@@ -182,7 +182,7 @@ module Sketchup
       name = "#{name}#{length + 1}" if self[name]
       material = Material.new(model, self, name)
       @materials << material
-      notify(:onMaterialAdd, self, material)
+      model.notify_after_operation(self, :onMaterialAdd, self, material)
       material
     end
 
