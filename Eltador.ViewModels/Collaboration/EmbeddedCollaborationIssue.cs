@@ -41,10 +41,11 @@ public class EmbeddedCollaborationIssue : ObservableObject, IEmbeddedCollaborati
         set => SetProperty(ref _description, value);
     }
 
+    /// <summary>The issue's state; null (the state box's when its editor closes and it loses its items) keeps it.</summary>
     public CollaborationIssueState State
     {
         get => _state;
-        set => SetProperty(ref _state, value);
+        set => SetProperty(ref _state, value ?? _state);
     }
 
     public bool IsArchived

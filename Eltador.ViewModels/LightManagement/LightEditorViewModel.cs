@@ -106,14 +106,16 @@ public class LightParameterPresenter : ObservableObject, ILightParameterPresente
 {
     private readonly IReadOnlyList<double?> _originals;
     private readonly Action _onChanged;
+    private readonly double _minimum;
+    private readonly double _maximum;
     private double _value;
     private double _headlights;
 
     public LightParameterPresenter(string label, double minimum, double maximum, string unit, IReadOnlyList<double?> originals, Action onChanged)
     {
         Label = label;
-        Minimum = minimum;
-        Maximum = maximum;
+        _minimum = minimum;
+        _maximum = maximum;
         OriginalUnit = unit;
         _originals = originals;
         _onChanged = onChanged;
@@ -122,8 +124,9 @@ public class LightParameterPresenter : ObservableObject, ILightParameterPresente
     }
 
     public string Label { get; }
-    public double Minimum { get; }
-    public double Maximum { get; }
+    /// <summary>The range of <see cref="Value"/>, or with several lights the range of <see cref="Headlights"/>.</summary>
+    public double Minimum => IsMultiEdit ? -10 : _minimum;
+    public double Maximum => IsMultiEdit ? 10 : _maximum;
     public string OriginalUnit { get; }
     public bool IsAvailable { get; }
     public bool IsMultiEdit => _originals.Count > 1;
@@ -169,9 +172,9 @@ public class LightParameterPresenter : ObservableObject, ILightParameterPresente
         }
         return Headlights switch
         {
-            <= -10 => Minimum,
-            >= 10 => Maximum,
-            var s => Math.Clamp(original.Value * (1 + s / 10), Minimum, Maximum),
+            <= -10 => _minimum,
+            >= 10 => _maximum,
+            var s => Math.Clamp(original.Value * (1 + s / 10), _minimum, _maximum),
         };
     }
 }

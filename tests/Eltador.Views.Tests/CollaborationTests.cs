@@ -195,6 +195,21 @@ public class CollaborationTests
 
         var viewModel = (CollaborationPanelViewModel)panel.DataContext!;
         var issue = (IArchivableCollaborationIssue)viewModel.ActiveIssue!;
+        // Opened again, its state picked in the state box and saved: opened once more, the box shows that state and the issue saves.
+        for (var round = 0; round < 2; round++)
+        {
+            viewModel.ActiveIssue = null;
+            viewModel.ActiveIssue = issue;
+            CollaborationIssueEmbeddedView? editor = null;
+            await TestViews.WaitFor(() => (editor = panel.GetVisualDescendants().OfType<CollaborationIssueEmbeddedView>().FirstOrDefault()) is { IsLoaded: true });
+            var states = editor!.GetVisualDescendants().OfType<ComboBox>().Single();
+            Assert.Equal(round == 0 ? CollaborationIssueState.Open : CollaborationIssueState.InProgress, states.SelectedItem);
+            states.SelectedItem = CollaborationIssueState.InProgress;
+            issue.Title = $"Door too narrow ({round})";
+            Eltador.AvaloniaTheme.ApplicationCommands.Save.Execute(null, panel);
+            await TestViews.WaitFor(() => panel.EditingIssue == null);
+            Assert.Contains($"\"Title\":\"Door too narrow ({round})\",\"Description\":\"\",\"State\":\"In progress\"", store.GetAllStoredData(document).Single(d => d.Identifier.Scope == EmbeddedCollaborationIssuesProvider.IssueScope).Data);
+        }
         viewModel.ActiveIssue = null;
         viewModel.ActiveIssue = issue;
         await TestViews.WaitFor(() => panel.EditingIssue?.Issue == issue);

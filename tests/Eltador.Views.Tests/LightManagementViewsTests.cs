@@ -46,9 +46,13 @@ public class LightManagementViewsTests
     }
 
     [AvaloniaFact]
-    public async Task TheJKeyShowsTheLightsOfTheModel()
+    public async Task TheJKeyShowsTheLightsOfTheModelWhoseTickedLightsTheIntensitySliderScalesTogether()
     {
-        await using var views = await StartAsync(b => b.RegisterInstance(FakeCad.Create<ICadEmbeddedData>()).As<ICadEmbeddedData>());
+        await using var views = await StartAsync(b =>
+        {
+            b.RegisterInstance(FakeCad.Create<ICadEmbeddedData>()).As<ICadEmbeddedData>();
+            b.RegisterType<MaterialsTests.ValidSessions>().As<Eltador.License.Services.IChaosSessionManager>().SingleInstance();
+        });
         static ExportedModelInstance Light(string id, ExportedLight light) =>
             new() { Id = new(id), IsVisible = true, IsLayerVisible = true, Definition = new() { Id = new(id), Content = light } };
         views.Container.Resolve<EltadorScene>().FlatWorldHandle = new FlatWorldHandle(new ExportedWorld
@@ -67,5 +71,22 @@ public class LightManagementViewsTests
             .Select(v => v.GetVisualDescendants().OfType<TextBlock>().First(t => t.Text is "Lamp" or "Spot").Text).ToList();
         await WaitFor(() => names().Count == 2);
         Assert.Equal(["Lamp", "Spot"], names());
+
+        // Both lights ticked in a preset and edited together: five steps down the intensity slider halve each.
+        var viewModel = (LightManagementViewModel)window.SidePanel!.DataContext!;
+        viewModel.IsPresetActive = true;
+        window.SidePanel.GetVisualDescendants().OfType<LightsListBox>().Single().SelectAll();
+        var edit = window.SidePanel.GetVisualDescendants().OfType<Button>().Single(b => b.Name == "EditLightsButton");
+        LightManagementPanel.EditLightsCommand.Execute(edit.CommandParameter, edit);
+        var editor = await WaitForWindow<Window>(w => w.GetVisualDescendants().OfType<LightEditorView>().Any());
+        var slider = editor.GetVisualDescendants().OfType<Eltador.AvaloniaTheme.InputSlider>().First().GetVisualDescendants().OfType<Slider>().Single();
+        Assert.Equal((-10, 10), (slider.Minimum, slider.Maximum));
+        for (var step = 0; step < 5; step++)
+        {
+            slider.RaiseEvent(new KeyEventArgs { RoutedEvent = InputElement.KeyDownEvent, Key = Key.Left });
+        }
+        Click(editor.GetVisualDescendants().OfType<Button>().Single(b => Equals(b.Content, Localization.Miscellaneous.Generic_Save_Button)));
+        var world = views.Container.Resolve<EltadorScene>().FlatWorldHandle!.World.Geometry!.Definition!.SubInstances!;
+        Assert.Equal([20.0, 40.0], world.Select(i => ((ExportedLight)i.Definition!.Content!).Intensity));
     }
 }
