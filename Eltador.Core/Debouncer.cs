@@ -16,14 +16,7 @@ public sealed partial class Debouncer(Action action, TimeSpan delay) : IDisposab
             {
                 return;
             }
-            if (_context is null)
-            {
-                action();
-            }
-            else
-            {
-                _context.Post(_ => action(), null);
-            }
+            _context.PostOrRun(action);
         }, TaskScheduler.Default);
     }
 

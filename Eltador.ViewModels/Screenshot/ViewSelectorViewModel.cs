@@ -67,7 +67,7 @@ public class ViewSelectorViewModel : ObservableObject
         {
             return;
         }
-        Post(() => ViewUpdateTask = UpdateViewsAsync());
+        _context.PostOrRun(() => ViewUpdateTask = UpdateViewsAsync());
     }
 
     private async Task UpdateViewsAsync()
@@ -92,17 +92,5 @@ public class ViewSelectorViewModel : ObservableObject
         ViewsByDocument = byDocument;
         Views = byDocument.SelectMany(d => d.Views).ToList();
         OnChanged();
-    }
-
-    private void Post(Action action)
-    {
-        if (_context is null)
-        {
-            action();
-        }
-        else
-        {
-            _context.Post(_ => action(), null);
-        }
     }
 }

@@ -149,24 +149,12 @@ public class SiteContextController : ObservableObject, ISiteContextController
 
     private void Store_OnDataObjectsModified(object? sender, DataObjectsModifiedEventArgs e)
     {
-        // Changes made by another writer (an undo in the host, another session) are read back.
+        // Changes made by another writer (an undo in the host, another session) are read back, on the UI thread the
+        // views read the site context on (the CAD raises its changes on its own).
         if (e.Document == Document
             && (e.Deleted.Contains(StoredDataIdentifier) || e.Created.Concat(e.Modified).Any(o => o.Identifier == StoredDataIdentifier)))
         {
-            Post(Load);
-        }
-    }
-
-    /// <summary>The views read the site context on the UI thread; the CAD raises its changes on its own.</summary>
-    private void Post(Action action)
-    {
-        if (_context is null)
-        {
-            action();
-        }
-        else
-        {
-            _context.Post(_ => action(), null);
+            _context.PostOrRun(Load);
         }
     }
 

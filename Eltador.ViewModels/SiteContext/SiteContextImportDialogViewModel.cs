@@ -132,7 +132,7 @@ public partial class SiteContextImportDialogViewModel : ObservableObject
             var results = await _geocodingService.SearchAsync(query, CancellationToken.None).ConfigureAwait(false);
             if (results.Count > 0)
             {
-                Post(() => ApplySearchSuggestion(results[0]));
+                _context.PostOrRun(() => ApplySearchSuggestion(results[0]));
             }
         }
         catch (Exception exception)
@@ -157,7 +157,7 @@ public partial class SiteContextImportDialogViewModel : ObservableObject
                 return;
             }
             var suggestions = results.Select(r => new AddressSuggestionViewModel(r)).ToList();
-            Post(() =>
+            _context.PostOrRun(() =>
             {
                 Suggestions = suggestions;
                 SearchBoxSelectedItem = suggestions.FirstOrDefault();
@@ -186,7 +186,7 @@ public partial class SiteContextImportDialogViewModel : ObservableObject
             if (siteLocation.GeoLocation is { } geoLocation)
             {
                 var location = new GeoLocation((decimal)geoLocation.Latitude, (decimal)geoLocation.Longitude);
-                Post(() =>
+                _context.PostOrRun(() =>
                 {
                     Parameters.CadModelRotation = geoLocation.NorthAngle;
                     Parameters.FavoriteTooltip = string.Format(Localization.SiteContext.Import_DocumentLocation_HelpText, document.Name, location);
@@ -198,19 +198,6 @@ public partial class SiteContextImportDialogViewModel : ObservableObject
         catch (Exception exception) when (exception is not OperationCanceledException)
         {
             QueryError?.Invoke(this, new UnobservedTaskExceptionEventArgs(new AggregateException(exception)));
-        }
-    }
-
-    /// <summary>Runs on the thread that made the view model (the UI thread), as the bindings need.</summary>
-    private void Post(Action action)
-    {
-        if (_context is null)
-        {
-            action();
-        }
-        else
-        {
-            _context.Post(_ => action(), null);
         }
     }
 

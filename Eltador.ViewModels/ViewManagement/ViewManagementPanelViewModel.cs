@@ -273,7 +273,7 @@ public class ViewManagementPanelViewModel : ObservableObject
         {
             return;
         }
-        Post(() => LoadTask = ReloadAsync());
+        _context.PostOrRun(() => LoadTask = ReloadAsync());
     }
 
     /// <summary>An edit does not outlive the mode: leaving it (after the panel's save question) drops the edit.</summary>
@@ -281,7 +281,7 @@ public class ViewManagementPanelViewModel : ObservableObject
     {
         if (e.NewMode != GuiMode.ViewManager && EditingView is not null)
         {
-            Post(StopEditing);
+            _context.PostOrRun(StopEditing);
         }
     }
 
@@ -302,18 +302,6 @@ public class ViewManagementPanelViewModel : ObservableObject
         catch (Exception)
         {
             CanCreateViewWithCurrentSettings = false;
-        }
-    }
-
-    private void Post(Action action)
-    {
-        if (_context is null)
-        {
-            action();
-        }
-        else
-        {
-            _context.Post(_ => action(), null);
         }
     }
 
