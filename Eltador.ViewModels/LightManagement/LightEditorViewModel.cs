@@ -108,6 +108,7 @@ public class LightParameterPresenter : ObservableObject, ILightParameterPresente
     private readonly Action _onChanged;
     private readonly double _minimum;
     private readonly double _maximum;
+    private readonly double _original;
     private double _value;
     private double _headlights;
 
@@ -120,7 +121,7 @@ public class LightParameterPresenter : ObservableObject, ILightParameterPresente
         _originals = originals;
         _onChanged = onChanged;
         IsAvailable = originals.Count > 0 && originals.All(v => v.HasValue);
-        _value = DefaultValue = IsAvailable ? originals[0]!.Value : 0;
+        _value = _original = IsAvailable ? originals[0]!.Value : 0;
     }
 
     public string Label { get; }
@@ -130,7 +131,8 @@ public class LightParameterPresenter : ObservableObject, ILightParameterPresente
     public string OriginalUnit { get; }
     public bool IsAvailable { get; }
     public bool IsMultiEdit => _originals.Count > 1;
-    public double DefaultValue { get; }
+    /// <summary>What Reset puts back: the light's own value, or with several lights no change of <see cref="Headlights"/>.</summary>
+    public double DefaultValue => IsMultiEdit ? 0 : _original;
 
     public double Value
     {

@@ -11,8 +11,12 @@ namespace Eltador.Sketchup.Plugin.Tests;
 /// </summary>
 internal static class PluginHost
 {
+    /// <summary>What was written to standard error since the plug-in started, where its logger writes.</summary>
+    public static StringWriter Log { get; } = new();
+
     private static readonly Lazy<SketchupPlugin> Started = new(() => RubyVm.Invoke(() =>
     {
+        Console.SetError(TextWriter.Synchronized(Log));
         PluginLoader.Define();
         RubyApi.rb_eval_string("Eltador::EXTENSION.load");
         return PluginLoader.Plugin ?? throw new InvalidOperationException("The plug-in did not start", PluginLoader.StartError);

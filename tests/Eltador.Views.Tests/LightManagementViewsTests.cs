@@ -72,17 +72,24 @@ public class LightManagementViewsTests
         await WaitFor(() => names().Count == 2);
         Assert.Equal(["Lamp", "Spot"], names());
 
-        // Both lights ticked in a preset and edited together: five steps down the intensity slider halve each.
+        // Both lights ticked in a preset and edited together: three steps down the intensity slider, Reset
+        // (back to no change, not to the first light's intensity), then five steps down halve each.
         var viewModel = (LightManagementViewModel)window.SidePanel!.DataContext!;
         viewModel.IsPresetActive = true;
         window.SidePanel.GetVisualDescendants().OfType<LightsListBox>().Single().SelectAll();
         var edit = window.SidePanel.GetVisualDescendants().OfType<Button>().Single(b => b.Name == "EditLightsButton");
         LightManagementPanel.EditLightsCommand.Execute(edit.CommandParameter, edit);
         var editor = await WaitForWindow<Window>(w => w.GetVisualDescendants().OfType<LightEditorView>().Any());
-        var slider = editor.GetVisualDescendants().OfType<Eltador.AvaloniaTheme.InputSlider>().First().GetVisualDescendants().OfType<Slider>().Single();
+        var intensity = editor.GetVisualDescendants().OfType<Eltador.AvaloniaTheme.InputSlider>().First();
+        var slider = intensity.GetVisualDescendants().OfType<Slider>().Single();
+        var reset = intensity.GetVisualDescendants().OfType<Button>().Single(b => b.Name == "ResetButton");
         Assert.Equal((-10, 10), (slider.Minimum, slider.Maximum));
-        for (var step = 0; step < 5; step++)
+        for (var step = 0; step < 8; step++)
         {
+            if (step == 3)
+            {
+                reset.Command!.Execute(reset.CommandParameter);
+            }
             slider.RaiseEvent(new KeyEventArgs { RoutedEvent = InputElement.KeyDownEvent, Key = Key.Left });
         }
         Click(editor.GetVisualDescendants().OfType<Button>().Single(b => Equals(b.Content, Localization.Miscellaneous.Generic_Save_Button)));

@@ -108,9 +108,10 @@ public class SiteContextViewsTests
         await LeaveAfterMovingAsync(moved with { X = 20 }, Localization.Miscellaneous.Generic_Discard_Button);
         Assert.Equal((moved, moved), (controller.Data!.Transformation, controller.PendingTransformation));
 
-        // Removed while the search is shown: the panel empties.
+        // Removed while the search is shown (the kept search's results, also in the panel made on entry): the panel empties.
         PressO();
         await WaitFor(() => window.SidePanel is SiteContextPanel);
+        Assert.Equal("SearchResultsDataTree", ((Control)window.SidePanel!.FindControl<TabControl>("TreeViewTabs")!.SelectedItem!).Name);
         await panel.ViewModel.RemoveSiteContextAsync();
         await WaitFor(() => panel.ViewModel.Buildings.Count == 0 && panel.ViewModel.BuildingSearch.Count == 0);
 

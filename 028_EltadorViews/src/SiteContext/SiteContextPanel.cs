@@ -234,6 +234,9 @@ public partial class SiteContextPanel : UserControl, IKeyInput, IPromptSave
 		CollectionChangedWeakEventManager.AddHandler(ViewModel.Selection, ViewModel_OnSelectionChanged, this);
 		PropertyChangedWeakEventManager.AddHandler(siteContextController, SiteContextController_OnPropertyChanged, this, nameof(ISiteContextController.HasPendingTransformationChanges));
 		PropertyChangedWeakEventManager.AddHandler(ViewModel, ViewModelOnSearch, this, nameof(SiteContextPanelViewModel.SearchQuery), nameof(SiteContextPanelViewModel.BuildingSearch), nameof(SiteContextPanelViewModel.StreetSearch));
+		// A panel made again over a search the view model kept shows that search's results.
+		if (!string.IsNullOrEmpty(ViewModel.SearchQuery))
+			ViewModelOnSearch(ViewModel, new PropertyChangedEventArgs(nameof(SiteContextPanelViewModel.BuildingSearch)));
 	}
 
 	private void SiteContextController_OnPropertyChanged(object? sender, PropertyChangedEventArgs e)

@@ -404,7 +404,8 @@ module Sketchup
     def abort_operation = finish(:onTransactionAbort)
 
     # The host holds back the observer events of changes made inside an operation until it ends,
-    # after the code that made them has returned; here a material's addition is held back so.
+    # after the code that made them has returned, in their order; here a material's addition and
+    # changes are held back so.
     def notify_after_operation(owner, *args) = @operation ? (@deferred ||= []) << [owner, args] : owner.notify(*args)
 
     # The nearest face the ray meets: [point, [face]], or nil.

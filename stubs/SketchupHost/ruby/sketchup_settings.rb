@@ -138,7 +138,7 @@ module Sketchup
 
     def changed!
       super
-      parent.notify(:onMaterialChange, parent, self)
+      model.notify_after_operation(parent, :onMaterialChange, parent, self)
     end
 
     private
