@@ -339,7 +339,7 @@ public class MaterialTests
         await PluginHost.Until(() => window?.DataContext is MaterialEditorWindowViewModel { MaterialEditorModel.MaterialEditingEnabled: true });
         var editor = (MaterialEditorWindowViewModel)window!.DataContext!;
         // As the batch import goes: each package under its file's name, the last one over the material being edited.
-        var logged = PluginHost.Log.ToString().Length;
+        var logged = PluginHost.Log.Length;
         foreach (var (package, name) in new[] { (glass, "Pane"), (carpet, "Rug"), (glass, "Rug") })
         {
             await editor.TryImportMaterialAsync(package, name, _ => true);
@@ -348,7 +348,7 @@ public class MaterialTests
         await PluginHost.Until(() => editor.MaterialEditorModel.Editor?.Type.ActiveValue == MaterialType.Glass);
 
         Assert.Equal(["Plain", "Pane", "Rug"], editor.MaterialListModel.MaterialEntries.Select(e => e.Name));
-        Assert.DoesNotContain("not in cache", PluginHost.Log.ToString()[logged..]);
+        Assert.DoesNotContain("not in cache", PluginHost.Log[logged..]);
         Assert.Equal("[79, 124, 138]", PluginHost.EvalString("c = Sketchup.active_model.materials['Pane'].color; [c.red, c.green, c.blue].inspect"));
         Assert.Equal(("Rug", MaterialType.Glass), (editor.MaterialEditorModel.Editor!.Material.Name, editor.MaterialEditorModel.Editor.Type.ActiveValue));
         window.Close();

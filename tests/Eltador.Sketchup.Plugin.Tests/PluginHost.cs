@@ -11,12 +11,26 @@ namespace Eltador.Sketchup.Plugin.Tests;
 /// </summary>
 internal static class PluginHost
 {
-    /// <summary>What was written to standard error since the plug-in started, where its logger writes.</summary>
-    public static StringWriter Log { get; } = new();
+    private static readonly StringWriter s_log = new();
+
+    /// <summary>Standard error from the plug-in's start: its logger writes here, and each write holds this writer's lock.</summary>
+    private static readonly TextWriter s_errors = TextWriter.Synchronized(s_log);
+
+    /// <summary>What was written to standard error since the plug-in started, read under the writers' lock.</summary>
+    public static string Log
+    {
+        get
+        {
+            lock (s_errors)
+            {
+                return s_log.ToString();
+            }
+        }
+    }
 
     private static readonly Lazy<SketchupPlugin> Started = new(() => RubyVm.Invoke(() =>
     {
-        Console.SetError(TextWriter.Synchronized(Log));
+        Console.SetError(s_errors);
         PluginLoader.Define();
         RubyApi.rb_eval_string("Eltador::EXTENSION.load");
         return PluginLoader.Plugin ?? throw new InvalidOperationException("The plug-in did not start", PluginLoader.StartError);
