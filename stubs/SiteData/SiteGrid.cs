@@ -35,10 +35,13 @@ internal static class SiteGrid
         return cycle == 0 ? place.Roads[index] : $"{place.Roads[index]} {(cycle > 0 ? cycle + 1 : -cycle)}";
     }
 
-    /// <summary>A stable number from 0 to 1 for a grid cell, so the same area always gets the same buildings.</summary>
+    /// <summary>
+    /// A stable number from 0 to 1 for a grid cell, so the same area gets the same buildings in every run (the
+    /// city's name is hashed here, as .NET's string hashes change from run to run).
+    /// </summary>
     public static double Noise(Place place, long x, long y, int salt)
     {
-        var hash = (ulong)(x * 73856093L ^ y * 19349663L ^ salt * 83492791L ^ place.City.GetHashCode(StringComparison.Ordinal));
+        var hash = (ulong)(x * 73856093L ^ y * 19349663L ^ salt * 83492791L ^ place.City.Aggregate(17L, (h, c) => h * 31 + c));
         hash ^= hash >> 33;
         hash *= 0xff51afd7ed558ccdUL;
         hash ^= hash >> 33;

@@ -332,12 +332,7 @@ public class MaterialTests
         }, glass);
         await MaterialPackage.WriteAsync(new CarpetMaterial { Reflection = reflection, Albedo = new ColorAlbedoSettings { Color = (ColorSource)new dvec3(0.6, 0.2, 0.1) }, CarpetSettings = new CarpetSettings() }, carpet);
         using var ui = LicensedViews();
-        Eltador.Views.Materials.MaterialEditorWindow? window = null;
-        using var opened = Avalonia.Controls.Window.WindowOpenedEvent.AddClassHandler<Eltador.Views.Materials.MaterialEditorWindow>((w, _) => window = w);
-
-        PluginHost.Click(Eltador.Localization.Commands.MaterialEditor_Title);
-        await PluginHost.Until(() => window?.DataContext is MaterialEditorWindowViewModel { MaterialEditorModel.MaterialEditingEnabled: true });
-        var editor = (MaterialEditorWindowViewModel)window!.DataContext!;
+        var (window, editor) = await OpenEditorAsync();
         // As the batch import goes: each package under its file's name, the last one over the material being edited.
         var logged = PluginHost.Log.Length;
         foreach (var (package, name) in new[] { (glass, "Pane"), (carpet, "Rug"), (glass, "Rug") })
@@ -353,5 +348,36 @@ public class MaterialTests
         Assert.Equal(("Rug", MaterialType.Glass), (editor.MaterialEditorModel.Editor!.Material.Name, editor.MaterialEditorModel.Editor.Type.ActiveValue));
         window.Close();
         Directory.Delete(folder, true);
+    }
+
+    [Avalonia.Headless.XUnit.AvaloniaFact]
+    public async Task A_textured_material_exported_and_imported_again_gets_its_image_from_the_package()
+    {
+        PluginHost.Eval("Sketchup.file_new");
+        await AddMaterialAsync("Brick", "200, 100, 50", "[50, 100, 200, 255] * 4");
+        PluginHost.Eval("ms = Sketchup.active_model.materials; ms.current = ms['Brick']");
+        var folder = Directory.CreateTempSubdirectory().FullName;
+        using var ui = LicensedViews();
+        ui.Resolve<Eltador.EltadorSettings.ISettingsDataProvider>().CurrentSettingsData.SetValue<Eltador.EltadorSettings.Setting.ImportedTexturesPath, string>(folder);
+        var (window, editor) = await OpenEditorAsync();
+        var package = Path.Combine(folder, "Brick.matpkg");
+
+        await editor.ExportMaterialAsync(package);
+        await editor.TryImportMaterialAsync(package, "Copy", _ => true);
+
+        Assert.Equal(folder, Path.GetDirectoryName(PluginHost.EvalString("Sketchup.active_model.materials['Copy'].texture.filename")));
+        Assert.Equal("[50, 100, 200, 255, 50, 100, 200, 255]", PluginHost.EvalString("Sketchup.active_model.materials['Copy'].texture.image_rep.data.unpack('C8').inspect"));
+        window.Close();
+        Directory.Delete(folder, true);
+    }
+
+    /// <summary>Opens the material editor from the toolbar, as a user does, and waits until it edits.</summary>
+    private static async Task<(Avalonia.Controls.Window Window, MaterialEditorWindowViewModel Editor)> OpenEditorAsync()
+    {
+        Eltador.Views.Materials.MaterialEditorWindow? window = null;
+        using var opened = Avalonia.Controls.Window.WindowOpenedEvent.AddClassHandler<Eltador.Views.Materials.MaterialEditorWindow>((w, _) => window = w);
+        PluginHost.Click(Eltador.Localization.Commands.MaterialEditor_Title);
+        await PluginHost.Until(() => window?.DataContext is MaterialEditorWindowViewModel { MaterialEditorModel.MaterialEditingEnabled: true });
+        return (window!, (MaterialEditorWindowViewModel)window!.DataContext!);
     }
 }

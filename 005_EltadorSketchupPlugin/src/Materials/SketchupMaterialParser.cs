@@ -297,9 +297,10 @@ public class SketchupMaterialParser : ISketchupMaterialParser
 
         private TextureSource ExtractTexture(IMaterial material, TextureSourceOption textureSourceOption, SketchupTextureType sketchupTextureType)
         {
-                // The uncached native option bypasses the cache in both directions: nothing is
-                // looked up and the result is not stored.
-                if (textureSourceOption == TextureSourceOption.NativeUncached)
+                // The uncached native option and the file content option bypass the cache in both
+                // directions: nothing is looked up and the result is not stored, so a cached bitmap
+                // never stands in for the file's bytes.
+                if (textureSourceOption is TextureSourceOption.NativeUncached or TextureSourceOption.FileContent)
                 {
                         return _textureExtractor.ExtractTexture(material, textureSourceOption, sketchupTextureType);
                 }

@@ -319,6 +319,8 @@ namespace Eltador.Views.Collaboration
                 try
                 {
                     await issuesProvider.SaveIssueAsync(issueToWrite, default);
+                    // Saving gives a new issue its number, so the list is sorted again.
+                    Issues?.Sort();
                     if (_viewModel.ExternalIssueProvider != null)
                     {
                         // Clearing availability and forcing a pull makes the next external sync

@@ -17,11 +17,11 @@ public class ExchangeableMaterialExporter(ISettingsDataProvider settingsDataProv
     public string ImportedTexturesPath =>
         settingsDataProvider.CurrentSettingsData.GetValue<Setting.ImportedTexturesPath, string>() is { Length: > 0 } path
             ? path
-            : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "Eltador", "Textures");
+            : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.DoNotVerify), "Eltador", "Textures");
 
     public async Task ExportAsync(ICadMaterial material, string packagePath)
     {
-        var data = await material.ReadAsync(TextureSourceOption.Original);
+        var data = await material.ReadAsync(TextureSourceOption.FileContent);
         data.Name = material.Name;
         await MaterialPackage.WriteAsync(data, packagePath);
     }

@@ -3,6 +3,7 @@ using System.Reflection;
 using System.Text.Json;
 using System.Text.Json.Serialization.Metadata;
 using Eltador.Cad.Materials;
+using Eltador.Materials.Textures;
 
 namespace Eltador.ViewModels.Materials.ExchangeableExport;
 
@@ -21,19 +22,25 @@ public static class MaterialPackage
         TypeInfoResolver = new DefaultJsonTypeInfoResolver { Modifiers = { AddMaterialKinds } },
     };
 
-    /// <summary>Writes the material; a texture read from a file takes that file into the package.</summary>
+    /// <summary>Writes the material; each texture image, read from a file or given as the file's content, goes into the package as a file.</summary>
     public static async Task WriteAsync(Material material, string packagePath)
     {
-        var files = new Dictionary<string, string>();
+        var files = new Dictionary<string, byte[]>();
         var packed = Rewrite(material, source =>
         {
-            if (source is not FilepathTextureSource { Filepath: var path } file || !File.Exists(path))
+            var (name, content) = source switch
+            {
+                FilepathTextureSource { Filepath: var path } when File.Exists(path) => (Path.GetFileName(path), File.ReadAllBytes(path)),
+                FileContentTextureSource file => (Path.GetFileNameWithoutExtension(file.FilenameHint) + file.ImageType.ToFileExtension(), file.Content),
+                _ => (null, null),
+            };
+            if (content is null)
             {
                 return source;
             }
-            var entry = TextureFolder + files.Count + "_" + Path.GetFileName(path);
-            files[entry] = path;
-            return file with { Filepath = entry };
+            var entry = TextureFolder + files.Count + "_" + name;
+            files[entry] = content;
+            return new FilepathTextureSource { Filepath = entry, FilenameHint = source.FilenameHint };
         });
 
         await using var stream = File.Create(packagePath);
@@ -42,9 +49,10 @@ public static class MaterialPackage
         {
             await JsonSerializer.SerializeAsync(json, packed, Options);
         }
-        foreach (var (entry, path) in files)
+        foreach (var (entry, content) in files)
         {
-            zip.CreateEntryFromFile(path, entry);
+            await using var file = zip.CreateEntry(entry).Open();
+            await file.WriteAsync(content);
         }
     }
 
