@@ -17,6 +17,7 @@ internal static unsafe class Native
     [DllImport(Library)] internal static extern nint rb_intern2(byte* name, nint length);
     [DllImport(Library)] internal static extern RubyValue rb_id2sym(nint id);
     [DllImport(Library)] internal static extern RubyValue rb_utf8_str_new(byte* ptr, nint length);
+    [DllImport(Library)] internal static extern RubyValue rb_str_new(byte* ptr, nint length);
     [DllImport(Library)] internal static extern byte* rb_string_value_ptr(RubyValue* str);
     [DllImport(Library)] internal static extern RubyValue rb_float_new(double value);
     [DllImport(Library)] internal static extern RubyValue rb_ll2inum(long value);

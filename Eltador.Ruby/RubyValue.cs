@@ -132,6 +132,15 @@ public readonly unsafe struct RubyValue : IEquatable<RubyValue>
     /// <summary>The bytes of a String as they are, whatever its encoding.</summary>
     public byte[] AsRawByteString() => Bytes(RubyApi.Kernel("String", this));
 
+    /// <summary>A binary (ASCII-8BIT) String of the bytes.</summary>
+    public static RubyValue CreateRawByteString(ReadOnlySpan<byte> bytes)
+    {
+        fixed (byte* ptr = bytes)
+        {
+            return Native.rb_str_new(ptr, bytes.Length);
+        }
+    }
+
     private static byte[] Bytes(RubyValue str)
     {
         var length = (int)RubyApi.rb_funcallv(str, "bytesize");

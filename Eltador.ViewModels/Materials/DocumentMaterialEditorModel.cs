@@ -48,6 +48,9 @@ public class DocumentMaterialEditorModel : ObservableObject
         }
     }
 
+    /// <summary>Raised when the kept edits of the material left could not be written.</summary>
+    public event EventHandler<Exception>? SaveFailed;
+
     /// <summary>The last change of the edited material, for callers that wait for it.</summary>
     public Task SwitchTask { get; private set; } = Task.CompletedTask;
 
@@ -68,7 +71,15 @@ public class DocumentMaterialEditorModel : ObservableObject
     {
         if (Editor is { } previous)
         {
-            await previous.SaveAsync();
+            try
+            {
+                await previous.SaveAsync();
+            }
+            catch (Exception ex)
+            {
+                // The picked entry is shown all the same; the window tells the failure.
+                SaveFailed?.Invoke(this, ex);
+            }
         }
         if (entry is null)
         {

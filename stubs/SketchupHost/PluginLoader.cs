@@ -1,6 +1,7 @@
 // Stand-in for the plug-in's native loader library: the Ruby class Eltador::Native whose
 // startPlugin the plug-in's Ruby loader calls, starting the plug-in's .NET part on the host's
-// thread with the renderer stand-in as the renderer's viewport.
+// thread with the renderer stand-in as the renderer's viewport. Its readImage and writeImage
+// decode and encode the host stand-in's PNG and JPEG image files (ruby/sketchup_settings.rb).
 using System.Runtime.InteropServices;
 using Eltador.Cad.RenderingSync;
 using Eltador.Core.Logging;
@@ -9,6 +10,7 @@ using Eltador.Renderer.StandIn;
 using Eltador.Ruby;
 using Eltador.Sketchup.Plugin;
 using Microsoft.Extensions.DependencyInjection;
+using SkiaSharp;
 
 namespace Eltador.Sketchup.Host;
 
@@ -54,6 +56,72 @@ public static class PluginLoader
             StartError = ex;
             Console.Error.WriteLine($"The plug-in failed to start: {ex}");
             return RubyValue.False;
+        }
+    }
+
+    /// <summary>
+    /// A PNG or JPEG file as the host's image representation holds it: [width, height, pixels],
+    /// the pixels 32-bit BGRA in rows from the bottom up; nil for a file of another kind.
+    /// </summary>
+    [UnmanagedCallersOnly]
+    private static RubyValue ReadImage(RubyValue self, RubyValue path)
+    {
+        try
+        {
+            using var codec = SKCodec.Create((string)path!);
+            if (codec?.EncodedFormat is not (SKEncodedImageFormat.Png or SKEncodedImageFormat.Jpeg))
+            {
+                return RubyValue.Nil;
+            }
+            using var bitmap = SKBitmap.Decode(codec, codec.Info.WithColorType(SKColorType.Bgra8888).WithAlphaType(SKAlphaType.Unpremul));
+            var stride = bitmap.Width * 4;
+            var pixels = bitmap.Bytes;
+            var rows = new byte[stride * bitmap.Height];
+            for (var row = 0; row < bitmap.Height; row++)
+            {
+                Array.Copy(pixels, row * bitmap.RowBytes, rows, (bitmap.Height - 1 - row) * stride, stride);
+            }
+            return RubyValue.CreateArray(bitmap.Width, bitmap.Height, RubyValue.CreateRawByteString(rows));
+        }
+        catch (Exception ex)
+        {
+            return ex.RecoverFromException();
+        }
+    }
+
+    /// <summary>
+    /// Writes the host's pixels (BGR or BGRA rows from the bottom up, each followed by the padding)
+    /// as a PNG file, or a JPEG file for another extension; true when written.
+    /// </summary>
+    [UnmanagedCallersOnly]
+    private static RubyValue WriteImage(RubyValue self, RubyValue path, RubyValue width, RubyValue height, RubyValue bitsPerPixel, RubyValue rowPadding, RubyValue data)
+    {
+        try
+        {
+            int w = width, h = height, bytesPerPixel = (int)bitsPerPixel / 8;
+            var stride = w * bytesPerPixel + (int)rowPadding;
+            var source = data.AsRawByteString();
+            var pixels = new byte[w * h * 4];
+            for (var y = 0; y < h; y++)
+            {
+                for (var x = 0; x < w; x++)
+                {
+                    var from = (h - 1 - y) * stride + x * bytesPerPixel;
+                    var to = (y * w + x) * 4;
+                    source.AsSpan(from, 3).CopyTo(pixels.AsSpan(to));
+                    pixels[to + 3] = bytesPerPixel == 4 ? source[from + 3] : (byte)255;
+                }
+            }
+            using var bitmap = new SKBitmap(new SKImageInfo(w, h, SKColorType.Bgra8888, SKAlphaType.Unpremul));
+            Marshal.Copy(pixels, 0, bitmap.GetPixels(), pixels.Length);
+            var format = Path.GetExtension((string)path!).Equals(".png", StringComparison.OrdinalIgnoreCase) ? SKEncodedImageFormat.Png : SKEncodedImageFormat.Jpeg;
+            using var encoded = bitmap.Encode(format, 95);
+            File.WriteAllBytes((string)path!, encoded.ToArray());
+            return RubyValue.True;
+        }
+        catch (Exception ex)
+        {
+            return ex.RecoverFromException();
         }
     }
 

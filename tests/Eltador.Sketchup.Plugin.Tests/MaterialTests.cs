@@ -1,3 +1,4 @@
+using Avalonia.VisualTree;
 using Autofac;
 using Eltador.Cad.Materials;
 using Eltador.Endpoints;
@@ -369,6 +370,87 @@ public class MaterialTests
         Assert.Equal("[50, 100, 200, 255, 50, 100, 200, 255]", PluginHost.EvalString("Sketchup.active_model.materials['Copy'].texture.image_rep.data.unpack('C8').inspect"));
         window.Close();
         Directory.Delete(folder, true);
+    }
+
+    [Avalonia.Headless.XUnit.AvaloniaFact]
+    public async Task A_png_picked_for_the_albedo_with_a_width_set_in_its_texture_settings_reaches_the_host_material()
+    {
+        var png = ImageFile("dots.png", SkiaSharp.SKEncodedImageFormat.Png);
+        var (ui, window, editor) = await EditPlainAsync();
+        using var views = ui;
+        var albedo = editor.MaterialEditorModel.Editor!.Albedo!.DiffuseTexture;
+
+        await albedo.SetTextureInteractivelyAsync(png, null, CancellationToken.None);
+        window.GetVisualDescendants().OfType<Eltador.Views.Materials.MaterialEditor>().First().EditTextureSlotCommand.Execute(albedo);
+        Avalonia.Controls.NumericUpDown? width = null;
+        await PluginHost.Until(() => (width = window.GetVisualDescendants().OfType<Avalonia.Controls.NumericUpDown>().FirstOrDefault(n => n.Name == "WidthInputUpDown" && n.IsEffectivelyVisible)) != null);
+        width!.Value = 2;
+        await PickAsync(editor, "Other");
+
+        Assert.Equal($"[\"{png}\", 3, 2, 78.74]", PluginHost.EvalString("t = Sketchup.active_model.materials['Plain'].texture; [t.filename, t.image_width, t.image_height, t.width.round(2)].inspect"));
+        window.Close();
+    }
+
+    [Avalonia.Headless.XUnit.AvaloniaFact]
+    public async Task A_height_map_picked_in_the_editor_leaves_the_albedo_without_texture()
+    {
+        var (ui, window, editor) = await EditPlainAsync();
+        using var views = ui;
+        var bmp = Path.Combine(Directory.CreateTempSubdirectory().FullName, "bumps.bmp");
+        PluginHost.Eval($"Sketchup::ImageRep.new.set_data(2, 2, 32, 0, ([9, 8, 7, 255] * 4).pack('C*')).save_file('{bmp}')");
+
+        await editor.MaterialEditorModel.Editor!.Bump!.Texture.SetTextureInteractivelyAsync(bmp, null, CancellationToken.None);
+        await PickAsync(editor, "Other");
+
+        Assert.Equal($"[nil, \"{bmp}\"]", PluginHost.EvalString("m = Sketchup.active_model.materials['Plain']; [m.texture, m.normal_texture&.filename].inspect"));
+        Assert.DoesNotContain("DiffuseTexture", StoredSettings("Plain"));
+        window.Close();
+    }
+
+    [Avalonia.Headless.XUnit.AvaloniaFact]
+    public async Task After_a_failed_write_the_editor_tells_it_and_shows_the_next_picked_entry()
+    {
+        // An image the editor shows but the host refuses: WebP under a PNG name.
+        var webp = ImageFile("fake.png", SkiaSharp.SKEncodedImageFormat.Webp);
+        var (ui, window, editor) = await EditPlainAsync();
+        using var views = ui;
+        var told = new List<string?>();
+        using var opened = Avalonia.Controls.Window.WindowOpenedEvent.AddClassHandler<Avalonia.Controls.Window>((w, _) => told.Add(w.Title));
+
+        await editor.MaterialEditorModel.Editor!.Albedo!.DiffuseTexture.SetTextureInteractivelyAsync(webp, null, CancellationToken.None);
+        await PickAsync(editor, "Other");
+
+        Assert.Equal("Other", editor.MaterialEditorModel.Editor!.Material.Name);
+        Assert.Contains(Eltador.Localization.MaterialEditor.Save_Failed_Title, told);
+        window.Close();
+    }
+
+    /// <summary>A new model with the materials Plain, the current one, and Other, and the editor opened on Plain under a valid licence session.</summary>
+    private static async Task<(IContainer Ui, Avalonia.Controls.Window Window, MaterialEditorWindowViewModel Editor)> EditPlainAsync()
+    {
+        PluginHost.Eval("Sketchup.file_new; ms = Sketchup.active_model.materials; ms.current = ms.add('Plain'); ms.add('Other')");
+        var ui = LicensedViews();
+        var (window, editor) = await OpenEditorAsync();
+        return (ui, window, editor);
+    }
+
+    /// <summary>A 3 × 2 orange image file of the format under the name, in a new folder.</summary>
+    private static string ImageFile(string name, SkiaSharp.SKEncodedImageFormat format)
+    {
+        var path = Path.Combine(Directory.CreateTempSubdirectory().FullName, name);
+        using var bitmap = new SkiaSharp.SKBitmap(3, 2);
+        bitmap.Erase(SkiaSharp.SKColors.Orange);
+        using var data = bitmap.Encode(format, 100);
+        File.WriteAllBytes(path, data.ToArray());
+        return path;
+    }
+
+    /// <summary>Picks the material in the editor's list, as a click does, and waits until the editor shows it.</summary>
+    private static async Task PickAsync(MaterialEditorWindowViewModel editor, string name)
+    {
+        editor.MaterialListModel.SelectEntry(editor.MaterialListModel.MaterialEntries.Single(e => e.Name == name));
+        await editor.MaterialEditorModel.SwitchTask;
+        await PluginHost.Until(() => editor.MaterialEditorModel.Editor?.Material.Name == name);
     }
 
     /// <summary>Opens the material editor from the toolbar, as a user does, and waits until it edits.</summary>

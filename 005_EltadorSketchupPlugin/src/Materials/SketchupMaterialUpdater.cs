@@ -182,6 +182,7 @@ public class SketchupMaterialUpdater : ISketchupMaterialUpdater
 
             roughnessUpdater.EvaluateUpdate(custom.RoughnessTexture);
             roughnessUpdater.ApplyUpdateTo(material);
+            material.RoughnessEnabled = true;
         }
         else
         {

@@ -259,6 +259,11 @@ namespace Eltador.Views.Materials
             PromptTextureSourceSelectionAsync((TextureSlotBase)e.Parameter);
         }
 
+        private void BackToMaterialProperties_Click(object sender, RoutedEventArgs e)
+        {
+            ViewModel.MaterialPropertiesAreSelected = true;
+        }
+
         private void EditTextureSlot(object parameter)
         {
             if (ViewModel == null || parameter == null)

@@ -195,8 +195,13 @@ namespace Eltador.Views.Materials
                 // loading indicator immediately, without fading, until its load task completes.
                 FadeInModalOperation = false;
                 this.ClearModalOperation();
+                if (e.OldValue is MaterialEditorWindowViewModel previous)
+                {
+                    previous.MaterialEditorModel.SaveFailed -= MaterialEditorModel_SaveFailed;
+                }
                 if (ViewModel != null)
                 {
+                    ViewModel.MaterialEditorModel.SaveFailed += MaterialEditorModel_SaveFailed;
                     this.SetModalOperation(new ModalOperation(Localization.Miscellaneous.Generic_Loading_Name, new ProgressBar
                     {
                         IsIndeterminate = true
@@ -377,6 +382,16 @@ namespace Eltador.Views.Materials
             {
                 _saving = false;
             }
+        }
+
+        /// <summary>The edits of a material left in the list could not be written: told as a failed save.</summary>
+        private async void MaterialEditorModel_SaveFailed(object sender, Exception exception)
+        {
+            _logger.LogException(exception);
+            await MessageBox.ShowAsync(this,
+                Localization.MaterialEditor.Save_Failed_Title,
+                Localization.MaterialEditor.Save_Failed_Body,
+                builder => builder.WithOkButton());
         }
 
         private void ExportMaterial_CanExecute(object sender, CanExecuteRoutedEventArgs e)

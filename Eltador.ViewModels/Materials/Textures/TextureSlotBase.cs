@@ -29,7 +29,7 @@ public abstract class TextureSlotBase : ObservableObject
     {
         _onChanged = onChanged;
         IsEnabled = new MaterialProperty<bool>(false, false, onChanged);
-        Brightness = new MaterialProperty<double>(1, 1, onChanged);
+        Brightness = new MaterialProperty<double>(100, 100, onChanged);
         Invert = new MaterialProperty<bool>(false, false, onChanged);
         ResetTextureTransformation = new RelayCommand(_ =>
         {
@@ -44,6 +44,7 @@ public abstract class TextureSlotBase : ObservableObject
     /// <summary>The same value as <see cref="IsEnabled"/>, under the name some editors bind.</summary>
     public MaterialProperty<bool> Enabled => IsEnabled;
 
+    /// <summary>The texture's brightness in percent, as the texture settings show it.</summary>
     public MaterialProperty<double> Brightness { get; }
     public MaterialProperty<bool> Invert { get; }
     public TextureSlotSettings Settings { get; } = new();
@@ -160,11 +161,12 @@ public abstract class TextureSlotBase : ObservableObject
             VideoTexture video => video.ThumbnailSource,
             _ => null,
         };
-        var path = (source as FilepathTextureSource)?.Filepath;
+        // An image the CAD hands as pixels or file content names its file in the hint.
+        var path = (source as FilepathTextureSource)?.Filepath ?? source?.FilenameHint;
         SetImage(source, path, DecodePreview(source));
         HoldsVideoTexture = texture is VideoTexture;
         IsEnabled.Load(source is not null);
-        Brightness.Load(texture?.Brightness ?? 1);
+        Brightness.Load((texture?.Brightness ?? 1) * 100);
         Invert.Load(texture?.IsInverted ?? false);
         if (texture?.Transformation is ExplicitTransformation { Transformation: var m })
         {
@@ -189,7 +191,7 @@ public abstract class TextureSlotBase : ObservableObject
         {
             Slot = slot,
             ImageSource = _source,
-            Brightness = Brightness.ActiveValue,
+            Brightness = Brightness.ActiveValue / 100,
             IsInverted = Invert.ActiveValue,
             Transformation = new ExplicitTransformation
             {
@@ -214,6 +216,7 @@ public abstract class TextureSlotBase : ObservableObject
     {
         FilepathTextureSource { Filepath: var path } when File.Exists(path) => SKBitmap.Decode(path),
         FileContentTextureSource { Content: var content } => SKBitmap.Decode(content),
+        BitmapTextureSource { FilenameHint: var path } when File.Exists(path) => SKBitmap.Decode(path),
         _ => null,
     };
 

@@ -13,8 +13,9 @@ module Sketchup
     def ==(other) = other.respond_to?(:to_a) && to_a == other.to_a
   end
 
-  # Pixels as the host gives them: rows bottom-up, BGR(A), each row padded to 4 bytes. Files are
-  # read and written as uncompressed BMP.
+  # Pixels as the host gives them: rows bottom-up, BGR(A), each row padded to 4 bytes. BMP files
+  # are read and written here as uncompressed BMP; PNG and JPEG files go through the host
+  # program's Eltador::Native (readImage, writeImage), which decodes and encodes them.
   class ImageRep
     attr_reader :width, :height, :bits_per_pixel, :row_padding, :data
 
@@ -30,7 +31,11 @@ module Sketchup
 
     def load_file(path)
       bytes = File.binread(path)
-      raise ArgumentError, "not a BMP file: #{path}" unless bytes[0, 2] == 'BM'
+      unless bytes[0, 2] == 'BM'
+        width, height, data = Eltador::Native.new.readImage(path)
+        raise ArgumentError, "not a BMP, PNG or JPEG file: #{path}" unless data
+        return set_data(width, height, 32, 0, data)
+      end
       offset = bytes[10, 4].unpack1('V')
       width, height = bytes[18, 8].unpack('l<l<')
       bpp = bytes[28, 2].unpack1('v')
@@ -41,6 +46,9 @@ module Sketchup
     end
 
     def save_file(path)
+      if %w[.png .jpg .jpeg].include?(File.extname(path).downcase)
+        return Eltador::Native.new.writeImage(path, @width, @height, @bits_per_pixel, @row_padding, @data) || raise(IOError, "cannot write #{path}")
+      end
       size = 54 + @data.bytesize
       header = ['BM', size, 0, 54, 40, @width, @height, 1, @bits_per_pixel, 0, @data.bytesize, 2835, 2835, 0, 0]
       File.binwrite(path, header.pack('a2VVVVl<l<vvVVl<l<VV') + @data)
