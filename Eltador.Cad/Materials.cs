@@ -25,7 +25,7 @@ public abstract class Material
 
 public class DefaultMaterial : Material
 {
-    public BasicReflectionSettings? Reflection { get; set; }
+    public FullReflectionSettings? Reflection { get; set; }
     public TransparencySettings? Transparency { get; set; }
 }
 

@@ -144,7 +144,7 @@ public abstract class MaterialEditorViewModelBase : ObservableObject
                 Illumination = SelfIllumination!.ToSettings(),
             },
             MaterialType.Water => BuildWater(),
-            _ => new DefaultMaterial { Reflection = Reflection!.ToBasicSettings(), Transparency = Transparency!.ToSettings() },
+            _ => new DefaultMaterial { Reflection = Reflection!.ToFullSettings(), Transparency = Transparency!.ToSettings() },
         };
         material.Name = name;
         if (material is not (GlassMaterial or WaterMaterial))
@@ -204,7 +204,7 @@ public abstract class MaterialEditorViewModelBase : ObservableObject
         var isWater = type == MaterialType.Water;
         Albedo = isWater || type == MaterialType.Glass ? null : new AlbedoMaterialViewModel(OnMaterialEdited);
         Bump = isWater ? null : new BumpMaterialViewModel(OnMaterialEdited);
-        Reflection = isWater ? null : new ReflectiveMaterialViewModel(OnMaterialEdited, type == MaterialType.Clearcoat);
+        Reflection = isWater ? null : new ReflectiveMaterialViewModel(OnMaterialEdited, type is MaterialType.Default or MaterialType.Clearcoat);
         Transparency = type is MaterialType.Default or MaterialType.Foliage or MaterialType.SelfIlluminated ? new TransparencyMaterialViewModel(OnMaterialEdited) : null;
         Glass = type == MaterialType.Glass ? new GlassMaterialViewModel(OnMaterialEdited) : null;
         Grass = type == MaterialType.Grass ? new GrassMaterialViewModel(OnMaterialEdited) : null;

@@ -44,7 +44,7 @@ public class MaterialTests
             },
             TintColor = (ColorSource)dvec3.Ones,
         },
-        Reflection = new BasicReflectionSettings { Roughness = new PlainRoughnessSettings { Roughness = 0.5 }, Specular = 0.5 },
+        Reflection = new FullReflectionSettings { Roughness = new PlainRoughnessSettings { Roughness = 0.5 }, Specular = 0.5 },
     };
 
     private static string StoredSettings(string name) =>
@@ -136,7 +136,7 @@ public class MaterialTests
             {
                 Name = "Oak",
                 Albedo = new ColorAlbedoSettings { Color = (ColorSource)new dvec3(0.5, 0.25, 0.1) },
-                Reflection = new BasicReflectionSettings { Roughness = new PlainRoughnessSettings { Roughness = 0.7 }, Specular = 0.5 },
+                Reflection = new FullReflectionSettings { Roughness = new PlainRoughnessSettings { Roughness = 0.7 }, Specular = 0.5 },
             });
             var (second, secondResult) = await Materials.ImportMaterialAsync(Document, name.ToUpperInvariant(), new GlassMaterial
             {
@@ -211,7 +211,7 @@ public class MaterialTests
                 Intensity = 0.5,
                 NormalTexture = new ImageTexture { ImageSource = new FileContentTextureSource { Content = content, ImageType = BitmapEncoding.BMP, FilenameHint = bmp } },
             },
-            Reflection = new BasicReflectionSettings { Roughness = new PlainRoughnessSettings { Roughness = 0.8 }, Specular = 0.5 },
+            Reflection = new FullReflectionSettings { Roughness = new PlainRoughnessSettings { Roughness = 0.8 }, Specular = 0.5 },
         });
         var normal = Assert.IsType<NormalHeightSettings>((await material.ReadAsync()).Height);
 
@@ -222,6 +222,22 @@ public class MaterialTests
         Assert.Equal(content, File.ReadAllBytes(hostPath));
         Assert.Contains(Convert.ToBase64String(content), PluginHost.EvalString(
             "Sketchup.active_model.materials['Plaster'].attribute_dictionaries.map { |d| d.to_h.values.join }.join"));
+    }
+
+    [Fact]
+    public async Task A_plain_roughness_written_over_a_roughness_texture_reads_back_as_written()
+    {
+        PluginHost.Eval("Sketchup.file_new");
+        var material = await AddMaterialAsync("Slate", "90, 90, 100");
+        var bmp = Path.Combine(Directory.CreateTempSubdirectory().FullName, "rough.bmp");
+        PluginHost.Eval($"Sketchup::ImageRep.new.set_data(2, 2, 32, 0, ([60, 60, 60, 255] * 4).pack('C*')).save_file('{bmp}')");
+        DefaultMaterial Slate(RoughnessSettings roughness) => new() { Name = "Slate", Reflection = new FullReflectionSettings { Roughness = roughness, Specular = 0.5 } };
+
+        await material.WriteAsync(Slate(new TextureRoughnessSettings { RoughnessTexture = new ImageTexture { ImageSource = new FilepathTextureSource { Filepath = bmp } }, RoughnessFallback = 0.9 }));
+        Assert.IsType<TextureRoughnessSettings>(((DefaultMaterial)await material.ReadAsync()).Reflection!.Roughness);
+        await material.WriteAsync(Slate(new PlainRoughnessSettings { Roughness = 0.9 }));
+
+        Assert.Equal(0.9, Assert.IsType<PlainRoughnessSettings>(((DefaultMaterial)await material.ReadAsync()).Reflection!.Roughness).Roughness, 6);
     }
 
     [Fact]
@@ -381,13 +397,42 @@ public class MaterialTests
         var albedo = editor.MaterialEditorModel.Editor!.Albedo!.DiffuseTexture;
 
         await albedo.SetTextureInteractivelyAsync(png, null, CancellationToken.None);
-        window.GetVisualDescendants().OfType<Eltador.Views.Materials.MaterialEditor>().First().EditTextureSlotCommand.Execute(albedo);
-        Avalonia.Controls.NumericUpDown? width = null;
-        await PluginHost.Until(() => (width = window.GetVisualDescendants().OfType<Avalonia.Controls.NumericUpDown>().FirstOrDefault(n => n.Name == "WidthInputUpDown" && n.IsEffectivelyVisible)) != null);
-        width!.Value = 2;
+        (await WidthBoxAsync(window, albedo)).Value = 2;
         await PickAsync(editor, "Other");
 
         Assert.Equal($"[\"{png}\", 3, 2, 78.74]", PluginHost.EvalString("t = Sketchup.active_model.materials['Plain'].texture; [t.filename, t.image_width, t.image_height, t.width.round(2)].inspect"));
+        window.Close();
+    }
+
+    [Avalonia.Headless.XUnit.AvaloniaFact]
+    public async Task A_texture_width_of_0_shows_the_box_s_error_and_the_host_keeps_the_last_width()
+    {
+        var (ui, window, editor) = await EditPlainAsync();
+        using var views = ui;
+        var albedo = editor.MaterialEditorModel.Editor!.Albedo!.DiffuseTexture;
+        await albedo.SetTextureInteractivelyAsync(ImageFile("dots.png", SkiaSharp.SKEncodedImageFormat.Png), null, CancellationToken.None);
+        var width = await WidthBoxAsync(window, albedo);
+
+        width.Value = 2;
+        width.Value = 0;
+        Assert.True(Avalonia.Controls.DataValidationErrors.GetHasErrors(width));
+        await PickAsync(editor, "Other");
+
+        Assert.Equal("78.74", PluginHost.EvalString("Sketchup.active_model.materials['Plain'].texture.width.round(2).to_s"));
+        window.Close();
+    }
+
+    [Avalonia.Headless.XUnit.AvaloniaFact]
+    public async Task A_default_material_edited_in_the_editor_keeps_its_metallic()
+    {
+        var (ui, window, editor) = await EditPlainAsync("ms['Plain'].metalness_enabled = true; ms['Plain'].metallic_factor = 1");
+        using var views = ui;
+
+        editor.MaterialEditorModel.Editor!.Albedo!.DiffuseColor.Value = new dvec3(0.8, 0.6, 0.2);
+        await PickAsync(editor, "Other");
+
+        var plain = (await Materials.GetAllMaterialsAsync(Document)).Single(m => m.Name == "Plain");
+        Assert.Equal(1, ((DefaultMaterial)await plain.ReadAsync()).Reflection!.Metallic, 6);
         window.Close();
     }
 
@@ -425,13 +470,22 @@ public class MaterialTests
         window.Close();
     }
 
-    /// <summary>A new model with the materials Plain, the current one, and Other, and the editor opened on Plain under a valid licence session.</summary>
-    private static async Task<(IContainer Ui, Avalonia.Controls.Window Window, MaterialEditorWindowViewModel Editor)> EditPlainAsync()
+    /// <summary>A new model with the materials Plain, the current one, and Other, set up further by the Ruby code given, and the editor opened on Plain under a valid licence session.</summary>
+    private static async Task<(IContainer Ui, Avalonia.Controls.Window Window, MaterialEditorWindowViewModel Editor)> EditPlainAsync(string setup = "")
     {
-        PluginHost.Eval("Sketchup.file_new; ms = Sketchup.active_model.materials; ms.current = ms.add('Plain'); ms.add('Other')");
+        PluginHost.Eval($"Sketchup.file_new; ms = Sketchup.active_model.materials; ms.current = ms.add('Plain'); ms.add('Other'); {setup}");
         var ui = LicensedViews();
         var (window, editor) = await OpenEditorAsync();
         return (ui, window, editor);
+    }
+
+    /// <summary>Opens the slot's texture settings from the editor's texture row button and gives their width box.</summary>
+    private static async Task<Avalonia.Controls.NumericUpDown> WidthBoxAsync(Avalonia.Controls.Window window, Eltador.ViewModels.Materials.Textures.TextureSlotBase slot)
+    {
+        window.GetVisualDescendants().OfType<Eltador.Views.Materials.MaterialEditor>().First().EditTextureSlotCommand.Execute(slot);
+        Avalonia.Controls.NumericUpDown? width = null;
+        await PluginHost.Until(() => (width = window.GetVisualDescendants().OfType<Avalonia.Controls.NumericUpDown>().FirstOrDefault(n => n.Name == "WidthInputUpDown" && n.IsEffectivelyVisible)) != null);
+        return width!;
     }
 
     /// <summary>A 3 × 2 orange image file of the format under the name, in a new folder.</summary>

@@ -182,7 +182,6 @@ public class SketchupMaterialUpdater : ISketchupMaterialUpdater
 
             roughnessUpdater.EvaluateUpdate(custom.RoughnessTexture);
             roughnessUpdater.ApplyUpdateTo(material);
-            material.RoughnessEnabled = true;
         }
         else
         {

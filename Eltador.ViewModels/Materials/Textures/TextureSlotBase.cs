@@ -65,17 +65,17 @@ public abstract class TextureSlotBase : ObservableObject
 
     public bool HasTexture => _source is not null;
 
-    /// <summary>The texture's width in metres on the face.</summary>
+    /// <summary>The texture's width in metres on the face; a size of 0 or less is refused (the box shows the error).</summary>
     public double Width
     {
         get => _width;
-        set => SetAndWrite(ref _width, value);
+        set => SetAndWrite(ref _width, Positive(value));
     }
 
     public double Height
     {
         get => _height;
-        set => SetAndWrite(ref _height, value);
+        set => SetAndWrite(ref _height, Positive(value));
     }
 
     /// <summary>The texture's rotation in radians.</summary>
@@ -219,6 +219,9 @@ public abstract class TextureSlotBase : ObservableObject
         BitmapTextureSource { FilenameHint: var path } when File.Exists(path) => SKBitmap.Decode(path),
         _ => null,
     };
+
+    private static double Positive(double size) =>
+        size > 0 ? size : throw new ArgumentOutOfRangeException(nameof(size), size, "A texture's size must be greater than 0.");
 
     private void SetAndWrite<T>(ref T field, T value, [System.Runtime.CompilerServices.CallerMemberName] string? name = null)
     {

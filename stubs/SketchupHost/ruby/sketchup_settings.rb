@@ -142,7 +142,8 @@ module Sketchup
     def normal_texture=(source); pbr { @normal_texture = load_texture(source) }; end
     def roughness_enabled=(value); pbr { @roughness_enabled = value }; end
     def roughness_factor=(value); pbr { @roughness_factor = value.to_f }; end
-    def roughness_texture=(source); pbr { @roughness_texture = load_texture(source) }; end
+    # A roughness texture switches roughness on; clearing it switches roughness off.
+    def roughness_texture=(source); pbr { @roughness_texture = load_texture(source); @roughness_enabled = !@roughness_texture.nil? }; end
 
     def changed!
       super
