@@ -98,6 +98,7 @@ public static class PluginLoader
     {
         try
         {
+            var file = (string)path!;
             int w = width, h = height, bytesPerPixel = (int)bitsPerPixel / 8;
             var stride = w * bytesPerPixel + (int)rowPadding;
             var source = data.AsRawByteString();
@@ -114,9 +115,9 @@ public static class PluginLoader
             }
             using var bitmap = new SKBitmap(new SKImageInfo(w, h, SKColorType.Bgra8888, SKAlphaType.Unpremul));
             Marshal.Copy(pixels, 0, bitmap.GetPixels(), pixels.Length);
-            var format = Path.GetExtension((string)path!).Equals(".png", StringComparison.OrdinalIgnoreCase) ? SKEncodedImageFormat.Png : SKEncodedImageFormat.Jpeg;
+            var format = Path.GetExtension(file).Equals(".png", StringComparison.OrdinalIgnoreCase) ? SKEncodedImageFormat.Png : SKEncodedImageFormat.Jpeg;
             using var encoded = bitmap.Encode(format, 95);
-            File.WriteAllBytes((string)path!, encoded.ToArray());
+            File.WriteAllBytes(file, encoded.ToArray());
             return RubyValue.True;
         }
         catch (Exception ex)
