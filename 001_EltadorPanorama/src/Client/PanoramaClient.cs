@@ -78,7 +78,7 @@ namespace Eltador.Panorama.Client
         {
             // Deletion is a GET on the absolute link from OngoingPanoramaRequest; the response
             // status is not checked here.
-            await this.Unauthorized.GetAsync(new Uri(deleteLink)).ConfigureAwait(false);
+            using var response = await this.Unauthorized.GetAsync(new Uri(deleteLink)).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -151,7 +151,7 @@ namespace Eltador.Panorama.Client
         public async Task<byte[]> DownloadImageAsync(string imageUrl)
         {
             // Image URLs are absolute and fetched without the authorized client.
-            var response = await this.Unauthorized.GetAsync(new Uri(imageUrl)).ConfigureAwait(false);
+            using var response = await this.Unauthorized.GetAsync(new Uri(imageUrl)).ConfigureAwait(false);
 
             // Throws HttpRequestException on a non-success status instead of returning an error
             // body as image bytes.
@@ -227,7 +227,7 @@ namespace Eltador.Panorama.Client
         /// </summary>
         public async Task<Uri> MigrateAsync(MigrationRequest request, CancellationToken cancellationToken)
         {
-            var response = await this.Authorized.PostAsync(request, "panorama-migration", cancellationToken)
+            using var response = await this.Authorized.PostAsync(request, "panorama-migration", cancellationToken)
                 .ConfigureAwait(false);
             // Status is checked first, so Location is read only on success; it can still be null
             // if the server omits it.
@@ -240,7 +240,7 @@ namespace Eltador.Panorama.Client
         /// </summary>
         public async Task SetExistingMigrationAsync(MigrationUpdateRequest request, CancellationToken cancellationToken)
         {
-            await this.Authorized.PutAsync(request, $"panorama-migration/existing", cancellationToken)
+            using var response = await this.Authorized.PutAsync(request, $"panorama-migration/existing", cancellationToken)
                 .ConfigureAwait(false);
         }
     }
