@@ -196,7 +196,7 @@ namespace Eltador.Sketchup.Plugin.Assets
         /// </summary>
         public void OnElementAdded(IEntities entities, IEntity entity)
         {
-            if (!TryGetPlacedAssetInstance(entity, out var componentInstance))
+            if (_placementExecution is null || !TryGetPlacedAssetInstance(entity, out var componentInstance))
                 return;
 
             WriteParametricOptions(componentInstance);
