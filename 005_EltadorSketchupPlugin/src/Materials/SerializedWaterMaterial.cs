@@ -110,7 +110,7 @@ public class SerializedWaterMaterial
                    IndexOfRefraction = defaults.IndexOfRefraction,
 
                    Cloudiness = defaults.Cloudiness,
-                   Noisiness = defaults.Cloudiness,
+                   Noisiness = defaults.Noisiness,
                    NoisinessAmplitude = defaults.NoisinessAmplitude,
                    NoisinessFrequency = defaults.NoisinessFrequency,
 
