@@ -75,7 +75,7 @@ public class StatefulDiffuseTextureUpdater : StatefulTextureUpdater
 
     private bool TryGetTextureSize(SerializedTexture? texture, out dvec2 size)
     {
-        if (texture!.UseExplicitTransformation)
+        if (texture?.UseExplicitTransformation == true)
         {
             size = new dvec2(texture.Width, texture.Height);
             return true;
@@ -87,7 +87,13 @@ public class StatefulDiffuseTextureUpdater : StatefulTextureUpdater
             return true;
         }
         
-        return TryGetTextureSize(DiffuseTexture, out size);
+        if (DiffuseTexture?.UseExplicitTransformation == true)
+        {
+            return TryGetTextureSize(DiffuseTexture, out size);
+        }
+
+        size = default;
+        return false;
     }
 
     protected dvec2 GetTextureSize(SerializedTexture? texture, string fallbackTexturePath)
@@ -97,7 +103,7 @@ public class StatefulDiffuseTextureUpdater : StatefulTextureUpdater
             return new dvec2(texture.Width, texture.Height);
         }
 
-        if (DiffuseTexture != null)
+        if (DiffuseTexture != null && DiffuseTexture.UseExplicitTransformation)
         {
             return GetTextureSize(DiffuseTexture, fallbackTexturePath);
         }
