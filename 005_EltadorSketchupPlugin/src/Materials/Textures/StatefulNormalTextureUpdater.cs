@@ -33,7 +33,7 @@ public class StatefulNormalTextureUpdater : StatefulNonDiffuseTextureUpdater
 
         if (IsSizeUpdated)
         {
-            material.NormalTexture.SetSize(UpdatedSize.x, UpdatedSize.y);
+            material.NormalTexture?.SetSize(UpdatedSize.x, UpdatedSize.y);
         }
     }
 }
