@@ -31,8 +31,8 @@ namespace Eltador.Sketchup.Plugin.RenderingSync.Lights
                 Name = ExportedLightHelper.GetDefaultName(ExportedLightHelper.ExportedLightType.Rectangular, persistentId),
                 IsApproximationOfCadLight = false,
                 Intensity = Luminosity,
-                Width = LengthUnitConverter.InchToMeter(Length),
-                Length = LengthUnitConverter.InchToMeter(Width)
+                Width = LengthUnitConverter.InchToMeter(Width),
+                Length = LengthUnitConverter.InchToMeter(Length)
             };
         }
     }
