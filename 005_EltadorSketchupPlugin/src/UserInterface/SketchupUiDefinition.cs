@@ -313,7 +313,18 @@ public class SketchupUiDefinition
     {
         // One command object is created here and reused every time the context menu is built.
         var saveAsExternalDocumentCommand = _factory.CreateCommand(SketchUp.Commands_ExternalDocument_Title);
-        saveAsExternalDocumentCommand.Executed += (_, _) => { _customObjects.RequestOpenSaveCommonObjectsAsExternalDocumentDialog(); };
+        saveAsExternalDocumentCommand.Executed += async (_, _) =>
+        {
+            try
+            {
+                await _customObjects.RequestOpenSaveCommonObjectsAsExternalDocumentDialog();
+            }
+            catch (Exception)
+            {
+                _hasCrashed = true;
+                ShowProcessCrashedMessageBox();
+            }
+        };
         // The handler runs on every context-menu build. It adds the entry only when exactly one
         // object is selected, that object is an IComponentInstance, and its definition is not
         // already an external document. Any other selection leaves the menu unchanged.
@@ -351,7 +362,18 @@ public class SketchupUiDefinition
         cmd.ToolTip = command.Title;
         cmd.StatusBarText = command.HelpText;
         // A null ExecuteAction makes the click do nothing.
-        cmd.Executed += (_, _) => { command.ExecuteAction?.Invoke(); };
+        cmd.Executed += async (_, _) =>
+        {
+            try
+            {
+                await (command.ExecuteAction?.Invoke() ?? Task.CompletedTask);
+            }
+            catch (Exception)
+            {
+                _hasCrashed = true;
+                ShowProcessCrashedMessageBox();
+            }
+        };
         // Recomputes enabled, checked and status-bar text on every validation query, so state
         // changes show without re-registering commands. A disabled command gets its disabled text;
         // an enabled one goes back to HelpText.
