@@ -139,9 +139,12 @@ public sealed partial class ProductManager
                         OnProductStarted(target, args);
                         break;
                     case var _ when @event is ProductStoppedEvent:
-                        // Only drops the registration, so a later disconnect finds nothing to warn
-                        // about.
-                        _products.TryRemove(target, out _);
+                        // Drops the registration and disposes the product, so a later disconnect
+                        // finds nothing to warn about.
+                        if (_products.TryRemove(target, out var stoppedProduct))
+                        {
+                            stoppedProduct.Dispose();
+                        }
                         break;
                     case MainWindowRequestedEvent args:
                         await OnMainWindowRequested(target, args);
@@ -334,16 +337,16 @@ public sealed partial class ProductManager
 
             // Only one toast display runs at a time. While one is running, the whole request is
             // replayed later from the queue, and the checks above run again at that point.
-            if (!_toastShowTask.IsCompleted)
+            lock (_toastQueue)
             {
-                _logger.Info($"Enqueuing display of notification {e.ToastId}.");
-                
-                lock (_toastQueue)
+                if (!_toastShowTask.IsCompleted)
                 {
-                    _toastQueue.Enqueue(() => OnToastWindowRequestedAsync(target, e));
-                }
+                    _logger.Info($"Enqueuing display of notification {e.ToastId}.");
 
-                return;
+                    _toastQueue.Enqueue(() => OnToastWindowRequestedAsync(target, e));
+
+                    return;
+                }
             }
 
             var openedTcs = new TaskCompletionSource();
