@@ -49,6 +49,8 @@ namespace Eltador.WebDevUserAccount.Client
                 throw new StatusCodeHttpRequestException(ex, HttpStatusCode.ServiceUnavailable);
             }
 
+            using HttpResponseMessage ownedResponse = response;
+
             if (!response.IsSuccessStatusCode)
                 return null;
 
