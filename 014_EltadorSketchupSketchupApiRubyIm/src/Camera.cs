@@ -92,8 +92,7 @@ class Camera : RubyInstance, ICamera
 
     public void Set(GlmSharp.dvec3 eye, GlmSharp.dvec3 direction, GlmSharp.dvec3 up)
     {
-        // Eye is sent as a Ruby point, and direction and up are sent as Ruby vectors, matching the
-        // order of the Ruby set call.
-        RubyApi.rb_funcallv(Value, "set", Geom.Point3D.ToRuby(eye), Geom.Vector3D.ToRuby(direction), Geom.Vector3D.ToRuby(up));
+        // Eye and the target (eye + direction) are sent as Ruby points, and up as a Ruby vector.
+        RubyApi.rb_funcallv(Value, "set", Geom.Point3D.ToRuby(eye), Geom.Point3D.ToRuby(eye + direction), Geom.Vector3D.ToRuby(up));
     }
 }

@@ -99,7 +99,7 @@ class Camera : RubyInstance, ICamera
 
     public void Set(dvec3 eye, dvec3 direction, dvec3 up)
     {
-        // Eye is passed as a point, while direction and up are passed as vectors.
-        RubyApi.rb_funcallv(Value, "set", Point3D.ToRuby(eye), Vector3D.ToRuby(direction), Vector3D.ToRuby(up));
+        // Eye and the target (eye + direction) are passed as points, while up is passed as a vector.
+        RubyApi.rb_funcallv(Value, "set", Point3D.ToRuby(eye), Point3D.ToRuby(eye + direction), Vector3D.ToRuby(up));
     }
 }
