@@ -130,7 +130,7 @@ public class PagesAndCustomObjectsTests
             e => e.CustomObjectData is SpotLight);
 
         Assert.Equal(light, placed.CustomObjectData);
-        Assert.Equal("Eltador.SpotLight 1 faces, drawn: 2, 6, lines, points",
+        Assert.Equal("Eltador.SpotLight 1 faces, drawn: 3, 6, lines, points",
             PluginHost.EvalString("m = Sketchup.active_model; i = m.entities.grep(Sketchup::ComponentInstance).first; " +
                 "\"#{i.definition.name} #{m.entities.grep(Sketchup::ComponentInstance).size} #{i.definition.entities.grep(Sketchup::Face).empty? ? 'no' : ''}faces, drawn: #{m.active_view.drawn.map { |d| d[0].to_s }.uniq.sort.join(', ')}\""));
 

@@ -123,7 +123,7 @@ public class ViewTests
         view.DrawLine(dvec3.Zero, dvec3.UnitZ);
         var input = new SketchupFactory().CreateInputPoint();
 
-        Assert.Equal("_", (string)Host.Eval("Sketchup.active_model.active_view.line_stipple"));
+        Assert.Equal("-", (string)Host.Eval("Sketchup.active_model.active_view.line_stipple"));
         Assert.Equal(1, (int)Host.Eval("Sketchup.active_model.active_view.drawn.size"));
         Assert.Throws<ArgumentException>(() => view.DrawTriangles(dvec3.Zero, dvec3.UnitX));
         Assert.Equal(lamp, view.PickInstance(400, 300));

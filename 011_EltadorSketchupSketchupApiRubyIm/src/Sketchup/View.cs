@@ -22,7 +22,7 @@ internal class View : RubyInstance, IView
     {
         GL_TRIANGLE_STRIP = 0x0006,
         GL_TRIANGLES = 0x0004,
-        GL_LINE_STRIP = 0x0002
+        GL_LINE_STRIP = 0x0003
     }
 
     public View(RubyValue value) : base(value)
@@ -77,9 +77,9 @@ internal class View : RubyInstance, IView
             case LineStipplePattern.Dot:
                 return ".";
             case LineStipplePattern.Longdash:
-                return "-";
-            case LineStipplePattern.Shortdash:
                 return "_";
+            case LineStipplePattern.Shortdash:
+                return "-";
             case LineStipplePattern.Dashdot:
                 return "-.-";
             case LineStipplePattern.Solid:
