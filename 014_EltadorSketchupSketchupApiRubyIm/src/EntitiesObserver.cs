@@ -42,9 +42,12 @@ internal static partial class EntitiesObserver
     {
         try
         {
-            IEntity c = Entity.Create<IEntity>(entity)!;
-            var observer = Allocator<IEntitiesObserver>.Get(self);
-            observer.OnElementModified(new Entities(entities), c);
+            IEntity? c = Entity.Create<IEntity>(entity);
+            if (c is not null)
+            {
+                var observer = Allocator<IEntitiesObserver>.Get(self);
+                observer.OnElementModified(new Entities(entities), c);
+            }
 
             return RubyValue.Nil;
         }

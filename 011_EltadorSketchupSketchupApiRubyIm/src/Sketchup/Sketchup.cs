@@ -288,7 +288,8 @@ namespace Eltador.Sketchup.SketchupApi.RubyImpl.Sketchup
             try
             {
                 var me = Allocator<IEntitiesObserver>.Get(self);
-                me.OnElementModified(new Entities(entities), Entity.Create(entity));
+                if (Entity.Create(entity) is IEntity element)
+                    me.OnElementModified(new Entities(entities), element);
                 return RubyValue.Nil;
             }
             catch (Exception ex)
