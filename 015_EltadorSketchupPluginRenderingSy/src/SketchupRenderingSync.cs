@@ -59,13 +59,13 @@ public class SketchupRenderingSync : ICadRenderingSync
 
             try
             {
-                // Only cancellation closes the new session before rethrowing, so the caller never
-                // receives a half-initialized session in that case.
+                // Any failure closes the new session before rethrowing, so the caller never
+                // receives a half-initialized session.
                 renderingSession.Initialize(document, exportTarget, cancellationToken);
             }
-            catch (OperationCanceledException)
+            catch
             {
-                // Dispose what was created, if cancellation is detected
+                // Dispose what was created, if initialization fails or is cancelled
                 renderingSession.Close();
                 throw;
             }

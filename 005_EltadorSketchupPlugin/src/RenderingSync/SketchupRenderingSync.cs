@@ -55,13 +55,13 @@ namespace Eltador.Sketchup.Plugin.RenderingSync
                 var liveViewport = new SynchronizedLiveViewport(viewport, _eventQueue);
                 var session = _renderingSessionFactory.CreateRenderingSession(liveViewport);
 
-                // Only cancellation is caught here. The session is closed and the exception
-                // rethrown, so a cancelled start never hands a session back to the caller.
+                // Any failure closes the session and rethrows, so a failed or cancelled start
+                // never hands a session back to the caller.
                 try
                 {
                     session.Initialize(model, exportTarget, cancellationToken);
                 }
-                catch (OperationCanceledException)
+                catch
                 {
                     session.Close();
                     throw;
