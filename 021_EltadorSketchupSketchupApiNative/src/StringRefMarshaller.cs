@@ -65,9 +65,12 @@ public static partial class StringRefMarshaller
         // The length is narrowed to int and sets the size of the new string.
         SUStringGetUTF16Length(unmanaged, out var length);
         return string.Create((int)length, unmanaged, (span, u) => {
-            // Copies straight into the new string's buffer with no temporary array; the span
-            // length caps the copy.
-            SUStringGetUTF16(u, span.Length, span, out _);
+            // Copies through a pooled buffer one char longer than the string, which leaves room
+            // for the terminator the native copy writes; the passed length caps the copy.
+            var buffer = ArrayPool<char>.Shared.Rent(span.Length + 1);
+            SUStringGetUTF16(u, span.Length + 1, buffer, out _);
+            buffer.AsSpan(0, span.Length).CopyTo(span);
+            ArrayPool<char>.Shared.Return(buffer);
         });
     }
 
