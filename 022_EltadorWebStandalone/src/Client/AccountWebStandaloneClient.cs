@@ -70,7 +70,7 @@ namespace Eltador.WebStandalone.Client
         /// </summary>
         public async Task<Uri> MigrateAsync(MigrationRequest request, CancellationToken cancellationToken)
         {
-            var response = await Authorized.PostAsync(request, "webstandalone-migration", cancellationToken).ConfigureAwait(false);
+            using var response = await Authorized.PostAsync(request, "webstandalone-migration", cancellationToken).ConfigureAwait(false);
             response.EnsureSuccessStatusCode();
 
             return response.Headers.Location;
