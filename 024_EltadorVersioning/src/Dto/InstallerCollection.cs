@@ -11,9 +11,9 @@ namespace Eltador.Versioning.Dto
         /// </summary>
         public Installer? GetCurrentInstaller()
         {
-            // Installers must be non-null here, or the call throws; the first match wins if paths
+            // A null Installers list yields null; the first match wins if paths
             // repeat.
-            return Installers.FirstOrDefault(data => data.InstallPath == CurrentInstaller);
+            return Installers?.FirstOrDefault(data => data.InstallPath == CurrentInstaller);
         }
 
     }
