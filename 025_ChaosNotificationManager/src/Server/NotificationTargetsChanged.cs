@@ -10,7 +10,7 @@ public class NotificationTargetsChanged : EventArgs
 {
 	private readonly IReadOnlyCollection<INotificationTarget> _targets = [];
 
-	public required IReadOnlyCollection<INotificationTarget> Targets { init => _targets = value; }
+	public required IReadOnlyCollection<INotificationTarget> Targets { get => _targets; init => _targets = value; }
 	public INotificationTarget? Connected { get; init; }
 	public INotificationTarget? Disconnected { get; init; }
 }
