@@ -57,6 +57,7 @@ namespace Eltador.Sketchup.Plugin.RenderingSync.Observers
         /// membership here to notice when such a definition gains or loses its collection.
         /// </summary>
         private readonly HashSet<IComponentDefinition> _definitionsWithoutAttributeDictionary = new();
+        private IModel _model;
 
         public ExternalDocumentFileObserver(
             SerializedExternalDocumentAttributesSerializer externalDocumentAttributesSerializer,
@@ -80,6 +81,7 @@ namespace Eltador.Sketchup.Plugin.RenderingSync.Observers
         {
             // The casts pick the AddObserver overload for each observer interface, since this
             // class implements several of them.
+            _model = model;
             model.AddObserver((IDefinitionsObserver)this);
             model.AddObserver((IModelObserver)this);
             model.Entities.AddObserver(this);
@@ -101,6 +103,25 @@ namespace Eltador.Sketchup.Plugin.RenderingSync.Observers
 
         public void Uninitialize()
         {
+            // A closed model is not touched, as SketchupRenderingSession.UnregisterModelObservers does.
+            if (_model != null && _model.IsValid)
+            {
+                _model.RemoveObserver((IDefinitionsObserver)this);
+                _model.RemoveObserver((IModelObserver)this);
+                _model.Entities.RemoveObserver(this);
+
+                // OnComponentAdded also observes each definition's dictionaries, whose changes
+                // would otherwise still create watchers.
+                foreach (IComponentDefinition definition in _model.Definitions())
+                {
+                    IAttributeDictionaries attributeDictionaries = definition.AttributeDictionaries;
+                    attributeDictionaries?.RemoveObserver(this);
+                    attributeDictionaries?["Eltador.Proxy"]?.RemoveObserver(this);
+                }
+            }
+
+            _model = null;
+
             foreach (IFileSystemWatcher proxyFileWatcher in _externalDocumentWatchers.Values)
             {
                 // Each watcher is deactivated before it is disposed, the same teardown order
