@@ -1,8 +1,7 @@
 /*
  * Keeps one file observer per open SketchUp document. On opening, the factory builds and
  * initializes an observer, which is recorded against the document. On closing, that observer's
- * watchers are torn down and its entry is removed, provided the model is still valid and an entry
- * exists.
+ * watchers are torn down and its entry is removed, provided an entry exists.
  */
 using System.Collections.Generic;
 
@@ -37,12 +36,6 @@ public class ExternalDocumentFileObservers
     private void OnDocumentClosing(object sender, DocumentClosedEventArgs e)
     {
         SketchupDocument sketchupDocument = (SketchupDocument)e.Document;
-        // Only a valid model reaches Uninitialize; otherwise the method returns before the lookup.
-        if (!sketchupDocument.Model.IsValid)
-        {
-            return;
-        }
-
         if (!_modelToExternalDocumentFileObserver.TryGetValue(sketchupDocument,
                                                               out var externalDocumentFileObserver))
         {
