@@ -328,7 +328,7 @@ namespace Eltador.Views.Assets.Cosmos
             }
 
             //Find top right corner of panel + popup
-            var point = new Point(Bounds.Right + Bounds.Width, Bounds.Top);
+            var point = new Point(Bounds.Width + Bounds.Width, 0);
 
             //Translate to global coordinates
             var globalPoint = this.PointToScreen(point);
