@@ -4,6 +4,7 @@ namespace Eltador.Views.Assets
 	using System.ComponentModel;
 	using System.Windows.Input;
 	using Avalonia;
+	using Avalonia.Threading;
 	using Eltador.EltadorSettings;
 	using static Eltador.EltadorSettings.Setting;
     using Eltador.Localization;
@@ -62,14 +63,10 @@ namespace Eltador.Views.Assets
 		private Visual _owner;
 
 		/// <summary>
-		/// CanExecute is never re-queried, because subscribers are discarded; the Edit state is
-		/// read only when a binding first evaluates it.
+		/// CanExecute is re-queried whenever the controller reports a change to
+		/// IsAssetEditorConfigured, which it does when the editor exits.
 		/// </summary>
-		public event EventHandler CanExecuteChanged
-		{
-			add { }
-			remove { }
-		}
+		public event EventHandler CanExecuteChanged;
 
 		public CustomAssetEditorCommand(Visual owner, CustomAssetEditorController customAssetEditorController, CustomAssetEditorCommandMode mode, ISettingsDataProvider settingsDataProvider)
 		{
@@ -77,6 +74,15 @@ namespace Eltador.Views.Assets
 			this._owner = owner;
 			this._mode = mode;
 			this._settingsDataProvider = settingsDataProvider;
+
+			PropertyChangedWeakEventManager.AddHandler(this._controller, this.OnControllerPropertyChanged, this, nameof(CustomAssetEditorController.IsAssetEditorConfigured));
+		}
+
+		private void OnControllerPropertyChanged(object sender, PropertyChangedEventArgs e)
+		{
+			// The controller reports from the editor process's exit thread, and the bound
+			// controls may only be updated on the UI thread.
+			Dispatcher.UIThread.Post(() => this.CanExecuteChanged?.Invoke(this, EventArgs.Empty));
 		}
 
 		public bool CanExecute(object parameter)
