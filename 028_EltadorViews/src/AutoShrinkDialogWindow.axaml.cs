@@ -14,7 +14,7 @@ public abstract class AutoShrinkDialogWindow : DialogWindow
         {
             // Leaves a 64-pixel margin below the working area; a dialog already shorter than this
             // keeps its height.
-            var workingArea = screen.WorkingArea.Height - 64;
+            var workingArea = (screen.WorkingArea.Height - 64) / screen.Scaling;
             Height = Math.Min(Height, workingArea);
         }
     }
