@@ -411,10 +411,13 @@ namespace Eltador.Views.BuildingPerformance {
 
     /// <summary>
     /// Only the six numeric types set a range. For comfort types, or when null, MinEnergyValue and
-    /// MaxEnergyValue keep their last values. Min/Max throw when _rooms is empty; callers that go
-    /// through UpdateRoomData catch and log this.
+    /// MaxEnergyValue keep their last values. They also keep their last values when _rooms is
+    /// empty.
     /// </summary>
     private void CalculateMinMaxForEnergy() {
+      if (_rooms.Count == 0) {
+        return;
+      }
       switch (ActiveEnergyType) {
         case RoomEnergyType.HeatingEnergy:
           MinEnergyValue = _rooms.Min(r => r.EnergyData.HeatingEnergy);
