@@ -19,7 +19,7 @@ namespace Eltador.Views.BuildingPerformance
 	/// Code-behind only loads the markup; the brushes and control themes live in the UserControl's
 	/// resources, so they resolve only for content inside this view.
 	/// </summary>
-	public class DashboardView : UserControl
+	public partial class DashboardView : UserControl
 	{
 		/// <summary>
 		/// Initializes a new instance of the <see cref="T:Eltador.Views.BuildingPerformance.DashboardView" /> class.

@@ -6,6 +6,6 @@ namespace Eltador.Views.BuildingPerformance;
 /// <summary>
 /// Layout and the energy range and end-use templates live in DashboardView.axaml.
 /// </summary>
-public class DashboardView : UserControl
+public partial class DashboardView : UserControl
 {
 }
