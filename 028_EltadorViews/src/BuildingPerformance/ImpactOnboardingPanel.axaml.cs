@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 
 using Avalonia.Controls;
@@ -15,6 +16,7 @@ namespace Eltador.Views.BuildingPerformance;
 public partial class ImpactOnboardingPanel : UserControl
 {
     readonly BuildingPerformanceSettingsViewModel _viewModel;
+    readonly HashSet<StepControl> _wiredSteps = new();
 
     public ImpactOnboardingPanel()
     {
@@ -54,10 +56,14 @@ public partial class ImpactOnboardingPanel : UserControl
         {
             // Step numbers are one-based, so the container at index 0 shows step 1.
             stepControl.StepNumber = e.Index + 1;
-            stepControl.OnCompleteChanged += WeakEventHandler.Build(new EventHandler(OnStepComplete), this, (EventHandler h) => stepControl.OnCompleteChanged -= h);
-            stepControl.GotFocus += WeakEventHandler.Build<GotFocusEventArgs>(OnStepFocused, this, h => stepControl.GotFocus -= h);
+            if (_wiredSteps.Add(stepControl))
+            {
+                stepControl.OnCompleteChanged += WeakEventHandler.Build(new EventHandler(OnStepComplete), this, (EventHandler h) => stepControl.OnCompleteChanged -= h);
+                stepControl.GotFocus += WeakEventHandler.Build<GotFocusEventArgs>(OnStepFocused, this, h => stepControl.GotFocus -= h);
+            }
             // Tunnel routing sees arrow keys before the list box does, and marking them handled
             // stops the keys from changing the selected step.
+            listBoxItem.RemoveHandler(InputElement.KeyDownEvent, OnArrowKeyPressed);
             listBoxItem.AddHandler(InputElement.KeyDownEvent, OnArrowKeyPressed, RoutingStrategies.Tunnel);
         }
     }
