@@ -20,7 +20,7 @@ public partial class ReportExportService
     /// This label is used for the monthly intensity and for solar and internal gains in imperial
     /// output.
     /// </summary>
-    private const string EnergyIntensityUnitImperial = "Btu·ft²";
+    private const string EnergyIntensityUnitImperial = "Btu/ft²";
     private const string TemperatureUnitMetric = "°C";
     private const string TemperatureUnitImperial = "°F";
     private const string DebitUnitMetric = "L/h";
