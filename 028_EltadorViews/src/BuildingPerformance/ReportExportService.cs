@@ -869,7 +869,7 @@ public partial class ReportExportService : IReportExportService
 
         var totalOperationalCarbonEmissions = unitSystem == UnitSystem.Metric
                                                   ? $"{summaryReport.Model.CarbonEmission:F0} kgCO₂/yr"
-                                                  : $"{summaryReport.Model.CarbonEmission / 0.2048:F0} lbCO₂/yr";
+                                                  : $"{summaryReport.Model.CarbonEmission * 0.2048:F0} lbCO₂/yr";
 
         DrawLabeledValue(Localization.BuildingPerformance.ReportExport_Pdf_HeatingPeakLoads_Title, heatingPeakLoads, 4, 224, 10, ColumnWidth, 32, withBackground: true, withTopBorder: true);
         DrawLabeledValue(Localization.BuildingPerformance.ReportExport_Pdf_CoolingPeakLoads_Title, coolingPeakLoads, 4, 224, 10, ColumnWidth, 32, withTopBorder: true);
