@@ -66,7 +66,7 @@ namespace Eltador.Views.BuildingPerformance
                 {
                     // Controls that did not get a layout slot, such as collapsed ones, have
                     // default bounds and would give a zero-sized bitmap, so they are skipped.
-                    if (object.Equals(c.Bounds, default(Rect)))
+                    if (c.Bounds.Width == 0 || c.Bounds.Height == 0)
                     {
                         this.logger.LogDebug($"'{c.Name}' has empty bounds, skipping snapshot.");
                         continue;
@@ -93,6 +93,7 @@ namespace Eltador.Views.BuildingPerformance
                 // Detaching the control lets the caller reuse it or host it elsewhere, since a
                 // control can have only one parent.
                 snapshotWindow.Content = null;
+                snapshotWindow.Close();
             }
         }
 
@@ -125,6 +126,7 @@ namespace Eltador.Views.BuildingPerformance
             window.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
             window.Arrange(new Rect(window.DesiredSize));
             window.Content = null;
+            window.Close();
         }
 
         /// <summary>
