@@ -53,6 +53,7 @@ namespace Eltador.Views.BuildingPerformance
             {
                 HorizontalAlignment = HorizontalAlignment.Center,
                 Stretch = Stretch.Uniform,
+                StretchDirection = StretchDirection.DownOnly,
                 Width = 95d,
                 Height = 44d,
                 Child = scoreLabel
