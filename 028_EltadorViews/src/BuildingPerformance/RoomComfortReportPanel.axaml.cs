@@ -244,11 +244,11 @@ public partial class RoomComfortReportPanel : UserControl
             {
                 // compute aggregate of all the building if the selected building is null.
                 values = new int[Months.Length];
-                // With no building selected, the divisor is every detected room, but the numerator
-                // sums only buildings that pass the name filter, so filtering lowers the
+                // With no building selected, the divisor is every detected room and the numerator
+                // sums every detected building, so the name filter does not change the
                 // percentages.
                 rooms = RoomHandler.Rooms.Count;
-                foreach (BuildingViewModel building in Buildings)
+                foreach (BuildingViewModel building in RoomHandler.Buildings)
                 {
                     if (building.AnalyzedBuilding != null)
                     {
