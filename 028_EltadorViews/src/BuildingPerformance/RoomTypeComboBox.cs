@@ -187,21 +187,22 @@ public partial class RoomTypeComboBox : ComboBox
     {
         using (RecommendedCollection.BatchUpdate())
         {
+            RecommendedCollection.Clear();
             if (string.IsNullOrWhiteSpace(RoomTypeFilter))
             {
                 // Items are rebuilt on every call, so visibility set by the filter never applies
                 // to recommended items.
-                _recommendedRoomTypeCollectionContainer.Collection = GetRecommendedRooms(SelectedBuildingType)
-                    .Order(RoomTypeComparer.Instance)
-                    .Select(r => new RoomTypeComboboxItem
+                foreach (var r in GetRecommendedRooms(SelectedBuildingType).Order(RoomTypeComparer.Instance))
+                {
+                    RecommendedCollection.Add(new RoomTypeComboboxItem
                     {
                         RoomType = r,
                     });
+                }
                 _recommendedGroup.IsVisible = true;
             }
             else
             {
-                _recommendedRoomTypeCollectionContainer.Collection = Enumerable.Empty<RoomTypeComboboxItem>();
                 _recommendedGroup.IsVisible = false;
             }
         }
