@@ -197,7 +197,14 @@ public partial class SceneUploadDialog : DialogWindow
                 // before the connection is torn down.
                 if (_state == EventType.Requested)
                 {
-                    await client.CancelUploadAsync(_cancellationTokenSource!.Token);
+                    try
+                    {
+                        await client.CancelUploadAsync(_cancellationTokenSource!.Token);
+                    }
+                    catch (Exception ex)
+                    {
+                        _logger.LogException(ex);
+                    }
                 }
                 // The token is cancelled before the client is disposed, which ends the background
                 // event loop first.
@@ -251,7 +258,7 @@ public partial class SceneUploadDialog : DialogWindow
                 // A cancellation tears down the connection and builds a new one, so the dialog is
                 // ready for another request.
                 await StopClientAsync();
-                await StartClientAsync();
+                await global::Avalonia.Threading.Dispatcher.UIThread.InvokeAsync(StartClientAsync);
                 break;
             case EventType.Cancelling:
                 _logger.LogInformation($"Scene upload stopped.");
