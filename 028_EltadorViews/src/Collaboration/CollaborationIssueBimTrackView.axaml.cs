@@ -79,14 +79,14 @@ public partial class CollaborationIssueBimTrackView : CollaborationUserControl
 
       string? propertyName = parameter as string;
 
-      // A null property value sorts by the item itself; a missing property name throws on the
+      // A null property value sorts first; a missing property name throws on the
       // null-forgiving access.
       return enumerable
         .Cast<object>()
         .OrderBy(o =>
           string.IsNullOrEmpty(propertyName)
             ? o
-            : o.GetType().GetProperty(propertyName)!.GetValue(o) ?? o
+            : o.GetType().GetProperty(propertyName)!.GetValue(o)
         )
         .ToArray();
     }
