@@ -148,19 +148,19 @@ namespace Eltador.Views.Collaboration
             var fileName = _rendererActiveDocumentObserver.Source.Name;
             var topLevel = TopLevel.GetTopLevel(this);
             var storageProvider = topLevel.StorageProvider;
-            var openFilePickerOptions = new FilePickerOpenOptions
+            var saveFilePickerOptions = new FilePickerSaveOptions
             {
                 Title = Collaboration.Issue_ExportButton,
-                FileTypeFilter = (Collaboration.Issue_BcfZipName + "|*.bcfzip").GetFilePickerTypesList(),
-                AllowMultiple = false,
+                FileTypeChoices = (Collaboration.Issue_BcfZipName + "|*.bcfzip").GetFilePickerTypesList(),
+                SuggestedFileName = fileName + ".bcfzip",
                 SuggestedStartLocation =
                     await storageProvider.TryGetFolderFromPathAsync(fileName + ".bcfzip")
             };
 
-            var result = await storageProvider.OpenFilePickerAsync(openFilePickerOptions);
+            var result = await storageProvider.SaveFilePickerAsync(saveFilePickerOptions);
 
             // Returns null when the picker is dismissed with no file chosen.
-            return result.Any() ? result[0].TryGetLocalPath() : null;
+            return result?.TryGetLocalPath();
         }
         /// <summary>
         /// Asks whether to keep unsaved edits before switching. Returns Cancel when the caller must
