@@ -56,7 +56,7 @@ public partial class CollaborationPanel : UserControl, INotifyPropertyChanged, I
             // unreadable model.
             if (editingIssue.Document != _viewModel.IssuesProvider.Document || _rendererActiveDocumentObserver.IsSourceAccessible == false)
             {
-                await ShowErrorAsync(string.Format(Eltador.Localization.Collaboration.Issues_SaveError_WrongDocument_Body, editingIssue.Document.Name), null);
+                await ShowErrorAsync(null, string.Format(Eltador.Localization.Collaboration.Issues_SaveError_WrongDocument_Body, editingIssue.Document.Name));
                 return false;
             }
 
