@@ -63,7 +63,8 @@ namespace Eltador.Views.Collaboration
         // Registering the name in the template scope lets the control look the label up by "Text".
         scope.Register("Text", text);
         text.Bind(TextBlock.ForegroundProperty,
-          new DynamicResourceExtension(new BrushKeyExtension(BrushKeys.PrimaryForeground).ProvideValue(null!)));
+          text.GetResourceObservable(new BrushKeyExtension(BrushKeys.PrimaryForeground).ProvideValue(null!)),
+          BindingPriority.Template);
         text.Text = CollaborationStrings.CreateIssue_Button;
         text.VerticalAlignment = VerticalAlignment.Center;
         panel.Children.Add(text);
