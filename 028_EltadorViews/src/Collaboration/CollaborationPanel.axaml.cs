@@ -59,9 +59,12 @@ namespace Eltador.Views.Collaboration
 
             // NOTE: ActiveIssue is assigned to null before the save/revert code in PromptForUnsavedChangesAsync can run.
             var issueBeingEdited = (CollaborationIssue)EditingIssue;
-            // The prompt result is not checked, so the archive toggle still runs after Cancel;
+            // Cancel in the prompt aborts the archive toggle;
             // unsaved edits are either saved or discarded first only when the user picks one.
-            await PromptForUnsavedChangesAsync(true);
+            if (await PromptForUnsavedChangesAsync(true) == DialogResult.Cancel)
+            {
+                return;
+            }
 
             try
             {
@@ -333,6 +336,8 @@ namespace Eltador.Views.Collaboration
                 {
                     _logger.Error(ex, "Failed to save issue {IssueId}. IsModelFromCache: {IsModelFromCache}", issueToWrite.Id, (issueToWrite as EmbeddedCollaborationIssue)?.IsModelFromCache);
                     await HandleProviderOperationErrorAsync(ex, CollaborationCommands.SaveIssue.Label);
+                    _saveIsPending = false;
+                    return false;
                 }
             }
 
