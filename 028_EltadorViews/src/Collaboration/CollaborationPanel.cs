@@ -204,9 +204,8 @@ namespace Eltador.Views.Collaboration
 
         protected override void OnUnloaded(RoutedEventArgs e)
         {
-            // Weak subscriptions are disposed first so no view model or collection notification
-            // runs against the panel while it tears down.
-            _subscriptionLifetime.Dispose();
+            // Weak subscriptions are disposed once the active issue is cleared, so no later view
+            // model or collection notification runs against the panel while it tears down.
             base.OnUnloaded(e);
             _updateIssueAgeTimer.Stop();
             _externalSyncTimer.Stop();
@@ -214,6 +213,7 @@ namespace Eltador.Views.Collaboration
             // Clearing the active issue before disposing lets the active-issue handler release the
             // edited issue's resources and renderer annotation.
             _viewModel.ActiveIssue = null;
+            _subscriptionLifetime.Dispose();
             _viewModel.Dispose();
             ResetAnnotationsInRenderer();
             HideAnnotationTooltip();
@@ -492,10 +492,12 @@ namespace Eltador.Views.Collaboration
                 return;
             }
             _rendererIssuesManager.Remove(issue.DefaultViewport);
-            // The indexer throws if the viewport was never added, so this relies on every
-            // non-archived removed issue having been added first.
-            _defaultViewportLifetimes[issue.DefaultViewport].Dispose();
-            _defaultViewportLifetimes.Remove(issue.DefaultViewport);
+            // Issues whose viewport was never subscribed, such as while another issue is edited,
+            // have no lifetime to dispose.
+            if (_defaultViewportLifetimes.Remove(issue.DefaultViewport, out var lifetime))
+            {
+                lifetime.Dispose();
+            }
         }
 
         private void RemoveAnnotationsAndUnsubscribeIssues(CollaborationPanelViewModel viewModel)
