@@ -39,10 +39,10 @@ public class CollaborationUserControl : UserControl
         TextBox textBox = (TextBox)sender;
         if (e.Key == Key.Enter && e.KeyModifiers.HasFlag(KeyModifiers.Shift))
         {
-            // The line break always goes at the end of the text, whatever the caret position, and
-            // the caret then moves to the end.
-            textBox.Text += Environment.NewLine;
-            textBox.CaretIndex = textBox.Text.Length;
+            // The line break goes at the caret position, and the caret then moves past it.
+            var caretIndex = textBox.CaretIndex;
+            textBox.Text = (textBox.Text ?? string.Empty).Insert(caretIndex, Environment.NewLine);
+            textBox.CaretIndex = caretIndex + Environment.NewLine.Length;
             e.Handled = true;
         }
     }
