@@ -82,6 +82,7 @@ namespace Eltador.Views.Collaboration
 			if (newJob.Id != job.Id || newJob.Provider != job.Provider)
 			{
 				job.CancellationTokenSource?.Cancel();
+				image.SetValue(LoadJobProperty, newJob);
 
 				try
 				{
@@ -89,6 +90,7 @@ namespace Eltador.Views.Collaboration
 					if (newJob.Id != Guid.Empty && newJob.Provider != null)
 					{
 						newJob.CancellationTokenSource = new();
+						image.SetValue(LoadJobProperty, newJob);
 						// Images no larger than 350 by 350 get a thumbnail, larger ones the full
 						// image.
 						bool isSmallImage = image.Bounds.Width <= 350 && image.Bounds.Height <= 350;
@@ -99,13 +101,23 @@ namespace Eltador.Views.Collaboration
 
 						// Converts the SkiaSharp bitmap to an Avalonia Bitmap; if the result is
 						// not a Bitmap, the source ends up null.
-						image.Source = MarkupSingletonValueConverter<ImageConverter>.Instance.Convert(bitmap, typeof(Bitmap), null, CultureInfo.InvariantCulture) as Bitmap;
+						if (!newJob.CancellationTokenSource.IsCancellationRequested)
+						{
+							image.Source = MarkupSingletonValueConverter<ImageConverter>.Instance.Convert(bitmap, typeof(Bitmap), null, CultureInfo.InvariantCulture) as Bitmap;
+						}
 					}
+				}
+				catch (OperationCanceledException)
+				{
+					// A newer Guid or provider cancelled this load; that load sets the image.
 				}
 				finally
 				{
-					image.ClearValue(IsLoadingProperty);
-					image.ClearValue(LoadJobProperty);
+					if (ReferenceEquals(image.GetValue(LoadJobProperty).CancellationTokenSource, newJob.CancellationTokenSource))
+					{
+						image.ClearValue(IsLoadingProperty);
+						image.ClearValue(LoadJobProperty);
+					}
 					newJob.CancellationTokenSource?.Dispose();
 				}
 			}
