@@ -132,7 +132,7 @@ public class CustomAssetEditorController : ObservableObject
             _processHandle.Exited -= ProcessHandle_OnExited;
             _processHandle = null;
 
-            _taskCompletionSource.SetResult();
+            var completionSource = _taskCompletionSource;
             _taskCompletionSource = null;
 
             State = CustomAssetEditorState.NotRunning;
@@ -140,6 +140,9 @@ public class CustomAssetEditorController : ObservableObject
             // The editor may have written a new output directory, so the cached configured flag is
             // discarded.
             _isAssetEditorConfigured = new Lazy<bool>(GetIsAssetEditorConfigured);
+            RaisePropertyChanged(nameof(IsAssetEditorConfigured));
+
+            completionSource.SetResult();
         }
     }
 
