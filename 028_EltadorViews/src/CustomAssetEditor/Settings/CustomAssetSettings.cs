@@ -24,9 +24,13 @@ namespace Eltador.Views.CustomAssetEditor.Settings
         }
 
         /// <summary>
-        /// Shallow copy; fine while every field is an immutable string.
+        /// Copies the folder values into a new instance; fine while every field is an immutable string.
         /// </summary>
         public CustomAssetSettings Clone()
-            => (CustomAssetSettings)MemberwiseClone();
+            => new CustomAssetSettings
+            {
+                ProjectDirectory = ProjectDirectory,
+                OutputDirectory = OutputDirectory
+            };
     }
 }
