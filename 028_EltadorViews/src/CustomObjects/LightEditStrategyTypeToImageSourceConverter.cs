@@ -68,7 +68,10 @@ namespace Eltador.Views.CustomObjects
                 // assembly, or AssetLoader.Open throws.
                 var imagePath = $"avares://Eltador.Views/Resources/CustomObjects/{imageFileName}";
                 // A new Bitmap is decoded on every conversion; nothing is cached.
-                return new Bitmap(AssetLoader.Open(new Uri(imagePath)));
+                using (var stream = AssetLoader.Open(new Uri(imagePath)))
+                {
+                    return new Bitmap(stream);
+                }
             }
 
             return null;
