@@ -24,12 +24,20 @@ public partial class HelpPanel : UserControl
     /// </summary>
     private static readonly char[] NewLineChars = Environment.CurrentDirectory.StartsWith("/", StringComparison.Ordinal) ? new[] { '\n' } : new[] { '\r', '\n' };
 
+    private static bool classHandlerAdded;
+
     /// <summary>
     /// Initializes a new instance of the <see cref="HelpPanel" /> class.
     /// </summary>
     public HelpPanel()
     {
         InitializeComponent();
+        if (classHandlerAdded)
+        {
+            return;
+        }
+
+        classHandlerAdded = true;
         BulletedList.TextProperty.Changed.AddClassHandler<BulletedList>((s, e) =>
         {
             // Ensure any affected commands have their CanExecute reevaluated.
