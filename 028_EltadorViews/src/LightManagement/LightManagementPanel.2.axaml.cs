@@ -24,6 +24,8 @@ public partial class LightManagementPanel : UserControl
 {
 	public static readonly RoutedCommand EditLightsCommand;
 
+	private object? _windowWithHandlers;
+
 	public LightManagementPanel()
 	{
 		AvaloniaContext.Current.Resolve(out _scene);
@@ -51,14 +53,16 @@ public partial class LightManagementPanel : UserControl
 		base.OnLoaded(e);
 
 		_ownerWindow = EltadorWindow.GetWindow(this);
-		if (_ownerWindow != null)
+		var window = _ownerWindow;
+		if (window != null && !ReferenceEquals(window, _windowWithHandlers))
 		{
-			_ownerWindow.PointerMoved += WeakEventHandler.Build<Avalonia.Input.PointerEventArgs>(Renderer_MouseMove,
-				_applicationStateLifetime, h => _ownerWindow.PointerMoved -= h);
-			_ownerWindow.KeyUp += WeakEventHandler.Build<KeyEventArgs>(Window_KeyChanged,
-				_applicationStateLifetime, h => _ownerWindow.KeyUp -= h);
-			_ownerWindow.KeyDown += WeakEventHandler.Build<KeyEventArgs>(Window_KeyChanged,
-				_applicationStateLifetime, h => _ownerWindow.KeyDown -= h);
+			_windowWithHandlers = window;
+			window.PointerMoved += WeakEventHandler.Build<Avalonia.Input.PointerEventArgs>(Renderer_MouseMove,
+				_applicationStateLifetime, h => window.PointerMoved -= h);
+			window.KeyUp += WeakEventHandler.Build<KeyEventArgs>(Window_KeyChanged,
+				_applicationStateLifetime, h => window.KeyUp -= h);
+			window.KeyDown += WeakEventHandler.Build<KeyEventArgs>(Window_KeyChanged,
+				_applicationStateLifetime, h => window.KeyDown -= h);
 		}
 	}
 
@@ -81,7 +85,7 @@ public partial class LightManagementPanel : UserControl
 				var result = t.Result;
 				if (result is DialogResult d && d == DialogResult.Save)
 				{
-					viewModel.Save();
+					Dispatcher.UIThread.Post(viewModel.Save);
 				}
 			}, TaskContinuationOptions.OnlyOnRanToCompletion);
 		}
@@ -100,7 +104,7 @@ public partial class LightManagementPanel : UserControl
 			return;
 		}
 		//When a preset was added or removed, the selected preset is toggled off.
-		if (e.RemovedItems.Count == 1 && PresetsList.SelectedItem is LightPresetViewModel { IsNew: not true })
+		if (e.RemovedItems.Count == 1 && e.RemovedItems[0] is LightPresetViewModel { IsNew: not true } && PresetsList.SelectedItem is null)
 		{
 			PresetToggle.IsChecked = false;
 			return;
