@@ -61,6 +61,7 @@ public partial class LightManagementPanel : UserControl {
     }
 
     private EltadorWindow? _ownerWindow;
+    private EltadorWindow? _handlerWindow;
 
     protected override void OnLoaded(RoutedEventArgs e)
     {
@@ -68,12 +69,14 @@ public partial class LightManagementPanel : UserControl {
 
         // Stored for the close prompt; if no window is found, the pointer and key handlers are not
         // attached and no prompt is shown.
-        _ownerWindow = EltadorWindow.GetWindow(this);
-        if (_ownerWindow is not null)
+        var window = EltadorWindow.GetWindow(this);
+        _ownerWindow = window;
+        if (window is not null && !ReferenceEquals(window, _handlerWindow))
         {
-            _ownerWindow.PointerMoved += WeakEventHandler.Build<PointerEventArgs>(Renderer_MouseMove, _applicationStateLifetime, handler => _ownerWindow.PointerMoved -= handler);
-            _ownerWindow.KeyUp += WeakEventHandler.Build<KeyEventArgs>(Window_KeyChanged, _applicationStateLifetime, handler => _ownerWindow.KeyUp -= handler);
-            _ownerWindow.KeyDown += WeakEventHandler.Build<KeyEventArgs>(Window_KeyChanged, _applicationStateLifetime, handler => _ownerWindow.KeyDown -= handler);
+            _handlerWindow = window;
+            window.PointerMoved += WeakEventHandler.Build<PointerEventArgs>(Renderer_MouseMove, _applicationStateLifetime, handler => window.PointerMoved -= handler);
+            window.KeyUp += WeakEventHandler.Build<KeyEventArgs>(Window_KeyChanged, _applicationStateLifetime, handler => window.KeyUp -= handler);
+            window.KeyDown += WeakEventHandler.Build<KeyEventArgs>(Window_KeyChanged, _applicationStateLifetime, handler => window.KeyDown -= handler);
         }
     }
 
@@ -151,7 +154,7 @@ public partial class LightManagementPanel : UserControl {
 
         // A single user deselection of a saved preset turns the toggle off instead of reselecting
         // it; a new preset falls through and is selected again.
-        if ((e.RemovedItems.Count == 1 && PresetsList.SelectedItem is LightPresetViewModel { IsNew: not true })) {
+        if ((e.RemovedItems.Count == 1 && e.RemovedItems[0] is LightPresetViewModel { IsNew: not true } && PresetsList.SelectedItem is null)) {
             PresetToggle.IsChecked = false;
             return;
         }
@@ -171,8 +174,10 @@ public partial class LightManagementPanel : UserControl {
     /// <summary>
     /// Subscribing only after load keeps the list's first selection from unchecking the toggle.
     /// </summary>
-    private void OnCadDefaultsListLoaded(object? sender, RoutedEventArgs e) =>
+    private void OnCadDefaultsListLoaded(object? sender, RoutedEventArgs e) {
+        CadDefaultsList.SelectionChanged -= OnPresetSelectionChanged;
         CadDefaultsList.SelectionChanged += OnPresetSelectionChanged;
+    }
 
     /// <summary>
     /// The edit command's CanExecute depends on the selected lights, so it is queried again on
