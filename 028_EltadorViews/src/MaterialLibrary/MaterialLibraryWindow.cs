@@ -209,6 +209,7 @@ namespace Eltador.Views.MaterialLibrary
             container.Unloaded += (_, _) =>
             {
                subscription.Dispose();
+               container.Classes.Remove(nameof(OnCategoryContainerPrepared));
             };
 
             container.Classes.Add(nameof(OnCategoryContainerPrepared));
@@ -433,6 +434,14 @@ namespace Eltador.Views.MaterialLibrary
             // can never clear another run's token.
             Interlocked.CompareExchange(ref _importCancellationTokenSource, null, cts);
             cts.Dispose();
+            if (t.IsFaulted)
+            {
+               _logger.LogException(t.Exception.InnerException ?? t.Exception);
+               if (!IsClosed)
+               {
+                  _ = ImportFailed();
+               }
+            }
             RoutedCommand.InvalidateRequerySuggested();
          }, TaskScheduler.FromCurrentSynchronizationContext());
 
@@ -460,6 +469,10 @@ namespace Eltador.Views.MaterialLibrary
             try
             {
                await ViewModel.ReplaceOpenMaterial(materialDefinitionViewModel.Id, cancellationToken, ShowTextureOverwriteConfirmationDialogAsync);
+            }
+            catch (OperationCanceledException)
+            {
+               // A cancelled replace ends quietly; the finally block still closes the panel.
             }
             catch (Exception e)
             {
