@@ -23,7 +23,7 @@ using Lang = Eltador.Localization.MaterialEditor;
 /// <summary>
 /// MaterialEditor
 /// </summary>
-public class MaterialEditor : UserControl
+public partial class MaterialEditor : UserControl
 {
     /// <summary>
     /// An attached property for the <code>Eltador.Models.Materials.MaterialEditorViewModel.IsEditable</code> property.

@@ -6,6 +6,6 @@ namespace Eltador.Views.Materials;
 /// <summary>
 /// Code-behind is empty; the markup holds the header row and section themes.
 /// </summary>
-public class MaterialEditor : UserControl
+public partial class MaterialEditor : UserControl
 {
 }
