@@ -17,7 +17,7 @@ using Eltador.Views.Materials.Textures;
 
 namespace Eltador.Views.Materials;
 
-public class MaterialEditor : UserControl
+public partial class MaterialEditor : UserControl
 {
     private static class TemplateBuilders
     {
