@@ -58,6 +58,7 @@ namespace Eltador.Views.Materials
         private readonly Func<string, AIMaterialGeneratorWindow> _aiMaterialGeneratorWindowFactory;
         private ILifetimeScope _documentLifetimeScope;
         private readonly WeakSubscriptionLifetime _activeDocumentChangedSubscription;
+        private readonly IDisposable _childFocusChangedSubscription;
         private Task<bool> _saveTask;
         private bool _saving;
         private bool _closing;
@@ -110,7 +111,7 @@ namespace Eltador.Views.Materials
             InitializeComponent();
 
             //keyboard focus in parent window is removed when focus is passed to child window -> remove status bar on any child focus changed
-            InputElement.GotFocusEvent.AddClassHandler<InputElement>(OnChildFocusChanged);
+            _childFocusChangedSubscription = InputElement.GotFocusEvent.AddClassHandler<InputElement>(OnChildFocusChanged);
 
             RefreshViewModel(documents.ActiveDocument);
             // A weak handler lets the document service keep no strong reference to this window.
@@ -324,6 +325,7 @@ namespace Eltador.Views.Materials
             // Teardown mirrors RefreshViewModel: unsubscribe first, so no late document change
             // recreates a scope, then detach and dispose the scope.
             _activeDocumentChangedSubscription.Dispose();
+            _childFocusChangedSubscription.Dispose();
             DataContext = null;
             _documentLifetimeScope?.Dispose();
             base.OnClosed(e);
@@ -597,7 +599,7 @@ namespace Eltador.Views.Materials
             // After the library dialog closes, the replaced entry is reselected and the document
             // saved right away instead of waiting for the next deactivation.
             ViewModel.MaterialListModel.SelectEntry(material);
-            await ViewModel.SaveAsync();
+            await SynchronisedSaveAsync();
         }
 
         private async Task OpenAIMaterialGeneratorAsync(string? materialName = null, bool overwrite = false)
