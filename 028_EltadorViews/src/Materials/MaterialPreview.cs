@@ -292,6 +292,10 @@ namespace Eltador.Views.Materials
                 // Re-use running thumbnail generation
                 job.AddUser();
             }
+            if (job != _currentJob)
+            {
+                _currentJob?.RemoveUser();
+            }
             _currentJob = job;
 
             // A job taken from the cache may already be finished, in which case IsRendering stays
