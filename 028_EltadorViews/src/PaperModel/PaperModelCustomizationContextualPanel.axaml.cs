@@ -26,6 +26,7 @@ public partial class PaperModelCustomizationContextualPanel : UserControl
 	private readonly IEltadorKeyboard _keyboard;
 	private readonly EltadorScene _scene;
 	private readonly ILogger _logger;
+	private Action? _detachWindowKeyHandlers;
 
 	public PaperModelCustomizationContextualPanel()
 	{
@@ -61,8 +62,23 @@ public partial class PaperModelCustomizationContextualPanel : UserControl
 
 		// Shift is watched both here and from the renderer, since key events reach either the
 		// window or the renderer input depending on focus; both paths recompute the same state.
-		window.KeyDown += WeakEventHandler.Build<KeyEventArgs>(OnWindowKeyChanged, _applicationStateLifetime, eventHandler => window.KeyDown -= eventHandler);
-		window.KeyUp += WeakEventHandler.Build<KeyEventArgs>(OnWindowKeyChanged, _applicationStateLifetime, eventHandler => window.KeyUp -= eventHandler);
+		var keyDownHandler = WeakEventHandler.Build<KeyEventArgs>(OnWindowKeyChanged, _applicationStateLifetime, eventHandler => window.KeyDown -= eventHandler);
+		var keyUpHandler = WeakEventHandler.Build<KeyEventArgs>(OnWindowKeyChanged, _applicationStateLifetime, eventHandler => window.KeyUp -= eventHandler);
+		window.KeyDown += keyDownHandler;
+		window.KeyUp += keyUpHandler;
+		_detachWindowKeyHandlers = () =>
+		{
+			window.KeyDown -= keyDownHandler;
+			window.KeyUp -= keyUpHandler;
+		};
+	}
+
+	protected override void OnUnloaded(RoutedEventArgs eventArgs)
+	{
+		base.OnUnloaded(eventArgs);
+
+		_detachWindowKeyHandlers?.Invoke();
+		_detachWindowKeyHandlers = null;
 	}
 
 	private void OnRendererKeyChanged(object? sender, KeyInputEventArgs eventArgs)
