@@ -46,7 +46,8 @@ namespace Eltador.Views.ProductPrompts
             Body.Text = body;
             // The URI must name an asset the AssetLoader can open; the image is decoded
             // synchronously here.
-            Image.Source = new Bitmap(AssetLoader.Open(imageUri));
+            using (var imageStream = AssetLoader.Open(imageUri))
+                Image.Source = new Bitmap(imageStream);
             // Each button becomes a child of ButtonsPanel, so it cannot already have another
             // parent.
             ButtonsPanel.Children.AddRange(buttons);
