@@ -141,8 +141,11 @@ namespace Eltador.Views.RendererAssetLibrary
                         if (t.Result is false)
                         {
                             // Only do cleanup on success to avoid scene errors in case discard prompt fails.
-                            _scene.Assets.DiscardChanges();
-                            _scene.Assets.ActiveTool = null;
+                            Dispatcher.UIThread.Post(() =>
+                            {
+                                _scene.Assets.DiscardChanges();
+                                _scene.Assets.ActiveTool = null;
+                            });
                         }
                     },
                     TaskContinuationOptions.OnlyOnRanToCompletion);
@@ -266,19 +269,20 @@ namespace Eltador.Views.RendererAssetLibrary
         {
             base.OnLoaded(e);
 
-            // Window handlers are attached each time the panel loads, and they depend on the panel
-            // being inside a window at that moment.
-            _ownerWindow = EltadorWindow.GetWindow(this);
-            if (_ownerWindow is not null)
+            // Window handlers are attached when the panel first loads in a window; a later load in
+            // the same window keeps them.
+            var ownerWindow = EltadorWindow.GetWindow(this);
+            if (ownerWindow is not null && !ReferenceEquals(ownerWindow, _ownerWindow))
             {
-                _ownerWindow.PointerMoved += WeakEventHandler.Build<PointerEventArgs>(Renderer_MouseMove, _applicationStateLifetime,
-                    h => _ownerWindow.PointerMoved -= h);
+                _ownerWindow = ownerWindow;
+                ownerWindow.PointerMoved += WeakEventHandler.Build<PointerEventArgs>(Renderer_MouseMove, _applicationStateLifetime,
+                    h => ownerWindow.PointerMoved -= h);
 
-                _ownerWindow.KeyUp += WeakEventHandler.Build<KeyEventArgs>(Window_KeyChanged, _applicationStateLifetime,
-                    h => _ownerWindow.KeyUp -= h);
+                ownerWindow.KeyUp += WeakEventHandler.Build<KeyEventArgs>(Window_KeyChanged, _applicationStateLifetime,
+                    h => ownerWindow.KeyUp -= h);
 
-                _ownerWindow.KeyDown += WeakEventHandler.Build<KeyEventArgs>(Window_KeyChanged, _applicationStateLifetime,
-                    h => _ownerWindow.KeyDown -= h);
+                ownerWindow.KeyDown += WeakEventHandler.Build<KeyEventArgs>(Window_KeyChanged, _applicationStateLifetime,
+                    h => ownerWindow.KeyDown -= h);
             }
         }
 
