@@ -1,6 +1,7 @@
 using System.Threading.Tasks;
 using Autofac;
 using Eltador.AvaloniaTheme;
+using Eltador.RendererApi;
 using Eltador.ViewModels.RendererAssetLibrary;
 using Eltador.Views.RendererInput;
 
@@ -13,6 +14,7 @@ namespace Eltador.Views.RendererAssetLibrary
         private readonly ILifetimeScope _applicationStateLifetime;
         private EltadorWindow? _ownerWindow;
         private bool _isEraserToggled;
+        private MultiAssetPlacementAreaSelectionMethod _areaSelectionMethodBeforeEraser = MultiAssetPlacementAreaSelectionMethod.Brush;
         private Task? _confirmationTask;
 
         public MultiAssetPlacementControlsViewModel ViewModel { get; }

@@ -65,10 +65,10 @@ namespace Eltador.Views.RendererAssetLibrary
             // eraser.
             EraserTool.Command = new RelayCommand(_ =>
             {
-                _isEraserToggled = !_isEraserToggled;
+                _isEraserToggled = EraserTool.IsChecked == true;
                 ViewModel.AreaSelectionMethod = _isEraserToggled
                     ? MultiAssetPlacementAreaSelectionMethod.EraseStroke
-                    : MultiAssetPlacementAreaSelectionMethod.Brush;
+                    : _areaSelectionMethodBeforeEraser;
             });
         }
 
@@ -92,29 +92,30 @@ namespace Eltador.Views.RendererAssetLibrary
         {
             base.OnLoaded(e);
 
-            // Done on load, not in the constructor, so each load appends another options panel; a
-            // second load leaves two.
-            MultiAssetPlacementOptionsPanel.Children.Add(new MultiAssetPlacementOptionsWithoutBrush());
+            // Done on load, not in the constructor; a later load keeps the panel already added.
+            if (!MultiAssetPlacementOptionsPanel.Children.OfType<MultiAssetPlacementOptionsWithoutBrush>().Any())
+                MultiAssetPlacementOptionsPanel.Children.Add(new MultiAssetPlacementOptionsWithoutBrush());
 
             // The window may be null when the control is not yet attached to one; then
             // wheel-resize, pointer and key tracking are not wired at all.
-            _ownerWindow = EltadorWindow.GetWindow(this);
-            if (_ownerWindow is not null)
+            var ownerWindow = EltadorWindow.GetWindow(this);
+            if (ownerWindow is not null && !ReferenceEquals(ownerWindow, _ownerWindow))
             {
+                _ownerWindow = ownerWindow;
                 _ownerWindow.PointerWheelChanged += WeakEventHandler.Build<PointerWheelEventArgs>(OnMouseWheelChanged,
                     _applicationStateLifetime,
-                    h => _ownerWindow.PointerWheelChanged -= h);
+                    h => ownerWindow.PointerWheelChanged -= h);
 
                 _ownerWindow.PointerMoved += WeakEventHandler.Build<PointerEventArgs>(Renderer_MouseMove,
                     _applicationStateLifetime,
-                    h => _ownerWindow.PointerMoved -= h);
+                    h => ownerWindow.PointerMoved -= h);
 
                 _ownerWindow.KeyUp += WeakEventHandler.Build<KeyEventArgs>(Window_KeyChangedUp,
                     _applicationStateLifetime,
-                    h => _ownerWindow.KeyUp -= h);
+                    h => ownerWindow.KeyUp -= h);
                 _ownerWindow.KeyDown += WeakEventHandler.Build<KeyEventArgs>(Window_KeyChangedDown,
                     _applicationStateLifetime,
-                    h => _ownerWindow.KeyDown -= h);
+                    h => ownerWindow.KeyDown -= h);
             }
         }
 
@@ -179,7 +180,10 @@ namespace Eltador.Views.RendererAssetLibrary
             RoutedCommand.InvalidateRequerySuggested(TopLevel.GetTopLevel(this));
             if (e.PropertyName == nameof(ViewModel.AreaSelectionMethod))
                 if (ViewModel.AreaSelectionMethod != MultiAssetPlacementAreaSelectionMethod.EraseStroke)
-                    Dispatcher.UIThread.Post(() => EraserTool.IsChecked = false);
+                {
+                    _areaSelectionMethodBeforeEraser = ViewModel.AreaSelectionMethod;
+                    Dispatcher.UIThread.Post(() => { _isEraserToggled = false; EraserTool.IsChecked = false; });
+                }
         }
 
         private void MultiAssetsList_ContainerPrepared(object? sender, ContainerPreparedEventArgs e)
