@@ -2,6 +2,7 @@ using System;
 using System.CodeDom.Compiler;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using Autofac;
 using Avalonia.Automation;
@@ -21,6 +22,8 @@ namespace Eltador.Views.Screenshot
 	public partial class ViewSelectorControl : UserControl
 	{
 		public event EventHandler<EventArgs> ViewSelectionChanged;
+
+		private static readonly ConditionalWeakTable<TreeViewItem, string> _baseAutomationIds = new();
 
 		[Obsolete("Do not construct this object directly. Resolve it from an AutoFac container instead.", true)]
 		public ViewSelectorControl()
@@ -125,7 +128,8 @@ namespace Eltador.Views.Screenshot
 
 				if (EnvironmentVariables.QaMode)
 				{
-					var automationId = parent.GetValue(AutomationProperties.AutomationIdProperty);
+					var automationId = _baseAutomationIds.GetValue(parent,
+						p => p.GetValue(AutomationProperties.AutomationIdProperty));
 					parent.SetValue(AutomationProperties.AutomationIdProperty,
 						$"{automationId}.{vm.Document.Name}-{vm.Name}");
 				}
