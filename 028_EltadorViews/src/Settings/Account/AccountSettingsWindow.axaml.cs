@@ -208,7 +208,13 @@ public partial class AccountSettingsWindow : EltadorWindow
         {
             if (!ViewModel.IsUserLoggedIn)
             {
+                _migrationDataTask = null;
                 return;
+            }
+
+            if (_migrationDataTask is { IsCompleted: true, IsCompletedSuccessfully: false })
+            {
+                _migrationDataTask = null;
             }
 
             _migrationDataTask ??= _uploadsMigrationDataProvider.GetAllMigrationDataAsync();
