@@ -215,7 +215,7 @@ public partial class PanoramaManagement : UserControl
     // Only panoramas not in the cloud are deleted, and the count in the confirmation text is taken
     // from this filtered set. Selecting four items with one in the cloud asks about 3.
     PanoramaViewModel[] localPanoramas = ((IEnumerable<PanoramaViewModel>) panoramas).Where<PanoramaViewModel>((Func<PanoramaViewModel, bool>) (p => !p.IsInCloud)).ToArray<PanoramaViewModel>();
-    if (await EltadorWindow.GetWindow((Visual) this).ShowAsync(localPanoramas.Length == 1 ? Panorama.DeletePanorama_Confirmation_Body : string.Format(Panorama.DeleteMultiplePanoramas_Body, (object) localPanoramas.Length), (object) (localPanoramas.Length == 1 ? Panorama.DeletePanorama_Confirmation_Body : string.Format(Panorama.DeleteMultiplePanoramas_Body, (object) localPanoramas.Length)), (Action<MessageBoxFooterBuilder>) (b => b.WithOkButton((object) Miscellaneous.Generic_Delete_Button, (Action<MessageBoxButtonBuilder>) null).WithCancelButton((object) null, (Action<MessageBoxButtonBuilder>) null))) != DialogResult.Ok)
+    if (await EltadorWindow.GetWindow((Visual) this).ShowAsync(Miscellaneous.Generic_Delete_Button, (object) (localPanoramas.Length == 1 ? Panorama.DeletePanorama_Confirmation_Body : string.Format(Panorama.DeleteMultiplePanoramas_Body, (object) localPanoramas.Length)), (Action<MessageBoxFooterBuilder>) (b => b.WithOkButton((object) Miscellaneous.Generic_Delete_Button, (Action<MessageBoxButtonBuilder>) null).WithCancelButton((object) null, (Action<MessageBoxButtonBuilder>) null))) != DialogResult.Ok)
       return;
     IProgressInfo progressInfo = this._progressInfoFactory();
     int startingCount = 0;
