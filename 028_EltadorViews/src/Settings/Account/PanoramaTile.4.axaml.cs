@@ -39,6 +39,8 @@ public partial class PanoramaTile : UserControl
     public static readonly StyledProperty<bool> PopupFlippedProperty =
         AvaloniaProperty.Register<PanoramaTile, bool>(nameof(PopupFlipped));
 
+    private static PanoramaTile? _menuOwner;
+
     #endregion
 
     #region Constructors
@@ -50,10 +52,10 @@ public partial class PanoramaTile : UserControl
     {
         InitializeComponent();
 
-        // The commands are static but each constructor replaces them with delegates bound to this
-        // instance, so the menu items act on the most recently constructed tile's DataContext.
-        ViewInCloudCommand = new RM(OpenPanoramaInBrowser);
-        CopyLinkCommand = new RM(CopyPanoramaLink);
+        // The commands are static, so they act on the tile whose menu was opened last, falling
+        // back to this instance until any menu has been opened.
+        ViewInCloudCommand = new RM(() => (_menuOwner ?? this).OpenPanoramaInBrowser());
+        CopyLinkCommand = new RM((object? p) => (_menuOwner ?? this).CopyPanoramaLink(p));
         CopyQrCommand = new RM(CopyPanoramaQrCode);
         SaveQrToFileCommand = new RM(SaveQrToFile);
 
@@ -90,6 +92,7 @@ public partial class PanoramaTile : UserControl
             return;
         }
 
+        _menuOwner = this;
         flyout.ShowAt(control);
     }
 
