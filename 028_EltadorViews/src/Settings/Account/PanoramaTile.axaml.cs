@@ -173,6 +173,12 @@ public partial class PanoramaTile : UserControl
     {
         base.OnUnloaded(e);
 
+        if (_management != null)
+        {
+            _management.RemoveHandler(PanoramaManagement.ClosePopupsEvent, ForceClosePopupRequested);
+            _management.RemoveHandler(PanoramaManagement.EnablePopupsEvent, CanOpenChanged);
+        }
+
         _popup.Child.PointerExited -= PopupChild_PointerExited;
         _popup.Child.PointerCaptureLost -= PopupChild_PointerCaptureLost;
         _popup.Opened -= Popup_Opened;
