@@ -202,9 +202,9 @@ namespace Eltador.Views.Settings.Account
 
         private void StandaloneExportState_OnPropertyChanged(object? sender, PropertyChangedEventArgs e)
         {
-            // Only web exports by a signed-in user drive the upload modal here; other capture runs
-            // leave the modal untouched.
-            if (!_viewModel.UserIsLoggedIn || !_standaloneExportState.IsWebExport)
+            // Only web exports drive the upload modal here, and only a signed-in user's run opens
+            // it; other capture runs leave the modal untouched.
+            if (!_standaloneExportState.IsWebExport || (!_viewModel.UserIsLoggedIn && _standaloneExportState.IsRunning))
             {
                 return;
             }
