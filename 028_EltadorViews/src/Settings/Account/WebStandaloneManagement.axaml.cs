@@ -184,7 +184,7 @@ public partial class WebStandaloneManagement : UserControl
         catch (OperationCanceledException)
         {
             // After cancellation some exports may already be gone, so the list is reloaded.
-            _ = RefreshAsync();
+            await RefreshAsync();
         }
         catch
         {
