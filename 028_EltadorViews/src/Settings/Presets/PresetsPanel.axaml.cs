@@ -440,6 +440,9 @@ namespace Eltador.Views.Settings.Presets
 
         private async void ConfirmCreation_OnClick(object? sender, RoutedEventArgs e)
         {
+            if (DataValidationErrors.GetHasErrors(CreatePresetTextBox))
+                return;
+
             var pName = CreatePresetTextBox.Text.Trim();
 
             // Same steps as pressing Enter in PresetList_OnKeyDown. Keep the two in step.
