@@ -14,6 +14,8 @@ namespace Eltador.Views.Bim {
 		/// </summary>
 		public BimGeometryListViewModel ViewModel => (BimGeometryListViewModel) DataContext;
 
+		private static bool _mouseOverHeaderHandlerRegistered;
+
 		public BimGeometryList() {
 			InitializeComponent();
 			
@@ -21,7 +23,10 @@ namespace Eltador.Views.Bim {
 			
 			// Registered as a class handler, so it fires for every TreeViewItem in the app;
 			// OnMouseOverHeader filters out items not inside this list.
-			EltadorApp.IsMouseOverHeaderProperty.Changed.AddClassHandler<TreeViewItem, bool>(OnMouseOverHeader);
+			if(!_mouseOverHeaderHandlerRegistered) {
+				EltadorApp.IsMouseOverHeaderProperty.Changed.AddClassHandler<TreeViewItem, bool>(OnMouseOverHeader);
+				_mouseOverHeaderHandlerRegistered = true;
+			}
 		}
 		
 		private void TreeViewItemContainerPrepared(object sender, ContainerPreparedEventArgs e) {

@@ -28,6 +28,7 @@ public partial class EltadorWindowSettings : EltadorWindow
     private readonly IApiCaptureState _apiCaptureState;
     private readonly ISettingsDataProvider _settingsDataProvider;
     private readonly IViewExportManager _viewExportManager;
+    private static bool _clearFileHandlerRegistered;
     public static readonly string ScreenshotKeyHelpText = OperatingSystem.IsMacOS()
         ? Localization.RendererWindowSettings.Input_ScreenshotKey_HelpText_Mac
         : Localization.RendererWindowSettings.Input_ScreenshotKey_HelpText;
@@ -138,7 +139,11 @@ public partial class EltadorWindowSettings : EltadorWindow
         UseSpaceMouseCheckbox.IsVisible = !OperatingSystem.IsMacOS();
         IconCustomization.IsVisible = !OperatingSystem.IsMacOS();
 
-        InputFilepath.ClearFileEvent.AddClassHandler<InputFilepath>(FilePath_ClearFile);
+        if (!_clearFileHandlerRegistered)
+        {
+            InputFilepath.ClearFileEvent.AddClassHandler<InputFilepath>(FilePath_ClearFile);
+            _clearFileHandlerRegistered = true;
+        }
     }
 
     protected override void OnClosed(EventArgs e)
