@@ -5,6 +5,6 @@ namespace Eltador.Views.Settings.Visual;
 /// <summary>
 /// Empty code-behind; the panel's brushes and themes live in the paired XAML resources.
 /// </summary>
-public class PaperModelSettings : UserControl
+public partial class PaperModelSettings : UserControl
 {
 }

@@ -20,7 +20,7 @@ using Eltador.Core.Logging;
 
 namespace Eltador.Views.Settings.Visual
 {
-    public class PaperModelSettings : UserControl
+    public partial class PaperModelSettings : UserControl
     {
         private readonly ILogger _logger = LoggerManager.GetLogger();
 
