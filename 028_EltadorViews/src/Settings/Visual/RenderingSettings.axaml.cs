@@ -73,7 +73,6 @@ public partial class RenderingSettings : UserControl
     private TextBlock BuildRenderModesTooltip()
     {
         var tooltip = new TextBlock();
-        var textInfo = System.Globalization.CultureInfo.InvariantCulture.TextInfo;
 
         // Create a list of render modes that are not NoMode and have their feature flag enabled
         var availableModes = RenderModes
@@ -86,7 +85,7 @@ public partial class RenderingSettings : UserControl
         {
             var mode = availableModes[i];
 
-            var modeName = textInfo.ToTitleCase(textInfo.ToLower(mode.ToString())).Replace("_", "");
+            var modeName = mode.ToString().Replace("_", "");
             tooltip.Inlines.Add(new Span
             {
                 FontWeight = FontWeight.Bold,
