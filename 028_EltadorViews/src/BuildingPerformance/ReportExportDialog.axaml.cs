@@ -121,9 +121,6 @@ public partial class ReportExportDialog : AvaloniaTheme.DialogWindow
 
         var file = await storageProvider.SaveFilePickerAsync(saveFileOptions);
         // A file with no local path gives null, and Export_Click treats that the same as a cancel.
-        var localPath = file?.TryGetLocalPath();
-
-        // local paths may be uri-encoded, so we decode them, e.g. turn "%20" into " ".
-        return localPath is null ? null : Uri.UnescapeDataString(localPath);
+        return file?.TryGetLocalPath();
     }
 }

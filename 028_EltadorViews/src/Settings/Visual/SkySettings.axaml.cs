@@ -71,7 +71,7 @@ namespace Eltador.Views.Settings.Visual
         private async Task Skybox_OnSelectFileAsync()
         {
             // The picker starts in the folder of this stored path when that folder exists.
-            var initialDirectoryPath = _settingsData.GetSetting<CustomLoadingScreenFile>().Value.Value;
+            var initialDirectoryPath = ((SkySettingsViewModel)DataContext!).SkyboxFile.SerializedValue;
             string? initialDirectory;
 #pragma warning disable CA1031
             try
@@ -110,9 +110,8 @@ namespace Eltador.Views.Settings.Visual
                 // Items with no local file system path are ignored.
                 if (files[0].TryGetLocalPath() is { } path)
                 {
-                    // Escaped characters are decoded, so "%20" becomes a space before the path is
-                    // validated and stored.
-                    var skyboxPath = Uri.UnescapeDataString(path);
+                    // The local path is already decoded, so it is validated and stored as is.
+                    var skyboxPath = path;
                     // Only a path that passes validation reaches the view model. Otherwise the
                     // current skybox setting stays unchanged.
                     if (_skyboxValidator.ValidateSkyboxFile(skyboxPath))
