@@ -453,8 +453,12 @@ public partial class SiteContextImportDialog : EltadorWindow
         // The prompt needs a visible owner. If the dialog was hidden for the import, it is shown
         // only for the prompt and hidden again afterwards, so the import stays in the background.
         bool wasDialogClosed = !IsVisible;
+        var hiddenWindowState = WindowState;
         if (wasDialogClosed)
+        {
+            WindowState = WindowState.Normal;
             ShowWithOriginalOwner();
+        }
         
         bool makeAccessibleChoice = await MessageBox.ShowAsync
         (
@@ -465,7 +469,10 @@ public partial class SiteContextImportDialog : EltadorWindow
         ) == DialogResult.Ok;
         
         if (wasDialogClosed)
+        {
             Hide();
+            WindowState = hiddenWindowState;
+        }
         
         return makeAccessibleChoice;
     }
