@@ -39,7 +39,7 @@ public partial class SiteContextMap : UserControl
 	}
 
 	private void CanDecreaseZoom(object sender, CanExecuteRoutedEventArgs e)
-		=> e.Handled = Map.ZoomLevel <= 12;
+		=> e.CanExecute = Map.ZoomLevel <= 12;
 
 	private void GoToLocation_OnClick(object sender, RoutedEventArgs e)
 	{
