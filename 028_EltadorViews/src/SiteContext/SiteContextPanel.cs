@@ -71,11 +71,11 @@ public partial class SiteContextPanel : UserControl, IKeyInput, IPromptSave
 	}
 
 	/// <summary>
-	/// Assumes the selected tab is a TreeView whose items are all TreeViewItems. The cast throws
-	/// while StreetNotFoundText (a TextBlock) is the selected tab.
+	/// Assumes the selected tab is a TreeView whose items are all TreeViewItems. No items are
+	/// returned while StreetNotFoundText (a TextBlock) is the selected tab.
 	/// </summary>
 	private IEnumerable<TreeViewItem> RootTreeViewItems =>
-		((TreeView)((TabControl)TreeViewTabs).SelectedItem!).Items.Cast<TreeViewItem>();
+		(((TabControl)TreeViewTabs).SelectedItem as TreeView)?.Items.Cast<TreeViewItem>() ?? Enumerable.Empty<TreeViewItem>();
 
 	private static void OnMouseOverHeader(TreeViewItem item, AvaloniaPropertyChangedEventArgs<bool> args)
 	{
@@ -110,7 +110,7 @@ public partial class SiteContextPanel : UserControl, IKeyInput, IPromptSave
 
 		// Handlers are attached on Loaded, not when the property changes, because
 		// FindAncestorOfType needs the item to be in the visual tree. Loaded can fire more than
-		// once per item, and each time it adds the handlers again.
+		// once per item, so each handler is removed before it is added again.
 		item.Loaded += (_, _) =>
 		{
 			var view = item.FindAncestorOfType<SiteContextPanel>();
@@ -123,14 +123,19 @@ public partial class SiteContextPanel : UserControl, IKeyInput, IPromptSave
 				view.LoadTreeViewItemsMetadata(item);
 				// Unloaded removes the item from _metadataTreeViewItems, so the map only holds
 				// containers that are currently realized.
+				item.RemoveHandler(UnloadedEvent, view.MetadataTreeViewItem_Unloaded);
 				item.AddHandler(UnloadedEvent, view.MetadataTreeViewItem_Unloaded);
 			}
 
 			if (item.Tag == TreeViewItemTag)
+			{
+				item.RemoveHandler(PointerPressedEvent, view.TreeViewItem_OnMouseLeftButtonDown);
 				item.AddHandler(PointerPressedEvent, view.TreeViewItem_OnMouseLeftButtonDown);
+			}
 
 			// Hidden toggles come from the header template's ClickableToggleIcon. This event
 			// bubbles from it to the owning TreeViewItem.
+			item.RemoveHandler(ToggleButton.IsCheckedChangedEvent, view.OnTreeViewItemVisibilityChanged);
 			item.AddHandler(ToggleButton.IsCheckedChangedEvent, view.OnTreeViewItemVisibilityChanged);
 		};
 	}
@@ -502,9 +507,9 @@ public partial class SiteContextPanel : UserControl, IKeyInput, IPromptSave
 
 	private void MetadataTreeViewItem_Unloaded(object? sender, RoutedEventArgs e)
 	{
-		// Only single items are removed here. Grouped containers are registered on load but never
-		// removed by this handler.
-		if (sender is not TreeViewItem tvi || tvi.Tag != TreeViewItemTag)
+		// Single items and grouped containers are removed here. A grouped container is keyed by
+		// its group's Key view.
+		if (sender is not TreeViewItem tvi || (tvi.Tag != TreeViewItemTag && tvi.Tag != GroupedTreeViewItemTag))
 			return;
 
 		var treeView = tvi.FindAncestorOfType<TreeView>();
@@ -513,7 +518,9 @@ public partial class SiteContextPanel : UserControl, IKeyInput, IPromptSave
 			!treeView.Name.Equals(SiteContextDataTree.Name))
 			return;
 
-		var metadataView = TryGetMetadataInfo<IMetadataView>(tvi);
+		var metadataView = tvi.Tag == GroupedTreeViewItemTag
+			? TryGetMetadataInfo<IGrouping<IMetadataView, MetadataView<BuildingItem>>>(tvi)?.Key
+			: TryGetMetadataInfo<IMetadataView>(tvi);
 		if (metadataView == null)
 			return;
 
@@ -825,6 +832,9 @@ public partial class SiteContextPanel : UserControl, IKeyInput, IPromptSave
 		// Prevent multiple prompts because ShouldShutdown might be called multiple times.
 		await _savePromptCancelledTask;
 
+		if (!ViewModel.IsEditModeEnabled)
+			return DialogResult.OK;
+
 		async Task<DialogResult> PromptTask()
 		{
 			try
@@ -843,7 +853,14 @@ public partial class SiteContextPanel : UserControl, IKeyInput, IPromptSave
 					builder => builder.WithSaveButton().WithDiscardButton().WithCancelButton(null, bb => bb.OnCondition(cancellable)));
 
 				if (choice == DialogResult.Yes)
+				{
 					await ConfirmChangesAsync();
+
+					// A failed save keeps edit mode on and has shown its error; a cancellable prompt
+					// then reports Cancel, so the caller does not go on with the edits unsaved.
+					if (cancellable && ViewModel.IsEditModeEnabled)
+						return DialogResult.Cancel;
+				}
 				else if (choice == DialogResult.No)
 					await DiscardAsync();
 
