@@ -29,7 +29,11 @@ public class TagControlItemViewModel : ObservableObject
   public string Count
   {
     get => _count;
-    set => SetProperty(ref _count, value);
+    set
+    {
+      if (SetProperty(ref _count, value))
+        RaisePropertyChanged(nameof(DisplayCount));
+    }
   }
 
   /// <summary>
