@@ -32,7 +32,10 @@ public class ContainsValueConverter : IMultiValueConverter
         }
 
         var target = values[0];
-        var source = (values[1] as IEnumerable)!;
+        if (values[1] is not IEnumerable source)
+        {
+            return false;
+        }
 
         foreach (object? sourceItem in source)
         {
