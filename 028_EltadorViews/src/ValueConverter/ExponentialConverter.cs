@@ -33,7 +33,7 @@ public sealed class ExponentialConverter : MarkupSingletonValueConverter<Exponen
 
     public override object ConvertBack(object? value, Type targetType, object? parameter, CultureInfo culture)
     {
-        // Unlike Convert, a null parameter here throws rather than defaulting to 1.
+        parameter ??= 1d;
         double e = NumericTypeConverter.GetDoubleFromNumeric(parameter, culture);
         double sample = NumericTypeConverter.GetDoubleFromNumeric(value, culture);
         double result = Math.Pow(Math.Abs(sample), e) * Math.Sign(sample);

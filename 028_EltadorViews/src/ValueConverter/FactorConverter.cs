@@ -46,6 +46,7 @@ public class FactorConverter : IValueConverter
     {
         try
         {
+            parameter ??= 1d;
             double factor = NumericTypeConverter.GetDoubleFromNumeric(parameter, culture);
             // A zero factor gives infinity or NaN rather than an exception.
             double sample = NumericTypeConverter.GetDoubleFromNumeric(value, culture) / factor;
