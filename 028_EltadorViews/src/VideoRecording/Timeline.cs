@@ -23,7 +23,7 @@ public partial class Timeline : Control
             nameof(SelectedKeyframe),
             defaultBindingMode: BindingMode.TwoWay,
             coerce: CoerceSelectedKeyframe);
-        KeyframeGeometryProperty = AvaloniaProperty.Register<Timeline, Geometry>(nameof(KeyframeGeometryProperty), Geometry.Parse("m 0,0 11,11 -11,11 -11,-11 z"));
+        KeyframeGeometryProperty = AvaloniaProperty.Register<Timeline, Geometry>(nameof(KeyframeGeometry), Geometry.Parse("m 0,0 11,11 -11,11 -11,-11 z"));
         KeyframeCapGeometryProperty = AvaloniaProperty.Register<Timeline, Geometry>(nameof(KeyframeCapGeometry), Geometry.Parse("m 0,0 11,11 -11,11 z"));
         InsertKeyframeGeometryProperty =
             AvaloniaProperty.Register<Timeline, Geometry>(
@@ -289,7 +289,7 @@ public partial class Timeline : Control
 
         var lastIndex = Keyframes.Last().Index;
         var timelineScale = PixelsPerMillisecond;
-        if (_insertKeyframeTarget != null && InsertKeyframeCommand.CanExecute(_insertKeyframeTarget.Index, this))
+        if (_insertKeyframeTarget != null && InsertKeyframeCommand.CanExecute(_insertKeyframeTarget.Index + 1, this))
         {
             // The insert overlay covers the gap from the target keyframe to the next one; at the
             // last index Min makes both ends the same, and the width check then skips drawing.
