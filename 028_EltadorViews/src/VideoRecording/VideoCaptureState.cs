@@ -20,6 +20,7 @@ namespace Eltador.Views.VideoRecording
         private readonly IVideoEditor _videoEditor;
         private readonly Dictionary<ICadDocument, VideoPath> _videoPaths;
         private readonly List<DocumentClosedEventArgs> _deferredCloseEvents = [];
+        private bool _activeDocumentSwitchDeferred;
 
         /// <summary>
         /// Event that occures when a video path is indirectly removed on document close.
@@ -73,6 +74,8 @@ namespace Eltador.Views.VideoRecording
                 // change the path being rendered.
                 if (!IsExporting)
                     UpdateActiveVideoPath();
+                else
+                    _activeDocumentSwitchDeferred = true;
             };
             documents.DocumentClosed += DocumentsProviderOnDocumentClosed;
         }
@@ -92,10 +95,17 @@ namespace Eltador.Views.VideoRecording
                 _deferredCloseEvents.Clear();
             }
 
-            // With nothing deferred the active path is left alone; otherwise it is resent once
-            // after all removals.
+            var switchDeferred = _activeDocumentSwitchDeferred;
+            _activeDocumentSwitchDeferred = false;
+
+            // With nothing deferred the active path is resent only if the active document changed;
+            // otherwise it is resent once after all removals.
             if (events.Length == 0)
+            {
+                if (switchDeferred)
+                    UpdateActiveVideoPath();
                 return;
+            }
 
             foreach (var @event in events)
                 DocumentsProviderOnDocumentClosed(null, @event);
