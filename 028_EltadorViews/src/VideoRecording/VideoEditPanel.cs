@@ -159,7 +159,8 @@ namespace Eltador.Views.VideoRecording
                 try
                 {
                     if (!_videoCaptureState.VideoPaths.TryGetValue(document, out var videoPath)
-                        || videoPath.State != VideoPathState.Modified)
+                        || videoPath.State != VideoPathState.Modified
+                        || videoPath.KeyframeCount == 0)
                     {
                         // path nonexistent, or has not been modified - no need to prompt
                         return DialogResult.None;
