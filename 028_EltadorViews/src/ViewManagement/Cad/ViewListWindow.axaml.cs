@@ -116,7 +116,7 @@ public partial class ViewListWindow : EltadorWindow
         var scaledSize = PixelSize.FromSize(new Size(Width, Height), screen.Scaling);
 
         // if a CAD program's window is positioned in the middle of its display when the popup window opens
-        if (upperLeftCorner.Y > screen.WorkingArea.Height / 3)
+        if (upperLeftCorner.Y > screen.WorkingArea.Y + screen.WorkingArea.Height / 3)
         {
             // and if the lower border of the popup window is below the CAD program's lower border
             if (upperLeftCorner.Y + scaledSize.Height > screen.WorkingArea.Y + screen.WorkingArea.Height)
