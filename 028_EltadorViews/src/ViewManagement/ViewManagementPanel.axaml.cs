@@ -446,6 +446,8 @@ namespace Eltador.Views.ViewManagement
             if (sender is ListBox box)
             {
                 _listBoxes.Remove(box);
+                box.PropertyChanged -= ListBox_PropertyChanged;
+                box.Unloaded -= ListBox_Unloaded;
             }
         }
 
@@ -673,11 +675,11 @@ namespace Eltador.Views.ViewManagement
                 {
                     var saveTask = _viewModel.SaveViewAsync(_viewModel.EditingView);
                     WrapTaskExecutionInModalOperation(saveTask, Localization.Miscellaneous.Generic_Save_Button);
-                    // Reading Result does not block here, because
+                    // Awaiting does not block here, because
                     // WrapTaskExecutionInModalOperation has already pumped the dispatcher until
-                    // saveTask finished. A faulted save throws an AggregateException, which the
-                    // generic catch handles.
-                    var failedProperties = saveTask.Result;
+                    // saveTask finished. A faulted save rethrows its original exception, which the
+                    // catches below handle.
+                    var failedProperties = await saveTask;
 
                     if (failedProperties.Any())
                     {
