@@ -149,11 +149,23 @@ namespace Eltador.Views.WebView.CloudCollaboration
             {
                 // Messages can arrive off the UI thread; handling them is marshalled to it because
                 // the raised events and replies touch the view.
-                _dispatcher.Invoke(() => HandleMessageAsync((IWebView)sender, e.Data));
+                _dispatcher.Invoke(() => HandleMessageLoggedAsync((IWebView)sender, e.Data));
             }
             else
             {
-                HandleMessageAsync((IWebView)sender, e.Data);
+                _ = HandleMessageLoggedAsync((IWebView)sender, e.Data);
+            }
+        }
+
+        private async Task HandleMessageLoggedAsync(IWebView webView, string message)
+        {
+            try
+            {
+                await HandleMessageAsync(webView, message);
+            }
+            catch (Exception ex)
+            {
+                _logger.LogDebug("WebView: Failed to process message: " + ex);
             }
         }
 
