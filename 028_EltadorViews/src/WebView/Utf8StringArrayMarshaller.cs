@@ -21,7 +21,8 @@ public static class Utf8StringArrayMarshaller
         // Allocate memory for an array of pointers.
         int arrayLength  = managed.Length;
         int pointerSize  = nint.Size;
-        nint pointerArray = Marshal.AllocCoTaskMem(arrayLength * pointerSize);
+        nint pointerArray = Marshal.AllocCoTaskMem((arrayLength + 1) * pointerSize) + pointerSize;
+        Marshal.WriteIntPtr(pointerArray, -pointerSize, arrayLength);
 
         for (int i = 0; i < arrayLength; ++i)
         {
@@ -62,6 +63,13 @@ public static class Utf8StringArrayMarshaller
             }
         }
 
-        Marshal.FreeCoTaskMem(unmanaged);
+        Marshal.FreeCoTaskMem(unmanaged - pointerSize);
+    }
+
+    public static void Free(nint unmanaged)
+    {
+        if (unmanaged == nint.Zero) { return; }
+
+        Free(unmanaged, (int)Marshal.ReadIntPtr(unmanaged, -nint.Size));
     }
 }
