@@ -24,7 +24,7 @@ namespace Eltador.Views.WebView;
 [SupportedOSPlatform("macos")]
 public partial class WkWebViewFactory : IWebViewFactory
 {
-    private class WkWebViewHost : NativeControlHost, IWebView, IPlatformHandle, INativeControlHostDestroyableControlHandle
+    private partial class WkWebViewHost : NativeControlHost, IWebView, IPlatformHandle, INativeControlHostDestroyableControlHandle
     {
         private static readonly Uri EmptyAddress = new("about:blank");
 
