@@ -115,8 +115,13 @@ namespace Eltador.Views.WebView
             
             private void PickDownloadLocation(string suggestedFilename)
             {
-                // Without a download callback the chosen location is never set.
-                _downloadLocationCallback?.Invoke(suggestedFilename, (filePath, cancel) =>
+                // Without a download callback the download is cancelled.
+                if (_downloadLocationCallback == null)
+                {
+                    WkWebViewFactory.SetDownloadLocation(_webView.ViewHandle, "", true);
+                    return;
+                }
+                _downloadLocationCallback.Invoke(suggestedFilename, (filePath, cancel) =>
                     WkWebViewFactory.SetDownloadLocation(_webView.ViewHandle, filePath, cancel));
             }
 
