@@ -59,6 +59,7 @@ public partial class InboxWindow : NotificationWindow
     /// overwrites it instead of adding a duplicate.
     /// </summary>
     private readonly Dictionary<AvaloniaObject, BindingExpressionBase> _notificationAgeBindings;
+    private readonly HashSet<DispatcherTimer> _notificationShownTimers = [];
     private readonly DispatcherTimer _ageUpdateTimer;
     private readonly NotificationActionExecutor _notificationActionExecutor;
     /// <summary>
@@ -138,6 +139,11 @@ public partial class InboxWindow : NotificationWindow
         // elements.
         _ageUpdateTimer.Stop();
         _notificationAgeBindings.Clear();
+        foreach (var shownTimer in _notificationShownTimers)
+        {
+            shownTimer.Stop();
+        }
+        _notificationShownTimers.Clear();
     }
 
     private void ExecuteNotificationAction(object? sender, RoutedEventArgs e)
@@ -283,7 +289,7 @@ public partial class InboxWindow : NotificationWindow
         // as not seen.
         if (sender is Control { DataContext: Notification notification } control && !(notification.ReportedInteractions?.HasFlag(InteractionKind.SeenByUser) ?? false))
         {
-            var viewport = e.EffectiveViewport.Intersect(control.Bounds);
+            var viewport = e.EffectiveViewport.Intersect(new Rect(control.Bounds.Size));
             // Counts as onscreen when more than two thirds of the height is visible. For a control
             // 90 tall, 61 visible qualifies and exactly 60 does not.
             if (viewport.Height > (control.Bounds.Height * (2.0 / 3)))
@@ -328,6 +334,7 @@ public partial class InboxWindow : NotificationWindow
             });
 
             control.SetValue(NotificationShownTimerProperty, timer);
+            _notificationShownTimers.Add(timer);
         }
 
         timer.Start();
@@ -338,7 +345,11 @@ public partial class InboxWindow : NotificationWindow
         var control = (Control)sender!;
         // A changed DataContext means the container now shows another notification. The old
         // timer's closure captured the previous notification, so it is stopped and discarded.
-        control.GetValue(NotificationShownTimerProperty)?.Stop();
+        if (control.GetValue(NotificationShownTimerProperty) is { } oldTimer)
+        {
+            oldTimer.Stop();
+            _notificationShownTimers.Remove(oldTimer);
+        }
         control.ClearValue(NotificationShownTimerProperty);
 
         // If the container was last judged onscreen, the new notification starts its own
