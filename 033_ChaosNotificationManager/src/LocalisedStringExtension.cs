@@ -50,7 +50,7 @@ internal class LocalisedStringExtension
                 return new Converter(window);
             
             if (_stringKey is not null)
-                return ResourceManager.GetString(_stringKey.Value.ToString(), window.Product.Culture)!;
+                return GetString(_stringKey.Value, window.Product.Culture);
 
             throw new InvalidOperationException("A string key must be provided, unless the target property is IValueConverter.");
         }
