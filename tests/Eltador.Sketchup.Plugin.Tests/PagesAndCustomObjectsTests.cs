@@ -1,6 +1,7 @@
 using Autofac;
 using Eltador.Cad.Assets;
 using Eltador.Cad.CustomObjects;
+using Eltador.Cad.ExportedWorld;
 using Eltador.Cad.Views;
 using Eltador.Sketchup.Plugin.CustomObjects;
 using Eltador.Sketchup.SketchupApi.Sketchup;
@@ -180,6 +181,13 @@ public class PagesAndCustomObjectsTests
         var stored = PluginHost.Run(() => PluginHost.Get<CustomObjectSerializer>().Read(
             PluginHost.Get<ISketchup>().ActiveModel.Definitions().Single(d => d.Name == definitionName)));
         Assert.True(Json(light) != Json(stored) || PluginHost.EvalString(state) != before);
+    }
+
+    [Fact]
+    public void A_rectangular_light_goes_to_the_renderer_with_its_width_and_length()
+    {
+        var exported = (ExportedRectangularLight)PluginHost.Get<CustomObjectSerializer>().ToContent(new RectangularLight { LuminousPower = 900, Length = 0.6, Width = 0.3 }, "1");
+        Assert.Equal((0.3, 0.6), (Math.Round(exported.Width, 9), Math.Round(exported.Length, 9)));
     }
 
     private static string Json(CustomObject? data) => System.Text.Json.JsonSerializer.Serialize<object?>(data);

@@ -34,8 +34,13 @@ public class BuildingPerformanceTests
         var dashboard = views.Container.Resolve<DashboardView>();
         var window = new Window { Content = dashboard };
         window.Show();
-        Analyse(views);
         var viewModel = (DashboardViewModel)dashboard.DataContext!;
+        // Before any analysis there are no rooms; choosing a value to colour by still takes.
+        var heating = dashboard.FindControl<RadioButton>("AnnualEnergyHeatingButton")!;
+        heating.RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Button.ClickEvent));
+        Assert.Equal(RoomEnergyType.AnnualHeating, viewModel.Visualizator.ActiveEnergyType);
+        heating.RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Button.ClickEvent));
+        Analyse(views);
         await WaitFor(() => viewModel.HasResult);
 
         // Two 50 m² offices: lighting 10 W/m² and equipment 12 W/m² for 10 h a day, hot water 3 kWh/m² a year.
@@ -56,7 +61,6 @@ public class BuildingPerformanceTests
         Assert.Equal(1825 + 1095, viewModel.EnergyEndUse[3].Value, 6);
         Assert.Equal(2190 + 219, viewModel.EnergyEndUse[4].Value, 6);
 
-        var heating = dashboard.FindControl<RadioButton>("AnnualEnergyHeatingButton")!;
         heating.RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Button.ClickEvent));
         Assert.Equal(RoomEnergyType.AnnualHeating, viewModel.Visualizator.ActiveEnergyType);
         heating.RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Button.ClickEvent));

@@ -22,6 +22,7 @@ public class ValueConverterTests
         Assert.Equal(AvaloniaProperty.UnsetValue, FactorConverter.Instance.Convert(null, typeof(double), 2d, culture));
         Assert.Equal(5d, FactorConverter.Instance.Convert(5, typeof(double), null, culture));
         Assert.Equal(2d, FactorConverter.Instance.ConvertBack(4d, typeof(double), 2d, culture));
+        Assert.Equal(4d, FactorConverter.Instance.ConvertBack(4d, typeof(double), null, culture));
         Assert.Equal(AvaloniaProperty.UnsetValue, FactorConverter.Instance.ConvertBack(1d, typeof(int), 2d, culture));
 
         Assert.Equal(1, PlusOneConverter.Instance.Convert(0, typeof(int), null, culture));

@@ -34,5 +34,7 @@ public class VersioningTests(StandInFixture fixture) : IClassFixture<StandInFixt
         Assert.Equal("26.1.0", (await Client.GetLatestInstallersAsync(Platform.Win, ReleaseKind.Release, Target.Sketchup)).VersionString);
         var installers = await Client.GetInstallersAsync(Platform.Win, ReleaseKind.Release, Target.Sketchup);
         Assert.Equal((2, "26.1.0"), (installers.Installers!.Length, installers.GetCurrentInstaller()!.VersionString));
+        // A response without an installers list has no current installer.
+        Assert.Null(new InstallerCollection { CurrentInstaller = installers.CurrentInstaller }.GetCurrentInstaller());
     }
 }
