@@ -18,7 +18,7 @@ using Eltador.ViewModels.Collaboration.Bcf;
 namespace Eltador.Views.Collaboration
 {
     // The fields, properties and named elements of CollaborationPanel its parts use and do not declare
-    // (its InitializeComponent, in CollaborationPanel.2.cs, sets the named elements).
+    // (its InitializeComponent, in CollaborationPanel.Import.cs, sets the named elements).
     public partial class CollaborationPanel
     {
         public const string IssueIdPropertyName = nameof(CollaborationIssue.Id);
