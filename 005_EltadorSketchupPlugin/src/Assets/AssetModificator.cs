@@ -173,12 +173,12 @@ public class AssetModificator(
             throw new InvalidOperationException($"Requested scale exceeds the CADs scale factor limit of {MaxScale}\"");
         }
 
-        var wcsToEltador = SketchupGeometryParser.WorldTransformationInverse;
-        var eltadorToWcs = SketchupGeometryParser.WorldTransformation;
+        var eltadorToWcs = SketchupGeometryParser.WorldTransformationInverse;
+        var wcsToEltador = SketchupGeometryParser.WorldTransformation;
 
         // Places the matrix between the inverse and the forward world transformation from
         // SketchupGeometryParser, which re-expresses the same placement in model space.
-        return wcsToEltador * transformation * eltadorToWcs;
+        return eltadorToWcs * transformation * wcsToEltador;
     }
 
     private dmat4 GetWorldTransformation(IEnumerable<IEntity> entities)
