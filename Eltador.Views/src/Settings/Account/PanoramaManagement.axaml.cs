@@ -16,7 +16,6 @@ using System.Threading.Tasks;
 namespace Eltador.Views.Settings.Account;
 
 using Panorama = Eltador.Localization.Panorama;
-using Visual = Avalonia.Visual;
 
 public partial class PanoramaManagement : UserControl
 {
@@ -63,7 +62,7 @@ public partial class PanoramaManagement : UserControl
   /// The class handler is registered once per type, and it fires for every instance whose Project
   /// changes.
   /// </summary>
-  static PanoramaManagement() => ProjectProperty.Changed.AddClassHandler<PanoramaManagement>(new Action<PanoramaManagement, AvaloniaPropertyChangedEventArgs>(OnProjectChanged));
+  static PanoramaManagement() => ProjectProperty.Changed.AddClassHandler<PanoramaManagement>(OnProjectChanged);
 
   private static void OnProjectChanged(
     PanoramaManagement control,
@@ -71,17 +70,17 @@ public partial class PanoramaManagement : UserControl
   {
     // The filter keeps only panoramas whose Project exactly equals the new value, and it is
     // reapplied on every change.
-    control.ViewModel.FilteredPanoramas.Filter((Func<PanoramaViewModel, bool>) (panorama => panorama.Project == control.Project));
+    control.ViewModel.FilteredPanoramas.Filter(panorama => panorama.Project == control.Project);
   }
 
   public PanoramaManagement()
   {
     DataContext = ViewModel = AvaloniaContext.Current.Resolve<PanoramaManagementViewModel>();
-    ((IComponentContext) AvaloniaContext.Current).Resolve<IChaosAccountManager>(out this._accountManager);
-    ((IComponentContext) AvaloniaContext.Current).Resolve<IUploadMigrationDialogs>(out this._uploadMigrationDialogs);
-    ((IComponentContext) AvaloniaContext.Current).Resolve<Func<IProgressInfo>>(out this._progressInfoFactory);
-    ((IComponentContext) AvaloniaContext.Current).Resolve<ILogger>(out this._logger);
-    ((IComponentContext) AvaloniaContext.Current).Resolve<Func<PanoramaViewModel, PanoramaManagementViewModel, PanoramaReplaceWindow>>(out this._panoramaReplaceWindowFactory);
+    AvaloniaContext.Current.Resolve<IChaosAccountManager>(out this._accountManager);
+    AvaloniaContext.Current.Resolve<IUploadMigrationDialogs>(out this._uploadMigrationDialogs);
+    AvaloniaContext.Current.Resolve<Func<IProgressInfo>>(out this._progressInfoFactory);
+    AvaloniaContext.Current.Resolve<ILogger>(out this._logger);
+    AvaloniaContext.Current.Resolve<Func<PanoramaViewModel, PanoramaManagementViewModel, PanoramaReplaceWindow>>(out this._panoramaReplaceWindowFactory);
     _ = RefreshAsync();
     this.InitializeComponent();
     // The resources exist only after InitializeComponent has loaded the markup, so these lookups
@@ -93,24 +92,24 @@ public partial class PanoramaManagement : UserControl
   private void ClosePopups(bool disablePopups = false)
   {
     if (disablePopups)
-      this.RaiseEvent((RoutedEventArgs) new EnablePopupEventArgs(false, PanoramaManagement.EnablePopupsEvent));
+      this.RaiseEvent(new EnablePopupEventArgs(false, PanoramaManagement.EnablePopupsEvent));
     // Disabling is raised before closing, so no popup can reopen between the two events.
     this.RaiseEvent(new RoutedEventArgs(PanoramaManagement.ClosePopupsEvent));
   }
 
   private void EnablePopups()
   {
-    this.RaiseEvent((RoutedEventArgs) new EnablePopupEventArgs(true, PanoramaManagement.EnablePopupsEvent));
+    this.RaiseEvent(new EnablePopupEventArgs(true, PanoramaManagement.EnablePopupsEvent));
   }
 
   public async Task RefreshAsync()
   {
     try
     {
-      ModalOperation.SetModalOperation(this, new ModalOperation(Miscellaneous.Generic_Loading_Name, (object) new ProgressBar()
+      ModalOperation.SetModalOperation(this, new ModalOperation(Miscellaneous.Generic_Loading_Name, new ProgressBar()
       {
         IsIndeterminate = true
-      }, (CancellationTokenSource) null));
+      }, null));
       this.IsLoading = true;
       // Popups are disabled and closed while the loading modal covers the control, and the finally
       // block re-enables them.
@@ -136,13 +135,13 @@ public partial class PanoramaManagement : UserControl
     // A single panorama and a collection are both accepted as the parameter, and each case is
     // checked separately.
     bool flag1 = e.Parameter is PanoramaViewModel parameter && parameter.IsProcessing;
-    bool flag2 = e.Parameter is IEnumerable<object> source && source.OfType<PanoramaViewModel>().Any<PanoramaViewModel>((Func<PanoramaViewModel, bool>) (p => p.IsProcessing));
+    bool flag2 = e.Parameter is IEnumerable<object> source && source.OfType<PanoramaViewModel>().Any<PanoramaViewModel>(p => p.IsProcessing);
     bool flag3 = e.Parameter is PanoramaViewModel panoramaViewModel && !panoramaViewModel.IsInCloud;
-    bool flag4 = e.Parameter is IEnumerable<object> objects && objects.OfType<PanoramaViewModel>().Any<PanoramaViewModel>((Func<PanoramaViewModel, bool>) (p => !p.IsInCloud));
+    bool flag4 = e.Parameter is IEnumerable<object> objects && objects.OfType<PanoramaViewModel>().Any<PanoramaViewModel>(p => !p.IsInCloud);
     // Enabled only when no targeted panorama is processing and at least one is not yet in the
     // cloud. For example, a selection of three with one local item is enabled, but it becomes
     // disabled as soon as any of the three is processing.
-    e.CanExecute = new bool?(!flag1 && !flag2 && (flag3 | flag4));
+    e.CanExecute = !flag1 && !flag2 && (flag3 | flag4);
   }
 
   private async void UploadToCloud_Executed(object? sender, ExecutedRoutedEventArgs e)
@@ -150,14 +149,14 @@ public partial class PanoramaManagement : UserControl
     // The account state is read only after initialisation has completed. If the user is not logged
     // in and declines the prompt, nothing is uploaded.
     await this._accountManager.EnsureInitializedAsync(new CancellationToken());
-    if (this._accountManager.State != AccountState.Authenticated && !await this._uploadMigrationDialogs.ShowPromptToLoginDialogAsync(EltadorWindow.GetWindow((Visual) this), new CancellationToken()))
+    if (this._accountManager.State != AccountState.Authenticated && !await this._uploadMigrationDialogs.ShowPromptToLoginDialogAsync(EltadorWindow.GetWindow(this), new CancellationToken()))
       return;
     PanoramaViewModel panorama = (PanoramaViewModel) e.Parameter;
-    Control control = this._uploadModalOperationTemplate.Build((object) null);
-    control.DataContext = (object) panorama;
+    Control control = this._uploadModalOperationTemplate.Build(null);
+    control.DataContext = panorama;
     // The upload template binds to the panorama itself, so its UploadProgress, a fraction from 0
     // to 1, drives the bar and the percentage.
-    ModalOperation.SetModalOperation(this, new ModalOperation(Panorama.Uploading_Progress_Title, (object) control, (CancellationTokenSource) null));
+    ModalOperation.SetModalOperation(this, new ModalOperation(Panorama.Uploading_Progress_Title, control, null));
     this.ClosePopups(true);
     try
     {
@@ -169,16 +168,16 @@ public partial class PanoramaManagement : UserControl
       // When the server sent a response, its numeric status and description replace the generic
       // text, for example 503 and its status line.
       if (ex.Response is HttpWebResponse response)
-        body = string.Format(Panorama.CloudDelete_Error_Http_Body, (object) (int) response.StatusCode, (object) response.StatusDescription);
-      EltadorWindow? window1 = EltadorWindow.GetWindow((Visual) this);
+        body = string.Format(Panorama.CloudDelete_Error_Http_Body, (int) response.StatusCode, response.StatusDescription);
+      EltadorWindow? window1 = EltadorWindow.GetWindow(this);
       if (window1 != null)
-        await window1.ShowAsync(Panorama.Upload_Error_Title, (object) body, (Action<MessageBoxFooterBuilder>) (b => b.WithOkButton((object) null, (Action<MessageBoxButtonBuilder>) null)), (Control) null, "", new CancellationToken());
+        await window1.ShowAsync(Panorama.Upload_Error_Title, body, b => b.WithOkButton(null, null), null, "", new CancellationToken());
     }
     catch (Exception ex)
     {
       this._logger.LogException(ex);
-      if (EltadorWindow.GetWindow((Visual) this) != null)
-        await EltadorWindow.GetWindow((Visual) this).ShowAsync(Panorama.Upload_Error_Title, (object) Panorama.Upload_Error_Body, (Action<MessageBoxFooterBuilder>) (b => b.WithOkButton((object) null, (Action<MessageBoxButtonBuilder>) null)), (Control) null, "", new CancellationToken());
+      if (EltadorWindow.GetWindow(this) != null)
+        await EltadorWindow.GetWindow(this).ShowAsync(Panorama.Upload_Error_Title, Panorama.Upload_Error_Body, b => b.WithOkButton(null, null), null, "", new CancellationToken());
     }
     finally
     {
@@ -214,8 +213,8 @@ public partial class PanoramaManagement : UserControl
       return;
     // Only panoramas not in the cloud are deleted, and the count in the confirmation text is taken
     // from this filtered set. Selecting four items with one in the cloud asks about 3.
-    PanoramaViewModel[] localPanoramas = ((IEnumerable<PanoramaViewModel>) panoramas).Where<PanoramaViewModel>((Func<PanoramaViewModel, bool>) (p => !p.IsInCloud)).ToArray<PanoramaViewModel>();
-    if (await EltadorWindow.GetWindow((Visual) this).ShowAsync(Miscellaneous.Generic_Delete_Button, (object) (localPanoramas.Length == 1 ? Panorama.DeletePanorama_Confirmation_Body : string.Format(Panorama.DeleteMultiplePanoramas_Body, (object) localPanoramas.Length)), (Action<MessageBoxFooterBuilder>) (b => b.WithOkButton((object) Miscellaneous.Generic_Delete_Button, (Action<MessageBoxButtonBuilder>) null).WithCancelButton((object) null, (Action<MessageBoxButtonBuilder>) null))) != DialogResult.Ok)
+    PanoramaViewModel[] localPanoramas = panoramas.Where<PanoramaViewModel>(p => !p.IsInCloud).ToArray<PanoramaViewModel>();
+    if (await EltadorWindow.GetWindow(this).ShowAsync(Miscellaneous.Generic_Delete_Button, localPanoramas.Length == 1 ? Panorama.DeletePanorama_Confirmation_Body : string.Format(Panorama.DeleteMultiplePanoramas_Body, localPanoramas.Length), b => b.WithOkButton(Miscellaneous.Generic_Delete_Button, null).WithCancelButton(null, null)) != DialogResult.Ok)
       return;
     IProgressInfo progressInfo = this._progressInfoFactory();
     int startingCount = 0;
@@ -228,7 +227,7 @@ public partial class PanoramaManagement : UserControl
       {
         panoramaViewModel.DeletePanorama();
         ++startingCount;
-        progressInfo.SetProgress(startingCount, localPanoramas.Length, Panorama.deleting_Progress_Title, (string) null);
+        progressInfo.SetProgress(startingCount, localPanoramas.Length, Panorama.deleting_Progress_Title, null);
       }
     }
     catch (Exception ex)
@@ -252,18 +251,18 @@ public partial class PanoramaManagement : UserControl
     // progressInfo, seeded at zero, so five items start at "0 / 5" and advance with each one.
     if (panoramas.Length == 1)
     {
-      ModalOperation.SetModalOperation(this, new ModalOperation(title, (object) new ProgressBar()
+      ModalOperation.SetModalOperation(this, new ModalOperation(title, new ProgressBar()
       {
         IsIndeterminate = true
-      }, (CancellationTokenSource) null));
+      }, null));
     }
     else
     {
-      Control control = this._deletionModalOperationTemplate.Build((object) null);
-      control.DataContext = (object) progressInfo;
+      Control control = this._deletionModalOperationTemplate.Build(null);
+      control.DataContext = progressInfo;
       // Seeding before the modal is shown means the counter never starts blank.
-      progressInfo.SetProgress(0, panoramas.Length, title, (string) null);
-      ModalOperation.SetModalOperation(this, new ModalOperation(title, (object) control, (CancellationTokenSource) null));
+      progressInfo.SetProgress(0, panoramas.Length, title, null);
+      ModalOperation.SetModalOperation(this, new ModalOperation(title, control, null));
     }
     this.ClosePopups(true);
   }
@@ -271,8 +270,8 @@ public partial class PanoramaManagement : UserControl
   private void RemoveFromCloud_CanExecute(object sender, CanExecuteRoutedEventArgs e)
   {
     bool flag1 = e.Parameter is PanoramaViewModel parameter && parameter.CanRemoveFromCloud();
-    bool flag2 = e.Parameter is IEnumerable<object> source && source.Cast<PanoramaViewModel>().Any<PanoramaViewModel>((Func<PanoramaViewModel, bool>) (p => p.CanRemoveFromCloud()));
-    e.CanExecute = new bool?(flag1 | flag2);
+    bool flag2 = e.Parameter is IEnumerable<object> source && source.Cast<PanoramaViewModel>().Any<PanoramaViewModel>(p => p.CanRemoveFromCloud());
+    e.CanExecute = flag1 | flag2;
   }
 
   private async void RemoveFromCloud_Executed(object sender, ExecutedRoutedEventArgs e)
@@ -297,8 +296,8 @@ public partial class PanoramaManagement : UserControl
     {
       // Only panoramas that can be removed from the cloud are processed, and the confirmation
       // count reflects that filtered set.
-      PanoramaViewModel[] cloudPanoramas = ((IEnumerable<PanoramaViewModel>) panoramas).Where<PanoramaViewModel>((Func<PanoramaViewModel, bool>) (p => p.CanRemoveFromCloud())).ToArray<PanoramaViewModel>();
-      if (await EltadorWindow.GetWindow((Visual) this).ShowAsync(Panorama.RemoveFromCloud_Title, (object) (cloudPanoramas.Length == 1 ? Panorama.RemoveFromCloud_Body : string.Format(Panorama.RemoveMultiplePanoramasFromCloud_Body, (object) cloudPanoramas.Length)), (Action<MessageBoxFooterBuilder>) (b => b.WithOkButton((object) Miscellaneous.Generic_Remove_Button, (Action<MessageBoxButtonBuilder>) null).WithCancelButton((object) null, (Action<MessageBoxButtonBuilder>) null))) != DialogResult.Ok)
+      PanoramaViewModel[] cloudPanoramas = panoramas.Where<PanoramaViewModel>(p => p.CanRemoveFromCloud()).ToArray<PanoramaViewModel>();
+      if (await EltadorWindow.GetWindow(this).ShowAsync(Panorama.RemoveFromCloud_Title, cloudPanoramas.Length == 1 ? Panorama.RemoveFromCloud_Body : string.Format(Panorama.RemoveMultiplePanoramasFromCloud_Body, cloudPanoramas.Length), b => b.WithOkButton(Miscellaneous.Generic_Remove_Button, null).WithCancelButton(null, null)) != DialogResult.Ok)
         return;
       IProgressInfo progressInfo = this._progressInfoFactory();
       int startingCount = 0;
@@ -311,13 +310,13 @@ public partial class PanoramaManagement : UserControl
         {
           await panoramaViewModel.RemoveFromCloudAsync();
           ++startingCount;
-          progressInfo.SetProgress(startingCount, cloudPanoramas.Length, Panorama.Removing_Progress_Title, (string) null);
+          progressInfo.SetProgress(startingCount, cloudPanoramas.Length, Panorama.Removing_Progress_Title, null);
         }
       }
       catch (Exception ex)
       {
         this._logger.LogException(ex);
-        await EltadorWindow.GetWindow((Visual) this).ShowAsync(Panorama.CloudDelete_Error_Title, (object) Panorama.CloudDelete_Error_Generic_Body, (Action<MessageBoxFooterBuilder>) (b => b.WithOkButton((object) null, (Action<MessageBoxButtonBuilder>) null)), (Control) null, "", new CancellationToken());
+        await EltadorWindow.GetWindow(this).ShowAsync(Panorama.CloudDelete_Error_Title, Panorama.CloudDelete_Error_Generic_Body, b => b.WithOkButton(null, null), null, "", new CancellationToken());
       }
       finally
       {
@@ -334,15 +333,15 @@ public partial class PanoramaManagement : UserControl
     MenuFlyout sender1 = (MenuFlyout) sender;
     // Single throws if a menu item with this name is missing or duplicated, so these names must
     // match the x:Name values in the markup.
-    MenuItem menuItem1 = sender1.Items.OfType<MenuItem>().Single<MenuItem>((Func<MenuItem, bool>) (mi => mi.Name == "DeleteMenuItem"));
-    MenuItem menuItem2 = sender1.Items.OfType<MenuItem>().Single<MenuItem>((Func<MenuItem, bool>) (mi => mi.Name == "RemoveFromCloudMenuItem"));
+    MenuItem menuItem1 = sender1.Items.OfType<MenuItem>().Single<MenuItem>(mi => mi.Name == "DeleteMenuItem");
+    MenuItem menuItem2 = sender1.Items.OfType<MenuItem>().Single<MenuItem>(mi => mi.Name == "RemoveFromCloudMenuItem");
     // The headers count the whole current selection, filtered with the same rules the delete and
     // remove commands apply.
     IEnumerable<PanoramaViewModel> source = this.PanoramasList.SelectedItems.Cast<PanoramaViewModel>();
-    IEnumerable<PanoramaViewModel> panoramaViewModels1 = source.Where<PanoramaViewModel>((Func<PanoramaViewModel, bool>) (p => !p.IsInCloud));
-    IEnumerable<PanoramaViewModel> panoramaViewModels2 = source.Where<PanoramaViewModel>((Func<PanoramaViewModel, bool>) (p => p.CanRemoveFromCloud()));
-    menuItem1.Header = (object) string.Format(Panorama.DeletePanoramasLocally_Header, (object) panoramaViewModels1.Count<PanoramaViewModel>());
-    menuItem2.Header = (object) string.Format(Panorama.RemovePanoramasFromCloud_Header, (object) panoramaViewModels2.Count<PanoramaViewModel>());
+    IEnumerable<PanoramaViewModel> panoramaViewModels1 = source.Where<PanoramaViewModel>(p => !p.IsInCloud);
+    IEnumerable<PanoramaViewModel> panoramaViewModels2 = source.Where<PanoramaViewModel>(p => p.CanRemoveFromCloud());
+    menuItem1.Header = string.Format(Panorama.DeletePanoramasLocally_Header, panoramaViewModels1.Count<PanoramaViewModel>());
+    menuItem2.Header = string.Format(Panorama.RemovePanoramasFromCloud_Header, panoramaViewModels2.Count<PanoramaViewModel>());
   }
 
   /// <summary>
@@ -369,8 +368,8 @@ public partial class PanoramaManagement : UserControl
     // be removed from the cloud. It also needs at least one panorama already in the cloud to serve
     // as the replacement target.
     if (this.ViewModel.IsUserLoggedIn && this.ViewModel.SupportsCloudModification && e.Parameter is PanoramaViewModel parameter && parameter.CanRemoveFromCloud() && !parameter.IsInCloud)
-      flag = this.ViewModel.Panoramas.Any<PanoramaViewModel>((Func<PanoramaViewModel, bool>) (p => p.IsInCloud));
-    e.CanExecute = new bool?(flag);
+      flag = this.ViewModel.Panoramas.Any<PanoramaViewModel>(p => p.IsInCloud);
+    e.CanExecute = flag;
   }
 
   private void Replace_Executed(object? sender, ExecutedRoutedEventArgs e)
@@ -379,6 +378,6 @@ public partial class PanoramaManagement : UserControl
     // panoramas as replacement targets.
     PanoramaReplaceWindow replaceWindow = this._panoramaReplaceWindowFactory((PanoramaViewModel) e.Parameter, this.ViewModel);
     replaceWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-    replaceWindow.ShowDialog((Window) EltadorWindow.GetWindow((Visual) this));
+    replaceWindow.ShowDialog(EltadorWindow.GetWindow(this));
   }
 }
