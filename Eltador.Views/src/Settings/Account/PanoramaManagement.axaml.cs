@@ -134,14 +134,14 @@ public partial class PanoramaManagement : UserControl
   {
     // A single panorama and a collection are both accepted as the parameter, and each case is
     // checked separately.
-    bool flag1 = e.Parameter is PanoramaViewModel parameter && parameter.IsProcessing;
-    bool flag2 = e.Parameter is IEnumerable<object> source && source.OfType<PanoramaViewModel>().Any<PanoramaViewModel>(p => p.IsProcessing);
-    bool flag3 = e.Parameter is PanoramaViewModel panoramaViewModel && !panoramaViewModel.IsInCloud;
-    bool flag4 = e.Parameter is IEnumerable<object> objects && objects.OfType<PanoramaViewModel>().Any<PanoramaViewModel>(p => !p.IsInCloud);
+    bool singleIsProcessing = e.Parameter is PanoramaViewModel parameter && parameter.IsProcessing;
+    bool anyIsProcessing = e.Parameter is IEnumerable<object> source && source.OfType<PanoramaViewModel>().Any<PanoramaViewModel>(p => p.IsProcessing);
+    bool singleIsLocal = e.Parameter is PanoramaViewModel panoramaViewModel && !panoramaViewModel.IsInCloud;
+    bool anyIsLocal = e.Parameter is IEnumerable<object> objects && objects.OfType<PanoramaViewModel>().Any<PanoramaViewModel>(p => !p.IsInCloud);
     // Enabled only when no targeted panorama is processing and at least one is not yet in the
     // cloud. For example, a selection of three with one local item is enabled, but it becomes
     // disabled as soon as any of the three is processing.
-    e.CanExecute = !flag1 && !flag2 && (flag3 | flag4);
+    e.CanExecute = !singleIsProcessing && !anyIsProcessing && (singleIsLocal | anyIsLocal);
   }
 
   private async void UploadToCloud_Executed(object? sender, ExecutedRoutedEventArgs e)
@@ -169,9 +169,9 @@ public partial class PanoramaManagement : UserControl
       // text, for example 503 and its status line.
       if (ex.Response is HttpWebResponse response)
         body = string.Format(Panorama.CloudDelete_Error_Http_Body, (int) response.StatusCode, response.StatusDescription);
-      EltadorWindow? window1 = EltadorWindow.GetWindow(this);
-      if (window1 != null)
-        await window1.ShowAsync(Panorama.Upload_Error_Title, body, b => b.WithOkButton(null, null), null, "", new CancellationToken());
+      EltadorWindow? window = EltadorWindow.GetWindow(this);
+      if (window != null)
+        await window.ShowAsync(Panorama.Upload_Error_Title, body, b => b.WithOkButton(null, null), null, "", new CancellationToken());
     }
     catch (Exception ex)
     {
@@ -217,7 +217,7 @@ public partial class PanoramaManagement : UserControl
     if (await EltadorWindow.GetWindow(this).ShowAsync(Miscellaneous.Generic_Delete_Button, localPanoramas.Length == 1 ? Panorama.DeletePanorama_Confirmation_Body : string.Format(Panorama.DeleteMultiplePanoramas_Body, localPanoramas.Length), b => b.WithOkButton(Miscellaneous.Generic_Delete_Button, null).WithCancelButton(null, null)) != DialogResult.Ok)
       return;
     IProgressInfo progressInfo = this._progressInfoFactory();
-    int startingCount = 0;
+    int completedCount = 0;
     this.StartModalOperation(localPanoramas, progressInfo, Panorama.deleting_Progress_Title);
     try
     {
@@ -226,8 +226,8 @@ public partial class PanoramaManagement : UserControl
       foreach (PanoramaViewModel panoramaViewModel in localPanoramas)
       {
         panoramaViewModel.DeletePanorama();
-        ++startingCount;
-        progressInfo.SetProgress(startingCount, localPanoramas.Length, Panorama.deleting_Progress_Title, null);
+        ++completedCount;
+        progressInfo.SetProgress(completedCount, localPanoramas.Length, Panorama.deleting_Progress_Title, null);
       }
     }
     catch (Exception ex)
@@ -269,9 +269,9 @@ public partial class PanoramaManagement : UserControl
 
   private void RemoveFromCloud_CanExecute(object sender, CanExecuteRoutedEventArgs e)
   {
-    bool flag1 = e.Parameter is PanoramaViewModel parameter && parameter.CanRemoveFromCloud();
-    bool flag2 = e.Parameter is IEnumerable<object> source && source.Cast<PanoramaViewModel>().Any<PanoramaViewModel>(p => p.CanRemoveFromCloud());
-    e.CanExecute = flag1 | flag2;
+    bool singleCanBeRemoved = e.Parameter is PanoramaViewModel parameter && parameter.CanRemoveFromCloud();
+    bool anyCanBeRemoved = e.Parameter is IEnumerable<object> source && source.Cast<PanoramaViewModel>().Any<PanoramaViewModel>(p => p.CanRemoveFromCloud());
+    e.CanExecute = singleCanBeRemoved | anyCanBeRemoved;
   }
 
   private async void RemoveFromCloud_Executed(object sender, ExecutedRoutedEventArgs e)
@@ -300,7 +300,7 @@ public partial class PanoramaManagement : UserControl
       if (await EltadorWindow.GetWindow(this).ShowAsync(Panorama.RemoveFromCloud_Title, cloudPanoramas.Length == 1 ? Panorama.RemoveFromCloud_Body : string.Format(Panorama.RemoveMultiplePanoramasFromCloud_Body, cloudPanoramas.Length), b => b.WithOkButton(Miscellaneous.Generic_Remove_Button, null).WithCancelButton(null, null)) != DialogResult.Ok)
         return;
       IProgressInfo progressInfo = this._progressInfoFactory();
-      int startingCount = 0;
+      int completedCount = 0;
       this.StartModalOperation(cloudPanoramas, progressInfo, Panorama.Removing_Progress_Title);
       try
       {
@@ -309,8 +309,8 @@ public partial class PanoramaManagement : UserControl
         foreach (PanoramaViewModel panoramaViewModel in cloudPanoramas)
         {
           await panoramaViewModel.RemoveFromCloudAsync();
-          ++startingCount;
-          progressInfo.SetProgress(startingCount, cloudPanoramas.Length, Panorama.Removing_Progress_Title, null);
+          ++completedCount;
+          progressInfo.SetProgress(completedCount, cloudPanoramas.Length, Panorama.Removing_Progress_Title, null);
         }
       }
       catch (Exception ex)
@@ -330,18 +330,18 @@ public partial class PanoramaManagement : UserControl
   private void ContextMenu_Opened(object? sender, EventArgs e)
   {
     this.ClosePopups(true);
-    MenuFlyout sender1 = (MenuFlyout) sender;
+    MenuFlyout menu = (MenuFlyout) sender;
     // Single throws if a menu item with this name is missing or duplicated, so these names must
     // match the x:Name values in the markup.
-    MenuItem menuItem1 = sender1.Items.OfType<MenuItem>().Single<MenuItem>(mi => mi.Name == "DeleteMenuItem");
-    MenuItem menuItem2 = sender1.Items.OfType<MenuItem>().Single<MenuItem>(mi => mi.Name == "RemoveFromCloudMenuItem");
+    MenuItem deleteMenuItem = menu.Items.OfType<MenuItem>().Single<MenuItem>(mi => mi.Name == "DeleteMenuItem");
+    MenuItem removeFromCloudMenuItem = menu.Items.OfType<MenuItem>().Single<MenuItem>(mi => mi.Name == "RemoveFromCloudMenuItem");
     // The headers count the whole current selection, filtered with the same rules the delete and
     // remove commands apply.
-    IEnumerable<PanoramaViewModel> source = this.PanoramasList.SelectedItems.Cast<PanoramaViewModel>();
-    IEnumerable<PanoramaViewModel> panoramaViewModels1 = source.Where<PanoramaViewModel>(p => !p.IsInCloud);
-    IEnumerable<PanoramaViewModel> panoramaViewModels2 = source.Where<PanoramaViewModel>(p => p.CanRemoveFromCloud());
-    menuItem1.Header = string.Format(Panorama.DeletePanoramasLocally_Header, panoramaViewModels1.Count<PanoramaViewModel>());
-    menuItem2.Header = string.Format(Panorama.RemovePanoramasFromCloud_Header, panoramaViewModels2.Count<PanoramaViewModel>());
+    IEnumerable<PanoramaViewModel> selectedPanoramas = this.PanoramasList.SelectedItems.Cast<PanoramaViewModel>();
+    IEnumerable<PanoramaViewModel> localPanoramas = selectedPanoramas.Where<PanoramaViewModel>(p => !p.IsInCloud);
+    IEnumerable<PanoramaViewModel> cloudPanoramas = selectedPanoramas.Where<PanoramaViewModel>(p => p.CanRemoveFromCloud());
+    deleteMenuItem.Header = string.Format(Panorama.DeletePanoramasLocally_Header, localPanoramas.Count<PanoramaViewModel>());
+    removeFromCloudMenuItem.Header = string.Format(Panorama.RemovePanoramasFromCloud_Header, cloudPanoramas.Count<PanoramaViewModel>());
   }
 
   /// <summary>
@@ -363,13 +363,13 @@ public partial class PanoramaManagement : UserControl
 
   private void Replace_CanExecute(object? sender, CanExecuteRoutedEventArgs e)
   {
-    bool flag = false;
+    bool canReplace = false;
     // Replacing needs a logged-in user, cloud modification support, and a local panorama that can
     // be removed from the cloud. It also needs at least one panorama already in the cloud to serve
     // as the replacement target.
     if (this.ViewModel.IsUserLoggedIn && this.ViewModel.SupportsCloudModification && e.Parameter is PanoramaViewModel parameter && parameter.CanRemoveFromCloud() && !parameter.IsInCloud)
-      flag = this.ViewModel.Panoramas.Any<PanoramaViewModel>(p => p.IsInCloud);
-    e.CanExecute = flag;
+      canReplace = this.ViewModel.Panoramas.Any<PanoramaViewModel>(p => p.IsInCloud);
+    e.CanExecute = canReplace;
   }
 
   private void Replace_Executed(object? sender, ExecutedRoutedEventArgs e)
