@@ -86,22 +86,18 @@ namespace Eltador.Views.Settings.Account
 			AvaloniaContext.Current.Resolve(out _dispatcher);
 			AvaloniaContext.Current.Resolve(out _languagesProvider);
 			SourcePanorama = sourcePanorama;
-			PanoramaManagementViewModel panoramaManagementViewModel = viewModel;
-			SortedObservableCollectionView<PanoramaViewModel> p;
-			SortedObservableCollectionView<string> s;
-			ViewModel = panoramaManagementViewModel;
-			PanoramaManagementViewModel panoramaManagementViewModel1 = panoramaManagementViewModel;
-			DataContext = panoramaManagementViewModel1;
+			ViewModel = viewModel;
+			DataContext = viewModel;
 			InitializeComponent();
 			ShellExecutorExtensions.InstallHyperlinkButtonUriNavigation(this);
 			// Comparing p2 to p1 puts the newest panoramas first.
-			p = new SortedObservableCollectionView<PanoramaViewModel>(ViewModel.Panoramas, (PanoramaViewModel p1, PanoramaViewModel p2) => p2.TimeOfCreation.CompareTo(p1.TimeOfCreation));
-			FilteredPanoramas = new FilteredObservableCollectionView<PanoramaViewModel>(p, Filter_Panoramas);
+			SortedObservableCollectionView<PanoramaViewModel> sortedPanoramas = new SortedObservableCollectionView<PanoramaViewModel>(ViewModel.Panoramas, (PanoramaViewModel p1, PanoramaViewModel p2) => p2.TimeOfCreation.CompareTo(p1.TimeOfCreation));
+			FilteredPanoramas = new FilteredObservableCollectionView<PanoramaViewModel>(sortedPanoramas, Filter_Panoramas);
 			// The projects are put into a new collection, so this view does not follow later
 			// changes to ViewModel.Projects.
-			s = new SortedObservableCollectionView<string>(new System.Collections.ObjectModel.ObservableCollection<string>(ViewModel.Projects),
+			SortedObservableCollectionView<string> sortedProjects = new SortedObservableCollectionView<string>(new System.Collections.ObjectModel.ObservableCollection<string>(ViewModel.Projects),
 				new AlphaNumericalComparer(_languagesProvider.ActiveLanguage));
-			FilteredProjects = new FilteredObservableCollectionView<string>(s, Filter_Projects);
+			FilteredProjects = new FilteredObservableCollectionView<string>(sortedProjects, Filter_Projects);
 		}
 
 		static PanoramaReplaceWindow()
@@ -123,7 +119,7 @@ namespace Eltador.Views.Settings.Account
 		{
 			PanoramaReplaceWindow panoramaReplaceWindow = (PanoramaReplaceWindow) sender;
 			// Closing is blocked while a replace is running.
-			e.CanExecute = new bool?(ModalOperation.GetModalOperation(panoramaReplaceWindow) == null);
+			e.CanExecute = ModalOperation.GetModalOperation(panoramaReplaceWindow) == null;
 			e.Handled = true;
 		}
 
@@ -241,7 +237,7 @@ namespace Eltador.Views.Settings.Account
 		{
 			PanoramaReplaceWindow panoramaReplaceWindow = (PanoramaReplaceWindow) sender;
 			// Save is only offered on the confirmation page and only once a target is chosen.
-			e.CanExecute = new bool?(panoramaReplaceWindow.TargetPanorama != null && panoramaReplaceWindow.Tabs.SelectedItem == panoramaReplaceWindow.ConfirmReplace);
+			e.CanExecute = panoramaReplaceWindow.TargetPanorama != null && panoramaReplaceWindow.Tabs.SelectedItem == panoramaReplaceWindow.ConfirmReplace;
 			e.Handled = true;
 		}
 
@@ -252,15 +248,12 @@ namespace Eltador.Views.Settings.Account
 
 		private async Task Save_ExecutedAsync()
 		{
-			System.Progress<ByteCountProgress> progress;
-			ProgressBar progressBar1 = new ProgressBar();
-			progressBar1.Maximum = 1;
-			ProgressBar progressBar = progressBar1;
+			ProgressBar progressBar = new ProgressBar();
+			progressBar.Maximum = 1;
 			TextBlock textBlock = new TextBlock();
 			textBlock.TextAlignment = TextAlignment.Center;
 			textBlock.Text = "0 %";
-			TextBlock textBlock1 = textBlock;
-			progress = new System.Progress<ByteCountProgress>();
+			System.Progress<ByteCountProgress> progress = new System.Progress<ByteCountProgress>();
 			progress.ProgressChanged += (object _, ByteCountProgress byteProgress) => {
 				// Progress events are passed through the dispatcher before the progress bar and
 				// text are updated.
@@ -270,12 +263,12 @@ namespace Eltador.Views.Settings.Account
 					// 2048 bytes gives 0.25, which displays as "25 %" through P0.
 					double value = (double) byteProgress.CompletedLength / byteProgress.TotalLength;
 					progressBar.Value = value;
-					textBlock1.Text = value.ToString("P0");
+					textBlock.Text = value.ToString("P0");
 				});
 			};
 			StackPanel stackPanel = new StackPanel();
 			stackPanel.Children.Add(progressBar);
-			stackPanel.Children.Add(textBlock1);
+			stackPanel.Children.Add(textBlock);
 			ModalOperation.SetModalOperation(this, new ModalOperation(
 				WebStandalone.Replace_Progress_Title, stackPanel));
 			try
