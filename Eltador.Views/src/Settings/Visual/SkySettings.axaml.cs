@@ -108,10 +108,9 @@ namespace Eltador.Views.Settings.Visual
             if (files.Count == 1)
             {
                 // Items with no local file system path are ignored.
-                if (files[0].TryGetLocalPath() is { } path)
+                if (files[0].TryGetLocalPath() is { } skyboxPath)
                 {
                     // The local path is already decoded, so it is validated and stored as is.
-                    var skyboxPath = path;
                     // Only a path that passes validation reaches the view model. Otherwise the
                     // current skybox setting stays unchanged.
                     if (_skyboxValidator.ValidateSkyboxFile(skyboxPath))
