@@ -358,8 +358,7 @@ namespace Eltador.Views.Collaboration
                 _viewModel.IssuesProvider!.ClearIssueResources(previousIssue.Issue);
                 RemoveAnnotationAndUnsubscribeIssue(previousIssue.Issue);
             }
-            var newEditingIssue = _viewModel.ActiveIssue.ToIssueViewModel(_viewModel, _bcfImporterExporter);
-            EditingIssue = newEditingIssue;
+            EditingIssue = _viewModel.ActiveIssue.ToIssueViewModel(_viewModel, _bcfImporterExporter);
             if (EditingIssue == null)
             {
                 // Returning to the list restores focus to the selected entry, or to the list
