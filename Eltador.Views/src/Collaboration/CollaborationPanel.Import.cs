@@ -121,7 +121,7 @@ public partial class CollaborationPanel : UserControl, IPromptSave, INotifyPrope
 
     private string ClearIssuesSearch()
     {
-        return ((TextBox)IssuesSearch).Text = string.Empty;
+        return IssuesSearch.Text = string.Empty;
     }
 
     private CollaborationIssueViewModel? CreateEditingIssue()
