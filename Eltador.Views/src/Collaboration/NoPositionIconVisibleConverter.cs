@@ -13,7 +13,7 @@ namespace Eltador.Views.Collaboration
 		{
 			// True only for an issue with neither a position nor a camera position; any other
 			// value gives false.
-			return (value as ICollaborationIssue) is ICollaborationIssue issue 
+			return value is ICollaborationIssue issue 
 				&& !issue.DefaultViewport.Position.HasValue 
 				&& !issue.DefaultViewport.CameraPosition.HasValue;
 		}
