@@ -153,8 +153,8 @@ public partial class ProjectSelect : UserControl
     private int SortProjects(ProjectViewModel a, ProjectViewModel b)
     {
         // Sorting by hub first keeps each hub's projects contiguous for AddHubsToProjects.
-        var hubName = string.Compare(a.Hub.Name, b.Hub.Name, StringComparison.InvariantCulture);
-        return hubName == 0 ? string.Compare(a.Project.Name, b.Project.Name, StringComparison.InvariantCulture) : hubName;
+        var hubComparison = string.Compare(a.Hub.Name, b.Hub.Name, StringComparison.InvariantCulture);
+        return hubComparison == 0 ? string.Compare(a.Project.Name, b.Project.Name, StringComparison.InvariantCulture) : hubComparison;
     }
     private void OnSortedCollectionChanged(object? sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
     {
