@@ -36,10 +36,10 @@ namespace Eltador.Views.Collaboration
 
 		public bool Match(object? data)
 		{
-			ICollaborationIssue? viewModel = (data as CollaborationIssueViewModel)?.Issue;
+			ICollaborationIssue? issue = (data as CollaborationIssueViewModel)?.Issue;
 
 			// Must accept the same cases Build handles, or Build would throw on matched data.
-			return viewModel is IBimTrackIssue or IEmbeddedCollaborationIssue || viewModel is null ;
+			return issue is IBimTrackIssue or IEmbeddedCollaborationIssue || issue is null ;
 		}
 	}
 }
