@@ -120,8 +120,8 @@ public partial class SceneUploadDialog : DialogWindow
         {
             _cancellationTokenSource = new();
             _client = await _clientFactory.CreateAsync(_cancellationTokenSource.Token);
-            string screenshotFilePath = _rendererActiveDocumentObserver.Source?.Name ?? "eltador-scene";
-            await _client.ReportSettingsAsync(new(screenshotFilePath));
+            string sceneName = _rendererActiveDocumentObserver.Source?.Name ?? "eltador-scene";
+            await _client.ReportSettingsAsync(new(sceneName));
             // The loop is not awaited so that navigation can go on; events are handled one at a
             // time in the order they arrive.
             _ = Task.Run(async () =>
