@@ -51,7 +51,7 @@ namespace Eltador.Views.Collaboration
         private async void ArchiveToggle(object sender, ExecutedRoutedEventArgs e)
         {
             if (TopLevel.GetTopLevel(this) is not Window window ||
-                EditingIssue?.Issue is not IArchivableCollaborationIssue archivedIssue ||
+                EditingIssue?.Issue is not IArchivableCollaborationIssue archivableIssue ||
                 _viewModel.IssuesProvider is not { } issuesProvider)
             {
                 return;
@@ -68,17 +68,17 @@ namespace Eltador.Views.Collaboration
 
             try
             {
-                if (archivedIssue.IsArchived)
+                if (archivableIssue.IsArchived)
                 {
-                    issuesProvider.RestoreIssue(archivedIssue);
+                    issuesProvider.RestoreIssue(archivableIssue);
                 }
                 else
                 {
-                    issuesProvider.ArchiveIssue(archivedIssue);
+                    issuesProvider.ArchiveIssue(archivableIssue);
                 }
 
                 // Make sure ActiveIssue is still the same and no other issue was opened.
-                if (archivedIssue == _viewModel.ActiveIssue)
+                if (archivableIssue == _viewModel.ActiveIssue)
                 {
                     _viewModel.ActiveIssue = null;
                 }
