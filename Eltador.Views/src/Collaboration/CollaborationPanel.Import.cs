@@ -57,18 +57,18 @@ public partial class CollaborationPanel : UserControl, IPromptSave, INotifyPrope
     {
         string activeDocumentName = _rendererActiveDocumentObserver.Source.Name;
         IStorageProvider storageProvider = TopLevel.GetTopLevel(this).StorageProvider;
-        IReadOnlyList<IStorageFile> bcfProejctFile = await storageProvider.OpenFilePickerAsync(new FilePickerOpenOptions
+        IReadOnlyList<IStorageFile> bcfProjectFiles = await storageProvider.OpenFilePickerAsync(new FilePickerOpenOptions
         {
             Title = Localization.Issue_ExportButton,
             FileTypeFilter = $"{Localization.Issue_BcfZipName}|*.bcfzip".GetFilePickerTypesList(),
             AllowMultiple = false,
             SuggestedStartLocation = await storageProvider.TryGetFolderFromPathAsync($"{activeDocumentName}.bcfzip")
         });
-        if (!bcfProejctFile.Any())
+        if (!bcfProjectFiles.Any())
         {
             return null;
         }
-        return bcfProejctFile[0].TryGetLocalPath();
+        return bcfProjectFiles[0].TryGetLocalPath();
     }
 
     private async Task DisplayInvalidIssuesIfAnyAsync(IEnumerable<(Guid Id, string Title)> invalidIssues, string zipName)
