@@ -91,7 +91,7 @@ public partial class AssetInstanceGroupDetailPanel : UserControl
       {
          // async void handler: any exception from the switch must be caught here or it would
          // escape to the dispatcher; the user gets an error dialog instead.
-         await MessageBox.ShowAsync(EltadorWindow.GetWindow(this), Localization.Assets.Library_OfflineAssets_DownloadFailed_Title, (object)Localization.Assets.Library_AccessError_Local_Body, footerBuilder => footerBuilder.WithOkButton(), MessageBox.ErrorIcon);
+         await MessageBox.ShowAsync(EltadorWindow.GetWindow(this), Localization.Assets.Library_OfflineAssets_DownloadFailed_Title, Localization.Assets.Library_AccessError_Local_Body, footerBuilder => footerBuilder.WithOkButton(), MessageBox.ErrorIcon);
       }
    }
 
