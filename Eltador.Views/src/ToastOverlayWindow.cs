@@ -41,7 +41,7 @@ public partial class ToastOverlayWindow : FloatingOverlayWindow
   {
     if (sender is ToastOverlayWindow window)
     {
-      ((Interactive)window.Toast)?.RaiseEvent(new RoutedEventArgs(Window.WindowClosedEvent));
+      window.Toast?.RaiseEvent(new RoutedEventArgs(Window.WindowClosedEvent));
     }
   }
 
