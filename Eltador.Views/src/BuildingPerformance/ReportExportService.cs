@@ -884,7 +884,7 @@ public partial class ReportExportService : IReportExportService
         // Local helper sharing the page and yPos with the enclosing method; each call draws one
         // table row and advances yPos by its height.
         void DrawLabeledValue(
-            string title, string? value, int titleOffset, int valueOffset, int verticalOffset = 10, int width = 320, int height = 32,
+            string title, string? value, int titleOffset, int valueOffset, int verticalOffset = 10, int width = ColumnWidth, int height = 32,
             bool withBackground = false, bool withTopBorder = true, bool withBottomBorder = false)
         {
             if (withBackground)
@@ -1098,7 +1098,7 @@ public partial class ReportExportService : IReportExportService
         // is 48 + 36 + 10 + 16 = 110.
         var noThermalComfortBoxHeight = HorizontalOffset * 2 + iconSize + iconMargin + ThermalUnavailabilityTextSize.Height;
 
-        page.DrawRectangle(0, yPos, 320, noThermalComfortBoxHeight, LightGrayBackground, strokeWidth: 4);
+        page.DrawRectangle(0, yPos, ColumnWidth, noThermalComfortBoxHeight, LightGrayBackground, strokeWidth: 4);
 
         yPos += HorizontalOffset;
 
