@@ -296,12 +296,12 @@ namespace Eltador.Views.Materials
                     // Captures whether the previous save had already failed before this attempt.
                     // If it had, the user has already seen the error once, so the window is
                     // allowed to close even when this save fails again.
-                    var falllback = _lastSaveFailed;
+                    var previousSaveFailed = _lastSaveFailed;
                     var savingResult = await SynchronisedSaveAsync();
                     // On the first failure the window stays open (SaveAsync shows it again and
                     // reports the error); on a repeated failure it closes anyway rather than
                     // trapping the user.
-                    var closeWindow = savingResult || falllback;
+                    var closeWindow = savingResult || previousSaveFailed;
                     if (closeWindow)
                     {
                         Close();
