@@ -707,8 +707,8 @@ namespace Eltador.Views.MaterialLibrary
 
       private void MaterialCategoryTreeViewItem_OnGenerateId(object sender, GenerateIdEventArgs e)
       {
-         TreeViewItem lbi = (TreeViewItem)sender;
-         CategoryViewModel categoryModel = (CategoryViewModel)lbi.DataContext;
+         TreeViewItem treeViewItem = (TreeViewItem)sender;
+         CategoryViewModel categoryModel = (CategoryViewModel)treeViewItem.DataContext;
          e.Id = categoryModel.Id.ToString();
       }
 
