@@ -64,7 +64,7 @@ namespace Eltador.Views.LightManagement
                   {
                      // Edit starts only when the owning container is a ListBox in single selection
                      // mode; with multi-selection, a double-tap just changes selection.
-                     if (ItemsControl.ItemsControlFromItemContainer(listBoxItem) is ListBox listBox1 && listBox1.SelectionMode == SelectionMode.Single)
+                     if (ItemsControl.ItemsControlFromItemContainer(listBoxItem) is ListBox listBox && listBox.SelectionMode == SelectionMode.Single)
                      {
                         LightManagementPanel.EditLightsCommand.Execute(lightVM, this);
                      }
