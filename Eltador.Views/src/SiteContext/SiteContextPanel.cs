@@ -75,7 +75,7 @@ public partial class SiteContextPanel : UserControl, IKeyInput, IPromptSave
 	/// returned while StreetNotFoundText (a TextBlock) is the selected tab.
 	/// </summary>
 	private IEnumerable<TreeViewItem> RootTreeViewItems =>
-		(((TabControl)TreeViewTabs).SelectedItem as TreeView)?.Items.Cast<TreeViewItem>() ?? Enumerable.Empty<TreeViewItem>();
+		(TreeViewTabs.SelectedItem as TreeView)?.Items.Cast<TreeViewItem>() ?? Enumerable.Empty<TreeViewItem>();
 
 	private static void OnMouseOverHeader(TreeViewItem item, AvaloniaPropertyChangedEventArgs<bool> args)
 	{
@@ -145,7 +145,7 @@ public partial class SiteContextPanel : UserControl, IKeyInput, IPromptSave
 		if (e.PropertyName == nameof(ViewModel.SearchQuery))
 		{
 			if (string.IsNullOrEmpty(ViewModel.SearchQuery))
-				((TabControl)TreeViewTabs).SelectedItem = SiteContextDataTree;
+				TreeViewTabs.SelectedItem = SiteContextDataTree;
 		}
 		else if (e.PropertyName == nameof(ViewModel.BuildingSearch) ||
 		         e.PropertyName == nameof(ViewModel.StreetSearch))
@@ -154,7 +154,7 @@ public partial class SiteContextPanel : UserControl, IKeyInput, IPromptSave
 			StreetsSearch.IsExpanded = true;
 
 			var noResults = !BuildingsSearch.Items.Any() && !StreetsSearch.Items.Any();
-			((TabControl)TreeViewTabs).SelectedItem =
+			TreeViewTabs.SelectedItem =
 				noResults ? StreetNotFoundText : SearchResultsDataTree;
 		}
 	}
