@@ -106,8 +106,7 @@ public partial class AssetLibraryContextualPanel : UserControl
         }
         catch
         {
-            EltadorWindow window2 = EltadorWindow.GetWindow(this);
-            MessageBox.ShowAsync(window2, Assets.Placement_Apply_Button, Assets.Placement_ApplyingChangesFailed_Body, (MessageBoxFooterBuilder b) => b.WithOkButton());
+            MessageBox.ShowAsync(EltadorWindow.GetWindow(this), Assets.Placement_Apply_Button, Assets.Placement_ApplyingChangesFailed_Body, (MessageBoxFooterBuilder b) => b.WithOkButton());
         }
     }
 
