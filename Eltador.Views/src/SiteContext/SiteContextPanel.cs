@@ -545,14 +545,14 @@ public partial class SiteContextPanel : UserControl, IKeyInput, IPromptSave
 		var groupedMetadatas = dataContext as IGrouping<IMetadataView, MetadataView<BuildingItem>>;
 
 		// For a group, the Key view stands for the whole group.
-		var right = (dataContext is IMetadataView ? ((IMetadataView)dataContext) : groupedMetadatas?.Key);
+		var clickedView = (dataContext is IMetadataView ? ((IMetadataView)dataContext) : groupedMetadatas?.Key);
 
 		// If the clicked item is selected, the action applies to the whole selection. Otherwise it
 		// applies to that item alone. With no view the result is empty.
-		return right?.IsSelected switch
+		return clickedView?.IsSelected switch
 		{
 			true => ViewModel.Selection.ToArray(),
-			false => [right],
+			false => [clickedView],
 			null => []
 		};
 	}
