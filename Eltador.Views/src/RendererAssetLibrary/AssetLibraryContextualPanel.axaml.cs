@@ -132,14 +132,14 @@ public partial class AssetLibraryContextualPanel : UserControl
     {
         var baseResult = base.MeasureOverride(availableSize);
 
-        var targetUserControlWidth1 = ButtonsGrid.IsEffectivelyVisible
+        var singleAssetControlsWidth = ButtonsGrid.IsEffectivelyVisible
             ? TotalWidth(ButtonsGrid) + SingleAssetGrid.Children.Max(TotalWidth)
             : 0;
-        var targetUserControlWidth2 = MultiAssetPlacementControls.IsEffectivelyVisible
+        var multiAssetPlacementControlsWidth = MultiAssetPlacementControls.IsEffectivelyVisible
             ? EltadorApp.GetIdealSize(MultiAssetPlacementControls)?.Width ?? 0
             : 0;
 
-        EltadorApp.SetIdealSize(this, new(Math.Max(targetUserControlWidth1, targetUserControlWidth2), baseResult.Height));
+        EltadorApp.SetIdealSize(this, new(Math.Max(singleAssetControlsWidth, multiAssetPlacementControlsWidth), baseResult.Height));
         return baseResult;
 
         static double TotalWidth(Control control)
