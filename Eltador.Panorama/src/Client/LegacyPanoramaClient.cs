@@ -1,7 +1,6 @@
 using Eltador.Authentication;
 using Eltador.Panorama.Dto;
 using Eltador.WebServices;
-using R = Eltador.Panorama.Client.ILegacyPanoramaClient;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,7 +16,7 @@ namespace Eltador.Panorama.Client
         Task<IEnumerable<PanoramaServerStateData>> GetPanoramaStatesAsync(ICollection<string> ids);
     }
 
-    public class LegacyPanoramaClient : ErrorHandlingAuthorizableApiClient, R
+    public class LegacyPanoramaClient : ErrorHandlingAuthorizableApiClient, ILegacyPanoramaClient
     {
         public LegacyPanoramaClient(IHttpProviders httpProviders, IWebServiceEndpoint endpoint)
             : base(httpProviders, endpoint, "") { }

@@ -1,7 +1,6 @@
 using Eltador.Authentication;
 using Eltador.Panorama.Dto;
 using Eltador.WebServices;
-using R = Eltador.Panorama.Client.IPanoramaClient;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Threading;
@@ -53,7 +52,7 @@ namespace Eltador.Panorama.Client
     /// Account calls use the authorized client; upload URLs, delete links and image downloads use
     /// the unauthorized one with absolute URIs.
     /// </summary>
-    public class PanoramaClient : ErrorHandlingAuthorizableApiClient, R
+    public class PanoramaClient : ErrorHandlingAuthorizableApiClient, IPanoramaClient
     {
         public PanoramaClient(IHttpProviders httpProviders, IWebServiceEndpoint endpoint)
             : base(httpProviders, endpoint, "") { }
