@@ -6,5 +6,5 @@ namespace Chaos.Accounts.Utils;
 public partial class UlaInfoProvider
 {
     public UlaStatus Status => Settings is null ? UlaStatus.NotInstalled
-        : File.Exists(Path.Combine(az, "run", "port")) ? UlaStatus.Running : UlaStatus.NotRunning;
+        : File.Exists(Path.Combine(_ulaDirectory, "run", "port")) ? UlaStatus.Running : UlaStatus.NotRunning;
 }

@@ -14,7 +14,7 @@ namespace Chaos.Accounts.Utils;
 
 public partial class UlaInfoProvider:IUlaInfoProvider
 {
-    private readonly string az;
+    private readonly string _ulaDirectory;
 
     /// <summary>
     /// Each access builds a fresh options object; the source-generated context below limits
@@ -35,7 +35,7 @@ public partial class UlaInfoProvider:IUlaInfoProvider
     public UlaInfoProvider(IFileSystemProvider fileSystemProvider,ILogSource logger)
     {
         var ulaDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),"Chaos" ,"UnifiedLogin");
-        az = ulaDir;
+        _ulaDirectory = ulaDir;
         Settings = LoadSettings(fileSystemProvider, logger, Path.Combine(ulaDir,"config.json"));
         // The port file sits in a "run" subfolder of the same directory and is read independently
         // of the settings outcome.
