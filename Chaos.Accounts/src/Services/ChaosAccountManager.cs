@@ -264,8 +264,7 @@ public sealed class ChaosAccountManager : IChaosAccountManager
                     default:
                         // Unexpected errors ask the status endpoint for a finer cause; these are
                         // logged on every tick.
-                        var errorDetails = await GetHealthStatusAsync().ConfigureAwait(false);
-                        ErrorDetails = errorDetails;
+                        ErrorDetails = await GetHealthStatusAsync().ConfigureAwait(false);
                         State = AccountState.Unavailable;
                         _logger.Error(e, "An error occurred while retrieving the current user account.");
 
@@ -304,11 +303,9 @@ public sealed class ChaosAccountManager : IChaosAccountManager
                 {
                     // The backend is unreachable for a reason other than a server error; it is put
                     // down to the proxy when one is in use.
-                    var baseErrorCode = healthStatusResponse.Local.Proxy.InUse
+                    error = healthStatusResponse.Local.Proxy.InUse
                         ? ChaosAccountError.ProxyFailure
                         : ChaosAccountError.NoBackendConnection;
-
-                    error = baseErrorCode;
                 }
             }
             else if (healthStatusResponse.Local.CurrentOSUser != osUser)
@@ -334,14 +331,12 @@ public sealed class ChaosAccountManager : IChaosAccountManager
         {
             // If the status call itself fails, only an error code is returned: a 404 gives
             // Outdated and any other failure gives NoResponse.
-            var error = e switch
+            return e switch
             {
                 HttpRequestException { StatusCode: HttpStatusCode.NotFound } => ChaosAccountError.Outdated,
                 OperationCanceledException or HttpRequestException { HttpRequestError: HttpRequestError.ConnectionError } => ChaosAccountError.NoResponse,
                 _ => ChaosAccountError.NoResponse
             };
-
-            return error;
         }
     }
 
