@@ -30,11 +30,9 @@ public class FeedbackClient : IFeedbackClient
 		// With base ".../v4/" this resolves to ".../v4/request_upload".
 		var requestUploadUri = new Uri(BaseUri, "request_upload");
 
-		var result = await _httpProvider
+		return await _httpProvider
 			.PostAsync<FeedbackData, OngoingFeedbackRequest>(requestUploadUri, feedbackData)
 			.ConfigureAwait(false);
-
-		return result;
 	}
 
 	/// <summary>
