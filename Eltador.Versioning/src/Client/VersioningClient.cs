@@ -56,9 +56,7 @@ namespace Eltador.Versioning.Client
             var uri = new Uri(BaseUri, $"update_data");
             // The request object is flattened into query parameters; error handling for failed
             // statuses rests with the provider.
-            var response = await _httpProvider.GetUrlEncodedAsync<UpdateDataRequest, UpdateDataResponse>(uri, request).ConfigureAwait(false);
-
-            return response;
+            return await _httpProvider.GetUrlEncodedAsync<UpdateDataRequest, UpdateDataResponse>(uri, request).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -85,8 +83,7 @@ namespace Eltador.Versioning.Client
             if (response.IsSuccessStatusCode)
             {
                 // The body is returned as-is, with no trimming or quote removal.
-                var latestVersion = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
-                return latestVersion;
+                return await response.Content.ReadAsStringAsync().ConfigureAwait(false);
             }
             else
             {
@@ -110,9 +107,7 @@ namespace Eltador.Versioning.Client
             // Same route shape as the version lookup, under "installers" instead of "versions".
             var uri = new Uri(BaseUri, $"{platform}/{kind}/installers/{target}/latest");
             // Unlike GetLatestVersionAsync, status handling here is left entirely to GetJsonAsync.
-            var response = await _httpProvider.GetJsonAsync<Installer>(uri).ConfigureAwait(false);
-
-            return response;
+            return await _httpProvider.GetJsonAsync<Installer>(uri).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -131,9 +126,7 @@ namespace Eltador.Versioning.Client
             // Without "latest", the route returns every installer plus the current one as an
             // InstallerCollection.
             var uri = new Uri(BaseUri, $"{platform}/{kind}/installers/{target}");
-            var response = await _httpProvider.GetJsonAsync<InstallerCollection>(uri).ConfigureAwait(false);
-
-            return response;
+            return await _httpProvider.GetJsonAsync<InstallerCollection>(uri).ConfigureAwait(false);
         }
 
     }
