@@ -31,15 +31,15 @@ namespace Eltador.LanguageReporting.Client
 
         public async Task SendReportAsync(LanguageReportData report, CancellationToken cancellationToken = default)
         {
-            HttpContent context = await ToHttpContentAsync(report).ConfigureAwait(false);
+            HttpContent content = await ToHttpContentAsync(report).ConfigureAwait(false);
 
             // The key goes on the content headers of this request only, so every report has to
             // carry it again.
-            context.Headers.Add("x-api-key", ApiKey);
+            content.Headers.Add("x-api-key", ApiKey);
 
             // The response is disposed at once and its body is never read; the call just waits for
             // the post to finish.
-            using (HttpResponseMessage response = await PostAsync(context, cancellationToken: cancellationToken).ConfigureAwait(false))
+            using (HttpResponseMessage response = await PostAsync(content, cancellationToken: cancellationToken).ConfigureAwait(false))
             {
             }
         }
