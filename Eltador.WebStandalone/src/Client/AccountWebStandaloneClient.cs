@@ -34,9 +34,9 @@ namespace Eltador.WebStandalone.Client
             };
             // Infinite timeout so large packages are not cut off part way. Only the token can
             // cancel the upload. A non-success status throws.
-            using var ignored = await Unauthorized.PutAsync(content, new Uri(uploadUrl, UriKind.Absolute), cancellationToken, TimeSpan.FromMilliseconds(System.Threading.Timeout.Infinite))
+            using var response = await Unauthorized.PutAsync(content, new Uri(uploadUrl, UriKind.Absolute), cancellationToken, TimeSpan.FromMilliseconds(System.Threading.Timeout.Infinite))
                 .ConfigureAwait(false);
-            ignored.EnsureSuccessStatusCode();
+            response.EnsureSuccessStatusCode();
         }
 
         public Task<PackageDetails> FinishUploadAsync(Guid packageId, AccountUploadPackageData data, CancellationToken cancellationToken = default)
