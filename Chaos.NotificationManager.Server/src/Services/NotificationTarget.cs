@@ -74,18 +74,18 @@ internal sealed class NotificationTarget(INotificationLocalApiClient localClient
         // ClientInfo comes from the local client and is null until it is initialized, so
         // initialization must finish before the backend call.
         await EnsureInitializedAsync(cancellationToken).ConfigureAwait(false);
-        await foreach (INotificationEvent log in backendClient.GetEventsAsync(ClientInfo, cursor, batchSize, cancellationToken).ConfigureAwait(false))
+        await foreach (INotificationEvent notificationEvent in backendClient.GetEventsAsync(ClientInfo, cursor, batchSize, cancellationToken).ConfigureAwait(false))
         {
-            yield return log;
+            yield return notificationEvent;
         }
     }
 
     public async IAsyncEnumerable<IProductEvent> GetProductEventsAsync([EnumeratorCancellation] CancellationToken cancellationToken = default)
     {
         await EnsureInitializedAsync(cancellationToken).ConfigureAwait(false);
-        await foreach (IProductEvent log in localClient.GetEventsAsync(cancellationToken))
+        await foreach (IProductEvent productEvent in localClient.GetEventsAsync(cancellationToken))
         {
-            yield return log;
+            yield return productEvent;
         }
     }
 
