@@ -13,11 +13,11 @@ public sealed class ToastWindowRequestedEvent
 	: IProductEvent,
 	  IDisposable
 {
-	private readonly TaskCompletionSource<bool> ts;
+	private readonly TaskCompletionSource<bool> opened;
 
 	public ToastWindowRequestedEvent(TaskCompletionSource<bool> opened)
 	{
-		this.ts = opened;
+		this.opened = opened;
 	}
 
 	/// <summary>The window handle of the host's main window.</summary>
@@ -31,13 +31,13 @@ public sealed class ToastWindowRequestedEvent
 	/// <summary>
 	/// TrySetResult returns false once any result or failure is set, so only the first call counts.
 	/// </summary>
-	public bool NotifyCompleted() => this.ts.TrySetResult(true);
+	public bool NotifyCompleted() => this.opened.TrySetResult(true);
 
-	public bool NotifyCanceled() => this.ts.TrySetResult(false);
+	public bool NotifyCanceled() => this.opened.TrySetResult(false);
 
 	public void Dispose()
 	{
-		if (this.ts.Task.IsCompleted)
+		if (this.opened.Task.IsCompleted)
 		{
 			return;
 		}
@@ -52,7 +52,7 @@ public sealed class ToastWindowRequestedEvent
 
 		// Throws only when this call set the failure; a second Dispose returns early because the
 		// task is complete.
-		if (this.ts.TrySetException(exception: cause))
+		if (this.opened.TrySetException(exception: cause))
 		{
 			ExceptionDispatchInfo.Throw(source: cause);
 		}
