@@ -40,7 +40,7 @@ public static partial class NotificationBackendWebServiceOptions
         // Type metadata comes from the source-generated context, which declares only
         // INotificationEvent. Each enum converter pairs the gRPC string parser with a default
         // value for that enum.
-        var options = new JsonSerializerOptions
+        _jsonOptions = new JsonSerializerOptions
         {
             WriteIndented = true,
             PropertyNamingPolicy = JsonNamingPolicy.CamelCase,
@@ -65,8 +65,6 @@ public static partial class NotificationBackendWebServiceOptions
                 )
             }
         };
-
-        _jsonOptions = options;
 
         // Endpoint has only a getter, so this is the only place it can be set; both addresses name
         // port 443 explicitly.
