@@ -235,11 +235,11 @@ public class NotificationBackendApiClient : INotificationBackendApiClient
     {
         // An action whose id appears in no localized content gets an empty label dictionary,
         // leaving only the base label.
-        IReadOnlyDictionary<string, string>? locale = localizedActions.GetValueOrDefault(action.Id);
+        IReadOnlyDictionary<string, string>? localizedLabels = localizedActions.GetValueOrDefault(action.Id);
         return new Dto.NotificationAction
         {
             Id = action.Id,
-            Label = new Dto.LocalizedString(action.Label, locale ?? FrozenDictionary<string, string>.Empty),
+            Label = new Dto.LocalizedString(action.Label, localizedLabels ?? FrozenDictionary<string, string>.Empty),
             Kind = ParsedString<Dto.NotificationActionKind>.Parse(GrpcEnumExtensions.TryParseGrpcString, action.Kind, Dto.NotificationActionKind.Button),
             Type = ParsedString<Dto.NotificationActionType>.Parse(GrpcEnumExtensions.TryParseGrpcString, action.Type, Dto.NotificationActionType.OpenUrl),
             Url = Uri.TryCreate(action.Url, UriKind.Absolute, out var url) ? url : null,
