@@ -60,9 +60,9 @@ internal class SeparatedItemsPanel : Panel
                     var width = 0.0;
                     // Sums the desired widths of all later children and the spacing between them; e.g. a
                     // final width of 300 with later children 50 and 70 wide and no Spacing starts them at x = 180.
-                    for (var index2 = index + 1; index2 < VisualChildren.Count; index2++)
-                        if (VisualChildren[index2] is Layoutable l)
-                            width += l.DesiredSize.Width + Spacing;
+                    for (var laterIndex = index + 1; laterIndex < VisualChildren.Count; laterIndex++)
+                        if (VisualChildren[laterIndex] is Layoutable laterChild)
+                            width += laterChild.DesiredSize.Width + Spacing;
 
                     x = finalSize.Width - width + (width > 0 ? Spacing : 0);
                 }
