@@ -35,14 +35,14 @@ internal class Entities : RubyInstance, IEntities
 
     public void AddObserver(IEntitiesObserver observer)
     {
-        var ro = EntitiesObserver.GetRubyValue(observer);
-        RubyApi.rb_funcallv(this.Value, (RubyId)"add_observer", ro);
+        var observerValue = EntitiesObserver.GetRubyValue(observer);
+        RubyApi.rb_funcallv(this.Value, (RubyId)"add_observer", observerValue);
     }
 
     public void RemoveObserver(IEntitiesObserver observer)
     {
-        RubyValue ro = EntitiesObserver.GetRubyValue(observer);
-        RubyApi.rb_funcallv(this.Value, (RubyId)"remove_observer", ro);
+        RubyValue observerValue = EntitiesObserver.GetRubyValue(observer);
+        RubyApi.rb_funcallv(this.Value, (RubyId)"remove_observer", observerValue);
     }
 
     public void ClearAndAddFaces(dvec3[] points, int[] triangleIndices)
@@ -58,13 +58,13 @@ internal class Entities : RubyInstance, IEntities
     {
         RubyValue CreatePoint(bool useMaxX, bool useMaxY, bool useMaxZ)
         {
-            var o = new dvec3
+            var point = new dvec3
             {
                 x = useMaxX ? max.x : min.x,
                 y = useMaxY ? max.y : min.y,
                 z = useMaxZ ? max.z : min.z
             };
-            return Point3D.ToRuby(o);
+            return Point3D.ToRuby(point);
         }
 
         // Each j from 0 to 7 picks a box corner: bits 0, 1 and 2 choose max over min for x, y and
@@ -73,26 +73,26 @@ internal class Entities : RubyInstance, IEntities
         // draws three lines from min, and j = 7 draws none.
         for (var j = 0; j < 8; j++)
         {
-            var flag = (j & 1) != 0;
-            var flag2 = (j & 2) != 0;
-            var flag3 = (j & 4) != 0;
-            var ro = CreatePoint(flag, flag2, flag3);
-            if (!flag)
+            var atMaxX = (j & 1) != 0;
+            var atMaxY = (j & 2) != 0;
+            var atMaxZ = (j & 4) != 0;
+            var corner = CreatePoint(atMaxX, atMaxY, atMaxZ);
+            if (!atMaxX)
             {
-                var ro2 = CreatePoint(useMaxX: true, flag2, flag3);
-                RubyApi.rb_funcallv(this.Value, (RubyId)"add_line", ro, ro2);
+                var neighbour = CreatePoint(useMaxX: true, atMaxY, atMaxZ);
+                RubyApi.rb_funcallv(this.Value, (RubyId)"add_line", corner, neighbour);
             }
 
-            if (!flag2)
+            if (!atMaxY)
             {
-                var ro2 = CreatePoint(flag, useMaxY: true, flag3);
-                RubyApi.rb_funcallv(this.Value, (RubyId)"add_line", ro, ro2);
+                var neighbour = CreatePoint(atMaxX, useMaxY: true, atMaxZ);
+                RubyApi.rb_funcallv(this.Value, (RubyId)"add_line", corner, neighbour);
             }
 
-            if (!flag3)
+            if (!atMaxZ)
             {
-                var ro2 = CreatePoint(flag, flag2, useMaxZ: true);
-                RubyApi.rb_funcallv(this.Value, (RubyId)"add_line", ro, ro2);
+                var neighbour = CreatePoint(atMaxX, atMaxY, useMaxZ: true);
+                RubyApi.rb_funcallv(this.Value, (RubyId)"add_line", corner, neighbour);
             }
         }
     }
@@ -101,9 +101,9 @@ internal class Entities : RubyInstance, IEntities
     {
         // The definition must be a RubyInstance; any other IComponentDefinition implementation
         // throws InvalidCastException at this cast.
-        var ro = ((RubyInstance)definition).Value;
-        var ro2 = Transformation.ToRuby(transformation);
-        return Entity.Create<IComponentInstance>(RubyApi.rb_funcallv(Value, (RubyId)"add_instance", ro, ro2));
+        var definitionValue = ((RubyInstance)definition).Value;
+        var transformationValue = Transformation.ToRuby(transformation);
+        return Entity.Create<IComponentInstance>(RubyApi.rb_funcallv(Value, (RubyId)"add_instance", definitionValue, transformationValue));
     }
 
     public void EraseEntities(params IEntity[] entities)
@@ -117,16 +117,16 @@ internal class Entities : RubyInstance, IEntities
     {
         get
         {
-            var ro = RubyApi.rb_funcallv(Value, (RubyId)"model");
-            var ro2 = RubyApi.rb_funcallv(Value, (RubyId)"parent");
+            var model = RubyApi.rb_funcallv(Value, (RubyId)"model");
+            var parent = RubyApi.rb_funcallv(Value, (RubyId)"parent");
             // When the parent is the model itself, the collection is top level and a Model wrapper
             // is returned; otherwise the parent is wrapped as a component definition.
-            if (ro2 == ro)
+            if (parent == model)
             {
-                return new Model(ro);
+                return new Model(model);
             }
 
-            return Entity.Create<IComponentDefinition>(ro2)!;
+            return Entity.Create<IComponentDefinition>(parent)!;
         }
     }
 }
