@@ -46,9 +46,9 @@ internal class DrawingElement : Entity, IDrawingElement
             var bounds = RubyApi.rb_funcallv(value, (RubyId)"bounds");
             // The bounds are returned as the min and max corners of the Ruby bounding box, with
             // each corner converted to a dvec3.
-            var o = global::Eltador.Sketchup.SketchupApi.RubyImpl.Geom.Point3D.ToDvec(RubyApi.rb_funcallv(bounds, (RubyId)"min"));
-            var o2 = global::Eltador.Sketchup.SketchupApi.RubyImpl.Geom.Point3D.ToDvec(RubyApi.rb_funcallv(bounds, (RubyId)"max"));
-            return new Tuple<dvec3, dvec3>(o, o2);
+            var min = global::Eltador.Sketchup.SketchupApi.RubyImpl.Geom.Point3D.ToDvec(RubyApi.rb_funcallv(bounds, (RubyId)"min"));
+            var max = global::Eltador.Sketchup.SketchupApi.RubyImpl.Geom.Point3D.ToDvec(RubyApi.rb_funcallv(bounds, (RubyId)"max"));
+            return new Tuple<dvec3, dvec3>(min, max);
         }
     }
 
