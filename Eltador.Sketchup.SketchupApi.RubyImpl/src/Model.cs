@@ -439,13 +439,13 @@ internal partial class Model(RubyValue value)
     {
         try
         {
-            var (list, ed, model) = System.Runtime.CompilerServices.Unsafe.AsRef<(List<dmat4>, IComponentDefinition, Model)>((void*)(nint)data);
-            var p = RubyApi.rb_hash_aref(definitions, ((IRubyInstance)ed).Value);
+            var (list, definition, model) = System.Runtime.CompilerServices.Unsafe.AsRef<(List<dmat4>, IComponentDefinition, Model)>((void*)(nint)data);
+            var instances = RubyApi.rb_hash_aref(definitions, ((IRubyInstance)definition).Value);
             // A plugin with no entry for the definition adds nothing.
-            if (p != RubyValue.Nil)
+            if (instances != RubyValue.Nil)
             {
-                var lits = model.ParseTransformations(p);
-                list.AddRange(lits);
+                var transformations = model.ParseTransformations(instances);
+                list.AddRange(transformations);
             }
         }
         catch (Exception ex)
