@@ -64,27 +64,27 @@ namespace Eltador.Sketchup.Plugin.CustomObjects.Tools
             // The distance in the measurement box is taken to the locked point.
             if (_mode == Mode.Point2)
             {
-                dvec3 st = GetPickedPoint();
-                view.SetColorFromLine(_inputPoint.Position, st);
+                dvec3 pickedPoint = GetPickedPoint();
+                view.SetColorFromLine(_inputPoint.Position, pickedPoint);
                 view.SetLineStipple(LineStipplePattern.Long);
-                int isThick = _inference != Inference.None ? 3 : 1;
-                view.SetLineWidth(isThick);
-                view.DrawLine(_inputPoint.Position, st);
+                int lineWidth = _inference != Inference.None ? 3 : 1;
+                view.SetLineWidth(lineWidth);
+                view.DrawLine(_inputPoint.Position, pickedPoint);
 
                 if (_inputPoint2.NeedsDisplay)
                 {
                     _inputPoint2.Draw(view);
                 }
 
-                if (_inputPoint2.Position != st)
+                if (_inputPoint2.Position != pickedPoint)
                 {
                     view.SetDrawingColor(new gvec4<byte>(0, 0, 0, 0xff));
                     view.SetLineStipple(LineStipplePattern.Dotted);
-                    view.DrawLine(st, _inputPoint2.Position);
+                    view.DrawLine(pickedPoint, _inputPoint2.Position);
                 }
 
                 _sketchup.SetVcbText(Localization.SketchUp.Objects_Place_Distance_Name,
-                    _sketchup.FormatLength((_inputPoint.Position - st).Length));
+                    _sketchup.FormatLength((_inputPoint.Position - pickedPoint).Length));
             }
         }
 
