@@ -105,18 +105,18 @@ public class SketchupMaterialParser : ISketchupMaterialParser
                 {
                         cancellationToken.ThrowIfCancellationRequested();
 
-                        var material2 = parser.ParseMaterial(material.Value, TextureSourceOption.BitmapReadInlineOrCache);
+                        var parsedMaterial = parser.ParseMaterial(material.Value, TextureSourceOption.BitmapReadInlineOrCache);
 
                         // Prepends the external document id, so ["m1"] becomes [docId, "m1"], and
                         // an empty id array becomes just [docId].
-                        var persistentIds = new string[material2.PersistentId.Length + 1];
+                        var persistentIds = new string[parsedMaterial.PersistentId.Length + 1];
                         persistentIds[0] = externalDocumentPersistentId;
                         // Copies the original ids into slots 1 onward, because slot 0 already
                         // holds the external id.
-                        material2.PersistentId.CopyTo(persistentIds.AsSpan().Slice(1, persistentIds.Length - 1));
-                        material2.PersistentId = persistentIds;
+                        parsedMaterial.PersistentId.CopyTo(persistentIds.AsSpan().Slice(1, persistentIds.Length - 1));
+                        parsedMaterial.PersistentId = persistentIds;
 
-                        result[material.Key] = (WorldGraphMaterial)material2;
+                        result[material.Key] = (WorldGraphMaterial)parsedMaterial;
                 }
 
                 return result;
