@@ -187,15 +187,15 @@ namespace Eltador.Sketchup.Plugin.RenderingSync {
     /// top-level path. The whole pipeline ends in a single Replace per definition.
     /// </summary>
     private void ExecuteChangesInDefinition(IModifiableWorldTree world, ExportedModelDefinition exportedModelDefinition, ChangedGeometry changedGeometry, IComponentDefinition componentDefinition = null) {
-      var parsedDefinition = CreateDefinitionWithoutRemovedEntities(exportedModelDefinition, changedGeometry);
+      var definitionWithoutRemovedEntities = CreateDefinitionWithoutRemovedEntities(exportedModelDefinition, changedGeometry);
       var transform = GetTransformationForEntitiesHost(componentDefinition);
       // Passed to the parser so nested instances, groups and images found while parsing can be
       // registered.
       var components = world.CreateOverlayComponentDefinitions();
-      var parsedDefinition2 = CreateDefinitionWithAddedEntities(parsedDefinition, changedGeometry, transform, components);
-      var parsedDefinition3 = CreateDefinitionWithChangedBehavior(parsedDefinition2, changedGeometry);
-      var parsedDefinition4 = CreateDefinitionWithChangedCustomObject(parsedDefinition3, componentDefinition);
-      world.Replace(exportedModelDefinition, parsedDefinition4);
+      var definitionWithAddedEntities = CreateDefinitionWithAddedEntities(definitionWithoutRemovedEntities, changedGeometry, transform, components);
+      var definitionWithChangedBehavior = CreateDefinitionWithChangedBehavior(definitionWithAddedEntities, changedGeometry);
+      var definitionWithChangedCustomObject = CreateDefinitionWithChangedCustomObject(definitionWithChangedBehavior, componentDefinition);
+      world.Replace(exportedModelDefinition, definitionWithChangedCustomObject);
     }
 
     /// <summary>
