@@ -107,8 +107,8 @@ namespace Eltador.Sketchup.Plugin.RenderingSync
             // changes.
             bool GetIsEntityVisible(ExportId id, bool oldIsVisible)
             {
-                var isOnlyGeometryHidden = hiddenObjects is not null;
-                var isOnlyObjectHidden = hiddenGeometry is not null;
+                var isOnlyObjectHidden = hiddenObjects is not null;
+                var isOnlyGeometryHidden = hiddenGeometry is not null;
                 var isGeometryAndObjectHidden = hiddenGeometry is not null && hiddenObjects is not null;
 
                 if (isGeometryAndObjectHidden)
@@ -116,7 +116,7 @@ namespace Eltador.Sketchup.Plugin.RenderingSync
                     return !hiddenObjectIds.Contains(id);
                 }
 
-                if (isOnlyGeometryHidden)
+                if (isOnlyObjectHidden)
                 {
                     if (topLevelIds.Contains(id))
                     {
@@ -126,7 +126,7 @@ namespace Eltador.Sketchup.Plugin.RenderingSync
                     return !hiddenObjectIds.Contains(id);
                 }
 
-                if (isOnlyObjectHidden)
+                if (isOnlyGeometryHidden)
                 {
                     if (!topLevelIds.Contains(id))
                     {
