@@ -51,8 +51,7 @@ class AttributeDictionary : Entity, IAttributeDictionary
         {
             // Each to_a entry is a two-element Ruby array holding a key and a value.
             var keyvalue = (RubyValue[])entry;
-            var result = $"{keyvalue[0]} = {keyvalue[1]}";
-            return result;
+            return $"{keyvalue[0]} = {keyvalue[1]}";
         }));
         stringBuilder.Append(dicString);
         stringBuilder.Append("}>");

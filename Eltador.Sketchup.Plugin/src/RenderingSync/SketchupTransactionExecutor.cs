@@ -486,8 +486,7 @@ namespace Eltador.Sketchup.Plugin.RenderingSync {
     /// GetEditTransform receives null on the top-level path.
     /// </summary>
     private GlmSharp.dmat4 GetTransformationForEntitiesHost(IEntitiesHost entitiesHost) {
-      var value = _editTransformCache.GetEditTransform(entitiesHost).Inverse;
-      return value;
+      return _editTransformCache.GetEditTransform(entitiesHost).Inverse;
     }
 
     /// <summary>
