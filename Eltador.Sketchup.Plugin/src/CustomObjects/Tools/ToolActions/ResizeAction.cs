@@ -118,6 +118,6 @@ public class ResizeAction : ToolAction
     {
         var color = IsActive && _directionSign == sign ? ToolUtils.ActiveHandleColor : ToolUtils.InactiveHandleColor;
 
-        view.DrawPoints(GetHandleLocation(sign), 10, PointStyle.Plus, color);
+        view.DrawPoints(GetHandleLocation(sign), ToolUtils.HandleSize, PointStyle.Plus, color);
     }
 }

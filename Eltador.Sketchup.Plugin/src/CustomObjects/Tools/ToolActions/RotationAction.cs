@@ -88,7 +88,7 @@ public class RotationAction : ToolAction
         var handleColor = IsActive ? ToolUtils.ActiveHandleColor : ToolUtils.InactiveRotationHandleColor;
         var handleLocation = GetHandleLocation();
 
-        view.DrawPoints(handleLocation, 10, PointStyle.Plus, handleColor);
+        view.DrawPoints(handleLocation, ToolUtils.HandleSize, PointStyle.Plus, handleColor);
 
         if (IsActive)
         {
