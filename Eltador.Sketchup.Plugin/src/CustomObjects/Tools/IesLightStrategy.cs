@@ -28,7 +28,7 @@ public class IesLightStrategy : GenericLightStrategy<IesLight, TargetedToolModel
     {
         // The handle sits 15 units along local X, and it reads and writes
         // Model.CenterTargetRotationAngle.
-        yield return new RotationAction(() => Model.GetCurrentTransformation(), () => dvec3.UnitX * 15, () => Model.CenterTargetRotationAngle, angle => Model.CenterTargetRotationAngle = angle);
+        yield return new RotationAction(() => Model.GetCurrentTransformation(), () => dvec3.UnitX * RotationAction.RotationHandleDefaultOffset, () => Model.CenterTargetRotationAngle, angle => Model.CenterTargetRotationAngle = angle);
     }
 
     public override CombinedVertexIndexBuffer CreateProxyGeometry()

@@ -39,8 +39,8 @@ public class LinearLightStrategy : GenericLightStrategy<LinearLight, RotatedTool
         });
         // The two rotation handles sit 15 units along Z and X, and they edit RollAngle and
         // YawAngle respectively.
-        yield return new RotationAction(() => Model.GetCurrentTransformation(), () => dvec3.UnitZ * 15, () => Model.RollAngle, angle => Model.RollAngle = angle);
-        yield return new RotationAction(() => Model.GetCurrentTransformation(), () => dvec3.UnitX * 15, () => Model.YawAngle, angle => Model.YawAngle = angle);
+        yield return new RotationAction(() => Model.GetCurrentTransformation(), () => dvec3.UnitZ * RotationAction.RotationHandleDefaultOffset, () => Model.RollAngle, angle => Model.RollAngle = angle);
+        yield return new RotationAction(() => Model.GetCurrentTransformation(), () => dvec3.UnitX * RotationAction.RotationHandleDefaultOffset, () => Model.YawAngle, angle => Model.YawAngle = angle);
     }
 
     public override CombinedVertexIndexBuffer CreateProxyGeometry()
