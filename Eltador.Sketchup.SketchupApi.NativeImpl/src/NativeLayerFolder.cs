@@ -38,7 +38,7 @@ namespace Eltador.Sketchup.SketchupApi.NativeImpl
             // The buffer is sized from the count just read, and slots still holding a zero handle
             // are dropped below.
             var folders = new LayerFolderRef[count];
-            GetLayerFolders(_handle, count, folders, out var count2);
+            GetLayerFolders(_handle, count, folders, out var _);
 
             return folders
                 .Where(f => f.Handle != 0)
@@ -60,7 +60,7 @@ namespace Eltador.Sketchup.SketchupApi.NativeImpl
             GetNumLayers(_handle, out var count);
 
             var layers = new NativeLayer.LayerRef[count];
-            GetLayers(_handle, count, layers, out var count2);
+            GetLayers(_handle, count, layers, out var _);
 
             return layers
                 .Where(l => l.Handle != 0)
