@@ -313,18 +313,7 @@ public class SketchupUiDefinition
     {
         // One command object is created here and reused every time the context menu is built.
         var saveAsExternalDocumentCommand = _factory.CreateCommand(SketchUp.Commands_ExternalDocument_Title);
-        saveAsExternalDocumentCommand.Executed += async (_, _) =>
-        {
-            try
-            {
-                await _customObjects.RequestOpenSaveCommonObjectsAsExternalDocumentDialog();
-            }
-            catch (Exception)
-            {
-                _hasCrashed = true;
-                ShowProcessCrashedMessageBox();
-            }
-        };
+        saveAsExternalDocumentCommand.Executed += async (_, _) => await ExecuteReportingCrashAsync(_customObjects.RequestOpenSaveCommonObjectsAsExternalDocumentDialog);
         // The handler runs on every context-menu build. It adds the entry only when exactly one
         // object is selected, that object is an IComponentInstance, and its definition is not
         // already an external document. Any other selection leaves the menu unchanged.
@@ -362,18 +351,7 @@ public class SketchupUiDefinition
         cmd.ToolTip = command.Title;
         cmd.StatusBarText = command.HelpText;
         // A null ExecuteAction makes the click do nothing.
-        cmd.Executed += async (_, _) =>
-        {
-            try
-            {
-                await (command.ExecuteAction?.Invoke() ?? Task.CompletedTask);
-            }
-            catch (Exception)
-            {
-                _hasCrashed = true;
-                ShowProcessCrashedMessageBox();
-            }
-        };
+        cmd.Executed += async (_, _) => await ExecuteReportingCrashAsync(command.ExecuteAction);
         // Recomputes enabled, checked and status-bar text on every validation query, so state
         // changes show without re-registering commands. A disabled command gets its disabled text;
         // an enabled one goes back to HelpText.
@@ -410,6 +388,22 @@ public class SketchupUiDefinition
         public bool IsChecked => IsCheckedFunc();
         public Func<bool> IsCheckedFunc { get; init; } = () => false;
         public Func<Task> ExecuteAction { get; init; }
+    }
+
+    /// <summary>
+    /// Runs a command's request; a failed request greys out the commands and shows the crash message.
+    /// </summary>
+    private async Task ExecuteReportingCrashAsync(Func<Task>? action)
+    {
+        try
+        {
+            await (action?.Invoke() ?? Task.CompletedTask);
+        }
+        catch (Exception)
+        {
+            _hasCrashed = true;
+            ShowProcessCrashedMessageBox();
+        }
     }
 
     /// <summary>
