@@ -14,19 +14,16 @@ namespace Eltador.Views.Bim {
 		/// </summary>
 		public BimGeometryListViewModel ViewModel => (BimGeometryListViewModel) DataContext;
 
-		private static bool _mouseOverHeaderHandlerRegistered;
+		// Registered once, as a class handler, so it fires for every TreeViewItem in the app;
+		// OnMouseOverHeader filters out items not inside this list.
+		static BimGeometryList() {
+			EltadorApp.IsMouseOverHeaderProperty.Changed.AddClassHandler<TreeViewItem, bool>(OnMouseOverHeader);
+		}
 
 		public BimGeometryList() {
 			InitializeComponent();
 			
 			BimElementsTreeView.ContainerPrepared += TreeViewItemContainerPrepared;
-			
-			// Registered as a class handler, so it fires for every TreeViewItem in the app;
-			// OnMouseOverHeader filters out items not inside this list.
-			if(!_mouseOverHeaderHandlerRegistered) {
-				EltadorApp.IsMouseOverHeaderProperty.Changed.AddClassHandler<TreeViewItem, bool>(OnMouseOverHeader);
-				_mouseOverHeaderHandlerRegistered = true;
-			}
 		}
 		
 		private void TreeViewItemContainerPrepared(object sender, ContainerPreparedEventArgs e) {

@@ -28,7 +28,6 @@ public partial class EltadorWindowSettings : EltadorWindow
     private readonly IApiCaptureState _apiCaptureState;
     private readonly ISettingsDataProvider _settingsDataProvider;
     private readonly IViewExportManager _viewExportManager;
-    private static bool _clearFileHandlerRegistered;
     public static readonly string ScreenshotKeyHelpText = OperatingSystem.IsMacOS()
         ? Localization.RendererWindowSettings.Input_ScreenshotKey_HelpText_Mac
         : Localization.RendererWindowSettings.Input_ScreenshotKey_HelpText;
@@ -66,6 +65,8 @@ public partial class EltadorWindowSettings : EltadorWindow
     public bool HasAnyVisiblePreferences => !PreferencesSettingsViewModel.KeepEltadorWindowTopmost.IsLocked ||
                                             PreferencesSettingsViewModel.AuralizationLogic
                                                 .IsAuralizationSupported;
+
+    static EltadorWindowSettings() => InputFilepath.ClearFileEvent.AddClassHandler<InputFilepath>(FilePath_ClearFile);
 
     /// <summary>
     /// The error flag makes direct calls fail to compile; the constructor stays public for the XAML
@@ -138,12 +139,6 @@ public partial class EltadorWindowSettings : EltadorWindow
         // still created above.
         UseSpaceMouseCheckbox.IsVisible = !OperatingSystem.IsMacOS();
         IconCustomization.IsVisible = !OperatingSystem.IsMacOS();
-
-        if (!_clearFileHandlerRegistered)
-        {
-            InputFilepath.ClearFileEvent.AddClassHandler<InputFilepath>(FilePath_ClearFile);
-            _clearFileHandlerRegistered = true;
-        }
     }
 
     protected override void OnClosed(EventArgs e)
