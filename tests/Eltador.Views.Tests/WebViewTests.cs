@@ -54,6 +54,10 @@ public class WebViewTests
         dialog.Show();
         var dialogView = (StandInWebView)dialog.Content!;
         await WaitFor(() => dialogView.Title == "Cloud login");
+        var finished = new List<CloudCollaborationExportCompleteEventArgs>();
+        dialog.UploadFinished += (_, e) => finished.Add(e);
+        dialogView.PostMessageFromPage("""{"type":"stateChanged","data":{"state":"uploadFailed"}}""");
+        Assert.True(Assert.Single(finished).IsUploadFailed);
         dialog.Close();
         Assert.Contains("exitRequested", Assert.Single(dialogView.SentMessages));
         dialogView.PostMessageFromPage("""{"type":"exit","data":{}}""");

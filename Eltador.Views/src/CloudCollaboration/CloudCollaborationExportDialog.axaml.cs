@@ -150,7 +150,9 @@ public partial class CloudCollaborationExportDialog : DialogWindow, IWeakSubscri
                 }
                 break;
             case CloudCollaborationState.UploadComplete:
-                // Releases the shutdown hold once upload is done, before notifying listeners.
+            case CloudCollaborationState.UploadCanceled:
+            case CloudCollaborationState.UploadFailed:
+                // Releases the shutdown hold once the upload has ended, before notifying listeners.
                 _keepAliveScope?.Dispose();
                 _keepAliveScope = null;
                 UploadFinished?.Invoke(this, new CloudCollaborationExportCompleteEventArgs(e.State));
