@@ -263,12 +263,20 @@ public partial class CollaborationPanel : UserControl, INotifyPropertyChanged, I
         }
 
         // Apply the filter
+        CancellationTokenSource cancelLoad = new();
         ModalOperation = new ModalOperation(Miscellaneous.Generic_Loading_Name, new ProgressBar { IsIndeterminate = true },
-            new CancellationTokenSource());
-        await _eltadorViews.OpenMainPanelAsync();
-        await _viewModel.ReloadFromCurentFileAsync();
-        // This is not reached if either await throws, which leaves the overlay set.
-        ModalOperation = null;
+            cancelLoad);
+        try
+        {
+            await _eltadorViews.OpenMainPanelAsync();
+            await _viewModel.ReloadFromCurentFileAsync();
+        }
+        finally
+        {
+            // The overlay is removed even when either await throws.
+            ModalOperation = null;
+            cancelLoad.Dispose();
+        }
     }
 
     /// <summary>
