@@ -29,6 +29,7 @@ public class ValueConverterTests
         Assert.Equal(0, PlusOneConverter.Instance.ConvertBack(1, typeof(int), null, culture));
         Assert.Equal(180d, (double)RadToDegreeConverter.Instance.Convert(Math.PI, typeof(double), null, culture), 9);
         Assert.Equal(AvaloniaProperty.UnsetValue, RadToDegreeConverter.Instance.Convert(null, typeof(double), null, culture));
+        Assert.Equal("GPU", RenderQualityConverter.Instance.Convert(BasicTypes.RenderQuality.GPU, typeof(string), null, culture));
         Assert.Equal(string.Empty, ScreenshotResolutuionConverter.Instance.Convert((BasicTypes.ScreenshotResolution)99, typeof(string), null, culture));
     }
 }

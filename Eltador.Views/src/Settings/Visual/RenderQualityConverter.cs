@@ -38,6 +38,14 @@ namespace Eltador.Views.Settings.Visual
 						{
 							return VisualSettings.Rendering_Quality_Ultra_Name;
 						}
+					case RenderQuality.GPU:
+						{
+							return VisualSettings.Rendering_Quality_GPU_Name;
+						}
+					case RenderQuality.CPU:
+						{
+							return VisualSettings.Rendering_Quality_CPU_Name;
+						}
 				}
 			}
 			// New quality levels need a case here, otherwise they show as an empty label.
