@@ -702,11 +702,15 @@ public class NotificationApp : Application
         long targetWindowHandle, NotificationPosition position, Action<TWindow>? onOpened)
         where TWindow : NotificationWindow
     {
-        // Shows first, because the frame size and platform handle exist only for a shown window,
-        // then moves it; when no position can be computed the window stays centred on screen. An
-        // invalid target throws, which faults the awaited UI-thread call.
+        // An invalid target throws before anything is shown, which faults the awaited UI-thread
+        // call. Then shows, because the frame size and platform handle exist only for a shown
+        // window, and moves it; when no position can be computed the window stays centred on
+        // screen.
         void ShowAndPlace(NotificationWindow w)
         {
+            if (!IsWindowValid(targetWindowHandle))
+                throw new InvalidOperationException("Invalid target window handle");
+
             w.Measure(Size.Infinity);
             w.WindowStartupLocation = WindowStartupLocation.CenterScreen;
             w.Show();
@@ -716,9 +720,6 @@ public class NotificationApp : Application
                 w.WindowStartupLocation = WindowStartupLocation.Manual;
                 w.Position = point;
             }
-
-            if (!IsWindowValid(targetWindowHandle))
-                throw new InvalidOperationException("Invalid target window handle");
 
             WindowPlacement.SetParentWindow(targetWindowHandle, w);
 

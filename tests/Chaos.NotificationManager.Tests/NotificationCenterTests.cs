@@ -198,4 +198,17 @@ public class NotificationCenterTests(ServiceFixture fixture)
         Assert.NotNull(Provider.GetNotification("e1"));
         Assert.DoesNotContain(await OnUiThread(GetWindows), w => w is ToastWindow { ViewModel.Notification.ID: "e1" });
     }
+
+    [Fact]
+    public async Task ANotificationForAnInvalidTargetWindowFaultsWithoutLeavingAWindowOpen()
+    {
+        await using var product = await fixture.ConnectProductAsync();
+        fixture.Publish("w1");
+        var notification = await WaitForAsync(() => Provider.GetNotification("w1"));
+
+        await Assert.ThrowsAsync<InvalidOperationException>(() => NotificationApp.Current!.DisplayNotificationAsync(
+            new Product("p", System.Globalization.CultureInfo.InvariantCulture), notification, Avalonia.Styling.ThemeVariant.Light,
+            0, Avalonia.Controls.Primitives.PopupPositioning.PopupAnchor.BottomRight, default(Avalonia.Point)).WaitAsync(WaitTimeout));
+        Assert.DoesNotContain(await OnUiThread(GetWindows), w => w is ToastWindow { ViewModel.Notification.ID: "w1" });
+    }
 }
