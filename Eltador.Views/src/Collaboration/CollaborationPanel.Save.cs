@@ -176,8 +176,8 @@ public partial class CollaborationPanel : UserControl, INotifyPropertyChanged, I
     {
         EltadorWindow window = EltadorWindow.GetWindow(this);
 
-        string title = Eltador.Localization.Collaboration.Issue_ImportError_Title;
-        string message = Eltador.Localization.Collaboration.Issue_ImportError_Body;
+        string title = Eltador.Localization.Collaboration.Issue_ImportConfirm_Title;
+        string message = Eltador.Localization.Collaboration.Issue_ImportSuccess_Body;
         await MessageBox.ShowAsync(window, title, message, footer => footer.WithOkButton());
     }
 
