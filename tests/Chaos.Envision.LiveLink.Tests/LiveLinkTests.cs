@@ -24,7 +24,12 @@ public class LiveLinkTests
         await viewer.StartAsync();
         var link = new EnvisionLiveLink(new EmptyLogger());
 
-        await link.ConnectAsync(Metadata);
+        // The token given for connecting ends with the connect step, not with the link.
+        using var connecting = new CancellationTokenSource();
+        await link.ConnectAsync(Metadata, connecting.Token);
+        connecting.Cancel();
+        await Task.Delay(200);
+        Assert.True(link.IsConnected);
         link.AddMaterial(new Material { PersistentId = "m1", Name = "Brick" });
         var submesh = new Submesh { MaterialId = "m1", Indices = { 0, 1, 2 } };
         submesh.Vertices.Add(new[] { new ApiVector(), new ApiVector { X = 2 }, new ApiVector { Y = 3 } });
@@ -54,6 +59,8 @@ public class LiveLinkTests
 
         await Assert.ThrowsAsync<ConnectionRejectedException>(() => link.ConnectAsync(Metadata));
         Assert.False(link.IsConnected);
+        link.AddMaterial(new Material { PersistentId = "m1" });
+        Assert.Empty(viewer.Scene.Materials);
     }
 
     [Fact]

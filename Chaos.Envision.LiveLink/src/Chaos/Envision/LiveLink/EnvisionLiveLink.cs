@@ -90,7 +90,7 @@ namespace Chaos.Envision.LiveLink
 
             // Ordinary failures in this block are logged and swallowed, so the returned task
             // completes normally with IsConnected false; only rejection and cancellation reach the
-            // caller.
+            // caller. Either way a failed attempt leaves no channel.
             try
             {
                 // A missing lock file ends up in the general catch below and is logged as the
@@ -132,8 +132,9 @@ namespace Chaos.Envision.LiveLink
 
                 // A long-lived server stream: its first event answers the handshake and
                 // MonitorConnectionAsync watches the later ones. It is not disposed here on
-                // success because the monitor takes ownership of it.
-                var streamCall = _client.KeepConnectionAlive(request, cancellationToken: cancellationToken);
+                // success because the monitor takes ownership of it. The caller's token cancels
+                // only the wait for the handshake below, not the stream.
+                var streamCall = _client.KeepConnectionAlive(request);
 
                 // An empty stream skips straight to the InvalidOperationException below.
                 if (await streamCall.ResponseStream.MoveNext(cancellationToken))
@@ -172,8 +173,10 @@ namespace Chaos.Envision.LiveLink
             }
             catch (Exception e) when (e is ConnectionRejectedException || e is OperationCanceledException)
             {
-                // Rethrown unchanged, so the cleanup below does not run for rejection or
-                // cancellation.
+                // Rethrown unchanged after the half-built channel, with its stream, is dropped.
+                _client = null;
+                _channel?.Dispose();
+                _channel = null;
                 throw;
             }
             catch (Exception e)
