@@ -52,12 +52,12 @@ namespace Eltador.Views.MaterialLibrary
                 grid.BindClass("IsLoading", new Binding("LoadingState")
                 {
                     Converter = ProvideConverter(MarkupSingletonValueConverter<IsEqualConverter>.Instance, parent),
-                    ConverterParameter = LoadingState.Loading
+                    ConverterParameter = LoadingState.Waiting
                 }, null);
                 grid.BindClass("IsLoadingFailed", new Binding("LoadingState")
                 {
                     Converter = ProvideConverter(MarkupSingletonValueConverter<IsEqualConverter>.Instance, parent),
-                    ConverterParameter = LoadingState.LoadingFailed
+                    ConverterParameter = LoadingState.Error
                 }, null);
 
                 Border thumbnailBorder = new Border();

@@ -74,7 +74,7 @@ public partial class MaterialLibraryWindow : EltadorWindow
             {
                 // A failed preview load halts the batch here. Materials earlier in the selection
                 // are already imported, and this one plus the rest are reported as not imported.
-                if (material.LoadingState == LoadingState.Failed)
+                if (material.LoadingState == LoadingState.Error)
                 {
                     ResetRemainingMaterials(remainingMaterials);
                     await ShowMaterialsNotImportedAsync(remainingMaterials);
