@@ -46,7 +46,10 @@ public class SiteContextViewsTests
         // A press on the suggestion chooses it and closes its popup (which so gets no release); one click on Import imports.
         var suggestion = (Control)import.FindControl<ListBox>("SuggestionList")!.ContainerFromIndex(0)!;
         var popup = TopLevel.GetTopLevel(suggestion)!;
-        popup.MouseDown(suggestion.TranslatePoint(new Point(5, 5), popup)!.Value, MouseButton.Left);
+        Point OnSuggestion() => suggestion.TranslatePoint(new Point(5, 5), popup)!.Value;
+        // The just opened popup hit-tests its items once it is laid out and rendered.
+        await WaitFor(() => popup.InputHitTest(OnSuggestion()) is Visual hit && hit.GetSelfAndVisualAncestors().Contains(suggestion));
+        popup.MouseDown(OnSuggestion(), MouseButton.Left);
         Assert.Null(import.ViewModel.ImportDisabledReason);
         Assert.Equal("Graben", import.ViewModel.Address!.Road);
         ClickOn(import.FindControl<Button>("ImportButton")!);
