@@ -124,6 +124,7 @@ public class BuildingPerformanceTests
 
         var popup = (TopLevel)suggestion!.GetVisualRoot()!;
         var point = Avalonia.VisualExtensions.TranslatePoint(suggestion, new Avalonia.Point(10, suggestion.Bounds.Height / 2), popup)!.Value;
+        await WaitForHit(popup, point, suggestion);
         popup.MouseMove(point);
         popup.MouseDown(point, MouseButton.Left);
         popup.MouseUp(point, MouseButton.Left);

@@ -3,7 +3,6 @@ using Autofac;
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Controls.Primitives;
-using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
 using Avalonia.Markup.Xaml.Styling;
 using Avalonia.Input;
@@ -76,8 +75,7 @@ public class OpenersTests
         Assert.Equal(Localization.Licensing.LicenseWindow_Chaos_InvalidLicense_Error, overlay.ErrorText);
         // The overlay covers the window over a background that takes the pointer, its texts above its links.
         await WaitFor(() => overlay.Bounds == new Rect(window.ClientSize));
-        window.CaptureRenderedFrame();
-        Assert.Same(overlay, (window.InputHitTest(new Point(2, window.ClientSize.Height - 2)) as Visual)?.FindAncestorOfType<LicenseOverlayControl>(true));
+        await WaitForHit(window, new Point(2, window.ClientSize.Height - 2), overlay);
         Assert.Equal([overlay.Title, overlay.ErrorText], overlay.GetVisualDescendants().OfType<TextBlock>().Where(t => t.IsEffectivelyVisible).Select(t => t.Text).Take(2));
     }
 }

@@ -47,12 +47,11 @@ public class SiteContextViewsTests
         var suggestion = (Control)import.FindControl<ListBox>("SuggestionList")!.ContainerFromIndex(0)!;
         var popup = TopLevel.GetTopLevel(suggestion)!;
         Point OnSuggestion() => suggestion.TranslatePoint(new Point(5, 5), popup)!.Value;
-        // The just opened popup hit-tests its items once it is laid out and rendered.
-        await WaitFor(() => popup.InputHitTest(OnSuggestion()) is Visual hit && hit.GetSelfAndVisualAncestors().Contains(suggestion));
+        await WaitForHit(popup, OnSuggestion(), suggestion);
         popup.MouseDown(OnSuggestion(), MouseButton.Left);
         Assert.Null(import.ViewModel.ImportDisabledReason);
         Assert.Equal("Graben", import.ViewModel.Address!.Road);
-        ClickOn(import.FindControl<Button>("ImportButton")!);
+        await ClickOn(import.FindControl<Button>("ImportButton")!);
         await WaitFor(() => !import.IsVisible && panel.ViewModel.Streets.Any(s => s.DisplayName == "Graben"));
         Assert.NotEmpty(panel.ViewModel.Buildings);
 
@@ -74,6 +73,7 @@ public class SiteContextViewsTests
         var eye = row.GetVisualDescendants().OfType<ClickableToggleIcon>().First();
         await WaitFor(() => eye.IsEffectivelyVisible && eye.Bounds.Width > 0);
         var eyeCentre = eye.TranslatePoint(new Point(eye.Bounds.Width / 2, eye.Bounds.Height / 2), window)!.Value;
+        await WaitForHit(window, eyeCentre, eye);
         window.MouseMove(eyeCentre);
         window.MouseDown(eyeCentre, MouseButton.Left);
         window.MouseUp(eyeCentre, MouseButton.Left);
@@ -84,6 +84,7 @@ public class SiteContextViewsTests
         burger.ContextMenu.Close();
         await WaitFor(() => panel.ViewModel.IsEditModeEnabled);
         Point At(double x, double y) => surface.TranslatePoint(new Point(surface.Bounds.Width * x, surface.Bounds.Height * y), window)!.Value;
+        await WaitForHit(window, At(0.5, 0.8), surface);
         window.MouseDown(At(0.5, 0.8), MouseButton.Left);
         window.MouseMove(At(0.6, 0.7));
         window.MouseUp(At(0.6, 0.7), MouseButton.Left);
@@ -134,10 +135,11 @@ public class SiteContextViewsTests
             await WaitFor(() => window.SidePanel is null && !panel.ViewModel.IsEditModeEnabled);
         }
 
-        static void ClickOn(Control control)
+        static async Task ClickOn(Control control)
         {
             var topLevel = TopLevel.GetTopLevel(control)!;
             var centre = control.TranslatePoint(control.Bounds.Center - control.Bounds.Position, topLevel)!.Value;
+            await WaitForHit(topLevel, centre, control);
             topLevel.MouseDown(centre, MouseButton.Left);
             topLevel.MouseUp(centre, MouseButton.Left);
         }

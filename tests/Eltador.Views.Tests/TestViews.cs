@@ -1,8 +1,11 @@
 using System.Diagnostics;
 using Autofac;
+using Avalonia;
 using Avalonia.Controls;
+using Avalonia.Input;
 using Avalonia.Interactivity;
 using Avalonia.Threading;
+using Avalonia.VisualTree;
 using Eltador.Cad;
 using Eltador.Cad.Documents;
 using Eltador.Core;
@@ -85,6 +88,10 @@ public sealed class TestViews : IAsyncDisposable
             await Task.Delay(10);
         }
     }
+
+    /// <summary>Waits until <paramref name="root"/> hit-tests <paramref name="target"/> at <paramref name="point"/>: hit tests and pointer input read the last rendered frame.</summary>
+    public static Task WaitForHit(TopLevel root, Point point, Visual target) =>
+        WaitFor(() => root.InputHitTest(point) is Visual hit && hit.GetSelfAndVisualAncestors().Contains(target));
 
     public static async Task<T> WaitForWindow<T>(Func<T, bool>? match = null) where T : Window
     {

@@ -104,6 +104,7 @@ public class ViewManagementTests
         await WaitFor(() => (create = panel.GetVisualDescendants().OfType<Button>().SingleOrDefault(b => Equals(b.Content, Localization.ViewManagement.CreateView_Button))) is { IsEffectivelyEnabled: true });
         Assert.Empty(panel.GetVisualDescendants().OfType<ViewEditPanel>());
         var point = create!.TranslatePoint(new Point(create.Bounds.Width / 2, create.Bounds.Height / 2), window)!.Value;
+        await WaitForHit(window, point, create);
         window.MouseDown(point, MouseButton.Left);
         window.MouseUp(point, MouseButton.Left);
         await WaitFor(() => viewModel.EditingView is not null);
