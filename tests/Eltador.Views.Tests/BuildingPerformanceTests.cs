@@ -123,8 +123,9 @@ public class BuildingPerformanceTests
         await WaitFor(() => (suggestion = search.FindControl<ListBox>("LocationSearchResults")!.GetVisualDescendants().OfType<ListBoxItem>().FirstOrDefault()) is { IsEffectivelyVisible: true });
 
         var popup = (TopLevel)suggestion!.GetVisualRoot()!;
-        var point = Avalonia.VisualExtensions.TranslatePoint(suggestion, new Avalonia.Point(10, suggestion.Bounds.Height / 2), popup)!.Value;
-        await WaitForHit(popup, point, suggestion);
+        Avalonia.Point OnSuggestion() => Avalonia.VisualExtensions.TranslatePoint(suggestion, new Avalonia.Point(10, suggestion.Bounds.Height / 2), popup)!.Value;
+        await WaitForHit(popup, OnSuggestion, suggestion);
+        var point = OnSuggestion();
         popup.MouseMove(point);
         popup.MouseDown(point, MouseButton.Left);
         popup.MouseUp(point, MouseButton.Left);

@@ -75,7 +75,7 @@ public class OpenersTests
         Assert.Equal(Localization.Licensing.LicenseWindow_Chaos_InvalidLicense_Error, overlay.ErrorText);
         // The overlay covers the window over a background that takes the pointer, its texts above its links.
         await WaitFor(() => overlay.Bounds == new Rect(window.ClientSize));
-        await WaitForHit(window, new Point(2, window.ClientSize.Height - 2), overlay);
+        await WaitForHit(window, () => new Point(2, window.ClientSize.Height - 2), overlay);
         Assert.Equal([overlay.Title, overlay.ErrorText], overlay.GetVisualDescendants().OfType<TextBlock>().Where(t => t.IsEffectivelyVisible).Select(t => t.Text).Take(2));
     }
 }

@@ -47,7 +47,7 @@ public class SiteContextViewsTests
         var suggestion = (Control)import.FindControl<ListBox>("SuggestionList")!.ContainerFromIndex(0)!;
         var popup = TopLevel.GetTopLevel(suggestion)!;
         Point OnSuggestion() => suggestion.TranslatePoint(new Point(5, 5), popup)!.Value;
-        await WaitForHit(popup, OnSuggestion(), suggestion);
+        await WaitForHit(popup, OnSuggestion, suggestion);
         popup.MouseDown(OnSuggestion(), MouseButton.Left);
         Assert.Null(import.ViewModel.ImportDisabledReason);
         Assert.Equal("Graben", import.ViewModel.Address!.Road);
@@ -72,8 +72,9 @@ public class SiteContextViewsTests
         window.MouseMove(row.TranslatePoint(new Point(row.Bounds.Width / 2, 10), window)!.Value);
         var eye = row.GetVisualDescendants().OfType<ClickableToggleIcon>().First();
         await WaitFor(() => eye.IsEffectivelyVisible && eye.Bounds.Width > 0);
-        var eyeCentre = eye.TranslatePoint(new Point(eye.Bounds.Width / 2, eye.Bounds.Height / 2), window)!.Value;
-        await WaitForHit(window, eyeCentre, eye);
+        Point EyeCentre() => eye.TranslatePoint(new Point(eye.Bounds.Width / 2, eye.Bounds.Height / 2), window)!.Value;
+        await WaitForHit(window, EyeCentre, eye);
+        var eyeCentre = EyeCentre();
         window.MouseMove(eyeCentre);
         window.MouseDown(eyeCentre, MouseButton.Left);
         window.MouseUp(eyeCentre, MouseButton.Left);
@@ -84,7 +85,7 @@ public class SiteContextViewsTests
         burger.ContextMenu.Close();
         await WaitFor(() => panel.ViewModel.IsEditModeEnabled);
         Point At(double x, double y) => surface.TranslatePoint(new Point(surface.Bounds.Width * x, surface.Bounds.Height * y), window)!.Value;
-        await WaitForHit(window, At(0.5, 0.8), surface);
+        await WaitForHit(window, () => At(0.5, 0.8), surface);
         window.MouseDown(At(0.5, 0.8), MouseButton.Left);
         window.MouseMove(At(0.6, 0.7));
         window.MouseUp(At(0.6, 0.7), MouseButton.Left);
@@ -138,8 +139,9 @@ public class SiteContextViewsTests
         static async Task ClickOn(Control control)
         {
             var topLevel = TopLevel.GetTopLevel(control)!;
-            var centre = control.TranslatePoint(control.Bounds.Center - control.Bounds.Position, topLevel)!.Value;
-            await WaitForHit(topLevel, centre, control);
+            Point Centre() => control.TranslatePoint(control.Bounds.Center - control.Bounds.Position, topLevel)!.Value;
+            await WaitForHit(topLevel, Centre, control);
+            var centre = Centre();
             topLevel.MouseDown(centre, MouseButton.Left);
             topLevel.MouseUp(centre, MouseButton.Left);
         }

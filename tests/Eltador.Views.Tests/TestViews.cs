@@ -89,9 +89,9 @@ public sealed class TestViews : IAsyncDisposable
         }
     }
 
-    /// <summary>Waits until <paramref name="root"/> hit-tests <paramref name="target"/> at <paramref name="point"/>: hit tests and pointer input read the last rendered frame.</summary>
-    public static Task WaitForHit(TopLevel root, Point point, Visual target) =>
-        WaitFor(() => root.InputHitTest(point) is Visual hit && hit.GetSelfAndVisualAncestors().Contains(target));
+    /// <summary>Waits until <paramref name="root"/> hit-tests <paramref name="target"/> at <paramref name="point"/>, taken anew on each try: hit tests and pointer input read the last rendered frame.</summary>
+    public static Task WaitForHit(TopLevel root, Func<Point> point, Visual target) =>
+        WaitFor(() => root.InputHitTest(point()) is Visual hit && hit.GetSelfAndVisualAncestors().Contains(target));
 
     public static async Task<T> WaitForWindow<T>(Func<T, bool>? match = null) where T : Window
     {

@@ -103,8 +103,9 @@ public class ViewManagementTests
         Button? create = null;
         await WaitFor(() => (create = panel.GetVisualDescendants().OfType<Button>().SingleOrDefault(b => Equals(b.Content, Localization.ViewManagement.CreateView_Button))) is { IsEffectivelyEnabled: true });
         Assert.Empty(panel.GetVisualDescendants().OfType<ViewEditPanel>());
-        var point = create!.TranslatePoint(new Point(create.Bounds.Width / 2, create.Bounds.Height / 2), window)!.Value;
-        await WaitForHit(window, point, create);
+        Point OnCreate() => create!.TranslatePoint(new Point(create.Bounds.Width / 2, create.Bounds.Height / 2), window)!.Value;
+        await WaitForHit(window, OnCreate, create!);
+        var point = OnCreate();
         window.MouseDown(point, MouseButton.Left);
         window.MouseUp(point, MouseButton.Left);
         await WaitFor(() => viewModel.EditingView is not null);
