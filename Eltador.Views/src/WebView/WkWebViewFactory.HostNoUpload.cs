@@ -31,7 +31,7 @@ namespace Eltador.Views.WebView
                 _chooseDownloadLocationCallback = PickDownloadLocation;
                 _openUrlCallback = OpenUrl;
                 _navigationDelegate = ConfigureWebKit(_webView.ViewHandle, options?.ErrorHtml ?? string.Empty, 
-                    options?.IgnoreCertificateErrors ?? false, _chooseDownloadLocationCallback, _openUrlCallback);
+                    options?.IgnoreCertificateErrors ?? false, _chooseDownloadLocationCallback, _openUrlCallback, null);
                 // Pages post messages through the handler named here; "webview" is used when the
                 // options give none.
                 var messageHandler = options?.WebMessageHandlerName ?? "webview";
